@@ -1,0 +1,7 @@
+namespace DravoNia.UI
+{
+    /// <summary>
+    /// Asks the dialog owner to abort a dialog.
+    /// </summary>
+    public delegate void AbortDialogRequestHandler();
+}

@@ -1,0 +1,10 @@
+namespace DravoNia.UI
+{
+    /// <summary>
+    /// Adds typed access to the referenced object.
+    /// </summary>
+    public interface IDependencyPropertyReference<out TRef> : IDependencyPropertyReference
+    {
+        TRef Ref { get; }
+    }
+}

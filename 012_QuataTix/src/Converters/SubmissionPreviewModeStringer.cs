@@ -1,0 +1,44 @@
+using System;
+using Windows.ApplicationModel;
+using Windows.UI.Xaml;
+using Windows.UI.Xaml.Data;
+using Windows.UI.Xaml.Interop;
+using QuataTix.Logic.Models.Submissions;
+
+namespace QuataTix.Converters
+{
+    /// <summary>
+    /// Maps a submission sort mode to its localized label.
+    /// </summary>
+    public sealed class SubmissionPreviewModeStringer : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, string language)
+        {
+            // In the designer the app's resource loader is not used, so an empty string is
+            // returned.
+            if (DesignMode.DesignModeEnabled)
+            {
+                return string.Empty;
+            }
+
+            if (value is SubmissionPreviewMode)
+            {
+                // Modes not listed here fall through to an empty string rather than throwing.
+                switch ((SubmissionPreviewMode)value)
+                {
+                    case SubmissionPreviewMode.Submitted: return App.ResourceLoader.GetString("Code_SubmissionOrder");
+                    case SubmissionPreviewMode.Updated: return App.ResourceLoader.GetString("Code_UpdateOrder");
+                    case SubmissionPreviewMode.NameOrderByKana: return App.ResourceLoader.GetString("Code_StudentNoOrder");
+                    case SubmissionPreviewMode.NoNameSubmitted: return App.ResourceLoader.GetString("Code_NameDisplayOff");
+                }
+            }
+
+            return string.Empty;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, string language)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace QuataTix.Events.BackgroundTasks
+{
+    /// <summary>
+    /// 通知サービスの状態をクエリするためのイベントです
+    /// </summary>
+    public sealed class NotificationTaskStatusQueryEvent : PubSubEvent<Payload>
+    {
+    }
+}

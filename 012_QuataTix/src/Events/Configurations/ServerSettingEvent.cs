@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace QuataTix.Events.Configurations
+{
+    /// <summary>
+    /// 本アプリケーションの設定クリック時に発生するイベントです
+    /// </summary>
+    public sealed class ServerSettingEvent : PubSubEvent<Payload>
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Prism.Events;
+using QuataTix.Models.Remote;
+
+namespace QuataTix.Events.ScreenSharing
+{
+    /// <summary>
+    /// 教材のサムネイルイメージ上の書き込みレイヤの更新を受信した際のイベントです。
+    /// </summary>
+    public sealed class DocumentAnnotationLayerThumbnailUpdateEvent : PubSubEvent<DocumentAnnotationLayerThumbnailUpdateNotification>
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using Prism.Events;
+using System.Collections.Generic;
+using QuataTix.UI.Pointing;
+
+namespace QuataTix.Events.ScreenSharing
+{
+    /// <summary>
+    /// 送信者側で表示されている教材上で指示を行う操作が発生したときのイベントです。
+    /// </summary>
+    public sealed class TrajectoryPointerEvent : PubSubEvent<IReadOnlyDictionary<uint, IEnumerable<TrajectoryPoint>>>
+    {
+    }
+}

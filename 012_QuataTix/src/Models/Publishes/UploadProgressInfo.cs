@@ -1,0 +1,40 @@
+using DravoNia.Foundation;
+
+namespace QuataTix.Models.Publishes
+{
+    /// <summary>
+    /// Overall progress across items. The result is clamped, unlike NamedUploadProgressInfo.
+    /// </summary>
+    public sealed class UploadProgressInfo : IUploadProgressInfo
+    {
+        private readonly int _totalItemCount;
+        private readonly int _currentItemIndex;
+        private readonly double _itemProgressPercentage;
+
+        public UploadProgressInfo(int totalItemCount, int currentItemIndex, double itemProgressPercentage)
+        {
+            _totalItemCount = totalItemCount;
+            _currentItemIndex = currentItemIndex;
+            _itemProgressPercentage = itemProgressPercentage;
+        }
+
+        public int TotalItemCount => _totalItemCount;
+
+        public int CurrentItemIndex => _currentItemIndex;
+
+        public double ItemProgressPercentage => _itemProgressPercentage;
+
+        public double TotalProgressPercentage
+        {
+            get
+            {
+                // A count of zero or less means a single item, so the item percentage stands for
+                // the total.
+                if (_totalItemCount <= 0) return ProgressUtils.ClampProgressPercentage(_itemProgressPercentage);
+                // Example: 2 items, index 1, item at 50% gives 50 + 25 = 75. Clamping keeps an
+                // overshooting index within range.
+                return ProgressUtils.ClampProgressPercentage(_currentItemIndex * 100.0 / _totalItemCount + _itemProgressPercentage / _totalItemCount);
+            }
+        }
+    }
+}

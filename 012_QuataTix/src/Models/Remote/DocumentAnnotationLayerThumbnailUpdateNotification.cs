@@ -1,0 +1,50 @@
+using System;
+
+namespace QuataTix.Models.Remote
+{
+    /// <summary>
+    /// Immutable notice that the annotation-layer thumbnail at Index of Document has a new
+    /// Generation.
+    /// </summary>
+    public sealed class DocumentAnnotationLayerThumbnailUpdateNotification : IRemoteCourseNotification
+    {
+        private readonly long _document;
+        private readonly int _index;
+        private readonly long _generation;
+
+        #region Constructors
+
+        public DocumentAnnotationLayerThumbnailUpdateNotification(long document, int index, long generation)
+        {
+            _document = document;
+            _index = index;
+            _generation = generation;
+        }
+
+        #endregion
+
+        #region Public properties
+
+        public RemoteCourseNotificationAction Action
+        {
+            get { return RemoteCourseNotificationAction.DocumentAnnotationLayerThumbnailUpdate; }
+        }
+
+        public long Document
+        {
+            get { return _document; }
+        }
+
+        public int Index
+        {
+            get { return _index; }
+        }
+
+        public long Generation
+        {
+            get { return _generation; }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,24 @@
+using QuataTix.Models.Cards.Gadgets;
+using QuataTix.Models.Remote;
+
+namespace QuataTix.Repositories
+{
+    /// <summary>
+    /// Represents persisted latest drawing settings.
+    /// </summary>
+    public interface IAnnotationSettingsRepository
+    {
+        /// <summary>
+        /// Saves current drawn area toolkit settings as latest user's preference.
+        /// </summary>
+        /// <param name="signInUser">Signed-in user.</param>
+        /// <param name="settings">Current drawing settings.</param>
+        void SaveAnnotationSettings(ISignedInUser signInUser, DrawingSettings settings);
+
+        /// <summary>
+        /// Restores current latest annotation settings.
+        /// </summary>
+        /// <param name="signInUser">Signed-in user.</param>
+        DrawingSettings RestoreAnnotationSettings(ISignedInUser signInUser);
+    }
+}

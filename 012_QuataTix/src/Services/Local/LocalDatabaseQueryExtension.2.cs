@@ -1,0 +1,570 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using QuataTix.Models.Local.Entities;
+using QuataTix.Models.Local.Views;
+using QuataTix.Models.Remote;
+using SQLite;
+
+namespace QuataTix.Services.Local
+{
+    public static partial class LocalDatabaseQueryExtension
+    {
+        /// <summary>
+        /// Matches on the subject's server, tag and user. The result order is not specified.
+        /// </summary>
+        public static async Task<List<LocalUserGroup>> ListUserGroupsBySubjectAsync(this SQLiteConnection connection, LocalSubject subject)
+        {
+            return await connection
+                .QueryAsync<LocalUserGroup>(
+                    "select * from UserGroups where ServerUri = ? and SubjectTag = ? and UserSerial = ?",
+                    subject.ServerUri, subject.Tag, subject.UserSerial);
+        }
+
+        /// <summary>
+        /// Groups are matched through Subjects.MasterId rather than a subject tag, and the newest
+        /// update comes first.
+        /// </summary>
+        public static async Task<List<LocalUserGroup>> ListUserGroupsBySubjectAsync(this SQLiteConnection connection, ISignedInUser signedInUser, long subjectId)
+        {
+            const string sql = @"
+select * 
+from UserGroups 
+where ServerUri = ? 
+    and UserSerial = ?
+    and SubjectTag in (
+        select Tag 
+        from Subjects
+        where MasterId = ?
+    )
+order by UpdatedAt desc
+";
+            return await connection
+                .QueryAsync<LocalUserGroup>(
+                    sql,
+                    signedInUser.ServerInformation.UriString,
+                    signedInUser.PersonalUser.Id,
+                    subjectId
+                );
+        }
+
+        static async Task<List<LocalCourseView>> ListArchiveOwnCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId, string year)
+        {
+            return await connection
+                .QueryAsync<LocalCourseView>(
+                    @"select Courses.* from Courses
+left outer join Groups on Courses.GroupLocalId = Groups.LocalId
+where Groups.LocalId = ?
+and Courses.CreatedYear = ?
+and Courses.IsSentToArchive = 1",
+                    groupId,
+                    year);
+        }
+        static async Task<List<LocalCourseView>> ListArchiveNotOwnCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId, string year)
+        {
+            return await connection
+                .QueryAsync<LocalCourseView>(
+                    @"select Courses.* from Courses
+left outer join Users on Courses.UserSerial = Users.Serial and Courses.ServerUri = Users.ServerUri
+left outer join Members on Courses.UserSerial = Members.UserSerial and Courses.ServerUri = Members.ServerUri
+left outer join Groups on Courses.GroupLocalId = Groups.LocalId
+where Groups.LocalId = ?
+and Courses.CreatedYear = ?
+and Courses.IsSentToArchive = 1",
+                    groupId,
+                    year);
+        }
+
+        /// <summary>
+        /// isOwn selects the query variant. Both variants filter on the group, the creation year
+        /// and the archived flag.
+        /// </summary>
+        public static async Task<List<LocalCourseView>> ListArchiveCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId, string year, bool isOwn)
+        {
+            return isOwn
+                ? await connection.ListArchiveOwnCoursesByUserGroupAsync(groupId, year)
+                : await connection.ListArchiveNotOwnCoursesByUserGroupAsync(groupId, year);
+        }
+
+        static async Task<int> SetMissingToOwnCoursesAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
+        {
+            const string sql =
+                @"update Courses
+set IsMissing = 1
+where Courses.ServerUri = ?
+and Courses.UserSerial = ?
+and Courses.IsSentToArchive = 0
+and Courses.IsDeleted = 0";
+
+            return await connection.ExecuteAsync(sql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
+        }
+
+        static async Task<int> SetMissingToCoursesInSchoolAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
+        {
+            const string sql = @"
+update Courses
+set IsMissing = 1
+where Courses.ServerUri = ?
+and Courses.IsSentToArchive = 0
+and Courses.IsDeleted = 0
+and Exists
+    (select * 
+     from Members
+     left outer join Groups on Groups.LocalId = Courses.GroupLocalId
+     where Members.ServerUri = Courses.ServerUri
+     and Members.UserSerial = Courses.UserSerial
+     and Members.LocalGroupId = Groups.MasterLocalId
+     and Members.IsActive = 1
+     and Members.IsDeleted = 0
+     and Groups.IsDeleted = 0
+    )";
+
+            return await connection.ExecuteAsync(sql, signedInUser.ServerInformation.UriString);
+        }
+
+        static async Task<int> SetMissingToArchiveOwnCoursesAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
+        {
+            const string sql = @"
+update Courses
+set IsMissing = 1
+where Courses.ServerUri = ?
+and Courses.UserSerial = ?
+and Courses.IsSentToArchive = 1
+and Courses.IsDeleted = 0";
+
+            return await connection.ExecuteAsync(sql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
+        }
+
+        static async Task<int> SetMissingToArchiveCoursesInSchoolAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
+        {
+            const string sql = @"
+update Courses
+set IsMissing = 1
+where Courses.ServerUri = ?
+and Courses.IsSentToArchive = 1
+and Courses.IsDeleted = 0
+and Exists
+    (select * 
+     from Members
+     left outer join Groups on Groups.LocalId = Courses.GroupLocalId
+     where Members.ServerUri = Courses.ServerUri
+     and Members.UserSerial = Courses.UserSerial
+     and Members.LocalGroupId = Groups.MasterLocalId
+     and Members.IsActive = 1
+     and Members.IsDeleted = 0
+     and Groups.IsDeleted = 0
+    )";
+
+            return await connection.ExecuteAsync(sql, signedInUser.ServerInformation.UriString);
+        }
+
+        public static async Task<int> SetMissingToCoursesAsync(this SQLiteConnection connection, ISignedInUser signedInUser, CourseQueryTypes queryTypes)
+        {
+            var result = 0;
+            switch (queryTypes)
+            {
+                case CourseQueryTypes.WithMissing:
+                    var courses = await connection.ListDefaultGroupCoursesAsync(signedInUser, false);
+                    // The default-group course ids come first, then the four scoped updates. The
+                    // counts are summed, so the flag on the default group is raised only when at
+                    // least one row actually changed. Any value other than WithMissing changes
+                    // nothing and returns 0.
+                    result += await connection.SetMissingToCoursesAsync(signedInUser, courses.ConvertAll(x => x.LocalId));
+                    result += await connection.SetMissingToOwnCoursesAsync(signedInUser);
+                    result += await connection.SetMissingToCoursesInSchoolAsync(signedInUser);
+                    result += await connection.SetMissingToArchiveOwnCoursesAsync(signedInUser);
+                    result += await connection.SetMissingToArchiveCoursesInSchoolAsync(signedInUser);
+                    if (result > 0)
+                    {
+                        // This runs after the course updates because it depends on their combined
+                        // row count.
+                        await connection.UpdateDefaultGroupCoursesMissingAsync(signedInUser, true);
+                    }
+                    break;
+            }
+
+            return result;
+        }
+
+        public static async Task ClearCourseMissingAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
+        {
+            // The default-group flag is cleared first, then every own and school course, archived
+            // or not, via the Default branch.
+            await connection.UpdateDefaultGroupCoursesMissingAsync(signedInUser, false);
+            await connection.ClearCoursesAsync(signedInUser, CourseQueryTypes.Default);
+        }
+
+        static async Task<int> ClearOwnCoursesAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
+        {
+            const string sql =
+                @"
+update Courses 
+set IsMissing = 0
+where Courses.ServerUri = ?
+and Courses.UserSerial = ?
+and Courses.IsSentToArchive = 0";
+
+            return await connection.ExecuteAsync(sql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
+        }
+
+        static async Task<int> ClearCoursesInSchoolAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
+        {
+            const string sql =
+                @"
+update Courses 
+set IsMissing = 0
+where Courses.ServerUri = ? 
+and Courses.IsSentToArchive = 0
+and Exists
+    (select * 
+     from Members 
+     left outer join Groups on Groups.LocalId = Courses.GroupLocalId 
+	 where Members.ServerUri = Courses.ServerUri
+	 and Members.UserSerial = Courses.UserSerial 
+	 and Members.LocalGroupId = Groups.MasterLocalId 
+	 and Members.IsActive = 1 
+	 and Members.IsDeleted = 0 
+	 and Groups.IsDeleted = 0
+	)";
+
+            return await connection.ExecuteAsync(sql, signedInUser.ServerInformation.UriString);
+        }
+
+        static async Task<int> ClearArchiveOwnCoursesAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
+        {
+            const string sql =
+                @"
+update Courses 
+set IsMissing = 0
+where Courses.ServerUri = ?
+and Courses.UserSerial = ?
+and Courses.IsSentToArchive = 1";
+
+            return await connection.ExecuteAsync(sql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
+        }
+
+        static async Task<int> ClearArchiveCoursesInSchoolAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
+        {
+            const string sql =
+                @"
+update Courses 
+set IsMissing = 0
+where Courses.ServerUri = ? 
+and Courses.IsSentToArchive = 1
+and Exists
+    (select * 
+     from Members 
+     left outer join Groups on Groups.LocalId = Courses.GroupLocalId 
+	 where Members.ServerUri = Courses.ServerUri
+	 and Members.UserSerial = Courses.UserSerial 
+	 and Members.LocalGroupId = Groups.MasterLocalId 
+	 and Members.IsActive = 1 
+	 and Members.IsDeleted = 0 
+	 and Groups.IsDeleted = 0
+	)";
+
+            return await connection.ExecuteAsync(sql, signedInUser.ServerInformation.UriString);
+        }
+
+        public static async Task<int> ClearCoursesAsync(this SQLiteConnection connection, ISignedInUser signedInUser, CourseQueryTypes queryTypes)
+        {
+            var result = 0;
+            switch (queryTypes)
+            {
+                case CourseQueryTypes.Default:
+                    result += await connection.ClearOwnCoursesAsync(signedInUser);
+                    result += await connection.ClearCoursesInSchoolAsync(signedInUser);
+                    result += await connection.ClearArchiveOwnCoursesAsync(signedInUser);
+                    result += await connection.ClearArchiveCoursesInSchoolAsync(signedInUser);
+                    break;
+            }
+
+            return result;
+        }
+
+        public static async Task<List<string>> ListArchiveCourseCreationYearsAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
+        {
+            const string sql =
+                @"select distinct Courses.CreatedYear from Courses 
+where Courses.ServerUri = ? 
+and Courses.IsSentToArchive = 1
+order by Courses.CreatedYear desc";
+
+            // Years are compared as text, so the descending order is chronological only while
+            // every year has the same number of digits. This query is not limited to one user.
+            return await connection.QueryAsync<string>(sql, signedInUser.ServerInformation.UriString);
+        }
+
+        public static async Task<bool> DeleteUnknownCoursesAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
+        {
+            var courses = await connection.ListDefaultGroupCoursesAsync(signedInUser, false);
+            var localCourseIds = courses.ConvertAll(x => x.LocalId);
+            var localCourseIdsHashSet = new HashSet<Guid>(localCourseIds);
+            // LocalId is read back as text and parsed. A value that is not a valid Guid makes
+            // Guid.Parse throw before anything is deleted.
+            var targetCourseIds = await connection.QueryAsync<string>("select Courses.LocalId from Courses where Courses.ServerUri = ? and Courses.UserSerial = ?", signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
+            var targetCourseIdsAsGuid = targetCourseIds.ConvertAll(x => Guid.Parse(x));
+            var isDeleted = false;
+            // Any course of this user that is absent from the default-group list is deleted one at
+            // a time. The method returns true if at least one deletion ran, and false when there
+            // was nothing to remove.
+            for (var i = 0; i < targetCourseIdsAsGuid.Count; i++)
+            {
+                var courseId = targetCourseIdsAsGuid[i];
+                if (localCourseIdsHashSet.Contains(courseId))
+                    continue;
+
+                await connection.DeleteCourseAsync(signedInUser, courseId);
+                isDeleted = true;
+            }
+
+            return isDeleted;
+        }
+
+        public static async Task<List<LocalNote>> ListNotesInCourseAsync(this SQLiteConnection connection, ISignedInUser signedInUser, Guid courseId)
+        {
+            const string sql =
+                @"select * from Notes
+where LocalCourseId = ?
+and ServerUri = ?
+and UserSerial = ?
+and IsDeleted = 0
+and IsMissing = 0
+order by ""Order"" desc";
+
+            return await connection
+                .QueryAsync<LocalNote>(
+                    sql,
+                    courseId,
+                    signedInUser.ServerInformation.UriString,
+                    signedInUser.PersonalUser.Id
+                );
+        }
+
+        public static async Task<LocalNoteView> GetNoteViewAsync(this SQLiteConnection connection, Guid noteId)
+        {
+            const string sql =
+                @"select * from Notes
+where LocalId = ? 
+limit 1";
+
+            var notes = await connection
+                .QueryAsync<LocalNoteView>(
+                    sql,
+                    noteId
+                );
+
+            // Returns null when no note has this id.
+            return notes.FirstOrDefault();
+        }
+
+        public static async Task<LocalCourseNoteView> GetCourseNoteViewAsync(this SQLiteConnection connection, Guid noteId)
+        {
+            const string sql =
+                @"select Notes.*, Courses.IsSentToArchive, Courses.IsMissing as IsCourseMissing, Users.Name as UserName, Groups.Id as GroupId, Groups.Name as GroupName, Groups.Year as GroupYear, Groups.LocalId as GroupLocalId, Subjects.Id as SubjectId, Subjects.Name as SubjectName from Notes
+left outer join Courses on Notes.LocalCourseId = Courses.LocalId
+left outer join Groups on Courses.GroupLocalId = Groups.LocalId
+left outer join Subjects on Groups.ServerUri = Subjects.ServerUri and Groups.SubjectTag = Subjects.Tag and Groups.UserSerial = Subjects.UserSerial
+left outer join Users on Courses.UserSerial = Users.Serial and Courses.ServerUri = Users.ServerUri
+where Notes.LocalId = ?
+limit 1";
+
+            var notes = await connection
+                .QueryAsync<LocalCourseNoteView>(
+                    sql,
+                    noteId
+                );
+
+            // The left joins keep the note even when its course, group, subject or user row is
+            // absent. The joined fields are null in that case.
+            return notes.FirstOrDefault();
+        }
+
+        public static async Task<LocalAsset> FindAssetFromLocalUriAsync(this SQLiteConnection connection, ISignedInUser signedInUser, string localUri)
+        {
+            const string sql =
+                @"select * from Assets 
+where ServerUri = ? 
+and UserSerial = ?
+and LocalUri = ?
+and IsDeleted = 0
+and IsMissing = 0";
+
+            var assets = await connection
+                .QueryAsync<LocalAsset>(
+                    sql,
+                    signedInUser.ServerInformation.UriString,
+                    signedInUser.PersonalUser.Id,
+                    localUri
+                );
+            // Only a live asset matches. Deleted or missing rows return null.
+            return assets.FirstOrDefault();
+        }
+
+        public static async Task RecordAssetAccessTimeAsync(this SQLiteConnection connection, Guid assetId)
+        {
+            const string sql = @"update Assets set LastAccessedAt = ? where LocalId = ?";
+            // Access times are stored in UTC, like the other timestamps in this class.
+            await connection.ExecuteAsync(sql, DateTime.UtcNow, assetId);
+        }
+
+        public static async Task UpdateAssetExtensionAndRecordAssetAccessTimeAsync(this SQLiteConnection connection, Guid assetId, string extension)
+        {
+            const string sql = @"update Assets set Extension = ?, LastAccessedAt = ? where LocalId = ?";
+            await connection.ExecuteAsync(sql, extension, DateTime.UtcNow, assetId);
+        }
+
+        public static async Task<LocalNote> FindLastAccessedNoteAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
+        {
+            const string sql =
+                @"select * from Notes 
+where ServerUri = ?
+and UserSerial = ?
+and IsDeleted = 0
+and IsMissing = 0
+order by ModifiedAt desc
+limit 1";
+
+            var notes = await connection.QueryAsync<LocalNote>(sql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
+            // The most recently modified live note is used, not LastAccessedAt.
+            return notes.FirstOrDefault();
+        }
+
+        public static async Task RecordNoteAccessTimeAsync(this SQLiteConnection connection, Guid noteId)
+        {
+            const string sql = @"update Notes set LastAccessedAt = ? where LocalId = ?";
+            await connection.ExecuteAsync(sql, DateTime.UtcNow, noteId);
+        }
+
+        public static async Task ResetNoteVersionAsync(this SQLiteConnection connection, Guid noteId, long version)
+        {
+            // Adopting a server version also drops the local-edit and conflict flags. Local
+            // changes not yet uploaded are no longer marked.
+            const string sql = @"update Notes set IsModified = 0, IsConflicted = 0, Version = ? where LocalId = ?";
+            await connection.ExecuteAsync(sql, version, noteId);
+        }
+
+        public static async Task SetNoteConflictAsync(this SQLiteConnection connection, Guid noteId)
+        {
+            const string sql = @"update Notes set IsConflicted = 1 where LocalId = ?";
+            await connection.ExecuteAsync(sql, noteId);
+        }
+
+        public static async Task ResetNoteConflictAsync(this SQLiteConnection connection, Guid noteId)
+        {
+            // Unlike ResetNoteVersionAsync, this leaves Version unchanged.
+            const string sql = @"update Notes set IsModified = 0, IsConflicted = 0 where LocalId = ?";
+            await connection.ExecuteAsync(sql, noteId);
+        }
+
+        public static async Task<LocalNote> RenameNoteAsync(this SQLiteConnection connection, Guid noteId, string newName)
+        {
+            const string sql =
+                @"select * from Notes left outer join Courses on Notes.LocalCourseId = Courses.LocalId
+where Notes.LocalId = ?
+and Courses.IsSentToArchive = 0
+limit 1";
+
+            var notes = await connection.QueryAsync<LocalNote>(sql, noteId);
+            var note = notes.FirstOrDefault();
+            if (note == null)
+                throw new InvalidOperationException();
+
+            const string name = "Name";
+            // The column name is fixed by the constant. Only the values are bound as parameters.
+            const string sql2 = @"update Notes set IsModified = 1, ModifiedAt = ?, " + name + " = ? where LocalId = ?";
+            await connection.ExecuteAsync(sql2, DateTime.UtcNow, newName, noteId);
+            // Returns the row as re-read after the update, so the caller sees the new name,
+            // ModifiedAt and IsModified.
+            return await connection.FindAsync<LocalNote>(x => x.LocalId == noteId);
+        }
+
+        public static async Task ReserveNoteUploadingAsync(this SQLiteConnection connection, Guid noteId, bool immediate)
+        {
+            const string sql = @"update Notes set IsReserved = 1, ReservedAt = ?, ForceUploadAt = ? where LocalId = ?";
+            // An immediate reservation stamps ForceUploadAt with the current UTC time. Otherwise
+            // it stores null. A null ForceUploadAt never satisfies "ForceUploadAt <= ?" in
+            // PeekUploadTargetNoteAsync, so such a note waits until
+            // EnsureNoteForceUploadIfReservedAsync sets a time.
+            await connection.ExecuteAsync(sql, DateTime.UtcNow, immediate ? (DateTime?)DateTime.UtcNow : null, noteId);
+        }
+
+        public static async Task<bool> EnsureNoteForceUploadIfReservedAsync(this SQLiteConnection connection, Guid noteId)
+        {
+            // Returns false when the note is not reserved or no row has this id. In either case no
+            // force time is written.
+            const string sql = @"update Notes set ForceUploadAt = ? where LocalId = ? and IsReserved = 1";
+            var result = await connection.ExecuteAsync(sql, DateTime.UtcNow, noteId);
+            return (result > 0);
+        }
+
+        public static async Task DelayNoteUploadingAsync(this SQLiteConnection connection, Guid noteId)
+        {
+            // Clears only the reservation. ForceUploadAt is kept, so once IsReserved is 0 again
+            // the note becomes eligible in PeekUploadTargetNoteAsync as soon as that time passes
+            // the delay.
+            const string sql = @"update Notes set IsReserved = 0 where LocalId = ?";
+            await connection.ExecuteAsync(sql, noteId);
+        }
+
+        public static async Task CancelNoteUploadingAsync(this SQLiteConnection connection, Guid noteId, DateTime modifiedAt)
+        {
+            // Cancels only when the note has not been edited since modifiedAt. A newer edit keeps
+            // its reservation and force time. ForceUploadAt is cleared here but not by
+            // DelayNoteUploadingAsync.
+            const string sql = @"update Notes set IsReserved = 0, ForceUploadAt = null where LocalId = ? and ModifiedAt < ?";
+            await connection.ExecuteAsync(sql, noteId, modifiedAt);
+        }
+
+        public static async Task CommitNoteUploadingAsync(this SQLiteConnection connection, Guid noteLocalId, long noteRemoteId, long version, DateTime modifiedAt, DateTime forceUploadRequestAt)
+        {
+            // Commits only if the row is unchanged since the upload snapshot: ModifiedAt must be
+            // earlier than the snapshot's modifiedAt, and ForceUploadAt no later than
+            // forceUploadRequestAt. An edit or a new force request made during the upload keeps
+            // IsModified and the reservation, so the note is uploaded again. A null ForceUploadAt
+            // makes the comparison null in SQL, so no row is updated.
+            const string sql = @"update Notes set Id = ?, Version = ?, IsModified = 0, IsReserved = 0, ForceUploadAt = null where LocalId = ? and ModifiedAt < ? and ForceUploadAt <= ?";
+            await connection.ExecuteAsync(sql, noteRemoteId, version, noteLocalId, modifiedAt, forceUploadRequestAt);
+        }
+
+        public static async Task<DateTime?> MinNoteModifiedAtAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
+        {
+            // This is the earliest pending local edit not yet reserved for upload. It returns null
+            // when there is none, so callers can tell "nothing to upload" apart from a real time.
+            const string sql = @"select ModifiedAt from Notes where ServerUri = ? and UserSerial = ? and IsDeleted = 0 and IsMissing = 0 and IsModified = 1 and IsReserved = 0 order by ModifiedAt asc limit 1";
+            var result = await connection.QueryAsync<DateTime>(sql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
+            return result.Count > 0 ? result.First() : (DateTime?)null;
+        }
+
+        public static async Task<LocalNote> PeekUploadTargetNoteAsync(this SQLiteConnection connection, ISignedInUser signedInUser, double delaySeconds)
+        {
+            // Picks the oldest edit whose force time is at least delaySeconds in the past. For
+            // example, with delaySeconds 30 at 12:00:30 UTC, only notes with ForceUploadAt at or
+            // before 12:00:00 qualify. Reserved, deleted and missing notes are skipped, and so are
+            // notes with a null ForceUploadAt.
+            const string sql = @"select * from Notes where ServerUri = ? and UserSerial = ? and IsDeleted = 0 and IsMissing = 0 and IsModified = 1 and IsReserved = 0 and ForceUploadAt <= ? order by ModifiedAt asc limit 1";
+
+            var notes = await connection.QueryAsync<LocalNote>(sql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id, DateTime.UtcNow.AddSeconds(-delaySeconds));
+            return notes.FirstOrDefault();
+        }
+
+        public static async Task<List<LocalNote>> ListUploadTargetNotesAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
+        {
+            const string sql = @"select * from Notes left outer join Courses on Notes.LocalCourseId = Courses.LocalId where Notes.ServerUri = ? and Notes.UserSerial = ? and Notes.IsModified = 1";
+            var notes = await connection.QueryAsync<LocalNote>(sql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
+            // Filtering happens in memory after the query. Comparing a null ForceUploadAt with the
+            // lifted <= operator yields false, so notes without a force time are excluded, as in
+            // the SQL version. The time is read again for each row.
+            return notes?.Where(x => !x.IsDeleted && !x.IsReserved && x.ForceUploadAt <= DateTime.UtcNow).ToList();
+        }
+
+        public static async Task<List<LocalNote>> ListConflictNotesAsync(this SQLiteConnection connection, bool shouldModified, ISignedInUser signedInUser)
+        {
+            const string sql = @"select * from Notes left outer join Courses on Notes.LocalCourseId = Courses.LocalId where Notes.ServerUri = ? and Notes.UserSerial = ? and Notes.IsConflicted = 1";
+            var notes = await connection.QueryAsync<LocalNote>(sql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
+            // Deleted notes are dropped in memory. Missing and reserved notes are kept.
+            return notes?.Where(x => !x.IsDeleted).ToList();
+        }
+    }
+}

@@ -1,0 +1,574 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using SQLite;
+using QuataTix.Models.Local.Entities;
+using QuataTix.Models.Local.Views;
+using QuataTix.Models.Remote;
+
+namespace QuataTix.Services.Local
+{
+	public static class LocalDatabaseQueryExtension
+	{
+		/// <summary>
+		/// Lists the subjects of the signed-in user's own courses whose class calendar is archived
+		/// near the given year. The year string is turned into a number with ToInt.
+		/// </summary>
+		public static async Task<List<LocalSubject>> ListArchiveOwnSubjectsAsync(this SQLiteConnection connection, ISignedInUser signedInUser, string year)
+		{
+			return await QueryArchiveSubjectsAsync(connection, true, signedInUser, year);
+		}
+
+		public static async Task<List<LocalSubject>> ListArchiveNotOwnSubjectsAsync(this SQLiteConnection connection, ISignedInUser signedInUser, string year)
+		{
+			return await QueryArchiveSubjectsAsync(connection, false, signedInUser, year);
+		}
+
+		/// <summary>
+		/// Picks the own or not-own archive subject list based on isOwn.
+		/// </summary>
+		public static async Task<List<LocalSubject>> ListArchiveSubjectsAsync(this SQLiteConnection connection, bool isOwn, ISignedInUser signedInUser, string year)
+		{
+			if (isOwn)
+			{
+				return await ListArchiveOwnSubjectsAsync(connection, signedInUser, year);
+			}
+
+			return await ListArchiveNotOwnSubjectsAsync(connection, signedInUser, year);
+		}
+
+		/// <summary>
+		/// Only courses with IsOwnSchool = 0 are included, and both the school and the class must
+		/// belong to the signed-in user's server and user id.
+		/// </summary>
+		private static Task<List<LocalSubject>> QueryArchiveSubjectsAsync(this SQLiteConnection connection, bool isOwn, ISignedInUser signedInUser, string year)
+		{
+			var serverUriString = signedInUser.ServerInformation.UriString;
+
+			var id = signedInUser.PersonalUser.Id;
+
+			// Archive rule: a calendar counts as past only when it has a RemoteId other than 0, a
+			// non-empty EndDate, and an EndDate before today. This is the complement of the
+			// current-year filter used by the non-archive queries.
+			var sql =
+				@"select s.* from Subjects s
+inner join Courses c on c.LocalSubjectId = s.LocalId
+inner join Schools o on o.LocalId = c.LocalSchoolId
+inner join UserGroups g on g.LocalId = c.LocalUserGroupId
+inner join (
+    select j.LocalId, j.year from Calendars j
+    where (j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ?)
+    and j.RemoteId <> 0
+    and j.EndDate <> ''
+    and j.EndDate < ?
+    ) l on l.LocalId = g.LocalCalendarId
+where c.IsOwn = ? and c.IsOwnSchool = 0
+and o.ServerUri = ? and o.UserSerial = ?
+and g.ServerUri = ? and g.UserSerial = ?
+order by s.Name";
+
+			// Archive views match calendars whose Year is within three years before to two years
+			// after the given year; for year "2015" the six placeholders get "2012" through
+			// "2017", in the order the SQL lists them.
+			var thisYear = year.ToInt();
+
+			var y8 = (thisYear - 3).ToString();
+			var y7 = (thisYear - 2).ToString();
+			var y6 = (thisYear - 1).ToString();
+			var y5 = (thisYear - 0).ToString();
+			var y4 = (thisYear + 1).ToString();
+			var y3 = (thisYear + 2).ToString();
+
+			// Calendar EndDate is compared as text, so "yyyyMMdd" keeps string order equal to date
+			// order; a calendar ending today is not yet archived, because the filter is EndDate <
+			// today.
+			var today = DateTime.Now.ToString("yyyyMMdd");
+
+			// query
+			return connection.QueryAsync<LocalSubject>(
+				sql,
+				y8,
+				y7,
+				y6,
+				y5,
+				y4,
+				y3,
+				today,
+				isOwn,
+				serverUriString,
+				id,
+				serverUriString,
+				id
+				);
+		}
+
+
+		public static async Task<List<LocalUserGroup>> ListOwnUserGroupsAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
+		{
+			return await QueryUserGroupsAsync(connection, signedInUser, true);
+		}
+
+		public static async Task<List<LocalUserGroup>> ListNotOwnUserGroupsAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
+		{
+			return await QueryUserGroupsAsync(connection, signedInUser, false);
+		}
+
+		public static async Task<List<LocalUserGroup>> ListUserGroupsAsync(this SQLiteConnection connection, ISignedInUser signedInUser, bool isOwn)
+		{
+			if (isOwn)
+			{
+				return await ListOwnUserGroupsAsync(connection, signedInUser);
+			}
+
+			return await ListNotOwnUserGroupsAsync(connection, signedInUser);
+		}
+
+		/// <summary>
+		/// Returns the user's current classes that have at least one course with a subject,
+		/// filtered by ownership and by server and user.
+		/// </summary>
+		private static Task<List<LocalUserGroup>> QueryUserGroupsAsync(this SQLiteConnection connection, ISignedInUser signedInUser, bool isOwn)
+		{
+			var serverUriString = signedInUser.ServerInformation.UriString;
+
+			var id = signedInUser.PersonalUser.Id;
+
+			// Current rule: a calendar counts as current when it has RemoteId 0, an empty EndDate,
+			// or an EndDate of today or later. It must stay the exact complement of the archive
+			// filter so that each class appears in exactly one of the two views.
+			var sql =
+				@"select distinct g.* 
+from UserGroups g 
+inner join Courses c on c.LocalUserGroupId = g.LocalId 
+    inner join (
+    select Calendars.LocalId as Id from Calendars
+    where Calendars.RemoteId = 0
+    or Calendars.EndDate = '' 
+    or Calendars.EndDate >= ?
+    ) j on j.Id = g.LocalCalendarId
+where g.ServerUri = ? and g.UserSerial = ? 
+and c.IsOwn = ? and c.IsOwnSchool = 0
+and c.LocalSubjectId is not null
+order by Name";
+
+			var today = DateTime.Now.ToString("yyyyMMdd");
+
+			// Placeholders are bound by position, so the argument order must follow the "?" order
+			// in the SQL: today, server, user, then ownership.
+			var query = connection.QueryAsync<LocalUserGroup>(
+				sql,
+				today,
+				serverUriString,
+				id,
+				isOwn
+				);
+
+			return query;
+		}
+
+
+
+		public static async Task<List<LocalUserGroup>> ListArchiveOwnUserGroupsAsync(this SQLiteConnection connection, ISignedInUser signedInUser, string year)
+		{
+			return await QueryArchiveUserGroupsAsync(connection, signedInUser, true, year);
+		}
+
+		public static async Task<List<LocalUserGroup>> ListArchiveNotOwnUserGroupsAsync(this SQLiteConnection connection, ISignedInUser signedInUser, string year)
+		{
+			return await QueryArchiveUserGroupsAsync(connection, signedInUser, false, year);
+		}
+
+		public static async Task<List<LocalUserGroup>> ListArchiveUserGroupsAsync(this SQLiteConnection connection, ISignedInUser signedInUser, bool isOwn, string year)
+		{
+			if (isOwn)
+			{
+				return await ListArchiveOwnUserGroupsAsync(connection, signedInUser, year);
+			}
+
+			return await ListArchiveNotOwnUserGroupsAsync(connection, signedInUser, year);
+		}
+
+		private static Task<List<LocalUserGroup>> QueryArchiveUserGroupsAsync(this SQLiteConnection connection, ISignedInUser signedInUser, bool isOwn, string year)
+		{
+			var serverUriString = signedInUser.ServerInformation.UriString;
+
+			var id = signedInUser.PersonalUser.Id;
+
+			// Distinct is needed because one class joins to one row per course; without it, a
+			// class with several subjects would be listed several times.
+			var sql =
+				@"select distinct g.*
+from UserGroups g
+inner join Courses c on c.LocalUserGroupId = g.LocalId
+inner join Schools o on o.LocalId = c.LocalSchoolId
+inner join (
+    select j.LocalId, j.year from Calendars j
+    where (j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ?)
+    and j.RemoteId <> 0
+    and j.EndDate <> ''
+    and j.EndDate < ?
+    ) l on l.LocalId = g.LocalCalendarId
+where c.IsOwn = ? and c.IsOwnSchool = 0 and c.LocalSubjectId is not null
+and o.ServerUri = ? and o.UserSerial = ?
+and g.ServerUri = ? and g.UserSerial = ?
+order by g.Name";
+
+			var thisYear = year.ToInt();
+
+			var y8 = (thisYear - 3).ToString();
+			var y7 = (thisYear - 2).ToString();
+			var y6 = (thisYear - 1).ToString();
+			var y5 = (thisYear - 0).ToString();
+			var y4 = (thisYear + 1).ToString();
+			var y3 = (thisYear + 2).ToString();
+
+			var today = DateTime.Now.ToString("yyyyMMdd");
+
+			// query
+			return connection.QueryAsync<LocalUserGroup>(
+				sql,
+				y8,
+				y7,
+				y6,
+				y5,
+				y4,
+				y3,
+				today,
+				isOwn,
+				serverUriString,
+				id,
+				serverUriString,
+				id
+				);
+		}
+
+
+
+		public static async Task<List<LocalCourseView>> ListOwnCoursesBySubjectAsync(this SQLiteConnection connection, Guid subjectId)
+		{
+			return await ListCoursesBySubjectAsync(connection, subjectId.ToString(), true);
+		}
+
+		public static async Task<List<LocalCourseView>> ListNotOwnCoursesBySubjectAsync(this SQLiteConnection connection, Guid subjectId)
+		{
+			return await ListCoursesBySubjectAsync(connection, subjectId.ToString(), false);
+		}
+
+		public static async Task<List<LocalCourseView>> ListCoursesBySubjectAsync(this SQLiteConnection connection, Guid subjectId, bool isOwn)
+		{
+			if (isOwn)
+			{
+				return await ListOwnCoursesBySubjectAsync(connection, subjectId);
+			}
+
+			return await ListNotOwnCoursesBySubjectAsync(connection, subjectId);
+		}
+
+		/// <summary>
+		/// The subject Guid is passed as its string form so that it matches the LocalId stored as
+		/// text. No server or user filter is applied here, so the subject's LocalId alone limits
+		/// the results.
+		/// </summary>
+		private static Task<List<LocalCourseView>> ListCoursesBySubjectAsync(this SQLiteConnection connection, string subjectId, bool isOwn)
+		{
+			var today = DateTime.Now.ToString("yyyyMMdd");
+
+			var sql =
+@"select c.*,
+s.Name as LocalSubjectName, s.NameKana as LocalSubjectNameKana,
+o.Name as LocalSchoolName, o.NameKana as LocalSchoolNameKana,
+g.RemoteId as RemoteUserGroupId, g.Name as LocalUserGroupName, g.NameKana as LocalUserGroupNameKana,
+h.RemoteId as RemoteUserId, h.Name as LocalUserName, h.NameKana as LocalUserNameKana, h.Number as LocalUserNumber
+from Courses c
+inner join Subjects s on s.LocalId = c.LocalSubjectId
+inner join Schools o on o.LocalId = c.LocalSchoolId
+inner join UserGroups g on g.LocalId = c.LocalUserGroupId
+left join Users h on h.LocalId = g.LocalTeacherId
+inner join (
+    select Id from Calendars
+    where Calendars.RemoteId = 0
+    or Calendars.EndDate = '' 
+    or Calendars.EndDate >= ?
+    ) j on j.Id = g.LocalCalendarId
+where s.LocalId = ?
+and c.IsOwn = ?
+order by LocalSchoolName, LocalUserGroupName, LocalSubjectName, LocalUserName";
+
+			var query = connection.QueryAsync<LocalCourseView>(
+				sql,
+				today,
+				subjectId,
+				isOwn
+				);
+
+			return query;
+		}
+
+
+		public static async Task<List<LocalCourseView>> ListArchiveOwnCoursesBySubjectAsync(this SQLiteConnection connection, Guid subjectId, string year)
+		{
+			return await ListArchiveCoursesBySubjectAsync(connection, subjectId.ToString(), true, year);
+		}
+
+		public static async Task<List<LocalCourseView>> ListArchiveNotOwnCoursesBySubjectAsync(this SQLiteConnection connection, Guid subjectId, string year)
+		{
+			return await ListArchiveCoursesBySubjectAsync(connection, subjectId.ToString(), false, year);
+		}
+
+		public static async Task<List<LocalCourseView>> ListArchiveCoursesBySubjectAsync(this SQLiteConnection connection, Guid subjectId, bool isOwn, string year)
+		{
+			if (isOwn)
+			{
+				return await ListArchiveOwnCoursesBySubjectAsync(connection, subjectId, year);
+			}
+
+			return await ListArchiveNotOwnCoursesBySubjectAsync(connection, subjectId, year);
+		}
+
+		/// <summary>
+		/// This is the same projection as the current-course list, with only the calendar filter
+		/// switched to the archive year window.
+		/// </summary>
+		private static Task<List<LocalCourseView>> ListArchiveCoursesBySubjectAsync(this SQLiteConnection connection, string subjectId, bool isOwn, string year)
+		{
+			var today = DateTime.Now.ToString("yyyyMMdd");
+
+			var sql =
+@"select c.*,
+s.Name as LocalSubjectName, s.NameKana as LocalSubjectNameKana,
+o.Name as LocalSchoolName, o.NameKana as LocalSchoolNameKana,
+g.RemoteId as RemoteUserGroupId, g.Name as LocalUserGroupName, g.NameKana as LocalUserGroupNameKana,
+h.RemoteId as RemoteUserId, h.Name as LocalUserName, h.NameKana as LocalUserNameKana, h.Number as LocalUserNumber
+from Courses c
+inner join Subjects s on s.LocalId = c.LocalSubjectId
+inner join Schools o on o.LocalId = c.LocalSchoolId
+inner join UserGroups g on g.LocalId = c.LocalUserGroupId
+left join Users h on h.LocalId = g.LocalTeacherId
+inner join (
+    select j.LocalId, j.year from Calendars j
+    where (j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ?)
+    and j.RemoteId <> 0
+    and j.EndDate <> ''
+    and j.EndDate < ?
+    ) l on l.LocalId = g.LocalCalendarId
+where s.LocalId = ?
+and c.IsOwn = ?
+order by LocalSchoolName, LocalUserGroupName, LocalSubjectName, LocalUserName";
+
+			// The year window is the same as the one used for the archive subjects: year-3 through
+			// year+2.
+			var thisYear = year.ToInt();
+
+			var y8 = (thisYear - 3).ToString();
+			var y7 = (thisYear - 2).ToString();
+			var y6 = (thisYear - 1).ToString();
+			var y5 = (thisYear - 0).ToString();
+			var y4 = (thisYear + 1).ToString();
+			var y3 = (thisYear + 2).ToString();
+
+			// query
+			return connection.QueryAsync<LocalCourseView>(
+				sql,
+				y8,
+				y7,
+				y6,
+				y5,
+				y4,
+				y3,
+				today,
+				subjectId,
+				isOwn
+				);
+		}
+
+
+
+		public static async Task<List<LocalCourseView>> ListOwnCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId)
+		{
+			return await ListCoursesByUserGroupAsync(connection, groupId.ToString(), true);
+		}
+
+		public static async Task<List<LocalCourseView>> ListNotOwnCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId)
+		{
+			return await ListCoursesByUserGroupAsync(connection, groupId.ToString(), false);
+		}
+
+		public static async Task<List<LocalCourseView>> ListCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId, bool isOwn)
+		{
+			if (isOwn)
+			{
+				return await ListOwnCoursesByUserGroupAsync(connection, groupId);
+			}
+
+			return await ListNotOwnCoursesByUserGroupAsync(connection, groupId);
+		}
+
+		/// <summary>
+		/// Lists the current courses of a single class, with each course's subject, school, class
+		/// and teacher names for display.
+		/// </summary>
+		private static Task<List<LocalCourseView>> ListCoursesByUserGroupAsync(this SQLiteConnection connection, string groupId, bool isOwn)
+		{
+			var today = DateTime.Now.ToString("yyyyMMdd");
+
+			var sql =
+@"select c.*,
+s.Name as LocalSubjectName, s.NameKana as LocalSubjectNameKana,
+o.Name as LocalSchoolName, o.NameKana as LocalSchoolNameKana,
+g.RemoteId as RemoteUserGroupId, g.Name as LocalUserGroupName, g.NameKana as LocalUserGroupNameKana,
+h.RemoteId as RemoteUserId, h.Name as LocalUserName, h.NameKana as LocalUserNameKana, h.Number as LocalUserNumber
+from Courses c
+inner join Subjects s on s.LocalId = c.LocalSubjectId
+inner join Schools o on o.LocalId = c.LocalSchoolId
+inner join UserGroups g on g.LocalId = c.LocalUserGroupId
+left join Users h on h.LocalId = g.LocalTeacherId
+inner join (
+    select Id from Calendars
+    where Calendars.RemoteId = 0
+    or Calendars.EndDate = '' 
+    or Calendars.EndDate >= ?
+    ) j on j.Id = g.LocalCalendarId
+where g.LocalId = ?
+and c.IsOwn = ?
+order by LocalSchoolName, LocalUserGroupName, LocalSubjectName, LocalUserName";
+
+			var query = connection.QueryAsync<LocalCourseView>(
+				sql,
+				today,
+				groupId,
+				isOwn
+				);
+
+			return query;
+		}
+
+
+		public static async Task<List<LocalCourseView>> ListArchiveOwnCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId, string year)
+		{
+			return await ListArchiveCoursesByUserGroupAsync(connection, groupId.ToString(), true, year);
+		}
+
+		public static async Task<List<LocalCourseView>> ListArchiveNotOwnCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId, string year)
+		{
+			return await ListArchiveCoursesByUserGroupAsync(connection, groupId.ToString(), false, year);
+		}
+
+		/// <summary>
+		/// Lists the courses of a single class whose calendar is archived within the year window
+		/// around the given year.
+		/// </summary>
+		private static Task<List<LocalCourseView>> ListArchiveCoursesByUserGroupAsync(this SQLiteConnection connection, string groupId, bool isOwn, string year)
+		{
+			var today = DateTime.Now.ToString("yyyyMMdd");
+
+			var sql =
+@"select c.*,
+s.Name as LocalSubjectName, s.NameKana as LocalSubjectNameKana,
+o.Name as LocalSchoolName, o.NameKana as LocalSchoolNameKana,
+g.RemoteId as RemoteUserGroupId, g.Name as LocalUserGroupName, g.NameKana as LocalUserGroupNameKana,
+h.RemoteId as RemoteUserId, h.Name as LocalUserName, h.NameKana as LocalUserNameKana, h.Number as LocalUserNumber
+from Courses c
+inner join Subjects s on s.LocalId = c.LocalSubjectId
+inner join Schools o on o.LocalId = c.LocalSchoolId
+inner join UserGroups g on g.LocalId = c.LocalUserGroupId
+left join Users h on h.LocalId = g.LocalTeacherId
+inner join (
+    select j.LocalId, j.year from Calendars j
+    where (j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ?)
+    and j.RemoteId <> 0
+    and j.EndDate <> ''
+    and j.EndDate < ?
+    ) l on l.LocalId = g.LocalCalendarId
+where g.LocalId = ?
+and c.IsOwn = ?
+order by LocalSchoolName, LocalUserGroupName, LocalSubjectName, LocalUserName";
+
+			var thisYear = year.ToInt();
+
+			var y8 = (thisYear - 3).ToString();
+			var y7 = (thisYear - 2).ToString();
+			var y6 = (thisYear - 1).ToString();
+			var y5 = (thisYear - 0).ToString();
+			var y4 = (thisYear + 1).ToString();
+			var y3 = (thisYear + 2).ToString();
+
+			var query = connection.QueryAsync<LocalCourseView>(
+				sql,
+				y8,
+				y7,
+				y6,
+				y5,
+				y4,
+				y3,
+				today,
+				groupId,
+				isOwn
+				);
+
+			return query;
+		}
+
+
+
+
+		/// <summary>
+		/// Lists the subjects of a remote class on the user's server that come from not-own courses
+		/// held in school and not archived. A null IsArchive is treated as not archived.
+		/// </summary>
+		public static async Task<List<LocalSubject>>
+			ListSubjectsByUserGroupAsync(
+			this SQLiteConnection connection,
+			RemoteUserGroup userGroup,
+			ISignedInUser signedInUser)
+		{
+			return
+				await
+				connection
+				.QueryAsync<LocalSubject>(
+@"select distinct s.*
+from UserGroups g, Courses c, Subjects s 
+where g.RemoteId = ? and g.ServerUri = ? and g.UserSerial = ? 
+and g.LocalId = c.LocalUserGroupId and c.IsOwn = 0 and c.InSchool <> 0 and (c.IsArchive = 0 or c.IsArchive is null) and c.LocalSubjectId = s.LocalId 
+order by s.Name",
+					userGroup.GroupId,
+					signedInUser.ServerInformation.UriString,
+					signedInUser.PersonalUser.Id);
+		}
+
+
+		/// <summary>
+		/// Returns true when one of the user's own, non-archived courses for this remote class
+		/// already has a subject whose name matches exactly. Names are compared with equality, so a
+		/// name that differs only by case or spacing counts as a different subject.
+		/// </summary>
+		public static async Task<bool>
+			IsRemoteUserGroupSubjectAsync(
+			this SQLiteConnection connection,
+			RemoteUserGroup userGroup,
+			ISignedInUser signedInUser,
+			string subjectName)
+		{
+			var count
+				= await
+				connection
+				.CountAsync(
+@"select count(*)
+from UserGroups g, Courses c, Subjects s 
+where g.RemoteId = ? and g.ServerUri = ? and g.UserSerial = ? 
+and g.LocalId = c.LocalUserGroupId and c.IsOwn <> 0 and (c.IsArchive = 0 or c.IsArchive is null) and c.LocalSubjectId = s.LocalId 
+and s.Name = ?
+order by s.Name",
+				userGroup.GroupId,
+				signedInUser.ServerInformation.UriString,
+				signedInUser.PersonalUser.Id,
+				subjectName);
+
+			// Any positive count counts as true, so duplicate matching courses do not change the
+			// answer.
+			return count > 0;
+		}
+	}
+
+
+}

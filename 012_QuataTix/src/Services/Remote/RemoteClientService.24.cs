@@ -1,0 +1,146 @@
+using DravoNia.Logging;
+using QuataTix.Models.Remote;
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using Windows.Data.Json;
+using Windows.Web.Http;
+
+namespace QuataTix.Services.Remote
+{
+    /// <summary>
+    /// QuataTix クラウド サーバーとの接続機能を管理するクラスです。
+    /// </summary>
+    public sealed partial class RemoteClientService : IRemoteClientService, IDisposable
+    {
+        /// <summary>
+        /// 教材箱ファイルの名前を変更します。
+        /// </summary>
+        /// <param name="user">ログイン状態のユーザー。</param>
+        /// <param name="documentId">ドキュメント ID。</param>
+        /// <param name="name">新しいドキュメント名。</param>
+        /// <param name="cancellationToken">タスクをキャンセルするための <see cref="CancellationToken"/>。</param>
+        /// <returns>タスクの完了を通知する <see cref="Task"/>。</returns>
+        public async Task RenameMaterialBoxFileAsync
+            (ISignedInUserCore user, long documentId, string name, CancellationToken cancellationToken)
+        {
+            // The using block disposes the response after the body has been read and logged.
+            using (var response = await this.RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
+            {
+                // documentId is formatted into the path, so the server finds the target from the
+                // URI, and the form carries only the token and the new name.
+                var uri = ServerApiUriBuilder.GetSignedInServerApiUri
+                    (userToken.ServerInformation, "/api/documents/{0}/rename", documentId);
+                var formContent = new HttpMultipartFormDataContent();
+                formContent.Add(new HttpStringContent((userToken.AuthToken)), "auth_token");
+                formContent.Add(new HttpStringContent((name)), "name");
+                // The request uses the token handed in by RunPersonalUserFunctionAsync, while the
+                // body read after the delegate uses the caller's cancellationToken.
+                return await _httpClient.HookPostAsync(uri, formContent, cancelToken);
+            }, user, cancellationToken))
+            {
+                // The status is checked before the body is read, so a failed rename never reaches
+                // the log below.
+                this.EnsureSuccessStatusCode(response);
+                var text = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+                // The reply is only logged; nothing from it is parsed or returned, so a successful
+                // status is the only result the caller sees.
+                Log.Debug(text);
+            }
+        }
+
+        /// <summary>
+        /// 教材箱ファイルを移動します。
+        /// </summary>
+        /// <param name="user">ログイン状態のユーザー。</param>
+        /// <param name="documentIds">ドキュメント ID 一覧。</param>
+        /// <param name="toDocumentGroupToken">移動先のドキュメント グループのトークン。</param>
+        /// <param name="cancellationToken">タスクをキャンセルするための <see cref="CancellationToken"/>。</param>
+        /// <returns>タスクの完了を通知する <see cref="Task"/>。</returns>
+        public async Task MoveMaterialBoxFilesAsync
+            (ISignedInUserCore user, IEnumerable<long> documentIds, string toDocumentGroupToken, CancellationToken cancellationToken)
+        {
+            using (var response = await this.RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
+            {
+                var uri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, "/api/documents/move");
+                var jsonDocumentNumbers = new JsonArray();
+                // documentIds is enumerated only when the delegate runs, not when this method is
+                // called, so a lazy sequence is read at that later point.
+                foreach (var documentId in documentIds)
+                {
+                    // CreateNumberValue takes a double, so each long ID is stored as a JSON
+                    // number.
+                    jsonDocumentNumbers.Add(JsonValue.CreateNumberValue(documentId));
+                }
+                var formContent = new HttpMultipartFormDataContent();
+                formContent.Add(new HttpStringContent((userToken.AuthToken)), "auth_token");
+                formContent.Add(new HttpStringContent((toDocumentGroupToken)), "destination");
+                // All IDs go as one form field holding a JSON array string; an empty documentIds
+                // sequence sends "[]", and the server decides what that means.
+                formContent.Add(new HttpStringContent((jsonDocumentNumbers).Stringify()), "document_ids");
+                return await _httpClient.HookPostAsync(uri, formContent, cancelToken);
+            }, user, cancellationToken))
+            {
+                this.EnsureSuccessStatusCode(response);
+                var text = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+                Log.Debug(text);
+            }
+        }
+
+        /// <summary>
+        /// 教材箱ファイルをコピーします。
+        /// </summary>
+        /// <param name="user">ログイン状態のユーザー。</param>
+        /// <param name="documentIds">ドキュメント ID 一覧。</param>
+        /// <param name="toDocumentGroupToken">コピー先のドキュメント グループのトークン。</param>
+        /// <param name="cancellationToken">タスクをキャンセルするための <see cref="CancellationToken"/>。</param>
+        /// <returns>タスクの完了を通知する <see cref="Task"/>。</returns>
+        public async Task CopyMaterialBoxFilesAsync
+            (ISignedInUserCore user, IEnumerable<long> documentIds, string toDocumentGroupToken, CancellationToken cancellationToken)
+        {
+            using (var response = await this.RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
+            {
+                var uri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, "/api/documents/copy");
+                var jsonDocumentNumbers = new JsonArray();
+                foreach (var documentId in documentIds)
+                {
+                    jsonDocumentNumbers.Add(JsonValue.CreateNumberValue(documentId));
+                }
+                var formContent = new HttpMultipartFormDataContent();
+                formContent.Add(new HttpStringContent((userToken.AuthToken)), "auth_token");
+                // Copy sends the same form fields as move and differs only in the endpoint path.
+                formContent.Add(new HttpStringContent((toDocumentGroupToken)), "destination");
+                formContent.Add(new HttpStringContent((jsonDocumentNumbers).Stringify()), "document_ids");
+                return await _httpClient.HookPostAsync(uri, formContent, cancelToken);
+            }, user, cancellationToken))
+            {
+                this.EnsureSuccessStatusCode(response);
+                var text = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+                Log.Debug(text);
+            }
+        }
+
+        /// <summary>
+        /// 教材箱ファイルを削除します。
+        /// </summary>
+        /// <param name="user">ログイン状態のユーザー。</param>
+        /// <param name="documentId">ドキュメント ID。</param>
+        /// <param name="cancellationToken">タスクをキャンセルするための <see cref="CancellationToken"/>。</param>
+        /// <returns>タスクの完了を通知する <see cref="Task"/>。</returns>
+        public async Task DeleteMaterialBoxFileAsync
+            (ISignedInUserCore user, long documentId, CancellationToken cancellationToken)
+        {
+            using (var response = await this.RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
+            {
+                var uri = ServerApiUriBuilder.GetSignedInServerApiUri
+                    (userToken.ServerInformation, "/api/documents/{0}?auth_token={1}", documentId, userToken.AuthToken);
+                return await _httpClient.HookDeleteAsync(uri, cancelToken);
+            }, user, cancellationToken))
+            {
+                // Delete checks the status only and never reads the reply body.
+                this.EnsureSuccessStatusCode(response);
+            }
+        }
+    }
+}

@@ -1,0 +1,732 @@
+using System;
+using System.Collections.Generic;
+using System.IO.Compression;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using DravoNia;
+using DravoNia.Foundation;
+using DravoNiaDX;
+using QuataTix.Helpers;
+using QuataTix.Helpers.Remote;
+using QuataTix.Models;
+using QuataTix.Models.Remote;
+using QuataTix.Models.User;
+using QuataTix.Properties;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using Windows.Security.Cryptography;
+using Windows.Security.Cryptography.Core;
+using Windows.Storage;
+using Windows.Storage.Streams;
+using Windows.Web.Http;
+
+namespace QuataTix.Services.Remote
+{
+	public sealed partial class RemoteClientService : IRemoteClientService, IDisposable
+	{
+		/// <summary>
+		/// Returns null when the server answers with a non-success status, so callers must handle
+		/// null separately from an empty list. Transport failures and cancellation still throw. The
+		/// request is built before the token is loaded, and both are disposed together.
+		/// </summary>
+		public async Task<List<RemoteCourseCategory<RemoteUserGroup, RemoteSubject>>> ListCoursesForStudentAsync(ISignedInUserCore user, bool archive, CancellationToken cancellationToken)
+		{
+			// The archive flag goes into the query as the .NET bool text, "True" or "False", not
+			// as 1/0.
+			using( var request = new HttpRequestMessage(HttpMethod.Get, new Uri("/courses/course_list_for_student.txt" + QueryString(new Dictionary<string, string> { { "archive", archive.ToString() } }), UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) )
+					return response.IsSuccessStatusCode ? await ParseCoursesGetAsync(response, cancellationToken) : null;
+			}
+		}
+
+		/// <summary>
+		/// Token loading, headers and status handling are all left to TryExecuteRequestAsync, so
+		/// unlike the method above, this one adds no headers itself.
+		/// </summary>
+		public async Task<List<RemoteCourseCategory<RemoteUserGroup, RemoteSubject>>> TryListCoursesForStudentAsync(ISignedInUserCore user, bool archive, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Get, new Uri("/courses/course_list_for_student.txt" + QueryString(new Dictionary<string, string> { { "archive", archive.ToString() } }), UriKind.Relative)) ) {
+				return await TryExecuteRequestAsync<List<RemoteCourseCategory<RemoteUserGroup, RemoteSubject>>>(user, request, cancellationToken);
+			}
+		}
+
+		/// <summary>
+		/// Reads the whole body as a string before deserializing, so the response must still be
+		/// open when this is called.
+		/// </summary>
+		private async Task<RemoteCourseDetails> PerseCourseDetailsAsync(ISignedInUserCore user, HttpResponseMessage response, CancellationToken cancellationToken)
+		{
+			var json = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+
+			var detailsContainer = JsonConvert.DeserializeObject<RemoteCourseDetails>(json, CreateJsonSettings());
+
+			// Parsing has a side effect: the course part of every successful details response is
+			// written into the per-user cache. A response without a course object would throw
+			// here, and the details would not be returned.
+			cache_.UpdateCourse(user.Id, detailsContainer.Course.to_remote_course());
+
+			return detailsContainer;
+		}
+
+		public async Task<RemoteCourseDetails> GetCourseDetailsAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Get, new Uri(string.Format("/courses/{0}/course", courseId), UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) )
+					return response.IsSuccessStatusCode ? await PerseCourseDetailsAsync(user, response, cancellationToken) : null;
+			}
+		}
+
+		/// <summary>
+		/// The body is plain "key:value" lines, one per AppendLine, ended with Environment.NewLine.
+		/// For course 42 and 30 minutes it reads "attend_course_id:42" then "timeout_minutes:30".
+		/// </summary>
+		public async Task AttendCourseAsync(ISignedInUserCore user, long courseId, int timeoutMinutes, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri("/users/status.txt", UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				var message = new StringBuilder();
+
+				message.AppendLine(string.Format("attend_course_id:{0}", courseId));
+				message.AppendLine(string.Format("timeout_minutes:{0}", timeoutMinutes));
+
+				request.Content = new HttpStringContent(message.ToString(), Windows.Storage.Streams.UnicodeEncoding.Utf8, KnownHttpMediaTypes.TextPlainUtf8);
+
+				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) )
+					response.EnsureSuccessStatusCode();
+			}
+		}
+
+		/// <summary>
+		/// Uses the same endpoint and format as AttendCourseAsync. The only difference is that no
+		/// attend_course_id line is sent.
+		/// </summary>
+		public async Task AttendSelfStudyCourseAsync(ISignedInUserCore user, int timeoutMinutes, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri("/users/status.txt", UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				var message = new StringBuilder();
+
+				message.AppendLine(string.Format("timeout_minutes:{0}", timeoutMinutes));
+
+				request.Content = new HttpStringContent(message.ToString(), Windows.Storage.Streams.UnicodeEncoding.Utf8, KnownHttpMediaTypes.TextPlainUtf8);
+
+				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) )
+					response.EnsureSuccessStatusCode();
+			}
+		}
+
+		/// <summary>
+		/// Posts an empty body to the same status endpoint, so what separates this call from the
+		/// attend calls is only that both keys are missing.
+		/// </summary>
+		public async Task EnterBackgroundAsync(ISignedInUserCore user, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri("/users/status.txt", UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				var message = new StringBuilder();
+
+				request.Content = new HttpStringContent(message.ToString(), Windows.Storage.Streams.UnicodeEncoding.Utf8, KnownHttpMediaTypes.TextPlainUtf8);
+
+				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) )
+					response.EnsureSuccessStatusCode();
+			}
+		}
+
+		/// <summary>
+		/// Each ping sends the full device report. Every value is formatted with string.Format, so
+		/// bools arrive as "True"/"False".
+		/// </summary>
+		public async Task PingAsync(ISignedInUserCore user, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri("/ping.txt", UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				var message = new StringBuilder();
+
+				message.AppendLine(string.Format("connecting_status:{0}", user.IsConnect));
+				message.AppendLine(string.Format("plugged_status:{0}", Lollipop.Information.IsChargingOrFull));
+				// The percentage is multiplied by 100 and truncated, not rounded. For example,
+				// 0.857 is sent as 85 and 0.999 as 99.
+				message.AppendLine(string.Format("battery_remain:{0}", (int)(Lollipop.Information.RemainBatteryPercent * 100)));
+				message.AppendLine(string.Format("apk_version:{0}", Lollipop.System.ApplicationVersion.ToString()));
+				// The platform enum is sent as its numeric value, so reordering that enum changes
+				// what the server receives.
+				message.AppendLine(string.Format("os_type:{0}", (int)SwitchableApplication.Platform));
+				message.AppendLine(string.Format("os_version:{0}", Lollipop.Information.SystemVersion.ToString()));
+				message.AppendLine(string.Format("device_name:{0}", Lollipop.Information.DeviceFamily));
+				message.AppendLine(string.Format("bluetooth_status:{0}", false));
+				message.AppendLine(string.Format("free_space_root:{0}", Lollipop.Information.RootFreeDiskSpace));
+				message.AppendLine(string.Format("free_space_data:{0}", Lollipop.Information.LocalFreeDiskSpace));
+				// Sends 0 as the lesson id whenever the user is not connected, even if
+				// AttendCourseId still holds an older course.
+				message.AppendLine(string.Format("connecting_lesson_id:{0}", user.IsConnect ? user.AttendCourseId : 0));
+				// Prefers IPv4 and falls back to IPv6 only when the IPv4 text is null or empty. If
+				// both are missing the line ends right after the colon.
+				message.AppendLine(string.Format("ip_address:{0}", !string.IsNullOrEmpty(user.Ipv4Address) ? user.Ipv4Address : user.Ipv6Address));
+
+				request.Content = new HttpStringContent(message.ToString(), Windows.Storage.Streams.UnicodeEncoding.Utf8, KnownHttpMediaTypes.TextPlainUtf8);
+
+				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) )
+					response.EnsureSuccessStatusCode();
+			}
+		}
+
+		private static async Task<List<RemoteUserStatusInfo>> PerseUserStatusAsync(HttpResponseMessage response, CancellationToken cancellationToken)
+		{
+			var json = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+
+			return JsonConvert.DeserializeObject<List<RemoteUserStatusInfo>>(json, CreateJsonSettings());
+		}
+
+		public async Task<List<RemoteUserStatusInfo>> ListStudentStatusAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
+		{
+			// Student and teacher status come from separate endpoints, but both go through the
+			// same parser and both give null on a non-success status.
+			using( var request = new HttpRequestMessage(HttpMethod.Get, new Uri(string.Format("/students/{0}/status.txt", courseId), UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) )
+					return response.IsSuccessStatusCode ? await PerseUserStatusAsync(response, cancellationToken) : null;
+			}
+		}
+
+		public async Task<List<RemoteUserStatusInfo>> ListTeacherStatusAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Get, new Uri(string.Format("/teachers/{0}/status.txt", courseId), UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) )
+					return response.IsSuccessStatusCode ? await PerseUserStatusAsync(response, cancellationToken) : null;
+			}
+		}
+
+		public async Task LockScreenAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("/students/{0}/setting/lock.txt", courseId), UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var stream = new InMemoryRandomAccessStream() )
+				using( var writer = new DataWriter(stream) ) {
+					// Lock and unlock post to the same endpoint. Only this field value differs:
+					// "1" locks and "0" unlocks.
+					await MultipartFormDataRequestHelper.WriteStringAsync(writer, MultipartFormDataRequestHelper.LockCommandFieldKey, "1");
+
+					// The DataWriter buffers in memory. StoreAsync has to run before Position is
+					// read, or the truncation below would cut the body short.
+					await writer.StoreAsync().AsTask(cancellationToken);
+					await writer.FlushAsync().AsTask(cancellationToken);
+
+					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
+
+					request.Content = new HttpStreamContent(stream);
+
+					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
+						response.EnsureSuccessStatusCode();
+					}
+				}
+			}
+		}
+
+		public async Task UnlockScreenAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("/students/{0}/setting/lock.txt", courseId), UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var stream = new InMemoryRandomAccessStream() )
+				using( var writer = new DataWriter(stream) ) {
+					// "0" is the unlock value for the same lock field used by LockScreenAsync.
+					await MultipartFormDataRequestHelper.WriteStringAsync(writer, MultipartFormDataRequestHelper.LockCommandFieldKey, "0");
+
+					await writer.StoreAsync().AsTask(cancellationToken);
+					await writer.FlushAsync().AsTask(cancellationToken);
+
+					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
+
+					request.Content = new HttpStreamContent(stream);
+
+					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
+						response.EnsureSuccessStatusCode();
+					}
+				}
+			}
+		}
+
+		public async Task SetEnableTunnelAsync(ISignedInUserCore user, long courseId, bool isEnabled, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("/teachers/{0}/setting/enable_tunnel.txt", courseId), UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var stream = new InMemoryRandomAccessStream() )
+				using( var writer = new DataWriter(stream) ) {
+					// The bool is sent as "1"/"0", matching the lock command's format.
+					await MultipartFormDataRequestHelper.WriteStringAsync(writer, MultipartFormDataRequestHelper.EnableTunnelCommandFieldKey, isEnabled ? "1" : "0");
+
+					await writer.StoreAsync().AsTask(cancellationToken);
+					await writer.FlushAsync().AsTask(cancellationToken);
+
+					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
+
+					request.Content = new HttpStreamContent(stream);
+
+					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
+						response.EnsureSuccessStatusCode();
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Returns the deserialized contents as they are. An empty or "null" JSON body gives null
+		/// even on success.
+		/// </summary>
+		private async Task<RemoteMaterialBoxContents> ParseMaterialBoxContentsAsync(HttpResponseMessage response, CancellationToken cancellationToken)
+		{
+			var json = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+
+			var detailsContainer = JsonConvert.DeserializeObject<RemoteMaterialBoxContents>(json, CreateJsonSettings());
+
+			return detailsContainer;
+		}
+
+		/// <summary>
+		/// The caller owns the returned response and must dispose it. Only the request is disposed
+		/// here.
+		/// </summary>
+		private async Task<HttpResponseMessage> UncheckGetMaterialBoxContentsAsync(SignedInToken token, string documentGroupToken, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Get, new Uri(string.Format("/users/{0}/document_group/{1}", token.UserId, documentGroupToken), UriKind.Relative)) ) {
+				AddHeaders(request, token);
+
+				// 通常のListは200 OKがかえってくるが、Libraryでは302 StateChangedになるため、StatusCodeを評価せずに返している。
+				return await sender_.SendAsync(request).AsTask(cancellationToken);
+			}
+		}
+
+		/// <summary>
+		/// Requires a valid sign-in token. A non-success status gives null rather than an
+		/// exception.
+		/// </summary>
+		public async Task<RemoteMaterialBoxContents> GetMaterialBoxContentsAsync(ISignedInUserCore user, string documentGroupToken, CancellationToken cancellationToken)
+		{
+			var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+			using( var response = await UncheckGetMaterialBoxContentsAsync(token, documentGroupToken, cancellationToken) )
+				return response.IsSuccessStatusCode ? await ParseMaterialBoxContentsAsync(response, cancellationToken) : null;
+		}
+
+		/// <summary>
+		/// The only difference from GetMaterialBoxContentsAsync is the tryable token loader. The
+		/// status is handled the same way.
+		/// </summary>
+		public async Task<RemoteMaterialBoxContents> TryGetMaterialBoxContentsAsync(ISignedInUserCore user, string documentGroupToken, CancellationToken cancellationToken)
+		{
+			var token = await LoadValidTryableSignInTokenAsync(user, cancellationToken);
+
+			using( var response = await UncheckGetMaterialBoxContentsAsync(token, documentGroupToken, cancellationToken) )
+				return response.IsSuccessStatusCode ? await ParseMaterialBoxContentsAsync(response, cancellationToken) : null;
+		}
+
+		public async Task<long> AddMaterialBoxFolderAsync(ISignedInUserCore user, string toDocumentGroupToken, string name, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("/document_groups/{0}/download.txt", toDocumentGroupToken), UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var stream = new InMemoryRandomAccessStream() )
+				using( var writer = new DataWriter(stream) ) {
+					// A null name leaves the field out and sends an empty body. An empty string is
+					// still sent as a field.
+					if( null != name ) {
+						await MultipartFormDataRequestHelper.WriteStringAsync(writer, MultipartFormDataRequestHelper.NameFieldKey, name);
+					}
+
+					await writer.StoreAsync().AsTask(cancellationToken);
+					await writer.FlushAsync().AsTask(cancellationToken);
+
+					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
+
+					request.Content = new HttpStreamContent(stream);
+
+					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
+						response.EnsureSuccessStatusCode();
+
+						var json = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+
+						// Read dynamically. If document_group or its id is missing, or the id
+						// cannot be converted to long, this throws at runtime after the folder may
+						// already exist on the server.
+						dynamic root = JsonConvert.DeserializeObject(json);
+						var id = (long)root.document_group.id;
+
+						return id;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// The folder is addressed by its numeric id here, while the create, move and copy calls
+		/// address the target group by its token.
+		/// </summary>
+		public async Task RenameMaterialBoxFolderAsync(ISignedInUserCore user, long documentGroupId, string name, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("document_groups/{0}/rename.txt", documentGroupId), UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var stream = new InMemoryRandomAccessStream() )
+				using( var writer = new DataWriter(stream) ) {
+					// As with creation, a null name sends no name field at all.
+					if( null != name ) {
+						await MultipartFormDataRequestHelper.WriteStringAsync(writer, MultipartFormDataRequestHelper.NameFieldKey, name);
+					}
+
+					await writer.StoreAsync().AsTask(cancellationToken);
+					await writer.FlushAsync().AsTask(cancellationToken);
+
+					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
+
+					request.Content = new HttpStreamContent(stream);
+
+					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
+						response.EnsureSuccessStatusCode();
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Each id becomes its own repeated form field, in the order given. Duplicates are sent as
+		/// they are, and an empty sequence posts an empty body.
+		/// </summary>
+		public async Task MoveMaterialBoxFoldersAsync(ISignedInUserCore user, IEnumerable<long> documentGroupIds, string toDocumentGroupToken, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("/document_groups/{0}/move.txt", toDocumentGroupToken), UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var stream = new InMemoryRandomAccessStream() )
+				using( var writer = new DataWriter(stream) ) {
+					// The sequence is enumerated once, here, so a lazy sequence is evaluated while
+					// the request is being built.
+					foreach( var documentGroupId in documentGroupIds ) {
+						await MultipartFormDataRequestHelper.WriteInt64Async(writer, MultipartFormDataRequestHelper.DocumentGroupMovingSourceFieldKey, documentGroupId);
+					}
+
+					await writer.StoreAsync().AsTask(cancellationToken);
+					await writer.FlushAsync().AsTask(cancellationToken);
+
+					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
+
+					request.Content = new HttpStreamContent(stream);
+
+					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
+						response.EnsureSuccessStatusCode();
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Same body layout as the move call, with the copying field key and the duplicate
+		/// endpoint.
+		/// </summary>
+		public async Task CopyMaterialBoxFoldersAsync(ISignedInUserCore user, IEnumerable<long> documentGroupIds, string toDocumentGroupToken, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("/document_groups/{0}/duplicate.txt", toDocumentGroupToken), UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var stream = new InMemoryRandomAccessStream() )
+				using( var writer = new DataWriter(stream) ) {
+					foreach( var documentGroupId in documentGroupIds ) {
+						await MultipartFormDataRequestHelper.WriteInt64Async(writer, MultipartFormDataRequestHelper.DocumentGroupCopyingSourceFieldKey, documentGroupId);
+					}
+
+					await writer.StoreAsync().AsTask(cancellationToken);
+					await writer.FlushAsync().AsTask(cancellationToken);
+
+					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
+
+					request.Content = new HttpStreamContent(stream);
+
+					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
+						response.EnsureSuccessStatusCode();
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// No target token is needed. The groups to delete are named only by the repeated id fields
+		/// in the body.
+		/// </summary>
+		public async Task DeleteMaterialBoxFoldersAsync(ISignedInUserCore user, IEnumerable<long> documentGroupIds, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri("/document_groups/delete.txt", UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var stream = new InMemoryRandomAccessStream() )
+				using( var writer = new DataWriter(stream) ) {
+					foreach( var documentGroupId in documentGroupIds ) {
+						await MultipartFormDataRequestHelper.WriteInt64Async(writer, MultipartFormDataRequestHelper.DocumentGroupDeletingSourceFieldKey, documentGroupId);
+					}
+
+					await writer.StoreAsync().AsTask(cancellationToken);
+					await writer.FlushAsync().AsTask(cancellationToken);
+
+					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
+
+					request.Content = new HttpStreamContent(stream);
+
+					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
+						response.EnsureSuccessStatusCode();
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Files are renamed by document id. A null name omits the field, as in the folder rename.
+		/// </summary>
+		public async Task RenameMaterialBoxFileAsync(ISignedInUserCore user, long documentId, string name, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("documents/{0}/rename.txt", documentId), UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var stream = new InMemoryRandomAccessStream() )
+				using( var writer = new DataWriter(stream) ) {
+					if( null != name ) {
+						await MultipartFormDataRequestHelper.WriteStringAsync(writer, MultipartFormDataRequestHelper.NameFieldKey, name);
+					}
+
+					await writer.StoreAsync().AsTask(cancellationToken);
+					await writer.FlushAsync().AsTask(cancellationToken);
+
+					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
+
+					request.Content = new HttpStreamContent(stream);
+
+					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
+						response.EnsureSuccessStatusCode();
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Files move through the forward endpoint of the target group, with one moving-source
+		/// field for each document id.
+		/// </summary>
+		public async Task MoveMaterialBoxFilesAsync(ISignedInUserCore user, IEnumerable<long> documentIds, string toDocumentGroupToken, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("/document_groups/{0}/forward.txt", toDocumentGroupToken), UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var stream = new InMemoryRandomAccessStream() )
+				using( var writer = new DataWriter(stream) ) {
+					foreach( var documentId in documentIds ) {
+						await MultipartFormDataRequestHelper.WriteInt64Async(writer, MultipartFormDataRequestHelper.DocumentMovingSourceFieldKey, documentId);
+					}
+
+					await writer.StoreAsync().AsTask(cancellationToken);
+					await writer.FlushAsync().AsTask(cancellationToken);
+
+					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
+
+					request.Content = new HttpStreamContent(stream);
+
+					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
+						response.EnsureSuccessStatusCode();
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Files are copied through a different endpoint from folders, with one copying-source
+		/// field for each document id.
+		/// </summary>
+		public async Task CopyMaterialBoxFilesAsync(ISignedInUserCore user, IEnumerable<long> documentIds, string toDocumentGroupToken, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("/document_groups/{0}/una_duplicate.txt", toDocumentGroupToken), UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var stream = new InMemoryRandomAccessStream() )
+				using( var writer = new DataWriter(stream) ) {
+					foreach( var documentId in documentIds ) {
+						await MultipartFormDataRequestHelper.WriteInt64Async(writer, MultipartFormDataRequestHelper.DocumentCopyingSourceFieldKey, documentId);
+					}
+
+					await writer.StoreAsync().AsTask(cancellationToken);
+					await writer.FlushAsync().AsTask(cancellationToken);
+
+					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
+
+					request.Content = new HttpStreamContent(stream);
+
+					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
+						response.EnsureSuccessStatusCode();
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Single-file delete carries the id only in the path and sends no body. The bulk version
+		/// below sends the ids as form fields instead.
+		/// </summary>
+		public async Task DeleteMaterialBoxFileAsync(ISignedInUserCore user, long documentId, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("/documents/{0}/delete.txt", documentId), UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
+					response.EnsureSuccessStatusCode();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Each document id becomes a repeated field. An empty sequence still posts a request with
+		/// an empty body.
+		/// </summary>
+		public async Task DeleteMaterialBoxFilesAsync(ISignedInUserCore user, IEnumerable<long> documentIds, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri("/documents/delete.txt", UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var stream = new InMemoryRandomAccessStream() )
+				using( var writer = new DataWriter(stream) ) {
+					foreach( var documentId in documentIds ) {
+						await MultipartFormDataRequestHelper.WriteInt64Async(writer, MultipartFormDataRequestHelper.DocumentDeletingSourceFieldKey, documentId);
+					}
+
+					await writer.StoreAsync().AsTask(cancellationToken);
+					await writer.FlushAsync().AsTask(cancellationToken);
+
+					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
+
+					request.Content = new HttpStreamContent(stream);
+
+					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
+						response.EnsureSuccessStatusCode();
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// An empty or "null" JSON body gives null rather than an empty list.
+		/// </summary>
+		private static async Task<List<RemoteNoteHeader>> PerseNoteHeadersAsync(HttpResponseMessage response, CancellationToken cancellationToken)
+		{
+			var json = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+
+			return JsonConvert.DeserializeObject<List<RemoteNoteHeader>>(json, CreateJsonSettings());
+		}
+
+		/// <summary>
+		/// The caller owns and must dispose the returned response.
+		/// </summary>
+		private async Task<HttpResponseMessage> UncheckListNoteHeadersAsync(SignedInToken token, long courseId, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Get, new Uri(string.Format("/communication/{0}/note/", courseId), UriKind.Relative)) ) {
+				AddHeaders(request, token);
+
+				// 通常のListは200 OKがかえってくるが、Libraryでは302 StateChangedになるため、StatusCodeを評価せずに返している。
+				return await sender_.SendAsync(request).AsTask(cancellationToken);
+			}
+		}
+
+		public async Task<List<RemoteNoteHeader>> ListNoteHeadersAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
+		{
+			var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+			using( var response = await UncheckListNoteHeadersAsync(token, courseId, cancellationToken) )
+				return response.IsSuccessStatusCode ? await PerseNoteHeadersAsync(response, cancellationToken) : null;
+		}
+
+		/// <summary>
+		/// Same request as ListNoteHeadersAsync, but with the tryable token loader.
+		/// </summary>
+		public async Task<List<RemoteNoteHeader>> TryListNoteHeadersAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
+		{
+			var token = await LoadValidTryableSignInTokenAsync(user, cancellationToken);
+
+			using( var response = await UncheckListNoteHeadersAsync(token, courseId, cancellationToken) )
+				return response.IsSuccessStatusCode ? await PerseNoteHeadersAsync(response, cancellationToken) : null;
+		}
+
+		/// <summary>
+		/// Free notes are not tied to a course, so the path has no course id. The response still
+		/// goes through the same note-header parser.
+		/// </summary>
+		private async Task<HttpResponseMessage> UncheckListFreeNoteHeadersAsync(SignedInToken token, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Get, new Uri("/communication/free/note/", UriKind.Relative)) ) {
+				AddHeaders(request, token);
+
+				// 通常のListは200 OKがかえってくるが、Libraryでは302 StateChangedになるため、StatusCodeを評価せずに返している。
+				return await sender_.SendAsync(request).AsTask(cancellationToken);
+			}
+		}
+
+		/// <summary>
+		/// Returns null on a non-success status. There is no tryable variant for free notes here.
+		/// </summary>
+		public async Task<List<RemoteNoteHeader>> ListFreeNoteHeadersAsync(ISignedInUserCore user, CancellationToken cancellationToken)
+		{
+			var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+			using( var response = await UncheckListFreeNoteHeadersAsync(token, cancellationToken) )
+				return response.IsSuccessStatusCode ? await PerseNoteHeadersAsync(response, cancellationToken) : null;
+		}
+	}
+}

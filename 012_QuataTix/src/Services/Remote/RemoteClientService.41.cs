@@ -1,0 +1,190 @@
+using System;
+using System.Net;
+using System.Net.Http.Headers;
+using System.Threading;
+using System.Threading.Tasks;
+using DravoNia.Logging;
+using DravoNia.Series;
+using DravoNia.Series.Extensions;
+using QuataTix.Exceptions;
+using QuataTix.Extensions;
+using QuataTix.Models;
+using QuataTix.Models.Learnings;
+using QuataTix.Models.Massages.Scores;
+using QuataTix.Models.Remote;
+using QuataTix.Models.Users;
+using QuataTix.Services.Files;
+using Windows.Storage.Streams;
+using Windows.UI.Popups;
+using Windows.Web.Http;
+using Windows.Web.Http.Headers;
+
+namespace QuataTix.Services.Remote
+{
+	public sealed partial class RemoteClientService
+		: IRemoteClientService, IDisposable
+	{
+		
+		/// <summary>
+		/// Loads one page of a course's submission timeline. A null beforeTimestamp requests the
+		/// newest page; otherwise only entries earlier than that time are requested, so paging
+		/// passes the oldest time already loaded.
+		/// </summary>
+		public async Task<RemoteTimeline> ListSubmissionTimelineAsync(
+			ISignedInUserCore user,
+			DateTimeOffset? beforeTimestamp,
+			long courseId,
+			long currentSubmissionNumber,
+			CancellationToken cancellationToken)
+		{
+			using (var response = await this.RunPersonalUserFunctionAsync(
+				(userToken, cancelToken) =>
+				{
+					// The server takes "before" as whole Unix seconds, so sub-second precision is
+					// dropped; 12:00:00.900 UTC and 12:00:00.000 UTC give the same query.
+					var uri = beforeTimestamp == null
+						? ServerApiUriBuilder.GetSignedInServerApiUri(
+							userToken.ServerInformation,
+							"/api/courses/{0}/submissions",
+							courseId)
+						: ServerApiUriBuilder.GetSignedInServerApiUri(
+							userToken.ServerInformation,
+							"/api/courses/{0}/submissions?before={1}",
+							courseId,
+							beforeTimestamp.Value.ToUnixTimeSeconds());
+
+					var request = new HttpRequestMessage(HttpMethod.Get, uri);
+					request.Headers.Authorization = new HttpCredentialsHeaderValue("Token", userToken.AuthToken);
+
+					// ResponseHeadersRead returns once headers arrive, so the body is still unread
+					// while the timeline is parsed inside the using block.
+					return this._httpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead).AsTask(cancelToken);
+				},
+				user,
+				cancellationToken))
+			{
+				// Status is checked before parsing so an error body is never read as a timeline.
+				this.EnsureSuccessStatusCode(response);
+				return await PerseSubmissionTimelineAsync(user, response, currentSubmissionNumber, cancellationToken);
+			}
+		}
+		
+		public async Task SetSubmissionSuppressNameStateAsync(ISignedInUserCore user,
+			long courseId,
+			long submissionNumber,
+			bool hideAuthor,
+			CancellationToken cancellationToken)
+		{
+			// On servers without hide-author support this call quietly does nothing; callers get
+			// no exception and cannot tell it was skipped.
+			try
+			{
+				using (var response = await this.RunPersonalUserFunctionAsync(
+					async (userToken, cancelToken) =>
+					{
+						var capabilities = userToken.GetCapabilities();
+						// The capability check runs inside the user function, before any request
+						// is built, so no PATCH is sent to a server that cannot accept
+						// hide_author.
+						if (!capabilities.IsSubmissionHideAuthorSupported)
+						{
+							throw new NotSupportedServerVersionApiException();
+						}
+
+						Uri uri = ServerApiUriBuilder.GetSignedInServerApiUri(
+							userToken.ServerInformation,
+							"/api/courses/{0}/submissions/{1}",
+							courseId,
+							submissionNumber);
+
+						var content = new HttpMultipartFormDataContent();
+						// The auth token travels as a form field in the body here, not in the
+						// Authorization header used by the timeline GET.
+						content.Add(new HttpStringContent(userToken.AuthToken), "auth_token");
+						content.Add(new HttpStringContent(hideAuthor ? "true" : "false"), "hide_author");
+
+						return await this._httpClient.HookPatchAsync(uri, content, cancelToken);
+					},
+					user,
+					cancellationToken))
+				{
+					EnsureSuccessStatusCode(response);
+					var debugText = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+					Log.Debug(debugText);
+				}
+			}
+			catch (NotSupportedServerVersionApiException ex)
+			{
+				Log.Debug(ex);
+			}
+		}
+		
+		/// <summary>
+		/// Reveal, expiry and hide-author updates use the same submission endpoint, each sending
+		/// only its own field in the PATCH.
+		/// </summary>
+		public async Task UpdateRevealAnswerInSubmissionAsync(
+			ISignedInUserCore user,
+			long courseId,
+			long submissionNumber,
+			RevealAnswer revealAnswer,
+			CancellationToken cancellationToken)
+		{
+			using (var response = await this.RunPersonalUserFunctionAsync(
+				async (userToken, cancelToken) =>
+				{
+					Uri uri = ServerApiUriBuilder.GetSignedInServerApiUri(
+						userToken.ServerInformation,
+						"/api/courses/{0}/submissions/{1}",
+						courseId,
+						submissionNumber);
+
+					var content = new HttpMultipartFormDataContent();
+					content.Add(new HttpStringContent(userToken.AuthToken), "auth_token");
+					content.Add(new HttpStringContent(RevealAnswerToCode(revealAnswer)), "reveal_answer");
+
+					return await this._httpClient.HookPatchAsync(uri, content, cancelToken);
+				},
+				user,
+				cancellationToken))
+			{
+				EnsureSuccessStatusCode(response);
+				var debugText = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+				Log.Debug(debugText);
+			}
+		}
+		
+		public async Task UpdateExpiryDateInSubmissionAsync(
+			ISignedInUserCore user,
+			long courseId,
+			long submissionNumber,
+			DateTimeOffset expiryDate,
+			CancellationToken cancellationToken)
+		{
+			using (var response = await this.RunPersonalUserFunctionAsync(
+				async (userToken, cancelToken) =>
+				{
+					Uri uri = ServerApiUriBuilder.GetSignedInServerApiUri(
+						userToken.ServerInformation,
+						"/api/courses/{0}/submissions/{1}",
+						courseId,
+						submissionNumber);
+
+					var content = new HttpMultipartFormDataContent();
+					content.Add(new HttpStringContent(userToken.AuthToken), "auth_token");
+					// The due date is sent in the form produced by DateTimeToQueryString under the
+					// field name "expiry".
+					content.Add(new HttpStringContent(DateTimeToQueryString(expiryDate)), "expiry");
+
+					return await this._httpClient.HookPatchAsync(uri, content, cancelToken);
+				},
+				user,
+				cancellationToken))
+			{
+				EnsureSuccessStatusCode(response);
+				var debugText = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+				Log.Debug(debugText);
+			}
+		}
+	}
+}

@@ -1,0 +1,912 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using DravoNia.Foundation;
+using DravoNia.Foundation.Disposables;
+using DravoNia.Foundation.Extensions;
+using DravoNia.Logging;
+using DravoNia.UI;
+using QuataTix.Models.Backup;
+using QuataTix.Models.Cards;
+using QuataTix.Models.Cards.Metadata;
+using QuataTix.Models.Remote;
+using QuataTix.Repositories;
+using Prism.Events;
+using Prism.Windows.AppModel;
+using Windows.ApplicationModel;
+using Windows.Data.Json;
+using Windows.Security.ExchangeActiveSyncProvisioning;
+using Windows.Storage;
+using Windows.Storage.Streams;
+using Windows.UI.Xaml.Media.Imaging;
+using Windows.Web.Http;
+using Windows.Web.Http.Filters;
+using Windows.Web.Http.Headers;
+
+namespace QuataTix.Services.Remote
+{
+	/// <summary>
+	/// Single HTTP client for the cloud service. One client and one cookie filter are shared by
+	/// every call, so cookies set during sign-in are sent with later requests.
+	/// </summary>
+	public sealed class RemoteClientService : IRemoteClientService, IDisposable
+	{
+		#region 通信系フィールド
+
+		readonly HttpBaseProtocolFilter _baseFilter;
+
+		readonly HttpClient _httpClient;
+
+		readonly INetworkStatusMonitor _networkStatusMonitor;
+
+		readonly IResourceLoader _resourceLoader;
+
+		readonly IServerInformationProvider _serverInformationProvider;
+
+		readonly RemoteServerStatus _serverStatus;
+
+		readonly SemaphoreSlim _tokenSemaphore;
+
+		#endregion
+
+		/// <summary>
+		/// Builds the shared HTTP stack once. Cache and user-agent settings here apply to every
+		/// request this service sends.
+		/// </summary>
+		public RemoteClientService(IResourceLoader resourceLoader, IEventAggregator eventAggregator, INetworkStatusMonitor networkStatusMonitor, IServerInformationProvider serverInformationProvider)
+		{
+			_resourceLoader = resourceLoader;
+			_networkStatusMonitor = networkStatusMonitor;
+			_serverInformationProvider = serverInformationProvider;
+
+			_baseFilter = new HttpBaseProtocolFilter();
+			// Reads always revalidate with the server and nothing is written to the HTTP cache.
+			// Server time, capabilities and class lists therefore come from a fresh response,
+			// never a stale cached one.
+			_baseFilter.CacheControl.ReadBehavior = HttpCacheReadBehavior.MostRecent;
+			_baseFilter.CacheControl.WriteBehavior = HttpCacheWriteBehavior.NoCache;
+
+			// The client wraps _baseFilter, so cookie operations on _baseFilter.CookieManager
+			// affect what this client sends.
+			_httpClient = new HttpClient(_baseFilter);
+
+			// ユーザー エージェントに QuataTix 自身の名称とバージョンを追加。
+			var version = Windows.ApplicationModel.Package.Current.Id.Version;
+			// Device manufacturer, product name and OS are read here for the user agent, e.g.
+			// "QuataTixSchool/1.2.3(4) (Maker Model; Windows)".
+			var ci = new EasClientDeviceInformation();
+			var userAgent = string.Format(
+				"QuataTixSchool/{0}.{1}.{2}({3}) ({4} {5}; {6})",
+				version.Major, version.Minor, version.Build, version.Revision,
+				ci.SystemManufacturer, ci.SystemProductName, ci.OperatingSystem
+			);
+			// TryParseAdd does not throw on a malformed value. If the device strings make the
+			// header unparsable, the user agent is simply not added.
+			_httpClient.DefaultRequestHeaders.UserAgent.TryParseAdd(userAgent);
+
+			// いわゆるバイナリセマフォ的な使い方をするのでカウンタは 1 で良い。
+			_tokenSemaphore = new SemaphoreSlim(1, 1);
+
+			_serverStatus = new RemoteServerStatus(eventAggregator);
+		}
+
+		/// <summary>
+		/// The client is disposed before the filter it wraps. The semaphore and status notifier are
+		/// released last.
+		/// </summary>
+		public void Dispose()
+		{
+			_httpClient.Dispose();
+			_baseFilter.Dispose();
+			_tokenSemaphore.Dispose();
+			_serverStatus.Dispose();
+		}
+
+		/// <summary>
+		/// Streams a file from a direct URL into storageFile. Progress is reported through a
+		/// DownloadOperation, which is also cancelled when the token fires.
+		/// </summary>
+		public async Task<IResponseInformation> DirectDownloadAsync(string directUrl, IStorageFile storageFile, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
+		{
+			using (var downloadOperation = DownloadOperation.Create())
+			{
+				// Cancelling the token cancels the DownloadOperation as well as the awaited
+				// request.
+				using (cancellationToken.Register(() => downloadOperation.Cancel()))
+				using (var httpResponseMessage = await _httpClient.GetAsync(new Uri(directUrl)).AsTask(cancellationToken, downloadOperation.CreateProgress(progress)))
+				{
+					// On a non-success status, the destination file is deleted first so no partial
+					// or empty file is left. Then an OperationCanceledException carrying the
+					// response information is thrown instead of an HTTP exception.
+					if (!IsSuccessStatusCode(httpResponseMessage))
+					{
+						await storageFile.TryDeleteAsync();
+						var exception = new OperationCanceledException();
+						exception.SetResponseInformation(httpResponseMessage);
+						throw exception;
+					}
+					// The body is copied only after the status check, so a failure body never ends
+					// up in the file.
+					using (var stream = await httpResponseMessage.Content.ReadAsInputStreamAsync().AsTask(cancellationToken))
+					{
+						await stream.AsTask(cancellationToken).CopyAsync(storageFile, cancellationToken);
+					}
+					return httpResponseMessage.GetResponseInformation();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Reads server time from the Date header of a HEAD request. A non-success status or an
+		/// unparsable date gives null rather than an exception.
+		/// </summary>
+		public async Task<DateTimeOffset?> QueryServerDateAsync(CancellationToken cancellationToken)
+		{
+			using (var request = new HttpRequestMessage(HttpMethod.Head, _resourceLoader.GetServiceUri(ServiceUris.DevStatus)))
+			{
+				using (cancellationToken.Register(request.Abort))
+				using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+				{
+					// The status is reported before the success check, so failures are also seen
+					// by the server status notifier.
+					_serverStatus.NotifyStatusCode(response.StatusCode);
+
+					if (!response.IsSuccessStatusCode)
+						return null;
+
+					var dateString = response.Headers["Date"];
+					DateTime utcDate;
+					// "r" is the RFC 1123 pattern, e.g. "Sun, 06 Nov 1994 08:49:37 GMT". The parse
+					// is made as UTC, and a null or missing header just fails it.
+					if (!DateTime.TryParseExact(dateString, "r", NumberFormatInfo.InvariantInfo, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out utcDate))
+						return null;
+
+					return new DateTimeOffset(utcDate, TimeSpan.Zero);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Reads server features. A missing "supports_creating_school" key counts as false rather
+		/// than failing.
+		/// </summary>
+		public async Task<ServerCapabilities> QueryServerCapabilitiesAsync(CancellationToken cancellationToken)
+		{
+			using (var request = new HttpRequestMessage(HttpMethod.Get, await _serverInformationProvider.GenerateCurrentApiRequestUriAsync()))
+			using (cancellationToken.Register(request.Abort))
+			using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+			{
+				response.EnsureSuccessStatusCode();
+				var root = JsonObject.Parse(await response.Content.ReadAsStringAsync().AsTask(cancellationToken));
+
+				// 学校 ID 作成可能なサーバーかどうかの取得
+				var supportsCreatingSchool = root.SafeGetNamedBoolean("supports_creating_school", false);
+
+				return new ServerCapabilities(supportsCreatingSchool);
+			}
+		}
+
+		/// <summary>
+		/// Returns whether the server accepted the school ID. Any non-success status is reported as
+		/// false, not thrown.
+		/// </summary>
+		public async Task<bool> IsAvailableSchoolIdAsync(string id, CancellationToken cancellationToken)
+		{
+			using (var request = new HttpRequestMessage(HttpMethod.Post, await _resourceLoader.GetApiUriAsync(ApiUris.IsAvailableSchoolId)))
+			{
+				AddDefaultHeaders(request);
+				using (cancellationToken.Register(request.Abort))
+				{
+					request.Content = new HttpFormUrlEncodedContent(new[] { KeyValuePair.Create("id", id) });
+					using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+					{
+						return IsSuccessStatusCode(response);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Registers a trial school. Any non-success status throws through EnsureSuccessStatusCode.
+		/// </summary>
+		public async Task CreateTrialSchoolAsync(RemoteTrialSchoolEntry entry, CancellationToken cancellationToken)
+		{
+			using (var request = new HttpRequestMessage(HttpMethod.Post, await _resourceLoader.GetApiUriAsync(ApiUris.CreateTrialSchool)))
+			{
+				// Only the locale Accept-Language is added here, not the default headers used by
+				// the other calls.
+				AddLocaleAcceptLanguage(request);
+
+				using (cancellationToken.Register(request.Abort))
+				{
+					var formList = new List<KeyValuePair<string, string>>
+					{
+						KeyValuePair.Create("school_id", entry.InitialializeParameters.SchoolId),
+						KeyValuePair.Create("school_name", entry.InitialializeParameters.SchoolName),
+						KeyValuePair.Create("username", entry.InitialializeParameters.AdminUserName),
+						KeyValuePair.Create("password", entry.InitialializeParameters.AdminUserPassword),
+						KeyValuePair.Create("first_name", entry.InitialializeParameters.UserFirstName),
+						KeyValuePair.Create("last_name", entry.InitialializeParameters.UserLastName),
+						KeyValuePair.Create("email", entry.Email),
+						KeyValuePair.Create("newsletter", entry.IsAcceptNews ? "1" : "0"),
+						KeyValuePair.Create("comany[name]", entry.CompanyName),
+						KeyValuePair.Create("comany[url]", entry.CompanyUrl),
+						KeyValuePair.Create("comany[address]", entry.CompanyAddress),
+						KeyValuePair.Create("comany[dept]", entry.CompanySection),
+						KeyValuePair.Create("comany[role]", entry.CompanyOccupation),
+						KeyValuePair.Create("used_for", entry.UsedForText),
+						KeyValuePair.Create("when_using", entry.WhenUsingText),
+						KeyValuePair.Create("purpose", entry.PurposeText),
+						KeyValuePair.Create("how_using", entry.HowUsingText),
+					};
+					// The phone field is sent only when a value is present. An empty phone is left
+					// out of the form rather than sent blank.
+					if (!string.IsNullOrEmpty(entry.Phone))
+						formList.Add(KeyValuePair.Create("phone", entry.Phone));
+
+					request.Content = new HttpFormUrlEncodedContent(formList);
+
+					using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+					{
+						EnsureSuccessStatusCode(response);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// The school ID for the returned user comes from the current server information, not from
+		/// the response.
+		/// </summary>
+		public async Task<RemoteUser> GetUserAsync(ISignedInUserCore user, long userId, CancellationToken cancellationToken)	// このメソッドのみ認証不要のため、ISignedInUserCore。
+		{
+			var serverInformation = await _serverInformationProvider.GetServerInformationAsync();
+			var uri = await _serverInformationProvider.GenerateCurrentApiWithTokenUriAsync(user, ApiWithTokenUris.GetUser, new { userId });
+			using (var request = new HttpRequestMessage(HttpMethod.Get, uri))
+			using (cancellationToken.Register(request.Abort))
+			using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+			{
+				response.EnsureSuccessStatusCode();
+				var root = JsonObject.Parse(await response.Content.ReadAsStringAsync().AsTask(cancellationToken));
+
+				var usersJson = root.GetNamedArray("users");
+				// Only the first entry of "users" is used. An empty array throws
+				// UnexpectedException.
+				var userJson = usersJson.Select(x => x.GetObject()).FirstOrDefault(); if (userJson == null) throw new UnexpectedException();
+				return CreateUserFromTokenJson(serverInformation.SchoolData.Id, userJson);
+			}
+		}
+
+		/// <summary>
+		/// Creates a class and maps the returned JSON. Missing fields are read through the Safe
+		/// getters instead of throwing.
+		/// </summary>
+		public async Task<RemoteUserGroupEx> CreateUserGroupAsync(ISignedInUserCore signedInUser, string name, CancellationToken cancellationToken)
+		{
+			// クラス作成 POST /api/[lang]/[client_type]/v1/user_groups
+			// Post fields: name: クラス名, code: [英小文字数字][英小文字数字]
+
+			var uri = await _serverInformationProvider.GenerateCurrentApiWithTokenUriAsync(signedInUser, ApiWithTokenUris.CreateUserGroup);
+			using (var request = new HttpRequestMessage(HttpMethod.Post, uri))
+			{
+				AddDefaultHeaders(request);
+				using (cancellationToken.Register(request.Abort))
+				{
+					request.Content = new HttpFormUrlEncodedContent(new[] { KeyValuePair.Create("name", name) });
+					using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+					{
+						EnsureSuccessStatusCode(response);
+						var ret = new RemoteUserGroupEx();
+
+						var root = JsonObject.Parse(await response.Content.ReadAsStringAsync().AsTask(cancellationToken));
+						ret.Id = root.SafeGetNamedInt64("id");
+						ret.Name = root.SafeGetNamedString("name");
+						ret.Code = root.SafeGetNamedString("code");
+						ret.TeacherCount = root.SafeGetNamedInt32("teacher_count");
+						// The server key here is "students_count" (plural), unlike
+						// "teacher_count".
+						ret.StudentCount = root.SafeGetNamedInt32("students_count");
+
+						return ret;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Looks the class code up by scanning the full class list for a matching id.
+		/// </summary>
+		public async Task<string> GetUserGroupCodeAsync(ISignedInUserCore signedInUser, long groupId, CancellationToken cancellationToken)
+		{
+			var uri = await _serverInformationProvider.GenerateCurrentApiWithTokenUriAsync(signedInUser, ApiWithTokenUris.ListUserGroups);
+			using (var request = new HttpRequestMessage(HttpMethod.Get, uri))
+			using (cancellationToken.Register(request.Abort))
+			using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+			{
+				response.EnsureSuccessStatusCode();
+				var root = JsonObject.Parse(await response.Content.ReadAsStringAsync().AsTask(cancellationToken));
+				var userGroupJson = root.SafeGetNamedArray("user_groups").Select(v => v.GetObject()).FirstOrDefault(v => v.SafeGetNamedInt64("id") == groupId);
+				var groupCode = userGroupJson.SafeGetNamedString("code");
+				return groupCode;
+			}
+		}
+
+		/// <summary>
+		/// Resolves a class from its code. Only id and name are read from the response.
+		/// </summary>
+		public async Task<RemoteUserGroup> GetUserGroupByCodeAsync(ISignedInUserCore signedInUser, string groupCode, CancellationToken cancellationToken)
+		{
+			var uri = await _serverInformationProvider.GenerateCurrentApiWithTokenUriAsync(signedInUser, ApiWithTokenUris.GetUserGroup, new { userGroupCode = groupCode });
+			using (var request = new HttpRequestMessage(HttpMethod.Get, uri))
+			using (cancellationToken.Register(request.Abort))
+			using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+			{
+				EnsureSuccessStatusCode(response);
+				var root = JsonObject.Parse(await response.Content.ReadAsStringAsync().AsTask(cancellationToken));
+
+				return new RemoteUserGroup
+				{
+					Id = root.SafeGetNamedInt64("id"),
+					Name = root.SafeGetNamedString("name"),
+				};
+			}
+		}
+
+		/// <summary>
+		/// Joins by class id, sent as user_group_id with is_approved set to "true". The response
+		/// body is not read.
+		/// </summary>
+		public async Task JoinUserGroupAsync(ISignedInUserCore signedInUser, long groupId, CancellationToken cancellationToken)
+		{
+			// POST/api/[lang]/[client_type]/v1/user_group_users
+			// Post fields: code: クラスコード
+
+			var uri = await _serverInformationProvider.GenerateCurrentApiWithTokenUriAsync(signedInUser, ApiWithTokenUris.CreateSelfUserGroupUser);
+			using (var request = new HttpRequestMessage(HttpMethod.Post, uri))
+			{
+				AddDefaultHeaders(request);
+				using (cancellationToken.Register(request.Abort))
+				{
+					request.Content = new HttpFormUrlEncodedContent(new KeyValuePair<string, string>[] {
+						KeyValuePair.Create("user_group_id", groupId.ToString()),
+						KeyValuePair.Create("is_approved", "true"),
+					});
+					using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+					{
+						EnsureSuccessStatusCode(response);
+						// (結果は使わないので処理しない)
+					}
+				}
+			}
+		}
+
+		public async Task<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>> JoinSubjectAsync(ISignedInUserCore signedInUser, RemoteSubject subject, CancellationToken cancellationToken)
+		{
+			// POST /api/[lang]/[client_type]/v1/subject_users
+			// Post fields: subject: 科目 ID
+
+			var uri = await _serverInformationProvider.GenerateCurrentApiWithTokenUriAsync(signedInUser, ApiWithTokenUris.CreateSubjectUser);
+			using (var request = new HttpRequestMessage(HttpMethod.Post, uri))
+			{
+				AddDefaultHeaders(request);
+				using (cancellationToken.Register(request.Abort))
+				{
+					request.Content = new HttpFormUrlEncodedContent(new[] { KeyValuePair.Create("subject", subject.Id.ToString()) });
+					using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+					{
+						EnsureSuccessStatusCode(response);
+						return JsonObject.Parse(await response.Content.ReadAsStringAsync().AsTask(cancellationToken)).ToRemoteCourse();
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Creates a subject in the given class. IDs are formatted with the invariant culture so
+		/// the form value is plain digits.
+		/// </summary>
+		public async Task<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>> CreateSubjectAndCourseAsync(ISignedInUserCore signedInUser, string subjectName, RemoteUserGroup userGroup, CancellationToken cancellationToken)
+		{
+			// POST /api/[lang]/[client_type]/v1/subject_users
+			// Post fields: user_group_id: 所属するクラスの id, name: 科目名
+			var uri = await _serverInformationProvider.GenerateCurrentApiWithTokenUriAsync(signedInUser, ApiWithTokenUris.CreateSubject);
+			using (var request = new HttpRequestMessage(HttpMethod.Post, uri))
+			{
+				AddDefaultHeaders(request);
+				using (cancellationToken.Register(request.Abort))
+				{
+					request.Content = new HttpFormUrlEncodedContent(new[] {
+						KeyValuePair.Create("user_group_id", userGroup.Id.ToString(CultureInfo.InvariantCulture)),
+						KeyValuePair.Create("name", subjectName),
+					});
+					using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+					{
+						EnsureSuccessStatusCode(response);
+						return JsonObject.Parse(await response.Content.ReadAsStringAsync().AsTask(cancellationToken)).ToRemoteCourse();
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Links an existing subject to a class. The form keys are "user_group" and "subject", not
+		/// "user_group_id".
+		/// </summary>
+		public async Task<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>> CreateCourseAsync(ISignedInUserCore signedInUser, RemoteSubject subject, RemoteUserGroup userGroup, CancellationToken cancellationToken)
+		{
+			// POST /api/[lang]/[client_type]/v1/user_group_subjects
+			//Post fields: user_group: 所属するクラスの id, subject: 教科名
+
+			var uri = await _serverInformationProvider.GenerateCurrentApiWithTokenUriAsync(signedInUser, ApiWithTokenUris.CreateCourse);
+			using (var request = new HttpRequestMessage(HttpMethod.Post, uri))
+			{
+				AddDefaultHeaders(request);
+				using (cancellationToken.Register(request.Abort))
+				{
+					request.Content = new HttpFormUrlEncodedContent(new[] {
+						KeyValuePair.Create("user_group", userGroup.Id.ToString(CultureInfo.InvariantCulture)),
+						KeyValuePair.Create("subject", subject.Id.ToString(CultureInfo.InvariantCulture))
+					});
+					using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+					{
+						EnsureSuccessStatusCode(response);
+						return JsonObject.Parse(await response.Content.ReadAsStringAsync().AsTask(cancellationToken)).ToRemoteCourse();
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Deletion uses subjectId as the subject-user id in the URI.
+		/// </summary>
+		public async Task LeaveSubjectAsync(ISignedInUserCore signedInUser, long subjectId, CancellationToken cancellationToken)
+		{
+			var uri = await _serverInformationProvider.GenerateCurrentApiWithTokenUriAsync(signedInUser, ApiWithTokenUris.GetSubjectUser, new { subjectUserId = subjectId });
+			using (var request = new HttpRequestMessage(HttpMethod.Delete, uri))
+			using (cancellationToken.Register(request.Abort))
+			using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+			{
+				EnsureSuccessStatusCode(response);
+			}
+		}
+
+		public async Task DeleteCourseAsync(ISignedInUserCore signedInUser, long courseId, CancellationToken cancellationToken)
+		{
+			var uri = await _serverInformationProvider.GenerateCurrentApiWithTokenUriAsync(signedInUser, ApiWithTokenUris.DeleteUserGroupSubject, new { id = courseId });
+			using (var request = new HttpRequestMessage(HttpMethod.Delete, uri))
+			using (cancellationToken.Register(request.Abort))
+			using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+			{
+				EnsureSuccessStatusCode(response);
+			}
+		}
+
+		/// <summary>
+		/// Deletes a class with an HTTP DELETE on the user group URI.
+		/// </summary>
+		public async Task DeleteUserGroupAsync(ISignedInUserCore signedInUser, long userGroupId, CancellationToken cancellationToken)
+		{
+			//http://server:80/api/ja/web/v2/user_groups/1/
+
+			var uri = await _serverInformationProvider.GenerateCurrentApiWithTokenUriAsync(signedInUser, ApiWithTokenUris.GetUserGroup, new {userGroupId});
+			using (var request = new HttpRequestMessage(HttpMethod.Delete, uri))
+			using (cancellationToken.Register(request.Abort))
+			using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+			{
+				EnsureSuccessStatusCode(response);
+			}
+		}
+
+		/// <summary>
+		/// Returns only the "name" of each subject under the class. An absent array is read through
+		/// SafeGetNamedArray.
+		/// </summary>
+		public async Task<List<string>> ListSubjectSuggestionNamesAsycn(ISignedInUserCore signedInUser, long userGroupId, CancellationToken cancellationToken)
+		{
+			var uri = await _serverInformationProvider.GenerateCurrentApiWithTokenUriAsync(signedInUser, ApiWithTokenUris.GetSubject, new { userGroupId });
+			using (var request = new HttpRequestMessage(HttpMethod.Get, uri))
+			using (cancellationToken.Register(request.Abort))
+			using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+			{
+				EnsureSuccessStatusCode(response);
+
+				var jsonString = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+				var root = JsonObject.Parse(jsonString);
+
+				var subjectsArray = root.SafeGetNamedArray("subjects");
+				return subjectsArray.Select(x => x.GetObject().SafeGetNamedString("name")).ToList();
+			}
+		}
+
+		/// <summary>
+		/// Splits same-name subjects into the one in targetUserGroupId and all others.
+		/// TargetSubject is null when no subject belongs to that class.
+		/// </summary>
+		public async Task<RemoteSameNameSubjects> GetSameNameSubjectsAsync(ISignedInUserCore signedInUser, long targetUserGroupId, string subjectName, CancellationToken cancellationToken)
+		{
+			//http://server:8080/api/ja/web/v2/subjects/?subject_name=[URL_ENCODE( 科目名 )]
+
+			var uri = await _serverInformationProvider.GenerateCurrentApiWithTokenUriAsync(signedInUser, ApiWithTokenUris.GetSubjectBySubjectName, new { subjectName });
+			using (var request = new HttpRequestMessage(HttpMethod.Get, uri))
+			using (cancellationToken.Register(request.Abort))
+			using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+			{
+				EnsureSuccessStatusCode(response);
+
+				var jsonString = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+				var root = JsonObject.Parse(jsonString);
+
+				var subjectsArray = root.SafeGetNamedArray("subjects");
+
+				var sameNameSubjects = subjectsArray.Select(x => x.GetObject().ToRemoteSubject()).ToList();
+				// Only the first match is removed from the list. For example, with ids [A(class
+				// 3), B(class 5)] and target 5, the list becomes [A] and TargetSubject is B.
+				var targetSubject = sameNameSubjects.FirstOrDefault(x => x.UserGroup.Id == targetUserGroupId);
+				if (targetSubject != null)
+					sameNameSubjects.Remove(targetSubject);
+
+				return new RemoteSameNameSubjects
+				{
+					SameNameSubjectListExceptTargetSubject = sameNameSubjects,
+					TargetSubject = targetSubject,
+				};
+			}
+		}
+
+		public async Task<List<UserTag>> GetTeachersOfSubjectAsync(ISignedInUserCore signedInUser, long subjectId, CancellationToken cancellationToken)
+		{
+			var uri = await _serverInformationProvider.GenerateCurrentApiWithTokenUriAsync(signedInUser, ApiWithTokenUris.GetTeacherOfSubject, new { subjectId });
+			using (var request = new HttpRequestMessage(HttpMethod.Get, uri))
+			using (cancellationToken.Register(request.Abort))
+			using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+			{
+				EnsureSuccessStatusCode(response);
+
+				var jsonString = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+				var root = JsonObject.Parse(jsonString);
+
+				// Each teacher tag is given the school ID from the signed-in token.
+				return root.SafeGetNamedArray("users").Select(x => x.GetObject().ToUserTag(signedInUser.RemoteServerToken.SchoolId)).ToList();
+			}
+		}
+
+		#region リソース GET 系
+
+		/// <summary>
+		/// The caller attributes record where a failed response was handled, for the error dump.
+		/// Every check also forwards the status to _serverStatus.
+		/// </summary>
+		private bool IsSuccessStatusCode(HttpResponseMessage response, [CallerFilePath]string file = "", [CallerLineNumber] int line = 0, [CallerMemberName] string member = "")
+		{
+			response.DumpResponseError(file, line, member);
+			_serverStatus.NotifyStatusCode(response.StatusCode);
+			return response.IsSuccessStatusCode;
+		}
+
+		private void EnsureSuccessStatusCode(HttpResponseMessage response, [CallerFilePath] string file = "", [CallerLineNumber] int line = 0, [CallerMemberName] string member = "")
+		{
+			response.DumpResponseError(file, line, member);
+			_serverStatus.NotifyStatusCode(response.StatusCode);
+			response.WrapEnsureSuccessStatusCode();
+		}
+
+		/// <summary>
+		/// Sign-in responses can succeed at HTTP level and still demand an app update. This method
+		/// therefore reads the body after the status check and maps "app_update_required" to
+		/// ApplicationUpdateRequiredException.
+		/// </summary>
+		private async Task EnsureSignInSuccessStatusCodeAsync(HttpResponseMessage response, CancellationToken cancellationToken, [CallerFilePath] string file = "", [CallerLineNumber] int line = 0, [CallerMemberName] string member = "")
+		{
+			response.DumpResponseError(file, line, member);
+			_serverStatus.NotifyStatusCode(response.StatusCode);
+			response.WrapEnsureSuccessStatusCode();
+
+			var resultString = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+			var resultJson = JsonObject.Parse(resultString);
+			if (resultJson.SafeGetNamedString("error") == "app_update_required")
+				throw new ApplicationUpdateRequiredException();
+		}
+
+		private DownloadResponseCode EnsureSuccessDownloadResponseCode(HttpResponseMessage response, [CallerFilePath] string file = "", [CallerLineNumber] int line = 0, [CallerMemberName] string member = "")
+		{
+			response.DumpResponseError(file, line, member);
+			_serverStatus.NotifyStatusCode(response.StatusCode);
+			return response.StatusCode.EnsureSuccessDownloadResponseCode();
+		}
+
+		#endregion
+
+		#region ノート同期
+
+		/// <summary>
+		/// Turns an upload reply into a NoteUploadResult. A 400 is accepted only when its error is
+		/// "version_error", which sets the version flag; any other 400 throws.
+		/// </summary>
+		private static NoteUploadResult ParseNoteUploadResult(HttpStatusCode statusCode, string result)
+		{
+			var root = JsonObject.Parse(result);
+
+			var iu = false;
+
+			if ((int) statusCode == 400)
+			{
+				// アップロードのバージョンエラーかどうか？
+				if (root.SafeGetNamedString("error") != "version_error")
+				{
+					// This throws for the 400 status. The UnexpectedException below is a fallback
+					// so the method never continues past a non-version 400.
+					statusCode.EnsureSuccessStatusCode();
+					throw new UnexpectedException();
+				}
+
+				iu = true;
+			}
+
+			// 新規に登録された場合も、更新された場合も返される、クラウド上のノート ID。
+			// これでクラウド上のノートの紐付けが行われる。
+			var noteId = root.SafeGetNamedInt64("id");
+			// An id of 0 means the note cannot be linked to the cloud copy, so it is treated as an
+			// error.
+			if (noteId == 0)
+			{
+				throw new UnexpectedException("Remote note id is 0.");
+			}
+
+			// アップロード処理で見つかった足りない資料の一覧。
+			// 空の場合は資料のアップロードはしない。
+			var missedAssets = root.SafeGetNamedArray("missing_assets");
+			var missedAssetsList = new List<Guid>();
+			// A missing "missing_assets" array means no assets to upload. Entries that do not
+			// parse to a non-empty Guid are dropped.
+			if (missedAssets != null)
+			{
+				foreach (var item in missedAssets)
+				{
+					var guid = item.SafeGetGuid();
+					if (guid != Guid.Empty)
+						missedAssetsList.Add(guid);
+				}
+			}
+
+			return new NoteUploadResult(noteId, iu, missedAssetsList);
+		}
+
+		/// <summary>
+		/// The body is read for every status, because a 400 version error still carries the note id
+		/// and missing assets.
+		/// </summary>
+		private async Task<NoteUploadResult> EnsureSuccessStatusCodeAndParseNoteUploadResult(HttpResponseMessage response, CancellationToken cancellationToken, [CallerFilePath] string file = "", [CallerLineNumber] int line = 0, [CallerMemberName] string member = "")
+		{
+			response.DumpResponseError(file, line, member);
+			_serverStatus.NotifyStatusCode(response.StatusCode);
+			var statusCode = response.StatusCode;
+			var result = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+			return ParseNoteUploadResult(statusCode, result);
+		}
+
+		#endregion
+
+		#region リソース URI 取得
+
+		/// <summary>
+		/// Maps a thumbnail size to its URI segment. Any size other than Small or Medium throws.
+		/// </summary>
+		private static string ThumbnailSizeToUriString(ThumbnailSize thumbnailSize)
+		{
+			switch (thumbnailSize)
+			{
+			case ThumbnailSize.Small: return "small";
+			case ThumbnailSize.Medium: return "medium";
+			default:
+				throw new ArgumentOutOfRangeException("thumbnailSize");
+			}
+		}
+
+		#endregion
+
+		/// <summary>
+		/// Removes the cookies held for the frontend URI. Failures are only logged, so sign-in
+		/// continues even if clearing fails.
+		/// </summary>
+		private void ClearCookie(ServerInformation serverInformation)
+		{
+			try
+			{
+				foreach (var cookie in _baseFilter.CookieManager.GetCookies(serverInformation.FrontendUri))
+					_baseFilter.CookieManager.DeleteCookie(cookie);
+			}
+			catch (Exception e)
+			{
+				Log.Debug(e);
+			}
+		}
+
+		/// <summary>
+		/// Two-step form sign-in: a "secured" request first, then the login post. The caller owns
+		/// and must dispose the returned response.
+		/// </summary>
+		private async Task<HttpResponseMessage> UncheckSignInAsync(ServerInformation serverInformation, Credential credential, CancellationToken cancellationToken)
+		{
+			HttpResponseMessage securedResponse, loginResultResponse;
+
+			using (var requestSecured = new HttpRequestMessage(HttpMethod.Post, await serverInformation.GenerateSignInUriAsync(Models.Remote.Action.Secured)))
+			using (cancellationToken.Register(requestSecured.Abort))
+			{
+				securedResponse = await _httpClient.SendAsync(requestSecured).AsTask(cancellationToken);
+			}
+
+			using (securedResponse)
+			{
+				using (var request = new HttpRequestMessage(HttpMethod.Post, await serverInformation.GenerateSignInUriAsync(Models.Remote.Action.Login)))
+				{
+					// Get all(secured=on) cookies: http://stackoverflow.com/questions/5228302/how-to-obtain-all-existing-cookies
+					IEnumerable<HttpCookie> cookies;
+					// Cookies for the redirect target of the secured step are set again so the
+					// login post carries them. A failure here is logged and the login is still
+					// attempted.
+					if (securedResponse.Headers.Location != null &&
+						(cookies = _baseFilter.CookieManager.GetCookies(securedResponse.Headers.Location)) != null)
+					{
+						Exception ex = null;
+						try
+						{
+							foreach (var kvp in cookies)
+							{
+								_baseFilter.CookieManager.SetCookie(kvp, true);
+							}
+						}
+						catch (Exception e)
+						{
+							ex = e;
+						}
+						if (ex != null)
+							Log.Debug(ex);
+					}
+
+					request.Content = new HttpFormUrlEncodedContent(new KeyValuePair<string, string>[] {
+						KeyValuePair.Create("username", "" + serverInformation.SchoolData.Id + "/" + credential.UserName),
+						KeyValuePair.Create("password", credential.Password),
+						KeyValuePair.Create("keeplogin", "1"),
+						KeyValuePair.Create("invalidator", HttpAccessExtension.GetInvalidator()),
+					});
+					using (cancellationToken.Register(request.Abort))
+					{
+						loginResultResponse = await _httpClient.SendAsync(request).AsTask(cancellationToken);
+					}
+				}
+			}
+
+			return loginResultResponse;
+		}
+
+		private static SignedInToken CreateSignedInTokenFromTokenJson(ServerInformation serverInformation, JsonObject tokenJson)
+		{
+			var tokenString = tokenJson.SafeGetNamedString("token");
+			var apiVersion = tokenJson.SafeGetNamedInt64("api_version");
+			return new SignedInToken(serverInformation, tokenString, apiVersion);
+		}
+
+		/// <summary>
+		/// The role is Teacher only when "is_teacher" is true. A missing flag yields Student.
+		/// </summary>
+		private static RemoteUser CreateUserFromTokenJson(string schoolId, JsonObject tokenJson)
+		{
+			var userId = tokenJson.SafeGetNamedString("username");
+			var firstName = tokenJson.SafeGetNamedString("first_name");
+			var lastName = tokenJson.SafeGetNamedString("last_name");
+			var remoteUserId = tokenJson.SafeGetNamedInt64("user_id");
+			var lang = tokenJson.SafeGetNamedString("lang");
+			var isTeacher = tokenJson.SafeGetNamedBoolean("is_teacher");
+			var role = isTeacher ? Role.Teacher : Role.Student;
+
+			return new RemoteUser(new SignInId(userId, schoolId), remoteUserId, firstName, lastName, lang, role, null);
+		}
+
+		public async Task<ISignedInUserCore> SignInAsync(Credential credential, CancellationToken cancellationToken)
+		{
+			// Only the last four characters of the user name go into the timing log. For example,
+			// "student01" is logged as "...nt01", and names of four or fewer characters are logged
+			// whole.
+			var nameTail = credential.UserName.Length > 4 ? credential.UserName.Substring(credential.UserName.Length - 4) : credential.UserName;
+
+			using (new TimeTracker(string.Format("signin ...{0}", nameTail), true))
+			{
+				var serverInformation = await _serverInformationProvider.GetServerInformationAsync();
+
+				HttpResponseMessage loginResultResponse;
+
+				{
+					// Stored cookies are cleared before signing in when the session is different
+					// or session-based, so an earlier session is not reused.
+					var remoteAccessClearSession =
+						RemoteAccessAuthenticityHelper.DifferentRemoteAccessSession(serverInformation) ||
+						(
+							RemoteAccessAuthenticityHelper.IsSession(serverInformation)
+						);
+
+					if (remoteAccessClearSession)
+						ClearCookie(serverInformation);
+				}
+
+				// Sign-ins are serialized. The semaphore is created with a count of 1, so only one
+				// token request runs at a time.
+				using (await _tokenSemaphore.LockAsync(cancellationToken))
+				{
+					// 署名付き /api/%s/client/v1/token?action=check s=[user-id][pass]
+					// Retrieve remote access token.
+					var isRemoteAccessSecure = RemoteAccessAuthenticityHelper.IsSecure(serverInformation);
+					// The form login runs only for secure remote access. Its result must pass the
+					// status and app-update checks before the token request.
+					if (isRemoteAccessSecure)
+					{
+						// /api/[lang]/[client_type]/v1/auth/login
+						loginResultResponse = await UncheckSignInAsync(serverInformation, credential, cancellationToken);
+						await EnsureSignInSuccessStatusCodeAsync(loginResultResponse, cancellationToken);
+					}
+					else
+						loginResultResponse = null;
+
+					// Retrieve remote access token.
+					var useSignInHttpRequestMessage = NuanceSignInDevice.UseSignInHttpRequestMessage(serverInformation);
+					if (useSignInHttpRequestMessage)
+					{
+						using (var request = new HttpRequestMessage(HttpMethod.Post, await serverInformation.GenerateSignInUriAsync(Models.Remote.Action.Token)))
+						{
+							AddDefaultHeaders(request);
+							if (isRemoteAccessSecure)
+							{
+								var token = RemoteAccessAuthenticityHelper.SecureToken;
+								// The secure token is passed as a sesstoken cookie on the token
+								// request itself.
+								request.Headers.SetCookie("sesstoken=" + token);	// sessid は event.js ほか jQuery cookie plugin で document.cookie 経由で値を得ているので httponly フラグ要注意。
+							}
+							request.Content = new HttpFormUrlEncodedContent(new KeyValuePair<string, string>[] {
+								KeyValuePair.Create("username", "" + serverInformation.SchoolData.Id + "/" + credential.UserName),
+								KeyValuePair.Create("password", credential.Password),
+								KeyValuePair.Create("clientId", NuanceSignInDevice.Value),
+							});
+							using (cancellationToken.Register(request.Abort))
+							{
+								using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+								{
+									// The body is read here for the app-update check and again
+									// just below for the token JSON.
+									await EnsureSignInSuccessStatusCodeAsync(response, cancellationToken);
+									var root = JsonObject.Parse(await response.Content.ReadAsStringAsync().AsTask(cancellationToken));
+
+									var isTeacher = root.SafeGetNamedBoolean("is_teacher");
+
+									var currentSignInToken = CreateSignedInTokenFromTokenJson(serverInformation, root);
+									var currentUser = CreateUserFromTokenJson(serverInformation.SchoolData.Id, root);
+
+									// The user type follows "is_teacher" from the same response
+									// that produced the token.
+									var user = isTeacher ? new RemoteTeacher(currentUser) : (IRemoteUser)new RemoteStudent(currentUser);
+									return new SignedInUserCore(user, "Basic", currentSignInToken);
+								}
+							}
+						}
+					}
+
+					// Reached only when the device does not use the sign-in request, so sign-in
+					// has no token to return.
+					throw new UnexpectedException();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Sign-out is not supported by this client and always throws.
+		/// </summary>
+		public async Task GenericSignOutAsync(ISignedInUserCore user, CancellationToken cancellationToken)
+		{
+			// 署名付き /api/%s/client/v1/token?action=clear s=[user-id]
+			throw new NotSupportedException("Windows typed client doesn't support /api/[lang]/[client_type]/v1/auth/logout API.");
+		}
+	}
+}

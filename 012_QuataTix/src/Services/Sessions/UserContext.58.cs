@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
+using Windows.Storage;
+using Windows.Storage.FileProperties;
+using Windows.UI.Xaml.Controls;
+using DravoNia.Foundation;
+using DravoNia.Logging;
+using QuataTix.Application;
+using QuataTix.Extensions;
+using QuataTix.InfiniteCanvas.Models;
+using QuataTix.Models.Assets;
+using QuataTix.Models.Develop;
+using QuataTix.Models.Local.Entities;
+using QuataTix.Models.Publishes;
+using QuataTix.Models.Remote;
+using QuataTix.Properties;
+using QuataTix.Scenes;
+using QuataTix.Services.InfiniteCanvas;
+using QuataTix.Services.Local;
+using QuataTix.Services.Remote;
+using Microsoft.Graphics.Canvas;
+
+namespace QuataTix.Services.Sessions
+{
+    /// <summary>
+    ///     クラウドアカウントに紐付けられた操作メソッドを提供します。
+    /// </summary>
+    public sealed partial class UserContext : IAsyncDisposable, IUserContext, IUserTemporaryFileFactory, ISignedInToken, IResourceResolver, IAssetResolver, IDocumentResolver, IDocumentPublisher
+    {
+        /// <summary>
+        ///     すべてのアセットをクラウドへアップロードします。
+        /// </summary>
+        /// <param name="uploadingAssetGroup">
+        ///     アップロード対象の<see cref="AssetFile" />をローカルIDごとにまとめたリスト。
+        /// </param>
+        /// <param name="progress">
+        ///     <see cref="AssetFile" />ごとのアップロード進捗状況を受け取る、<see cref="IProgress{T}" />インスタンス。
+        /// </param>
+        /// <param name="cancellationToken">
+        ///     非同期操作を取り消すための通知。
+        /// </param>
+        /// <returns>
+        ///     非同期操作を表すタスク。
+        /// </returns>
+        /// <exception cref="OperationCanceledException">
+        ///     非同期操作が取り消された場合。
+        /// </exception>
+        public async Task UploadAssetsAsync(List<IGrouping<Guid, AssetFile>> uploadingAssetGroup, IProgress<UploadProgressInfo> progress, CancellationToken cancellationToken)
+        {
+            // Groups are handled one at a time, in list order.
+            for (int groupIndex = 0; groupIndex < uploadingAssetGroup.Count; groupIndex++)
+            {
+                IGrouping<Guid, AssetFile> uploadingAssets = uploadingAssetGroup[groupIndex];
+                using (IProgressSemaphoreToken<UploadProgressInfo> syncToken = _assetUploadSyncContext.GetToken(uploadingAssets.Key, progress))
+                {
+                    // Waiting on the per-asset semaphore keeps two uploads of the same local ID
+                    // from running at once, so the second one finds the RemoteId stored by the
+                    // first and skips.
+                    using (await syncToken.Semaphore.WaitAsync(cancellationToken))
+                    {
+                        // The connection lock is released before the upload starts, so the
+                        // database is not held for the length of a network transfer.
+                        using (SQLiteConnectionHandle handle = await _localDatabaseService.LockConnectionAsync(cancellationToken))
+                        {
+                            LocalAsset asset = await handle.Connection.FindAsync<LocalAsset>(uploadingAssets.Key);
+                            // An asset that already has a remote ID is not sent again. Its
+                            // RemoteId is copied to every AssetFile in the group and the group is
+                            // skipped.
+                            if ((asset != null) && (asset.RemoteId != Guid.Empty))
+                            {
+                                foreach (AssetFile item in uploadingAssets)
+                                {
+                                    item.Asset.RemoteId = asset.RemoteId;
+                                }
+                                continue;
+                            }
+                        }
+                        // All files in a group share one local ID, so the first entry's Asset
+                        // stands for the whole group.
+                        Asset item2 = uploadingAssets.First().Asset;
+                        StorageFile storageFile = await _localDataRepository.TryGetAssetFileAsync(item2, cancellationToken);
+                        // A missing local file is logged and skipped rather than thrown, so the
+                        // remaining groups still upload.
+                        if (storageFile == null)
+                        {
+                            Log.WarnFormat(Log.Current(), "Asset File Missing {0}({1} / {2})", item2.Description, item2.LocalId, item2.RemoteId);
+                            continue;
+                        }
+                        Log.DebugFormat(Log.Current(), "Uploading Asset {0}({1} / {2})", item2.Description, item2.LocalId, item2.RemoteId);
+                        IEnumerable<StorageFile> enumerable = await GetAssetThumbnailsAsync(uploadingAssets, storageFile, cancellationToken);
+                        AssetUploadPackage package = new AssetUploadPackage
+                        {
+                            Content = storageFile,
+                            Thumbnails = enumerable
+                        };
+                        // The modification time is read before the upload and stored with the
+                        // remote ID, so it records the file state that was sent.
+                        BasicProperties basicPropertiesAsync = await storageFile.GetBasicPropertiesAsync();
+                        DateTime dateModified = basicPropertiesAsync.DateModified.UtcDateTime;
+                        int assetIndex = groupIndex;
+                        // The upload callback reports the group's position in uploadingAssetGroup,
+                        // captured as a local so every report for this group carries the same
+                        // index. PartialProgress is a fraction, e.g. 3 MB of 12 MB gives 0.25.
+                        Guid remoteId = await _remoteClientService.UploadAssetPackageAsync(_signedInUser, package, cancellationToken, new Progress<AmountOfDataTransferred>(delegate(AmountOfDataTransferred a)
+                        {
+                            syncToken.Report(new UploadProgressInfo
+                            {
+                                AssetIndex = assetIndex,
+                                PartialProgress = a.CurrentAmount / (double)a.TotalAmount
+                            });
+                        }));
+                        Log.DebugFormat(Log.Current(), "Uploaded Asset {0}({1} / {2})", item2.Description, item2.LocalId, remoteId);
+                        using (SQLiteConnectionHandle handle = await _localDatabaseService.LockConnectionAsync(cancellationToken))
+                        {
+                            using (SQLiteTransaction transaction = await handle.BeginTransactionAsync())
+                            {
+                                // The row update, the RemoteId assignment, the deletion of the
+                                // temporary reference and the folder move all sit inside one
+                                // transaction, so a failure before CommitAsync leaves the database
+                                // rows unchanged.
+                                await handle.Connection.SetRemoteAssetIdAsync(uploadingAssets.Key, remoteId, dateModified);
+                                foreach (AssetFile item3 in uploadingAssets)
+                                {
+                                    item3.Asset.RemoteId = remoteId;
+                                }
+                                await handle.Connection.DeleteAsync<LocalTemporaryAssetReference>(uploadingAssets.Key);
+                                await _localDataRepository.MoveAssetFolderToTemporaryAsync(uploadingAssets.Key, cancellationToken);
+                                await transaction.CommitAsync();
+                            }
+                        }
+                    }
+                }
+            }
+        }
+    }
+}

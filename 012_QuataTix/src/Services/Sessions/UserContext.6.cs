@@ -1,0 +1,872 @@
+namespace QuataTix.Services.Sessions
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Threading;
+    using System.Threading.Tasks;
+    using Windows.Storage;
+    using DravoNia.Foundation;
+    using DravoNia.Logging;
+    using QuataTix.DataAccess;
+    using QuataTix.Extensions;
+    using QuataTix.Models;
+    using QuataTix.Models.Assets;
+    using QuataTix.Models.Cards;
+    using QuataTix.Models.Local.Entities;
+    using QuataTix.Models.Publishes;
+    using QuataTix.Models.Remote;
+    using QuataTix.Repositories;
+    using QuataTix.RetrofitInterfaces;
+
+    public sealed partial class UserContext : DravoNia.Foundation.IAsyncDisposable, IUserContext, IUserTemporaryFileFactory, ISignedInToken, IResourceResolver, IAssetResolver, IDocumentResolver, IDocumentPublisher
+    {
+        private async Task UploadUnusableMaterialItemAsync(PostUnusableMaterialTicket ticket, CancellationToken cancellationToken, IProgress<UploadProgressInfo> progress)
+        {
+            using (var request = await this.PostAssetUploadTicketAsync(ticket.AssetId, ticket.CourseId, ticket.MaterialAssetId, cancellationToken).ConfigureAwait(false))
+            {
+            }
+        }
+
+        /// <summary>
+        /// Looks in a folder named after the asset id, next to the given file, and creates that
+        /// folder if it is missing. Keeps only files whose names parse as a thumbnail resize code.
+        /// </summary>
+        private async Task<IEnumerable<StorageFile>> GetAssetThumbnailsAsync(Asset asset, IStorageFile file, CancellationToken cancellationToken)
+        {
+            var storageFolder = await file.GetParentAsync();
+            var assetFolder = await storageFolder.GetFolderAsync(asset.AssetId.ToString(), CreationCollisionOption.OpenIfExists);
+
+            return
+                from tempFile in await assetFolder.GetFilesAsync()
+                where AssetThumbnailResizeCode.TryParse(tempFile.Name) != null
+                select tempFile;
+        }
+
+        /// <summary>
+        /// Same as the single-asset lookup, but a file also needs a display name that matches one
+        /// of the grouped asset file names.
+        /// </summary>
+        private async Task<IEnumerable<StorageFile>> GetAssetThumbnailsAsync(IGrouping<Guid, AssetFile> groupingAssets, IStorageFile file, CancellationToken cancellationToken)
+        {
+            var storageFolder = await file.GetParentAsync();
+            var assetFolder = await storageFolder.GetFolderAsync(groupingAssets.Key.ToString(), CreationCollisionOption.OpenIfExists);
+
+            return
+                from tempFile in await assetFolder.GetFilesAsync()
+                where AssetThumbnailResizeCode.TryParse(tempFile.Name) != null &&
+                      groupingAssets.Any(e => e.FileName == tempFile.DisplayName)
+                select tempFile;
+        }
+
+        /// <summary>
+        /// Collects, per material card, the asset files still waiting to be uploaded. Non-material
+        /// cards are skipped. Assets with no pending files produce no group.
+        /// </summary>
+        private async Task<List<IGrouping<Guid, AssetFile>>> GroupUploadingAssetsAsync(IEnumerable<ICard> cards, CancellationToken cancellationToken)
+        {
+            var uploadingAssetGroup = new List<IGrouping<Guid, AssetFile>>();
+            foreach (var card in cards.ToList())
+            {
+                if (card.CardType != CardTypes.Material)
+                {
+                    continue;
+                }
+
+                // The nullable AssetId is cast directly, so a material card without an AssetId
+                // throws here.
+                var assetId = (Guid)card.AssetId;
+
+                var uploadingAssets = await this.ListUploadingAssetsAsync(assetId, cancellationToken);
+                if (uploadingAssets.Any())
+                {
+                    uploadingAssetGroup.Add(new Grouping<Guid, AssetFile>(assetId, uploadingAssets));
+                }
+            }
+
+            return uploadingAssetGroup;
+        }
+
+        /// <summary>
+        /// Each asset group is packed into one in-memory archive and uploaded with its own ticket,
+        /// one group at a time.
+        /// </summary>
+        private async Task UploadAssetsAsync(List<IGrouping<Guid, AssetFile>> uploadingAssetGroup, CancellationToken cancellationToken, IProgress<UploadProgressInfo> progress)
+        {
+            foreach (var assets in uploadingAssetGroup)
+            {
+                using (var stream = new MemoryStream())
+                {
+                    await this.ArchiveAssetsAsync(assets, stream, cancellationToken);
+
+                    // Rewinds to the start, because archiving left the position at the end of the
+                    // stream.
+                    stream.Position = 0;
+
+                    var ticket = await this.PostAssetFileUploadTicketAsync(assets.Key, cancellationToken);
+                    using (var request = await this.PostAssetUploadTicketAsync(ticket, cancellationToken))
+                    {
+                        // Progress is rewritten only when the latest reported asset is this
+                        // request's asset. Reports for other assets pass through unchanged.
+                        await this.UploadFileAsync(
+                            request.Content.UploadUrl,
+                            stream,
+                            cancellationToken,
+                            progress.ToPartialProgress<UploadProgressInfo, DravoNia.Foundation.AmountOfDataTransferred>(
+                            (info, message) => info.LatestAsset == null || info.LatestAsset.Item1 != request.Content.PostContents.AssetId
+                                ? info
+                                : this.CreateUploadProgressInfo(request.Content.PostContents.AssetId, message.Uploaded, message.TotalSize)));
+                    }
+                }                
+            }
+        }
+
+        /// <summary>
+        /// Runs at most four request rounds, 15 seconds apart, until every id in missingAssets has
+        /// been accounted for. When the rounds run out, the combined distinct id list is logged
+        /// once more before giving up.
+        /// </summary>
+        private async Task UploadMissingAssetsAsync(List<Guid> missingAssets, CancellationToken cancellationToken)
+        {
+            const int RETRY_COUNT = 4;
+            const int RETRY_INTERVAL_MILLISECONDS = 15000;
+
+            var retryCount = RETRY_COUNT;
+            var uploded = new List<Guid>();
+
+            while (true)
+            {
+                // Cancellation is checked at the top of each round, so a cancelled token also ends
+                // the wait between rounds.
+                cancellationToken.ThrowIfCancellationRequested();
+
+                if (retryCount > 0)
+                {
+                    retryCount--;
+                }
+                else
+                {
+                    // Logs every id seen, both the handled ones and the originally missing ones,
+                    // with duplicates removed.
+                    this.PostAssetLogs(uploded.Concat(missingAssets).Distinct());
+                    break;
+                }
+
+                var ticketedItems = new Map<PostUnusableMaterialTicket>();
+
+                foreach (var item in missingAssets)
+                {
+                    var ticket = await this.PostUnusableMaterialTicketAsync(item, cancellationToken).ConfigureAwait(false);
+                    if (ticket.IsFailure)
+                    {
+                        switch (ticket.StatusCode)
+                        {
+                            // A NoContent failure counts as handled for that asset, so it is not
+                            // requested again in later rounds.
+                            case System.Net.HttpStatusCode.NoContent:
+                                uploded.Add(item);
+                                break;
+                        }
+
+                        continue;
+                    }
+
+                    ticketedItems.Add(item, ticket);
+                }
+
+                foreach (var ticket in ticketedItems.Values)
+                {
+                    uploded.Add(ticket.AssetId);
+                }
+
+                foreach (var ticket in ticketedItems.Values)
+                {
+                    await this.UploadUnusableMaterialItemAsync(ticket, cancellationToken, null);
+                }
+
+                // Exits as soon as no id in missingAssets is still absent from the handled list.
+                if (missingAssets.Except(uploded).Count() < 1)
+                {
+                    break;
+                }
+
+                this.PostAssetLogs(uploded.Concat(missingAssets).Distinct());
+
+                // The delay takes the token, so cancelling during the 15-second wait throws
+                // instead of starting another round.
+                await Task.Delay(RETRY_INTERVAL_MILLISECONDS, cancellationToken).ConfigureAwait(false);
+            }
+        }
+
+        /// <summary>
+        /// Returns the first modified note that can be locked for this screen, or null when none
+        /// can. After each failed lock it pauses 100 ms before trying the next note.
+        /// </summary>
+        private async Task<LocalNote> TryPeekModifiedNoteAsync(CancellationToken cancellationToken)
+        {
+            var localNotes = await this.UserContextNoteManager.ListModifiedAsync();
+
+            foreach (var note in localNotes.ToArray())
+            {
+                cancellationToken.ThrowIfCancellationRequested();
+
+                if (!await this.UserContextNoteManager.TryLockAsync(note.Id, this.UserSource.ScreenIdentifier))
+                {
+                    await Task.Delay(100).ConfigureAwait(false);
+                    continue;
+                }
+
+                return note;
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// The entry is only assigned inside the save callback after the inner save succeeds. Any
+        /// failed save therefore yields null instead of a half-built entry.
+        /// </summary>
+        private async Task<UploadingNoteEntry> TryPrepareUploadingNoteEntryAsync(LocalNote noteEntity, CancellationToken cancellationToken)
+        {
+            UploadingNoteEntry entry = null;
+
+            var saveResult = await this.UserContextNoteManager.SaveAsync(noteEntity, async note =>
+            {
+                cancellationToken.ThrowIfCancellationRequested();
+
+                await this.ArchiveNoteEntityCardsAsync(note, cancellationToken).ConfigureAwait(false);
+
+                var newSaveResult = this.UserContextNoteManager.Save(note);
+                if (newSaveResult.Status != QuataTixSaveStatuses.Success)
+                {
+                    return SaveResultModel.Identity(QuataTixSaveStatuses.Failure);
+                }
+
+                entry = new UploadingNoteEntry(note);
+
+                return newSaveResult;
+            });
+
+            return saveResult.Status == QuataTixSaveStatuses.Success
+                ? entry
+                : null;
+        }
+
+        /// <summary>
+        /// Get uplodable target
+        /// Acquire a note and write.
+        /// </summary>
+        private async Task<UploadingNoteEntry> TryGetUplodingTargetAsync(CancellationToken cancellationToken)
+        {
+            // Runs the lock-and-prepare work through Task.Run instead of on the caller's context.
+            return await Task.Run(async () =>
+            {
+                var noteEntity = await this.TryPeekModifiedNoteAsync(cancellationToken).ConfigureAwait(false);
+                if (noteEntity == null)
+                {
+                    return null;
+                }
+
+                return await this.TryPrepareUploadingNoteEntryAsync(noteEntity, cancellationToken);
+            });
+        }
+
+        /// <summary>
+        /// In local the note body and uploaded note body, Processing the transmission by leaving only the differential data.
+        /// </summary>
+        private async Task UploadNoteBodyAsync(LocalNote localNote, CardClip cardClip, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
+        {
+            PostNoteUploadNoteBodyResultModel request;
+            {
+                // A null directory result means there is nothing valid to send, so the upload is
+                // aborted with InvalidDataException.
+                var createUploadingDirectoryResult = await this.NoteClipContentManager.TryCreateNoteUploadingDirectory(cardClip);
+                if (createUploadingDirectoryResult == null)
+                {
+                    throw new InvalidDataException();
+                }
+
+                // The uploading directory is disposed once the post request is built, before the
+                // resource upload starts.
+                using (createUploadingDirectoryResult)
+                {
+                    // Use item 1 (Difference between card of clip and body)
+                    var uploadingFile = createUploadingDirectoryResult[1];
+                    request = await this.PostNoteUploadNoteBodyAsync(
+                        this.SignedInUser,
+                        (Guid)localNote.Id,
+                        new NoteUploadMutableAdoptionsModel
+                        {
+                            UploadingAssetIds = createUploadingDirectoryResult.CandidateAssetIds,
+                            UploadingClipUrl = createUploadingDirectoryResult.Url.AddFragment(uploadingFile.Name),
+                        },
+                        cancellationToken);
+                }
+
+                cancellationToken.ThrowIfCancellationRequested();
+
+                await this.UploadNoteBodyResourceAsync(
+                    request.Content,
+                    cancellationToken,
+                    progress);
+            }
+
+            // Completion is sent only after the resource upload has returned without throwing.
+            await this.CompleteNoteUploadNoteBodyAsync(request, cancellationToken);
+        }
+
+        /// <summary>
+        /// Keeps only dangling references whose file still exists in the temporary Asset folder. A
+        /// missing folder or file maps to null through the failure callback and is skipped.
+        /// </summary>
+        private async Task<List<LocalTemporaryAssetReference>> ListUnreferencedAssetsAsync(LocalNote localNote, CancellationToken cancellationToken)
+        {
+            var references = await this.NoteClipContentManager.ListDanglingTemporaryAssetsAsync(this.UserContextNoteManager.GetLoader(localNote), cancellationToken);
+
+            var assetFolder = await this.NoteClipContentManager.GetTemporaryStorageFolderAsync(nameof(Asset));
+
+            var result = new List<LocalTemporaryAssetReference>();
+
+            foreach (var reference in references)
+            {
+                var file = await assetFolder.GetFolderAsync(reference.AssetId.ToString())
+                    .Then(folder => folder.GetFileAsync(reference.FileName), _ => null);
+                if (file == null)
+                {
+                    continue;
+                }
+
+                result.Add(reference);
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Deletes the temporary files found for unreferenced assets. Each file is looked up again,
+        /// and files that are already gone are skipped.
+        /// </summary>
+        private async Task DeleteUnreferencedAssetsAsync(LocalNote localNote, CancellationToken cancellationToken)
+        {
+            var references = await this.ListUnreferencedAssetsAsync(localNote, cancellationToken);
+            if (references.Count < 1)
+            {
+                return;
+            }
+
+            var assetFolder = await this.NoteClipContentManager.GetTemporaryStorageFolderAsync(nameof(Asset));
+
+            foreach (var reference in references)
+            {
+                var file = await assetFolder.GetFolderAsync(reference.AssetId.ToString())
+                    .Then(folder => folder.GetFileAsync(reference.FileName));
+                if (file == null)
+                {
+                    continue;
+                }
+
+                await file.DeleteAsync();
+            }
+        }
+
+        /// <summary>
+        /// Uploads one locked note body, then deletes temporary asset files the note no longer
+        /// references. The lock is released in finally on both success and failure. The success
+        /// handler runs only after the lock has been released.
+        /// </summary>
+        private async Task<bool> TryUploadAsync(CancellationToken cancellationToken)
+        {
+            var uploadingTarget = await this.TryGetUplodingTargetAsync(cancellationToken);
+            if (uploadingTarget == null)
+            {
+                return false;
+            }
+
+            try
+            {
+                await UploadNoteBodyAsync(uploadingTarget.Owner, uploadingTarget.CardClip, cancellationToken, null);
+
+                cancellationToken.ThrowIfCancellationRequested();
+
+                await this.DeleteUnreferencedAssetsAsync(uploadingTarget.Owner, cancellationToken);
+            }
+            catch (Exception ex)
+            {
+                // Any failure is logged and reported as a failed upload. The method then returns
+                // false, which stops the current upload pass.
+                this.GetLogger().Error(ex);
+
+                await this.UserContextNoteManager.OnUploadFailedAsync(uploadingTarget);
+                return false;
+            }
+            finally
+            {
+                this.UserContextNoteManager.ReleaseLock(uploadingTarget.Owner);
+            }
+
+            await this.UserContextNoteManager.OnUploadSucceededAsync(uploadingTarget);
+
+            return true;
+        }
+
+        /// <summary>
+        /// Same locking rule as for modified notes, but applied to notes marked deleted.
+        /// </summary>
+        private async Task<LocalNote> PeekNoteDeletingTargetAsync(CancellationToken cancellationToken)
+        {
+            var notes = await this.UserContextNoteManager.ListDeletedAsync();
+
+            foreach (var note in notes.ToArray())
+            {
+                cancellationToken.ThrowIfCancellationRequested();
+
+                if (!await this.UserContextNoteManager.TryLockAsync(note.Id, this.UserSource.ScreenIdentifier))
+                {
+                    await Task.Delay(100).ConfigureAwait(false);
+                    continue;
+                }
+
+                return note;
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// The server delete runs first. The local entity is removed only if that call returns
+        /// without throwing.
+        /// </summary>
+        private async Task<bool> TryDeleteNoteAsync(CancellationToken cancellationToken)
+        {
+            var noteEntity = await this.PeekNoteDeletingTargetAsync(cancellationToken);
+            if (noteEntity == null)
+            {
+                return false;
+            }
+
+            await this.DeleteNoteAsync(this.SignedInUser, (Guid)noteEntity.Id, noteEntity.Version, cancellationToken);
+            await this.UserContextNoteManager.DeleteAsync(noteEntity);
+            return true;
+        }
+
+        /// <summary>
+        /// Bumps Version by one on each returned note object, then orders the notes by the bumped
+        /// version, lowest first.
+        /// </summary>
+        private async Task<List<LocalNote>> ListModifiedNotesAsync(CancellationToken cancellationToken)
+        {
+            var modifiedNotes = (await this.UserContextNoteManager.ListModifiedAsync())
+                .Select(note =>
+                {
+                    note.Version += 1;
+                    return note;
+                })
+                .OrderBy(note => note.Version)
+                .ToList();
+
+            return modifiedNotes.ToList();
+        }
+
+        /// <summary>
+        /// Fetches the remote copy of every modified local note concurrently. With shouldModified
+        /// true it keeps notes whose local version is exactly one above the remote version. For
+        /// example, remote 5 and local 6 is kept. With false it keeps every other note, meaning the
+        /// versions are out of step.
+        /// </summary>
+        private async Task<List<LocalNote>> ListConflictNotesAsync(bool shouldModified, CancellationToken cancellationToken)
+        {
+            var latestNotes = await Task.WhenAll(
+                (await this.UserContextNoteManager.ListModifiedAsync().ConfigureAwait(false)).Select(
+                    async note => new
+                                 {
+                                     Local = note,
+                                     Remote = await this.GetNoteAsync(this.SignedInUser, (Guid)note.Id, cancellationToken).ConfigureAwait(false),
+                                 }));
+
+            var conflictNotes = latestNotes
+                .Where(entry => shouldModified ? entry.Remote.Content.Version + 1 == entry.Local.Version : entry.Remote.Content.Version + 1 != entry.Local.Version)
+                .Select(entry => entry.Local)
+                .ToList();
+
+            return conflictNotes;
+        }
+
+        public async Task<List<LocalNote>> ListVersionConflictNotesAsync(CancellationToken cancellationToken)
+        {
+            return await this.ListConflictNotesAsync(true, cancellationToken);
+        }
+
+        /// <summary>
+        /// Repeats passes over the modified notes until a pass cannot lock or prepare a note, or
+        /// there is nothing left to upload. Afterwards, notes whose versions are out of step are
+        /// marked failed. Every note still marked modified is then marked succeeded. Returns false
+        /// only when at least one conflict was found.
+        /// </summary>
+        public async Task<Boolean> UploadAllDirtyNotesAsync(CancellationToken cancellationToken, IProgress<ProgressMessage> progress)
+        {
+            var hasError = false;
+
+            while (true)
+            {
+                cancellationToken.ThrowIfCancellationRequested();
+
+                var finishCount = 0;
+                var isFinish = false;
+
+                // The modified count is read again on every pass, because uploads and edits made
+                // during a pass change it.
+                var totalCount = await this.UserContextNoteManager.CountModifiedAsync();
+                // Waits for the server's retry-after moment plus a 3-second skew before each pass.
+                await Task.Delay(TimeSpan.FromMilliseconds(EstimateWatingMillisecondsUntilNextNoteUploadAsync(cancellationToken).Result));
+
+                for (var index = 0; index < totalCount; index++)
+                {
+                    cancellationToken.ThrowIfCancellationRequested();
+
+                    // A false result means either no lockable note remained or an upload failed.
+                    // Either case ends the current pass and then the outer loop.
+                    if (!await this.TryUploadAsync(cancellationToken))
+                    {
+                        isFinish = true;
+                        break;
+                    }
+
+                    finishCount += 1;
+
+                    progress?.Report(new ProgressMessage(finishCount, totalCount));
+                    this.GetReporter().Report(new Event("Upload", "UploadNewNotes"));
+                }
+
+                if (isFinish || totalCount < 1)
+                {
+                    break;
+                }
+            }
+
+            var conflictNotes = await this.ListConflictNotesAsync(false, cancellationToken);
+            foreach (var note in conflictNotes)
+            {
+                await this.UserContextNoteManager.OnUploadFailedAsync(note);
+                hasError = true;
+            }
+
+            await this.UserContextNoteManager.RunForAllAsync(async noteEntity =>
+            {
+                if (!noteEntity.IsModified)
+                {
+                    return;
+                }
+
+                await this.UserContextNoteManager.OnUploadSucceededAsync(noteEntity);
+            });
+
+            return !hasError;
+        }
+
+        /// <summary>
+        /// Returns how long to wait before the next upload pass: the time left until the stored
+        /// retry-after moment plus a 3000 ms skew. For example, a retry-after 2000 ms from now
+        /// gives 5000. A missing or already passed retry-after gives just 3000.
+        /// </summary>
+        private async Task<Int32> EstimateWatingMillisecondsUntilNextNoteUploadAsync(CancellationToken cancellationToken)
+        {
+            const int SkewMilliesecond = 3000;
+
+            var nextRetryAfter = await this.RestoreNextRetryAfterAsync(cancellationToken);
+            if (nextRetryAfter == null)
+            {
+                return SkewMilliesecond;
+            }
+
+            var remainingMiliseconds = (nextRetryAfter.Value - DateTimeOffset.Now).TotalMilliseconds;
+
+            return remainingMiliseconds < 0
+                ? SkewMilliesecond
+                : ((int)remainingMiliseconds + SkewMilliesecond);
+        }
+
+        /// <summary>
+        /// Seconds to wait before sync attempt n: 0 gives 3, 1 gives 4, and from 5 onward the value
+        /// is capped at 8.
+        /// </summary>
+        private static int GetSynchronizeExponentialBackoffCount(int retryCount)
+        {
+            return Math.Min(8, 3 + retryCount);
+        }
+
+        public Task RunSynchronizeAsync(CancellationToken cancellationToken)
+        {
+            return Task.Run(async () =>
+            {
+                const int RetryMaxCount = 3;
+
+                var retryCount = RetryMaxCount;
+
+                for (int i = 0; i < retryCount; i++)
+                {
+                    await Task.Delay(TimeSpan.FromSeconds(GetSynchronizeExponentialBackoffCount(i)), cancellationToken);
+                    await this.SynchronizeAsync(cancellationToken);
+                    break;
+                }
+            }, cancellationToken);
+        }
+
+        /// <summary>
+        /// Runs until the token is cancelled; the delays throw on cancellation. While the note
+        /// manager counts any notes, it re-checks every 30 seconds. Otherwise it runs a conflict
+        /// check and waits 10 minutes.
+        /// </summary>
+        private async Task CheckConflictNotesAsync(CancellationToken cancellationToken)
+        {
+            while (true)
+            {
+                if (await this.UserContextNoteManager.CountAsync() > 0)
+                {
+                    await Task.Delay(TimeSpan.FromSeconds(30), cancellationToken);
+                    continue;
+                }
+
+                await this.ListConflictNotesAsync(true, cancellationToken);
+
+                await Task.Delay(TimeSpan.FromMinutes(10), cancellationToken);
+            }
+        }
+
+        /// <summary>
+        /// Guid.Empty means no note is currently open. An id whose local note no longer exists is
+        /// cleared. Returns true only when saving the remote copy actually changed the local note.
+        /// </summary>
+        private async Task<Boolean> CheckCurrentNoteUpdatesAsync(CancellationToken cancellationToken)
+        {
+            var currentNoteId =  this._currentNoteIdHolder.Value;
+            if (currentNoteId == Guid.Empty)
+            {
+                return false;
+            }
+
+            var currentNote = await this.UserContextNoteManager.FindAsync(currentNoteId).ConfigureAwait(false);
+            if (currentNote == null)
+            {
+                this._currentNoteIdHolder.ClearValue();
+                return false;
+            }
+
+            var remoteNote = await GetNoteAsync(this.SignedInUser, (Guid)currentNote.Id, cancellationToken);
+            var result = this.UserContextNoteManager.Save(new LocalNote(remoteNote.Content));
+            if (result.Status != QuataTixSaveStatuses.Success)
+            {
+                return false;
+            }
+
+            if (!result.Model.IsUpdated)
+            {
+                return false;
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Returns null when the response or its content is null.
+        /// </summary>
+        public async Task<String> TryGetCurrentScreenSharingStateAsync(long courseId, CancellationToken cancellationToken)
+        {
+            return (await this.GetCurrentScreenSharingAsync(this.SignedInUser, courseId, cancellationToken))?.Content?.Content;
+        }
+
+        /// <summary>
+        /// Any failure while deleting the current sharing is swallowed, so a missing sharing does
+        /// not block starting or ending one.
+        /// </summary>
+        private async Task ResetScreenSharingAsync(CancellationToken cancellationToken)
+        {
+            try
+            {
+                await this.DeleteCurrentScreenSharingAsync(this.SignedInUser, this.SelectedCourse.CourseId, cancellationToken);
+            }
+            catch
+            {
+                // ignored
+            }
+        }
+
+        /// <summary>
+        /// Clears any existing sharing for the selected course before posting the new one.
+        /// </summary>
+        public async Task EnsureNewScreenSharingAsync(Int64 courseId, String data, CancellationToken cancellationToken)
+        {
+            await this.ResetScreenSharingAsync(cancellationToken);
+            await this.PostNewScreenSharingAsync(this.SignedInUser, courseId, data, cancellationToken);
+        }
+
+        public async Task UpdateSharedScreenAsync(Int64 courseId, String screenSharingId, String data, CancellationToken cancellationToken)
+        {
+            await this.PutScreenSharingAsync(this.SignedInUser, courseId, screenSharingId, data, cancellationToken);
+        }
+
+        public async Task ShareScreenAsync(Int64 courseId, String data, CancellationToken cancellationToken)
+        {
+            await this.UpdateSharedScreenAsync(
+                this.SignedInUser,
+                courseId,
+                this.SharedScreen.Id,
+                data,
+                cancellationToken);
+            await this.UpdateSharedScreenAsync(
+                this.StudentScreenSharingCandidate.SignedInUser,
+                courseId,
+                this.StudentScreenSharingCandidate.SharedScreen.Id,
+                data,
+                cancellationToken);
+        }
+
+        private async Task KeepAliveScreenSharingAsync(Int64 courseId, Int64 expiration, CancellationToken cancellationToken)
+        {
+            await this.PutExpiredAtScreenSharingAsync(
+                    this.SignedInUser,
+                    courseId,
+                    expiration,
+                    cancellationToken);
+        }
+
+        private async Task RunKeepAliveScreenSharingAsync(Int64 courseId)
+        {
+            var Expiration = this.SharedScreen.Expiration ?? 0;
+
+            await this.StopKeepAliveScreenSharingAsync().ContinueWith(_ => this.KeepAliveScreenSharingAsync(courseId, Expiration, CancellationToken.None));
+        }
+
+        private async Task StopKeepAliveScreenSharingAsync()
+        {
+            await this.PutExpiredAtScreenSharingAsync(this.SignedInUser, this.SelectedCourse.CourseId, 53, CancellationToken.None);
+        }
+
+        public async Task EndScreenSharingAsync(Int64 courseId, CancellationToken cancellationToken)
+        {
+            await this.ResetScreenSharingAsync(cancellationToken);
+
+            await this.StopKeepAliveScreenSharingAsync();
+        }
+
+        /// <summary>
+        /// Order matters here. Assets are uploaded first, then the current note is published as a
+        /// temporary document. Assets the server still reports as missing are re-sent last. Returns
+        /// the temporary document id.
+        /// </summary>
+        public async Task<long> UploadScreenSharingTemporaryDocumentAsync(long courseId, IEnumerable<ICard> cards, CancellationToken cancellationToken, IProgress<UploadProgressInfo> progress)
+        {
+            var noteId = this._currentNoteIdHolder.Value;
+
+            var uploadingAssetGroup = await this.GroupUploadingAssetsAsync(
+                cards.Where(_ => _.CardType == CardTypes.Material),
+                cancellationToken);
+
+            // Limit upload file size
+            var totalAssetSize = uploadingAssetGroup.Sum(group => group.Sum(asset => asset.FileSize));
+            // The total size of all pending asset files must stay below the maximum. Reaching the
+            // limit exactly is already rejected.
+            if (totalAssetSize >= Constants.UploadedDocumentMaxBytes)
+            {
+                throw new Exception("UploadedDocumentSizeMax");
+            }
+
+            await this.UploadAssetsAsync(uploadingAssetGroup, cancellationToken, progress);
+
+            var localNote = await this.UserContextNoteManager.FindAsync(noteId);
+            var temporarilyDocumentResult = await this.PublishAsTemporarilyDocumentAsync(localNote, cancellationToken);
+
+            // Each missing id arrives as JSON and is converted back to a Guid.
+            var missingAssets = temporarilyDocumentResult.MissingAssetsIds
+                .Select(m => m.Identity.FromJson<Guid>())
+                .ToList();
+
+            await this.UploadMissingAssetsAsync(missingAssets, cancellationToken);
+
+            return temporarilyDocumentResult.TemporarilyDocumentId;
+        }
+
+        public async Task<List<RemoteScreenSharingReadyState>> GetScreenSharingReadiedUsersAsync(long courseId, string screenSharingId, CancellationToken cancellationToken)
+        {
+            var screenSharing = await this.GetScreenSharingAsync(this.SignedInUser, courseId, screenSharingId, cancellationToken);
+
+            return screenSharing.Content.UserStatus.ReadyiedUsers;
+        }
+
+        public async Task NotifyScreenSharingPreparingAsync(long courseId, string screenId, CancellationToken cancellationToken)
+        {
+            await this.PostScreenSharingStatusPreparingAsync(this.SignedInUser, courseId, screenId, cancellationToken);
+        }
+
+        public async Task NotifyScreenSharingReadiedAsync(long courseId, string screenId, CancellationToken cancellationToken)
+        {
+            await this.PostScreenSharingStatusReadiedAsync(this.SignedInUser, courseId, screenId, cancellationToken);
+        }
+
+        public void SaveLastCheckSubmittedFilesAt(long courseId, DateTimeOffset timestamp)
+        {
+            this._activityRepository.SaveLastCheckSubmittedFilesAt(this._signedInUser, courseId, timestamp);
+        }
+
+        public DateTimeOffset RestoreLastCheckSubmittedFilesAt(long courseId)
+        {
+            return this._activityRepository.RestoreLastCheckSubmittedFilesAt(this._signedInUser, courseId);
+        }
+
+        public void SetCurrentNoteId(Guid noteId)
+        {
+            this._currentNoteIdHolder.SetValue(noteId);
+        }
+
+        public void ClearCurrentNoteId()
+        {
+            this._currentNoteIdHolder.ClearValue();
+        }
+
+        /// <summary>
+        /// Groups enrolled courses into one entry per term code and term name, ordered newest end
+        /// date first.
+        /// </summary>
+        public async Task<List<RemoteUserGroup>> ListUserGroupAsync(CancellationToken cancellationToken)
+        {
+            var enrolledCourses = await this.GetAllEnrolledCoursesAsync(this.SignedInUser, cancellationToken).ConfigureAwait(false);
+            var userGroups = enrolledCourses.Content.Courses
+                .GroupBy(course => new { course.TermCode, course.TermName, })
+                .Select(group => new RemoteUserGroup(
+                    group.Key.TermCode,
+                    group.Key.TermName,
+                    group))
+                .OrderByDescending(_ => _.EndOn)
+                .ToList();
+
+            return userGroups;
+        }
+
+        /// <summary>
+        /// Makes one course request per public subject. The signed-in user owns a subject when the
+        /// course's meta account equals the user's identity.
+        /// </summary>
+        public async Task<List<LocalSubject>> ListNotOwnSubjectsByUserGroupAsync(RemoteUserGroup userGroup, CancellationToken cancellationToken) 
+        {
+            var publicSubjects = await this.ListPublicSubjectsAsync(this.SignedInUser, userGroup.TermCode, cancellationToken).ConfigureAwait(false);
+
+            var localSubjects = new List<LocalSubject>();
+
+            foreach (var item in publicSubjects)
+            {
+                var course = await this.GetCourseAsync(this.SignedInUser, item.CourseId, cancellationToken).ConfigureAwait(false);
+                // The full local note list is loaded again for every subject, so each subject sees
+                // the current local notes.
+                var noteEntities = await this.UserContextNoteManager.ListAllAsync().ConfigureAwait(false);
+
+                var localSubject = new LocalSubject(item.CourseId);
+                await localSubject.WriteOwnershipAsync(course.Content.Meta.Account == this.SignedInUser.Identity, noteEntities, cancellationToken).ConfigureAwait(false);
+                await localSubject.WriteAsync(item, cancellationToken).ConfigureAwait(false);
+
+                localSubjects.Add(localSubject);
+            }
+
+            return localSubjects;
+        }
+    }
+}

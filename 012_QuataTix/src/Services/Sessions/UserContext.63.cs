@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using DravoNia.Foundation;
+using DravoNia.Logging;
+using QuataTix.Configurations;
+using QuataTix.Events.BackgroundTasks;
+using QuataTix.Models.Assets;
+using QuataTix.Models.Cards;
+using QuataTix.Models.Local;
+using QuataTix.Models.Local.Entities;
+using QuataTix.Models.Notes;
+using QuataTix.Models.Publishes;
+using QuataTix.Models.Remote;
+using QuataTix.Models.Utilities;
+using QuataTix.Notifications;
+using QuataTix.Resources;
+using QuataTix.Services.Diagnostics;
+using QuataTix.Services.Diagnostics.CertifiedEvents;
+using QuataTix.Services.Local;
+using QuataTix.Services.Remote;
+using QuataTix.Services.Sessions.Conduits;
+using QuataTix.Services.Sessions.Internals;
+
+namespace QuataTix.Services.Sessions
+{
+    /// <summary>
+    /// ユーザ毎のサービスインスタンス
+    /// </summary>
+    public sealed partial class UserContext : DravoNia.Foundation.IAsyncDisposable, IUserContext, IUserTemporaryFileFactory, ISignedInToken, IResourceResolver, IAssetResolver, IDocumentResolver, IDocumentPublisher
+    {
+        public async Task UploadNoteBodyAsync(LocalNote localNote, CardClip cardClip, IProgress<AmountOfDataTransferred> progress, CancellationToken cancellationToken)
+        {
+            // Logs the version transition before the increment, so it reads as old → new.
+            Log.DebugFormat("Uploading Note Body {0}({1} / {2}) Version {3} → {4}", localNote.Name, localNote.LocalId, localNote.RemoteId, localNote.Version, localNote.Version + 1);
+
+            // 更新後のバージョンをノートファイルに記載（このメソッド終了時点で通信が終わっている可能性があるため）
+            localNote.Version++;
+
+            // The temporary note file is disposed after ProcessAsync finishes, so the upload must
+            // complete inside the callback while the path is still valid.
+            await Awaitables.Using(() =>
+            {
+                // 常に新規のファイルを最初から書き込む
+                return NoteFileSerializer.WriteNoteFileWithoutAssetAsync(localNote, cardClip.Cards.ToList(), SessionReservedFolderName.NoteUploadTemporary);
+            }).ProcessAsync(async file =>
+            {
+                // The version was bumped before the file was written, so the published version
+                // matches the one recorded inside the uploaded file.
+                await _notePublishConduit.PublishNoteFileAsync(file.Path, localNote.RemoteVisibility, localNote.Version, progress, cancellationToken);
+            });
+
+            Log.DebugFormat("Uploaded Note Body {0}({1} / {2})", localNote.Name, localNote.LocalId, localNote.RemoteId);
+        }
+
+        /// <summary>
+        /// ノート本体に含まれない添付ファイルを参照する LocalTemporaryAssetReference を列挙
+        /// </summary>
+        /// <param name="localNote"></param>
+        /// <param name="cancellationToken"></param>
+        /// <returns></returns>
+        private async Task<List<LocalTemporaryAssetReference>> ListUnreferencedAssetsAsync(LocalNote localNote, CancellationToken cancellationToken)
+        {
+            // The connection lock is held only for the query; it is released before any file or
+            // row is deleted.
+            using (var connection = await _localDatabaseService.LockConnectionAsync(cancellationToken))
+                return await connection.Connection.ListUnreferencedAssetsAsync(localNote.LocalId);
+        }
+
+        /// <summary>
+        /// ノート本体に含まれない廃棄済み添付ファイルを削除
+        /// </summary>
+        /// <param name="localNote"></param>
+        /// <param name="cancellationToken"></param>
+        /// <returns></returns>
+        private async Task RemoveUnreferencedTemporaryAssetsAsync(LocalNote localNote, CancellationToken cancellationToken)
+        {
+            // The list is taken once up front, so assets that become unreferenced during the loop
+            // are left for a later call.
+            var targetAssets = await ListUnreferencedAssetsAsync(localNote, cancellationToken);
+            // Each asset gets its own lock and transaction, so a cancellation or failure partway
+            // keeps assets already removed and leaves the rest for a later run.
+            foreach (var targetAsset in targetAssets)
+            {                 
+                // ディスクから先に消さないと、orphanファイルとして残る（orphanは「ディスク上に残っているg取得できない」を意味する）
+                await _localDataRepository.TryDeleteLocalAssetFilesAsync(targetAsset.LocalAssetId, cancellationToken);
+
+                // 添付ファイルの削除＆削除した添付ファイルを参照するTemporaryAssetReferenceを削除
+                // これにより、 RemoveUnreferencedTemporaryAssetsAsync() でのもっとも重い DELETE FROM TemporaryAssetReference … WHERE … を省くことができる
+
+                using (var connection = await _localDatabaseService.LockConnectionAsync(cancellationToken))
+                using (var transaction = await connection.BeginTransactionAsync())
+                {
+                    // Runs after the file delete; if the file delete fails silently, the row is
+                    // still removed.
+                    await connection.Connection.DeleteAssetAsync(targetAsset.LocalAssetId);
+                    await transaction.CommitAsync();
+                }
+            }
+
+            // まず未参照一覧を取得 → ファイル削除 → 「指定のノートで不要」な参照を削除 の順に処理
+            // （「指定のノートで不要」な参照とは、そのノートのファイルに記載されているものではない参照という意味）
+            using (var connection = await _localDatabaseService.LockConnectionAsync(cancellationToken))
+            using (var transaction = await connection.BeginTransactionAsync())
+            {
+                // Runs after all per-asset deletes, so references to assets removed above are
+                // already gone and this pass only clears what is left for the note.
+                await connection.Connection.DeleteWasteTemporaryAssetReferencesAsync(localNote.LocalId); // 特定のノートからで不要な「参照」を削除（ファイルは別管理）
+                await transaction.CommitAsync();
+            }
+        }
+    }
+}

@@ -1,0 +1,174 @@
+using QuataTix.Models.Local.Entities;
+using QuataTix.Models.Remote;
+using QuataTix.Repositories;
+using QuataTix.Services.Local;
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using Windows.Storage;
+using QuataTix.Models.Assets;
+using Models = QuataTix.Models.Local.Entities;
+using DravoNia.UI;
+using DravoNia.Logging;
+using SQLite;
+
+namespace QuataTix.Services.Sessions
+{
+    partial class UserContext
+	{
+		/// <summary>
+		/// ファイルの拡張子を元にローカルフォルダに格納し、アセットのローカルサムネイルを保存します。
+		/// </summary>
+		async Task<string> IDocumentResolver.ResolveRemoteAssetIconFile(Asset asset, IStorageFile file, uint frameIndex, ThumbnailSize size, CancellationToken cancellationToken)
+		{
+			// Holds the database lock for the whole insert-and-move, so no other caller can touch
+			// the thumbnail table in between. The transaction makes the inserted record roll back
+			// if the file move fails or the token is cancelled.
+			using(var connection = await _localDatabaseService.LockConnectionAsync(cancellationToken))
+			using(var transaction = await connection.BeginTransactionAsync())
+			{
+				// Each call makes a new record with a fresh LocalId, so repeated calls for the
+				// same asset, frame and size add duplicate rows.
+				var thumbnail = new Models.LocalAssetThumbnail {
+					LocalId = Guid.NewGuid(),
+					LocalAssetId = asset.LocalId,
+					Extension = file.FileType,
+					FrameIndex = (int)frameIndex,
+					ThumbnailSize = size,
+				};
+
+				// データベースレコードを登録
+				await connection.Connection.InsertAsync(thumbnail);
+
+				// 対応したローカルファイルに移動
+				await _localDataRepository.MoveToAssetThumbnailFolderAsync(asset, file, size, frameIndex, cancellationToken);
+				// Commit comes only after the file has been moved, so a committed record always
+				// has its file in the thumbnail folder.
+				await transaction.CommitAsync();
+				// Returns the file's extension, not a path; the stored record keys the thumbnail
+				// by asset, frame index and size.
+				return file.FileType;
+			}
+		}
+
+
+		/// <summary>
+		/// ユーザ情報が異なる等や、コースリストに更新されたサブジェクト情報があれば、ローカルDBを更新します。
+		/// </summary>
+		private async Task<KeyValuePair<Models.LocalSubject, bool>> ResolveSubjectAsync(RemoteSubject remoteSubject, SQLiteConnection connection)
+		{
+			// A subject is local per server and per user: the same RemoteId under another server
+			// URI or user serial is a separate row.
+			var localSubject = await connection
+				.FindAsync<Models.LocalSubject>(entry =>
+					(entry.RemoteId == remoteSubject.SubjectId) &&
+					(entry.ServerUri == this._signedInUser.ServerInformation.UriString) &&
+					(entry.UserSerial == this._signedInUser.PersonalUser.Id));
+				
+			if (localSubject == null)
+			{
+				localSubject = new LocalSubject() {
+					LocalId = Guid.NewGuid(),
+					RemoteId = remoteSubject.SubjectId,
+					Name = remoteSubject.SubjectName,
+					ServerUri = this._signedInUser.ServerInformation.UriString,
+					UserSerial = this._signedInUser.PersonalUser.Id,
+				};
+				await connection.InsertAsync(localSubject);
+				// The bool is true when the local database was written (insert or rename) and
+				// false when nothing changed.
+				return new KeyValuePair<Models.LocalSubject, bool>(localSubject, true);
+			}
+			else
+			{
+				// Only the name is synchronised; other fields of an existing row are left as
+				// stored.
+				if (localSubject.Name != remoteSubject.SubjectName)
+				{
+					localSubject.Name = remoteSubject.SubjectName;
+					await connection.UpdateAsync(localSubject);
+					return new KeyValuePair<Models.LocalSubject, bool>(localSubject, true);
+				}
+				else
+				{
+					return new KeyValuePair<Models.LocalSubject, bool>(localSubject, false);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Same matching and result rules as ResolveSubjectAsync, applied to user groups.
+		/// </summary>
+		private async Task<KeyValuePair<Models.LocalUserGroup, bool>> ResolveUserGroupAsync(RemoteUserGroup remoteUserGroup, SQLiteConnection connection)
+		{
+			var localUserGroup = await connection
+				.FindAsync<Models.LocalUserGroup>(entry =>
+					(entry.RemoteId == remoteUserGroup.UserGroupId) &&
+					(entry.ServerUri == this._signedInUser.ServerInformation.UriString) &&
+					(entry.UserSerial == this._signedInUser.PersonalUser.Id));
+				
+			if (localUserGroup == null)
+			{
+				localUserGroup = new LocalUserGroup() {
+					LocalId = Guid.NewGuid(),
+					RemoteId = remoteUserGroup.UserGroupId,
+					Name = remoteUserGroup.UserGroupName,
+					ServerUri = this._signedInUser.ServerInformation.UriString,
+					UserSerial = this._signedInUser.PersonalUser.Id,
+				};
+				await connection.InsertAsync(localUserGroup);
+				return new KeyValuePair<Models.LocalUserGroup, bool>(localUserGroup, true);
+			}
+			else
+			{
+				if (localUserGroup.Name != remoteUserGroup.UserGroupName)
+				{
+					localUserGroup.Name = remoteUserGroup.UserGroupName;
+					await connection.UpdateAsync(localUserGroup);
+					return new KeyValuePair<Models.LocalUserGroup, bool>(localUserGroup, true);
+				}
+				else
+				{
+					return new KeyValuePair<Models.LocalUserGroup, bool>(localUserGroup, false);
+				}
+			}
+		}
+
+		public async Task ClearUnreadDistributedFilesCountAsync(long courseId, CancellationToken cancellationToken)
+		{
+			var capabilities = this._signedInUser.GetPersonalToken().GetCapabilities();
+			// Servers whose token does not report this capability are skipped without error, so
+			// callers cannot tell whether the count was cleared.
+			if (capabilities.IsClearUnreadCountSupported)
+			{
+				await this._remoteClientService.ClearUnreadDistributedFilesCountAsync(this._signedInUser, courseId, cancellationToken);
+			}
+		}
+		public async Task ClearUnreadSharedFilesCountAsync(long courseId, CancellationToken cancellationToken)
+		{
+			var capabilities = this._signedInUser.GetPersonalToken().GetCapabilities();
+			if (capabilities.IsClearUnreadCountSupported)
+			{
+				await this._remoteClientService.ClearUnreadSharedFilesCountAsync(this._signedInUser, courseId, cancellationToken);
+			}
+		}
+		/// <summary>
+		/// Unlike the unread-count calls, the submission settings are sent with no capability
+		/// check.
+		/// </summary>
+		public async Task SetSubmissionSuppressNameStateAsync(long courseId, long submissionNumber, bool hideAuthor, CancellationToken cancellationToken)
+		{
+			await this._remoteClientService.SetSubmissionSuppressNameStateAsync(this._signedInUser, courseId, submissionNumber, hideAuthor, cancellationToken);
+		}
+
+		public async Task UpdateRevealAnswerInSubmissionAsync(long courseId, long submissionNumber, RevealAnswer revealAnswer, CancellationToken cancellationToken)
+		{
+			await this._remoteClientService.UpdateRevealAnswerInSubmissionAsync(this._signedInUser, courseId, submissionNumber, revealAnswer, cancellationToken);
+		}
+		public async Task UpdateExpiryDateInSubmissionAsync(long courseId, long submissionNumber, DateTimeOffset expiryDate, CancellationToken cancellationToken)
+		{
+			await this._remoteClientService.UpdateExpiryDateInSubmissionAsync(this._signedInUser, courseId, submissionNumber, expiryDate, cancellationToken);
+		}
+	}
+}

@@ -1,0 +1,37 @@
+using Faye.Core;
+using DravoNia;
+using DravoNia.Foundation;
+using DravoNia.Series;
+using QuataTix.Services.Local;
+using QuataTix.Services.Resources;
+using QuataTix.Services.Resources.Assets;
+using QuataTix.Services.Resources.Documents;
+using QuataTix.Services.Resources.TemporaryFiles;
+using QuataTix.Services.Resources.Thumbnails;
+using Microsoft.Graphics.Canvas;
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using Windows.Storage;
+using Windows.Storage.Streams;
+using Windows.UI.Xaml.Media.Imaging;
+ 
+namespace QuataTix.Services.Sessions {
+	partial class UserContext {
+		/// <summary>
+		/// Deletes the subject on the server only; cached subject rows are left in place.
+		/// </summary>
+		public async Task DeleteSubjectAsync(long subjectId, CancellationToken cancellationToken) {
+			await this._remoteClientService.DeleteSubjectAsync(this._signedInUser, subjectId, cancellationToken);
+		}
+
+		/// <summary>
+		/// Suggestions come from the server for the given group and are returned without local
+		/// filtering.
+		/// </summary>
+		public async Task<List<string>> ListSubjectSuggestionNamesAsync(long userGroupId, CancellationToken cancellationToken) {
+			return await this._remoteClientService.ListSubjectSuggestionNamesAsycn(this._signedInUser, userGroupId, cancellationToken);
+		}
+	}
+}

@@ -1,0 +1,35 @@
+using System;
+using Windows.UI.Xaml;
+using Windows.UI.Xaml.Data;
+
+namespace QuataTix.UI.Converters
+{
+    public sealed class HasAnyCharacter : IValueConverter
+    {
+        private static bool IsValid(string text)
+        {
+            return !string.IsNullOrWhiteSpace(text);
+        }
+
+        /// <summary>
+        /// True for text with any non-whitespace character; gives Visibility when that is the
+        /// target type, otherwise a bool.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, string language)
+        {
+            var result = IsValid(value as string);
+
+            if (targetType == typeof(Visibility))
+            {
+                return result ? Visibility.Visible : Visibility.Collapsed;
+            }
+
+            return result;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, string language)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

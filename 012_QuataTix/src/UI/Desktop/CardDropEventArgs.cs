@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace QuataTix.UI.Desktop
+{
+    /// <summary>
+    /// Drop handlers return a Task, so the handler's async work can be awaited.
+    /// </summary>
+    public delegate Task CardDropEventHandler(object sender, CardDropEventArgs e);
+}

@@ -1,0 +1,14 @@
+namespace QuataTix.UI.Desktop
+{
+    /// <summary>
+    /// Side of a card where a connector port sits; Nowhere means no port.
+    /// </summary>
+    public enum PortLocation
+    {
+        Nowhere,
+        Left,
+        Top,
+        Right,
+        Bottom
+    }
+}

@@ -1,0 +1,13 @@
+namespace QuataTix.UI.Transitions
+{
+    /// <summary>
+    /// Edge through which pass-through content enters.
+    /// </summary>
+    public enum PassThroughEntrancePlacement
+    {
+        Left,
+        Top,
+        Right,
+        Bottom
+    }
+}

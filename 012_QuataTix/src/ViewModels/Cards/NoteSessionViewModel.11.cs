@@ -1,0 +1,172 @@
+namespace QuataTix.ViewModels.Cards
+{
+    using System;
+    using System.Collections.Concurrent;
+    using System.Threading.Tasks;
+    using Models.Local;
+    using Models.Remote;
+    using Prism.Events;
+    using Prism.Windows.AppModel;
+    using Services;
+    using Services.Import;
+    using Services.Remote;
+    using Services.Sessions;
+    using UI;
+    using Windows.Storage;
+    using Microsoft.Graphics.Canvas;
+    using UI.DX.Threading;
+    using Prism.Mvvm;
+    using Series.Remote.Messaging;
+    using DravoNia.Logging;
+    using DravoNia.Foundation;
+    using Remote;
+    using Services.Downloads;
+    using Services.Downloads.Notes;
+    using Services.Models.Resolution.Sessions;
+    using Services.Sessions.Dispensers;
+    using UI.Modal;
+    using NoteRemote = QuataTix.Remote;
+
+    public sealed partial class NoteSessionViewModel : BindableBase
+    {
+        private async Task<NarrationGadgetDispenser> PrepareNarrationGadgetAsync()
+        {
+            return await Session.PrepareNarrationGadgetAsync();
+        }
+
+        private async Task ClearTimelineBadge()
+        {
+            if (!(IsSessionLoaded && _networkStatusMonitor.IsAvailable)) return;
+
+            try
+            {
+                var serverCapabilities = Session.SignedInUser.GetCapabilities();
+
+                if (serverCapabilities.IsQuickSendbackSupported)
+                {
+                    await UpdateUnreadTimelineEntriesCountAsync();
+
+                    return;
+                }
+
+                await Session.ClearUnreadSharedFilesCountAsync();
+                await UpdateUnreadSharedCountAsync();
+            }
+            catch (OperationCanceledException) { throw; }
+            catch (Exception e)
+            {
+                Log.Warn(e);
+            }
+        }
+
+        private async Task UpdateTimelineBadge()
+        {
+            if (!(IsSessionLoaded && _networkStatusMonitor.IsAvailable)) return;
+
+            try
+            {
+                var serverCapabilities = Session.SignedInUser.GetCapabilities();
+
+                if (serverCapabilities.IsQuickSendbackSupported)
+                {
+                    await UpdateUnreadTimelineEntriesCountAsync();
+                }
+                else
+                {
+                    await UpdateUnreadSharedCountAsync();
+                }
+            }
+            catch (OperationCanceledException) { throw; }
+            catch (Exception e)
+            {
+                Log.Warn(e);
+            }
+        }
+
+        private async Task ClearUnreadDistributedCount()
+        {
+            if (!(IsSessionLoaded && _networkStatusMonitor.IsAvailable)) return;
+
+            try
+            {
+                await Session.ClearUnreadDistributedFilesCountAsync();
+                await UpdateUnreadDistributedCountAsync();
+            }
+            catch (OperationCanceledException) { throw; }
+            catch (Exception e)
+            {
+                Log.Warn(e);
+            }
+        }
+
+        private async Task UpdateUnreadDistributedCount()
+        {
+            if (!(IsSessionLoaded && _networkStatusMonitor.IsAvailable)) return;
+
+            try
+            {
+                await UpdateUnreadDistributedCountAsync();
+            }
+            catch (OperationCanceledException) { throw; }
+            catch (Exception e)
+            {
+                Log.Warn(e);
+            }
+        }
+
+        private async Task ResetRecentSubmittedCount()
+        {
+            if (!(IsSessionLoaded && _networkStatusMonitor.IsAvailable)) return;
+
+            try
+            {
+                Session.ResetLastCheckSubmittedFiles();
+
+                await UpdateRecentSubmittedCountAsync();
+            }
+            catch (OperationCanceledException) { throw; }
+            catch (Exception e)
+            {
+                Log.Warn(e);
+            }
+        }
+
+        private async Task UpdateRecentSubmittedCount()
+        {
+            if (!(IsSessionLoaded && _networkStatusMonitor.IsAvailable)) return;
+
+            try
+            {
+                await UpdateRecentSubmittedCountAsync();
+            }
+            catch (OperationCanceledException) { throw; }
+            catch (Exception e)
+            {
+                Log.Warn(e);
+            }
+        }
+
+        private async Task UpdateOpenSubmissionCountAsync()
+        {
+            if (!IsSessionLoaded) return;
+
+            try
+            {
+                var info = await Session.GetOpenSubmissionInfoAsync();
+
+                SubmissionMessage = info.SubmissionMessage;
+                OpenSubmissionCount = info.OpenCount;
+                OpenUnsubmittedCount = info.UnsubmittedCount;
+                HasSubmissionCompletionCheckMark = info.HasCompletionCheckMark;
+                SetSubmissionTimeLeft(info.TimeLeft, info.HasCompletionCheckMark);
+
+                _openSubmissionInfo = info;
+            }
+            catch (OperationCanceledException) { }
+            catch (Exception e)
+            {
+                _exceptionHandlingService.HandleException(e);
+            }
+        }
+    }
+}

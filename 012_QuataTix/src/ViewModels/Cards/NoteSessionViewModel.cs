@@ -1,0 +1,962 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Diagnostics.Tracing;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using DravoNia.Foundation;
+using DravoNia.UI;
+using DravoNia.Windows.UI.Xaml;
+using QuataTix.Models.Cards;
+using QuataTix.Models.Cards.Contents;
+using QuataTix.Models.Local.Views;
+using QuataTix.Models.Remote;
+using QuataTix.Models.Remote.Requests;
+using QuataTix.Services;
+using QuataTix.Services.Sessions;
+using QuataTix.Services.Sessions.Dispensers;
+using QuataTix.Services.Sessions.Timeline;
+using QuataTix.UI;
+using QuataTix.UI.Desktop;
+using QuataTix.ViewModels.Bar;
+using QuataTix.ViewModels.Edit;
+using QuataTix.Views;
+using QuataTix.Views.Cards;
+using Microsoft.Graphics.Canvas;
+using Prism.Events;
+using Prism.Mvvm;
+using Prism.Windows.AppModel;
+using Windows.Storage;
+using Windows.UI.Xaml;
+using Windows.UI.Xaml.Media;
+
+
+namespace QuataTix.ViewModels.Cards
+{
+    public sealed partial class NoteSessionViewModel : BindableBase
+    {
+        readonly DirtyHandler _dirtyHandler;
+        readonly IExceptionHandlingService _exceptionHandlingService;
+        readonly IResourceLoader _resourceLoader;
+        readonly IEventAggregator _eventAggregator;
+        readonly SemaphoreContext _semaphoreContext = new SemaphoreContext(1, 1);
+        readonly IWindowInformationService _windowInformationService;
+        readonly INetworkStatusMonitor _networkStatusMonitor;
+        readonly TaskRunner _serialExecutor = new TaskRunner(1);
+        DateTimeOffset _distributeMaybeWillComingAt;
+        int _distributeWillComingSoonCount;
+        bool _hasSubmissionCompletionCheckMark;
+        bool _isDataLoading;
+        bool _isSessionLoaded;
+        DateTime _lastImmediateSaveTimestamp = DateTime.MinValue;
+        int _openSubmissionCount;
+        OpenSubmissionInfo _openSubmissionInfo;
+        int _openUnsubmittedCount;
+        int _recentSubmittedCount;
+        DateTimeOffset _shareMaybeWillComingAt;
+        int _shareWillComingSoonCount;
+        string _submissionMessage;
+        string _submissionTimeLeftText;
+        int _unreadDistributedCount;
+        int _unreadSharedCount;
+        bool _isDataInitialized;
+        SubscriptionToken _networkStatusChangedEventToken;
+        SubscriptionToken _windowActivationStateChangedEventToken;
+
+        public NoteSessionViewModel(
+            IResourceLoader resourceLoader,
+            IEventAggregator eventAggregator,
+            IExceptionHandlingService exceptionHandlingService,
+            IWindowInformationService windowInformationService,
+            INetworkStatusMonitor networkStatusMonitor,
+            ICardClipViewModelFactory clipViewModelFactory,
+            INoteSession session,
+            BindableBoolean isScreenSharing)
+        {
+            _resourceLoader = resourceLoader;
+            _eventAggregator = eventAggregator;
+            _exceptionHandlingService = exceptionHandlingService;
+            _windowInformationService = windowInformationService;
+            _networkStatusMonitor = networkStatusMonitor;
+            Session = session;
+
+            _dirtyHandler = DirtyHandler.WithAsyncCallback(TimeSpan.FromSeconds(2),
+                AutoSaveDirtyAsync, OnDirtyAsync);
+
+            Data = clipViewModelFactory.Create(_dirtyHandler, isScreenSharing);
+        }
+
+        public INoteSession Session
+        {
+            get;
+        }
+
+        public Role CurrentRole { get { return Session.SignedInUser.PersonalUser.Role; } }
+        public bool InCourse { get { return Session.Course.LocalCourseId != Guid.Empty; } }
+        public string CourseTitle { get { return GetCourseTitle(Session.Course); } }
+        public bool HasSubmissionMessage
+        {
+            get { return !string.IsNullOrWhiteSpace(_submissionMessage); }
+        }
+        public string SubmissionMessage
+        {
+            get { return _submissionMessage; }
+            private set
+            {
+                if (SetProperty(ref _submissionMessage, value))
+                    OnPropertyChanged(nameof(HasSubmissionMessage));
+            }
+        }
+        public bool HasSubmissionTimeLeftText
+        {
+            get { return !string.IsNullOrWhiteSpace(_submissionTimeLeftText); }
+        }
+        public string SubmissionTimeLeftText
+        {
+            get { return _submissionTimeLeftText; }
+            private set
+            {
+                if (SetProperty(ref _submissionTimeLeftText, value))
+                    OnPropertyChanged(nameof(HasSubmissionTimeLeftText));
+            }
+        }
+        public bool HasSubmissionCompletionCheckMark
+        {
+            get { return _hasSubmissionCompletionCheckMark; }
+            private set { SetProperty(ref _hasSubmissionCompletionCheckMark, value); }
+        }
+        public bool HasOpenSubmissions
+        {
+            get { return _openSubmissionCount > 0; }
+        }
+        public int OpenSubmissionCount
+        {
+            get { return _openSubmissionCount; }
+            private set
+            {
+                if (SetProperty(ref _openSubmissionCount, value))
+                    OnPropertyChanged(nameof(HasOpenSubmissions));
+            }
+        }
+        public OpenSubmissionInfo OpenSubmissionInfo
+        {
+            get { return _openSubmissionInfo; }
+        }
+        public bool HasOpenUnsubmitted
+        {
+            get { return _openUnsubmittedCount > 0; }
+        }
+        public int OpenUnsubmittedCount
+        {
+            get { return _openUnsubmittedCount; }
+            private set
+            {
+                if (SetProperty(ref _openUnsubmittedCount, value))
+                    OnPropertyChanged(nameof(HasOpenUnsubmitted));
+            }
+        }
+        public int UnreadSharedCount
+        {
+            get { return _unreadSharedCount; }
+            private set { SetProperty(ref _unreadSharedCount, value); }
+        }
+        public int UnreadDistributedCount
+        {
+            get { return _unreadDistributedCount; }
+            private set { SetProperty(ref _unreadDistributedCount, value); }
+        }
+        public int RecentSubmittedCount
+        {
+            get { return _recentSubmittedCount; }
+            private set { SetProperty(ref _recentSubmittedCount, value); }
+        }
+
+        /// <summary>
+        ///     ヘッダ情報を取得します。
+        /// </summary>
+        public LocalCourseNoteView Header
+        {
+            get { return Session.Header; }
+        }
+
+        /// <summary>
+        ///     開いているノートを表す <see cref="CardClipViewModel" /> を取得します。
+        /// </summary>
+        public CardClipViewModel Data
+        {
+            get;
+        }
+
+        /// <summary>
+        ///     想定されているデータが全て読み込まれて、クライアント側の変更を保存できる状態か。
+        ///     まだ真になったことがない時は、ユーザーによる操作を行わないようにする。
+        /// </summary>
+        public bool IsSessionLoaded
+        {
+            get { return _isSessionLoaded && !Session.IsDisposed; }
+        }
+
+        /// <summary>
+        ///     データの読み込みが既に終わって、一度は初期化されたか。
+        ///     まだ真になったことがない時は、データの読み込み中を表示する。
+        /// </summary>
+        public bool IsDataInitialized
+        {
+            get { return _isDataInitialized; }
+            private set { SetProperty(ref _isDataInitialized, value); }
+        }
+
+        public bool IsDataLoading
+        {
+            get { return _isDataLoading; }
+            private set { SetProperty(ref _isDataLoading, value); }
+        }
+
+        public DateTimeOffset DistributeMaybeWillComingAt
+        {
+            get { return _distributeMaybeWillComingAt; }
+            private set { SetProperty(ref _distributeMaybeWillComingAt, value); }
+        }
+
+        public bool DistributeWillComingSoon
+        {
+            get { return _distributeWillComingSoonCount > 0; }
+        }
+
+        public DateTimeOffset ShareMaybeWillComingAt
+        {
+            get { return _shareMaybeWillComingAt; }
+            private set { SetProperty(ref _shareMaybeWillComingAt, value); }
+        }
+
+        public bool ShareWillComingSoon
+        {
+            get { return _shareWillComingSoonCount > 0; }
+        }
+
+        public string DistributedCardEntranceSpot
+        {
+            get
+            {
+                switch (CurrentRole)
+                {
+                    case Role.Teacher:
+                        return "Students";
+                    default:
+                        return "Teacher";
+                }
+            }
+        }
+
+        /// <summary>
+        ///     データの更新・保存を一時的に停止します。このメソッドと
+        ///     <see cref="ResumeDirtyHandler" /> は <b>対で</b> 呼びたしてください。
+        /// </summary>
+        public async Task SuspendDirtyHandlerAsync()
+        {
+            await _dirtyHandler.SuspendAsync();
+        }
+
+        /// <summary>
+        ///     データの更新・保存を再開します。このメソッドは <see cref="SuspendDirtyHandlerAsync" />
+        ///     で一時停止しているデータ保存を再開状態にするだけのメソッドです。データの変更は反映されません。
+        /// </summary>
+        public void ResumeDirtyHandler()
+        {
+            _dirtyHandler.ResumeHandler();
+        }
+
+        public Task<TemporaryFile> CreateUserTemporaryFileAsync(string extension)
+        {
+            return Session.CreateUserTemporaryFileAsync(extension);
+        }
+
+        string GetCourseTitle(LocalCourseView course)
+        {
+            //　授業名がなくサークル名が設定してある時はサークル名
+            //　授業名もサークル名も設定してある時はサークル名 + 教科名
+            //　授業名もサークル名も設定していない時は『自習』
+            //　重複した情報しか登録していない時は1つだけ
+            var titleBuilder = new StringBuilder();
+
+            if (course.LocalUserGroupId != Guid.Empty)
+            {
+                // サークルがある時はサークル名
+                titleBuilder.Append(course.UserGroupName);
+            }
+
+            if (course.LocalSubjectId != Guid.Empty)
+            {
+                // 授業名がある時はサークル名 + 教科名
+
+                if (!string.Equals(titleBuilder.ToString(), course.SubjectName))
+                {
+                    // サークル名が空でない時は区切り文字を入れる。
+                    if (titleBuilder.Length > 0)
+                        titleBuilder.Append("  ");
+                    titleBuilder.Append(course.SubjectName);
+                }
+            }
+
+            if (titleBuilder.Length <= 0)
+            {
+                // サークルも授業名もない時は『自習』
+                titleBuilder.Append(_resourceLoader.GetString("Code_FreeCourse"));
+            }
+
+            return titleBuilder.ToString();
+        }
+
+        public async Task UpdateCourseDataAsync(CancellationToken cancellationToken)
+        {
+            var course = await Session.UpdateCourseAsync(cancellationToken);
+            OnPropertyChanged(nameof(CurrentRole));
+            OnPropertyChanged(nameof(CourseTitle));
+            OnPropertyChanged(nameof(InCourse));
+        }
+
+        public async Task<List<RemoteUser>> ListRecipientTeachersAsync()
+        {
+            // 送信者が教師の場合は自分と同じ User Groupの教師リストを表示する。
+            if (CurrentRole == Role.Teacher)
+            {
+                var me = await Session.SignedInUser.GetPersonalUserAsync();
+
+                return await Session.SignedInUser.ListTeachersOfUserGroupAsync(me.CurrentUserGroupId);
+            }
+            else
+            {
+                return new List<RemoteUser>();
+            }
+        }
+
+        public async Task<List<RemoteUser>> ListRecipientStudentsAsync()
+        {
+            // 送信者が教師の場合は自分と同じ User Groupの生徒リストを表示する。
+            if (CurrentRole == Role.Teacher)
+            {
+                var me = await Session.SignedInUser.GetPersonalUserAsync();
+
+                if (me.CurrentUserGroupId == Guid.Empty)
+                {
+                    // 送信先の UserGroup ID が空の場合は友達リストから宛先を検索する
+                    return await Session.SignedInUser.ListFriendStudentsAsync();
+                }
+                else
+                {
+                    return await Session.SignedInUser.ListStudentsOfUserGroupAsync(me.CurrentUserGroupId);
+                }
+            }
+            else
+            {
+                return new List<RemoteUser>();
+            }
+        }
+
+        public async void UnloadSession()
+        {
+            await _semaphoreContext.WaitAsync(CancellationToken.None);
+            try
+            {
+                _networkStatusMonitor.NetworkStatusChangedEvent.Unsubscribe(_networkStatusChangedEventToken);
+                _windowInformationService.WindowActivationStateChangedEvent.Unsubscribe(_windowActivationStateChangedEventToken);
+
+                _isSessionLoaded = false;
+                OnPropertyChanged(nameof(IsSessionLoaded));
+            }
+            finally
+            {
+                _semaphoreContext.Release();
+            }
+        }
+
+        void SetSubmissionTimeLeft(TimeSpan? timeLeft, bool isCompleted)
+        {
+            if (!timeLeft.HasValue || isCompleted)
+            {
+                SubmissionTimeLeftText = string.Empty;
+                return;
+            }
+
+            var t = timeLeft.Value;
+
+            if (t.TotalDays > 1)
+                SubmissionTimeLeftText = string.Format(CultureInfo.CurrentUICulture, _resourceLoader.GetString("Code_DaysLeft"), t.Days);
+            else if (t.TotalDays >= 1)
+                SubmissionTimeLeftText = string.Format(CultureInfo.CurrentUICulture, _resourceLoader.GetString("Code_DayLeft"), t.Days);
+            else if (t.TotalHours > 1)
+                SubmissionTimeLeftText = string.Format(CultureInfo.CurrentUICulture, _resourceLoader.GetString("Code_HoursLeft"), t.Hours);
+            else if (t.TotalHours >= 1)
+                SubmissionTimeLeftText = string.Format(CultureInfo.CurrentUICulture, _resourceLoader.GetString("Code_HourLeft"), t.Hours);
+            else if (t.TotalMinutes >= 1)
+                SubmissionTimeLeftText = string.Format(CultureInfo.CurrentUICulture, _resourceLoader.GetString("Code_MinutesSecondsLeft"),
+                    t.Minutes.ToString("D2", CultureInfo.CurrentUICulture), t.Seconds.ToString("D2", CultureInfo.CurrentUICulture));
+            else
+                SubmissionTimeLeftText = string.Format(CultureInfo.CurrentUICulture, _resourceLoader.GetString("Code_SecondsLeft"), t.Seconds);
+        }
+
+        public async Task LoadSessionAsync(CancellationToken cancellationToken, IProgress<AmountOfData> progress)
+        {
+            await _semaphoreContext.WaitAsync(cancellationToken);
+            try
+            {
+                _networkStatusChangedEventToken = _networkStatusMonitor.NetworkStatusChangedEvent.Subscribe(OnNetworkStatusChanged,
+                    ThreadOption.BackgroundThread, true);
+                _windowActivationStateChangedEventToken = _windowInformationService.WindowActivationStateChangedEvent.Subscribe(OnWindowActivationStateChanged,
+                    ThreadOption.BackgroundThread, true);
+
+                var start = DateTime.UtcNow;
+
+                await _dirtyHandler.SuspendAsync();
+
+                await UpdateCourseDataAsync(cancellationToken);
+                var submissionDescription = await Session.GetSubmissionDescriptionAsync(cancellationToken);
+                var submissionStatus = await Session.LoadSubmissionStatusAsync(cancellationToken);
+
+                SubmissionMessage = submissionDescription.Data?.AdditionalRequirements;
+                HasSubmissionCompletionCheckMark = submissionDescription.IsSubmitted;
+                SetSubmissionTimeLeft(submissionStatus.LimitTimeLeft, submissionStatus.IsDone);
+
+                await Session.SignedInUser.LogAsync($"Open note: {Session.NoteId}");
+
+                var cardClip = await Session.LoadCardClipAsync(cancellationToken);
+
+                progress?.Report(cardClip.Progress);
+
+                Data.EntranceSpot = CardEntranceSpot.Background;
+                Data.EntranceTransition = CardEntranceTransition.Tradisional;
+
+                Data.IsCardBaseValid = cardClip.IsBaseValid;
+
+                Data.BeCardReceived(Guid.Empty);
+                if (Session.SentAt.HasValue) // Issue #1110
+                    Data.BeCardSent(Guid.Empty, Session.SentAt.Value);
+                Data.SetBaseAvailability(cardClip.AvailableAt);
+                if (Session.Header.AvailabilityExpirationTime.HasValue)
+                    Data.SetBaseDueDate(Session.Header.AvailabilityExpirationTime.Value);
+
+                if (cardClip.ThumbnailPath != null)
+                    Data.SetBaseThumbnail(await ThumbnailUtilities.CreateBitmapAsync(cardClip.ThumbnailPath));
+
+                Data.BeClipEdited(cardClip.EditedAt);
+
+                if (CurrentRole != Role.External && cardClip.Cards.Count > 0)
+                {
+                    var cards = await Session.LoadCardsAsync(cardClip.Cards, Data.ViewportMaximumAxisSize, cancellationToken, progress);
+
+                    SetDistributeMaybeWillComingAt(Session.DistributeMaybeWillComingAt);
+                    SetShareMaybeWillComingAt(Session.ShareMaybeWillComingAt);
+
+                    // PERF: Adding を抑止して一括でレイアウトを行う。
+                    Data.SuspendViewportAdjusting = true;
+
+                    var batch = cardClip.Cards.ToArray();
+                    for (var i = 0; i < batch.Length; i++)
+                    {
+                        var card = batch[i];
+                        var entranceSpot = batch.Length <= 1 || i == batch.Length - 1 ? "Left" : null;
+                        var viewModel = AddCard(card, entranceSpot, suspendViewportAdjusting: true);
+
+                        if (card.AuthorId != Session.SignedInUser.UserId)
+                        {
+                            // 他人の配布の場合は or 自分の配布したもので、他人が送信した場合
+                            viewModel.BeReceivedIf(Session.SentAt);
+                        }
+                        else
+                        {
+                            // 自分の配布の場合で未配布なら
+                            if (!card.ReplyBaseId.HasValue && !card.ReplyPreId.HasValue && !card.ReplyPostId.HasValue)
+                            {
+                                viewModel.BePreparedIf(Session.PreparedAt);
+                            }
+                        }
+
+                        viewModel.SetPostIndicator(card.PostIndicatorTitle);
+                        viewModel.SetPreIndicator(card.PreIndicatorTitle);
+                    }
+
+                    await Data.SortCollectionAsync();
+
+                    if (submissionStatus.UnreadSharings.Count > 0)
+                    {
+                        var start2 = DateTime.UtcNow;
+
+                        Debug.WriteLine("SubmisionStatus SharingExpiredCount {0}, SharingUnreadMessageCount {1}, SharingUnreadMessageBadgeCount {2}, SharingLastViewDate {3}, SharingDueDate {4}, SignedInUser {5}",
+                            submissionStatus.SharingExpiredCount, submissionStatus.SharingUnreadMessageCount,
+                            submissionStatus.SharingUnreadMessageBadgeCount, submissionStatus.SharingLastViewDate,
+                            submissionStatus.SharingDueDate, submissionStatus.SignedInUser);
+
+                        // 未読マークの付与をします。
+                        foreach (var unreadSharing in submissionStatus.UnreadSharings)
+                        {
+                            Debug.WriteLine("baseId {0}, preId {1}, postId {2}, lastMessageAt {3}, unreadMessageCount {4}, isValid {5}, isDeleted {6}, availableAt {7}, expiredAt {8}, isSharePublished {9}",
+                                unreadSharing.Base.Id, unreadSharing.Pre?.Id, unreadSharing.Post?.Id,
+                                unreadSharing.LastMessageAt, unreadSharing.UnreadMessageCount,
+                                unreadSharing.IsValid, unreadSharing.IsDeleted,
+                                unreadSharing.AvailableAt, unreadSharing.ExpiredAt,
+                                unreadSharing.IsSharePublished);
+
+                            var viewModel = Data.EnumerateCards().FirstOrDefault(i => i.Post?.Id == unreadSharing.Post.Id);
+
+                            viewModel?.BeViewed(unreadSharing.LastMessageAt);
+                        }
+
+                        var end = DateTime.UtcNow;
+
+                        Debug.WriteLine("Session.LoadEventOfScanningMessages(submissionStatus): {0}", (end - start2));
+                    }
+
+                    BeCardErased(Session.DeletedAt);
+
+                    Debug.WriteLine("Session.BeingInitialized(Data.Count): {0}, {1}", Data.Count, (DateTime.UtcNow - start));
+                }
+
+                _isSessionLoaded = true;
+                OnPropertyChanged(nameof(IsSessionLoaded));
+                IsDataInitialized = true;
+                IsDataLoading = false;
+                if (!Session.IsInitializedLocalDb)
+                {
+                    Session.MarkInitializedLocalDb();
+                    OnInitializedCoreDataAndReady();
+                }
+                else
+                {
+                    Session.MarkInitializedLocalDb();
+                    _dirtyHandler.ResumeHandler();
+                    OnInitializedCoreDataAndReady();
+
+                }
+            }
+            finally
+            {
+                _semaphoreContext.Release();
+            }
+        }
+
+        void OnWindowActivationStateChanged(bool isActive)
+        {
+            if (isActive)
+            {
+                UpdateTimelineBadge();
+            }
+        }
+
+        void OnNetworkStatusChanged(bool isAvailable)
+        {
+            if (isAvailable)
+            {
+                UpdateTimelineBadge();
+            }
+        }
+
+        /// <summary>
+        ///     カードを追加します。<b>呼び手がカードの同時追加を防止してください。</b>
+        /// </summary>
+        CardViewModel AddCard(ICard card, string entranceSpot, bool suspendViewportAdjusting)
+        {
+            if (!IsSessionLoaded)
+                return null;
+
+            var viewModel = Data.CreateViewModel(card);
+            viewModel.SuspendViewportAdjusting = suspendViewportAdjusting;
+
+            if (entranceSpot != null)
+            {
+                viewModel.EntranceTransition = CardEntranceTransition.Tradisional;
+                viewModel.EntranceSpot = entranceSpot;
+            }
+
+            Data.Add(viewModel);
+
+            return viewModel;
+        }
+
+        public async Task AddCopiedCardsAsync(IEnumerable<CardViewModel> copyCards)
+        {
+            if (copyCards == null)
+                throw new ArgumentNullException(nameof(copyCards));
+
+            var added = new List<ICard>();
+            foreach (var p in copyCards)
+            {
+                if (!IsValidClipboardCardKind(p))
+                {
+                    added.Clear();
+                    break;
+                }
+
+                var copy = p.Model;
+
+                copy.Validate();
+
+                added.Add(copy);
+            }
+
+            if (added.Count != 0)
+            {
+                var first = true;
+
+                foreach (var card in added)
+                {
+                    AddCard(card, first ? CardEntranceSpot.Cursor : null, suspendViewportAdjusting: false);
+
+                    await _dirtyHandler.AddEditedEventAsync(Session.EditEvents.Add(Session.NoteId, Session.SignedInUser.UserId, card));
+
+                    first = false;
+                }
+
+                OnCardsCopied(added.Count);
+
+                _dirtyHandler.InvokeAtNextPushEvent();
+            }
+        }
+
+        static bool IsValidClipboardCardKind(CardViewModel card)
+        {
+            switch (card.Kind)
+            {
+                case CardKind.CardClip:
+                case CardKind.Memo:
+                case CardKind.Map:
+                    return false;
+                default:
+                    return true;
+            }
+        }
+
+        public async Task AddDocumentAsync(CardClip documents, bool hideAuthor, string entranceSpot, bool received, CancellationToken cancellationToken)
+        {
+            foreach (var p in documents.Cards)
+            {
+                p.IsAuthorHidden = hideAuthor;
+            }
+
+            var start = DateTime.UtcNow;
+
+            var addingViewModels = new List<CardViewModel>();
+
+            try
+            {
+                var allCardIds = Session.Cards.ListIdsForInsertion().ToHashSet();
+
+                for (var i = 0; i < documents.Cards.Count; i++)
+                {
+                    var rawCard = documents.Cards[i];
+                    if (!allCardIds.Add(rawCard.Id))
+                    {
+                        // すでに存在しているカードは除外する。
+                        continue;
+                    }
+
+                    cancellationToken.ThrowIfCancellationRequested();
+
+                    if (rawCard.IsImage())
+                    {
+                        // 図形は遅延初期化
+                        AddCard(rawCard, entranceSpot, suspendViewportAdjusting: true);
+                    }
+                    else
+                    {
+                        var card = CardConverter.CreateCard(rawCard, Session.GetNoteDirectory());
+                        var viewModel = AddCard(card, entranceSpot, suspendViewportAdjusting: true);
+                        if (received)
+                        {
+                            viewModel.BeReceivedIf(Session.SentAt);
+                        }
+
+                        viewModel.SetPostIndicator(rawCard.PostIndicatorTitle);
+                        viewModel.SetPreIndicator(rawCard.PreIndicatorTitle);
+
+                        addingViewModels.Add(viewModel);
+                    }
+                }
+
+                Data.SuspendViewportAdjusting = false;
+            }
+            finally
+            {
+                Data.SuspendViewportAdjusting = false;
+            }
+
+            await Data.SortCollectionAsync();
+
+            var end = DateTime.UtcNow;
+            Debug.WriteLine($"NoteSessionViewModel.AddDocumentAsync({entranceSpot}) {end - start}, {received}, {hideAuthor}, {addingViewModels.Count}, ({cancellationToken.IsCancellationRequested})");
+        }
+
+        /// <summary>
+        ///     手書きカードを作成してカードのコレクションに追加し、データの保存処理に回します。
+        /// </summary>
+        public async Task<CardViewModel> AddDrawnCardAsync(string entranceSpot = null)
+        {
+            BeginDisplayCell(Session.FullNameOfNote, DisplayType.Drawing);
+
+            var blankCard = BlankCard.Create();
+            var drawingCard = new DrawingCard(blankCard);
+            drawingCard.Validate();
+
+            return await AddCardToAndWriteEditedEventAsync(drawingCard, entranceSpot);
+        }
+
+        /// <summary>
+        ///     タイトルカードを作成してカードのコレクションに追加し、データの保存処理に回します。
+        /// </summary>
+        public async Task<CardViewModel> AddTitleCardAsync(string entranceSpot = null)
+        {
+            BeginDisplayCell(Session.FullNameOfNote, DisplayType.Title);
+
+            var title = new TextCardTemplate
+            {
+                Background = new SolidColorBrush(ColorExtensions.FromHtml("#FFFFFF")),
+                Foreground = new SolidColorBrush(ColorExtensions.FromHtml("#000000")),
+                Alignment = TextAlignment.Center
+            };
+
+            return await AddTitleCardAsync(title, entranceSpot);
+        }
+
+        /// <summary>
+        ///     テキストタイトルカードを作成してカードのコレクションに追加し、データの保存処理に回します。
+        /// </summary>
+        public async Task<CardViewModel> AddTitleCardAsync(TextCardTemplate textCardTemplate, string entranceSpot = null)
+        {
+            var card = new TextCard(textCardTemplate);
+            card.Validate();
+
+            return await AddCardToAndWriteEditedEventAsync(card, entranceSpot);
+        }
+
+        public async Task<CardViewModel> AddTitleCardAsync(SolidColorBrush background, SolidColorBrush foreground, TextAlignment horizontalAlignment, VerticalAlignment verticalAlignment, double fontSize, string entranceSpot = null)
+        {
+            var title = new TextCardTemplate
+            {
+                Background = background,
+                Foreground = foreground,
+                Alignment = horizontalAlignment,
+                VerticalAlignment = verticalAlignment,
+                FontSize = fontSize
+            };
+
+            return await AddTitleCardAsync(title, entranceSpot);
+        }
+
+        public async Task<CardViewModel> AddWebPageCardAsync(string entranceSpot = null)
+        {
+            using (var capture = new WebViewCapture())
+            {
+                return await AddWebPageCardAsync(entranceSpot, capture, CancellationToken.None);
+            }
+        }
+
+        async Task<WebPageContent> CreateWebPageContentAsync(IWebViewCapture capture, CancellationToken cancellationToken)
+        {
+            var count = 0;
+            while (true)
+            {
+                if (capture.Initialize())
+                {
+                    // HACK: シークレットモード（ブラウザがプライベートモードかどうか）の取得方法が不明なので
+                    //       完了通知が来ない、かつ ユーザーアクションが無い状態が 2 秒続いたら、必ず読込完了したと見做す
+                    if (!await capture.WaitNavigateCompletedOrUserActionAsync(TimeSpan.FromSeconds(2), cancellationToken))
+                    {
+                        capture.TryStop();
+                    }
+
+                    return new WebPageContent
+                    {
+                        WebSite = new Uri(await capture.GetCurrentSite()),
+                        Source = await capture.GetSourceAsync(),
+                        Title = await capture.GetTitleAsync(),
+                        Width = await capture.GetDocumentWidth(),
+                        Height = await capture.GetDocumentHeight()
+                    };
+                }
+
+                if (count++ >= 10)
+                {
+                    throw new TimeoutException("WebViewの初期化失敗");
+                }
+
+                await Task.Delay(TimeSpan.FromMilliseconds(100));
+            }
+        }
+
+        public async Task<CardViewModel> AddWebPageCardAsync(string entranceSpot, IWebViewCapture capture, CancellationToken cancellationToken)
+        {
+            BeginDisplayCell(Session.FullNameOfNote, DisplayType.WebPage);
+
+            var content = await CreateWebPageContentAsync(capture, cancellationToken);
+            var card = new WebPageCard(content);
+            card.Validate();
+
+            return await AddCardToAndWriteEditedEventAsync(card, entranceSpot);
+        }
+
+        public async Task UpdateWebPageContentAsync(IWebViewCapture capture, WebPageCardViewModel viewModel, CancellationToken cancellationToken)
+        {
+            var content = await CreateWebPageContentAsync(capture, cancellationToken);
+
+            Card newCard;
+
+            using (var suspendKeeper = viewModel.BeginSuspendingChangeNotification())
+            using (var keeper = viewModel.BeginBackUpKeeping())
+            {
+                viewModel.Data.BeLoading();
+
+                await viewModel.Data.LoadPlayingCardImageAsync(content);
+
+                newCard = viewModel.Card.WithContent(content);
+
+                suspendKeeper.CommitChanges();
+                keeper.CommitChanges();
+            }
+
+            viewModel.ApplyCard(newCard);
+
+            var id = viewModel.Id;
+            var authorId = Session.SignedInUser.UserId;
+            var eventDispensers = Session.EditEvents;
+            var eventForScanConflicts = new EventOfScanningConflicts(Session.ConflictEvents);
+
+            var events = new List<object>(Session.Summary.NumberOfCards + 8);
+
+            var stubCard = new Card(viewModel.Id, CardKind.StubReferenceCard, viewModel.AuthorUserId,
+                viewModel.CreatedAt, CardContent.None);
+
+            events.Add(eventDispensers.Delete(id, authorId, viewModel.DeletedAt, 0));
+            events.Add(eventDispensers.Add(id, authorId, stubCard, 0));
+            events.Add(eventDispensers.Add(id, authorId, newCard, 1));
+
+            await _dirtyHandler.AddEditedEventAsync(events.ToArray());
+            await _dirtyHandler.AddEditedEventAsync(eventForScanConflicts);
+        }
+
+        public async Task<CardViewModel> AddMapCardAsync(string entranceSpot = null)
+        {
+            await Task.FromResult(0);
+            return null;
+        }
+
+        async Task<MapContent> CreateMapContentAsync(IMapView mapView, CancellationToken cancellationToken)
+        {
+            const double defaultMinimumAltitude = 500;
+            const double defaultMinimumAltitudeWithMargin = defaultMinimumAltitude * 0.80;
+
+            var location = await mapView.GetCenterCoordinateAsync(cancellationToken);
+
+            double minimumAltitude;
+            double maximumAltitude;
+
+            do
+            {
+                minimumAltitude = await mapView.GetMinimumAltitudeAsync(cancellationToken);
+
+                // altitude の値は 0 が設定されていることがある。その時は defaultMinimumAltitudeWithMargin を代替にする
+                if (minimumAltitude < 1)
+                    minimumAltitude = defaultMinimumAltitudeWithMargin;
+
+                maximumAltitude = await mapView.GetMaximumAltitudeAsync(cancellationToken);
+            } while (double.IsNaN(minimumAltitude) || double.IsInfinity(minimumAltitude) ||
+                     double.IsNaN(maximumAltitude) || double.IsInfinity(maximumAltitude));
+
+            if (minimumAltitude == 0)
+                minimumAltitude = defaultMinimumAltitude;
+
+            var northwest = await mapView.GetCoordinateAsync(0, 0, cancellationToken);
+            var northeast = await mapView.GetCoordinateAsync(mapView.ActualWidth ?? mapView.Width, 0, cancellationToken);
+            var southwest = await mapView.GetCoordinateAsync(0, mapView.ActualHeight ?? mapView.Height, cancellationToken);
+            var southeast = await mapView.GetCoordinateAsync(mapView.ActualWidth ?? mapView.Width, mapView.ActualHeight ?? mapView.Height, cancellationToken);
+            var bounds = new GeoBounds(
+                    new GeoCoordinate(southwest.Latitude, northwest.Longitude),
+                    new GeoCoordinate(northeast.Latitude, southeast.Longitude)
+            );
+
+            await _dirtyHandler.SuspendAsync();
+
+            var mapContent = await Data.SaveNewMapContentAsync(mapView, selector =>
+            {
+                selector.DisplayCenter = location;
+                selector.DisplayBounds = bounds;
+                selector.Heading = mapView.Heading ?? 0.0;
+                selector.Pitch = mapView.Pitch ?? 0.0;
+                selector.ViewType = mapView.ViewType;
+                selector.MinimumAltitude = minimumAltitude;
+                selector.MaximumAltitude = maximumAltitude;
+            }, -1, cancellationToken);
+
+            return mapContent;
+        }
+
+        public async Task<CardViewModel> AddMapCardAsync(string entranceSpot, IMapView mapView, CancellationToken cancellationToken)
+        {
+            BeginDisplayCell(Session.FullNameOfNote, DisplayType.Map);
+
+            var mapContent = await CreateMapContentAsync(mapView, cancellationToken);
+            var card = new MapCard(mapContent);
+            card.Validate();
+
+            return await AddCardToAndWriteEditedEventAsync(card, entranceSpot);
+        }
+
+        public async Task UpdateMapContentAsync(IMapView mapView, MapCardViewModel cardViewModel, CancellationToken cancellationToken)
+        {
+            await Task.FromResult(0);
+        }
+
+        public async Task<CardViewModel> AddPictureCardAsync(StorageFile file, bool isTemporaryFile, string entranceSpot)
+        {
+            BeginDisplayCell(Session.FullNameOfNote, DisplayType.Image);
+
+            var card = isTemporaryFile ?
+                await QuataTix.ViewModels.PictureCardExtensions.CreateCardFromTemporaryFileAsync(file, new CancellationToken()) :
+                await QuataTix.ViewModels.PictureCardExtensions.CreateCardFromFileAsync(file, new CancellationToken());
+            card.Validate();
+
+            return await AddCardToAndWriteEditedEventAsync(card, entranceSpot);
+        }
+
+        public async Task<CardViewModel> AddVideoCardAsync(StorageFile file, bool isTemporaryFile, string entranceSpot)
+        {
+            BeginDisplayCell(Session.FullNameOfNote, DisplayType.Movie);
+
+            var card = isTemporaryFile ?
+                await QuataTix.ViewModels.VideoCardExtensions.CreateCardFromTemporaryFileAsync(file, new CancellationToken()) :
+                await QuataTix.ViewModels.VideoCardExtensions.CreateCardFromFileAsync(file, new CancellationToken());
+            card.Validate();
+
+            return await AddCardToAndWriteEditedEventAsync(card, entranceSpot);
+        }
+
+        public async Task<ICard> CreatePictureCardFromFileAsync(StorageFile file, bool isTemporaryFile, CancellationToken cancellationToken)
+        {
+            // すぐに削除されてしまうファイルから呼ばれることを前提にしています。
+            if (isTemporaryFile)
+            {
+                return await PictureCardExtensions.CreateCardFromTemporaryFileAsync(file, cancellationToken);
+            }
+            return await PictureCardExtensions.CreateCardFromFileAsync(file, cancellationToken);
+        }
+
+        public async Task<ICard> CreateVideoCardFromFileAsync(StorageFile file, bool isTemporaryFile, CancellationToken cancellationToken)
+        {
+            cancellationToken.ThrowIfCancellationRequested();
+
+            // すぐに削除されてしまうファイルから呼ばれることを前提にしています。
+            if (isTemporaryFile)
+            {
+                return await VideoCardExtensions.CreateCardFromTemporaryFileAsync(file, cancellationToken);
+            }
+            return await VideoCardExtensions.CreateCardFromFileAsync(file, cancellationToken);
+        }
+
+        public async Task<ICard> CreateAudioCardFromFileAsync(StorageFile file, CancellationToken cancellationToken)
+        {
+            return await AudioCardExtensions.CreateCardFromFileAsync(file, cancellationToken);
+        }
+    }
+}

@@ -1,0 +1,1813 @@
+namespace QuataTix.ViewModels
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Text;
+    using System.Threading;
+    using System.Threading.Tasks;
+    using System.Windows.Input;
+    using DravoNia.Compat;
+    using DravoNia.Foundation;
+    using DravoNia.Foundation.Interfaces;
+    using DravoNia.Logging;
+    using DravoNia.Series.Services;
+    using DravoNia.UI;
+    using DravoNia.UI.Services;
+    using QuataTix.Events;
+    using QuataTix.Events.BackgroundTasks;
+    using QuataTix.Models.Cards;
+    using QuataTix.Models.Cards.Gadgets;
+    using QuataTix.Models.Notes;
+    using QuataTix.Models.Trajectory;
+    using QuataTix.Models.Users;
+    using QuataTix.Models.Users.Settings;
+    using QuataTix.RenderingServices.Asynchronous;
+    using QuataTix.Services.Print;
+    using QuataTix.Services.ScreenCapturing;
+    using QuataTix.UI.Desktop;
+    using QuataTix.ViewModels.Cards;
+    using QuataTix.ViewModels.Common;
+    using QuataTix.ViewModels.Controls;
+    using QuataTix.ViewModels.CourseManagement;
+    using QuataTix.ViewModels.CourseManagement.ToolPanel;
+    using QuataTix.ViewModels.Desktop;
+    using QuataTix.ViewModels.Print;
+    using QuataTix.ViewModels.ScreenSharing;
+    using QuataTix.ViewModels.Server;
+    using QuataTix.ViewModels.SelectNote;
+    using QuataTix.ViewModels.Trajectory;
+    using QuataTix.ViewModels.Users;
+    using Microsoft.Graphics.Canvas;
+    using Prism.Commands;
+    using Prism.Windows.Mvvm;
+    using Prism.Windows.Navigation;
+    using Windows.Devices.Input;
+    using Windows.Foundation;
+    using Windows.Graphics.Imaging;
+    using Windows.Graphics.Printing;
+    using Windows.System.Threading;
+    using Windows.UI;
+    using Windows.UI.Text;
+    using Windows.UI.Xaml;
+    using Windows.UI.Xaml.Media.Imaging;
+
+    public sealed partial class DesktopPageViewModel :
+        ViewModelBase,
+        IDesktopPageViewModel,
+        ICurrentNoteProxy,
+        IPrintCallback
+    {
+        #region IDesktopPageViewModel implementations
+
+        public ICommand WebCommand { get; }
+        public ICommand MapCommand { get; }
+        public ICommand TitleCommand { get; }
+        public ICommand DrawCommand { get; }
+
+        public IQueryTextDialogViewModel QueryMaterialNameDialogViewModel { get { return _queryMaterialNameDialogViewModel; } }
+
+        public BindableBoolean IsVisibleControl { get { return _viewSwitch.IsVisibleControl; } }
+        public ProcessState ShowProgressBarState { get { return _viewSwitch.ShowProgressBarState; } }
+        public ProcessState ShowProgressRingState { get { return _viewSwitch.ShowProgressRingState; } }
+
+        public bool IsWaitingWithDialog
+        {
+            get { return _isWaitingWithDialog; }
+            private set { this.SetProperty(ref _isWaitingWithDialog, value); }
+        }
+
+        public IWaitingDialogViewModel WaitingDialogViewModel
+        {
+            get { return _waitingDialogViewModel; }
+            private set { this.SetProperty(ref _waitingDialogViewModel, value); }
+        }
+
+        public ProcessState DialogState { get; }
+
+        public ICommand RequestUnlockScreenCommand { get; }
+
+        public ProcessState HandleConflictState { get; }
+
+        public NoteSessionViewModel NoteSessionViewModel
+        {
+            get { return _noteSessionViewModel; }
+            private set { this.SetProperty(ref _noteSessionViewModel, value); }
+        }
+
+        public ConflictNotification Notification { get; }
+
+        public IScreenSharingStatusViewViewModel ScreenSharingStatusViewViewModel { get { return _screenSharingStatusViewViewModel; } }
+
+        public ITrajectoryPointerViewViewModel TrajectoryPointerViewViewModel { get { return _trajectoryPointerViewViewModel; } }
+
+        public ScreenSharingSyncState ScreenSharingSyncState { get; }
+
+        public IPrintProgressViewViewModel PrintProgressViewViewModel { get { return _printProgressViewViewModel; } }
+
+        public Func<Size, bool, CancellationToken, Task<BitmapImage>> CaptureDesktopAsync { get; set; }
+
+        public IDialogViewModel HowToAddUserGroupMemberDialogViewModel { get { return _howToAddUserGroupMemberDialogViewModel; } }
+
+        public IServerCapabilitiesViewModel ServerCapabilities { get { return _serverCapabilitiesViewModel; } }
+        #endregion IDesktopPageViewModel implementations
+
+        #region IPrintCallback implementations
+
+        public void OnBeginPrinting()
+        {
+            // Printing requires an open note. Without one, PrintNoItemException aborts the print
+            // job.
+            if (!this.IsOpened)
+            {
+                throw new PrintNoItemException();
+            }
+        }
+
+        public PrintTargetInformaion QueryTargetInformation()
+        {
+            // 特に印刷対象ページ数を変更しない。
+            return new PrintTargetInformaion(1, 0);
+        }
+
+        public async Task<UIElement> GetPrintPreviewPageAsync(int page, PrintPageDescription desc, bool isContentLayoutAdjusting, CancellationToken cancellationToken)
+        {
+            var previewControl = new PrintPreviewControl();
+
+            // Layout adjustment uses the note's content size, so the canvas is sized before
+            // anything is drawn.
+            if (isContentLayoutAdjusting)
+            {
+                // 余白部分が文書コンテンツの端まで満たないケースを抑制する。
+                var contentSize = this.NoteSessionViewModel.GetContentSize();
+                previewControl.AdjustCanvasLayout(desc, contentSize, 108);
+            }
+
+            // 総合テスト環境では事前に塗り潰しておく。
+            if (this.NoteSessionViewModel.NoteViewControl.Is(EnvironmentType.DevelopmentTest))
+            {
+                // In the development-test environment the canvas is filled white in its own
+                // drawing session before the note is rendered.
+                using (var ds = new CanvasDrawingSession(previewControl.Canvas))
+                {
+                    ds.FillRectangle(new Rect(0, 0, previewControl.Canvas.Width, previewControl.Canvas.Height), Colors.White);
+                }
+            }
+
+            using (var ds = new CanvasDrawingSession(previewControl.Canvas))
+            {
+                await this.NoteSessionViewModel.RenderOnPrintAsync(page, ds, cancellationToken: cancellationToken);
+            }
+
+            return previewControl;
+        }
+
+        /// <summary>
+        /// Printed pages use the same rendering as the preview.
+        /// </summary>
+        public async Task<UIElement> GetPrintPageAsync(int page, PrintPageDescription desc, bool isContentLayoutAdjusting, CancellationToken cancellationToken)
+        {
+            return await this.GetPrintPreviewPageAsync(page, desc, isContentLayoutAdjusting, cancellationToken);
+        }
+
+        public void OnEndPrinting()
+        {
+            // nop
+        }
+
+        #endregion IPrintCallback implementations
+
+        async public override void OnNavigatingFrom(NavigatingFromEventArgs e, Dictionary<string, object> viewModelState, bool suspending)
+        {
+            base.OnNavigatingFrom(e, viewModelState, suspending);
+
+            try
+            {
+                Log.Debug("begin");
+
+                Log.Trace("Save current instant note.");
+                // Drawing settings are saved before anything else, so they are kept even if saving
+                // the note fails later.
+                SaveDrawingSettings();
+
+                // The dirty handler is suspended before the final save so that no new automatic
+                // save starts while the note is being written and closed.
+                await this.SuspendDirtyHandlerAsync();
+
+                await this.SaveDirtyAsync(false);
+                await _trajectoryPointerViewViewModel.FlushPlayingMotionAsync();
+
+                try
+                {
+                    // A failure to save print options is handled locally so that the note is still
+                    // closed.
+                    await _printService.SaveInstantPrintOptionsAsync(this.NoteSessionViewModel.Workspace);
+                }
+                catch (Exception ex)
+                {
+                    _exceptionHandlingService.HandleException(ex);
+                }
+
+                await this.CloseNoteAsync();
+
+                // 各UIElementのDataContextを無効化する (MoveToNextされたDesktopPageに会議詳細パンが引き継がれるのを防ぐ)
+                if (this.PopupCoverElement != null)
+                {
+                    this.PopupCoverElement.DataContext = null;
+                }
+                if (this.NoteCoverElement != null)
+                {
+                    this.NoteCoverElement.DataContext = null;
+                }
+                if (this.SideCoverElement != null)
+                {
+                    this.SideCoverElement.DataContext = null;
+                }
+                if (this.DockingContainerElement != null)
+                {
+                    this.DockingContainerElement.DataContext = null;
+                }
+
+
+            }
+            catch (Exception ex)
+            {
+                _exceptionHandlingService.HandleException(ex);
+                // Sign-out is forced only for forward navigation while this page is still current.
+                // Clearing the state keeps it from being restored.
+                if (e.NavigationMode == Windows.UI.Xaml.Navigation.NavigationMode.Forward && object.ReferenceEquals(this, _navigationService.Current))
+                {
+                    ForceSignOut();
+                    viewModelState.Clear();
+                }
+            }
+            finally
+            {
+                // These handlers are removed in finally, so they are detached even when saving or
+                // closing throws.
+                _trajectoryPointerViewViewModel.TrajectoryPlayingModeChanging -= _trajectoryPointerViewViewModel_TrajectoryPlayingModeChanging;
+                _trajectoryPointerViewViewModel.TrajectoryPlayingModeChanged -= _trajectoryPointerViewViewModel_TrajectoryPlayingModeChanged;
+                _courseManagementToolPanelViewModel.ScreenLockChanged -= _courseManagementToolPanelViewModel_ScreenLockChanged;
+
+                Log.Debug("end");
+            }
+        }
+
+        public override void OnNavigatedTo(NavigatedToEventArgs e, Dictionary<string, object> viewModelState)
+        {
+            base.OnNavigatedTo(e, viewModelState);
+
+            try
+            {
+                // 直前に使用した描画設定を復元する。
+                this.RestoreDrawingSettings();
+
+                _trajectoryPointerViewViewModel.Subscribe();
+                // Removing the handler before adding it keeps a second navigation to this page
+                // from subscribing twice.
+                _backgroundTaskMonitorService.NoteVersionConflictNotified -= _backgroundTaskMonitorService_NoteVersionConflictNotified;
+                _backgroundTaskMonitorService.NoteVersionConflictNotified += _backgroundTaskMonitorService_NoteVersionConflictNotified;
+                _backgroundTaskMonitorViewModel.Subscribe();
+                _userSession = _userSessionService.GetUserSession();
+                _courseManagementToolPanelViewModel.SetUserSession(_userSession);
+                _serverCapabilitiesViewModel.Subscribe();
+                _printProgressViewViewModel.Subscribe();
+                // Each token is created only when absent, so navigating back to this page does not
+                // push a second print callback or duplicate subscriptions.
+                if (_printCallbackPeriod == null)
+                {
+                    _printCallbackPeriod = _printService.PushCallback(this);
+                }
+                if (_resetTaskEventSubscriptionToken == null)
+                {
+                    _resetTaskEventSubscriptionToken = _resetTaskEvent.Subscribe(OnResetTaskEvent);
+                }
+                if (_serverSettingChangedEventSubscriptionToken == null)
+                {
+                    _serverSettingChangedEventSubscriptionToken = this._serverSettingChangedEvent.Subscribe(OnServerSettingChanged);
+                }
+                if (_genericSignOutTaskEventSubscriptionToken == null)
+                {
+                    _genericSignOutTaskEventSubscriptionToken = this._genericSignOutTaskEvent.Subscribe(OnGenericSignOutTaskEvent);
+                }
+                _notificationAcceralator.Activate();
+
+                // A note is opened only when none is open. A page returning with its note still
+                // open keeps it.
+                if (!IsOpened)
+                {
+                    OpenNoteWithDialog();
+                }
+            }
+            catch (Exception ex)
+            {
+                // If setup fails partway, everything subscribed above is undone. The null checks
+                // cover steps that never ran. Sign-out is forced only when the exception handler
+                // reports that it should be.
+                if (_printCallbackPeriod != null)
+                {
+                    _printCallbackPeriod.Dispose();
+                    _printCallbackPeriod = null;
+                }
+                _notificationAcceralator.Deactivate();
+                if (_resetTaskEventSubscriptionToken != null)
+                {
+                    _resetTaskEventSubscriptionToken.Dispose();
+                    _resetTaskEventSubscriptionToken = null;
+                }
+                if (_serverSettingChangedEventSubscriptionToken != null)
+                {
+                    _serverSettingChangedEventSubscriptionToken.Dispose();
+                    _serverSettingChangedEventSubscriptionToken = null;
+                }
+                _printProgressViewViewModel.Unsubscribe();
+                _serverCapabilitiesViewModel.Unsubscribe();
+                _courseManagementToolPanelViewModel.ResetUserSession();
+                _userSession = null;
+                _backgroundTaskMonitorService.NoteVersionConflictNotified -= _backgroundTaskMonitorService_NoteVersionConflictNotified;
+                _backgroundTaskMonitorViewModel.Unsubscribe();
+                _trajectoryPointerViewViewModel.Unsubscribe();
+                if (_exceptionHandlingService.HandleException(ex))
+                {
+                    ForceSignOut();
+                }
+            }
+        }
+
+        /// <summary>
+        /// A reset saves, uploads and closes the current note, then clears the side panels and
+        /// reopens the last selected note through the dialog flow.
+        /// </summary>
+        private async void OnResetTaskEvent(Payload obj)
+        {
+            if (this.IsOpened)
+            {
+                await this.SaveDirtyAsync(false);
+                await this.UploadAllChangeAsync();
+
+                this.CloseNote();
+
+                try
+                {
+                    using (var ctx = new NoteResetContext())
+                    {
+                        // noteId is read after CloseNote and used only in the log message.
+                        var noteId = this.NoteSessionViewModel.Workspace.LocalNoteId;
+
+                        // ツール・パネルを解除。
+                        this.IsOpenedNoteSideControlPanelActivated = false;
+
+                        this.ResetAllSidePanels();
+
+                        this.OpenNoteWithDialog();
+
+                        Log.Debug($"The note {noteId} was reset for screen adjustion.");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Log.Error($"the note was canceled to reset for screen adjustion.");
+                    this._exceptionHandlingService.HandleException(ex);
+                }
+            }
+        }
+
+        private async void OnServerSettingChanged(Payload obj)
+        {
+            if (this.IsOpened)
+            {
+                await this.SaveDirtyAsync(false);
+                await this.UploadAllChangeAsync();
+
+                this.CloseNote();
+
+                try
+                {
+                    using (var ctx = new NoteResetContext())
+                    {
+                        var noteId = this.NoteSessionViewModel.Workspace.LocalNoteId;
+
+                        // ツール・パネルを解除。
+                        this.IsOpenedNoteSideControlPanelActivated = false;
+
+                        this.ResetAllSidePanels();
+
+                        this.OpenNoteWithDialog();
+
+                        Log.Debug($"The note {noteId} was reset for other reasons.");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Log.Error($"the note was canceled to reset for other reasons.");
+                    this._exceptionHandlingService.HandleException(ex);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Sign-out is forced even when no note is open. Errors while resetting panels are
+        /// swallowed so that they cannot block it.
+        /// </summary>
+        private async void OnGenericSignOutTaskEvent(Payload obj)
+        {
+            if (this.IsOpened)
+            {
+                await this.SaveDirtyAsync(false);
+                await this.UploadAllChangeAsync();
+
+                this.CloseNote();
+
+                try
+                {
+                    var ctx = new NoteResetContext();
+
+                    this.ResetAllSidePanels();
+                }
+                catch
+                {
+                    // nop
+                }
+            }
+
+            this.ForceSignOut();
+        }
+
+        #region Command handlers
+
+        async private Task CloseNoteAsync()
+        {
+            // Child dialogs are aborted before the note closes, so none of them keeps working
+            // against a closed note.
+            await this.AbortChildDialogsAsync();
+
+            this.CloseNote();
+        }
+
+        /// <summary>
+        /// Each dialog field is nulled after its abort, so a second call skips dialogs that have
+        /// already been closed.
+        /// </summary>
+        async private Task AbortChildDialogsAsync()
+        {
+            // キャプチャ・ダイアログを強制的に閉じる。
+            if (this._captureDialogViewModel != null)
+            {
+                await this._captureDialogViewModel.AbortChildDialogsAsync();
+                this._captureDialogViewModel = null;
+            }
+
+            // 画像・ダイアログを強制的に閉じる。
+            if (this._imageDialogViewModel != null)
+            {
+                await this._imageDialogViewModel.AbortChildDialogsAsync();
+                this._imageDialogViewModel = null;
+            }
+
+            // 辞書・ダイアログを強制的に閉じる。
+            if (this._dictionaryDialogViewModel != null)
+            {
+                await this._dictionaryDialogViewModel.AbortChildDialogsAsync();
+                this._dictionaryDialogViewModel = null;
+            }
+
+            // クイズ・ダイアログを強制的に閉じる。
+            if (this._quizDialogViewModel != null)
+            {
+                // The quiz dialog first queries its trapezium dialog and only then aborts its
+                // children.
+                await this._quizDialogViewModel.QuizDisplay.QueryIfTrapeziumDlgOpened();
+                await this._quizDialogViewModel.AbortChildDialogsAsync();
+                this._quizDialogViewModel = null;
+            }
+
+            // 切り張り・ダイアログを強制的に閉じる。
+            if (this._pasteCapturedDialogViewModel != null)
+            {
+                await this._pasteCapturedDialogViewModel.AbortChildDialogsAsync();
+                this._pasteCapturedDialogViewModel = null;
+            }
+
+            // オブジェクト・ダイアログを強制的に閉じる。
+            if (this._objectDialogViewModel != null)
+            {
+                await this._objectDialogViewModel.AbortChildDialogsAsync();
+                this._objectDialogViewModel = null;
+            }
+
+            // ファイル・ダイアログを強制的に閉じる。
+            if (this._fileDialogViewModel != null)
+            {
+                await this._fileDialogViewModel.AbortChildDialogsAsync();
+                this._fileDialogViewModel = null;
+            }
+
+            // カメラウィンドウ・ダイアログを強制的に閉じる。
+            if (this._cameraDialogViewModel != null)
+            {
+                await this._cameraDialogViewModel.AbortChildDialogsAsync();
+                this._cameraDialogViewModel = null;
+            }
+        }
+
+
+        async private Task OpenNoteAsync(Guid localNoteId)
+        {
+            Log.Debug($"{localNoteId} loading was started.");
+
+            // The waiting dialog shows determinate progress that is capped at 90 and stays visible
+            // for at least 500 ms.
+            var waitingDialog = new WaitingDialogViewModel
+            {
+                IsIndeterminate = false,
+                Message = Resources.GetString("NoteFileLoading"),
+                MinimumVisibleTime = TimeSpan.FromMilliseconds(500),
+                MaxProgressPercentage = 90,
+            };
+
+            this.WaitingDialogViewModel = waitingDialog;
+            this.IsWaitingWithDialog = true;
+
+            try
+            {
+                // Notes marked compatible load directly. All other notes go through upconversion
+                // first.
+                if (this._selectNoteCacheService.GetCompatibilityOfLocalNote(localNoteId) == NoteFileCompatibility.Compatible)
+                {
+                    Log.Debug($"{localNoteId} was compatible.");
+
+                    await this.OpenCompatibleNoteAsync(localNoteId, waitingDialog);
+                }
+                else
+                {
+                    Log.Debug($"{localNoteId} was incompatible.");
+
+                    await this.OpenIncompatibleNoteAsync(localNoteId, waitingDialog);
+                }
+            }
+            catch (TooLargeNoteFileException ex)
+            {
+                Log.Error($"{localNoteId}: failed to open because it was too large.");
+                _customMessageDialogService.Show(Resources.GetString("TooLargeNoteFileException") + ex.RemoteUri + ex.FileLength, Resources.GetString("OpenFailedByTooLargeNoteFile"));
+                this.GoBackToNoteList(localNoteId);
+            }
+            catch (NotSupportedException ex)
+            {
+                Log.Error($"{localNoteId}: failed to open because it was too old to support versioning. Implicit upconversion failed: {ex.Message}");
+                _customMessageDialogService.Show(Resources.GetString("OpenFailedByNotSupportedVersioningException"));
+                this.GoBackToNoteList(localNoteId);
+            }
+            finally
+            {
+                this.IsWaitingWithDialog = false;
+                this.WaitingDialogViewModel = null;
+                // The waiting dialog is unbound from the view before it is disposed.
+                waitingDialog.Dispose();
+            }
+
+            // The trajectory file is verified only when the workspace has handwriting notes.
+            // Otherwise verification is skipped.
+            if (this.NoteSessionViewModel.Workspace.HandwritingNotesCount > 0)
+            {
+                this.TrajectoryPointerViewViewModel.ConfirmTrajectoryFileExistence();
+            }
+            else
+            {
+                this.TrajectoryPointerViewViewModel.SkipTrajectoryFileVerification();
+            }
+            this.TrajectoryPointerViewViewModel.CapturingTrajectoryPlaying();
+
+            // The server-provided polling interval is used when present. Otherwise it falls back
+            // to one second.
+            _backgroundTaskMonitorService.Interval = ((LatestServerCapabilities.Interval.HasValue) ? LatestServerCapabilities.Interval.Value : TimeSpan.FromSeconds(1.0));
+
+            Log.Debug($"{localNoteId} set the first cover element.");
+            this.NoteCoverElement.DataContext = new NoteCoverOverlayViewModel(_messageBroadcasterService, this.NoteSessionViewModel.Workspace.LatestLocalNoteSummary);
+            Log.Debug($"{localNoteId} set the first popup element.");
+            this.PopupCoverElement.DataContext = new PopupCoverOverlayViewModel(_messageBroadcasterService, _signInStateService, _attendanceService);
+
+            Log.Debug($"{localNoteId} was loaded.");
+        }
+
+        async private Task OpenCompatibleNoteAsync(Guid localNoteId, WaitingDialogViewModel waitingDialog)
+        {
+            try
+            {
+                using (var store = new WaitingDialogProgressStore(waitingDialog))
+                {
+                    await this.NoteSessionViewModel.LoadAsync(localNoteId, store,
+                                                              LatestServerCapabilities.RestoreMaxCardCountAtOnce,
+                                                              LatestServerCapabilities.RestoreMaxObjectCountInTotalAtOnce);
+                }
+
+                Log.Debug($"{localNoteId} loading finished.");
+            }
+            catch (RestorationInterruptedException ex)
+            {
+                Log.Error($"{localNoteId}: Restoration was interrupted because it was so heavy. Cards enumerated: {ex.EnumeratedCardsCount}. Cards loaded: {ex.LoadedCardsCount}.");
+                _customMessageDialogService.Show(Resources.GetString("OpenFailedByRestorationInterruptedException"));
+                this.GoBackToNoteList(localNoteId);
+            }
+        }
+
+        async private Task OpenIncompatibleNoteAsync(Guid localNoteId, WaitingDialogViewModel waitingDialog)
+        {
+            Log.Debug($"{localNoteId}: Upconverting start.");
+
+            // 内部形式を更新する。この処理は負荷が高くなり得る。
+            var loadingWaitingDialog = new WaitingStore(this.WaitingDialogViewModel);
+            // これを最後に Dispose するとかえって DialogState の状態が正常でなくなるのでスコープから外してある
+            var upConvertingWaitingDialog = new WaitingStore(this.WaitingDialogViewModel);
+            try
+            {
+                var upConvertingProgress = new ProgressStore(upConvertingWaitingDialog);
+                var loadingProgress = new ProgressStore(loadingWaitingDialog);
+                var forProgressStore = new ReportProgressUpconvertedEventArg();
+
+                // The work runs as a long-running task so the heavy upconversion gets its own
+                // thread instead of a pool thread. Unwrap makes the await wait for the inner async
+                // lambda to finish, not just for it to start.
+                var totalProgressRatio = await Task.Run(async () =>
+                {
+                    return await Task.Factory.StartNew((Func<Task<double>>)(async () =>
+                    {
+                        var upConvertProgressRatio = 0.0;
+                        var loadProgressRatio = 0.0;
+                        var progressRatio = 0.0;
+                        forProgressStore.ReportProgressUpconverted += OnReportProgressUpconverted;
+                        await this.NoteSessionViewModel.UpConvertAsync(localNoteId,
+                                                                       LatestServerCapabilities.RestoreMaxCardCountAtOnce,
+                                                                       LatestServerCapabilities.RestoreMaxObjectCountInTotalAtOnce,
+                                                                       forProgressStore,
+                                                                       null, waitingDialog);
+                        // The upconversion phase fills the first third of the bar. For example,
+                        // with countOfCard 10 and current 5, tempProgressRatio is 0.5 and
+                        // progressRatio is 0 + 1/3 × 0.5 ≈ 0.167, so 16.7 is returned. The result
+                        // is a percentage, not a ratio.
+                        double GetUpConvertProgressRatio(int countOfCard, int current)
+                        {
+                            double tempProgressRatio = (double)1 / countOfCard * current;
+
+                            progressRatio = upConvertProgressRatio + (double)1 / 3 * tempProgressRatio;
+
+                            return progressRatio * 100;
+                        }
+                        // The load phase starts at one third and adds one third of the loader's
+                        // own percentage. For example, 50% from the loader gives 1/3 + 0 + 1/3 ×
+                        // 0.5 = 0.5, which is returned as 50.
+                        double GetLoadProgressRatio(double progStorProgressRatio)
+                        {
+                            progressRatio = (double)1 / 3 + loadProgressRatio + (double)1 / 3 * (progStorProgressRatio / 100);
+
+                            return progressRatio * 100;
+                        }
+                        void OnReportProgressUpconverted(object sender1, ReportProgressUpconvertedEventArg e)
+                        {
+                            // A card index beyond the first, with a non-zero card count, only sets
+                            // upConvertProgressRatio to 1. Per-object progress is reported only
+                            // while the current card is 0 or 1.
+                            if (e.UpConvertCardCount != 0 && e.UpConvertCurrentCard != 0 && e.UpConvertCurrentCard != 1)
+                            {
+                                upConvertProgressRatio = 1;
+                            }
+                            else if (e.UpConvertCurrentObject != 0)
+                            {
+                                double eachProgRatio = GetUpConvertProgressRatio(e.UpConvertCardCount, e.UpConvertCurrentObject);
+                                // Only computed values at or below 1 reach the progress store.
+                                // Larger percentages are dropped here.
+                                if (eachProgRatio <= 1)
+                                {
+                                    upConvertingProgress.ReportProgress(eachProgRatio);
+                                }
+                            }
+                            else if (e.UpConvertCurrentCard != 0)
+                            {
+                                // The first card-level report with no current object ends the
+                                // upconversion phase. The handler detaches itself so later
+                                // upconversion events cannot move the bar. The dialog then
+                                // switches to the loading message at 0%.
+                                upConvertProgressRatio = 1;
+                                progressRatio = upConvertProgressRatio + loadProgressRatio;
+                                forProgressStore.ReportProgressUpconverted -= OnReportProgressUpconverted;
+                                var upconvertDisplayText = Resources.GetString("NoteFileUpconverting") + " " + Resources.GetString("Processing") + " (" + "100%" + ")";
+                                double eachProgRatio = GetUpConvertProgressRatio(e.UpConvertCardCount, e.UpConvertCurrentObject);
+                                upConvertingProgress.ReportProgress(eachProgRatio);
+                                // Setting the same instance again would not raise a change
+                                // notification through SetProperty. Clearing it first forces the
+                                // view to rebind to waitingDialog.
+                                WaitingDialogViewModel = null;
+                                WaitingDialogViewModel = waitingDialog;
+                                var loadDisplayText = Resources.GetString("NoteFileLoading") + " " + Resources.GetString("Processing") + " (";
+                                WaitingDialogViewModel.Message = loadDisplayText + "0%" + ")";
+
+                            }
+                        }
+
+                        // The per-step callback maps loader progress into the shared bar. Values
+                        // above 0.99 are not reported from this callback.
+                        await this.NoteSessionViewModel.LoadAsync(localNoteId, loadingProgress,
+                                                                  LatestServerCapabilities.RestoreMaxCardCountAtOnce, LatestServerCapabilities.RestoreMaxObjectCountInTotalAtOnce,
+                                                                  (e) =>
+                                                                  {
+                                                                      double eachProgRatio = GetLoadProgressRatio(e.ProgressPercentage);
+                                                                      if (eachProgRatio <= 0.99)
+                                                                      {
+                                                                          upConvertingProgress.ReportProgress(eachProgRatio);
+                                                                      }
+
+                                                                  });
+                        // This return value is awaited into totalProgressRatio. Nothing after it
+                        // reads that value.
+                        return progressRatio * 100;
+                    }), TaskCreationOptions.LongRunning).Unwrap();
+                });
+
+                Log.Debug($"{localNoteId}: upconverting finished.");
+            }
+            catch (Exception ex)
+            {
+                Log.Error($"{localNoteId}: Upconverting failed: {ex.Message}");
+                _customMessageDialogService.Show(Resources.GetString("OpenFailedByupConvertException"));
+                this.GoBackToNoteList(localNoteId);
+            }
+            // Both stores are disposed after the try/catch, so this runs whether upconversion
+            // succeeded or was reported and sent back to the note list.
+            loadingWaitingDialog.Dispose();
+            upConvertingWaitingDialog.Dispose();
+        }
+
+
+        #endregion Command handlers
+
+        #region Event subscribers
+
+        private void _screenSharingSyncState_ReceiverStateChanged(object sender, EventArgs e)
+        {
+            // NotParticipating resumes the camera dialog. The four participating behaviors cancel
+            // system popups and interrupt the camera. Any other behavior changes nothing.
+            var firstBehavior = this.ScreenSharingSyncState.ReceiverState.Behavior;
+
+            switch (firstBehavior)
+            {
+                case ScreenReceiverBehavior.NotParticipating:
+                    _cameraDialogViewModel.Resume();
+                    break;
+                case ScreenReceiverBehavior.AsObserverInFullscreen:
+                case ScreenReceiverBehavior.AsReceiverInComparison:
+                case ScreenReceiverBehavior.AsReceiverInFullscreen:
+                case ScreenReceiverBehavior.AsPresenterInFullscreen:
+                    _systemPopupCancellationTokenContext.Cancel();
+                    _cameraDialogViewModel.Interrupt();
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// A lock cancels any open system popup and interrupts the camera. An unlock only resumes
+        /// the camera.
+        /// </summary>
+        private void _courseManagementToolPanelViewModel_ScreenLockChanged(object sender, ScreenLockChangedEventArgs e)
+        {
+            if (e.IsLocked)
+            {
+                _systemPopupCancellationTokenContext.Cancel();
+                _cameraDialogViewModel.Interrupt();
+            }
+            else
+            {
+                _cameraDialogViewModel.Resume();
+            }
+        }
+
+        private void OpenNoteWithDialog()
+        {
+            // Opening is posted to the UI thread, so the caller returns before the note loads.
+            UIThreadDispatcher.Post(async () =>
+            {
+                try
+                {
+                    // 前回使用したノートを開く。
+                    var localNoteId = _lastSelectedNote.GetLocalNoteId();
+                    // The last selected note must have an id. A missing id throws and is not one
+                    // of the handled exception types below.
+                    if (localNoteId == null)
+                    {
+                        // いまのところ、ここに来ることはない。
+                        throw new InvalidOperationException();
+                    }
+
+                    await this.OpenNoteAsync(localNoteId.Value);
+                    // Automatic saving resumes only after a successful load, so loading does not
+                    // mark the note dirty.
+                    this.NoteSessionViewModel.ResumeDirtyHandler();
+
+                    // 最終編集日時が更新された事を通知する
+                    this._dispatchingService.Dispatch(RenewLatestEditedDateTimeEventData.New(
+                        localNoteId,
+                        this.NoteSessionViewModel.Workspace.NoteHeader.ModifiedDateTime));
+                }
+                catch (ContinuousOperationException ex) when (!Enum.TryParse<ApiErrorCode>(ex.ErrorCode, out var errorCode))
+                {
+                    Log.Error($"API Error Code: {ex.ErrorCode}, API Message: {ex.Message}, HTTP Status Code: {ex.StatusCode}");
+
+                    var message = Resources.GetString("NoteFileLoadFailed");
+                    message += " (" + ex.Message + ")";
+                    _customMessageDialogService.Show(message);
+                    this.GoBackToNoteList(_lastSelectedNote.GetLocalNoteId().Value);
+                }
+                catch (ApiException ex)
+                {
+                    var message = Resources.GetApiText(ex);
+                    message += " (" + ex.Message + "" + ")";
+                    _customMessageDialogService.Show(message);
+                    this.GoBackToNoteList(_lastSelectedNote.GetLocalNoteId().Value);
+                }
+                catch (OperationCanceledException)
+                {
+                    return;
+                }
+            });
+        }
+
+        #region Observe incoming TaskEvents
+
+        async private void _backgroundTaskMonitorService_NoteVersionConflictNotified(object sender, NoteVersionConflictTaskEventData args)
+        {
+            // このメソッドはイベントハンドラであるがゆえに置かれるケースに備えて、
+            // 少し遅く呼び出される (しかし、呼び出し時刻は原因となった非互換変更が入るより前であった) 時のための
+            // 防御処理として、自由形式のメモを閉じる処理を行う。
+            if (_navigationService.Current != this)
+            {
+                try
+                {
+                    var noteFileName = this.NoteSessionViewModel.Workspace.NoteHeader.FileUri.ToString(true, false);
+
+                    await this.SaveDirtyAsync(false);
+                    await this.UploadAllChangeAsync();
+
+                    this.CloseNote();
+
+                    _customMessageDialogService.Show(Resources.GetString("NoteFileUpdatedSoFileIsReadOnly"));
+                }
+                catch (Exception ex)
+                {
+                    Log.Error(ex);
+                }
+                finally
+                {
+                    ForceSignOut();
+                }
+
+                return;
+            }
+            // セッション開始直後の通知の場合は、ハンドラを細工して
+            // 最も起きそうなイベント呼び出しシーケンスに滑り込ませる
+            var tsc = new TaskCompletionSource<IDialogViewModel>();
+            void onCommandCompleted(object nsender, ICommandCompletedMessage nargs)
+            {
+                if (nargs.Command == this.Notification.PositiveCommand ||
+                    nargs.Command == this.Notification.NegativeCommand)
+                {
+                    tsc.SetResult((IDialogViewModel)nsender);
+                }
+            }
+            _messageBroadcasterService.MessageBroadcasted += onCommandCompleted;
+            // The negative command is offered only when the conflict is closeable. Otherwise the
+            // user can only acknowledge.
+            var mode = NotificationMode.WaitForPositionCommand | NotificationMode.AddPositiveCommand | (args.IsCloseable ? NotificationMode.AddNegativeCommand : 0);
+            var dialog = await _customMessageDialogService.ShowAsync(this.Notification, mode);
+            // The awaited value is compared against the notification's commands. A null result, or
+            // a negative result on a non-closeable conflict, saves, uploads, closes and signs out.
+            // A positive result signs out directly.
+            switch (await tsc.Task)
+            {
+                case var t1 when t1 == this.Notification.NegativeCommand && !args.IsCloseable:
+                case var t2 when t2 == null:
+                    {
+                        var noteFileName = this.NoteSessionViewModel.Workspace.NoteHeader.FileUri.ToString(true, false);
+
+                        // Save and upload failures are only logged here so that the note is still
+                        // closed and sign-out still happens.
+                        try
+                        {
+                            await this.SaveDirtyAsync(false);
+                            await this.UploadAllChangeAsync();
+                        }
+                        catch (Exception ex)
+                        {
+                            Log.Error(ex);
+                        }
+
+                        this.CloseNote();
+
+                        _customMessageDialogService.Show(Resources.GetString("NoteFileUpdatedSoFileIsReadOnly"));
+
+                        ForceSignOut();
+                        break;
+                    }
+                case var r when r == this.Notification.PositiveCommand:
+                    ForceSignOut();
+                    break;
+            }
+            // The broadcaster handler is detached only after the switch. It stays attached for the
+            // whole time the dialog is open.
+            _messageBroadcasterService.MessageBroadcasted -= onCommandCompleted;
+        }
+
+        #endregion Observe incoming TaskEvents
+
+        #endregion Event subscribers
+
+        #region Miscellaneous
+
+        /// <summary>
+        /// Changes are saved and uploaded before the notes are removed from the cache, so removal
+        /// does not race with synchronisation of the open note.
+        /// </summary>
+        async private Task RemoveAsync(RemoveCardArgs args)
+        {
+            // (取得しないまま単に削除すると、本文ノートの同期は、するかも知れないし、しないかも知れない)
+            await this.SaveDirtyAsync(false);
+            await this.UploadAllChangeAsync();
+
+            var notes = new List<INoteListEntry>();
+            foreach (var item in args.SelectedItems)
+            {
+                notes.Add(item.Model);
+            }
+            await _selectNoteCacheService.RemoveAsync(notes);
+
+            this.CloseNote();
+        }
+
+        async private Task UnlockScreenAsync()
+        {
+            // 講師に対して申請する。
+
+            var dialog = _systemPopupDialogFactory();
+            try
+            {
+                // The unlock request is sent to the presenter first. The note then waits on the
+                // system popup until it completes or its token is cancelled.
+                await _courseManagementToolPanelViewModel.PerformScreenLock(ScreenLockMessageKind.ViewerToPresenter);
+
+                await dialog.ShowAsync(this._systemPopupCancellationTokenSource.Token);
+
+                _courseManagementToolPanelViewModel.CancelScreenLock();
+
+                this._navigationService.Navigate("Unlock", null);
+                this._navigationService.ClearHistory();
+            }
+            catch
+            {
+                _systemPopupCancellationTokenContext.Reset();
+
+                var message = Resources.GetString("UnlockFailed");
+                _customMessageDialogService.Show(message);
+                await _courseManagementToolPanelViewModel.PerformScreenLock(ScreenLockMessageKind.ViewerToPresenterFailureReport);
+                return;
+            }
+        }
+
+        async private Task LaunchSupportPageAsync()
+        {
+            var request = new WriteAnInquiryRequest
+            {
+                Area = this.LatestServerCapabilities.Domain,
+                UserId = this._userSessionService.SignedInUser.Id,
+                NoteFileName = this.NoteSessionViewModel.Workspace.NoteHeader.FileUri.ToString(false, false),
+                ContentsText = string.Empty,
+            };
+
+            try
+            {
+                // On an inquiry failure, the message is shown and changes are uploaded again.
+                await LaunchUriAsync(await request.ToUriAsync(), "UnableToWriteAnInquiry");
+            }
+            catch (InquiryException ex)
+            {
+                Log.Error($"Failed to process an inquiry. {ex.ResponseContent}");
+                var message = Resources.GetString(ex.ErrorTextKey);
+                _customMessageDialogService.Show($"{message} {Resources.GetString("PleaseWaitAWhileAndTryAgain")}");
+
+                await this.UploadAllChangeAsync();
+            }
+        }
+
+        async private Task LaunchServiceStatusPageAsync()
+        {
+            try
+            {
+                var uri = await _uriFactory.CreateNotificationsUriAsync(this._backendSubdomain, NotificationCategory.ServiceInformation);
+
+                // The status page is launched only when its host matches the service's backend
+                // subdomain.
+                if (uri.Host != this.LatestServerCapabilities.BackendSubdomain)
+                {
+                    // Notification URI should be follow Service URI for UI Settings feature.
+                    // But if Notification host is different with Service host, advise user to visit notification site.
+                    _customMessageDialogService.Show(Resources.GetString("ServiceStatusPageIsDifferent"));
+                    return;
+                }
+
+                await Windows.System.Launcher.LaunchUriAsync(uri);
+            }
+            catch (Exception ex)
+            {
+                _customMessageDialogService.Show(Resources.GetString("UnableToOpenAnServiceStatusPage"));
+
+                _exceptionHandlingService.HandleException(ex);
+            }
+        }
+
+
+        #endregion Miscellaneous
+
+        #region ready process
+
+        private void SaveDrawingSettings()
+        {
+            this.SaveContentDrawingSettings();
+            this.SaveAnnotationDrawingSettings();
+        }
+
+        private void SaveContentDrawingSettings()
+        {
+            // Settings are stored only for a signed-in, personalized user. Errors are logged so
+            // they cannot stop navigation.
+            if (!this._userSessionService.IsSignedIn || !this._userSessionService.SignedInUser.IsPersonalized)
+            {
+                return;
+            }
+
+            try
+            {
+                var settings = new DrawingSettings(_drawingSettingsViewModel.SelectedMode, _drawingSettingsViewModel.SelectedTool,
+                                                   _drawingSettingsViewModel.SelectedWidth, _drawingSettingsViewModel.SelectedColor);
+
+                _userSettingsRepository.SaveDrawingSettings(this._userSessionService.SignedInUser, settings);
+            }
+            catch (Exception ex)
+            {
+                Log.Error(ex);
+            }
+        }
+
+        private void SaveAnnotationDrawingSettings()
+        {
+            if (!this._userSessionService.IsSignedIn || !this._userSessionService.SignedInUser.IsPersonalized)
+            {
+                return;
+            }
+
+            try
+            {
+                var settings = new DrawingSettings(_annotationSettingsViewModel.SelectedMode, _annotationSettingsViewModel.SelectedTool,
+                                                   _annotationSettingsViewModel.SelectedWidth, _annotationSettingsViewModel.SelectedColor);
+
+                _userSettingsRepository.SaveAnnotationSettings(this._userSessionService.SignedInUser, settings);
+            }
+            catch (Exception ex)
+            {
+                Log.Error(ex);
+            }
+        }
+
+        /// <summary>
+        /// Each saved settings group is restored only when present, so a user without saved
+        /// settings keeps the current defaults.
+        /// </summary>
+        private void RestoreDrawingSettings()
+        {
+            if (this._userSessionService.IsSignedIn && this._userSessionService.SignedInUser.IsPersonalized)
+            {
+                var settings = _userSettingsRepository.RestoreDrawingSettings(this._userSessionService.SignedInUser);
+                if (settings != null)
+                {
+                    _drawingSettingsViewModel.SelectedMode = settings.DrawingTouchMode;
+                    _drawingSettingsViewModel.SelectedTool = settings.SelectedTool;
+                    _drawingSettingsViewModel.SelectedWidth = settings.SelectedWidth;
+                    _drawingSettingsViewModel.SelectedColor = settings.SelectedColor;
+                }
+
+                var annotationSettings = _userSettingsRepository.RestoreAnnotationSettings(this._userSessionService.SignedInUser);
+                if (annotationSettings != null)
+                {
+                    _annotationSettingsViewModel.SelectedMode = annotationSettings.DrawingTouchMode;
+                    _annotationSettingsViewModel.SelectedTool = annotationSettings.SelectedTool;
+                    _annotationSettingsViewModel.SelectedWidth = annotationSettings.SelectedWidth;
+                    _annotationSettingsViewModel.SelectedColor = annotationSettings.SelectedColor;
+                }
+            }
+        }
+
+        #endregion ready process
+
+        #region dirty process
+
+        async private Task SuspendDirtyHandlerAsync()
+        {
+            if (!IsOpened)
+            {
+                return;
+            }
+
+            this.NoteSessionViewModel.SuspendDirtyHandler();
+        }
+
+        private void ResumeDirtyHandler()
+        {
+            if (!IsOpened)
+            {
+                return;
+            }
+
+            this.NoteSessionViewModel.ResumeDirtyHandler();
+        }
+
+        /// <summary>
+        /// With immediateUpload false, only a local save is made. When the note is not dirty, the
+        /// save-complete message is still shown for 500 ms so the user sees a consistent
+        /// confirmation.
+        /// </summary>
+        async private Task SaveDirtyAsync(bool immediateUpload)
+        {
+            if (!IsOpened)
+            {
+                return;
+            }
+
+            if (this.NoteSessionViewModel.Workspace.IsDirty)
+            {
+                var waitingDialog = new WaitingDialogViewModel
+                {
+                    IsIndeterminate = false,
+                    Message = Resources.GetString("NoteLocalSaveStart"),
+                    MinimumVisibleTime = TimeSpan.FromMilliseconds(500),
+                };
+
+                this.WaitingDialogViewModel = waitingDialog;
+                this.IsWaitingWithDialog = true;
+
+                try
+                {
+                    using (var uploadingWaitingDialog = new WaitingDialogProgressStore(waitingDialog))
+                    {
+                        // The save waits up to 5 seconds, and its progress drives the waiting
+                        // dialog.
+                        await this.NoteSessionViewModel.SaveDirtyAsync(true, immediateUpload,
+                                                                       TimeSpan.FromSeconds(5),
+                                                                       null, uploadingWaitingDialog);
+                    }
+                }
+                finally
+                {
+                    this.IsWaitingWithDialog = false;
+                    this.WaitingDialogViewModel = null;
+                }
+            }
+            else
+            {
+                var waitingDialog = new WaitingDialogViewModel
+                {
+                    IsIndeterminate = false,
+                    Message = Resources.GetString("NoteLocalSaveComplete"),
+                    MinimumVisibleTime = TimeSpan.FromMilliseconds(500),
+                    MaxProgressPercentage = 99,
+                };
+
+                this.WaitingDialogViewModel = waitingDialog;
+                this.IsWaitingWithDialog = true;
+
+                await Task.Delay(500);
+                this.IsWaitingWithDialog = false;
+                this.WaitingDialogViewModel = null;
+            }
+        }
+
+        /// <summary>
+        /// The indicator and normal view mode are set before the upload so the upload can proceed
+        /// even when the view is snapped.
+        /// </summary>
+        async private Task UploadAllChangeAsync()
+        {
+            if (!IsOpened)
+            {
+                return;
+            }
+
+            // 表示を縮めて (スナップ) いなくてもアップロードはできるようにしている状態に進める。
+            IndicatorTypeSet.Value = FrameIndicatorTypes.Download;
+            this.BeNormalViewMode();
+
+            await this.SaveDirtyAsync(true);
+        }
+
+        #endregion dirty process
+
+        #region sign-out process
+
+        async private Task<bool> PrepareSignOutAsync()
+        {
+            // Only the compulsory frame-operation queue is checked. If it is not Processing,
+            // sign-out preparation succeeds at once without a dialog.
+            var queue = _spareFrameOperationQueueService.Select(QueueType.Compulsory);
+
+            if (queue.Status == FrameOperationQueueStatus.Processing)
+            {
+                var signOutTsc = default(TaskCompletionSource<object>);
+                var completeTsc = default(TaskCompletionSource<object>);
+
+                void onFrameOperationAborted(object sender, AbortFrameOperationEventArgs e)
+                {
+                    signOutTsc?.SetResult(null);
+                }
+
+                void onProcessCompleted(Task t)
+                {
+                    if (signOutTsc?.Task.Status != TaskStatus.RanToCompletion)
+                    {
+                        _frameAbortFrameOperationService.Unsubscribe(onFrameOperationAborted);
+                        completeTsc.SetResult(null);
+                    }
+                }
+
+                try
+                {
+                    // A null task means the queue has nothing to wait for, so preparation succeeds
+                    // at once.
+                    var task = queue.SetSignOutNotification();
+                    if (task == null)
+                    {
+                        return true;
+                    }
+                    // While this scope lives, the operation status is ChangedDuringSaving, and
+                    // content operations stay flagged as active until the finally block.
+                    using (new OperationStatusTokenCapacitor(_operationStatusService, OperationStatus.ChangedDuringSaving))
+                    {
+                        IsContentOperationActivated = true;
+
+                        var waitingDialog = new WaitingDialogViewModel
+                        {
+                            IsIndeterminate = false,
+                            Message = Resources.GetString("NoteLocalSaveStart"),
+                            MinimumVisibleTime = TimeSpan.FromMilliseconds(500)
+                        };
+
+                        this.WaitingDialogViewModel = waitingDialog;
+                        this.IsWaitingWithDialog = true;
+
+                        // The wait races three things: the queued task, an abort notification
+                        // (signOutTsc), and a 15-second safety timeout.
+                        var timeout = TimeSpan.FromSeconds(15);
+
+                        using (var abortDialogTokenSource = new CancellationTokenSource())
+                        {
+                            signOutTsc = new TaskCompletionSource<object>();
+                            _frameAbortFrameOperationService.Subscribe(onFrameOperationAborted);
+
+                            // If neither cancellation nor an abort notification arrives within 4
+                            // seconds, the user is told the save is taking longer. This does not
+                            // stop the wait.
+                            async Task delayOnAbortDialog()
+                            {
+                                await Task.Delay(TimeSpan.FromSeconds(4));
+
+                                if (!abortDialogTokenSource.IsCancellationRequested && signOutTsc?.Task.Status != TaskStatus.RanToCompletion)
+                                {
+                                    _customMessageDialogService.Show(Resources.GetString("TakingLonger"));
+                                }
+                            }
+
+                            // フォールバック処理
+                            async Task abortFrameOperationAsync()
+                            {
+                                abortDialogTokenSource.Cancel();
+                                _frameAbortFrameOperationService.Unsubscribe(onFrameOperationAborted);
+                                await queue.DoAbortFrameOperationAsync();
+                                _frameAbortFrameOperationService.PushFrameAbortSilence();
+                            }
+
+                            // The notice task is started without being awaited so the race below
+                            // begins at once.
+                            _ = delayOnAbortDialog();
+#pragma warning disable CS4014
+                            // The continuation is attached but not awaited, which is why the
+                            // CS4014 warning is suppressed.
+                            task.ContinueWith(onProcessCompleted);
+#pragma warning restore CS4014
+
+                            var waitOrDie = Task.WhenAny(Task.Delay(timeout), signOutTsc.Task, task);
+                            var completed = await waitOrDie;
+
+                            // The queued task finished first. The notice and the abort
+                            // subscription are cleared, and no abort is needed.
+                            if (completed == task)
+                            {
+                                // 完全に正常な終了
+                                abortDialogTokenSource.Cancel();
+                                _frameAbortFrameOperationService.Unsubscribe(onFrameOperationAborted);
+                            }
+                            else if (ReferenceEquals(completed, signOutTsc.Task))
+                            {
+                                // 処理中のフレーム操作はあったが、本文ノート側でなんとかするベきタスクであり、
+                                // ノートを閉じるまでは待たないで、サインアウトのために必要になったならその時点で
+                                // 中止しても構わない。
+                                waitOrDie = Task.WhenAny(Task.Delay(timeout), task);
+                                completed = await waitOrDie;
+                                if (completed == task)
+                                {
+                                    abortDialogTokenSource.Cancel();
+                                    _frameAbortFrameOperationService.Unsubscribe(onFrameOperationAborted);
+                                }
+                                else
+                                {
+                                    await abortFrameOperationAsync();
+                                }
+                            }
+                            else
+                            {
+                                // 処理中のフレーム操作があり、完了を待たずに解決しても構わない処理だったが、
+                                // 考えられる限りの完了通知を受けそびれ、結局どうにもならずに保険のタイムアウトで
+                                // 通過することを余儀なくされたケース。
+                                // 例えば、ユーザーが切り張りダイアログの OK を操作したときに、
+                                // ノート・フレーム操作を行うが、サインアウトを同時タイミングで起動すると、
+                                // 切り張りダイアログの非同期処理が終わるまで待ってしまう。これが妥当な挙動。
+                                await abortFrameOperationAsync();
+                            }
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // Any exception during preparation blocks the caller's sign-out or navigation
+                    // by returning false.
+                    _customMessageDialogService.Show(Resources.GetString("TooManyTriesToSaveBeforeSignOut"));
+                    return false;
+                }
+                finally
+                {
+                    // The dialog and content-operation flag are cleared on every path, including
+                    // the early return for a null task.
+                    IsContentOperationActivated = false;
+                    this.IsWaitingWithDialog = false;
+                    this.WaitingDialogViewModel = null;
+                }
+            }
+            return true;
+        }
+
+        async private Task<bool> PrepareSignOutWithConfirmAsync()
+        {
+            // ダイアログは表示しない。
+
+            try
+            {
+                // Both preparation and the uploading save must succeed. Any exception shows the
+                // sign-out failure message and returns false.
+                if (!await this.PrepareSignOutAsync())
+                {
+                    return false;
+                }
+
+                await this.SaveDirtyAsync(true);
+            }
+            catch
+            {
+                var message = Resources.GetString("SignOutFailed");
+                _customMessageDialogService.Show(message);
+                return false;
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// If the popup is cancelled, a force-canceling message is sent and the method still
+        /// returns true. Other failures report the failure and return false.
+        /// </summary>
+        async private Task<bool> ProcessSignOutAsync()
+        {
+            try
+            {
+                await _courseManagementToolPanelViewModel.PerformScreenLock(ScreenLockMessageKind.PresenterToViewerRequest);
+
+                _systemPopupCancellationTokenContext.Reset();
+                await _systemPopupDialogFactory().ShowAsync(this._systemPopupCancellationTokenSource.Token);
+
+                _courseManagementToolPanelViewModel.CancelScreenLock();
+            }
+            catch (OperationCanceledException)
+            {
+                await _courseManagementToolPanelViewModel.PerformScreenLock(ScreenLockMessageKind.PresenterToViewerForceCanceling);
+            }
+            catch
+            {
+                _systemPopupCancellationTokenContext.Reset();
+
+                var message = Resources.GetString("SignOutFailed");
+                _customMessageDialogService.Show(message);
+                await _courseManagementToolPanelViewModel.PerformScreenLock(ScreenLockMessageKind.PresenterToViewerFailureReport);
+                return false;
+            }
+
+            return true;
+        }
+
+        private void NavigateToSignInPage()
+        {
+            // Saved quick-login settings send the user to automatic sign-in. History is cleared so
+            // Back cannot return to this page.
+            _navigationService.Navigate(_userSettingsRepository.GetQuickLoginSettrings() != null ? "AutoSignIn" : "SignIn", null);
+            _navigationService.ClearHistory();
+        }
+
+        private void NavigateToImpersonatePage()
+        {
+            _navigationService.Navigate("Impersonate", null);
+            _navigationService.ClearHistory();
+        }
+
+        async private Task SignOutAsync()
+        {
+            Log.Debug("begin");
+
+            // Sign-out stops when preparation fails. The note is saved with upload and closed
+            // before the session is ended.
+            if (!await this.PrepareSignOutAsync())
+            {
+                return;
+            }
+
+            await this.SaveDirtyAsync(true);
+
+            this.CloseNote();
+            // なお、サインアウトしたのでこの直後にアップロードが構築されるケースに注意。
+            // 特に、失敗原因として資源不足が疑われるケースがあるので、可能なかぎり
+            // 無条件にサインインするべきである。
+
+            _userSessionService.NotifySignOut();
+
+            NavigateToSignInPage();
+
+            Log.Debug("end");
+        }
+
+        /// <summary>
+        /// Errors are only logged because this runs from event handlers and catch blocks that
+        /// cannot handle a second failure.
+        /// </summary>
+        async private void ForceSignOut()
+        {
+            Log.Debug("begin");
+
+            try
+            {
+                _userSessionService.NotifySignOut();
+
+                NavigateToSignInPage();
+
+                Log.Debug("end");
+            }
+            catch (Exception ex)
+            {
+                Log.Error(ex);
+            }
+        }
+
+        #endregion sign-out process
+
+        #region close process
+
+        /// <summary>
+        /// A failed preparation leaves the note open and the page unchanged.
+        /// </summary>
+        async private void GoBackToNoteList(Guid localNoteId)
+        {
+            this.ProfileStart($"{nameof(this.GoBackToNoteList)} : {localNoteId}");
+
+            if (!await this.PrepareSignOutAsync())
+            {
+                return;
+            }
+            await HandleFailureInUploading();
+
+            // (高頻度で発生し得ない事象と仮定する前提)
+            await this.NoteSessionViewModel.SaveDirtyAsync(false, false, TimeSpan.Zero);
+
+            // When an API or file-state exception was handled, the note is treated as invalid and
+            // its cached copy is removed if still valid. Otherwise an upload is attempted, and the
+            // note is closed and history cleared even if that upload fails.
+            if (IsAPiOrFileStateExceptionHandled)
+            {
+                this.CloseNote();
+
+                if (this._selectNoteCacheService.GetIsValidLocalNote(localNoteId))
+                {
+                    await this._selectNoteCacheService.RemoveAsync(localNoteId);
+                }
+
+                _navigationService.ClearHistory();
+                _customMessageDialogService.Show(Resources.GetString("BeInvalidNoteFile"));
+            }
+            else
+            {
+                try
+                {
+                    await this.UploadAllChangeAsync();
+                }
+                catch (Exception ex)
+                {
+                    _exceptionHandlingService.HandleException(ex);
+                }
+                finally
+                {
+                    this.CloseNote();
+                    _navigationService.ClearHistory();
+                    _customMessageDialogService.Show(Resources.GetString("NoteFileSavingFailedAndHaveToGoBack"));
+                }
+            }
+
+            this.ProfileEnd();
+        }
+
+        async private void GoToMenu()
+        {
+            this.ProfileStart($"{nameof(this.GoToMenu)}");
+
+            if (!await this.PrepareSignOutAsync())
+            {
+                return;
+            }
+            await HandleFailureInUploading();
+
+            if (IsAPiOrFileStateExceptionHandled)
+            {
+                this.CloseNote();
+
+                // Value throws InvalidOperationException if there is no last selected note.
+                var localNoteId = _lastSelectedNote.GetLocalNoteId();
+
+                if (this._selectNoteCacheService.GetIsValidLocalNote(localNoteId.Value))
+                {
+                    await this._selectNoteCacheService.RemoveAsync(localNoteId.Value);
+                }
+
+                _navigationService.ClearHistory();
+                _customMessageDialogService.Show(Resources.GetString("BeInvalidNoteFile"));
+            }
+            else
+            {
+                this.CloseNote();
+
+                var localNoteId = _lastSelectedNote.GetLocalNoteId();
+
+                // Both branches navigate to note selection. The failure message is shown only when
+                // the local note is no longer valid.
+                if (this._selectNoteCacheService.GetIsValidLocalNote(localNoteId.Value))
+                {
+                    _navigationService.Navigate("SelectNote", null);
+                    _navigationService.ClearHistory();
+                }
+                else
+                {
+                    _navigationService.Navigate("SelectNote", null);
+                    _navigationService.ClearHistory();
+                    _customMessageDialogService.Show(Resources.GetString("NoteFileSavingFailedAndHaveToGoBack"));
+                }
+            }
+
+            this.ProfileEnd();
+        }
+
+        #endregion close process
+
+        #region object process
+
+        async private Task EditAsync(EditCardFrameCommandArgs args)
+        {
+            // An existing object status means another operation is running, so the user must
+            // confirm before it is replaced.
+            if (this.ObjectStatus != null)
+            {
+                var confirmContainer = new ConfirmContainerMessage(Resources.GetString("Edit"),
+                     Resources.GetString("EditEventMessage"),
+                     Resources.GetString("Edit"),
+                     Resources.GetString("Cancel"));
+
+                if (!await _customMessageDialogService.ShowAsync(confirmContainer))
+                {
+                    return;
+                }
+            }
+
+            // Finished frame operations are cleared before saving, so the upload reflects only
+            // pending work.
+            await this.CleanupCompletedFrameOperationsAsync();
+
+            try
+            {
+                // (画像やオブジェクトの即時アップロードが潜在している可能性に備える)
+                await this.SaveDirtyAsync(false);
+
+                // 本処理で内容をダウンロードせず操作を行うため、アップロードする。
+                await this.UploadAllChangeAsync();
+            }
+
+            catch (Exception ex)
+            {
+                this.HandleFailureInUploading();
+                return;
+            }
+
+            this.ObjectStatus = new ObjectStatusViewModel<ICardViewModel[]>(args.SelectedItems, _workspaceFactory, _applicationTransaction, _messageBroadcasterService,
+                workspace => this.UploadAllChangeAsync());
+
+            // If preparation fails, editing is refused. The note is closed and the user is signed
+            // out.
+            if (!await this.ObjectStatus.PrepareAsync())
+            {
+                this.ObjectStatus.Dispose();
+                this.ObjectStatus = null;
+                this._customMessageDialogService.Show(Resources.GetString("YouCannotEidit"));
+                this.CloseNote();
+                this.ForceSignOut();
+                return;
+            }
+
+            // The handler disposes the status and then defers saving until the current application
+            // transaction ends. The inner handler removes itself, so each completion triggers only
+            // one save and upload.
+            this.ObjectStatus.Completed += delegate
+            {
+                this.ObjectStatus.Dispose();
+                this.ObjectStatus = null;
+
+                // ステータスが変化した旨の通知を飛ばす
+                DispatchReviserStatus();
+
+                async void onTransactionEnded(object sender1, EventArgs e1)
+                {
+                    this._applicationTransaction.Ended -= onTransactionEnded;
+
+                    // (オブジェクト編集結果のアップロードが潜在している可能性はないが、
+                    //  サーバーへの負荷が大きくなるとデッドロックしそうなので、
+                    //  途中で損なわれにくくするのが目的で処理を分ける)
+                    await this.SaveDirtyAsync(false);
+
+                    await this.UploadAllChangeAsync();
+                }
+
+                this._applicationTransaction.Ended += onTransactionEnded;
+            };
+
+            // ステータスが変化した旨の通知を行う
+            this.DispatchReviserStatus();
+        }
+
+        async private Task ShareAsync(CardsUploadingArgs args)
+        {
+            await this.CleanupCompletedFrameOperationsAsync();
+
+            try
+            {
+                // (画像やオブジェクトの即時アップロードが潜在している可能性に備える)
+                await this.SaveDirtyAsync(false);
+
+                // 本処理で内容をダウンロードせず操作を行うため、アップロードする。
+                await this.UploadAllChangeAsync();
+            }
+            catch (Exception ex)
+            {
+                this.HandleFailureInUploading();
+                return;
+            }
+
+            // Manual sharing is checked only after the upload, so local changes are already saved
+            // when sharing is refused.
+            if (this.LatestServerCapabilities.AllowManualSharing == false)
+            {
+                var message = Resources.GetString("IsNotEnableToManualSharing");
+                this._customMessageDialogService.Show(message);
+                return;
+            }
+
+            this.ObjectStatus = new ShareStatusViewModel(args.SelectedItems, _workspaceFactory, _applicationTransaction, _messageBroadcasterService, _multiCardSharingService, _userSessionService,
+                                                         _customMessageDialogService, _comparisonStateService,
+                                                         workspace => this.UploadAllChangeAsync());
+
+            // Failed preparation cancels the status before disposing it and leaves the note open.
+            if (!await this.ObjectStatus.PrepareAsync())
+            {
+                // 権限がなくて共有できないと言った今さらの結論を得た場合は、解除して無条件に中止できる。
+                this.ObjectStatus.Cancel();
+                this.ObjectStatus.Dispose();
+                this.ObjectStatus = null;
+                return;
+            }
+
+            this.ObjectStatus.Completed += delegate
+            {
+                this.ObjectStatus.Dispose();
+                this.ObjectStatus = null;
+
+                // ステータスが変化した旨の通知を飛ばす
+                DispatchReviserStatus();
+
+                async void onTransactionEnded(object sender1, EventArgs e1)
+                {
+                    this._applicationTransaction.Ended -= onTransactionEnded;
+
+                    // (オブジェクト編集結果のアップロードが潜在している可能性はないが、
+                    //  サーバーへの負荷が大きくなるとデッドロックしそうなので、
+                    //  途中で損なわれにくくするのが目的で処理を分ける)
+                    await this.SaveDirtyAsync(false);
+
+                    await this.UploadAllChangeAsync();
+                }
+
+                this._applicationTransaction.Ended += onTransactionEnded;
+            };
+
+            // ステータスが変化した旨の通知を行う
+            this.DispatchReviserStatus();
+        }
+
+        async private Task DistributeAsync(CardsUploadingArgs args)
+        {
+            await this.CleanupCompletedFrameOperationsAsync();
+
+            try
+            {
+                // (画像やオブジェクトの即時アップロードが潜在している可能性に備える)
+                await this.SaveDirtyAsync(false);
+
+                // 本処理で内容をダウンロードせず操作を行うため、アップロードする。
+                await this.UploadAllChangeAsync();
+            }
+            catch (Exception ex)
+            {
+                this.HandleFailureInUploading();
+                return;
+            }
+            // Handing out cards needs both sharing-change permission and the Standard license
+            // flag.
+            if (this.LatestServerCapabilities.AllowSharingChange == false)
+            {
+                var message = Resources.GetString("IsNotEnableToSharingChange");
+                this._customMessageDialogService.Show(message);
+                return;
+            }
+            if (this.LatestServerCapabilities.ProductLicense.HasFlag(ProductLicense.Standard) == false)
+            {
+                var message = Resources.GetString("IsNotProductLicenseStandard");
+                this._customMessageDialogService.Show(message);
+                return;
+            }
+
+            this.ObjectStatus = new DistributeStatusViewModel(args.SelectedItems, _workspaceFactory, _applicationTransaction, _messageBroadcasterService, _multiCardSharingService, _userSessionService,
+                                                         _customMessageDialogService,
+                                                         workspace => this.UploadAllChangeAsync());
+
+            // Failed preparation cancels the status before disposing it and leaves the note open.
+            if (!await this.ObjectStatus.PrepareAsync())
+            {
+                // 権限がなくて共有できないと言った今さらの結論を得た場合は、解除して無条件に中止できる。
+                this.ObjectStatus.Cancel();
+                this.ObjectStatus.Dispose();
+                this.ObjectStatus = null;
+                return;
+            }
+
+            // The completion handler works the same way as the one for sharing: it disposes the
+            // status, then saves and uploads once when the transaction ends.
+            this.ObjectStatus.Completed += delegate
+            {
+                this.ObjectStatus.Dispose();
+                this.ObjectStatus = null;
+
+                // ステータスが変化した旨の通知を飛ばす
+                DispatchReviserStatus();
+
+                async void onTransactionEnded(object sender1, EventArgs e1)
+                {
+                    this._applicationTransaction.Ended -= onTransactionEnded;
+
+                    // (オブジェクト編集結果のアップロードが潜在している可能性はないが、
+                    //  サーバーへの負荷が大きくなるとデッドロックしそうなので、
+                    //  途中で損なわれにくくするのが目的で処理を分ける)
+                    await this.SaveDirtyAsync(false);
+
+                    await this.UploadAllChangeAsync();
+                }
+
+                this._applicationTransaction.Ended += onTransactionEnded;
+            };
+
+            // ステータスが変化した旨の通知を行う
+            this.DispatchReviserStatus();
+        }
+
+        #endregion object process
+    }
+}

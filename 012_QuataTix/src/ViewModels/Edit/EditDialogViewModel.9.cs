@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Windows.Graphics.Printing;
+using Windows.Storage;
+using Windows.Storage.Pickers;
+using Windows.System;
+using Windows.UI.Xaml;
+using DravoNia.Foundation;
+using DravoNia.UI;
+using DravoNiaDX;
+using QuataTix.Formatting;
+using QuataTix.Models.Materials;
+using QuataTix.Serializing;
+using QuataTix.Services;
+using QuataTix.Services.Print;
+using QuataTix.Services.Remote;
+using QuataTix.UI.Transitions;
+using QuataTix.ViewModels.Cards;
+using QuataTix.ViewModels.Common;
+
+namespace QuataTix.ViewModels.Edit
+{
+	public sealed partial class EditDialogViewModel : DialogSource<EditDialogResult>, IEditDialogViewModel, IZoomInOutDialogSource, IContentViewData, IKnownScreenRect, IPrintCallback
+	{
+		async Task AddMaterialBoxAsync(IEnumerable<StorageFile> files) {
+			// An empty or null selection returns before any folder dialog appears.
+			if (files == null || !files.Any()) {
+				return;
+			}
+
+			var result = await _selectMaterialBoxFolderDialogViewModel.ShowDialogAsync(
+				_noteSessionViewModel.Session,
+				new List<long>(),
+				_resourceLoader.GetString("Code_SaveMaterialSubmitText"),
+				_queryMaterialNameDialogViewModel,
+			    (folder, boxFolder) =>
+			    {
+					//m:Do nothing.
+			    }
+			);
+			// A cancelled folder choice saves nothing.
+			if (result.IsCancelled) {
+				return;
+			}
+
+			var folderToSaveInto = result.Data;
+
+			using (_showProgressState.BeginProcessing()) {
+				_noteSessionViewModel.UploadUnusableMaterials(files, folderToSaveInto);
+			}
+		}
+
+		#region Printing
+
+		async Task<UIElement> CreatePreviewPageAsync(int page, PrintPageDescription desc, CancellationToken cancellationToken, bool isContentLayoutAdjusting) {
+			// The print page index selects a card from the current series view. Preview pages
+			// render a thumbnail sized to the imageable area.
+			var cardViewModel = (CardViewModel)CardSeriesView[page];
+
+			var thumbnailImage = await cardViewModel.CreateThumbnailImageForPrintingAsync(_printingImgeRendererHost, Math2D.Size(desc.ImageableRect), cancellationToken, new Progress<AmountOfDataTransferred>());
+			return PrintElementFactory.CreatePrintContent(desc, isContentLayoutAdjusting, thumbnailImage);
+		}
+
+		async Task<UIElement> CreateAutoModePageAsync(int page, PrintPageDescription desc, bool isContentLayoutAdjusting, CancellationToken cancellationToken) {
+			var imageSize = PrintSpecification.GetImageRenderSize(desc);
+			var image = await ((CardViewModel)_cardSeries.View[page]).CreateImageAsync(_printingImgeRendererHost, imageSize, isContentLayoutAdjusting, cancellationToken, new Progress<AmountOfDataTransferred>());
+			return PrintElementFactory.CreatePrintContent(desc, isContentLayoutAdjusting, image);
+		}
+
+		async Task ShowPrintUIAsync() {
+			await PrintManager.ShowPrintUIAsync();
+		}
+
+		#endregion
+
+		#region File
+		async Task SaveAsPdfAsync() {
+			var courseTitle = _noteSessionViewModel.CourseTitle;
+			var noteName = _noteSessionViewModel.Header.NoteName;
+			var author = UserNameFormatter.Format(_userSessionService.SignedInUser.PersonalUser);
+			// The name joins course, author and note, strips characters not allowed in file names,
+			// and is clipped to 100 characters before being suggested to the picker.
+			var name = StringHelper.Clip(RemoteDataHelper.EscapeInvalidFileNameChars($"{courseTitle}_{author}_{noteName}"), 100);
+			var file = await SaveAsPdfAsync(name);
+			if (file == null) {
+				return;
+			}
+
+			var commands = new List<ResourceDialogCommand>();
+			commands.Add(new ResourceDialogCommand { Id = true, Label = new ResourceStringResolver("Code_OpenWithOtherApp") });
+			commands.Add(new ResourceDialogCommand { Id = false, Label = new ResourceStringResolver("Code_Close"), CommandType = DialogCommandType.Cancel });
+			var result = await _messageDialogService.ShowResourceAsync(new ResourceStringResolver("Code_SavedInTheFollowingFile", file.Path), commands);
+			// Only the command with Id true opens the file. Close and dismissal both skip
+			// launching.
+			if (result is true) {
+				var options = new LauncherOptions();
+				// The user chooses which app opens the PDF instead of the default handler.
+				options.DisplayApplicationPicker = true;
+				await Launcher.LaunchFileAsync(file, options);
+			}
+		}
+
+		async Task<StorageFile> SaveAsPdfAsync(string name) {
+			// Invariant culture keeps the producer string, app name plus version, independent of
+			// the user's locale.
+			var producer = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1}", _appPackageInformationService.GetAppName(), _appPackageInformationService.GetVersionString());
+			return await Awaitables.Using<AsyncDetachable<TemporaryFile>>(() => new AsyncDetachable<TemporaryFile>()).ProcessAsync(async candidate => {
+			    using (var waitingDialog = new WaitingDialogViewModel(_safeCommandFactory, isCancellable: true, isCancelCommandVisible: true)) {
+					waitingDialog.Message = _resourceLoader.GetString("Code_ExportingToPdf");
+					ExportProgressDialog = waitingDialog;
+					try {
+						// The PDF is written to a temporary file first, and it is moved to the
+						// chosen location only after the user picks one.
+						candidate.Attach(await CardToPdf.CreatePdfFileAsync(
+							_noteSessionViewModel.CreateUserTemporaryFileAsync,
+							producer,
+							CardSeriesView.Cast<CardViewModel>().ToList(),
+							waitingDialog.CancellationToken,
+							new Progress<double>(entry => {
+								waitingDialog.ProgressPercentage = ProgressUtils.ClampProgressPercentage(entry);
+							})));
+					} finally {
+						ExportProgressDialog = null;
+						IsVisibleControl.Value = true;
+					}
+				}
+
+				// The picker opens only after the PDF has been produced. Cancelling it returns
+				// null, and the caller then shows no message.
+				var savePicker = new FileSavePicker();
+				savePicker.SuggestedFileName = name;
+				savePicker.SuggestedStartLocation = PickerLocationId.DocumentsLibrary;
+	            savePicker.SettingsIdentifier = nameof(PickerLocationId.DocumentsLibrary);
+				savePicker.FileTypeChoices.Add("PDF", FileExtensions.PdfFileExtensions.ToList());
+				var file = await savePicker.PickSaveFileAsync();
+				if (file == null) {
+					return null;
+				}
+
+				using (_showProgressState.BeginProcessing()) {
+					await candidate.Ref.Ref.MoveAndReplaceAsync(file);
+				}
+				// Both Detach calls hand the moved file to the caller, so disposing the outer
+				// Using no longer deletes it. Every earlier exit, including a cancelled picker or
+				// a failed export, leaves the temporary file attached and it is disposed.
+				return candidate.Detach().Detach();
+			});
+		}
+		#endregion
+
+		#region Play Movie
+
+		async Task SaveAsMovieAsync() {
+		    var name = StringHelper.Clip(RemoteDataHelper.EscapeInvalidFileNameChars(_noteSessionViewModel.Header.NoteName), 100);
+		    var producer = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1}", _appPackageInformationService.GetAppName(), _appPackageInformationService.GetVersionString());
+			// Unlike the PDF path, nothing is detached here, so the temporary file is always
+			// disposed when this block ends.
+			using (var candidates = new AsyncDetachable<TemporaryFile>()) {
+				var waitingDialog = new WaitingDialogViewModel(_safeCommandFactory, isCancellable: true, isCancelCommandVisible: true);
+				waitingDialog.Message = _resourceLoader.GetString("Code_ExportingToVideoFile");
+				ExportProgressDialog = waitingDialog;
+				try {
+					var videoProgressPercentage = 0.0;
+					var hasAudio = false;
+					var audioProgressPercentage = 0.0;
+					candidates.Attach(await _cardSeries.CreateVideoFileAsync(name, producer, _noteSessionViewModel.CreateUserTemporaryFileAsync, waitingDialog.CancellationToken, new Progress<DXMovieProgress>(entry => {
+						if (entry.ProgressType == DXMovieProgressType.VideoEncoding) {
+							// Percentages are kept per phase. With audio, each phase counts for
+							// half, so 40% video and 60% audio shows (40 + 60) * 0.5 = 50%. A
+							// Total of zero yields NaN or infinity before the clamp.
+							videoProgressPercentage = entry.Proceeded / (double)entry.Total * 100;
+						}
+						// The audio phase is only reported when the movie has audio. Until that
+						// happens, video progress alone drives the bar, so the bar does not stall
+						// at half.
+						if (entry.ProgressType == DXMovieProgressType.AudioUcmCopying) {
+							hasAudio = true;
+							audioProgressPercentage = entry.Proceeded / (double)entry.Total * 100;
+						}
+						waitingDialog.ProgressPercentage = hasAudio
+							? ProgressUtils.ClampProgressPercentage((videoProgressPercentage + audioProgressPercentage) * 0.5)
+							: ProgressUtils.ClampProgressPercentage(videoProgressPercentage);
+					})));
+				} finally {
+					ExportProgressDialog = null;
+					IsVisibleControl.Value = true;
+				}
+
+				var savePicker = new FileSavePicker();
+				savePicker.SuggestedFileName = name;
+				savePicker.SuggestedStartLocation = PickerLocationId.VideosLibrary;
+				savePicker.SettingsIdentifier = nameof(PickerLocationId.VideosLibrary);
+				savePicker.FileTypeChoices.Add("Movie", FileExtensions.MovieFileExtensions.ToList());
+				var file = await savePicker.PickSaveFileAsync();
+				if (file == null) {
+					return;
+				}
+
+				using (_showProgressState.BeginProcessing()) {
+				    await candidates.Ref.Ref.MoveAndReplaceAsync(file);
+				}
+			}
+			// This message shows the note name, not the saved path, and it is reached only when
+			// the user picked a file.
+			await _messageDialogService.ShowResourceAsync(new ResourceStringResolver("Code_SavedInTheFollowingFile", _noteSessionViewModel.Header.NoteName), new ResourceIdCommand("Code_Ok", isDefault: true, isCancel: true));
+		}
+
+		#endregion
+	}
+}

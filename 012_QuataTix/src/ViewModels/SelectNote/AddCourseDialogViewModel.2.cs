@@ -1,0 +1,591 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using QuataTix.ViewModels.Common;
+using Prism.Commands;
+using Prism.Mvvm;
+using Prism.Windows.AppModel.Toolkit;
+using DravoNia.Foundation;
+using DravoNia.Logging;
+using DravoNia.UI;
+using DravoNia.Compat;
+using QuataTix.Services;
+using QuataTix.Services.Storage;
+using QuataTix.Services.Logging;
+using QuataTix.Services.Sessions;
+using QuataTix.Models.Local;
+using QuataTix.Models.Local.Views;
+using QuataTix.Models.Remote;
+using Windows.UI.Xaml.Controls;
+using System.Text.RegularExpressions;
+
+namespace QuataTix.ViewModels.SelectNote
+{
+    public sealed partial class AddCourseDialogViewModel
+        : DialogSource<LocalCourseView>, IAddCourseDialogViewModel, IListPageNavigationDialogViewModel
+    {
+        private sealed class SelectUserGroupPageViewModel
+            : BindableBase, ISelectUserGroupPageViewModel
+        {
+            private readonly DravoNia.UI.IAsyncCommand<CompatListViewItem> _deleteCommand;
+
+            private readonly DravoNia.UI.IAsyncCommand _headerButtonClickCommand;
+
+            private readonly ItemGroupCollection _itemGroups;
+
+            private readonly IMessageDialogService _messageDialogService;
+
+            private readonly Prism.Windows.AppModel.IResourceLoader _resourceLoader;
+
+            private readonly DravoNia.Foundation.IProcessState _showProgressState;
+
+            private readonly IUserSession _userSession;
+
+            private bool _isEditing;
+
+            public BindableCompatListViewMode ViewMode { get; } = new BindableCompatListViewMode();
+
+            public SelectUserGroupPageViewModel(
+                ISafeCommandFactory safeCommandFactory,
+                IMessageDialogService messageDialogService,
+                Prism.Windows.AppModel.IResourceLoader resourceLoader,
+                IUserSession userSession,
+                IProcessState processState,
+                IProcessState showProgressState,
+                TaskQueue serialExecutor,
+                Func<RemoteUserGroup, Task> showSubjectList,
+                Func<Task> createNewUserGroup)
+            {
+                this._messageDialogService = messageDialogService;
+                this._resourceLoader = resourceLoader;
+                this._userSession = userSession;
+                this._showProgressState = showProgressState;
+                this.LoadingState = new ProcessState();
+#pragma warning disable SA1107 // Code must not contain multiple statements on one line
+                // The writable BindableString is handed to the item collection, which sets it,
+                // while the page exposes it only through the read-only interface.
+                var emptyMessage = new BindableString(); this.EmptyMessage = emptyMessage;
+#pragma warning restore SA1107 // Code must not contain multiple statements on one line
+                this._itemGroups = new ItemGroupCollection(
+                    safeCommandFactory, userSession, processState, this.LoadingState, emptyMessage, serialExecutor, showSubjectList, ChangedEventSources.Empty);
+                this.BeginDeleteCommand = safeCommandFactory.FromSyncHandler(
+                    processState, this.BeginDelete);
+                this.EndEditCommand = safeCommandFactory.FromSyncHandler(
+                    processState, this.EndEdit);
+                this._deleteCommand = safeCommandFactory.FromAsyncHandler<CompatListViewItem>(
+                    processState, this.DeleteAsync);
+                // The header button can run only while the list is in single-selection mode, so
+                // BeginDelete and EndEdit raise CanExecuteChanged after switching the mode.
+                this._headerButtonClickCommand = safeCommandFactory.FromAsyncHandler(
+                    processState,
+                    createNewUserGroup,
+                    () => this.ViewMode.Mode.SelectionMode == CompatListViewSelectionMode.Single);
+            }
+
+            public IEnumerable<IListItemGroupViewModel> ItemGroups => this._itemGroups;
+
+            public ProcessState LoadingState { get; }
+
+            public string Title => this._resourceLoader.GetString("Code_AddCourseTitle");
+
+            public string Subtitle => string.Empty;
+
+            public bool HasMessage => true;
+
+            public string Message => this._resourceLoader.GetString("Code_SelectGroupToAddCourse");
+
+            public IBindableString EmptyMessage { get; }
+
+            public bool HasHeaderButton => true;
+
+            public string HeaderButtonText => this._resourceLoader.GetString("Code_CreateNewGroup");
+
+            public ICommand HeaderButtonClickCommand => this._headerButtonClickCommand;
+
+            public bool IsEditing
+            {
+                get => this._isEditing;
+
+                private set => this.SetProperty(ref this._isEditing, value);
+            }
+
+            public ICommand BeginDeleteCommand { get; }
+
+            public ICommand EndEditCommand { get; }
+
+            public ICommand ItemDeleteCommand => this._deleteCommand;
+
+            private void BeginDelete()
+            {
+                this.ViewMode.Mode = CompatListViewMode.SingleSelectDelete;
+                this.IsEditing = true;
+                this._headerButtonClickCommand.RaiseCanExecuteChanged();
+            }
+
+            private void EndEdit()
+            {
+                this.ViewMode.Mode = CompatListViewMode.ItemClick;
+                this.IsEditing = false;
+                this._headerButtonClickCommand.RaiseCanExecuteChanged();
+            }
+
+            private async Task DeleteAsync(CompatListViewItem viewItem)
+            {
+                // Only rows that carry a RemoteUserGroup can be deleted; any other content is
+                // ignored.
+                if (!(viewItem.Content is ListItemViewModel<RemoteUserGroup> item))
+                {
+                    return;
+                }
+
+                try
+                {
+                    var result = await this._messageDialogService.ShowResourceAsync(
+                        new ResourceStringResolver("Code_ConfirmDeleteUserGroup"),
+                        new StaticStringProvider(item.Tag.GroupName),
+                        new List<ResourceDialogCommand>
+                        {
+                            new ResourceDialogCommand { Id = false, Label = new ResourceStringResolver("Code_Cancel"), CommandType = DialogCommandType.Cancel },
+                            new ResourceDialogCommand { Id = true, Label = new ResourceStringResolver("Code_Delete") },
+                        });
+
+                    // Only an explicit true from the Delete button continues; Cancel, or the
+                    // dialog being dismissed, leaves the group in place.
+                    if (!(result is true))
+                    {
+                        return;
+                    }
+
+                    using (this._showProgressState.BeginProcessing())
+                    {
+                        await this._userSession.DeleteUserGroupAsync(item.Tag.GroupId, CancellationToken.None);
+                    }
+
+                    // The list reloads only after the server delete succeeds; if the delete
+                    // throws, the list is left as it was.
+                    this._itemGroups.LoadItems();
+                }
+                finally
+                {
+                    // The row is deselected on every path, including cancel and failure, so the
+                    // delete selection does not stick.
+                    item.IsSelected = false;
+                }
+            }
+
+            private sealed class ItemGroupCollection
+                : ObservableCollection<IListItemGroupViewModel>, IListItemGroupViewModelCollection
+            {
+                private readonly IChangedEventSource _changedEventSource;
+
+                private readonly BindableString _emptyMessage;
+
+                private readonly IProcessState _loadingState;
+
+                private readonly IProcessState _processState;
+
+                private readonly ISafeCommandFactory _safeCommandFactory;
+
+                private readonly Func<RemoteUserGroup, Task> _showSubjectList;
+
+                private readonly IUserSession _userSession;
+                private readonly TaskQueue _serialExecutor;
+
+                public ItemGroupCollection(
+                    ISafeCommandFactory safeCommandFactory,
+                    IUserSession userSession,
+                    IProcessState processState,
+                    IProcessState loadingState,
+                    BindableString emptyMessage,
+                    TaskQueue serialExecutor,
+                    Func<RemoteUserGroup, Task> showSubjectList,
+                    IChangedEventSource changedEventSource)
+                {
+                    this._loadingState = loadingState;
+                    this._emptyMessage = emptyMessage;
+                    this._processState = processState;
+                    this._safeCommandFactory = safeCommandFactory;
+                    this._userSession = userSession;
+                    this._showSubjectList = showSubjectList;
+                    this._changedEventSource = changedEventSource;
+                    this._serialExecutor = serialExecutor;
+                    // Loading begins during construction, so the collection fills asynchronously
+                    // after the page is created.
+                    this.LoadItems();
+                }
+
+                private ICommand CreateClickCommand(RemoteUserGroup userGroup)
+                {
+                    return this._safeCommandFactory.FromAsyncHandler(
+                        this._processState,
+                        () => this._showSubjectList(userGroup));
+                }
+
+                public void LoadItems()
+                {
+                    // A new load cancels any queued or running load first, so a reload after a
+                    // delete replaces the list rather than racing with an older request.
+                    this._serialExecutor.CancelAll();
+                    this._serialExecutor.Post(async ct =>
+                    {
+                        using (this._loadingState.BeginProcessing())
+                        {
+                            // The empty message is cleared when each load starts; it is set again
+                            // only when a load fails.
+                            this._emptyMessage.Clear();
+                            var list = await this._userSession.ListUserGroupAsync(ct);
+                            // The groups are cleared only after the request returns, so the old
+                            // list stays visible while loading; an empty result leaves the
+                            // collection with no groups.
+                            this.Clear();
+                            if (list.Count <= 0)
+                            {
+                                return;
+                            }
+                            // Every group row gets both the primary and the delete capability;
+                            // each row's Tag keeps its RemoteUserGroup so that delete and click
+                            // can reach it.
+                            var caps = default(CompatListViewItemCaps)
+                                .AddCaps(CompatListViewItemCaps.Primary)
+                                .AddCaps(CompatListViewItemCaps.Delete);
+                            this.Add(
+                                ListItemGroupViewModel.Create(list.Select<RemoteUserGroup, IListItemViewModel>(entry =>
+                                    new ListItemViewModel<RemoteUserGroup>(
+                                            this._changedEventSource)
+                                    {
+                                        HasNext = true,
+                                        ItemText = entry.GroupName,
+                                        ClickCommand = this.CreateClickCommand(entry),
+                                        ItemCaps = caps,
+                                        Tag = entry,
+                                    }).ToList()));
+                        }
+                    },
+                    args =>
+                    {
+                        // Load errors are logged and their message is shown as the list's empty
+                        // message, so they do not reach the caller.
+                        if (!(args.Exception is null))
+                        {
+                            Log.Warn(args.Exception);
+                            this._emptyMessage.Value = args.Exception.Message;
+                        }
+                    });
+                }
+            }
+        }
+
+        private sealed partial class SelectSubjectPageViewModel
+            : IListPageContentViewModel, IGoBackSupport
+        {
+            private readonly Action _goBack;
+
+            private readonly IProcessState _processState;
+
+            private readonly Prism.Windows.AppModel.IResourceLoader _resourceLoader;
+
+            private readonly ISafeCommandFactory _safeCommandFactory;
+
+            private readonly Func<CourseEntry, Task> _showConfirm;
+
+            private readonly RemoteUserGroup _userGroup;
+
+            private readonly string _userGroupCode;
+        }
+
+        private sealed class CourseEntry
+        {
+            public CourseEntry(CourseEntryType entryType, RemoteUserGroup userGroup, string userGroupCode, RemoteSubject subject)
+            {
+                this.EntryType = entryType;
+                this.UserGroup = userGroup;
+                this.UserGroupCode = userGroupCode;
+                this.Subject = subject;
+            }
+
+            public RemoteUserGroup UserGroup { get; }
+
+            public RemoteSubject Subject { get; }
+
+            public CourseEntryType EntryType { get; }
+
+            public string UserGroupCode { get; }
+        }
+
+        private async Task SubmitNewSubjectAsync(CourseEntry entry)
+        {
+            IList<RemoteSubject> newList;
+            // The progress state is held only for the server call and ends before the dialog is
+            // closed.
+            using (this._showProgressState.BeginProcessing())
+            {
+                newList = await this._userSession.AddCourseAsync(
+                    entry.UserGroup.GroupId, new[] { entry.Subject }, default);
+            }
+
+            // Close returns non-null when the step transition could not be closed; the steps after
+            // this run back to back, so the method leaves here rather than releasing the dialog.
+            if (!(this._stepTransition.Close() is null))
+            {
+                // 連続して動作するので失敗した場合は抜ける
+                return;
+            }
+
+            await this.ReleaseDialogAsync()
+                .ContinueWithWatchErrorAsync(ex =>
+                {
+                    this._messageDialogService.ShowError(ex);
+                })
+                .ConfigureAwait(false);
+
+            // A subject whose id is below the temporary-id threshold is reported as added without
+            // building a local course view or setting it on the current note.
+            if (entry.Subject.SubjectId < RemoteIdGenerator.TemporaryIdThreshold)
+            {
+                this.ShowCompletedMessageAsync(entry)
+                    .ContinueWithWatchErrorAsync(ex =>
+                    {
+                        Log.Warn(ex);
+                    })
+                    .ConfigureAwait(false);
+                return;
+            }
+
+            var account = this._userSession.GetAccount();
+            // The new subject is looked up in the list returned by the server by the id that was
+            // submitted; when it is absent, no course is set, but the completion message still
+            // shows.
+            var subject = newList.FirstOrDefault(
+                v => v.SubjectId == entry.Subject.SubjectId);
+            if (!(subject is null))
+            {
+                var course = new LocalCourseView(
+                    new LocalCourse(
+                        new LocalCourseIds(account.UserId, subject.SubjectId, 0),
+                        subject.SubjectCode, subject.SubjectName, 0, true),
+                    ++this._batchCount);
+                // Setting the course and showing the message are not awaited; their failures are
+                // only logged, so SubmitNewSubjectAsync returns before either one finishes.
+                this._currentNote.SetCourseAsync(course, default)
+                    .ContinueWithWatchErrorAsync(ex =>
+                    {
+                        Log.Warn(ex);
+                    })
+                    .ConfigureAwait(false);
+            }
+
+            this.ShowCompletedMessageAsync(entry)
+                .ContinueWithWatchErrorAsync(ex =>
+                {
+                    Log.Warn(ex);
+                })
+                .ConfigureAwait(false);
+        }
+
+        private async Task ShowCompletedMessageAsync(CourseEntry entry)
+        {
+            await this._messageDialogService.ShowResourceAsync(
+                new ResourceStringResolver("Code_AddCourseCompleted"),
+                new StaticStringProvider(entry.Subject.SubjectName));
+        }
+
+        private async Task ShowUserGroupCodeDialogAsync(RemoteUserGroupEx userGroup)
+        {
+            var defaultValues = new Dictionary<char, string>()
+            {
+                { '6', "" },
+                { 'B', "B" },
+                { 'G', "G" },
+                { 'H', "H" },
+                { 'M', "M" },
+            };
+            // This counts the leading characters of the group code that are keys of the table
+            // above; the scan stops at the first character that is not a key.
+            int i = 0;
+            for (; i < userGroup.GroupCode.Length; ++i)
+            {
+                if (!defaultValues.ContainsKey(userGroup.GroupCode[i]))
+                    break;
+            }
+            // defaultGroupCode is the matched prefix. For a code "BG1234" it is "BG", and the user
+            // then has to type only the remaining "1234".
+            var defaultGroupCode = userGroup.GroupCode.Substring(0, i);
+
+            using (var vm = new InputUserGroupCodeDialogViewModel())
+            {
+                // The dialog reopens until the user enters an accepted code or dismisses it; each
+                // pass clears the previous error and builds a new dialog bound to the same view
+                // model.
+                for (; ; )
+                {
+                    vm.ErrorMessage.Value = string.Empty;
+                    object result;
+                    var dialog = new InputUserGroupCodeDialog
+                    {
+                        DataContext = vm
+                    };
+                    using (var native = dialog.GetNativeSource<Windows.UI.Xaml.Controls.ContentDialog>())
+                    {
+                        vm.ViewSource.Value = native.Object;
+                        result = await native.ShowAsync();
+                    }
+                    // The native dialog source is released once ShowAsync completes, so the view
+                    // model must not keep a reference to it.
+                    vm.ViewSource.Value = null;
+
+                    // Any result other than the primary button, including a null result, ends the
+                    // flow without joining.
+                    if (!(result is Windows.UI.Xaml.Controls.ContentDialogResult cdr)
+                        || cdr != Windows.UI.Xaml.Controls.ContentDialogResult.Primary)
+                    {
+                        return;
+                    }
+
+                    // validation
+                    var inputValue = vm.GroupCode.Value.Trim();
+                    // The pattern accepts letters of either case, digits and the characters . @ _
+                    // , % ' -, and matches an empty string as well.
+                    if (Regex.Match(inputValue, @"^[A-Z0-9\.@_,%'-]*$", RegexOptions.IgnoreCase).Success == false)
+                    {
+                        vm.ErrorMessage.Value = this._resourceLoader.GetString("Code_InvalidUserEcode");
+                        continue;
+                    }
+                    // Input may be no longer than the part of the group code after the prefix; for
+                    // a six-character code with a two-character prefix, at most four characters
+                    // are allowed.
+                    if (inputValue.Length > (userGroup.GroupCode.Length - defaultGroupCode.Length))
+                    {
+                        vm.ErrorMessage.Value = this._resourceLoader.GetString("Code_InvalidUserEcode");
+                        continue;
+                    }
+
+                    var userGroupCode = defaultGroupCode + inputValue;
+                    // Only the text before the first '|' is compared with the group's code.
+                    var groupCodeSplit = userGroupCode.Split('|');
+                    var groupCode = groupCodeSplit.Length > 0 ? groupCodeSplit[0] : userGroupCode;
+                    if (groupCode != userGroup.GroupCode)
+                    {
+                        vm.ErrorMessage.Value = this._resourceLoader.GetString("Code_InvalidUserEcode");
+                        continue;
+                    }
+
+                    using (this._showProgressState.BeginProcessing())
+                    {
+                        // The join call sends the value typed by the user exactly as held in the
+                        // view model.
+                        await this._userSession.JoinUserGroupAsync(userGroup.GroupId, vm.GroupCode.Value);
+                    }
+                    this.ShowListSubject(userGroup);
+                    break;
+                }
+            }
+        }
+
+        private async Task ShowHowToAddUserGroupMemberDialogAsync()
+        {
+            using (var vm = new HowToAddUserGroupMemberDialogViewModel())
+            {
+                var dialog = new HowToAddUserGroupMemberDialog
+                {
+                    DataContext = vm
+                };
+                using (var native = dialog.GetNativeSource<Windows.UI.Xaml.Controls.ContentDialog>())
+                {
+                    await native.ShowAsync();
+                }
+            }
+        }
+
+        public async Task<DialogResult<LocalCourseView>> ShowAsync(
+            IUserSession userSession, ICurrentNoteProxy currentNote)
+        {
+            // The session and note are checked inside the UI callback, so a null argument throws
+            // there rather than before ShowAsync begins.
+            return await this.ShowAsync(uiSource =>
+            {
+                this._userSession = userSession
+                    ?? throw new ArgumentNullException(nameof(userSession));
+                this._currentNote = currentNote
+                    ?? throw new ArgumentNullException(nameof(currentNote));
+
+                INavigationPage nativeToAttach = null;
+                // Organisation accounts get the group list page, which is assigned straight to the
+                // view source; free accounts get their own add page through nativeToAttach; any
+                // other account type throws.
+                switch (this._userSession.AccountType)
+                {
+                    case AccountType.AirCampus:
+                    case AccountType.SmartClass:
+                        {
+                            var itemList = new SelectUserGroupPageViewModel(
+                                this._safeCommandFactory,
+                                this._messageDialogService,
+                                this._resourceLoader,
+                                userSession,
+                                this._processState,
+                                this._showProgressState,
+                                this._serialExecutor,
+                                async newUG => await this.ShowSubjectList(newUG),
+                                async () => await this.ShowUserGroupCodeDialogAsync(null));
+                            uiSource.ViewSource.Value = new ListPageNavigationPage
+                            {
+                                   DataContext = new ListPageNavigationViewModel(
+                                    this,
+                                    this._safeCommandFactory,
+                                    this._processState)
+                                    .InitializeContent(itemList)
+                                    .WithFooter(new ListPageNavigationFooterViewModel
+                                    {
+                                        InfoButtonCommand = this._safeCommandFactory.FromAsyncHandler(
+                                            this._processState,
+                                            async () => await this.ShowHowToAddUserGroupMemberDialogAsync())
+                                    })
+                            };
+                            break;
+                        }
+                    case AccountType.Quatatix:
+                        nativeToAttach = new FreeUserAddCoursePage
+                        {
+                            DataContext = new FreeUserAddCourseViewModel(
+                                this._safeCommandFactory,
+                                this._messageDialogService,
+                                this._processState,
+                                userSession,
+                                currentNote),
+                        };
+                        break;
+                    default:
+                        throw new InvalidOperationException("アカウント状態異常");
+                }
+
+                if (!(nativeToAttach is null))
+                {
+                    uiSource.ViewSource.Value = nativeToAttach;
+                }
+
+                // The UI source is kept so that OnReleaseDialogAsync can clear its view.
+                this._currentUI = uiSource;
+            });
+        }
+
+        protected override async Task OnReleaseDialogAsync()
+        {
+            // The view is detached first, and the release then waits for the finish task.
+            this._currentUI.ViewSource.Value = null;
+            await this._finishTask.ConfigureAwait(false);
+        }
+
+        private int GetBufferIndex(int stackDepth)
+        {
+            // With two buffers this alternates with depth: depth 0 gives 1, depth 1 gives 0, and
+            // depth 2 gives 1 again.
+            return (stackDepth + 1) % 2;
+        }
+
+        private bool GetCanGoBack() => this.CanGoBack;
+    }
+}

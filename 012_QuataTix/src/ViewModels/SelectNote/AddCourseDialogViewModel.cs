@@ -1,0 +1,760 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using DravoNia.Foundation;
+using DravoNia.UI;
+using QuataTix.Models.Local.Entities;
+using QuataTix.Models.Local.Repositories;
+using QuataTix.Models.Local.Views;
+using QuataTix.Models.Remote;
+using QuataTix.Services;
+using QuataTix.Services.Sessions;
+using QuataTix.ViewModels.Common;
+using QuataTix.ViewModels.Controls;
+using Prism.Windows.AppModel;
+
+namespace QuataTix.ViewModels.SelectNote
+{
+    public sealed partial class AddCourseDialogViewModel : DialogSource<LocalCourseView>, IAddCourseDialogViewModel,
+        IListPageNavigationDialogViewModel
+    {
+        /// <summary>
+        /// Held only to be kept by this dialog; nothing shown here reads or changes it.
+        /// </summary>
+        private readonly BindableBoolean _appealAttendanceListButton;
+
+        private readonly CancellationTokenContext _cancellationTokenContext;
+        /// <summary>
+        /// Pages are shown in two alternating slots, Content1 and Content2. The slot for a page is
+        /// chosen from its stack depth, so a deeper page never overwrites the one it came from.
+        /// </summary>
+        private readonly IPageContentViewModel[] _doubleBufferedContents;
+        private readonly TaskRunner _funcExecutor;
+        private readonly ISyncCommand _goBackCommand;
+        private readonly TaskQueue _listExecutor;
+        private readonly IMessageDialogService _messageDialogService;
+        private readonly DialogViewModel _howToAddUserGroupMemberDialogViewModel;
+        private readonly INetworkStatusMonitor _networkStatusMonitor;
+        private readonly IResourceLoader _resourceLoader;
+        private readonly ISafeCommandFactory _safeCommandFactory;
+        private ICurrentNoteProxy _currentNote;
+        private PageIndex _index;
+        private IUserSession _userSession;
+        private readonly QueryTextDialogViewModel _groupNameDialogViewModel;
+        private readonly UserGroupCodeDialogViewModel _groupCodeDialogViewModel;
+
+
+        public AddCourseDialogViewModel(IResourceLoader resourceLoader, ISafeCommandFactory safeCommandFactory, IMessageDialogService messageDialogService, INetworkStatusMonitor networkStatusMonitor, DialogViewModel howToAddUserGroupMemberDialogViewModel, BindableBoolean appealAttendanceListButton)
+        {
+            _resourceLoader = resourceLoader;
+            _safeCommandFactory = safeCommandFactory;
+            _messageDialogService = messageDialogService;
+            _networkStatusMonitor = networkStatusMonitor;
+            _howToAddUserGroupMemberDialogViewModel = howToAddUserGroupMemberDialogViewModel;
+            _appealAttendanceListButton = appealAttendanceListButton;
+            // Starts as the not-opened note, so CreateChildScope and CourseEntry calls never
+            // receive a null note.
+            _currentNote = CurrentNoteProxy.NotOpened;
+
+
+            ProcessState = new ProcessState();
+            ShowProgressState = new ProcessState();
+            _doubleBufferedContents = new IPageContentViewModel[2];
+
+            // Both commands share ProcessState, so they act only while no other process holds it.
+            CancelCommand = safeCommandFactory.FromSyncHandler(ProcessState, () => Cancel());
+            // The third argument makes the command's CanExecute follow CanGoBack. The Index setter
+            // raises it again whenever the page changes.
+            _goBackCommand = safeCommandFactory.FromSyncHandler(ProcessState, GoBack, () => CanGoBack);
+
+            _listExecutor = new TaskQueue();
+            _funcExecutor = new TaskRunner(1);
+
+            _cancellationTokenContext = new CancellationTokenContext();
+
+
+            // One name dialog and one code dialog are reused for every request. Each caller resets
+            // their input before opening them.
+            _groupNameDialogViewModel = new QueryTextDialogViewModel(safeCommandFactory, resourceLoader.GetString("Code_TypeNewGroupName"), null);
+            _groupCodeDialogViewModel = new UserGroupCodeDialogViewModel(safeCommandFactory, resourceLoader);
+        }
+
+
+        private PageIndex Index
+        {
+            get { return _index; }
+            set
+            {
+                // Setting the same page again raises no change events.
+                if (_index == value) return;
+
+                _index = value;
+                // StackDepth and CanGoBack are both derived from Index, so both must be notified
+                // here. The command has to be told as well, or its enabled state goes stale.
+                OnPropertyChanged(nameof(StackDepth));
+                OnPropertyChanged(nameof(CanGoBack));
+                _goBackCommand.RaiseCanExecuteChanged();
+            }
+        }
+
+        public ProcessState ProcessState { get; }
+        public ProcessState ShowProgressState { get; }
+        public int StackDepth => PageIndexToStackDepth(Index);
+
+
+        /// <summary>
+        /// The group selection page is the root of the stack. Every other page has a page to return
+        /// to.
+        /// </summary>
+        public bool CanGoBack => Index != PageIndex.SelectUserGroup;
+        public ICommand GoBackCommand => _goBackCommand;
+        public ICommand CancelCommand { get; }
+
+        public IPageContentViewModel Content1 => _doubleBufferedContents[0];
+        public IPageContentViewModel Content2 => _doubleBufferedContents[1];
+
+        public IQueryTextDialogViewModel GroupNameDialogViewModel => _groupNameDialogViewModel;
+        public IUserGroupCodeDialogViewModel GroupCodeDialogViewModel => _groupCodeDialogViewModel;
+
+        /// <summary>
+        /// Maps each page to its position in the navigation stack. Pages reached by different
+        /// routes can share a depth: a new-subject page is depth 2 when opened from the group page
+        /// and depth 3 when opened from the subject page. The deepest route is group → subject →
+        /// new subject → resolve conflict → confirm, which is depth 5. Unknown values fall back to
+        /// the root depth 1.
+        /// </summary>
+        private static int PageIndexToStackDepth(PageIndex pageIndex)
+        {
+            switch (pageIndex)
+            {
+                case PageIndex.SelectUserGroup:
+                    return 1;
+                case PageIndex.SelectSubject:
+                    return 2;
+                case PageIndex.Confirm_FromSelectSubject:
+                    return 3;
+                case PageIndex.NewSubject_FromSelectSubject:
+                    return 3;
+                case PageIndex.Confirm_FromNewSubject_FromSelectSubject:
+                    return 4;
+                case PageIndex.ResolveConflict_FromNewSubject_FromSelectSubject:
+                    return 4;
+                case PageIndex.Confirm_FromResolveConflict_FromNewSubject_FromSelectSubject:
+                    return 5;
+                case PageIndex.NewSubject_FromSelectUserGroup:
+                    return 2;
+                case PageIndex.Confirm_FromNewSubject_FromSelectUserGroup:
+                    return 3;
+                case PageIndex.ResolveConflict_FromNewSubject_FromSelectUserGroup:
+                    return 3;
+                case PageIndex.Confirm_FromResolveConflict_FromNewSubject_FromSelectUserGroup:
+                    return 4;
+                default:
+                    return 1;
+            }
+        }
+
+        private void GoBack()
+        {
+            var stackDepth = PageIndexToStackDepth(Index);
+            // Looks up the page in the slot for the current depth and asks it to go back. A page
+            // that does not implement IGoBackSupport makes this a no-op.
+            var bufferIndex = GetBufferIndex(stackDepth);
+
+            (_doubleBufferedContents[bufferIndex] as IGoBackSupport)?.GoBack();
+        }
+
+
+        private void SetContent(PageIndex index, IPageContentViewModel value)
+        {
+            var stackDepth = PageIndexToStackDepth(index);
+            var bufferIndex = GetBufferIndex(stackDepth);
+
+            // The slot is filled and announced before Index changes, so StackDepth never points at
+            // a slot that still holds the previous page.
+            _doubleBufferedContents[bufferIndex] = value;
+            OnPropertyChanged(bufferIndex == 0 ? nameof(Content1) : nameof(Content2));
+            Index = index;
+        }
+
+
+        private void ShowSelectUserGroupPage()
+        {
+            var vm = new SelectUserGroupPageViewModel(_safeCommandFactory, _messageDialogService, _resourceLoader, _userSession, ProcessState, ShowProgressState, _listExecutor,
+                            // userGroup
+                            async userGroup =>
+                            {
+                                // Holds the process for the code prompt as well, so the user
+                                // cannot start another action while the dialog is open.
+                                await ProcessState.NotifyProcessStartAsync();
+                                var proceed = true;
+                                string userGroupCode = null;
+                                // A code is needed only to join a group created by someone else.
+                                // The creator's own groups go straight through with a null code.
+                                if (_userSession.Teacher.UserSchoolId != userGroup.CreatorUserSchoolId)
+                                {
+                                    _groupCodeDialogViewModel.Reset(userGroup.GroupName);
+                                    var result = await _groupCodeDialogViewModel.OpenDialogAndWaitAsync();
+                                    if (result == DialogResult.Ok)
+                                    {
+                                        userGroupCode = _groupCodeDialogViewModel.UserGroupCode;
+                                    }
+                                    else
+                                    {
+                                        // Cancelling the code dialog leaves the user on the group
+                                        // page with nothing selected.
+                                        proceed = false;
+                                    }
+                                }
+                                if (proceed)
+                                    await SelectUserGroupAsync(userGroup, userGroupCode);
+                                // Runs on both paths, so every start is paired with one finish.
+                                ProcessState.NotifyProcessFinish();
+                            },
+                            () => CreateNewUserGroupAsync()
+                            );
+
+            SetContent(PageIndex.SelectUserGroup, vm);
+        }
+
+        /// <summary>
+        /// Loops until the user either creates a group or leaves. Ok on both dialogs creates the
+        /// group. Cancel on the creation dialog asks for the name again. Cancel on the name dialog
+        /// shows the member how-to dialog and ends. Close on either dialog ends.
+        /// </summary>
+        private async Task CreateNewUserGroupAsync()
+        {
+            await ProcessState.NotifyProcessStartAsync();
+            var parameter = CreateNewUserGroupParameter.Default;
+            var reInputGroupName = true;
+            while (reInputGroupName)
+            {
+                reInputGroupName = false;
+                // parameter.GroupName changes only after a successful Ok, so a second pass refills
+                // the box with the default name, not the text typed before.
+                _groupNameDialogViewModel.InputText = parameter.GroupName;
+                var result = await _groupNameDialogViewModel.OpenDialogAndWaitAsync();
+                switch (result)
+                {
+                    case DialogResult.Ok:
+                        var dialog = new CreateUserGroupDialog(false);
+                        var o = await dialog.ShowAsync();
+                        switch (o)
+                        {
+                            case DialogResult.Ok:
+                                parameter.GroupName = _groupNameDialogViewModel.InputText;
+                                parameter.ExplanationText = dialog.ExplanationText.Text;
+                                parameter.IsShowSubGroup = dialog.CreateWithSubGroups;
+                                parameter.IsSpecifyCodes = dialog.SpecifyAsCode;
+
+                                using (var operation = new RemoteOperation(ProcessState, _listExecutor, _safeCommandFactory, false))
+                                {
+                                    using (var scope = _currentNote.CreateChildScope())
+                                    {
+                                        var userGroup = await operation.CreateRemoteUserGroupAsync(_resourceLoader, parameter);
+                                        var userGroupCode = (string)null;
+                                        // A protected group needs a code, so one is generated
+                                        // locally. Its length is
+                                        // ShortUserGroupRandomCharacterCount.
+                                        if (userGroup.IsProtected)
+                                        {
+                                            userGroupCode = Randomizer.RandomString(_userSession.User.ShortUserGroupRandomCharacterCount);
+                                        }
+                                        BeginNewSubjectFromSelectUserGroup(userGroup, userGroupCode);
+                                    }
+                                    break;
+                                }
+                            case DialogResult.Cancel:
+                                reInputGroupName = true;
+                                break;
+                            case DialogResult.Close:
+                                break;
+                        }
+                        break;
+                    case DialogResult.Cancel:
+                        await _howToAddUserGroupMemberDialogViewModel.OpenDialogAndWaitAsync();
+                        break;
+                    case DialogResult.Close:
+                        break;
+                }
+            }
+
+            ProcessState.NotifyProcessFinish();
+        }
+
+        private async Task SelectUserGroupAsync(RemoteUserGroup userGroup, string userGroupCode)
+        {
+            using (var operation = new RemoteOperation(ProcessState, _listExecutor, _safeCommandFactory, false))
+            {
+                var courseEntry = new CourseEntry(_currentNote);
+                var subjects = await operation.GetSubjectsAsync(courseEntry);
+
+                // With zero subjects there is nothing to pick, so the subject page is skipped. Ok
+                // on the how-to dialog goes straight to naming a new subject; any other result
+                // stays on the group page.
+                if (subjects.Count > 0)
+                {
+                    ShowSelectSubjectPage(userGroup, userGroupCode, subjects);
+                }
+                else
+                {
+                    await ProcessState.NotifyProcessStartAsync();
+                    var result = await _howToAddUserGroupMemberDialogViewModel.OpenDialogAndWaitAsync();
+                    if (result == DialogResult.Ok)
+                    {
+                        BeginNewSubjectFromSelectUserGroup(userGroup, userGroupCode);
+                    }
+                    ProcessState.NotifyProcessFinish();
+                }
+            }
+        }
+
+        private void ShowSelectSubjectPage(RemoteUserGroup userGroup, string userGroupCode, List<LocalSubject> subjects)
+        {
+            var vm = new SelectSubjectPageViewModel(_safeCommandFactory, _resourceLoader, ProcessState, userGroup, userGroupCode, subjects,
+                            courseEntry => ShowConfirmPageFromSelectSubjectPageAsync(courseEntry, subjects),
+                            selectedUserGroup =>
+                            {
+                                // Starts the subject name empty, unlike the return from a confirm
+                                // page, which prefills the chosen name.
+                                ShowNewSubjectPageFromSelectSubjectPage(selectedUserGroup, userGroupCode, subjects, String.Empty);
+                            },
+                            ShowSelectUserGroupPage);
+            SetContent(PageIndex.SelectSubject, vm);
+        }
+
+
+        private void ShowNewSubjectPageFromSelectSubjectPage(RemoteUserGroup userGroup, string userGroupCode, List<LocalSubject> subjects, string initialSubjectName)
+        {
+            var vm = new NewSubjectPageViewModel(_safeCommandFactory, _resourceLoader, _networkStatusMonitor, _userSession, ProcessState, userGroup, initialSubjectName,
+                            newSubjectName => SubmitNewSubjectNameFromSelectSubjectPageAsync(userGroup, userGroupCode, subjects, newSubjectName),
+                            _listExecutor,
+                            () =>
+                            {
+                                ShowSelectSubjectPage(userGroup, userGroupCode, subjects);
+                            }
+                        );
+            SetContent(PageIndex.NewSubject_FromSelectSubject, vm);
+        }
+
+
+        private void ShowNewSubjectPageFromSelectUserGroupPage(RemoteUserGroup userGroup, string userGroupCode, string initialSubjectName)
+        {
+            var vm = new NewSubjectPageViewModel(_safeCommandFactory, _resourceLoader, _networkStatusMonitor, _userSession, ProcessState, userGroup, initialSubjectName,
+                            newSubjectName => SubmitNewSubjectNameFromSelectUserGroupPageAsync(userGroup, userGroupCode, newSubjectName),
+                            _listExecutor,
+                            () =>
+                            {
+                                ShowSelectUserGroupPage();
+                            }
+                        );
+            SetContent(PageIndex.NewSubject_FromSelectUserGroup, vm);
+        }
+
+
+        // 科目を選択している画面から科目名を入力していく画面へ
+        private async Task SubmitNewSubjectNameFromSelectSubjectPageAsync(RemoteUserGroup userGroup, string userGroupCode, List<LocalSubject> subjects, string subjectName)
+        {
+            await ProcessState.NotifyProcessStartAsync();
+            using (var operation = new RemoteOperation(ProcessState, _listExecutor, _safeCommandFactory))
+            using (var scope = _currentNote.CreateChildScope())
+            {
+                // Cleared before every lookup, so a cancel from an earlier lookup does not
+                // suppress this one.
+                this._cancellationTokenContext.Reset();
+                var targetCourseEntry = new CourseEntry(scope);
+                var sameNameSubjects = await operation.GetSameNameSubjectsAsync(targetCourseEntry, subjectName, this._cancellationTokenContext);
+                // A cancelled lookup changes no page; the user stays on the name entry page.
+                if (this._cancellationTokenContext.IsCanceled == false)
+                {
+                    // All false means no subject anywhere already has this name, so the course is
+                    // created at once without a confirm page.
+                    if (sameNameSubjects.All == false)
+                    {
+                        // 同じ名前の科目はなかった → 授業を作る
+                        var selectedCourseEntry = new CourseEntry(scope, userGroup);
+                        selectedCourseEntry.InitializeNew(subjectName);
+                        await SubmitCourseAsync(selectedCourseEntry);
+                    }
+                    else
+                    {
+                        // 同じ名前の科目があった → どの科目か選んでもらう
+                        ShowResolveConflictPageFromNewSubjectPageFromSelectSubjectPage(userGroup, userGroupCode, subjects, subjectName, sameNameSubjects);
+                    }
+                }
+            }
+            ProcessState.NotifyProcessFinish();
+        }
+
+
+        // グループを選ぶ最初の画面から科目名を入力していく画面へ
+        private async Task SubmitNewSubjectNameFromSelectUserGroupPageAsync(RemoteUserGroup userGroup, string userGroupCode, string subjectName)
+        {
+            // Same flow as the select-subject variant. The only difference is that the conflict
+            // page it opens returns to the new-subject page under the group route.
+            await ProcessState.NotifyProcessStartAsync();
+            using (var operation = new RemoteOperation(ProcessState, _listExecutor, _safeCommandFactory))
+            using (var scope = _currentNote.CreateChildScope())
+            {
+                this._cancellationTokenContext.Reset();
+                var targetCourseEntry = new CourseEntry(scope);
+                var sameNameSubjects = await operation.GetSameNameSubjectsAsync(targetCourseEntry, subjectName, this._cancellationTokenContext);
+                if (this._cancellationTokenContext.IsCanceled == false)
+                {
+                    if (sameNameSubjects.All == false)
+                    {
+                        // 同じ名前の科目はなかった → 授業を作る
+                        var selectedCourseEntry = new CourseEntry(scope, userGroup);
+                        selectedCourseEntry.InitializeNew(subjectName);
+                        await SubmitCourseAsync(selectedCourseEntry);
+                    }
+                    else
+                    {
+                        // 同じ名前の科目があった → どの科目か選んでもらう
+                        ShowResolveConflictPageFromNewSubjectPageFromSelectUserGroupPage(userGroup, userGroupCode, subjectName, sameNameSubjects);
+                    }
+                }
+            }
+            ProcessState.NotifyProcessFinish();
+        }
+
+
+        private void ShowResolveConflictPageFromNewSubjectPageFromSelectSubjectPage(RemoteUserGroup userGroup, string userGroupCode, List<LocalSubject> subjects, string subjectName, RemoteSameNameSubjects sameNameSubjects)
+        {
+            var vm = new ResolveConflictPageViewModel(_safeCommandFactory, _resourceLoader, ProcessState, userGroup, userGroupCode, subjectName, sameNameSubjects,
+                            // 選択要求リスニング先
+                            courseEntry => ShowConfirmPageFromResolveConflictPageFromNewSubjectPageFromSelectSubjectPage(courseEntry, subjects, sameNameSubjects),
+                            () =>
+                            {
+                                // Going back restores the name the user typed, so it need not be
+                                // entered again.
+                                ShowNewSubjectPageFromSelectSubjectPage(userGroup, userGroupCode, subjects, subjectName);
+                            }
+                 );
+            SetContent(PageIndex.ResolveConflict_FromNewSubject_FromSelectSubject, vm);
+        }
+
+        private void ShowResolveConflictPageFromNewSubjectPageFromSelectUserGroupPage(RemoteUserGroup userGroup, string userGroupCode, string subjectName, RemoteSameNameSubjects sameNameSubjects)
+        {
+            var vm = new ResolveConflictPageViewModel(_safeCommandFactory, _resourceLoader, ProcessState, userGroup, userGroupCode, subjectName, sameNameSubjects,
+                            // 選択要求リスニング先
+                            courseEntry => ShowConfirmPageFromResolveConflictPageFromNewSubjectPageFromSelectUserGroupPage(courseEntry, sameNameSubjects),
+                            () =>
+                            {
+                                ShowNewSubjectPageFromSelectUserGroupPage(userGroup, userGroupCode, subjectName);
+                            }
+                 );
+            SetContent(PageIndex.ResolveConflict_FromNewSubject_FromSelectUserGroup, vm);
+        }
+
+
+        /// <summary>
+        /// Builds the notice listing the other groups already in the subject. If no group other
+        /// than the target is listed, it returns an empty string. Example: with groups {id 1 "A",
+        /// id 2 "B"}, target 1 and subject "Math", it returns the header line and then "     ● B
+        /// Math". Duplicate entries of one group are each listed.
+        /// </summary>
+        private string GetCommentJoinSubject(string subjectName, long targetUserGroupId, List<RemoteUserGroup> otherUserGroups)
+        {
+            if (1 > otherUserGroups.Count(entry => entry.GroupId != targetUserGroupId))
+            {
+                return String.Empty;
+            }
+            var sb = new StringBuilder();
+            sb.AppendLine(_resourceLoader.GetString("Code_CommentJoinSubject"));
+            foreach (var entry in otherUserGroups)
+            {
+                if (entry.GroupId == targetUserGroupId)
+                {
+                    continue;
+                }
+                sb.Append("     ● ").Append(entry.GroupName).Append(" ").Append(subjectName).AppendLine();
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// Same layout as GetCommentJoinSubject, with the header for adding to one's own subject
+        /// instead of joining.
+        /// </summary>
+        private string GetCommentAddSubject(string subjectName, long targetUserGroupId, List<RemoteUserGroup> otherUserGroups)
+        {
+            if (1 > otherUserGroups.Count(entry => entry.GroupId != targetUserGroupId))
+            {
+                return String.Empty;
+            }
+            var sb = new StringBuilder();
+            sb.AppendLine(_resourceLoader.GetString("Code_CommentAddSubject"));
+            foreach (var entry in otherUserGroups)
+            {
+                if (entry.GroupId == targetUserGroupId)
+                {
+                    continue;
+                }
+                sb.Append("     ● ").Append(entry.GroupName).Append(" ").Append(subjectName).AppendLine();
+            }
+            return sb.ToString();
+        }
+
+        //他クラス・別先生のコレクションによって開始
+        private async Task ShowConfirmPageFromSelectSubjectPageAsync(CourseEntry courseEntry, List<LocalSubject> subjects)
+        {
+            await ProcessState.NotifyProcessStartAsync();
+            using (var operation = new RemoteOperation(ProcessState, _listExecutor, _safeCommandFactory))
+            using (var scope = _currentNote.CreateChildScope())
+            {
+                // CreatorUserSchoolId is nullable and .Value is read directly, so the user must
+                // have one here or this throws InvalidOperationException.
+                var children = await operation.GetChildrenAsync(_userSession.User.CreatorUserSchoolId.Value, AttendanceListFolderType.Root);
+                var comment = String.Empty;
+                switch (courseEntry.EntryType)
+                {
+                    case CourseEntryType.MySubject:
+                        // Collects every group already attached to courses of the chosen subject,
+                        // taken from all root children.
+                        comment = GetCommentAddSubject(courseEntry.Subject.SubjectName, courseEntry.UserGroup.GroupId, children.Where(entry => entry.CourseSubjectId == courseEntry.Subject.SubjectId).SelectMany(entry => entry.CourseUserGroup).Select(entry => entry.UserGroup).ToList());
+                        break;
+                    case CourseEntryType.OtherTeacherSubject:
+                        comment = GetCommentJoinSubject(courseEntry.Subject.SubjectName, courseEntry.UserGroup.GroupId, children.Where(entry => entry.CourseSubjectId == courseEntry.Subject.SubjectId).SelectMany(entry => entry.CourseUserGroup).Select(entry => entry.UserGroup).ToList());
+                        break;
+                }
+                var vm = new ConfirmAddCoursePageViewModel(_safeCommandFactory, _resourceLoader, ProcessState, SubmitCourseAsync,
+                                courseEntry,
+                                comment,
+                                () =>
+                                {
+                                    // Going back from confirm returns to the new-subject page with
+                                    // the chosen name filled in, not to the subject list.
+                                    ShowNewSubjectPageFromSelectSubjectPage(courseEntry.UserGroup, courseEntry.UserGroupCode, subjects, courseEntry.Subject.SubjectName);
+                                }
+                    );
+                SetContent(PageIndex.Confirm_FromSelectSubject, vm);
+            }
+            ProcessState.NotifyProcessFinish();
+        }
+
+
+        private void ShowConfirmPageFromNewSubjectPageFromSelectSubjectPage(CourseEntry courseEntry, List<LocalSubject> subjects, string comment)
+        {
+            var vm = new ConfirmAddCoursePageViewModel(_safeCommandFactory, _resourceLoader, ProcessState, SubmitCourseAsync,
+                            courseEntry,
+                            comment,
+                            () =>
+                            {
+                                ShowNewSubjectPageFromSelectSubjectPage(courseEntry.UserGroup, courseEntry.UserGroupCode, subjects, courseEntry.Subject.SubjectName);
+                            }
+                );
+            SetContent(PageIndex.Confirm_FromNewSubject_FromSelectSubject, vm);
+        }
+
+        private void ShowConfirmPageFromResolveConflictPageFromNewSubjectPageFromSelectSubjectPage(CourseEntry courseEntry, List<LocalSubject> subjects, RemoteSameNameSubjects sameNameSubjects)
+        {
+            var comment = String.Empty;
+            switch (courseEntry.EntryType)
+            {
+                case CourseEntryType.MySubject:
+                    // First requires the chosen subject to be in Mine. A subject id missing from
+                    // it throws InvalidOperationException.
+                    comment = GetCommentAddSubject(courseEntry.Subject.SubjectName, courseEntry.UserGroup.GroupId, sameNameSubjects.Mine.First(entry => entry.SubjectId == courseEntry.Subject.SubjectId).CourseUserGroup.Select(entry => entry.UserGroup).ToList());
+                    break;
+                case CourseEntryType.OtherTeacherSubject:
+                    // Likewise, the chosen subject must be in Others.
+                    comment = GetCommentJoinSubject(courseEntry.Subject.SubjectName, courseEntry.UserGroup.GroupId, sameNameSubjects.Others.First(entry => entry.SubjectId == courseEntry.Subject.SubjectId).CourseUserGroup.Select(entry => entry.UserGroup).ToList());
+                    break;
+            }
+            var vm = new ConfirmAddCoursePageViewModel(_safeCommandFactory, _resourceLoader, ProcessState, SubmitCourseAsync,
+                            courseEntry,
+                            comment,
+                            () =>
+                            {
+                                ShowResolveConflictPageFromNewSubjectPageFromSelectSubjectPage(courseEntry.UserGroup, courseEntry.UserGroupCode, subjects, courseEntry.Subject.SubjectName, sameNameSubjects);
+                            }
+                );
+            SetContent(PageIndex.Confirm_FromResolveConflict_FromNewSubject_FromSelectSubject, vm);
+        }
+
+
+        private void ShowConfirmPageFromNewSubjectPageFromSelectUserGroupPage(CourseEntry courseEntry, string comment)
+        {
+            var vm = new ConfirmAddCoursePageViewModel(_safeCommandFactory, _resourceLoader, ProcessState, SubmitCourseAsync,
+                            courseEntry,
+                            comment,
+                            () =>
+                            {
+                                ShowNewSubjectPageFromSelectUserGroupPage(courseEntry.UserGroup, courseEntry.UserGroupCode, courseEntry.Subject.SubjectName);
+                            }
+                );
+            SetContent(PageIndex.Confirm_FromNewSubject_FromSelectUserGroup, vm);
+        }
+
+        private void ShowConfirmPageFromResolveConflictPageFromNewSubjectPageFromSelectUserGroupPage(CourseEntry courseEntry, RemoteSameNameSubjects sameNameSubjects)
+        {
+            var comment = String.Empty;
+            switch (courseEntry.EntryType)
+            {
+                case CourseEntryType.MySubject:
+                    comment = GetCommentAddSubject(courseEntry.Subject.SubjectName, courseEntry.UserGroup.GroupId, sameNameSubjects.Mine.First(entry => entry.SubjectId == courseEntry.Subject.SubjectId).CourseUserGroup.Select(entry => entry.UserGroup).ToList());
+                    break;
+                case CourseEntryType.OtherTeacherSubject:
+                    comment = GetCommentJoinSubject(courseEntry.Subject.SubjectName, courseEntry.UserGroup.GroupId, sameNameSubjects.Others.First(entry => entry.SubjectId == courseEntry.Subject.SubjectId).CourseUserGroup.Select(entry => entry.UserGroup).ToList());
+                    break;
+            }
+            var vm = new ConfirmAddCoursePageViewModel(_safeCommandFactory, _resourceLoader, ProcessState, SubmitCourseAsync,
+                            courseEntry,
+                            comment,
+                            () =>
+                            {
+                                ShowResolveConflictPageFromNewSubjectPageFromSelectUserGroupPage(courseEntry.UserGroup, courseEntry.UserGroupCode, courseEntry.Subject.SubjectName, sameNameSubjects);
+                            }
+                );
+            SetContent(PageIndex.Confirm_FromResolveConflict_FromNewSubject_FromSelectUserGroup, vm);
+        }
+
+        private async Task SubmitCourseAsync(CourseEntry entry)
+        {
+            await ProcessState.NotifyProcessStartAsync();
+
+            // Only these two entry types can be submitted; any other value throws before anything
+            // is sent.
+            switch (entry.EntryType)
+            {
+                case CourseEntryType.MySubject:
+                    await SubmitMySubjectAsync(entry);
+                    break;
+                case CourseEntryType.OtherTeacherSubject:
+                    await SubmitOtherTeacherSubjectAsync(entry);
+                    break;
+                default:
+                    throw new ArgumentOutOfRangeException("entry");
+            }
+
+            // The dialog completes with a null result; callers get no course view back from this
+            // path.
+            LocalCourseView view = null;
+            SendResult(view);
+
+            ProcessState.NotifyProcessFinish();
+        }
+
+        private async Task SubmitOtherTeacherSubjectAsync(CourseEntry entry)
+        {
+            using (var remote = new RemoteOperation(ProcessState, _listExecutor, _safeCommandFactory, false))
+            using (var local = new LocalOperation())
+            using (var scope = _currentNote.CreateChildScope())
+            {
+                // Result states other than the two handled here fall through. Nothing is changed
+                // locally and the dialog still completes.
+                var result = await remote.PostJoinCourseAsync(entry.Subject, entry.UserGroup.ToSingle());
+                switch (result.State)
+                {
+                    case CourseResult.CourseResultState.AlreadyJoinedSameUserGroup:
+                        await _howToAddUserGroupMemberDialogViewModel.OpenDialogAndWaitAsync();
+                        return;
+                    case CourseResult.CourseResultState.Ok:
+                        // On Ok the result is read as holding at least one added group. The first
+                        // one becomes the current course.
+                        var userGroup = result.AddedUserGroups[0];
+                        var target = CourseEntry.Create(_currentNote, entry.Subject, userGroup);
+
+                        await scope.ChangeCurrentCourseAsync(target, remote);
+                        // Converts bytes to GiB, for example 536870912 bytes becomes 0.5.
+                        entry.DownloadInRangeOfStorage = (await remote.GetAttendanceMemoImagesSizeAsync()) / (1024.0 * 1024.0 * 1024.0);
+                        entry.AttendanceMemoImageCount = await remote.GetAttendanceImagesCountAsync();
+
+                        await remote.DownloadAllAsync(target);
+                        try
+                        {
+                            var tree = await remote.ReadTreeAndFilesAsync(_currentNote);
+                            var progressCounter = new ExtendedCounter((int)tree.Count);
+                            foreach (var filePath in tree.GetSortedFilePaths())
+                            {
+                                using (var stream = scope.ReferenceFileSystem.TryOpenFile(filePath))
+                                {
+                                    // A file listed in the tree but not openable is skipped. It
+                                    // also does not advance the progress counter.
+                                    if (stream == null)
+                                        continue;
+                                    using (var writeStream = await local.BeginWriteAsync(filePath))
+                                    {
+                                        // ストリーム操作：失敗時プログレス取消し
+                                        using (var ct = ProcessState.CreateCancellationTokenSource())
+                                        {
+                                            try
+                                            {
+                                                await stream.CopyExAsync(writeStream, ct.Token);
+                                            }
+                                            catch (Exception)
+                                            {
+                                                // Progress is cleared before the failure reaches the
+                                                // outer handler, so no partial count stays visible.
+                                                progressCounter.ResetProgress();
+                                                throw;
+                                            }
+                                        }
+                                        // Committed only after the whole stream has been copied.
+                                        await local.CompleteWriteAsync(filePath, writeStream);
+                                    }
+                                }
+                                progressCounter.IncrementAndUpdateProgress(ProcessState);
+                            }
+
+                            // ここまで来たら授業参加完了！
+                        }
+                        catch (Exception)
+                        {
+                            try
+                            {
+                                // Undoes a failed join. The partial local folder is removed, and
+                                // the server side is left via the queue rather than awaited here.
+                                local.DeleteCourseDirectory(userGroup);
+                                _listExecutor.Post(async () =>
+                                {
+                                    await remote.DisjoinCourseAsync(entry.Subject, entry.UserGroup.ToSingle());
+                                });
+                            }
+                            catch (Exception)
+                            {
+                                // Do Nothing
+                            }
+                            throw;
+                        }
+                        break;
+                }
+            }
+        }
+
+        private async Task SubmitMySubjectAsync(CourseEntry entry)
+        {
+            using (var remote = new RemoteOperation(ProcessState, _listExecutor, _safeCommandFactory, false))
+            using (var local = new LocalOperation())
+            using (var scope = _currentNote.CreateChildScope())
+            {
+                var result = await remote.PostJoinCourseAsync(entry.Subject, entry.UserGroup.ToSingle());
+                switch (result.State)
+                {
+                    case CourseResult.CourseResultState.AlreadyJoinedSameUserGroup:
+                        // 複数回送信対策のためにここでキャンセルを受け付けるようにする
+                        ProcessState.IsCancellationPossible = true;
+
+                        await _howToAddUserGroupMemberDialogViewModel.OpenDialogAndWaitAsync();
+                        return;
+                    case CourseResult.CourseResultState.Ok:
+                        var userGroup = result.AddedUserGroups[0];
+                        var target = CourseEntry.Create(_currentNote, entry.Subject, userGroup);
+
+                        await scope.ChangeCurrentCourseAsync(target, remote);
+                        entry.DownloadInRangeOfStorage = (await remote.GetAttendanceMemoImagesSizeAsync()) / (1024.0 * 1024.0 * 1024.0);
+                        entry.AttendanceMemoImageCount = await remote.GetAttendanceImagesCountAsync();
+
+                        // For one's own subject the local content is pushed to the server; joining
+                        // another teacher's subject downloads instead.
+                        await remote.UploadAllAsync(target);
+                        break;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+
+namespace QuataTix.Logic.Models.Local.Views
+{
+    /// <summary>
+    /// A group of courses under one header for the course list. GroupBy records which key formed
+    /// the group.
+    /// </summary>
+    public sealed class LocalCourseGroupView
+    {
+        private readonly LocalCourseGroupBy _groupBy;
+        private readonly string _header;
+        private readonly List<LocalCourseView> _courses;
+
+        public LocalCourseGroupView(LocalCourseGroupBy groupBy, string header, List<LocalCourseView> courses)
+        {
+            _groupBy = groupBy;
+            _header = header;
+            _courses = courses;
+        }
+
+        public LocalCourseGroupBy GroupBy => _groupBy;
+
+        public string Header => _header;
+
+        public List<LocalCourseView> Courses => _courses;
+
+    }
+}
