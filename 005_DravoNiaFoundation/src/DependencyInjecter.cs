@@ -5,9 +5,6 @@ using DravoNia.Logging;
 
 namespace DravoNia.Foundation
 {
-    public delegate void TaskCallback( TaskCallbackArgs args );
-    public delegate void TaskCallback<T>( TaskCallbackArgs<T> args );
-
     /// <summary>
     /// Produces a job for each loop iteration; a job's completion handler may return the next job.
     /// </summary>

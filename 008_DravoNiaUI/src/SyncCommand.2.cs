@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 using DravoNia.Foundation;
-using DravoNia.Foundation.Annotation;
+using DravoNia.Annotations;
 
 namespace DravoNia.UI
 {

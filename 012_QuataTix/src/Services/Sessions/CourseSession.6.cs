@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using DravoNia.Compat;
 using DravoNia.Foundation;
 using DravoNia.Logging;
-using QuataTix.Annotations;
+using DravoNia.Annotations;
 using QuataTix.DataModel;
 using QuataTix.DataModel.Annotations;
 using QuataTix.DataModel.Assets;

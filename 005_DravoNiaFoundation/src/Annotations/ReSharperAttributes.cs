@@ -1,7 +1,7 @@
 using System;
 // ReSharper disable UnusedParameter.Local
 
-namespace QuataTix.Logic.Annotations
+namespace DravoNia.Annotations
 {
     /// <summary>
     /// Indicates that the value of marked element could be <c>null</c> sometimes,
@@ -328,6 +328,14 @@ namespace QuataTix.Logic.Annotations
     /// </summary>
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.Method, Inherited = true)]
     public sealed class RazorSectionAttribute : Attribute
+    {
+    }
+
+    /// <summary>
+    /// Indicates that the marked parameter, field or property is a path; the base of the MVC view attributes.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.Method)]
+    public class PathReferenceAttribute : Attribute
     {
     }
 }
