@@ -38,6 +38,13 @@ namespace Faye {
             get { return _data; }
         }
 
+        /// <summary>
+        /// Gets whether the event carries no channel message (a meta message or an unsubscribed channel).
+        /// </summary>
+        public bool IsEmpty {
+            get { return _channel == null; }
+        }
+
         /// <inheritdoc/>
         public FayeEventType EventType {
             // Always MessageReceived, so a listener that sees this type can cast to

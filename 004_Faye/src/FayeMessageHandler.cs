@@ -215,7 +215,7 @@ namespace Faye
 
 		// MARK: - Private Instance Methods
 
-		private async Task HandleReveivedMessageAsync(IJsonValue json, CancellationToken cancellationToken)
+		public async Task HandleReveivedMessageAsync(IJsonValue json, CancellationToken cancellationToken)
 		{
 			if (json.ValueType != JsonValueType.Object) {
 				return;

@@ -19,6 +19,7 @@ namespace DravoNia.Foundation
         private QueuedWebSocket()
         {
             _webSocket = new MessageWebSocket();
+            _webSocket.Control.MessageType = SocketMessageType.Utf8;
             _receivedQueue = new AsyncWaitableQueue<QueuedWebSocketReceiveResult>();
 
             var writer = new DataWriter(_webSocket.OutputStream);
