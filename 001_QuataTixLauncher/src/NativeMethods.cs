@@ -31,6 +31,34 @@ namespace QuataTix.Launcher
     }
 
     /// <summary>
+    /// Windows のアプリケーション アクティベーション マネージャーの COM インターフェイス
+    /// (メソッドの順序は vtable の順序)
+    /// </summary>
+    [ComImport, Guid("2e941141-7f97-4756-ba1d-9decde894a3d"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    public interface IApplicationActivationManager
+    {
+        [PreserveSig]
+        IntPtr ActivateApplication(
+            [In, MarshalAs(UnmanagedType.LPWStr)] string appUserModelId,
+            [In, MarshalAs(UnmanagedType.LPWStr)] string arguments,
+            [In] ActivateOptions options,
+            out UInt32 processId);
+
+        [PreserveSig]
+        IntPtr ActivateForFile(
+            [In, MarshalAs(UnmanagedType.LPWStr)] string appUserModelId,
+            [In] IntPtr itemArray,
+            [In, MarshalAs(UnmanagedType.LPWStr)] string verb,
+            out uint processId);
+
+        [PreserveSig]
+        IntPtr ActivateForProtocol(
+            [In, MarshalAs(UnmanagedType.LPWStr)] string appUserModelId,
+            [In] IntPtr itemArray,
+            out uint processId);
+    }
+
+    /// <summary>
     /// パッケージのアクティベート
     /// </summary>
     [ComImport, Guid("45BA127D-10A8-46EA-8AB7-56EA9078943C")]

@@ -28,7 +28,7 @@ namespace QuataTix.Launcher
                 // The Global\ mutex name makes the check span all sessions on the machine. The
                 // mutex is created already owned, and the using block holds it until the app's Run
                 // returns.
-                using (new Mutex(true, Build.MutexName, out created, mutexSecurity))
+                using (MutexAcl.Create(true, Build.MutexName, out created, mutexSecurity))
                 {
                     // Any other process that already holds the name makes this launch exit at once
                     // without showing UI.
