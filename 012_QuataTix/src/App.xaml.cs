@@ -11,7 +11,9 @@ using Prism.Unity.Windows;
 using Prism.Windows.AppModel;
 using Prism.Windows.Navigation;
 
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Injection;
+using Unity.Lifetime;
 using QuataTix.Services;
 using QuataTix.ViewModels;
 using QuataTix.Repositories;
@@ -86,6 +88,15 @@ namespace QuataTix
         SubscriptionToken _notificationSettingSubscriptionToken;
         SubscriptionToken _languageSettingSubscriptionToken;
 
+        public App()
+        {
+            _container = Container;
+            _resourceLoader = new ResourceLoader();
+            UnhandledException += App_UnhandledException;
+            CoreApplication.UnhandledErrorDetected += CoreApplication_UnhandledErrorDetected;
+            InitializeComponent();
+        }
+
         /// <summary>
         /// These casts always succeed because App implements all three interfaces. They are valid
         /// only while Current is this App.
@@ -134,6 +145,11 @@ namespace QuataTix
             var exceptionHandlingService = _container.Resolve<IExceptionHandlingService>();
 
             return exceptionHandlingService.HandleException(exception);
+        }
+
+        public Task<bool> HandleExceptionAsync(Exception exception)
+        {
+            return _container.Resolve<IExceptionHandlingService>().HandleExceptionAsync(exception);
         }
 
         public string GetString(string resource)

@@ -1,7 +1,7 @@
 using System;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Data;
-using QuataTix.Logic.Formatting;
+using QuataTix.Formatting;
 
 namespace QuataTix.Converters
 {

@@ -2,7 +2,7 @@ using System;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Interop;
-using QuataTix.Logic.Models.Remote;
+using QuataTix.Models.Remote;
 
 namespace QuataTix.Converters
 {

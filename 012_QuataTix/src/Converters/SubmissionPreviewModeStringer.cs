@@ -3,7 +3,7 @@ using Windows.ApplicationModel;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Interop;
-using QuataTix.Logic.Models.Submissions;
+using QuataTix.Models.Submissions;
 
 namespace QuataTix.Converters
 {

@@ -1,5 +1,5 @@
 using System;
-using QuataTix.Logic.Services.Remote;
+using QuataTix.Services.Remote;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Interop;

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Windows.UI.Xaml.Data;
-using QuataTix.Logic.Formatting;
-using QuataTix.Logic.Models.Remote;
+using QuataTix.Formatting;
+using QuataTix.Models.Remote;
 
 namespace QuataTix.Converters
 {

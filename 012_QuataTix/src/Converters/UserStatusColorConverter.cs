@@ -1,7 +1,7 @@
 using System;
 using Windows.UI;
 using Windows.UI.Xaml.Data;
-using QuataTix.Logic.Models.Remote;
+using QuataTix.Models.Remote;
 
 namespace QuataTix.Converters
 {

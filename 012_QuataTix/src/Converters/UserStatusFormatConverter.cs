@@ -1,6 +1,6 @@
 using System;
 using Windows.UI.Xaml.Data;
-using QuataTix.Logic.Models.Remote;
+using QuataTix.Models.Remote;
 
 namespace QuataTix.Converters
 {

@@ -38,7 +38,7 @@ namespace QuataTix.DesignViewModels
             EditDialogViewModel = new EditDialogDesignViewModel();
             AppVersionString = "1.0.0.0";
             // Starts visible so the designer renders the controls.
-            IsVisibleControl = new BindableBoolean { Value = true };
+            IsVisibleControl = new BooleanViewModel { Value = true };
         }
 
         public QuataTix.ViewModels.Cards.NoteSessionViewModel NoteSessionViewModel { get; private set; }
@@ -112,7 +112,7 @@ namespace QuataTix.DesignViewModels
 
         public string AppVersionString { get; private set; }
 
-        public BindableBoolean IsVisibleControl { get; private set; }
+        public BooleanViewModel IsVisibleControl { get; private set; }
 
         public ProcessState ShowProgressBarState { get; private set; }
 

@@ -9,7 +9,7 @@ namespace QuataTix.DesignViewModels
     /// Sample data for the notification dialog. The constructor sets nothing, so every string and
     /// command is null and every flag is false.
     /// </summary>
-    public sealed class NotificationSettingDialogDesignViewModel : ValidatableBindableBaseEx, INotificationSettingDialogViewModel
+    public sealed class NotificationSettingDialogDesignViewModel : ValidatableBindableBase, INotificationSettingDialogViewModel
     {
         public IProcessState ProcessState { get; private set; }
 

@@ -5,7 +5,7 @@ using QuataTix.ViewModels;
 
 namespace QuataTix.DesignViewModels
 {
-    public sealed class ServerSettingDialogDesignViewModel : ValidatableBindableBaseEx, IServerSettingDialogViewModel
+    public sealed class ServerSettingDialogDesignViewModel : ValidatableBindableBase, IServerSettingDialogViewModel
     {
         public ServerSettingDialogDesignViewModel()
         {

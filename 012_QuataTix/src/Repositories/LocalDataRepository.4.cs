@@ -4,7 +4,6 @@ using Windows.Storage;
 using Windows.Storage.Search;
 using System.Threading;
 using QuataTix.Models;
-using QuataTix.Projects;
 using DravoNia.Foundation;
 using QuataTix.Models.Assets;
 using QuataTix.Repositories.PathResolvers;

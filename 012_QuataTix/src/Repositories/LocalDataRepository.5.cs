@@ -1,13 +1,7 @@
 using DravoNia.Logging;
-using DravoNiaDX.Services;
 using QuataTix.Models;
 using QuataTix.Models.Assets;
-using QuataTix.Models.Axises;
-using QuataTix.Models.Pages;
 using QuataTix.Repositories.PathResolvers;
-using QuataTix.Repositories.Resources;
-using QuataTix.Services.Ios;
-using QuataTix.ViewModels.Assets;
 using System;
 using System.IO;
 using System.IO.Compression;

@@ -5,18 +5,11 @@ using Windows.Data.Json;
 using Windows.Foundation;
 using Windows.Storage;
 using Windows.Storage.Search;
-using DravoNia.Collections;
 using DravoNia.Logging;
 using DravoNia.Series;
 using DravoNia.UI;
-using QuataTix.Master;
 using QuataTix.Models;
-using QuataTix.Models.Notes;
 using QuataTix.Models.Documents;
-using QuataTix.Models.Layouts;
-using QuataTix.Models.NotePreviews;
-using QuataTix.Models.Users;
-using QuataTix.Models.DataTransferProcessors;
 using QuataTix.Repositories.PathResolvers;
 
 namespace QuataTix.Repositories

@@ -6,14 +6,9 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 using Windows.Storage;
 using DravoNia.Foundation;
-using DravoNia.Foundation.Compatibility;
 using DravoNia.UI;
-using QuataTix.Models.Annotations;
 using QuataTix.Models.Documents;
-using QuataTix.Models.Journeys;
-using QuataTix.Models.Series;
 using QuataTix.Repositories.PathResolvers;
-using QuataTix.Repositories.Archivers;
 
 namespace QuataTix.Repositories
 {

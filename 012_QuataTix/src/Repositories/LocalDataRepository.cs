@@ -1,6 +1,5 @@
 using DravoNia.Foundation;
 using DravoNia.UI;
-using QuataTix.Resources;
 using QuataTix.Models.Assets;
 using System;
 using System.Diagnostics;
@@ -15,7 +14,6 @@ using Windows.UI;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Media.Imaging;
 using QuataTix.Models.Documents;
-using QuataTix.Models.Pages;
 using QuataTix.Models.Remote;
 
 namespace QuataTix.Repositories

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using DravoNia.Foundation;
-using DravoNia.Mathematics;
 using DravoNia.Series;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Contents;

@@ -10,7 +10,7 @@ using DravoNiaDX;
 using Windows.Data.Json;
 using Windows.Storage.Streams;
 
-namespace QuataTix.Logic.Serializing
+namespace QuataTix.Serializing
 {
     public static class InkObjectDeserializer
     {

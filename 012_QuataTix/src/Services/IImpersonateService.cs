@@ -1,10 +1,8 @@
 using QuataTix.Models.Cards.Metadata;
 using QuataTix.Models.Remote;
-using QuataTix.Models.Remote.Responses;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Threading;
-using QuataTix.Models.Remote.Requests;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Serializing;
 

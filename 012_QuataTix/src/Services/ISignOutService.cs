@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Remote;
-using QuataTix.Models.Remote.Requests;
-using QuataTix.Models.Remote.Responses;
 using System.Threading;
 using QuataTix.Models.Publishes;
 

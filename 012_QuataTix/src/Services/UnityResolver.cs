@@ -1,5 +1,5 @@
 using DravoNia.Foundation;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace QuataTix.Services
 {

@@ -1,8 +1,8 @@
-namespace QuataTix.Logic.ViewModels
+namespace QuataTix.ViewModels
 {
     using System.Threading.Tasks;
     using DravoNia.Foundation;
-    using Microsoft.Practices.Prism.Mvvm;
+    using Prism.Mvvm;
 
     /// <summary>
     /// 競合通知を表します。

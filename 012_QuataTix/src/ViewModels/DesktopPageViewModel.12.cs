@@ -1,16 +1,8 @@
 using DravoNia.Foundation;
 using DravoNia.UI;
-using QuataTix.Services.ExceptionHandling;
-using QuataTix.Services.FilePicking;
-using QuataTix.Services.Media.Audio;
-using QuataTix.Services.Pdf;
-using QuataTix.Services.Search;
 using QuataTix.Services.Sessions;
 using QuataTix.Services.Sessions.Dispensers;
-using QuataTix.ViewModels.Markers;
-using QuataTix.ViewModels.SearchNotes;
 using QuataTix.ViewModels.SelectNote;
-using QuataTix.ViewModels.SelectVoiceReference;
 using Prism.Commands;
 using Prism.Windows.AppModel;
 using Prism.Windows.Mvvm;
@@ -23,11 +15,6 @@ using Windows.Storage.FileProperties;
 using Windows.UI.Core;
 using QuataTix.ViewModels.Cards;
 using QuataTix.Services;
-using QuataTix.Services.SystemPopupStates;
-using QuataTix.Services.Errors;
-using QuataTix.Services.Network;
-using QuataTix.ViewModels.Carousels.NoteCarousels;
-using QuataTix.ViewModels.Rubric;
 
 namespace QuataTix.ViewModels
 {

@@ -9,35 +9,23 @@ namespace QuataTix.ViewModels
     using System.Windows.Input;
     using DravoNia.Compat;
     using DravoNia.Foundation;
-    using DravoNia.Foundation.Interfaces;
     using DravoNia.Logging;
-    using DravoNia.Series.Services;
     using DravoNia.UI;
-    using DravoNia.UI.Services;
     using QuataTix.Events;
     using QuataTix.Events.BackgroundTasks;
     using QuataTix.Models.Cards;
     using QuataTix.Models.Cards.Gadgets;
-    using QuataTix.Models.Notes;
-    using QuataTix.Models.Trajectory;
-    using QuataTix.Models.Users;
-    using QuataTix.Models.Users.Settings;
-    using QuataTix.RenderingServices.Asynchronous;
     using QuataTix.Services.Print;
-    using QuataTix.Services.ScreenCapturing;
     using QuataTix.UI.Desktop;
     using QuataTix.ViewModels.Cards;
     using QuataTix.ViewModels.Common;
     using QuataTix.ViewModels.Controls;
     using QuataTix.ViewModels.CourseManagement;
-    using QuataTix.ViewModels.CourseManagement.ToolPanel;
     using QuataTix.ViewModels.Desktop;
     using QuataTix.ViewModels.Print;
     using QuataTix.ViewModels.ScreenSharing;
-    using QuataTix.ViewModels.Server;
     using QuataTix.ViewModels.SelectNote;
     using QuataTix.ViewModels.Trajectory;
-    using QuataTix.ViewModels.Users;
     using Microsoft.Graphics.Canvas;
     using Prism.Commands;
     using Prism.Windows.Mvvm;
@@ -67,7 +55,7 @@ namespace QuataTix.ViewModels
 
         public IQueryTextDialogViewModel QueryMaterialNameDialogViewModel { get { return _queryMaterialNameDialogViewModel; } }
 
-        public BindableBoolean IsVisibleControl { get { return _viewSwitch.IsVisibleControl; } }
+        public BooleanViewModel IsVisibleControl { get { return _viewSwitch.IsVisibleControl; } }
         public ProcessState ShowProgressBarState { get { return _viewSwitch.ShowProgressBarState; } }
         public ProcessState ShowProgressRingState { get { return _viewSwitch.ShowProgressRingState; } }
 
@@ -176,82 +164,6 @@ namespace QuataTix.ViewModels
         }
 
         #endregion IPrintCallback implementations
-
-        async public override void OnNavigatingFrom(NavigatingFromEventArgs e, Dictionary<string, object> viewModelState, bool suspending)
-        {
-            base.OnNavigatingFrom(e, viewModelState, suspending);
-
-            try
-            {
-                Log.Debug("begin");
-
-                Log.Trace("Save current instant note.");
-                // Drawing settings are saved before anything else, so they are kept even if saving
-                // the note fails later.
-                SaveDrawingSettings();
-
-                // The dirty handler is suspended before the final save so that no new automatic
-                // save starts while the note is being written and closed.
-                await this.SuspendDirtyHandlerAsync();
-
-                await this.SaveDirtyAsync(false);
-                await _trajectoryPointerViewViewModel.FlushPlayingMotionAsync();
-
-                try
-                {
-                    // A failure to save print options is handled locally so that the note is still
-                    // closed.
-                    await _printService.SaveInstantPrintOptionsAsync(this.NoteSessionViewModel.Workspace);
-                }
-                catch (Exception ex)
-                {
-                    _exceptionHandlingService.HandleException(ex);
-                }
-
-                await this.CloseNoteAsync();
-
-                // 各UIElementのDataContextを無効化する (MoveToNextされたDesktopPageに会議詳細パンが引き継がれるのを防ぐ)
-                if (this.PopupCoverElement != null)
-                {
-                    this.PopupCoverElement.DataContext = null;
-                }
-                if (this.NoteCoverElement != null)
-                {
-                    this.NoteCoverElement.DataContext = null;
-                }
-                if (this.SideCoverElement != null)
-                {
-                    this.SideCoverElement.DataContext = null;
-                }
-                if (this.DockingContainerElement != null)
-                {
-                    this.DockingContainerElement.DataContext = null;
-                }
-
-
-            }
-            catch (Exception ex)
-            {
-                _exceptionHandlingService.HandleException(ex);
-                // Sign-out is forced only for forward navigation while this page is still current.
-                // Clearing the state keeps it from being restored.
-                if (e.NavigationMode == Windows.UI.Xaml.Navigation.NavigationMode.Forward && object.ReferenceEquals(this, _navigationService.Current))
-                {
-                    ForceSignOut();
-                    viewModelState.Clear();
-                }
-            }
-            finally
-            {
-                // These handlers are removed in finally, so they are detached even when saving or
-                // closing throws.
-                _trajectoryPointerViewViewModel.TrajectoryPlayingModeChanging -= _trajectoryPointerViewViewModel_TrajectoryPlayingModeChanging;
-                _trajectoryPointerViewViewModel.TrajectoryPlayingModeChanged -= _trajectoryPointerViewViewModel_TrajectoryPlayingModeChanged;
-                _courseManagementToolPanelViewModel.ScreenLockChanged -= _courseManagementToolPanelViewModel_ScreenLockChanged;
-
-                Log.Debug("end");
-            }
-        }
 
         public override void OnNavigatedTo(NavigatedToEventArgs e, Dictionary<string, object> viewModelState)
         {
@@ -435,306 +347,6 @@ namespace QuataTix.ViewModels
 
         #region Command handlers
 
-        async private Task CloseNoteAsync()
-        {
-            // Child dialogs are aborted before the note closes, so none of them keeps working
-            // against a closed note.
-            await this.AbortChildDialogsAsync();
-
-            this.CloseNote();
-        }
-
-        /// <summary>
-        /// Each dialog field is nulled after its abort, so a second call skips dialogs that have
-        /// already been closed.
-        /// </summary>
-        async private Task AbortChildDialogsAsync()
-        {
-            // キャプチャ・ダイアログを強制的に閉じる。
-            if (this._captureDialogViewModel != null)
-            {
-                await this._captureDialogViewModel.AbortChildDialogsAsync();
-                this._captureDialogViewModel = null;
-            }
-
-            // 画像・ダイアログを強制的に閉じる。
-            if (this._imageDialogViewModel != null)
-            {
-                await this._imageDialogViewModel.AbortChildDialogsAsync();
-                this._imageDialogViewModel = null;
-            }
-
-            // 辞書・ダイアログを強制的に閉じる。
-            if (this._dictionaryDialogViewModel != null)
-            {
-                await this._dictionaryDialogViewModel.AbortChildDialogsAsync();
-                this._dictionaryDialogViewModel = null;
-            }
-
-            // クイズ・ダイアログを強制的に閉じる。
-            if (this._quizDialogViewModel != null)
-            {
-                // The quiz dialog first queries its trapezium dialog and only then aborts its
-                // children.
-                await this._quizDialogViewModel.QuizDisplay.QueryIfTrapeziumDlgOpened();
-                await this._quizDialogViewModel.AbortChildDialogsAsync();
-                this._quizDialogViewModel = null;
-            }
-
-            // 切り張り・ダイアログを強制的に閉じる。
-            if (this._pasteCapturedDialogViewModel != null)
-            {
-                await this._pasteCapturedDialogViewModel.AbortChildDialogsAsync();
-                this._pasteCapturedDialogViewModel = null;
-            }
-
-            // オブジェクト・ダイアログを強制的に閉じる。
-            if (this._objectDialogViewModel != null)
-            {
-                await this._objectDialogViewModel.AbortChildDialogsAsync();
-                this._objectDialogViewModel = null;
-            }
-
-            // ファイル・ダイアログを強制的に閉じる。
-            if (this._fileDialogViewModel != null)
-            {
-                await this._fileDialogViewModel.AbortChildDialogsAsync();
-                this._fileDialogViewModel = null;
-            }
-
-            // カメラウィンドウ・ダイアログを強制的に閉じる。
-            if (this._cameraDialogViewModel != null)
-            {
-                await this._cameraDialogViewModel.AbortChildDialogsAsync();
-                this._cameraDialogViewModel = null;
-            }
-        }
-
-
-        async private Task OpenNoteAsync(Guid localNoteId)
-        {
-            Log.Debug($"{localNoteId} loading was started.");
-
-            // The waiting dialog shows determinate progress that is capped at 90 and stays visible
-            // for at least 500 ms.
-            var waitingDialog = new WaitingDialogViewModel
-            {
-                IsIndeterminate = false,
-                Message = Resources.GetString("NoteFileLoading"),
-                MinimumVisibleTime = TimeSpan.FromMilliseconds(500),
-                MaxProgressPercentage = 90,
-            };
-
-            this.WaitingDialogViewModel = waitingDialog;
-            this.IsWaitingWithDialog = true;
-
-            try
-            {
-                // Notes marked compatible load directly. All other notes go through upconversion
-                // first.
-                if (this._selectNoteCacheService.GetCompatibilityOfLocalNote(localNoteId) == NoteFileCompatibility.Compatible)
-                {
-                    Log.Debug($"{localNoteId} was compatible.");
-
-                    await this.OpenCompatibleNoteAsync(localNoteId, waitingDialog);
-                }
-                else
-                {
-                    Log.Debug($"{localNoteId} was incompatible.");
-
-                    await this.OpenIncompatibleNoteAsync(localNoteId, waitingDialog);
-                }
-            }
-            catch (TooLargeNoteFileException ex)
-            {
-                Log.Error($"{localNoteId}: failed to open because it was too large.");
-                _customMessageDialogService.Show(Resources.GetString("TooLargeNoteFileException") + ex.RemoteUri + ex.FileLength, Resources.GetString("OpenFailedByTooLargeNoteFile"));
-                this.GoBackToNoteList(localNoteId);
-            }
-            catch (NotSupportedException ex)
-            {
-                Log.Error($"{localNoteId}: failed to open because it was too old to support versioning. Implicit upconversion failed: {ex.Message}");
-                _customMessageDialogService.Show(Resources.GetString("OpenFailedByNotSupportedVersioningException"));
-                this.GoBackToNoteList(localNoteId);
-            }
-            finally
-            {
-                this.IsWaitingWithDialog = false;
-                this.WaitingDialogViewModel = null;
-                // The waiting dialog is unbound from the view before it is disposed.
-                waitingDialog.Dispose();
-            }
-
-            // The trajectory file is verified only when the workspace has handwriting notes.
-            // Otherwise verification is skipped.
-            if (this.NoteSessionViewModel.Workspace.HandwritingNotesCount > 0)
-            {
-                this.TrajectoryPointerViewViewModel.ConfirmTrajectoryFileExistence();
-            }
-            else
-            {
-                this.TrajectoryPointerViewViewModel.SkipTrajectoryFileVerification();
-            }
-            this.TrajectoryPointerViewViewModel.CapturingTrajectoryPlaying();
-
-            // The server-provided polling interval is used when present. Otherwise it falls back
-            // to one second.
-            _backgroundTaskMonitorService.Interval = ((LatestServerCapabilities.Interval.HasValue) ? LatestServerCapabilities.Interval.Value : TimeSpan.FromSeconds(1.0));
-
-            Log.Debug($"{localNoteId} set the first cover element.");
-            this.NoteCoverElement.DataContext = new NoteCoverOverlayViewModel(_messageBroadcasterService, this.NoteSessionViewModel.Workspace.LatestLocalNoteSummary);
-            Log.Debug($"{localNoteId} set the first popup element.");
-            this.PopupCoverElement.DataContext = new PopupCoverOverlayViewModel(_messageBroadcasterService, _signInStateService, _attendanceService);
-
-            Log.Debug($"{localNoteId} was loaded.");
-        }
-
-        async private Task OpenCompatibleNoteAsync(Guid localNoteId, WaitingDialogViewModel waitingDialog)
-        {
-            try
-            {
-                using (var store = new WaitingDialogProgressStore(waitingDialog))
-                {
-                    await this.NoteSessionViewModel.LoadAsync(localNoteId, store,
-                                                              LatestServerCapabilities.RestoreMaxCardCountAtOnce,
-                                                              LatestServerCapabilities.RestoreMaxObjectCountInTotalAtOnce);
-                }
-
-                Log.Debug($"{localNoteId} loading finished.");
-            }
-            catch (RestorationInterruptedException ex)
-            {
-                Log.Error($"{localNoteId}: Restoration was interrupted because it was so heavy. Cards enumerated: {ex.EnumeratedCardsCount}. Cards loaded: {ex.LoadedCardsCount}.");
-                _customMessageDialogService.Show(Resources.GetString("OpenFailedByRestorationInterruptedException"));
-                this.GoBackToNoteList(localNoteId);
-            }
-        }
-
-        async private Task OpenIncompatibleNoteAsync(Guid localNoteId, WaitingDialogViewModel waitingDialog)
-        {
-            Log.Debug($"{localNoteId}: Upconverting start.");
-
-            // 内部形式を更新する。この処理は負荷が高くなり得る。
-            var loadingWaitingDialog = new WaitingStore(this.WaitingDialogViewModel);
-            // これを最後に Dispose するとかえって DialogState の状態が正常でなくなるのでスコープから外してある
-            var upConvertingWaitingDialog = new WaitingStore(this.WaitingDialogViewModel);
-            try
-            {
-                var upConvertingProgress = new ProgressStore(upConvertingWaitingDialog);
-                var loadingProgress = new ProgressStore(loadingWaitingDialog);
-                var forProgressStore = new ReportProgressUpconvertedEventArg();
-
-                // The work runs as a long-running task so the heavy upconversion gets its own
-                // thread instead of a pool thread. Unwrap makes the await wait for the inner async
-                // lambda to finish, not just for it to start.
-                var totalProgressRatio = await Task.Run(async () =>
-                {
-                    return await Task.Factory.StartNew((Func<Task<double>>)(async () =>
-                    {
-                        var upConvertProgressRatio = 0.0;
-                        var loadProgressRatio = 0.0;
-                        var progressRatio = 0.0;
-                        forProgressStore.ReportProgressUpconverted += OnReportProgressUpconverted;
-                        await this.NoteSessionViewModel.UpConvertAsync(localNoteId,
-                                                                       LatestServerCapabilities.RestoreMaxCardCountAtOnce,
-                                                                       LatestServerCapabilities.RestoreMaxObjectCountInTotalAtOnce,
-                                                                       forProgressStore,
-                                                                       null, waitingDialog);
-                        // The upconversion phase fills the first third of the bar. For example,
-                        // with countOfCard 10 and current 5, tempProgressRatio is 0.5 and
-                        // progressRatio is 0 + 1/3 × 0.5 ≈ 0.167, so 16.7 is returned. The result
-                        // is a percentage, not a ratio.
-                        double GetUpConvertProgressRatio(int countOfCard, int current)
-                        {
-                            double tempProgressRatio = (double)1 / countOfCard * current;
-
-                            progressRatio = upConvertProgressRatio + (double)1 / 3 * tempProgressRatio;
-
-                            return progressRatio * 100;
-                        }
-                        // The load phase starts at one third and adds one third of the loader's
-                        // own percentage. For example, 50% from the loader gives 1/3 + 0 + 1/3 ×
-                        // 0.5 = 0.5, which is returned as 50.
-                        double GetLoadProgressRatio(double progStorProgressRatio)
-                        {
-                            progressRatio = (double)1 / 3 + loadProgressRatio + (double)1 / 3 * (progStorProgressRatio / 100);
-
-                            return progressRatio * 100;
-                        }
-                        void OnReportProgressUpconverted(object sender1, ReportProgressUpconvertedEventArg e)
-                        {
-                            // A card index beyond the first, with a non-zero card count, only sets
-                            // upConvertProgressRatio to 1. Per-object progress is reported only
-                            // while the current card is 0 or 1.
-                            if (e.UpConvertCardCount != 0 && e.UpConvertCurrentCard != 0 && e.UpConvertCurrentCard != 1)
-                            {
-                                upConvertProgressRatio = 1;
-                            }
-                            else if (e.UpConvertCurrentObject != 0)
-                            {
-                                double eachProgRatio = GetUpConvertProgressRatio(e.UpConvertCardCount, e.UpConvertCurrentObject);
-                                // Only computed values at or below 1 reach the progress store.
-                                // Larger percentages are dropped here.
-                                if (eachProgRatio <= 1)
-                                {
-                                    upConvertingProgress.ReportProgress(eachProgRatio);
-                                }
-                            }
-                            else if (e.UpConvertCurrentCard != 0)
-                            {
-                                // The first card-level report with no current object ends the
-                                // upconversion phase. The handler detaches itself so later
-                                // upconversion events cannot move the bar. The dialog then
-                                // switches to the loading message at 0%.
-                                upConvertProgressRatio = 1;
-                                progressRatio = upConvertProgressRatio + loadProgressRatio;
-                                forProgressStore.ReportProgressUpconverted -= OnReportProgressUpconverted;
-                                var upconvertDisplayText = Resources.GetString("NoteFileUpconverting") + " " + Resources.GetString("Processing") + " (" + "100%" + ")";
-                                double eachProgRatio = GetUpConvertProgressRatio(e.UpConvertCardCount, e.UpConvertCurrentObject);
-                                upConvertingProgress.ReportProgress(eachProgRatio);
-                                // Setting the same instance again would not raise a change
-                                // notification through SetProperty. Clearing it first forces the
-                                // view to rebind to waitingDialog.
-                                WaitingDialogViewModel = null;
-                                WaitingDialogViewModel = waitingDialog;
-                                var loadDisplayText = Resources.GetString("NoteFileLoading") + " " + Resources.GetString("Processing") + " (";
-                                WaitingDialogViewModel.Message = loadDisplayText + "0%" + ")";
-
-                            }
-                        }
-
-                        // The per-step callback maps loader progress into the shared bar. Values
-                        // above 0.99 are not reported from this callback.
-                        await this.NoteSessionViewModel.LoadAsync(localNoteId, loadingProgress,
-                                                                  LatestServerCapabilities.RestoreMaxCardCountAtOnce, LatestServerCapabilities.RestoreMaxObjectCountInTotalAtOnce,
-                                                                  (e) =>
-                                                                  {
-                                                                      double eachProgRatio = GetLoadProgressRatio(e.ProgressPercentage);
-                                                                      if (eachProgRatio <= 0.99)
-                                                                      {
-                                                                          upConvertingProgress.ReportProgress(eachProgRatio);
-                                                                      }
-
-                                                                  });
-                        // This return value is awaited into totalProgressRatio. Nothing after it
-                        // reads that value.
-                        return progressRatio * 100;
-                    }), TaskCreationOptions.LongRunning).Unwrap();
-                });
-
-                Log.Debug($"{localNoteId}: upconverting finished.");
-            }
-            catch (Exception ex)
-            {
-                Log.Error($"{localNoteId}: Upconverting failed: {ex.Message}");
-                _customMessageDialogService.Show(Resources.GetString("OpenFailedByupConvertException"));
-                this.GoBackToNoteList(localNoteId);
-            }
-            // Both stores are disposed after the try/catch, so this runs whether upconversion
-            // succeeded or was reported and sent back to the note list.
-            loadingWaitingDialog.Dispose();
-            upConvertingWaitingDialog.Dispose();
-        }
 
 
         #endregion Command handlers
@@ -777,56 +389,6 @@ namespace QuataTix.ViewModels
             {
                 _cameraDialogViewModel.Resume();
             }
-        }
-
-        private void OpenNoteWithDialog()
-        {
-            // Opening is posted to the UI thread, so the caller returns before the note loads.
-            UIThreadDispatcher.Post(async () =>
-            {
-                try
-                {
-                    // 前回使用したノートを開く。
-                    var localNoteId = _lastSelectedNote.GetLocalNoteId();
-                    // The last selected note must have an id. A missing id throws and is not one
-                    // of the handled exception types below.
-                    if (localNoteId == null)
-                    {
-                        // いまのところ、ここに来ることはない。
-                        throw new InvalidOperationException();
-                    }
-
-                    await this.OpenNoteAsync(localNoteId.Value);
-                    // Automatic saving resumes only after a successful load, so loading does not
-                    // mark the note dirty.
-                    this.NoteSessionViewModel.ResumeDirtyHandler();
-
-                    // 最終編集日時が更新された事を通知する
-                    this._dispatchingService.Dispatch(RenewLatestEditedDateTimeEventData.New(
-                        localNoteId,
-                        this.NoteSessionViewModel.Workspace.NoteHeader.ModifiedDateTime));
-                }
-                catch (ContinuousOperationException ex) when (!Enum.TryParse<ApiErrorCode>(ex.ErrorCode, out var errorCode))
-                {
-                    Log.Error($"API Error Code: {ex.ErrorCode}, API Message: {ex.Message}, HTTP Status Code: {ex.StatusCode}");
-
-                    var message = Resources.GetString("NoteFileLoadFailed");
-                    message += " (" + ex.Message + ")";
-                    _customMessageDialogService.Show(message);
-                    this.GoBackToNoteList(_lastSelectedNote.GetLocalNoteId().Value);
-                }
-                catch (ApiException ex)
-                {
-                    var message = Resources.GetApiText(ex);
-                    message += " (" + ex.Message + "" + ")";
-                    _customMessageDialogService.Show(message);
-                    this.GoBackToNoteList(_lastSelectedNote.GetLocalNoteId().Value);
-                }
-                catch (OperationCanceledException)
-                {
-                    return;
-                }
-            });
         }
 
         #region Observe incoming TaskEvents
@@ -1105,16 +667,6 @@ namespace QuataTix.ViewModels
 
         #region dirty process
 
-        async private Task SuspendDirtyHandlerAsync()
-        {
-            if (!IsOpened)
-            {
-                return;
-            }
-
-            this.NoteSessionViewModel.SuspendDirtyHandler();
-        }
-
         private void ResumeDirtyHandler()
         {
             if (!IsOpened)
@@ -1185,177 +737,9 @@ namespace QuataTix.ViewModels
             }
         }
 
-        /// <summary>
-        /// The indicator and normal view mode are set before the upload so the upload can proceed
-        /// even when the view is snapped.
-        /// </summary>
-        async private Task UploadAllChangeAsync()
-        {
-            if (!IsOpened)
-            {
-                return;
-            }
-
-            // 表示を縮めて (スナップ) いなくてもアップロードはできるようにしている状態に進める。
-            IndicatorTypeSet.Value = FrameIndicatorTypes.Download;
-            this.BeNormalViewMode();
-
-            await this.SaveDirtyAsync(true);
-        }
-
         #endregion dirty process
 
         #region sign-out process
-
-        async private Task<bool> PrepareSignOutAsync()
-        {
-            // Only the compulsory frame-operation queue is checked. If it is not Processing,
-            // sign-out preparation succeeds at once without a dialog.
-            var queue = _spareFrameOperationQueueService.Select(QueueType.Compulsory);
-
-            if (queue.Status == FrameOperationQueueStatus.Processing)
-            {
-                var signOutTsc = default(TaskCompletionSource<object>);
-                var completeTsc = default(TaskCompletionSource<object>);
-
-                void onFrameOperationAborted(object sender, AbortFrameOperationEventArgs e)
-                {
-                    signOutTsc?.SetResult(null);
-                }
-
-                void onProcessCompleted(Task t)
-                {
-                    if (signOutTsc?.Task.Status != TaskStatus.RanToCompletion)
-                    {
-                        _frameAbortFrameOperationService.Unsubscribe(onFrameOperationAborted);
-                        completeTsc.SetResult(null);
-                    }
-                }
-
-                try
-                {
-                    // A null task means the queue has nothing to wait for, so preparation succeeds
-                    // at once.
-                    var task = queue.SetSignOutNotification();
-                    if (task == null)
-                    {
-                        return true;
-                    }
-                    // While this scope lives, the operation status is ChangedDuringSaving, and
-                    // content operations stay flagged as active until the finally block.
-                    using (new OperationStatusTokenCapacitor(_operationStatusService, OperationStatus.ChangedDuringSaving))
-                    {
-                        IsContentOperationActivated = true;
-
-                        var waitingDialog = new WaitingDialogViewModel
-                        {
-                            IsIndeterminate = false,
-                            Message = Resources.GetString("NoteLocalSaveStart"),
-                            MinimumVisibleTime = TimeSpan.FromMilliseconds(500)
-                        };
-
-                        this.WaitingDialogViewModel = waitingDialog;
-                        this.IsWaitingWithDialog = true;
-
-                        // The wait races three things: the queued task, an abort notification
-                        // (signOutTsc), and a 15-second safety timeout.
-                        var timeout = TimeSpan.FromSeconds(15);
-
-                        using (var abortDialogTokenSource = new CancellationTokenSource())
-                        {
-                            signOutTsc = new TaskCompletionSource<object>();
-                            _frameAbortFrameOperationService.Subscribe(onFrameOperationAborted);
-
-                            // If neither cancellation nor an abort notification arrives within 4
-                            // seconds, the user is told the save is taking longer. This does not
-                            // stop the wait.
-                            async Task delayOnAbortDialog()
-                            {
-                                await Task.Delay(TimeSpan.FromSeconds(4));
-
-                                if (!abortDialogTokenSource.IsCancellationRequested && signOutTsc?.Task.Status != TaskStatus.RanToCompletion)
-                                {
-                                    _customMessageDialogService.Show(Resources.GetString("TakingLonger"));
-                                }
-                            }
-
-                            // フォールバック処理
-                            async Task abortFrameOperationAsync()
-                            {
-                                abortDialogTokenSource.Cancel();
-                                _frameAbortFrameOperationService.Unsubscribe(onFrameOperationAborted);
-                                await queue.DoAbortFrameOperationAsync();
-                                _frameAbortFrameOperationService.PushFrameAbortSilence();
-                            }
-
-                            // The notice task is started without being awaited so the race below
-                            // begins at once.
-                            _ = delayOnAbortDialog();
-#pragma warning disable CS4014
-                            // The continuation is attached but not awaited, which is why the
-                            // CS4014 warning is suppressed.
-                            task.ContinueWith(onProcessCompleted);
-#pragma warning restore CS4014
-
-                            var waitOrDie = Task.WhenAny(Task.Delay(timeout), signOutTsc.Task, task);
-                            var completed = await waitOrDie;
-
-                            // The queued task finished first. The notice and the abort
-                            // subscription are cleared, and no abort is needed.
-                            if (completed == task)
-                            {
-                                // 完全に正常な終了
-                                abortDialogTokenSource.Cancel();
-                                _frameAbortFrameOperationService.Unsubscribe(onFrameOperationAborted);
-                            }
-                            else if (ReferenceEquals(completed, signOutTsc.Task))
-                            {
-                                // 処理中のフレーム操作はあったが、本文ノート側でなんとかするベきタスクであり、
-                                // ノートを閉じるまでは待たないで、サインアウトのために必要になったならその時点で
-                                // 中止しても構わない。
-                                waitOrDie = Task.WhenAny(Task.Delay(timeout), task);
-                                completed = await waitOrDie;
-                                if (completed == task)
-                                {
-                                    abortDialogTokenSource.Cancel();
-                                    _frameAbortFrameOperationService.Unsubscribe(onFrameOperationAborted);
-                                }
-                                else
-                                {
-                                    await abortFrameOperationAsync();
-                                }
-                            }
-                            else
-                            {
-                                // 処理中のフレーム操作があり、完了を待たずに解決しても構わない処理だったが、
-                                // 考えられる限りの完了通知を受けそびれ、結局どうにもならずに保険のタイムアウトで
-                                // 通過することを余儀なくされたケース。
-                                // 例えば、ユーザーが切り張りダイアログの OK を操作したときに、
-                                // ノート・フレーム操作を行うが、サインアウトを同時タイミングで起動すると、
-                                // 切り張りダイアログの非同期処理が終わるまで待ってしまう。これが妥当な挙動。
-                                await abortFrameOperationAsync();
-                            }
-                        }
-                    }
-                }
-                catch (Exception ex)
-                {
-                    // Any exception during preparation blocks the caller's sign-out or navigation
-                    // by returning false.
-                    _customMessageDialogService.Show(Resources.GetString("TooManyTriesToSaveBeforeSignOut"));
-                    return false;
-                }
-                finally
-                {
-                    // The dialog and content-operation flag are cleared on every path, including
-                    // the early return for a null task.
-                    IsContentOperationActivated = false;
-                    this.IsWaitingWithDialog = false;
-                    this.WaitingDialogViewModel = null;
-                }
-            }
-            return true;
-        }
 
         async private Task<bool> PrepareSignOutWithConfirmAsync()
         {
@@ -1376,38 +760,6 @@ namespace QuataTix.ViewModels
             {
                 var message = Resources.GetString("SignOutFailed");
                 _customMessageDialogService.Show(message);
-                return false;
-            }
-
-            return true;
-        }
-
-        /// <summary>
-        /// If the popup is cancelled, a force-canceling message is sent and the method still
-        /// returns true. Other failures report the failure and return false.
-        /// </summary>
-        async private Task<bool> ProcessSignOutAsync()
-        {
-            try
-            {
-                await _courseManagementToolPanelViewModel.PerformScreenLock(ScreenLockMessageKind.PresenterToViewerRequest);
-
-                _systemPopupCancellationTokenContext.Reset();
-                await _systemPopupDialogFactory().ShowAsync(this._systemPopupCancellationTokenSource.Token);
-
-                _courseManagementToolPanelViewModel.CancelScreenLock();
-            }
-            catch (OperationCanceledException)
-            {
-                await _courseManagementToolPanelViewModel.PerformScreenLock(ScreenLockMessageKind.PresenterToViewerForceCanceling);
-            }
-            catch
-            {
-                _systemPopupCancellationTokenContext.Reset();
-
-                var message = Resources.GetString("SignOutFailed");
-                _customMessageDialogService.Show(message);
-                await _courseManagementToolPanelViewModel.PerformScreenLock(ScreenLockMessageKind.PresenterToViewerFailureReport);
                 return false;
             }
 

@@ -1,50 +1,14 @@
 using DravoNia.Foundation;
-using DravoNia.Learning.Authorization;
 using DravoNia.Logging;
 using DravoNia.Series;
 using DravoNia.UI;
-using DravoNiaDX.AppServices;
-using DravoNiaDX.AppServices.Sections;
-using DravoNiaDX.Communication.Courses;
-using DravoNiaDX.Communication.Messages;
-using DravoNiaDX.Components;
-using DravoNiaDX.Tools.Desktop.Data;
-using DravoNiaDX.Tools.Desktop.ViewModels.Editor;
-using DravoNiaDX.Tools.Desktop.ViewModels.My;
-using QuataTix.Models.Desktop;
 using QuataTix.Models.Thumbnails;
 using QuataTix.Services;
-using QuataTix.Services.Cryptography;
-using QuataTix.Services.Cursor;
-using QuataTix.Services.Integration;
-using QuataTix.Services.MemoryState;
-using QuataTix.Services.NoteOutput.SeriesSubmission;
-using QuataTix.Services.Pdf;
-using QuataTix.Services.Pdf.Notes.Series;
-using QuataTix.Services.Pdf.Roasters;
-using QuataTix.Services.Post.Sections.Statistics;
 using QuataTix.Services.Print;
-using QuataTix.Services.Secure;
-using QuataTix.Services.Secure.Network;
-using QuataTix.Services.Storages;
-using QuataTix.Services.VersionUp;
 using QuataTix.UI;
-using QuataTix.UI.Cards.Desktop;
 using QuataTix.UI.Desktop;
-using QuataTix.UI.ViewModels;
-using QuataTix.ViewModels.Add;
 using QuataTix.ViewModels.Cards;
-using QuataTix.ViewModels.Dialog;
-using QuataTix.ViewModels.Diary;
 using QuataTix.ViewModels.Edit;
-using QuataTix.ViewModels.Features;
-using QuataTix.ViewModels.Integration;
-using QuataTix.ViewModels.Pdf;
-using QuataTix.ViewModels.Recent;
-using QuataTix.ViewModels.Search;
-using QuataTix.ViewModels.Settings;
-using QuataTix.ViewModels.Submission;
-using QuataTix.ViewModels.Tutor;
 using Microsoft.Graphics.Canvas.Brushes;
 using Prism.Events;
 using Prism.Windows.Mvvm;
@@ -139,21 +103,6 @@ namespace QuataTix.ViewModels
 			var size = PrintSpecification.GetImageRenderSize( desc );
 			var image = await CaptureDesktopAsync( size, isContentLayoutAdjusting, cancellationToken );
 			return PrintElementFactory.CreatePrintContent( desc, isContentLayoutAdjusting, image );
-		}
-
-		/// <summary>
-		/// ページを離れるときに呼び出されます。
-		/// </summary>
-		protected override async void OnNavigatingFrom( NavigatingFromEventArgs e, Dictionary<string, object> viewModelState, bool suspending )
-		{
-			// Being async void, base.OnNavigatingFrom runs only after the note has closed, and the
-			// caller does not wait for it.
-			if ( IsOpened ) {
-				await CloseNoteAsync();
-				Closed?.Invoke( this, EventArgs.Empty );
-			}
-
-			base.OnNavigatingFrom( e, viewModelState, suspending );
 		}
 
 		#region Desktop
@@ -421,57 +370,6 @@ namespace QuataTix.ViewModels
 		#endregion
 
 		#region NotePage 右クリックメニュー
-
-		private async Task AddDrawnCardAsync()
-		{
-			// Blank surface edges are trimmed before the new card's size is taken from TotalSize,
-			// so that value reflects the trimmed collection.
-			Cards.Sanitizer.TrimBlankSurfaceEdges( NoteSessionViewModel.Cards );
-
-			var card = await CardViewModel.NewCardAsync( NoteSessionViewModel.CardCollection.ConstraintSizePack.TotalSize );
-
-			// A card whose creation was cancelled is not added to the note.
-			if ( card.CancelIfRequested( default ) )
-				return;
-
-			NoteSessionViewModel.Cards.AddCard( card );
-		}
-
-		private async Task AddTitleCardAsync( TextCardTemplate textCardTemplate )
-		{
-			Cards.Sanitizer.TrimBlankSurfaceEdges( NoteSessionViewModel.Cards );
-
-			var card = await CardViewModel.NewTitleCardAsync( NoteSessionViewModel.CardCollection.ConstraintSizePack.TotalSize, textCardTemplate );
-
-			if ( card.CancelIfRequested( default ) )
-				return;
-
-			NoteSessionViewModel.Cards.AddCard( card );
-		}
-
-		private async Task AddWebPageCardAsync()
-		{
-			Cards.Sanitizer.TrimBlankSurfaceEdges( NoteSessionViewModel.Cards );
-
-			var card = await CardViewModel.NewWebPageCardAsync();
-
-			if ( card.CancelIfRequested( default ) )
-				return;
-
-			NoteSessionViewModel.Cards.AddCard( card );
-		}
-
-		private async Task AddMapCardAsync()
-		{
-			Cards.Sanitizer.TrimBlankSurfaceEdges( NoteSessionViewModel.Cards );
-
-			var card = await CardViewModel.NewMapCardAsync();
-
-			if ( card.CancelIfRequested( default ) )
-				return;
-
-			NoteSessionViewModel.Cards.AddCard( card );
-		}
 
 		private async Task<StorageFile> DravoNiaCameraCaptureAsync()
 		{

@@ -16,7 +16,7 @@ namespace QuataTix.ViewModels
         /// navigation is already under way. An exception that escapes would not reach the
         /// navigation caller.
         /// </summary>
-        async void IDesktopPageViewModel.OnNavigatingFrom(NavigatingFromEventArgs e, Dictionary<string, object> viewModelState, bool suspending)
+        public override async void OnNavigatingFrom(NavigatingFromEventArgs e, Dictionary<string, object> viewModelState, bool suspending)
         {
             this._isScreenSharing.Value = false;
 

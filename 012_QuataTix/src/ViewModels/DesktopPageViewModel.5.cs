@@ -8,12 +8,9 @@ namespace QuataTix.ViewModels
     using DravoNia.Foundation;
     using QuataTix.Exceptions;
     using QuataTix.Services;
-    using QuataTix.Services.Cooperation;
     using QuataTix.Services.Print;
     using QuataTix.Services.Sessions;
     using QuataTix.ViewModels.Common;
-    using QuataTix.ViewModels.NoteGallery;
-    using QuataTix.ViewModels.Roster;
     using QuataTix.ViewModels.SelectNote;
     using QuataTix.Models.Local.Views;
 

@@ -1,16 +1,8 @@
-using QuataTix.CommandModel;
-using QuataTix.Models.Exceptions;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Local.Views;
 using QuataTix.Models.Publishes;
 using QuataTix.Services;
-using QuataTix.Services.Input;
-using QuataTix.Services.Messages;
 using QuataTix.Services.Print;
-using QuataTix.Services.Store.Constants;
-using QuataTix.Services.Store.Processes;
-using QuataTix.Services.Store.Requests;
-using QuataTix.Services.UserSessions;
 using QuataTix.ViewModels.Common;
 using QuataTix.ViewModels.SelectNote;
 using Prism.Windows.Mvvm;
@@ -48,10 +40,6 @@ namespace QuataTix.ViewModels
                     uri: new Uri(_resourceLoader.GetString("Code_ServiceStatusPageUri"))
                 );
             }
-        }
-
-        private void SaveDrawingSettings()
-        {
         }
 
         private async Task SuspendDirtyHandlerAsync()

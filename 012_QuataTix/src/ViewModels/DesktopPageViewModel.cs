@@ -3,34 +3,15 @@ using DravoNia.Foundation;
 using DravoNia.Logging;
 using DravoNia.UI;
 using QuataTix.Events.Reset;
-using QuataTix.Extensions.IO.Storage;
-using QuataTix.Extensions.Windows.UI.Xaml.Controls;
-using QuataTix.Extensions.Windows.UI.Xaml.Storage;
-using QuataTix.Misc;
-using QuataTix.Misc.IO.Connectivity;
-using QuataTix.Misc.Remote.Activities;
-using QuataTix.Misc.Remote.Reset;
-using QuataTix.Misc.Xml.XPath;
-using QuataTix.Models.File;
 using QuataTix.Models.Local;
 using QuataTix.Models.Local.Views;
 using QuataTix.Models.Remote;
-using QuataTix.Properties;
 using QuataTix.Repositories;
-using QuataTix.Repositories.Local;
-using QuataTix.Repositories.Local.Files;
-using QuataTix.Repositories.Local.Files.Original;
-using QuataTix.Repositories.Local.Files.Sharing;
-using QuataTix.Repositories.Local.Files.Submissions;
-using QuataTix.Repositories.Remote;
 using QuataTix.Services;
 using QuataTix.Services.Print;
 using QuataTix.Services.Sessions;
 using QuataTix.UI.Desktop;
-using QuataTix.UI.Desktop.Cards;
 using QuataTix.UI.DX;
-using QuataTix.UI.Navigation;
-using QuataTix.UI.Win32Interop;
 using QuataTix.UI.Pointing;
 using QuataTix.ViewModels.BackgroundTaskMonitor;
 using QuataTix.ViewModels.Cards;
@@ -57,7 +38,7 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Windows.Storage;
-using Microsoft.Practices.Unity;
+using Unity;
 using Prism.Logging;
 using Windows.UI;
 using Windows.UI.Xaml;
@@ -106,7 +87,7 @@ namespace QuataTix.ViewModels
 
         #region -- Resources --
 
-        private readonly BindableBoolean _isScreenSharing;
+        private readonly BooleanViewModel _isScreenSharing;
 
         #endregion
 
@@ -507,7 +488,7 @@ namespace QuataTix.ViewModels
             // ProcessState events
             //
 
-            _isScreenSharing = new BindableBoolean();
+            _isScreenSharing = new BooleanViewModel();
 
             ScreenSharingSyncState = new ScreenSharingSyncState();
 
@@ -615,7 +596,7 @@ namespace QuataTix.ViewModels
 
             // The course tool panel and the note selection dialog get the same flag, so a change
             // made by one is seen by the other.
-            var showChildrenControlsSubject = new BindableBoolean();
+            var showChildrenControlsSubject = new BooleanViewModel();
 
             _courseManagementToolPanelViewModel = new CourseManagementToolPanelViewModel(
                 eventAggregator,

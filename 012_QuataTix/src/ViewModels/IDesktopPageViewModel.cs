@@ -83,7 +83,7 @@ namespace QuataTix.ViewModels
 
         string AppVersionString { get; }
 
-        BindableBoolean IsVisibleControl { get; }
+        BooleanViewModel IsVisibleControl { get; }
         ProcessState ShowProgressBarState { get; }
 
         IWaitingDialogViewModel WaitingDialogViewModel { get; }

@@ -15,7 +15,6 @@ using QuataTix.Events.Services;
 using QuataTix.Formatting;
 using QuataTix.Models.Cards.Metadata;
 using QuataTix.Models.Remote;
-using QuataTix.Properties;
 using QuataTix.Repositories;
 using QuataTix.Services;
 using QuataTix.ViewModels.Controls;

@@ -9,12 +9,10 @@ using Windows.UI.Xaml.Media.Imaging;
 using Windows.UI.Xaml.Navigation;
 using DravoNia.Foundation;
 using QuataTix.UI.Desktop;
-using QuataTix.UI.Flyouts;
 using QuataTix.Views.Controls;
 using Prism.Windows.Mvvm;
 using QuataTix.ViewModels;
 using QuataTix.ViewModels.Desktop;
-using QuataTix.Views.Settings;
 using Windows.UI.Xaml.Controls.Primitives;
 
 namespace QuataTix.Views

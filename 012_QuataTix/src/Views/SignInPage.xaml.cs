@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using QuataTix.Models.Remote;
-using QuataTix.UI.Operators;
 using QuataTix.ViewModels;
 using DravoNia.Foundation;
 using Prism.Windows.Mvvm;

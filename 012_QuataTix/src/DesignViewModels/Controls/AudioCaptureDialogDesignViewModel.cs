@@ -1,5 +1,5 @@
-using QuataTix.Logic.ViewModels.Cards;
-using QuataTix.Logic.ViewModels.Edit;
+using QuataTix.ViewModels.Cards;
+using QuataTix.ViewModels.Edit;
 using DravoNiaDX;
 using DravoNia.Foundation;
 using DravoNia.UI;

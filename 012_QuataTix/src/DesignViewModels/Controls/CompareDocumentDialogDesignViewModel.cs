@@ -49,7 +49,7 @@ namespace QuataTix.DesignViewModels.Controls
         /// </summary>
         public ICommand RemoveCommand { get; set; }
         public IDocumentPreviewDialogViewModel PreviewDialogViewModel { get; }
-        public BindableBoolean IsScreenSharing { get; private set; }
+        public BooleanViewModel IsScreenSharing { get; private set; }
         public ICommand ToggleScreenSharingCommand { get; private set; }
         public IServerCapabilitiesViewModel ServerCapabilities { get; private set; }
         public ICommand BeginTrajectoryPointerCommand { get; private set; }
@@ -58,7 +58,7 @@ namespace QuataTix.DesignViewModels.Controls
         public Func<Size, bool, CancellationToken, Task<BitmapImage>> CaptureViewAsync { get; set; }
         public ICommand PrintCommand { get; private set; }
         public bool IsDocumentPreviewing { get; private set; }
-        public IBindableBoolean ShowSentBackNotification { get; private set; }
+        public IBooleanViewModel ShowSentBackNotification { get; private set; }
         public bool IsNameSuppressed { get; private set; }
         /// <summary>
         /// IsTeacher, ScreenSharingStatusViewViewModel and UseAllCommand are get-only and never

@@ -1,5 +1,5 @@
 using DravoNia.UI.Lite;
-using QuataTix.Logic.ViewModels.SelectNote.Course;
+using QuataTix.ViewModels.SelectNote.Course;
 using System.Windows.Input;
 
 namespace QuataTix.DesignViewModels.Controls

@@ -1,4 +1,4 @@
-using QuataTix.Logic.ViewModels.SelectNote.Course;
+using QuataTix.ViewModels.SelectNote.Course;
 using System.Collections.Generic;
 
 namespace QuataTix.DesignViewModels.Controls

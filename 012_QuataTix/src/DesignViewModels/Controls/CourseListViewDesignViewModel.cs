@@ -1,6 +1,6 @@
 using DravoNia.Foundation;
 using DravoNia.UI;
-using QuataTix.Logic.ViewModels.SelectNote.Course;
+using QuataTix.ViewModels.SelectNote.Course;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 

@@ -42,7 +42,7 @@ namespace QuataTix.DesignViewModels.Controls
 
         public IAttendanceListDialogViewModel AttendanceListDialogViewModel => this._attendanceListDialogDesignViewModel;
 
-        public IBindableBoolean AppealAttendanceListButton { get; private set; }
+        public IBooleanViewModel AppealAttendanceListButton { get; private set; }
 
         public bool CanShowUserAttendanceList { get; private set; }
     }

@@ -52,7 +52,7 @@ namespace QuataTix.DesignViewModels.Controls
 
         public bool IsAsset { get; private set; }
 
-        public BindableBoolean IsVisibleControl { get; private set; }
+        public BooleanViewModel IsVisibleControl { get; private set; }
 
         public bool IsAnimationSuspended { get; private set; }
 
@@ -66,7 +66,7 @@ namespace QuataTix.DesignViewModels.Controls
 
         public bool InTransition { get; private set; }
 
-        public BindableBoolean IsScreenSharing { get; private set; }
+        public BooleanViewModel IsScreenSharing { get; private set; }
 
         public ICommand ToggleScreenSharingCommand { get; private set; }
 
@@ -180,6 +180,6 @@ namespace QuataTix.DesignViewModels.Controls
         /// </summary>
         public Size ContentSize { get; private set; }
         public string Title { get; }
-        public IBindableBoolean ShowSentBackNotification { get; }
+        public IBooleanViewModel ShowSentBackNotification { get; }
     }
 }

@@ -44,12 +44,12 @@ namespace QuataTix.DesignViewModels.Controls
             this.WebCardBrowserDialogViewModel = new WebCardBrowserDialogDesignViewModel();
             this.MapCardBrowserDialogViewModel = new MapCardBrowserDialogDesignViewModel();
             // Controls start visible so the toolbar and palettes appear in the design surface.
-            this.IsVisibleControl = new BindableBoolean() { Value = true };
+            this.IsVisibleControl = new BooleanViewModel() { Value = true };
 
             // A title card with a fresh id gives the editor area one card to show; the second
             // constructor argument is passed as null.
             this.SelectedCard = new TitleCardViewModel(new TitleCard(Guid.NewGuid()), null);
-            this.IsScreenSharing = new BindableBoolean();
+            this.IsScreenSharing = new BooleanViewModel();
         }
 
         #region IEditDialogViewModel Members
@@ -58,7 +58,7 @@ namespace QuataTix.DesignViewModels.Controls
 
         public bool IsAnimationSuspended { get; private set; }
 
-        public BindableBoolean IsVisibleControl { get; private set; }
+        public BooleanViewModel IsVisibleControl { get; private set; }
 
         public ICommand GoBackCommand { get; private set; }
 
@@ -154,7 +154,7 @@ namespace QuataTix.DesignViewModels.Controls
 
         // Screen Sharing
 
-        public BindableBoolean IsScreenSharing { get; private set; }
+        public BooleanViewModel IsScreenSharing { get; private set; }
 
         public ICommand ToggleScreenSharingCommand { get; private set; }
 

@@ -31,7 +31,7 @@ namespace QuataTix.DesignViewModels.Controls
         /// Getter-only, so it can be assigned only in the constructor.
         /// </summary>
         public FlexViewboxLayout ViewboxLayout { get; }
-        public BindableBoolean IsVisibleControl { get; private set; }
+        public BooleanViewModel IsVisibleControl { get; private set; }
         public ICommand ToggleVisibleControlCommand { get; private set; }
 
         public bool IsPresenterFinished { get; private set; }

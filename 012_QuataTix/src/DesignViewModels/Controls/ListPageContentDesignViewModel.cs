@@ -17,7 +17,7 @@ namespace QuataTix.DesignViewModels.Controls
     {
         public BindableCompatListViewMode ViewMode { get; } = new BindableCompatListViewMode();
 
-        public IBindableString EmptyMessage { get; } = new BindableString();
+        public IStringViewModel EmptyMessage { get; } = new StringViewModel();
 
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace QuataTix.DesignViewModels.Controls
         }
 
         public BindableCompatListViewMode ViewMode { get; } = new BindableCompatListViewMode();
-        public BindableBoolean IsRenaming { get; } = new BindableBoolean();
+        public BooleanViewModel IsRenaming { get; } = new BooleanViewModel();
 
         /// <summary>
         /// folderOnly is passed to both content slots so they filter the same way.

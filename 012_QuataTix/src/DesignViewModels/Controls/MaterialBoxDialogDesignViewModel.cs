@@ -6,7 +6,6 @@ using System.Windows.Input;
 using Windows.UI;
 using QuataTix.Models.Materials;
 using QuataTix.Models.Remote;
-using QuataTix.Models.School;
 using QuataTix.ViewModels;
 
 namespace QuataTix.DesignViewModels.Controls

@@ -9,8 +9,6 @@ using System.Windows.Input;
 using Windows.UI;
 using QuataTix.Models.Materials;
 using QuataTix.Models.Remote;
-using QuataTix.Models.School;
-using QuataTix.Models.User;
 using QuataTix.ViewModels;
 using Prism.Windows.Navigation;
 

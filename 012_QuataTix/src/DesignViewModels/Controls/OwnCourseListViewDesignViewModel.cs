@@ -55,10 +55,10 @@ namespace QuataTix.DesignViewModels.Controls
         }
 
         /// <summary>
-        /// Returns null, unlike the other list placeholders, which create a BindableString;
+        /// Returns null, unlike the other list placeholders, which create a StringViewModel;
         /// empty-message bindings get no source.
         /// </summary>
-        public IBindableString EmptyMessage
+        public IStringViewModel EmptyMessage
         {
             get { return null; }
         }
@@ -66,7 +66,7 @@ namespace QuataTix.DesignViewModels.Controls
         /// <summary>
         /// Null as well, so selection-state bindings have no source.
         /// </summary>
-        public IBindableBoolean IsSelecting
+        public IBooleanViewModel IsSelecting
         {
             get { return null; }
         }

@@ -1,7 +1,7 @@
 using DravoNia.Foundation;
 using DravoNia.UI;
-using QuataTix.Logic.ViewModels.SelectNote;
-using QuataTix.Logic.ViewModels.SelectNote.Course;
+using QuataTix.ViewModels.SelectNote;
+using QuataTix.ViewModels.SelectNote.Course;
 
 namespace QuataTix.DesignViewModels.Controls
 {

@@ -58,7 +58,7 @@ namespace QuataTix.DesignViewModels.Controls
         public IEnumerable<ISubmitDocumentViewModel> Documents { get; }
         public System.Windows.Input.ICommand EndRevealAnswerCommand { get; }
         public bool IsVisibleCompareButton { get; }
-        public IBindableBoolean IsReadyComparing { get; private set; }
+        public IBooleanViewModel IsReadyComparing { get; private set; }
         public System.Windows.Input.ICommand ReadyComparingCommand { get; private set; }
         public System.Windows.Input.ICommand CancelComparingCommand { get; private set; }
         /// <summary>
@@ -69,7 +69,7 @@ namespace QuataTix.DesignViewModels.Controls
         public bool IsSelectedAny { get; private set; }
         public ViewModels.DataExchange.IDocumentPreviewDialogViewModel DocumentPreviewDialogViewModel { get; }
         public ViewModels.DataExchange.ICompareDocumentDialogViewModel CompareDocumentDialogViewModel { get; }
-        public IBindableBoolean ShowSentBackNotification { get; private set; }
+        public IBooleanViewModel ShowSentBackNotification { get; private set; }
         public ViewModels.DataExchange.IExpiryDateSettingDialogViewModel ExpiryDateSettingDialogViewModel { get; }
         public string SubmissionExpiryDateText { get; }
         public int SubmissionExpiryDateStyleIndex { get; }

@@ -20,7 +20,6 @@ using Color = Windows.UI.Color;
 using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Media.Imaging;
 using QuataTix.Models.Cards;
-using QuataTix.Models.Documents.Decorations;
 using System.Windows.Input;
 
 namespace QuataTix.DesignViewModels.Controls
@@ -35,7 +34,7 @@ namespace QuataTix.DesignViewModels.Controls
 		}
 
         #region ISelectableItem メンバ
-        public IBindableBoolean IsSelecting { get; private set; }
+        public IBooleanViewModel IsSelecting { get; private set; }
         public bool CanSelecting { get; private set; }
         public bool IsSelected { get; set; }
 		#endregion
@@ -159,7 +158,7 @@ namespace QuataTix.DesignViewModels.Controls
 
         #region ISubmitDocumentViewModel メンバ
 
-        public IBindableBoolean IsPrepareing { get; private set; }
+        public IBooleanViewModel IsPrepareing { get; private set; }
 
         public long PublisherId { get; }
 

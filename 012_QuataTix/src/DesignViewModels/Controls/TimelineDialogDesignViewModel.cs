@@ -27,7 +27,7 @@ namespace QuataTix.DesignViewModels.Controls
             _collectionViewSource = new CollectionViewSource();
 
             // This instance is created and then discarded; nothing keeps a reference to it.
-            new BindableBoolean();
+            new BooleanViewModel();
 
 
             // One sample teacher is reused for every activity, both as the author and, repeated

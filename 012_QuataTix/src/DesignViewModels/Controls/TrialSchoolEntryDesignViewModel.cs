@@ -6,7 +6,7 @@ using DravoNia.UI;
 
 namespace QuataTix.DesignViewModels.Controls
 {
-    public sealed class TrialSchoolEntryDesignViewModel: ValidatableBindableBaseEx, ITrialSchoolEntryViewModel
+    public sealed class TrialSchoolEntryDesignViewModel: ValidatableBindableBase, ITrialSchoolEntryViewModel
     {
         /// <summary>
         /// コンストラクタ。

@@ -1,6 +1,7 @@
 using Prism.Events;
 using System.Collections.Generic;
 using QuataTix.UI.Pointing;
+using DravoNia.UI.Lite;
 
 namespace QuataTix.Events.ScreenSharing
 {

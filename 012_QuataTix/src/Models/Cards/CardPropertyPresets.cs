@@ -1,6 +1,6 @@
-namespace QuataTix.Logic.Models.Cards
+namespace QuataTix.Models.Cards
 {
-    using Microsoft.Practices.Prism.StoreApps.Interfaces;
+    using Prism.Windows.AppModel;
     using System.Collections.Generic;
     using DravoNia.UI;
     using Windows.UI.Xaml;

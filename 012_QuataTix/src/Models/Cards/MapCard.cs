@@ -17,13 +17,9 @@ using DravoNia.UI;
 using QuataTix.Services.Sessions;
 using QuataTix.Models.Thumbnails;
 using QuataTix.Models.Documents;
-using QuataTix.Models.Geotaggings;
 using QuataTix.Models.Cards.Contents;
 using QuataTix.Models.Cards.Imaging;
 using QuataTix.Models.Cards.Gadgets;
-using QuataTix.Models.Cards.Gadgets.Annotations;
-using QuataTix.Models.Cards.Gadgets.Components;
-using QuataTix.Models.Cards.Gadgets.Renovations;
 using DX = QuataTix.UI.DX;
 
 namespace QuataTix.Models.Cards

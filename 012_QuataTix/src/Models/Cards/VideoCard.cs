@@ -14,7 +14,6 @@ using QuataTix.Models.Cards.Contents;
 using QuataTix.Models.Cards.Imaging;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Thumbnails;
-using QuataTix.Properties;
 using QuataTix.Services.Sessions;
 using Prism.Windows.AppModel;
 

@@ -9,7 +9,6 @@ using QuataTix.Models.Cards.Imaging;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Thumbnails;
 using QuataTix.Services.Sessions;
-using QuataTix.Settings;
 using QuataTix.UI.DX;
 using Prism.Windows.AppModel;
 using Windows.Storage;

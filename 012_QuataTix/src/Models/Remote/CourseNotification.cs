@@ -1,4 +1,3 @@
-using QuataTix.Models.Remote.Responses;
 using System;
 using QuataTix.Models.Cards.Metadata;
 using QuataTix.Models.Cards.Imaging;

@@ -1,5 +1,4 @@
 using QuataTix.Models.Local.Entities;
-using QuataTix.Models.Remote.Responses;
 using System;
 using QuataTix.Services.Remote;
 using QuataTix.Models.Cards.Metadata;

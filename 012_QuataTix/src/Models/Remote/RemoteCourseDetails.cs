@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 namespace QuataTix.Models.Remote
 {
+    using DravoNia.Foundation; // its OrderedDictionary, before the framework's
     /// <summary>
     /// Snapshot of a course's details as passed in; the collections are held by reference, not
     /// copied.

@@ -1,4 +1,4 @@
-namespace QuataTix.Logic.Models.Submissions
+namespace QuataTix.Models.Submissions
 {
     /// <summary>
     /// Immutable once built; the message is stored as given, so null or empty passes through

@@ -2,9 +2,9 @@ using DravoNia.Foundation;
 using DravoNia.UI;
 using DravoNia.UI.DX;
 using DravoNiaDX;
-using QuataTix.Logic.Models.Cards.Imaging;
-using QuataTix.Logic.Models.Thumbnails;
-using QuataTix.Logic.Services.Sessions;
+using QuataTix.Models.Cards.Imaging;
+using QuataTix.Models.Thumbnails;
+using QuataTix.Services.Sessions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,7 +17,7 @@ using Windows.Storage.Streams;
 using Windows.UI;
 using Windows.UI.Xaml.Media.Imaging;
 
-namespace QuataTix.Logic.Models.Submissions
+namespace QuataTix.Models.Submissions
 {
     public sealed class SubmittedDocumentPageMipmap
     {

@@ -10,7 +10,7 @@ using SQLite;
 
 namespace QuataTix.Services.Local
 {
-    public static class LocalDatabaseQueryExtension
+    public static partial class LocalDatabaseQueryExtension
     {
         public static async Task DeleteDocumentAndThumbnailsAsync(this SQLiteConnection connection, Guid documentId)
         {
@@ -22,13 +22,6 @@ namespace QuataTix.Services.Local
             await connection.ExecuteAsync("delete from DocumentAnnotationThumbnails where LocalDocumentId = ?", documentId);
             await connection.ExecuteAsync("delete from DocumentSnapshotThumbnails where LocalDocumentId = ?", documentId);
             await connection.ExecuteAsync("delete from DocumentSnapshotAnnotationThumbnails where LocalDocumentId = ?", documentId);
-        }
-
-        public static async Task<LocalAssetThumbnail> FindAssetThumbnailAsync(this SQLiteConnection connection, Guid assetId, int frameIndex, ThumbnailSize size)
-        {
-            var thumbnails = await connection.QueryAsync<LocalAssetThumbnail>("select * from AssetThumbnails where LocalAssetId = ? and FrameIndex = ? and ThumbnailSize = ?", assetId, frameIndex, size);
-            // Returns null when no thumbnail matches the asset, frame and size.
-            return thumbnails.FirstOrDefault();
         }
 
         public static async Task<List<LocalNote>> FindNotesAsync(this SQLiteConnection connection, IEnumerable<Guid> noteIds)

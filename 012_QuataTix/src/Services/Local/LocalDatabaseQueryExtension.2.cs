@@ -49,33 +49,6 @@ order by UpdatedAt desc
                 );
         }
 
-        static async Task<List<LocalCourseView>> ListArchiveOwnCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId, string year)
-        {
-            return await connection
-                .QueryAsync<LocalCourseView>(
-                    @"select Courses.* from Courses
-left outer join Groups on Courses.GroupLocalId = Groups.LocalId
-where Groups.LocalId = ?
-and Courses.CreatedYear = ?
-and Courses.IsSentToArchive = 1",
-                    groupId,
-                    year);
-        }
-        static async Task<List<LocalCourseView>> ListArchiveNotOwnCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId, string year)
-        {
-            return await connection
-                .QueryAsync<LocalCourseView>(
-                    @"select Courses.* from Courses
-left outer join Users on Courses.UserSerial = Users.Serial and Courses.ServerUri = Users.ServerUri
-left outer join Members on Courses.UserSerial = Members.UserSerial and Courses.ServerUri = Members.ServerUri
-left outer join Groups on Courses.GroupLocalId = Groups.LocalId
-where Groups.LocalId = ?
-and Courses.CreatedYear = ?
-and Courses.IsSentToArchive = 1",
-                    groupId,
-                    year);
-        }
-
         /// <summary>
         /// isOwn selects the query variant. Both variants filter on the group, the creation year
         /// and the archived flag.
@@ -136,29 +109,6 @@ and Courses.IsDeleted = 0";
             return await connection.ExecuteAsync(sql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
         }
 
-        static async Task<int> SetMissingToArchiveCoursesInSchoolAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
-        {
-            const string sql = @"
-update Courses
-set IsMissing = 1
-where Courses.ServerUri = ?
-and Courses.IsSentToArchive = 1
-and Courses.IsDeleted = 0
-and Exists
-    (select * 
-     from Members
-     left outer join Groups on Groups.LocalId = Courses.GroupLocalId
-     where Members.ServerUri = Courses.ServerUri
-     and Members.UserSerial = Courses.UserSerial
-     and Members.LocalGroupId = Groups.MasterLocalId
-     and Members.IsActive = 1
-     and Members.IsDeleted = 0
-     and Groups.IsDeleted = 0
-    )";
-
-            return await connection.ExecuteAsync(sql, signedInUser.ServerInformation.UriString);
-        }
-
         public static async Task<int> SetMissingToCoursesAsync(this SQLiteConnection connection, ISignedInUser signedInUser, CourseQueryTypes queryTypes)
         {
             var result = 0;
@@ -195,78 +145,6 @@ and Exists
             await connection.ClearCoursesAsync(signedInUser, CourseQueryTypes.Default);
         }
 
-        static async Task<int> ClearOwnCoursesAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
-        {
-            const string sql =
-                @"
-update Courses 
-set IsMissing = 0
-where Courses.ServerUri = ?
-and Courses.UserSerial = ?
-and Courses.IsSentToArchive = 0";
-
-            return await connection.ExecuteAsync(sql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
-        }
-
-        static async Task<int> ClearCoursesInSchoolAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
-        {
-            const string sql =
-                @"
-update Courses 
-set IsMissing = 0
-where Courses.ServerUri = ? 
-and Courses.IsSentToArchive = 0
-and Exists
-    (select * 
-     from Members 
-     left outer join Groups on Groups.LocalId = Courses.GroupLocalId 
-	 where Members.ServerUri = Courses.ServerUri
-	 and Members.UserSerial = Courses.UserSerial 
-	 and Members.LocalGroupId = Groups.MasterLocalId 
-	 and Members.IsActive = 1 
-	 and Members.IsDeleted = 0 
-	 and Groups.IsDeleted = 0
-	)";
-
-            return await connection.ExecuteAsync(sql, signedInUser.ServerInformation.UriString);
-        }
-
-        static async Task<int> ClearArchiveOwnCoursesAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
-        {
-            const string sql =
-                @"
-update Courses 
-set IsMissing = 0
-where Courses.ServerUri = ?
-and Courses.UserSerial = ?
-and Courses.IsSentToArchive = 1";
-
-            return await connection.ExecuteAsync(sql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
-        }
-
-        static async Task<int> ClearArchiveCoursesInSchoolAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
-        {
-            const string sql =
-                @"
-update Courses 
-set IsMissing = 0
-where Courses.ServerUri = ? 
-and Courses.IsSentToArchive = 1
-and Exists
-    (select * 
-     from Members 
-     left outer join Groups on Groups.LocalId = Courses.GroupLocalId 
-	 where Members.ServerUri = Courses.ServerUri
-	 and Members.UserSerial = Courses.UserSerial 
-	 and Members.LocalGroupId = Groups.MasterLocalId 
-	 and Members.IsActive = 1 
-	 and Members.IsDeleted = 0 
-	 and Groups.IsDeleted = 0
-	)";
-
-            return await connection.ExecuteAsync(sql, signedInUser.ServerInformation.UriString);
-        }
-
         public static async Task<int> ClearCoursesAsync(this SQLiteConnection connection, ISignedInUser signedInUser, CourseQueryTypes queryTypes)
         {
             var result = 0;
@@ -296,32 +174,6 @@ order by Courses.CreatedYear desc";
             return await connection.QueryAsync<string>(sql, signedInUser.ServerInformation.UriString);
         }
 
-        public static async Task<bool> DeleteUnknownCoursesAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
-        {
-            var courses = await connection.ListDefaultGroupCoursesAsync(signedInUser, false);
-            var localCourseIds = courses.ConvertAll(x => x.LocalId);
-            var localCourseIdsHashSet = new HashSet<Guid>(localCourseIds);
-            // LocalId is read back as text and parsed. A value that is not a valid Guid makes
-            // Guid.Parse throw before anything is deleted.
-            var targetCourseIds = await connection.QueryAsync<string>("select Courses.LocalId from Courses where Courses.ServerUri = ? and Courses.UserSerial = ?", signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
-            var targetCourseIdsAsGuid = targetCourseIds.ConvertAll(x => Guid.Parse(x));
-            var isDeleted = false;
-            // Any course of this user that is absent from the default-group list is deleted one at
-            // a time. The method returns true if at least one deletion ran, and false when there
-            // was nothing to remove.
-            for (var i = 0; i < targetCourseIdsAsGuid.Count; i++)
-            {
-                var courseId = targetCourseIdsAsGuid[i];
-                if (localCourseIdsHashSet.Contains(courseId))
-                    continue;
-
-                await connection.DeleteCourseAsync(signedInUser, courseId);
-                isDeleted = true;
-            }
-
-            return isDeleted;
-        }
-
         public static async Task<List<LocalNote>> ListNotesInCourseAsync(this SQLiteConnection connection, ISignedInUser signedInUser, Guid courseId)
         {
             const string sql =
@@ -340,45 +192,6 @@ order by ""Order"" desc";
                     signedInUser.ServerInformation.UriString,
                     signedInUser.PersonalUser.Id
                 );
-        }
-
-        public static async Task<LocalNoteView> GetNoteViewAsync(this SQLiteConnection connection, Guid noteId)
-        {
-            const string sql =
-                @"select * from Notes
-where LocalId = ? 
-limit 1";
-
-            var notes = await connection
-                .QueryAsync<LocalNoteView>(
-                    sql,
-                    noteId
-                );
-
-            // Returns null when no note has this id.
-            return notes.FirstOrDefault();
-        }
-
-        public static async Task<LocalCourseNoteView> GetCourseNoteViewAsync(this SQLiteConnection connection, Guid noteId)
-        {
-            const string sql =
-                @"select Notes.*, Courses.IsSentToArchive, Courses.IsMissing as IsCourseMissing, Users.Name as UserName, Groups.Id as GroupId, Groups.Name as GroupName, Groups.Year as GroupYear, Groups.LocalId as GroupLocalId, Subjects.Id as SubjectId, Subjects.Name as SubjectName from Notes
-left outer join Courses on Notes.LocalCourseId = Courses.LocalId
-left outer join Groups on Courses.GroupLocalId = Groups.LocalId
-left outer join Subjects on Groups.ServerUri = Subjects.ServerUri and Groups.SubjectTag = Subjects.Tag and Groups.UserSerial = Subjects.UserSerial
-left outer join Users on Courses.UserSerial = Users.Serial and Courses.ServerUri = Users.ServerUri
-where Notes.LocalId = ?
-limit 1";
-
-            var notes = await connection
-                .QueryAsync<LocalCourseNoteView>(
-                    sql,
-                    noteId
-                );
-
-            // The left joins keep the note even when its course, group, subject or user row is
-            // absent. The joined fields are null in that case.
-            return notes.FirstOrDefault();
         }
 
         public static async Task<LocalAsset> FindAssetFromLocalUriAsync(this SQLiteConnection connection, ISignedInUser signedInUser, string localUri)

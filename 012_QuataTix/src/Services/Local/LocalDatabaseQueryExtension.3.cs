@@ -1,9 +1,7 @@
 using DravoNia.UI;
-using DravoNia.UI.Graphics;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Local.Views;
 using QuataTix.Models.Remote;
-using QuataTix.Models.Remote.Discovery;
 using QuataTix.Services.Remote;
 using SQLite;
 using System;
@@ -148,18 +146,6 @@ namespace QuataTix.Services.Local
 		}
 
 		/// <summary>
-		/// アセットを削除します
-		/// </summary>
-		/// <param name="connection"></param>
-		/// <param name="assetId"></param>
-		/// <returns></returns>
-		public static async Task DeleteAssetAsync( this SQLiteConnection connection, Guid assetId )
-		{
-			var sql = "DELETE FROM Assets WHERE LocalId = ?";
-			await connection.ExecuteAsync( sql, assetId );
-		}
-
-		/// <summary>
 		/// 使用されていない、最も古いドキュメントを検出して返します
 		/// </summary>
 		/// <param name="connection"></param>
@@ -170,18 +156,6 @@ namespace QuataTix.Services.Local
 			var sql = "select * from Documents as A where not exists( select A.LocalId from NoteDocuments where NoteDocuments.LocalDocumentId = A.LocalId ) order by A.CreatedAt limit 1";
 			var list = await connection.QueryAsync<LocalDocument>( sql );
 			return list.FirstOrDefault();
-		}
-
-		/// <summary>
-		/// ドキュメントを削除します
-		/// </summary>
-		/// <param name="connection"></param>
-		/// <param name="documentId"></param>
-		/// <returns></returns>
-		public static async Task DeleteDocumentAsync( this SQLiteConnection connection, Guid documentId )
-		{
-			var sql = "DELETE FROM Documents WHERE LocalId = ?";
-			await connection.ExecuteAsync( sql, documentId );
 		}
 
 		/// <summary>
@@ -346,36 +320,6 @@ namespace QuataTix.Services.Local
 		}
 
 		/// <summary>
-		/// すでに実体のあるアセットに対する実体めいた偽りのアセットであることを表す、
-		/// 保存経験を立てます
-		/// </summary>
-		/// <param name="connection"></param>
-		/// <param name="localAssetId"></param>
-		/// <returns></returns>
-		public static async Task<int> SetSaveExperiencedToTemporaryAssetReferencesAsync( this SQLiteConnection connection, Guid localAssetId )
-		{
-			// Marks every note's reference to this asset, so the deletion pass below keeps all of
-			// them.
-			var sql = "update NoteAssets set Experienced = 1 where LocalAssetId = ?";
-			return await connection.ExecuteAsync( sql, localAssetId );
-		}
-
-		/// <summary>
-		/// アップロード対象に対する実体めいた偽りのアセットであることを表す
-		/// 保存経験を立てます
-		/// </summary>
-		/// <param name="connection"></param>
-		/// <param name="noteId"></param>
-		/// <returns></returns>
-		public static async Task<int> SetUploadingToTemporaryAssetReferencesAsync( this SQLiteConnection connection, Guid noteId )
-		{
-			// References marked here are excluded from both the unreferenced listing and the waste
-			// deletion.
-			var sql = "update NoteAssets set Uploading = 1 where LocalNoteId = ?";
-			return await connection.ExecuteAsync( sql, noteId );
-		}
-
-		/// <summary>
 		/// 対象のノートに属する、未使用アセットを検出して返します。
 		/// </summary>
 		/// <param name="noteId"></param>
@@ -386,20 +330,6 @@ namespace QuataTix.Services.Local
 			// asset's Position.
 			var sql = @"select NoteAssets.* from NoteAssets, Assets where Uploading = 0 and NoteAssets.LocalNoteId = ? and NoteAssets.LocalAssetId = Assets.LocalId order by Assets.Position";
 			return await connection.QueryAsync<LocalTemporaryAssetReference>( sql, noteId );
-		}
-
-		/// <summary>
-		/// 一時的にノートに関連付けられていたアセットのうち、まだ使われていない参照を削除します
-		/// </summary>
-		/// <param name="connection"></param>
-		/// <param name="noteId"></param>
-		/// <returns></returns>
-		public static async Task<int> DeleteWasteTemporaryAssetReferencesAsync( this SQLiteConnection connection, Guid noteId )
-		{
-			// A reference survives when either Uploading or Experienced is set. Only rows with
-			// both flags at 0 are removed.
-			var sql = @"delete from NoteAssets where LocalNoteId = ? and Uploading = 0 and Experienced = 0";
-			return await connection.ExecuteAsync( sql, noteId );
 		}
 
 		/// <summary>

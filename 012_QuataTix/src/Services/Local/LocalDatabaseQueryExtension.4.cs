@@ -9,21 +9,8 @@ using QuataTix.Models.Remote;
 
 namespace QuataTix.Services.Local
 {
-	public static class LocalDatabaseQueryExtension
+	public static partial class LocalDatabaseQueryExtension
 	{
-		/// <summary>
-		/// Lists the subjects of the signed-in user's own courses whose class calendar is archived
-		/// near the given year. The year string is turned into a number with ToInt.
-		/// </summary>
-		public static async Task<List<LocalSubject>> ListArchiveOwnSubjectsAsync(this SQLiteConnection connection, ISignedInUser signedInUser, string year)
-		{
-			return await QueryArchiveSubjectsAsync(connection, true, signedInUser, year);
-		}
-
-		public static async Task<List<LocalSubject>> ListArchiveNotOwnSubjectsAsync(this SQLiteConnection connection, ISignedInUser signedInUser, string year)
-		{
-			return await QueryArchiveSubjectsAsync(connection, false, signedInUser, year);
-		}
 
 		/// <summary>
 		/// Picks the own or not-own archive subject list based on isOwn.
@@ -103,27 +90,6 @@ order by s.Name";
 				);
 		}
 
-
-		public static async Task<List<LocalUserGroup>> ListOwnUserGroupsAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
-		{
-			return await QueryUserGroupsAsync(connection, signedInUser, true);
-		}
-
-		public static async Task<List<LocalUserGroup>> ListNotOwnUserGroupsAsync(this SQLiteConnection connection, ISignedInUser signedInUser)
-		{
-			return await QueryUserGroupsAsync(connection, signedInUser, false);
-		}
-
-		public static async Task<List<LocalUserGroup>> ListUserGroupsAsync(this SQLiteConnection connection, ISignedInUser signedInUser, bool isOwn)
-		{
-			if (isOwn)
-			{
-				return await ListOwnUserGroupsAsync(connection, signedInUser);
-			}
-
-			return await ListNotOwnUserGroupsAsync(connection, signedInUser);
-		}
-
 		/// <summary>
 		/// Returns the user's current classes that have at least one course with a subject,
 		/// filtered by ownership and by server and user.
@@ -165,18 +131,6 @@ order by Name";
 				);
 
 			return query;
-		}
-
-
-
-		public static async Task<List<LocalUserGroup>> ListArchiveOwnUserGroupsAsync(this SQLiteConnection connection, ISignedInUser signedInUser, string year)
-		{
-			return await QueryArchiveUserGroupsAsync(connection, signedInUser, true, year);
-		}
-
-		public static async Task<List<LocalUserGroup>> ListArchiveNotOwnUserGroupsAsync(this SQLiteConnection connection, ISignedInUser signedInUser, string year)
-		{
-			return await QueryArchiveUserGroupsAsync(connection, signedInUser, false, year);
 		}
 
 		public static async Task<List<LocalUserGroup>> ListArchiveUserGroupsAsync(this SQLiteConnection connection, ISignedInUser signedInUser, bool isOwn, string year)
@@ -243,28 +197,6 @@ order by g.Name";
 				);
 		}
 
-
-
-		public static async Task<List<LocalCourseView>> ListOwnCoursesBySubjectAsync(this SQLiteConnection connection, Guid subjectId)
-		{
-			return await ListCoursesBySubjectAsync(connection, subjectId.ToString(), true);
-		}
-
-		public static async Task<List<LocalCourseView>> ListNotOwnCoursesBySubjectAsync(this SQLiteConnection connection, Guid subjectId)
-		{
-			return await ListCoursesBySubjectAsync(connection, subjectId.ToString(), false);
-		}
-
-		public static async Task<List<LocalCourseView>> ListCoursesBySubjectAsync(this SQLiteConnection connection, Guid subjectId, bool isOwn)
-		{
-			if (isOwn)
-			{
-				return await ListOwnCoursesBySubjectAsync(connection, subjectId);
-			}
-
-			return await ListNotOwnCoursesBySubjectAsync(connection, subjectId);
-		}
-
 		/// <summary>
 		/// The subject Guid is passed as its string form so that it matches the LocalId stored as
 		/// text. No server or user filter is applied here, so the subject's LocalId alone limits
@@ -303,17 +235,6 @@ order by LocalSchoolName, LocalUserGroupName, LocalSubjectName, LocalUserName";
 				);
 
 			return query;
-		}
-
-
-		public static async Task<List<LocalCourseView>> ListArchiveOwnCoursesBySubjectAsync(this SQLiteConnection connection, Guid subjectId, string year)
-		{
-			return await ListArchiveCoursesBySubjectAsync(connection, subjectId.ToString(), true, year);
-		}
-
-		public static async Task<List<LocalCourseView>> ListArchiveNotOwnCoursesBySubjectAsync(this SQLiteConnection connection, Guid subjectId, string year)
-		{
-			return await ListArchiveCoursesBySubjectAsync(connection, subjectId.ToString(), false, year);
 		}
 
 		public static async Task<List<LocalCourseView>> ListArchiveCoursesBySubjectAsync(this SQLiteConnection connection, Guid subjectId, bool isOwn, string year)
@@ -380,28 +301,6 @@ order by LocalSchoolName, LocalUserGroupName, LocalSubjectName, LocalUserName";
 				subjectId,
 				isOwn
 				);
-		}
-
-
-
-		public static async Task<List<LocalCourseView>> ListOwnCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId)
-		{
-			return await ListCoursesByUserGroupAsync(connection, groupId.ToString(), true);
-		}
-
-		public static async Task<List<LocalCourseView>> ListNotOwnCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId)
-		{
-			return await ListCoursesByUserGroupAsync(connection, groupId.ToString(), false);
-		}
-
-		public static async Task<List<LocalCourseView>> ListCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId, bool isOwn)
-		{
-			if (isOwn)
-			{
-				return await ListOwnCoursesByUserGroupAsync(connection, groupId);
-			}
-
-			return await ListNotOwnCoursesByUserGroupAsync(connection, groupId);
 		}
 
 		/// <summary>

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using DravoNia.Logging;
 using QuataTix.Models.Local.Entities;
-using QuataTix.Models.Local.Queries.Responses;
 using QuataTix.Models.Local.Views;
 using QuataTix.Models.Remote;
 using SQLite;

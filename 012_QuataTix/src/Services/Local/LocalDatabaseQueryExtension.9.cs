@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using SQLite;
 using QuataTix.Models.Local.Entities;
 using DravoNia.Logging;
-using QuataTix.Helpers;
 using QuataTix.Models.Remote;
 
 
@@ -62,11 +61,6 @@ namespace QuataTix.Services.Local
                     signedInUser.ServerInformation.UriString,
                     signedInUser.PersonalUser.Id);
 
-        }
-
-        public async static Task DeleteNoteAsync(this SQLiteConnection connection, Guid noteId)
-        {
-            await connection.ExecuteAsync(@"delete from Notes where LocalId = ?", noteId);
         }
 
         public async static Task<int> MarkMissingAsync(this SQLiteConnection connection, Guid courseId, ISignedInUser signedInUser)

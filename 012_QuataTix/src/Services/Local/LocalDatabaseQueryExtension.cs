@@ -9,7 +9,7 @@ namespace QuataTix.Services.Local
     /// <summary>
     /// <see cref="SQLite.SQLiteConnection"/>に対する拡張メソッド群を提供します。
     /// </summary>
-    public static class LocalDatabaseQueryExtension
+    public static partial class LocalDatabaseQueryExtension
     {
         #region CourseView検索系メソッド
         /// <summary>

@@ -1,6 +1,6 @@
 using System;
 
-namespace QuataTix.Logic.Services.Map
+namespace QuataTix.Services.Map
 {
     public static class MapHelper
     {

@@ -2,7 +2,6 @@ namespace QuataTix.Services.Print
 {
     using System.Threading;
     using System.Threading.Tasks;
-    using QuataTix.Data;
     using Windows.Graphics.Printing;
     using Windows.UI.Xaml;
 

@@ -3,16 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using DravoNia.Foundation;
 using DravoNia.UI;
-using DravoNia.UI.Media;
 using QuataTix.Models;
-using QuataTix.Modules;
 using Windows.Graphics.Printing;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Printing;
 using DravoNia.Logging;
 
-namespace QuataTix.Logic.Services.Print {
+namespace QuataTix.Services.Print {
 	/// <summary>印刷シーンを扱うクラス</summary>
 	internal sealed partial class PrintScene : IDisposable {
 

@@ -2,9 +2,9 @@ using DravoNia;
 using DravoNia.Foundation;
 using DravoNia.Logging;
 using DravoNia.UI;
-using QuataTix.Logic;
-using Microsoft.Practices.Prism.PubSubEvents;
-using Microsoft.Practices.Prism.StoreApps.Interfaces;
+using QuataTix;
+using Prism.Events;
+using Prism.Windows.AppModel;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -12,7 +12,7 @@ using Windows.Foundation;
 using Windows.Graphics.Printing;
 using Windows.Graphics.Printing.OptionDetails;
 
-namespace QuataTix.Logic.Services.Print
+namespace QuataTix.Services.Print
 {
     public sealed partial class PrintService : IPrintService, IDisposable
     {
@@ -22,7 +22,7 @@ namespace QuataTix.Logic.Services.Print
         private readonly IExceptionHandlingService _exceptionHandlingService;
         private readonly PrintCallbackStack _callbackStack;
         private Windows.Graphics.Printing.PrintManager _manager;
-        private readonly QuataTix.Logic.Events.Print.PrintTaskEvent _printTaskEvent;
+        private readonly QuataTix.Events.Print.PrintTaskEvent _printTaskEvent;
 
         public PrintService(IEventAggregator eventAggregator, IResourceLoader resourceLoader, IAppPackageInformationService packageInformationService, IExceptionHandlingService exceptionHandlingService)
         {
@@ -31,7 +31,7 @@ namespace QuataTix.Logic.Services.Print
             _exceptionHandlingService = exceptionHandlingService;
             _callbackStack = new PrintCallbackStack();
             _callbackStack.IsEmptyChanged += CallbackStackIsEmptyChanged;
-            _printTaskEvent = eventAggregator.GetEvent<QuataTix.Logic.Events.Print.PrintTaskEvent>();
+            _printTaskEvent = eventAggregator.GetEvent<QuataTix.Events.Print.PrintTaskEvent>();
         }
 
         private void CallbackStackIsEmptyChanged(object sender, EventArgs e)

@@ -4,7 +4,7 @@ using Windows.Foundation;
 using Windows.Graphics.Printing;
 using DravoNia.Foundation;
 
-namespace QuataTix.Logic.Services.Print
+namespace QuataTix.Services.Print
 {
     /// <summary>
     /// Render size for one printed page, capped at 300 dpi and a longest side of 2048 set by

@@ -1,4 +1,4 @@
-namespace QuataTix.Logic.Services.Print
+namespace QuataTix.Services.Print
 {
     /// <summary>
     /// Page position within a print job; no range checks are made on either value.

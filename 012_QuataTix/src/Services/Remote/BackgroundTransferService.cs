@@ -1,10 +1,8 @@
 using QuataTix.Models.Publishes;
-using QuataTix.Models.Remote.Responses;
 using Prism.Windows.AppModel;
 using System;
 using System.Collections.Generic;
 using Windows.Storage;
-using QuataTix.Models.Remote.Requests;
 using Windows.Foundation;
 
 namespace QuataTix.Services.Remote

@@ -103,15 +103,6 @@ namespace QuataTix.Services.Remote
             }
         }
 
-        private async Task<HttpResponseMessage> RunWithAutoRenewalGenericTokenAsync(Func<SignedInToken, CancellationToken, Task<HttpResponseMessage>> func, ISignedInUserCore user, CancellationToken cancellationToken)
-        {
-            // ネットワークエラー時にもリトライを入れる
-            return await _networkStatusMonitor.RunWithAutoRetryAsync(
-                () => UnsafeRunWithAutoRenewalGenericTokenAsync(func, user, cancellationToken),
-                cancellationToken,
-                3);
-        }
-
         /// <summary>
         /// This adds a second network-retry layer over RunWithAutoRenewalGenericTokenAsync, which
         /// already retries, so attempts multiply between the two layers.

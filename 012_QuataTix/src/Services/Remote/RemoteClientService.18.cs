@@ -78,27 +78,6 @@ namespace QuataTix.Services.Remote
 		/// <param name="cancellationToken">タスクをキャンセルするためのキャンセルトークン。</param>
 		/// <returns>方針を返すタスクオブジェクト。タスクオブジェクトは例外をスローします。</returns>
 		public async Task<List<RemoteCourseCategory<RemoteUserGroup, RemoteSubject>>>
-		ListCoursesForStudentAsync(ISignedInUserCore user, bool archive, CancellationToken cancellationToken)
-		{
-			var response = await RunPersonalUserFunctionAsync((userToken, cancelToken) =>
-				UncheckListCoursesForStudentAsync(userToken, archive, cancelToken), user, cancellationToken);
-			// Disposing the response after parsing releases the HTTP connection whether or not
-			// parsing succeeds.
-			using (response)
-			{
-				EnsureSuccessStatusCode(response);
-				return await PerseCoursesGroupByUserGroupAsync(response, cancellationToken);
-			}
-		}
-
-		/// <summary>
-		/// 受講生のコースの一覧を非同期に実行します。
-		/// </summary>
-		/// <param name="user">ユーザを表します。</param>
-		/// <param name="archive">アーカイブされたコースの扱いを設定します。</param>
-		/// <param name="cancellationToken">タスクをキャンセルするためのキャンセルトークン。</param>
-		/// <returns>方針を返すタスクオブジェクト。タスクオブジェクトは例外をスローします。</returns>
-		public async Task<List<RemoteCourseCategory<RemoteUserGroup, RemoteSubject>>>
 		TryListCoursesForStudentAsync(ISignedInUserCore user, bool archive, CancellationToken cancellationToken)
 		{
 			try

@@ -16,44 +16,6 @@ namespace QuataTix.Services.Remote
 {
     public sealed partial class RemoteClientService : IRemoteClientService, IDisposable
     {
-        /// <summary>
-        /// Tells the server this user joins self-study; timeoutMinutes is passed through unchanged
-        /// to the request builder.
-        /// </summary>
-        public async Task AttendSelfStudyCourseAsync(int timeoutMinutes, ISignedInUserCore user, CancellationToken cancellationToken)
-        {
-            using (var response = await RunPersonalUserFunctionAsync(
-                (userToken, cancelToken) => self_student_contents(userToken, timeoutMinutes),
-                user,
-                cancellationToken))
-            {
-                // Non-success responses are surfaced by EnsureSuccessStatusCode; there is no body
-                // to return.
-                EnsureSuccessStatusCode(response);
-            }
-        }
-
-        public async Task EnterBackgroundAsync(ISignedInUserCore user, CancellationToken cancellationToken)
-        {
-            using (var response = await RunPersonalUserFunctionAsync(
-                (userToken, cancelToken) => enter_background(userToken),
-                user,
-                cancellationToken))
-            {
-                EnsureSuccessStatusCode(response);
-            }
-        }
-        
-        public async Task PingAsync(ISignedInUserCore user, CancellationToken cancellationToken)
-        {
-            using (var response = await RunPersonalUserFunctionAsync(
-                (userToken, cancelToken) => ping(userToken),
-                user,
-                cancellationToken))
-            {
-                EnsureSuccessStatusCode(response);
-            }
-        }
 
         //
         // Parse utility methods

@@ -1,6 +1,5 @@
 using DravoNia.Foundation;
 using DravoNia.Logging;
-using QuataTix.Foundation;
 using QuataTix.Models.Remote;
 using System;
 using System.Collections.Generic;
@@ -176,59 +175,8 @@ namespace QuataTix.Services.Remote
             var contents = new RemoteMaterialBoxContents(documents, subFolders);
             return contents;
         }
-
-        /// <summary>
-        /// 資料箱の内容を取得する。
-        /// </summary>
-        /// <param name="user">OAuth署名済みユーザー情報</param>
-        /// <param name="documentGroupToken">ドキュメントグループ トークン</param>
-        /// <param name="cancellationToken">キャンセル トークン</param>
-        /// <returns>資料箱の内容</returns>
-        public async Task<RemoteMaterialBoxContents> GetMaterialBoxContentsAsync(ISignedInUserCore user, string documentGroupToken, CancellationToken cancellationToken)
-        {
-            // この時点でサーバー情報・ユーザー情報などをネットワーク通信スレッドから参照するが、
-            // これは読み込みだけなのでスレッドの安全性は考慮しなくて良い。
-            // 認証トークンを使用して、パーソナルユーザーとしてリクエストを送信する。
-            // ダイアログ表示などでログイン操作を促す作りにはしない。
-            using (var response = await RunPersonalUserFunctionAsync(
-                (userToken, cancelToken) => UncheckGetMaterialBoxContentsAsync(userToken, documentGroupToken, cancelToken),
-                user, cancellationToken))
-            {
-                // The response is parsed inside the using block so its content is read before the
-                // message is disposed; returning the task without awaiting would dispose it too
-                // early.
-                return await ParseMaterialBoxContentsAsync(response, cancellationToken);
-            }
-        }
-
         #endregion
-
-
-
         #region -- Internal Method --
-
-        /// <summary>
-        /// 資料箱の内容を取得する。
-        /// 認証トークンを使用し、ユーザー情報確認・その他前処理を省いた呼出しを行う。
-        /// </summary>
-        /// <param name="token">OAuth署名済みユーザー情報</param>
-        /// <param name="documentGroupToken">ドキュメントグループ トークン</param>
-        /// <param name="cancellationToken">キャンセル トークン</param>
-        /// <returns>HTTPレスポンス情報</returns>
-        internal async Task<HttpResponseMessage> UncheckGetMaterialBoxContentsAsync(SignedInToken token, string documentGroupToken, CancellationToken cancellationToken)
-        {
-            // Unlike the POST calls, the auth token travels in the query string here because a GET
-            // has no form body.
-            var uri = ServerApiUriBuilder.GetSignedInServerApiUri(
-                token.ServerInformation,
-                "/api/document_groups/{1}/contents?auth_token={0}", new object[] {
-                    token.AuthToken, documentGroupToken
-                });
-
-            // No status check is made here; callers get the raw response and decide how to handle
-            // a failure.
-            return await _httpClient.HookGetAsync(uri, cancellationToken);
-        }
 
         #endregion
     }

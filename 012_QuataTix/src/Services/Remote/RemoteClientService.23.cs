@@ -8,17 +8,7 @@ using DravoNia.Logging;
 using QuataTix.Models.Remote;
 using Windows.Storage;
 using Windows.Web.Http;
-using DravoNia.Series.Primitives;
-using DravoNiaDX.Remote;
-using DravoNiaDX.Remote.InformationApi;
-using DravoNiaDX.Remote.InformationApi.DocumentFile;
-using DravoNiaDX.Remote.InformationApi.DocumentGroup;
-using DravoNiaDX.Remote.InformationApi.DocumentGroup.DocumentFile;
-using DravoNiaDX.Remote.InformationApi.DocumentGroup.DocumentSheet;
-using QuataTix.Models.Json.NoteSession;
-using QuataTix.Models.Remote.ShareInviteCode;
 using Windows.Storage.Streams;
-using QuataTix.Controllers;
 
 namespace QuataTix.Services.Remote
 {

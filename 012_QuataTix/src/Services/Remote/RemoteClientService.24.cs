@@ -14,41 +14,6 @@ namespace QuataTix.Services.Remote
     /// </summary>
     public sealed partial class RemoteClientService : IRemoteClientService, IDisposable
     {
-        /// <summary>
-        /// 教材箱ファイルの名前を変更します。
-        /// </summary>
-        /// <param name="user">ログイン状態のユーザー。</param>
-        /// <param name="documentId">ドキュメント ID。</param>
-        /// <param name="name">新しいドキュメント名。</param>
-        /// <param name="cancellationToken">タスクをキャンセルするための <see cref="CancellationToken"/>。</param>
-        /// <returns>タスクの完了を通知する <see cref="Task"/>。</returns>
-        public async Task RenameMaterialBoxFileAsync
-            (ISignedInUserCore user, long documentId, string name, CancellationToken cancellationToken)
-        {
-            // The using block disposes the response after the body has been read and logged.
-            using (var response = await this.RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
-            {
-                // documentId is formatted into the path, so the server finds the target from the
-                // URI, and the form carries only the token and the new name.
-                var uri = ServerApiUriBuilder.GetSignedInServerApiUri
-                    (userToken.ServerInformation, "/api/documents/{0}/rename", documentId);
-                var formContent = new HttpMultipartFormDataContent();
-                formContent.Add(new HttpStringContent((userToken.AuthToken)), "auth_token");
-                formContent.Add(new HttpStringContent((name)), "name");
-                // The request uses the token handed in by RunPersonalUserFunctionAsync, while the
-                // body read after the delegate uses the caller's cancellationToken.
-                return await _httpClient.HookPostAsync(uri, formContent, cancelToken);
-            }, user, cancellationToken))
-            {
-                // The status is checked before the body is read, so a failed rename never reaches
-                // the log below.
-                this.EnsureSuccessStatusCode(response);
-                var text = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
-                // The reply is only logged; nothing from it is parsed or returned, so a successful
-                // status is the only result the caller sees.
-                Log.Debug(text);
-            }
-        }
 
         /// <summary>
         /// 教材箱ファイルを移動します。

@@ -134,21 +134,6 @@ namespace QuataTix.Services.Remote
             return headers;
         }
 
-        /// <summary>
-        /// Returns the raw response without checking its status; ListNoteHeadersAsync does that
-        /// check before parsing.
-        /// </summary>
-        async Task<HttpResponseMessage> UncheckListNoteHeadersAsync(
-            SignedInToken token, long courseId, CancellationToken cancellationToken)
-        {
-            // The {1} course id lands in the path and {0} carries the token as a query parameter,
-            // so argument order is token first, then course id.
-            var uri = ServerApiUriBuilder.GetSignedInServerApiUri(
-                token.ServerInformation, "/api/courses/{1}/notes?auth_token={0}",
-                token.AuthToken, courseId);
-            return await this._httpClient.HookGetAsync(uri, cancellationToken);
-        }
-
         public async Task<List<RemoteNoteHeader>> ListNoteHeadersAsync(
             long courseId, ISignedInUserCore user, CancellationToken cancellationToken)
         {

@@ -57,23 +57,6 @@ namespace QuataTix.Services.Remote
         }
 
         /// <summary>
-        /// Lists informations of all free notes asyncronously.
-        /// </summary>
-        /// <param name="user">The signed-in user.</param>
-        /// <param name="cancellationToken">The cancellation token.</param>
-        /// <returns>The note infomations.</returns>
-        public async Task<List<RemoteNoteHeader>> ListFreeNoteHeadersAsync(ISignedInUserCore user, CancellationToken cancellationToken)
-        {
-            // Unlike the try variant, failures here propagate to the caller.
-            using (var response = await this.RunPersonalUserFunctionAsync(this.UncheckListFreeNoteHeadersAsync, user, cancellationToken))
-            {
-                // Throws on a non-success status before the body is parsed.
-                this.EnsureSuccessStatusCode(response);
-                return await PerseNoteHeadersAsync(response, cancellationToken);
-            }
-        }
-
-        /// <summary>
         /// tries to lists informations of all free notes asyncronously.
         /// </summary>
         /// <param name="user">The signed-in user.</param>
@@ -103,45 +86,6 @@ namespace QuataTix.Services.Remote
             {
                 Log.Warn(ex);
                 return null;
-            }
-        }
-
-        /// <summary>
-        /// Lists informations of all free notes asyncronously.
-        /// </summary>
-        /// <param name="token">The user token.</param>
-        /// <param name="cancellationToken">The cancellation token.</param>
-        /// <returns>The response.</returns>
-        private async Task<HttpResponseMessage> UncheckListFreeNoteHeadersAsync(SignedInToken token, CancellationToken cancellationToken)
-        {
-            // The auth token goes into the query string through the {0} placeholder.
-            var uri = ServerApiUriBuilder.GetSignedInServerApiUri(token.ServerInformation, "/api/notes/free?auth_token={0}", token.AuthToken);
-            return await this._httpClient.HookGetAsync(uri, cancellationToken);
-        }
-
-        /// <summary>
-        /// Gets note version asynchronously.
-        /// </summary>
-        /// <param name="user">The signed-in user.</param>
-        /// <param name="noteId">The note Id.</param>
-        /// <param name="cancellationToken">The cancellation token.</param>
-        /// <returns>The note version.</returns>
-        /// <exception cref="UnexpectedException">Thrown when the note version is not found in the response.</exception>
-        public async Task<long> GetNoteVersionAsync(ISignedInUserCore user, long noteId, CancellationToken cancellationToken)
-        {
-            using (var response = await this.RunPersonalUserFunctionAsync((userToken, cancelToken) => this.UncheckGetNoteVersionAsync(userToken, noteId, cancelToken), user, cancellationToken))
-            {
-                // The status is checked first so that an error response is never read for a
-                // version header.
-                this.EnsureSuccessStatusCode(response);
-
-                long version;
-                // A successful response that lacks the version header is not a valid answer, so it
-                // is reported as an unexpected error instead of returning a default version.
-                if (!RemoteNoteApiExtension.TryGetNoteVersion(response.Headers, out version))
-                    throw new UnexpectedException();
-
-                return version;
             }
         }
 

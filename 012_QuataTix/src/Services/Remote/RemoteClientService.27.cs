@@ -108,35 +108,6 @@ namespace QuataTix.Services.Remote
             }
         }
 
-        // ダウンロード際に何かしらの例外が発生しても、例外のままそのまま伝達する
-        public async Task<IResponseInformation> DownloadNoteAsync(ISignedInUserCore user, long noteId, IStorageFile storageFile,
-            CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
-        {
-            using (var dr = Detachable.Attach(await this.RunPersonalUserFunctionAsync(
-                        (userToken, cancelToken) =>
-                            this.UncheckDownloadNoteAsync(userToken, noteId, storageFile, cancelToken, progress), user, cancellationToken))
-                )
-            {
-                // The response stays owned by dr until Detach; any path that leaves without
-                // detaching (Processing, unexpected code, or an exception) lets the using block
-                // dispose it.
-                switch (this.EnsureSuccessDownloadResponseCode(dr.Ref))
-                {
-                    case DownloadResponseCode.Ok:
-                        // Detach hands the response to the returned object, so the caller owns it
-                        // from here and the using block no longer disposes it.
-                        return new HttpClinetResponseInformation(dr.Detach());
-
-                    case DownloadResponseCode.Processing:
-                        throw new DownloadWaitingForReadiedException();
-
-                    default:
-                        // バグの可能性について
-                        throw new UnexpectedException();
-                }
-            }
-        }
-
         // ダウンロード中に何かしらの例外が発生したら、ログに記録して、nullを返す
         public async Task<IResponseInformation> TryDownloadNoteAsync(ISignedInUserCore user, long noteId, IStorageFile storageFile,
             CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)

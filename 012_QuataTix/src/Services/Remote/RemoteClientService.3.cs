@@ -7,12 +7,8 @@ using System.Threading.Tasks;
 using DravoNia;
 using DravoNia.Foundation;
 using DravoNiaDX;
-using QuataTix.Helpers;
-using QuataTix.Helpers.Remote;
 using QuataTix.Models;
 using QuataTix.Models.Remote;
-using QuataTix.Models.User;
-using QuataTix.Properties;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Windows.Security.Cryptography;
@@ -42,35 +38,6 @@ namespace QuataTix.Services.Remote
 				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) )
 					return response.IsSuccessStatusCode ? await ParseCoursesGetAsync(response, cancellationToken) : null;
 			}
-		}
-
-		/// <summary>
-		/// Token loading, headers and status handling are all left to TryExecuteRequestAsync, so
-		/// unlike the method above, this one adds no headers itself.
-		/// </summary>
-		public async Task<List<RemoteCourseCategory<RemoteUserGroup, RemoteSubject>>> TryListCoursesForStudentAsync(ISignedInUserCore user, bool archive, CancellationToken cancellationToken)
-		{
-			using( var request = new HttpRequestMessage(HttpMethod.Get, new Uri("/courses/course_list_for_student.txt" + QueryString(new Dictionary<string, string> { { "archive", archive.ToString() } }), UriKind.Relative)) ) {
-				return await TryExecuteRequestAsync<List<RemoteCourseCategory<RemoteUserGroup, RemoteSubject>>>(user, request, cancellationToken);
-			}
-		}
-
-		/// <summary>
-		/// Reads the whole body as a string before deserializing, so the response must still be
-		/// open when this is called.
-		/// </summary>
-		private async Task<RemoteCourseDetails> PerseCourseDetailsAsync(ISignedInUserCore user, HttpResponseMessage response, CancellationToken cancellationToken)
-		{
-			var json = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
-
-			var detailsContainer = JsonConvert.DeserializeObject<RemoteCourseDetails>(json, CreateJsonSettings());
-
-			// Parsing has a side effect: the course part of every successful details response is
-			// written into the per-user cache. A response without a course object would throw
-			// here, and the details would not be returned.
-			cache_.UpdateCourse(user.Id, detailsContainer.Course.to_remote_course());
-
-			return detailsContainer;
 		}
 
 		public async Task<RemoteCourseDetails> GetCourseDetailsAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
@@ -191,13 +158,6 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		private static async Task<List<RemoteUserStatusInfo>> PerseUserStatusAsync(HttpResponseMessage response, CancellationToken cancellationToken)
-		{
-			var json = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
-
-			return JsonConvert.DeserializeObject<List<RemoteUserStatusInfo>>(json, CreateJsonSettings());
-		}
-
 		public async Task<List<RemoteUserStatusInfo>> ListStudentStatusAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
 		{
 			// Student and teacher status come from separate endpoints, but both go through the
@@ -306,19 +266,6 @@ namespace QuataTix.Services.Remote
 		}
 
 		/// <summary>
-		/// Returns the deserialized contents as they are. An empty or "null" JSON body gives null
-		/// even on success.
-		/// </summary>
-		private async Task<RemoteMaterialBoxContents> ParseMaterialBoxContentsAsync(HttpResponseMessage response, CancellationToken cancellationToken)
-		{
-			var json = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
-
-			var detailsContainer = JsonConvert.DeserializeObject<RemoteMaterialBoxContents>(json, CreateJsonSettings());
-
-			return detailsContainer;
-		}
-
-		/// <summary>
 		/// The caller owns the returned response and must dispose it. Only the request is disposed
 		/// here.
 		/// </summary>
@@ -330,30 +277,6 @@ namespace QuataTix.Services.Remote
 				// 通常のListは200 OKがかえってくるが、Libraryでは302 StateChangedになるため、StatusCodeを評価せずに返している。
 				return await sender_.SendAsync(request).AsTask(cancellationToken);
 			}
-		}
-
-		/// <summary>
-		/// Requires a valid sign-in token. A non-success status gives null rather than an
-		/// exception.
-		/// </summary>
-		public async Task<RemoteMaterialBoxContents> GetMaterialBoxContentsAsync(ISignedInUserCore user, string documentGroupToken, CancellationToken cancellationToken)
-		{
-			var token = await LoadValidSignInTokenAsync(user, cancellationToken);
-
-			using( var response = await UncheckGetMaterialBoxContentsAsync(token, documentGroupToken, cancellationToken) )
-				return response.IsSuccessStatusCode ? await ParseMaterialBoxContentsAsync(response, cancellationToken) : null;
-		}
-
-		/// <summary>
-		/// The only difference from GetMaterialBoxContentsAsync is the tryable token loader. The
-		/// status is handled the same way.
-		/// </summary>
-		public async Task<RemoteMaterialBoxContents> TryGetMaterialBoxContentsAsync(ISignedInUserCore user, string documentGroupToken, CancellationToken cancellationToken)
-		{
-			var token = await LoadValidTryableSignInTokenAsync(user, cancellationToken);
-
-			using( var response = await UncheckGetMaterialBoxContentsAsync(token, documentGroupToken, cancellationToken) )
-				return response.IsSuccessStatusCode ? await ParseMaterialBoxContentsAsync(response, cancellationToken) : null;
 		}
 
 		public async Task<long> AddMaterialBoxFolderAsync(ISignedInUserCore user, string toDocumentGroupToken, string name, CancellationToken cancellationToken)
@@ -553,85 +476,6 @@ namespace QuataTix.Services.Remote
 		}
 
 		/// <summary>
-		/// Files move through the forward endpoint of the target group, with one moving-source
-		/// field for each document id.
-		/// </summary>
-		public async Task MoveMaterialBoxFilesAsync(ISignedInUserCore user, IEnumerable<long> documentIds, string toDocumentGroupToken, CancellationToken cancellationToken)
-		{
-			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("/document_groups/{0}/forward.txt", toDocumentGroupToken), UriKind.Relative)) ) {
-				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
-
-				AddHeaders(request, token);
-
-				using( var stream = new InMemoryRandomAccessStream() )
-				using( var writer = new DataWriter(stream) ) {
-					foreach( var documentId in documentIds ) {
-						await MultipartFormDataRequestHelper.WriteInt64Async(writer, MultipartFormDataRequestHelper.DocumentMovingSourceFieldKey, documentId);
-					}
-
-					await writer.StoreAsync().AsTask(cancellationToken);
-					await writer.FlushAsync().AsTask(cancellationToken);
-
-					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
-
-					request.Content = new HttpStreamContent(stream);
-
-					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
-						response.EnsureSuccessStatusCode();
-					}
-				}
-			}
-		}
-
-		/// <summary>
-		/// Files are copied through a different endpoint from folders, with one copying-source
-		/// field for each document id.
-		/// </summary>
-		public async Task CopyMaterialBoxFilesAsync(ISignedInUserCore user, IEnumerable<long> documentIds, string toDocumentGroupToken, CancellationToken cancellationToken)
-		{
-			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("/document_groups/{0}/una_duplicate.txt", toDocumentGroupToken), UriKind.Relative)) ) {
-				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
-
-				AddHeaders(request, token);
-
-				using( var stream = new InMemoryRandomAccessStream() )
-				using( var writer = new DataWriter(stream) ) {
-					foreach( var documentId in documentIds ) {
-						await MultipartFormDataRequestHelper.WriteInt64Async(writer, MultipartFormDataRequestHelper.DocumentCopyingSourceFieldKey, documentId);
-					}
-
-					await writer.StoreAsync().AsTask(cancellationToken);
-					await writer.FlushAsync().AsTask(cancellationToken);
-
-					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
-
-					request.Content = new HttpStreamContent(stream);
-
-					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
-						response.EnsureSuccessStatusCode();
-					}
-				}
-			}
-		}
-
-		/// <summary>
-		/// Single-file delete carries the id only in the path and sends no body. The bulk version
-		/// below sends the ids as form fields instead.
-		/// </summary>
-		public async Task DeleteMaterialBoxFileAsync(ISignedInUserCore user, long documentId, CancellationToken cancellationToken)
-		{
-			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("/documents/{0}/delete.txt", documentId), UriKind.Relative)) ) {
-				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
-
-				AddHeaders(request, token);
-
-				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
-					response.EnsureSuccessStatusCode();
-				}
-			}
-		}
-
-		/// <summary>
 		/// Each document id becomes a repeated field. An empty sequence still posts a request with
 		/// an empty body.
 		/// </summary>
@@ -663,16 +507,6 @@ namespace QuataTix.Services.Remote
 		}
 
 		/// <summary>
-		/// An empty or "null" JSON body gives null rather than an empty list.
-		/// </summary>
-		private static async Task<List<RemoteNoteHeader>> PerseNoteHeadersAsync(HttpResponseMessage response, CancellationToken cancellationToken)
-		{
-			var json = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
-
-			return JsonConvert.DeserializeObject<List<RemoteNoteHeader>>(json, CreateJsonSettings());
-		}
-
-		/// <summary>
 		/// The caller owns and must dispose the returned response.
 		/// </summary>
 		private async Task<HttpResponseMessage> UncheckListNoteHeadersAsync(SignedInToken token, long courseId, CancellationToken cancellationToken)
@@ -688,17 +522,6 @@ namespace QuataTix.Services.Remote
 		public async Task<List<RemoteNoteHeader>> ListNoteHeadersAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
 		{
 			var token = await LoadValidSignInTokenAsync(user, cancellationToken);
-
-			using( var response = await UncheckListNoteHeadersAsync(token, courseId, cancellationToken) )
-				return response.IsSuccessStatusCode ? await PerseNoteHeadersAsync(response, cancellationToken) : null;
-		}
-
-		/// <summary>
-		/// Same request as ListNoteHeadersAsync, but with the tryable token loader.
-		/// </summary>
-		public async Task<List<RemoteNoteHeader>> TryListNoteHeadersAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
-		{
-			var token = await LoadValidTryableSignInTokenAsync(user, cancellationToken);
 
 			using( var response = await UncheckListNoteHeadersAsync(token, courseId, cancellationToken) )
 				return response.IsSuccessStatusCode ? await PerseNoteHeadersAsync(response, cancellationToken) : null;

@@ -15,25 +15,10 @@ using Windows.Web.Http.Filters;
 using Windows.Web.Http.Headers;
 using DravoNia.Foundation;
 using DravoNia.Logging;
-using DravoNia.Ocr;
 using DravoNia.UI;
 using QuataTix.Exceptions;
-using QuataTix.Extensions;
-using QuataTix.Json;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Remote;
-using QuataTix.Models.Remote.Batch;
-using QuataTix.Models.Remote.Json;
-using QuataTix.Models.Remote.Json.Request;
-using QuataTix.Models.Remote.Json.Response;
-using QuataTix.Models.Remote.Json.Signalr;
-using QuataTix.Models.Remote.Search;
-using QuataTix.Msal;
-using QuataTix.Persistences.Calculators;
-using QuataTix.Persistences.Models;
-using QuataTix.Properties;
-using QuataTix.Services.Database;
-using QuataTix.Services.Network;
 
 namespace QuataTix.Services.Remote
 {
@@ -42,45 +27,6 @@ namespace QuataTix.Services.Remote
 	/// </summary>
 	public sealed partial class RemoteClientService : IRemoteClientService, IDisposable
 	{
-		public async Task<IResponseInformation> DownloadDocumentThumbnailAsync(long documentId, uint index, ThumbnailSize thumbnailSize, IStorageFile storageFile, IProgress<AmountOfDataTransferred> progress, ISignedInUserCore user, CancellationToken cancellationToken)
-		{
-			using (var response = Detachable.Attach(await RunPersonalUserFunctionAsync(
-				(userToken, cancelToken) =>
-				{
-					// Placeholder {0} is the auth token, so the URL carries credentials in its
-					// query string.
-					var url = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation,
-						"/api/documents/{1}/thumbnail/{2}/{3}?auth_token={0}",
-						userToken.AuthToken,
-						documentId,
-						index,
-						ThumbnailSizeToUriString(thumbnailSize));
-					// This lambda passes the outer cancellationToken, not cancelToken, unlike the
-					// snapshot download.
-					return _httpClient.HookClientDownloadAsync(url,
-						storageFile,
-						true,
-						cancellationToken,
-						progress);
-				},
-				user,
-				cancellationToken)))
-			{
-				switch (EnsureSuccessDownloadResponseCode(response.Ref))
-				{
-					case DownloadResponseCode.Ok:
-						// Detach hands the response to the returned object, so the using block no
-						// longer disposes it; every other path disposes the response.
-						return new HttpClinetResponseInformation(response.Detach());
-					case DownloadResponseCode.Processing:
-						// Processing means the thumbnail is not generated yet; callers get a
-						// distinct exception so they can retry later instead of failing.
-						throw new DownloadWaitingForReadiedException();
-				}
-				// Any download code other than Ok or Processing is treated as unexpected.
-				throw new UnexpectedException();
-			}
-		}
 
 		public async Task UpdateDocumentThumbnailAsync(long documentId, int page, long generation, IStorageFile thumbnailFile, IProgress<AmountOfDataTransferred> progress, ISignedInUserCore user, CancellationToken cancellationToken)
 		{

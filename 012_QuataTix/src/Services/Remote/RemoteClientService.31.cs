@@ -84,12 +84,6 @@ namespace QuataTix.Services.Remote
             }
         }
 
-        private async Task<IInkObjectDataSet> ParseDocumentAttachmentLayerAsync(HttpResponseMessage response, CancellationToken cancellationToken)
-        {
-            var json = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
-            return await InkObjectDeserializer.TryJsonToInkObjectDataSetAsync(json, cancellationToken);
-        }
-
         /// <summary>
         /// Returns the parsed layer, or null when the layer is missing or a 404 is raised as an
         /// exception; unlike the generation query, an unsupported server is not caught here and

@@ -1,8 +1,6 @@
 using Faye;
 using DravoNia.Foundation;
-using DravoNia.Foundation.Async;
 using DravoNia.Logging;
-using DravoNia.Serialization;
 using DravoNia.UI;
 using DravoNiaDX;
 using QuataTix.Exceptions;

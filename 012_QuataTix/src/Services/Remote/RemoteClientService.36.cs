@@ -9,7 +9,6 @@ namespace QuataTix.Services.Remote
     using Models.Remote;
     using DravoNia;
     using DravoNia.Foundation;
-    using DravoNia.UI.Tasks;
     using DravoNia.Logging;
     using Windows.Data.Json;
     using Windows.Foundation;

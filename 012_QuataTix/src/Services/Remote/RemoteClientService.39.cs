@@ -22,7 +22,7 @@ namespace QuataTix.Services.Remote
     /// <summary>
     /// 동기화 API 호출을 비동기로 제공합니다.
     /// </summary>
-    public sealed class RemoteClientService : IRemoteClientService, IDisposable
+    public sealed partial class RemoteClientService : IRemoteClientService, IDisposable
     {
         /// <summary>
         /// <para>共有ファイルリストのタイムラインを取得します。</para>

@@ -19,8 +19,6 @@ using Windows.Storage;
 using Windows.Storage.Streams;
 using Windows.Web.Http.Headers;
 using Faye;
-using DravoNia.Foundation.Collections.Generic;
-using DravoNia.System.IO;
 
 namespace QuataTix.Services.Remote
 {
@@ -28,23 +26,6 @@ namespace QuataTix.Services.Remote
         IRemoteClientService, IDisposable
     {
         #region Notes
-
-        /// <summary>
-        /// Sign-in is required and throws on failure, even though the name starts with Try.
-        /// </summary>
-        public async Task<List<RemoteNoteHeader>> TryListFreeNoteHeadersAsync(ISignedInUserCore user, CancellationToken cancellationToken)
-        {
-            if (user == null)
-            {
-                throw new ArgumentNullException("user");
-            }
-
-            // トークンの取得
-            // ※ 取得には時間がかかるため、CancellationTokenが設定されます
-            var token = await SignInHelpers.RequireTokenAsync(user.Yid, user.AccessKey, cancellationToken);
-
-            return await ListNoteHeadersAsync(token, cancellationToken);
-        }
 
         public async Task<long> GetNoteVersionAsync(ISignedInUserCore user, long noteId, CancellationToken cancellationToken)
         {
@@ -102,90 +83,6 @@ namespace QuataTix.Services.Remote
             }
         }
 
-        public async Task<long?> TryGetNoteVersionAsync(ISignedInUserCore user, long noteId, CancellationToken cancellationToken)
-        {
-            if (user == null)
-            {
-                throw new ArgumentNullException("user");
-            }
-
-            // トークンの取得
-            // ※ 取得には時間がかかるため、CancellationTokenが設定されます
-            var token = await user.TryCheckSignInAsync(cancellationToken);
-            // A user who cannot be signed in gets null rather than an exception, which sets this
-            // apart from GetNoteVersionAsync.
-            if (token == null)
-            {
-                return null;
-            }
-
-            // 接続可３
-            await this.TryConnectToService();
-
-            var response = await this.UncheckGetNoteVersionAsync(token, noteId, cancellationToken);
-
-            // レスポンスが大量のJSONかもしれないので、きちんとレスポンスしておく
-            server.ResponseOnTaskCompleted(response);
-
-            if (response == null)
-            {
-                return null;
-            }
-
-            try
-            {
-                switch (response.StatusCode)
-                {
-                    case HttpStatusCode.Ok:
-                        {
-                            var json = await response.Content.ReadAsStringAsync();
-                            var jsonObject = JsonObject.Parse(json);
-                            return (long)jsonObject["data"].GetNumber();
-                        }
-
-                    // A missing note reports version 0 and not null. Callers can therefore tell
-                    // "does not exist" (0) from "could not ask" (null).
-                    case HttpStatusCode.NotFound:
-                        
-                        // 404の存在しないファイルは 0 を返します。
-                        return (long)0;
-
-                    case HttpStatusCode.Forbidden:
-                        throw new UnauthorizedAccessException();
-
-                    case HttpStatusCode.PreconditionFailed: // Too Many Versions
-                        throw new InvalidOperationException();
-
-                    // Any other status yields null, but 403 and 412 still throw. So this "Try"
-                    // method only hides connection and unexpected-status failures.
-                    default:
-                        return null;
-                }
-            }
-            finally
-            {
-                response.Dispose();
-            }
-        }
-
-        /// <summary>
-        /// The token is required, so sign-in failures propagate and are not turned into a false
-        /// result.
-        /// </summary>
-        public async Task DeleteNoteAsync(ISignedInUserCore user, long noteId, CancellationToken cancellationToken)
-        {
-            if (user == null)
-            {
-                throw new ArgumentNullException("user");
-            }
-
-            // トークンの取得
-            // ※ 取得には時間がかかるため、CancellationTokenが設定されます
-            var token = await SignInHelpers.RequireTokenAsync(user.Yid, user.AccessKey, cancellationToken);
-
-            await DeleteNoteOnServerAsync(token, noteId, cancellationToken);
-        }
-
         /// <summary>
         /// This is the required-sign-in variant. Every status except 200 becomes an exception.
         /// </summary>
@@ -217,54 +114,6 @@ namespace QuataTix.Services.Remote
                     case HttpStatusCode.Ok:
                         // The response information is built before the using block disposes the
                         // response.
-                        return ResponseInformation.CreateResponseInformation(response);
-
-                    case HttpStatusCode.NotFound:
-                        // not found.
-                        throw new FileNotFoundException();
-
-                    case HttpStatusCode.Forbidden:
-                        // access denied.
-                        throw new UnauthorizedAccessException();
-
-                    case HttpStatusCode.PreconditionFailed: // Too Many Versions
-                        throw new InvalidOperationException();
-
-                    default:
-                        throw new WebException();
-                }
-            }
-        }
-
-        public async Task<IResponseInformation> TryDownloadNoteAsync(ISignedInUserCore user, long noteId, IStorageFile storageFile, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
-        {
-            if (user == null)
-            {
-                throw new ArgumentNullException("user");
-            }
-
-            // トークンの取得
-            // ※ 取得には時間がかかるため、CancellationTokenが設定されます
-            var token = await user.CheckSignInAsync(cancellationToken);
-
-            // 接続可３
-            await this.TryConnectToService();
-
-            var response = await this.UncheckDownloadNoteAsync(token, noteId, storageFile, cancellationToken, progress);
-
-            // 返却を待たないように
-            server.ResponseOnTaskCompleted(response);
-
-            if (response == null)
-            {
-                throw new WebException();
-            }
-
-            using (response)
-            {
-                switch (response.StatusCode)
-                {
-                    case HttpStatusCode.Ok:
                         return ResponseInformation.CreateResponseInformation(response);
 
                     case HttpStatusCode.NotFound:
@@ -641,51 +490,6 @@ namespace QuataTix.Services.Remote
 
             // The returned JSON is empty on 204 and holds the server's note header on 200 or 201.
             return new NoteUploadResult(noteUploadPackage, notePackage, thumbnailPackage, noteHeaderResponseJson);
-        }
-
-        public async Task CopyNotesAsync(ISignedInUserCore user, IEnumerable<long> noteIds, long courseId, string suffix, CancellationToken cancellationToken)
-        {
-            if (user == null)
-            {
-                throw new ArgumentNullException("user");
-            }
-
-            if (noteIds == null)
-            {
-                throw new ArgumentNullException("noteIds");
-            }
-
-            // トークンの取得
-            // ※ 取得には時間がかかるため、CancellationTokenが設定されます
-            var token = await SignInHelpers.RequireTokenAsync(user.Yid, user.AccessKey, cancellationToken);
-
-            var parameters = new MultipartFormParameters();
-
-            parameters.AddForm("courseId", courseId.ToString());
-            parameters.AddForm("suffix", suffix);
-            // The note ids are joined with commas, so an empty sequence sends an empty "noteIds"
-            // value and is not rejected here. A null suffix is passed through unchanged.
-            parameters.AddForm("noteIds", string.Join(",", noteIds));
-
-            using (var response = await this.SendPostRequestAsync(token, ApiAddresses.Notes, parameters, cancellationToken))
-            {
-                // The response is used unchecked here. A null from SendPostRequestAsync would fail
-                // on this line and not with WebException.
-                response.ResponseOnTaskCompleted();
-
-                // 204 がつくかもしれない
-                switch (response.StatusCode)
-                {
-                    case HttpStatusCode.NoContent:
-                        break;
-
-                    case HttpStatusCode.Ok:
-                        break;
-
-                    default:
-                        throw new WebException();
-                }
-            }
         }
 
         #endregion
@@ -1835,70 +1639,8 @@ namespace QuataTix.Services.Remote
                 }
             }
         }
-
         #endregion
-
         #region AddAnnotationPackageToContentPartsAsync
-
-        /// <summary>
-        /// 渡されたアノテーションパッケージを、
-        /// マルチパートデータコンテンツに追加します。
-        /// </summary>
-        /// <param name="disposables">disposeを集積するためのオブジェクト。</param>
-        /// <param name="contentParts">データを追加する先のマルチパートデータオブジェクト。</param>
-        /// <param name="frameCount">フレームの枚数。</param>
-        /// <param name="annotationPackage">添付するアノテーションパッケージ。</param>
-        /// <param name="cancellationToken">キャンセレートトークン。</param>
-        /// <returns>なし。</returns>
-        private static async Task AddAnnotationPackageToContentPartsAsync(Disposables disposables, HttpMultipartFormDataContent contentParts, int frameCount, IAnnotationLayerUploadPackage annotationPackage, CancellationToken cancellationToken)
-        {
-            // 単独アイコン
-            var annotationIconFile = annotationPackage.AnnotationIconFile;
-
-            // The icon is optional and is sent once, before all frame parts.
-            if (annotationIconFile != null)
-            {
-                {
-                    var data = new HttpStreamContent(await annotationIconFile.OpenReadAsync());
-                    data.Headers.ContentMD5 = await annotationIconFile.CalculateMd5Async();
-
-                    contentParts.Add(data, "annotation_icon");
-                }
-            }
-
-            // Each frame index adds up to one snapshot image and one thumbnail. A frame missing
-            // either file leaves that part out, so the two arrays can differ in length.
-            for (var i = 0; i < frameCount; ++i)
-            {
-                // 画像
-                {
-                    var file = await annotationPackage.GetSnapshotImageFileAsync(i);
-
-                    if (file != null)
-                    {
-                        var data = new HttpStreamContent(await file.OpenReadAsync());
-                        data.Headers.ContentMD5 = await file.CalculateMd5Async();
-
-                        // The "snapshot[]" and "thumbnail[]" parts carry no file name, and their
-                        // order follows the frame index.
-                        contentParts.Add(data, "snapshot[]");
-                    }
-                }
-
-                // サムネイル
-                {
-                    var file = await annotationPackage.GetSnapshotThumbFileAsync(i);
-
-                    if (file != null)
-                    {
-                        var data = new HttpStreamContent(await file.OpenReadAsync());
-                        data.Headers.ContentMD5 = await file.CalculateMd5Async();
-
-                        contentParts.Add(data, "thumbnail[]");
-                    }
-                }
-            }
-        }
 
         #endregion
     }

@@ -2,9 +2,6 @@ using Faye;
 using DravoNia;
 using DravoNia.Foundation;
 using DravoNia.Logging;
-using DravoNia.Service;
-using QuataTix.Logging;
-using QuataTix.Models.PrintWatches;
 using QuataTix.Models.Remote;
 using QuataTix.Models.Submissions;
 using DravoNiaPdf;
@@ -26,24 +23,6 @@ namespace QuataTix.Services.Remote
 	public sealed partial class RemoteClientService
 		: IRemoteClientService, IDisposable
 	{
-		public async Task<List<RemoteSubmittedDocument>> ListSubmitDocumentsAsync(long courseId, long submissionNumber,
-			ISignedInUserCore user, CancellationToken cancellationToken)
-		{
-			// Placeholder {0} is always the auth token; the course and submission numbers fill {1}
-			// and {2}.
-			using (var response = await RunPersonalUserFunctionAsync(
-				(userToken, cancelToken) =>
-					_httpClient.HookGetAsync(
-						ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation,
-							"/api/courses/{1}/submissions/{2}/submitted_documents?auth_token={0}",
-							userToken.AuthToken, courseId, submissionNumber), cancelToken),
-				user, cancellationToken))
-			{
-				EnsureSuccessStatusCode(response);
-
-				return await PerseSubmitsAsync(response, cancellationToken);
-			}
-		}
 
 		public async Task<RemoteSubmissionDetails> GetSubmissionDetailsAsync(long courseId, long submissionNumber,
 			ISignedInUserCore user, CancellationToken cancellationToken)
@@ -134,27 +113,6 @@ namespace QuataTix.Services.Remote
 				}
 
 				return new RemoteSubmissionDetails(message, hideAuthor, revealAnswer, submits);
-			}
-		}
-
-		/// <summary>
-		/// The since value is sent in the query as formatted by DateTimeToQueryString.
-		/// </summary>
-		public async Task<List<RecentSubmittedDocument>> TryGetRecentlySubmittedFilesAsync(long courseId,
-			long submissionNumber, DateTimeOffset since, ISignedInUserCore user,
-			CancellationToken cancellationToken)
-		{
-			using (var response = await RunPersonalUserFunctionAsync(
-				(userToken, cancelToken) =>
-					_httpClient.HookGetAsync(
-						ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation,
-							"/api/courses/{1}/submissions/{2}/recent_files?auth_token={0}&since={3}",
-							userToken.AuthToken, courseId, submissionNumber, DateTimeToQueryString(since)),
-						cancelToken),
-				user, cancellationToken))
-			{
-				return await PerseRecentlySubmittedFilesAsync(courseId, submissionNumber, response,
-					cancellationToken);
 			}
 		}
 

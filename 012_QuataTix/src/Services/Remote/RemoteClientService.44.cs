@@ -19,13 +19,7 @@ using DravoNia.Compat;
 using DravoNia.Foundation;
 using DravoNia.Logging;
 using QuataTix.Exceptions;
-using QuataTix.Helpers;
-using QuataTix.Models.Adapt;
 using QuataTix.Models.Remote;
-using QuataTix.Models.Submit;
-using QuataTix.Properties;
-using QuataTix.Resources;
-using QuataTix.Services.Submit;
 
 namespace QuataTix.Services.Remote
 {
@@ -76,26 +70,6 @@ namespace QuataTix.Services.Remote
                 Log.Warn(e);
                 return null;
             }
-        }
-
-        private static async Task<List<RecentSubmittedDocument>> PerseAllRecentlySubmittedFilesAsync(
-            HttpResponseMessage response, long courseId, CancellationToken cancellationToken)
-        {
-            var content = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
-            // The whole response body, auth-free but possibly long, is written to the debug log.
-            Log.Debug(content);
-            return JsonArray.Parse(content)
-                            .Select(entry =>
-                            {
-                                var itemObject = entry.SafeGetObject();
-                                var id = itemObject.SafeGetNamedInt64("id");
-                                var authorId = itemObject.SafeGetNamedInt64("author_id");
-                                // Each entry's submission number comes from the server, so one
-                                // list can mix several hand-ins of the course.
-                                var submissionNumber = itemObject.SafeGetNamedInt64("submission_number");
-                                return new RecentSubmittedDocument(courseId, submissionNumber, id, authorId);
-                            })
-                            .ToList();
         }
 
         public async Task<List<RecentSubmittedDocument>> TryGetAllRecentlySubmittedFilesAsync(
@@ -154,40 +128,6 @@ namespace QuataTix.Services.Remote
                 // A failed delete throws here instead of returning a value, unlike the Try
                 // methods.
                 EnsureSuccessStatusCode(response);
-            }
-        }
-
-        /// <summary>
-        /// Unlike the lookups above, this method has no catch: cancellation, sign-out, the
-        /// capability exception and transport errors all reach the caller. Only a non-success
-        /// status yields null.
-        /// </summary>
-        public async Task<string> TryGetCurrentScreenSharingStateAsync(
-            long courseId, ISignedInUserCore user, CancellationToken cancellationToken)
-        {
-            var responseMessage = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
-                {
-                    var capabilities = userToken.GetCapabilities();
-                    // The capability check runs before any request, so an older server fails with
-                    // this exception and no call is made.
-                    if (!capabilities.IsScreenSharingSupported)
-                    {
-                        throw new NotSupportedServerVersionApiException();
-                    }
-
-                    var uri = ServerApiUriBuilder.GetSignedInServerApiUri(
-                        userToken.ServerInformation, "/api/courses/{1}/screen_sharing?auth_token={0}",
-                        userToken.AuthToken, courseId);
-                    return await _httpClient.HookGetAsync(uri, cancelToken);
-                }, user, cancellationToken);
-            using (var response = responseMessage)
-            {
-                if (!IsSuccessStatusCode(response))
-                {
-                    return null;
-                }
-                // The raw body is returned unparsed; interpreting the state is left to the caller.
-                return await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
             }
         }
     }

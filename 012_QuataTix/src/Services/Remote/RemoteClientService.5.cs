@@ -11,9 +11,7 @@ using Windows.Web.Http.Filters;
 using Windows.Web.Http.Headers;
 using DravoNia.Foundation;
 using DravoNia.Logging;
-using QuataTix.Json;
 using QuataTix.Models.Remote;
-using QuataTix.Network.Index;
 
 namespace QuataTix.Services.Remote
 {
@@ -24,68 +22,6 @@ namespace QuataTix.Services.Remote
     /// </summary>
     public sealed partial class RemoteClientService : IRemoteClientService, IDisposable
     {
-        /// <summary>
-        /// 指定 URL のドキュメントを直接ダウンロードします。
-        /// </summary>
-        /// <param name="directUrl">ダウンロード元 URL。</param>
-        /// <param name="storageFile">保存先ファイル。</param>
-        /// <param name="cancellationToken">キャンセル通知。</param>
-        /// <param name="progress">進捗通知。</param>
-        /// <returns>通信結果。</returns>
-        public async Task<IResponseInformation> DirectDownloadAsync(string directUrl, IStorageFile storageFile, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
-        {
-            // The download is retried up to 3 times through the network status monitor before its
-            // response reaches the status check.
-            HttpResponseMessage message = await HttpAccessExtension.RunWithAutoRetryAsync(
-                _networkStatusMonitor,
-                () => HttpAccessExtension.HookClientDownloadAsync(_httpClient, new Uri(directUrl), storageFile, false, cancellationToken, progress, true),
-                cancellationToken,
-                3);
-            using (var response = Detachable.Attach(message))
-            {
-                EnsureSuccessStatusCode(response.Ref);
-                // Detach hands the response to the returned information object, so leaving the
-                // using block does not dispose it; if the status check above throws, the using
-                // block disposes the message instead.
-                return new HttpClinetResponseInformation(response.Detach());
-            }
-        }
-
-        /// <summary>
-        /// 新規提出を開始し、初期ドキュメントを添付した通信結果を Json にして返す。
-        /// </summary>
-        /// <param name="user">サインイン・ユーザー情報。</param>
-        /// <param name="courseId">提出先のコースID。</param>
-        /// <param name="message">提出メッセージ。</param>
-        /// <param name="cancellationToken">キャンセル要求通知。</param>
-        public async Task<NewSubmissionResult> LegacyStartNewSubmissionAsync(ISignedInUserCore user, long courseId, string message, CancellationToken cancellationToken)
-        {
-            try
-            {
-                // The message is sent as a UTF-8 hex string in a path segment, so any characters,
-                // slashes included, survive URL routing.
-                Uri uri = MakeUri(user, "/api/coursedetail/submit/{0}/{1}", courseId, this.MakeUtf8HexString(message));
-                // The empty using block runs the sign-in request for its effect on the shared
-                // client and disposes its response at once; it must finish before the API request
-                // below so that request goes out on a prepared session.
-                using (await this.PrepareSessionAsync(user.SignedInToken, cancellationToken)) { }
-                using (HttpResponseMessage response = await _httpClient.ClientGetAsync(uri, cancellationToken))
-                {
-                    EnsureSuccessStatusCode(response);
-
-                    string json = await response.ReadAsUtf8StringAsync(cancellationToken);
-                    NewSubmissionResult result = await JsonParser.CreateResultFromJsonAsync(json);
-                    return result;
-                }
-            }
-            catch (Exception ex)
-            {
-                // Every failure, including cancellation, is logged and turned into null, so
-                // callers must check for null rather than catch.
-                ex.Catch(NamingHelper.CurrentCodeFile(), NamingHelper.CurrentLineNumber(), NamingHelper.CurrentMemberName());
-                return null;
-            }
-        }
 
         /// <summary>
         /// 提出メッセージの更新を行う。この処理は、Web 側に対して時系列で行われるように、
@@ -179,35 +115,6 @@ namespace QuataTix.Services.Remote
             {
                 ex.Catch(NamingHelper.CurrentCodeFile(), NamingHelper.CurrentLineNumber(), NamingHelper.CurrentMemberName());
                 return -1;
-            }
-        }
-
-        /// <summary>
-        /// 文字列データ内にある URL 情報を、ドキュメント URL 情報に変換します。
-        /// </summary>
-        /// <param name="response">通信結果。</param>
-        /// <param name="cancellationToken">キャンセルトークン。</param>
-        /// <returns>ドキュメント URL コレクション。</returns>
-        private async Task<List<RemoteSubmittedDocument>> PerseSubmitsAsync(HttpResponseMessage response, CancellationToken cancellationToken)
-        {
-            try
-            {
-                // This calls the library EnsureSuccessStatusCode directly, so a non-success status
-                // throws and the catch returns null rather than an empty list.
-                response.EnsureSuccessStatusCode();
-
-                string text = await response.ReadAsUtf8StringAsync(cancellationToken);
-                var rows = from kvp in PerseKvPairs(text)
-                           where kvp.Value.StartsWith("<a href")
-                           select kvp;
-                List<RemoteSubmittedDocument> list =
-                    rows.Select(kvp => new RemoteSubmittedDocument(new Uri(BaseUriHelper.MakeRemoteBaseUriString(kvp.Value)))).ToList();
-                return list;
-            }
-            catch (Exception ex)
-            {
-                ex.Catch(NamingHelper.CurrentCodeFile(), NamingHelper.CurrentLineNumber(), NamingHelper.CurrentMemberName());
-                return null;
             }
         }
 

@@ -141,35 +141,5 @@ namespace QuataTix.Services.Remote
                 throw;
             }
         }
-
-        public async Task JoinUserGroupAsync(long groupId, ISignedInUserCore signedInUser, CancellationToken cancellationToken = default(CancellationToken))
-        {
-            using (
-                var response = await RunPersonalUserFunctionAsync(
-                    async (userToken, cancelToken) =>
-                    {
-                        var uri = ServerApiUriBuilder.GetSignedInServerApiUri(
-                            userToken.ServerInformation,
-                            "/api/user_groups/{1}/join?auth_token={0}",
-                            userToken.AuthToken, groupId);
-                        // The token travels both in the query string and as a form field in this
-                        // request.
-                        var content = new HttpMultipartFormDataContent
-                        {
-                            { new HttpStringContent(userToken.AuthToken, UnicodeEncoding.Utf8), "auth_token" }
-                        };
-                        
-                        return await _httpClient.HookPostAsync(uri, content, cancelToken);
-                    },
-                    signedInUser,
-                    cancellationToken))
-            {
-                // Only the success status matters here; the body is read just to be logged.
-                EnsureSuccessStatusCode(response);
-
-                var responseContent = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
-                Log.Debug(responseContent);
-            }
-        }
     }
 }

@@ -7,11 +7,8 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using DravoNia.Foundation;
-using DravoNia.Foundation.Disposables;
-using DravoNia.Foundation.Extensions;
 using DravoNia.Logging;
 using DravoNia.UI;
-using QuataTix.Models.Backup;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Metadata;
 using QuataTix.Models.Remote;
@@ -34,7 +31,7 @@ namespace QuataTix.Services.Remote
 	/// Single HTTP client for the cloud service. One client and one cookie filter are shared by
 	/// every call, so cookies set during sign-in are sent with later requests.
 	/// </summary>
-	public sealed class RemoteClientService : IRemoteClientService, IDisposable
+	public sealed partial class RemoteClientService : IRemoteClientService, IDisposable
 	{
 		#region 通信系フィールド
 
@@ -167,46 +164,6 @@ namespace QuataTix.Services.Remote
 						return null;
 
 					return new DateTimeOffset(utcDate, TimeSpan.Zero);
-				}
-			}
-		}
-
-		/// <summary>
-		/// Reads server features. A missing "supports_creating_school" key counts as false rather
-		/// than failing.
-		/// </summary>
-		public async Task<ServerCapabilities> QueryServerCapabilitiesAsync(CancellationToken cancellationToken)
-		{
-			using (var request = new HttpRequestMessage(HttpMethod.Get, await _serverInformationProvider.GenerateCurrentApiRequestUriAsync()))
-			using (cancellationToken.Register(request.Abort))
-			using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
-			{
-				response.EnsureSuccessStatusCode();
-				var root = JsonObject.Parse(await response.Content.ReadAsStringAsync().AsTask(cancellationToken));
-
-				// 学校 ID 作成可能なサーバーかどうかの取得
-				var supportsCreatingSchool = root.SafeGetNamedBoolean("supports_creating_school", false);
-
-				return new ServerCapabilities(supportsCreatingSchool);
-			}
-		}
-
-		/// <summary>
-		/// Returns whether the server accepted the school ID. Any non-success status is reported as
-		/// false, not thrown.
-		/// </summary>
-		public async Task<bool> IsAvailableSchoolIdAsync(string id, CancellationToken cancellationToken)
-		{
-			using (var request = new HttpRequestMessage(HttpMethod.Post, await _resourceLoader.GetApiUriAsync(ApiUris.IsAvailableSchoolId)))
-			{
-				AddDefaultHeaders(request);
-				using (cancellationToken.Register(request.Abort))
-				{
-					request.Content = new HttpFormUrlEncodedContent(new[] { KeyValuePair.Create("id", id) });
-					using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
-					{
-						return IsSuccessStatusCode(response);
-					}
 				}
 			}
 		}
@@ -595,23 +552,6 @@ namespace QuataTix.Services.Remote
 			response.WrapEnsureSuccessStatusCode();
 		}
 
-		/// <summary>
-		/// Sign-in responses can succeed at HTTP level and still demand an app update. This method
-		/// therefore reads the body after the status check and maps "app_update_required" to
-		/// ApplicationUpdateRequiredException.
-		/// </summary>
-		private async Task EnsureSignInSuccessStatusCodeAsync(HttpResponseMessage response, CancellationToken cancellationToken, [CallerFilePath] string file = "", [CallerLineNumber] int line = 0, [CallerMemberName] string member = "")
-		{
-			response.DumpResponseError(file, line, member);
-			_serverStatus.NotifyStatusCode(response.StatusCode);
-			response.WrapEnsureSuccessStatusCode();
-
-			var resultString = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
-			var resultJson = JsonObject.Parse(resultString);
-			if (resultJson.SafeGetNamedString("error") == "app_update_required")
-				throw new ApplicationUpdateRequiredException();
-		}
-
 		private DownloadResponseCode EnsureSuccessDownloadResponseCode(HttpResponseMessage response, [CallerFilePath] string file = "", [CallerLineNumber] int line = 0, [CallerMemberName] string member = "")
 		{
 			response.DumpResponseError(file, line, member);
@@ -674,19 +614,6 @@ namespace QuataTix.Services.Remote
 			}
 
 			return new NoteUploadResult(noteId, iu, missedAssetsList);
-		}
-
-		/// <summary>
-		/// The body is read for every status, because a 400 version error still carries the note id
-		/// and missing assets.
-		/// </summary>
-		private async Task<NoteUploadResult> EnsureSuccessStatusCodeAndParseNoteUploadResult(HttpResponseMessage response, CancellationToken cancellationToken, [CallerFilePath] string file = "", [CallerLineNumber] int line = 0, [CallerMemberName] string member = "")
-		{
-			response.DumpResponseError(file, line, member);
-			_serverStatus.NotifyStatusCode(response.StatusCode);
-			var statusCode = response.StatusCode;
-			var result = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
-			return ParseNoteUploadResult(statusCode, result);
 		}
 
 		#endregion
@@ -898,15 +825,6 @@ namespace QuataTix.Services.Remote
 					throw new UnexpectedException();
 				}
 			}
-		}
-
-		/// <summary>
-		/// Sign-out is not supported by this client and always throws.
-		/// </summary>
-		public async Task GenericSignOutAsync(ISignedInUserCore user, CancellationToken cancellationToken)
-		{
-			// 署名付き /api/%s/client/v1/token?action=clear s=[user-id]
-			throw new NotSupportedException("Windows typed client doesn't support /api/[lang]/[client_type]/v1/auth/logout API.");
 		}
 	}
 }

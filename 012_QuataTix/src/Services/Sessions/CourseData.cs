@@ -1,4 +1,3 @@
-using DravoNia.Compat.Diagnostics.Contracts;
 using DravoNia.Foundation;
 using QuataTix.Models.Materials;
 using QuataTix.Models.Remote;

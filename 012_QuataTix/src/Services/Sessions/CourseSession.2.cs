@@ -11,11 +11,7 @@ using QuataTix.Models.Materials;
 using QuataTix.Models.Publishes;
 using QuataTix.Models.Remote;
 using QuataTix.Models.Submissions;
-using QuataTix.Services.Internal;
-using QuataTix.Services.Logging.Internal;
-using QuataTix.Services.Proxies;
 using QuataTix.Services.Remote;
-using QuataTix.Services.Repositories;
 
 namespace QuataTix.Services.Sessions
 {

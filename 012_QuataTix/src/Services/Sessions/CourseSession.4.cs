@@ -8,26 +8,16 @@ namespace QuataTix.Services.Sessions
     using System.Threading.Tasks;
     using Windows.Storage;
     using Windows.Storage.FileProperties;
-    using DravoNia.Foundation.NotificationService;
-    using DravoNia.Foundation.Rx;
     using DravoNia.Logging;
-    using DravoNia.Series.Canvas.TWAIN;
-    using QuataTix.Common;
-    using QuataTix.Extensions;
-    using QuataTix.Models.AA.Remote;
     using QuataTix.Models.Cards;
     using QuataTix.Models.Documents;
     using QuataTix.Models.Local;
     using QuataTix.Models.Publishes;
     using QuataTix.Models.Remote;
     using QuataTix.Models.Submissions;
-    using QuataTix.Models.Talks;
-    using QuataTix.Services.Groups;
     using QuataTix.Services.Local;
     using QuataTix.Services.Remote;
-    using QuataTix.Services.Remote.AA;
-    using QuataTix.Services.Talks;
-    using Microsoft.Practices.Unity;
+    using Unity;
 
     public sealed partial class CourseSession : ICourseSession, ISignedInToken, IDocumentResolver, ICourseUserGroupWatcher, IResourceResolver, IAssetResolver, DravoNia.Foundation.IAsyncDisposable, IRemoteNotificationCallback
     {

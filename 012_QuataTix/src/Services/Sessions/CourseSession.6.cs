@@ -7,30 +7,12 @@ using DravoNia.Compat;
 using DravoNia.Foundation;
 using DravoNia.Logging;
 using DravoNia.Annotations;
-using QuataTix.DataModel;
-using QuataTix.DataModel.Annotations;
-using QuataTix.DataModel.Assets;
-using QuataTix.DataModel.Strokes;
-using QuataTix.Models.Annotations;
 using QuataTix.Models.Assets;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Remote;
-using QuataTix.Models.Resources;
-using QuataTix.Models.Sessions;
 using QuataTix.Models.Submissions;
-using QuataTix.Multimedia;
-using QuataTix.Services.Annotationz;
-using QuataTix.Services.Contacts;
-using QuataTix.Services.LessonCaptures;
-using QuataTix.Services.Logging;
-using QuataTix.Services.ProgressGauge;
-using QuataTix.Services.Protection;
 using QuataTix.Services.Remote;
 using QuataTix.Services.Remote.ScreenSharing;
-using QuataTix.Services.Resources;
-using QuataTix.Services.Screen;
-using QuataTix.Services.Storage;
-using QuataTix.Services.WindowsPhone.Storage;
 
 namespace QuataTix.Services.Sessions
 {
@@ -410,40 +392,6 @@ namespace QuataTix.Services.Sessions
             {
                 Log.Error( exception );
             }
-        }
-
-        /// <summary>
-        ///   提出物が提出されたときに実行されます。
-        /// </summary>
-        /// <param name="notification">
-        ///   受信した通知内容
-        /// </param>
-        [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", Justification = "Review later.")]
-        async void IRemoteNotificationCallback.OnSubmitNotified( SubmitNotification notification )
-        {
-            if ( _isDisposed ) return;
-
-            await _courseDataUpdater.RunAsync
-            (
-                () =>
-                {
-                    // Only a submission by the signed-in user changes the open list; submissions
-                    // from other publishers are ignored. NotifySubmissionSubmitted is evaluated
-                    // only when the publisher matches, because && short-circuits.
-                    if
-                    (
-                        _userContext.SignedInUser.PersonalUser.Id == notification.Publisher &&
-                        _courseData.NotifySubmissionSubmitted( notification.SubmissionNumber )
-                    )
-                    {
-                        OpenSubmissionsChanged?.Invoke( this, EventArgs.Empty );
-                    }
-
-                    // The updater's RunAsync is given a task-returning delegate here, so this
-                    // synchronous body returns a completed task.
-                    return Task.FromResult( 0 );
-                }
-            );
         }
 
         #endregion

@@ -7,12 +7,10 @@ using DravoNia.Logging;
 using DravoNia.UI;
 using DravoNiaDX;
 using QuataTix.Models;
-using QuataTix.Models.Commands;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Remote;
 using QuataTix.Models.Submissions;
 using QuataTix.Services.Remote;
-using QuataTix.Views.Local;
 
 namespace QuataTix.Services.Sessions
 {

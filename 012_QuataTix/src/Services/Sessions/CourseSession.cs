@@ -9,20 +9,15 @@ using QuataTix.Models.Publishes;
 using QuataTix.Models.Remote;
 using QuataTix.Services;
 using QuataTix.Services.Remote;
-using QuataTix.Services.Synchronization;
 using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Windows.Storage;
 using QuataTix.Models.Cards;
-using QuataTix.Models.CloudFile;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Local;
-using QuataTix.Models.Materials.Local;
 using QuataTix.Models.Submissions;
-using QuataTix.Services.Cache.Local;
-using QuataTix.Services.Synchronization.Local;
 
 namespace QuataTix.Services.Sessions
 {
@@ -97,105 +92,6 @@ namespace QuataTix.Services.Sessions
             SubmissionUDIdRepository.Instance.Set(0);
         }
 
-        public async Task UpdateExpiryDateInSubmissionAsync(long submissionNumber, DateTimeOffset expiryDate, CancellationToken cancellationToken)
-        {
-            await _courseData.UpdateExpiryDateInSubmissionAsync(submissionNumber, expiryDate, cancellationToken);
-
-            // The open list is re-read after the expiry change so the synced clock and tag match
-            // the updated submission.
-            var openList = await ListOpenSubmissionsAsync(_courseData.CurrentSubmission, cancellationToken);
-            _courseData.SyncFromList(openList.BaseClock, openList.CurrentSubmissionTag);
-
-            var udId = openList.UDId;
-            await _courseData.RespondOpenRequestAsync(CourseOpenType.LoggedUser, cancellationToken);
-            SubmissionUDIdRepository.Instance.Set(udId);
-        }
-
-        /// <summary>
-        /// IsMultiSubmissionEnabled = False 時に、新しい内容を発行する時に使われる
-        /// さもなくば、POST /submissions/submissionNumber を使う
-        /// </summary>
-        public async Task<NewSubmissionResult> StartNewSubmissionAsync(string message, DateTimeOffset expiry, CancellationToken cancellationToken)
-        {
-            // The open list is re-read after the new submission is created, so the synced state
-            // includes it.
-            var submissionNumber = await _courseData.StartSubmissionAsync(message, expiry, cancellationToken);
-
-            var openList = await ListOpenSubmissionsAsync(_courseData.CurrentSubmission, cancellationToken);
-            _courseData.SyncFromList(openList.BaseClock, openList.CurrentSubmissionTag);
-
-            var udId = openList.UDId;
-
-            await _courseData.RespondOpenRequestAsync(CourseOpenType.LoggedUser, cancellationToken);
-            SubmissionUDIdRepository.Instance.Set(udId);
-            // Only the number from the server is returned. The reference id is always 0 on this
-            // path.
-            return new NewSubmissionResult { NewSubmissionId = submissionNumber, NewSubmissionReferenceId = 0, };
-        }
-
-        public async Task<NewSubmissionResult> LegacyStartNewSubmissionAsync(string message, CancellationToken cancellationToken)
-        {
-            var result = await _courseData.LegacyStartSubmissionAsync(message, cancellationToken);
-
-            await _courseData.RespondOpenRequestAsync(CourseOpenType.LoggedUser, cancellationToken);
-            // The legacy start path does not re-read the open list. It always clears the stored
-            // UDId to 0.
-            SubmissionUDIdRepository.Instance.Set(0); // 使わなくなったでござる
-            return result;
-        }
-
-        public async Task UpdateSubmissionMessageAsync(long submissionNumber, string message, CancellationToken cancellationToken)
-        {
-            await _courseData.UpdateSubmissionMessageAsync(submissionNumber, message, cancellationToken);
-
-            var openList = await ListOpenSubmissionsAsync(_courseData.CurrentSubmission, cancellationToken);
-            _courseData.SyncFromList(openList.BaseClock, openList.CurrentSubmissionTag);
-
-            var udId = openList.UDId;
-            await _courseData.RespondOpenRequestAsync(CourseOpenType.LoggedUser, cancellationToken);
-            SubmissionUDIdRepository.Instance.Set(udId);
-        }
-
-        public async Task LegacyUpdateSubmissionMessageAsync(string message, CancellationToken cancellationToken)
-        {
-            // The legacy message update neither answers an open request nor touches the stored
-            // UDId.
-            await _courseData.LegacyUpdateSubmissionMessageAsync(message, cancellationToken);
-        }
-
-        public async Task<long> LegacyReOpenSubmissionAsync(long submissionNumber, CancellationToken cancellationToken)
-        {
-            var submissionResult = await _courseData.LegacyReOpenSubmissionAsync(submissionNumber, cancellationToken);
-
-            // The open request is answered before the submitted documents are listed.
-            await _courseData.RespondOpenRequestAsync(CourseOpenType.LoggedUser, cancellationToken);
-            var submittedDocuments = await _courseData.ListSubmittedDocumentsAsync(submissionNumber, cancellationToken);
-            // Each document id is written in turn, so the repository ends holding the last
-            // document's id. If the list is empty, it keeps its earlier value.
-            foreach (var doc in submittedDocuments)
-            {
-                SubmissionUDIdRepository.Instance.Set(doc.DocumentInfo.DocumentId);
-            }
-            return submissionResult;
-        }
-
-        public async Task DeleteSubmissionAsync(long submissionNumber, CancellationToken cancellationToken)
-        {
-            // In this method alone, the open request is answered before the change is made. If the
-            // delete then fails, the heartbeat has already been sent.
-            await _courseData.RespondOpenRequestAsync(CourseOpenType.LoggedUser, cancellationToken);
-
-            await _courseData.DeleteSubmissionAsync(submissionNumber, cancellationToken);
-
-            // The open list is re-read after the delete, so the synced state no longer refers to
-            // the removed submission.
-            var openList = await ListOpenSubmissionsAsync(_courseData.CurrentSubmission, cancellationToken);
-            _courseData.SyncFromList(openList.BaseClock, openList.CurrentSubmissionTag);
-
-            var udId = openList.UDId;
-            SubmissionUDIdRepository.Instance.Set(udId);
-        }
-
         public async Task<List<SubmittedDocumentInfo>> ListSubmitDocumentsAsync(long submissionNumber, CancellationToken cancellationToken)
         {
             var rv = new List<SubmittedDocumentInfo>();
@@ -213,20 +109,6 @@ namespace QuataTix.Services.Sessions
                 rv.Add(doc);
                 SubmissionUDIdRepository.Instance.Set(doc.DocumentInfo.DocumentId);
             }
-            SubmissionUDIdRepository.Instance.Set(udId);
-            return rv;
-        }
-
-        public async Task<SubmissionDetails> GetSubmissionDetailsAsync(long submissionNumber, CancellationToken cancellationToken)
-        {
-            // Syncs before reading details, matching the order used for the headline.
-            var openList = await ListOpenSubmissionsAsync(_courseData.CurrentSubmission, cancellationToken);
-            _courseData.SyncFromList(openList.BaseClock, openList.CurrentSubmissionTag);
-
-            var udId = openList.UDId;
-
-            var rv = await _courseData.GetSubmissionDetailsAsync(submissionNumber, cancellationToken);
-            await _courseData.RespondOpenRequestAsync(CourseOpenType.LoggedUser, cancellationToken);
             SubmissionUDIdRepository.Instance.Set(udId);
             return rv;
         }
@@ -361,13 +243,6 @@ namespace QuataTix.Services.Sessions
             return shared ?? "";
         }
 
-        public async Task ShareScreenAsync(string data, CancellationToken cancellationToken)
-        {
-            // false keeps an existing share. EnsureNewScreenSharingAsync passes true for the same
-            // call.
-            await _courseData.ShareScreenAsync(data, false, cancellationToken);
-        }
-
         public async Task EnsureNewScreenSharingAsync(string data, CancellationToken cancellationToken)
         {
             await _courseData.ShareScreenAsync(data, true, cancellationToken);
@@ -383,26 +258,6 @@ namespace QuataTix.Services.Sessions
             // Sharing ends by sharing empty data. This matches the empty-string "not sharing"
             // state returned above.
             await _courseData.ShareScreenAsync("", false, cancellationToken);
-        }
-
-        public async Task<long> UploadScreenSharingTemporaryDocumentAsync(IEnumerable<ICard> cards, CancellationToken cancellationToken, IProgress<UploadProgressInfo> progress)
-        {
-            return await _courseData.UploadScreenSharingTemporaryDocumentAsync(cards, cancellationToken, progress);
-        }
-
-        public async Task NotifyScreenSharingPreparingAsync(string screenId, CancellationToken cancellationToken)
-        {
-            await _courseData.NotifyScreenSharingPreparingAsync(screenId, cancellationToken);
-        }
-
-        public async Task NotifyScreenSharingReadiedAsync(string screenId, CancellationToken cancellationToken)
-        {
-            await _courseData.NotifyScreenSharingReadiedAsync(screenId, cancellationToken);
-        }
-
-        public async Task<List<RemoteScreenSharingReadyState>> GetScreenSharingReadiedUsersAsync(string screenSharingId, CancellationToken cancellationToken)
-        {
-            return await _courseData.GetScreenSharingReadiedUsersAsync(screenSharingId, cancellationToken);
         }
 
         public Task PushDocumentAttachmentLayerAsync(long documentId, int page, DocumentAttachmentLayerType targetLayer, IInkObjectDataSet dataSet, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> uploadProgress)
@@ -465,12 +320,6 @@ namespace QuataTix.Services.Sessions
             return result;
         }
 
-        public async Task<int> CountUsersInGroupAsync(CancellationToken cancellationToken)
-        {
-            var rv = await _courseData.CountUsersInGroupAsync(cancellationToken);
-            return rv;
-        }
-
         public async Task<bool> TryUpdateCourseDataAsync(CancellationToken cancellationToken)
         {
             var rv = await _courseData.TryUpdateCourseDataAsync(cancellationToken);
@@ -505,22 +354,6 @@ namespace QuataTix.Services.Sessions
         }
 
         /// <summary>
-        /// Refreshes the member count in the course data. The cancellation check sits between the
-        /// fetch and the update, so a cancelled request never overwrites the count with a late
-        /// result.
-        /// </summary>
-        private async Task OnUpdateCourseAttendanceRequested(CancellationToken cancellationToken)
-        {
-            // たぶん AccessControl はいらんやろね
-
-            var groupResult = await _courseData.CountUsersInGroupAsync(cancellationToken);
-
-            cancellationToken.ThrowIfCancellationRequested();
-
-            _courseData.UpdateUenCount(groupResult);
-        }
-
-        /// <summary>
         /// Timer start and stop are posted to the UI thread. The dispose check runs inside the
         /// posted action because the session may be disposed between posting and running.
         /// </summary>
@@ -538,22 +371,6 @@ namespace QuataTix.Services.Sessions
                 else
                     _submittionCountDownTimer.Stop();
             });
-        }
-
-        /// <summary>
-        /// Builds the open-submission list from the given tag without a server call. Only UDId is
-        /// copied from the tag, so callers that read other members of the result get whatever the
-        /// new object holds by default.
-        /// </summary>
-        private async Task<OpenSubmissionList> ListOpenSubmissionsAsync(SubmissionTag legacyCurrentSubmission, CancellationToken token)
-        {
-            OpenSubmissionList rv;
-
-            rv = new OpenSubmissionList
-            {
-                UDId = legacyCurrentSubmission.UDId,
-            };
-            return rv;
         }
     }
 }

@@ -1,6 +1,6 @@
 using System.Runtime.CompilerServices;
 
-namespace QuataTix.Logic.Services.Sessions
+namespace QuataTix.Services.Sessions
 {
     /// <summary>
     /// Keeps a separate flag, so a stored null or default value still counts as present and differs

@@ -2,13 +2,9 @@ namespace QuataTix.Services.Sessions
 {
 	using QuataTix.Models.Assets;
 	using QuataTix.Models.Cards;
-	using QuataTix.Models.Displays;
 	using QuataTix.Models.Documents;
-	using QuataTix.Models.Local.Resources;
-	using QuataTix.Models.Local.Sends;
 	using QuataTix.Models.Local.Views;
 	using QuataTix.Models.Materials;
-	using QuataTix.Models.Presentations;
 	using QuataTix.Models.Remote;
     using QuataTix.Models.Submissions;
     using DravoNia.Logging;

@@ -8,7 +8,6 @@ using DravoNia.UI;
 using DravoNiaDX;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Imaging;
-using QuataTix.Models.Files;
 using Windows.Foundation;
 using Colors = Windows.UI.Colors;
 

@@ -10,10 +10,7 @@ using DravoNia;
 using DravoNia.Foundation;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Local.Views;
-using QuataTix.Models.UserProfile;
-using QuataTix.Pdf;
 using QuataTix.Services.Local;
-using QuataTix.Services.Network.ApiClients;
 using Image = QuataTix.Pdf.Image;
 using NetworkListResponse = QuataTix.Models.Network.Responses.ListResponse;
 using ResourcesNamespace = QuataTix.Resources;
@@ -22,46 +19,7 @@ namespace QuataTix.Services.Sessions
 {
     public sealed partial class UserContext : IUserContext, IUserTemporaryFileFactory, ISignedInToken, IResourceResolver, IAssetResolver, IDocumentResolver, IDocumentPublisher
     {
-
         #region アーカイブ：履修中講座一覧
-
-        /// <summary>
-        ///     【アーカイブ用　講座一覧】読込済みの担当講座一覧を講座年度で統合取得します。
-        /// </summary>
-        /// <param name="year">講座年度。</param>
-        /// <param name="cancellationToken">キャンセル要求です。</param>
-        /// <returns>【アーカイブ用　講座一覧】更新済みの担当講座一覧を講座年度およびグループの種別で統合しましたインスタンスです。</returns>
-        public async Task<IReadOnlyCollection<LocalCourseGroupView>> ListArchiveCoursesForStudentAsync(string year, CancellationToken cancellationToken)
-        {
-            // The connection stays locked for the whole loop, so all groups and their courses are
-            // read under one lock. Do not await a refresh or other work that takes the same lock
-            // inside this block.
-            using (var connectionHandle = await _localDatabaseService.LockConnectionAsync(cancellationToken))
-            {
-                // 所属グループを取得します。
-                var groups = await connectionHandle.Connection.ListArchiveUserGroupsAsync(_signedInUser, year, true);
-
-                // If the user belongs to no archived groups for the year, the result is an empty
-                // list, not null.
-                var result = new List<LocalCourseGroupView>();
-
-                // 生徒：所属グループを取得ます。
-                foreach (var group in groups)
-                {
-                    // Cancellation is checked once per group. A request made while a group's
-                    // courses are loading takes effect before the next group.
-                    cancellationToken.ThrowIfCancellationRequested();
-
-                    // 講座一覧はグループ単位で取得します。
-                    var courses = await connectionHandle.Connection.ListArchiveCoursesByUserGroupAsync(group.LocalId, year, true);
-
-                    // 講座グループビューモデルにラップして保持しておきます。
-                    result.Add(new LocalCourseGroupView(LocalCourseGroupBy.UserGroup, group.Name, courses));
-                }
-
-                return result;
-            }
-        }
 
         #endregion
 
@@ -122,52 +80,6 @@ namespace QuataTix.Services.Sessions
             var schoolGourpView = await ListArchiveCoursesForTeacherAsync(year, false, cancellationToken);
 
             return schoolGourpView;
-        }
-
-
-
-        /// <summary>
-        ///     【アーカイブ用　講座グループコレクション】/// 教師でグループ単位の講座を取得して返します。
-        /// </summary>
-        /// <param name="year">講座年度。</param>
-        /// <param name="isOwn">
-        ///     false:全ての講座, true:自分が担当する講座だけ。
-        /// </param>
-        /// <param name="cancellationToken">キャンセル要求です。</param>
-        /// <remarks>
-        ///     講座名のソートで使用します。
-        /// </remarks>
-        /// <returns>
-        ///     読込済みの講座を講座年度およびグループの種別で統合しましたインスタンスです。
-        /// </returns>
-        public async Task<IReadOnlyCollection<LocalCourseGroupView>> ListArchiveCoursesForTeacherAsync(string year, bool isOwn, CancellationToken cancellationToken)
-        {
-            // The lock is held across the group query and every per-group course query. Callers
-            // such as the Try methods must finish their refresh before calling here.
-            using (var connectionHandle = await _localDatabaseService.LockConnectionAsync(cancellationToken))
-            {
-                // 学校：所属グループを取得ます。
-                var groups = await connectionHandle.Connection.ListArchiveUserGroupsAsync(_signedInUser, year, isOwn);
-
-                // The groups keep the order returned by the group query. A group with no courses
-                // is still added, with an empty course list.
-                var result = new List<LocalCourseGroupView>();
-
-                // 教師：所属グループを取得ます。
-                foreach (var group in groups)
-                {
-                    cancellationToken.ThrowIfCancellationRequested();
-
-                    // 講座一覧はグループ単位で取得します。
-                    var courses = await connectionHandle.Connection.ListArchiveCoursesByUserGroupAsync(group.LocalId, year, isOwn);
-
-                    // 講座グループビューモデルにラップして保持しておきます。
-                    result.Add(new LocalCourseGroupView(LocalCourseGroupBy.UserGroup, group.Name, courses));
-                }
-
-                return result;
-            }
-
         }
 
         #endregion

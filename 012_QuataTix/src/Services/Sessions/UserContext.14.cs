@@ -1,15 +1,8 @@
-using DravoNia.Collections.Generic;
-using DravoNia.Exceptions;
 using DravoNia.Foundation;
 using DravoNia.Logging;
-using DravoNia.Resources;
-using DravoNia.Series.Media;
-using DravoNia.Threading;
 using DravoNiaDX;
 using QuataTix.Models.Assets;
 using QuataTix.Models.Local.Entities;
-using QuataTix.Models.QuataTixs;
-using QuataTix.Properties;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
 using SQLite;

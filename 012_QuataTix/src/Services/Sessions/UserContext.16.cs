@@ -6,14 +6,11 @@ using Windows.Graphics.Imaging;
 using Windows.Storage;
 using Windows.Storage.Streams;
 using DravoNia.Foundation;
-using DravoNia.Linq;
 using DravoNia.Logging;
 using DravoNia.UI;
 using QuataTix.Models.Assets;
-using QuataTix.Models.Structure;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
-using QuataTix.Threading;
 using Prism.Windows.AppModel;
 
 namespace QuataTix.Services.Sessions

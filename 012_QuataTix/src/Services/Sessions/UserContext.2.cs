@@ -8,7 +8,6 @@ using System.Runtime.InteropServices.WindowsRuntime;
 using System.Threading;
 using System.Threading.Tasks;
 using DravoNia;
-using DravoNia.Extensions;
 using DravoNia.Foundation;
 using DravoNia.UI;
 using QuataTix.Models;
@@ -17,18 +16,7 @@ using QuataTix.Models.Local;
 using QuataTix.Models.Local.Views;
 using QuataTix.Models.Materials;
 using QuataTix.Models.Remote;
-using QuataTix.Models.Remote.Local;
-using QuataTix.Models.Remote.Objects;
-using QuataTix.Models.Remote.Office;
-using QuataTix.Models.User;
-using QuataTix.Services.Assets;
-using QuataTix.Services.Cms;
-using QuataTix.Services.Courses;
-using QuataTix.Services.Files;
-using QuataTix.Services.Lectures;
 using QuataTix.Services.Remote;
-using QuataTix.SQLite;
-using QuataTix.Wpf;
 using SQLite;
 using Windows.Foundation;
 using Windows.Storage;
@@ -2502,58 +2490,6 @@ namespace QuataTix.Services.Sessions
         }
 
         /// <summary>
-        /// Runs a download and turns a 403 into SignedInTokenExpiredException. Every other
-        /// exception is rethrown unchanged. The token parameter is not passed to func.
-        /// </summary>
-        private static async Task<T> RunDownloadAsync<T>(Func<Task<T>> func, CancellationToken cancellationToken)
-        {
-            if (func == null)
-                throw new ArgumentNullException("func");
-
-            try
-            {
-                // No ConfigureAwait, so the awaited work resumes on the caller's context.
-                return await func();
-            }
-            catch (WebException ex)
-            {
-                var response = ex.Response as HttpWebResponse;
-                if (response != null)
-                {
-                    if (response.StatusCode == HttpStatusCode.Forbidden)
-                        throw new SignedInTokenExpiredException(ex.Message, ex);
-                }
-                // A bare throw keeps the original stack trace.
-                throw;
-            }
-        }
-
-        /// <summary>
-        /// The same 403 mapping for downloads that return no value.
-        /// </summary>
-        private static async Task RunDownloadAsync(Func<Task> func, CancellationToken cancellationToken)
-        {
-            if (func == null)
-                throw new ArgumentNullException("func");
-
-            try
-            {
-                await func();
-            }
-            catch (WebException ex)
-            {
-                var response = ex.Response as HttpWebResponse;
-                if (response != null)
-                {
-                    if (response.StatusCode == HttpStatusCode.Forbidden)
-                        throw new SignedInTokenExpiredException(ex.Message, ex);
-                }
-                // Other errors are rethrown unchanged.
-                throw;
-            }
-        }
-
-        /// <summary>
         /// Makes an asset's file available locally. Attachments are downloaded into the user
         /// directory; all other assets are taken from the bundled file cache and renamed. The asset
         /// row is written in a transaction at the end. forceExtensionOverride is not read.
@@ -2839,38 +2775,6 @@ namespace QuataTix.Services.Sessions
                 await thisAsset.LoadLocalAssetThumbnailAsync(size, frameIndex);
                 return;
             }, CancellationToken.None);
-        }
-
-        /// <summary>
-        /// Looks for a thumbnail in the shared file cache and, on a hit, marks the asset local with
-        /// it. Returns null when there is no file cache or no match.
-        /// </summary>
-        private async Task<StorageFile> TryGetLocalAssetThumbnailFileCacheAsync(Asset asset, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken)
-        {
-            // A missing cache yields null without checking cancellation.
-            var c = Cacheable.FileAccess;
-            if (c == null)
-                return null;
-
-            try
-            {
-                var storageFile = asset.TryFindBuildCacheAssetThumbnail(c, size, frameIndex);
-                if (storageFile != null)
-                {
-                    Trace.WriteLine("URI Cache Matched: " + storageFile.Name);
-                    // The asset is marked local before returning, so later calls take the fast
-                    // path.
-                    asset.SetLocal(storageFile);
-                    return storageFile;
-                }
-            }
-            finally
-            {
-                // Runs even on a hit, so a cancelled token throws instead of returning the file
-                // that was found.
-                cancellationToken.ThrowIfCancellationRequested();
-            }
-            return null;
         }
     }
 }

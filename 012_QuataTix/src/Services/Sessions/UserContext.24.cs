@@ -2,7 +2,6 @@ namespace QuataTix.Services.Sessions
 {
     using QuataTix.Models.Cards;
     using QuataTix.Models.Local.Entities;
-    using QuataTix.Networking;
     using QuataTix.Serializing;
     using QuataTix.Services.Local;
     using QuataTix.Services.Remote;

@@ -13,7 +13,6 @@ using QuataTix.Models.Local.Entities;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
 using QuataTix.Serializing;
-using QuataTix.Utilities;
 
 namespace QuataTix.Services.Sessions
 {

@@ -9,13 +9,10 @@ namespace QuataTix.Services.Sessions
     using Windows.Storage.Streams;
     using global::DravoNia.Foundation;
     using DravoNia.Logging;
-    using QuataTix.Common;
     using QuataTix.Models.Cards;
     using QuataTix.Models.Local.Entities;
     using QuataTix.Models.Local.Views;
     using QuataTix.Models.Remote;
-    using QuataTix.Models.Remote.Parameters;
-    using QuataTix.Models.Remote.Responses;
     using QuataTix.Services.Local;
     using QuataTix.Services.Remote;
 

@@ -10,7 +10,6 @@ using QuataTix.Models.Assets;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Local.Views;
-using QuataTix.Models.Package;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
 

@@ -11,7 +11,6 @@ using QuataTix.Models.Documents;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Services.Local;
 using QuataTix.Serializing;
-using QuataTix.Storages;
 
 namespace QuataTix.Services.Sessions
 {

@@ -16,8 +16,6 @@ using QuataTix.Models.Documents;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
-using QuataTix.Utility;
-using QuataTix.ViewModels.Documents;
 using QuataTix.Models;
 
 namespace QuataTix.Services.Sessions

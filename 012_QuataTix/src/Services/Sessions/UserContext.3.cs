@@ -7,10 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using DravoNia.Foundation;
 using DravoNia.UI;
-using DravoNia.UI.Framework;
-using DravoNia.UI.Platform;
-using DravoNia.UI.VisualEffects;
-using QuataTix.Api;
 using QuataTix.Models;
 using QuataTix.Models.Assets;
 using QuataTix.Models.Cards;
@@ -18,7 +14,6 @@ using QuataTix.Models.Local;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Local.Views;
 using QuataTix.Models.Remote;
-using QuataTix.ModernUI.Controls.Pages;
 using SQLite;
 using Windows.Storage;
 using Windows.UI.Xaml.Media;
@@ -159,57 +154,6 @@ namespace QuataTix.Services.Sessions
 		}
 
 		/// <exception cref="UnexpectedFileFormatException"/>
-		/// <exception cref="EncryptedFileException"/>
-		private async Task<TemporaryFile> CreateAssetThumbnailFileAsync(StorageFile assetFile, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken)
-		{
-			Debug.Assert(size != ThumbnailSize.Original);
-
-			var label = await assetFile.GetLabelAsync(this);
-			switch (label.ItemType)
-			{
-				// Card clips and unknown item types have no thumbnail renderer. Picture and
-				// SimpleSketch share the picture path.
-				case ItemType.CardClip:
-					throw new InvalidOperationException();
-				case ItemType.Picture:
-				case ItemType.SimpleSketch:
-					return await this.CreatePictureAssetThumbnailFileAsync(assetFile, size, cancellationToken);
-				case ItemType.Pdf:
-					return await this.CreatePdfAssetThumbnailFileAsync(assetFile, size, frameIndex, cancellationToken);
-				case ItemType.Video:
-					return await this.CreateVideoAssetThumbnailFileAsync(assetFile, size, cancellationToken);
-				case ItemType.CardStroke:
-					return await this.CreateStrokeAssetThumbnailFileAsync(assetFile, size, cancellationToken);
-				default:
-					throw new InvalidOperationException();
-			}
-		}
-
-		/// <exception cref="AssetFileInfoNotFoundRemotelyException"/>
-		/// <exception cref="UnexpectedFileFormatException"/>
-		/// <exception cref="AssetNotFoundException"/>
-		/// <exception cref="EncryptedFileException"/>
-		public async Task<StorageFile> GetAssetThumbnailFileAsync(Asset asset, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress)
-		{
-			// Only picture, PDF, video and stroke assets have thumbnails. Any other type fails the
-			// debug assertion and is rejected.
-			if (asset.FileType != AssetFileType.Picture &&
-				asset.FileType != AssetFileType.Pdf &&
-				asset.FileType != AssetFileType.Video &&
-				asset.FileType != AssetFileType.CardStroke)
-			{
-				Debug.Assert(false);
-				throw new ArgumentException();
-			}
-
-			// 404 は無いことをキャッシュ済みなので HTTP リクエスト省略。
-			if (asset.FileType != AssetFileType.Picture && await asset.CacheUnavailableNow(cancellationToken)) throw new AssetNotFoundException();
-
-			// ローカル資源。
-			return await this.ResolveAssetThumbnailFileAsync(asset, size, frameIndex, cancellationToken, downloadProgress);
-		}
-
-		/// <exception cref="UnexpectedFileFormatException"/>
 		private async Task SynchronizeAssetInClipAsync(SQLiteConnection connection, IEnumerable<ICard> cards, CancellationToken cancellationToken)
 		{
 			await this.SaveCardDataToDatabaseAsync(connection, cards, cancellationToken);
@@ -267,204 +211,6 @@ namespace QuataTix.Services.Sessions
 		private async Task<List<RemoteNoteHeader>> TryListNoteHeadersAsync(SQLiteConnection connection, Guid localCourseId, CancellationToken cancellationToken)
 		{
 			return await ApiRequests.TryListNoteHeadersAsync(this.ConnectionContext, localCourseId, cancellationToken);
-		}
-
-		/// <exception cref="CourseNotFoundException"/>
-		/// <exception cref="UploadPermissionException"/>
-		/// <exception cref="WhiteboardMigrationException"/>
-		/// <exception cref="NoteMigrationException"/>
-		/// <exception cref="HttpRequestAggregateException"/>
-		/// <exception cref="ApiResponseAggregateException"/>
-		/// <exception cref="InvalidOperationException"/>
-		/// <exception cref="DatabaseAggregateException"/>
-		/// <exception cref="DownloadCredentialException"/>
-		/// <exception cref="AlreadyUpdatedException"/>
-		/// <exception cref="ServerInMaintenanceException"/>
-		private async Task<bool> TryUpdateCourseNotesAsync(Guid courseId, CancellationToken cancellationToken)
-		{
-			try
-			{
-				using (var connection = await this.CreateUserDatabaseConnectionAsync(cancellationToken))
-				{
-					var localCourseId = await this.TryResolveLocalCourseIdWithFailureObserveAsync(connection, new RemoteCourseId(courseId), cancellationToken);
-
-					var remoteNoteHeaders = await this.TryListNoteHeadersAsync(connection, localCourseId, cancellationToken);
-					return await this.SynchronizeNoteHeadersCacheAsync(connection, localCourseId, remoteNoteHeaders);
-				}
-			}
-			catch (AggregateException ex)
-			{
-				throw new ApiResponseAggregateException(ex);
-			}
-		}
-
-		/// <exception cref="HttpRequestAggregateException"/>
-		/// <exception cref="CourseNotFoundException"/>
-		/// <exception cref="ApiResponseAggregateException"/>
-		/// <exception cref="ApiInvalidResponseException"/>
-		/// <exception cref="ApiDecodeException"/>
-		/// <exception cref="DatabaseAggregateException"/>
-		/// <exception cref="InvalidOperationException"/>
-		/// <exception cref="UploadPermissionException"/>
-		/// <exception cref="WhiteboardMigrationException"/>
-		public async Task<LocalCourseNotesView> ListCourseNotesAsync(Guid courseId, CancellationToken cancellationToken)
-		{
-			using (var connection = await this.CreateUserDatabaseConnectionAsync(cancellationToken))
-			{
-				var localCourseId = await this.TryResolveLocalCourseIdWithFailureObserveAsync(connection, new RemoteCourseId(courseId), cancellationToken);
-				return await connection.GetCourseNotesAsync(localCourseId);
-			}
-		}
-
-		/// <exception cref="CourseNotFoundException"/>
-		/// <exception cref="UploadPermissionException"/>
-		/// <exception cref="WhiteboardMigrationException"/>
-		/// <exception cref="NoteMigrationException"/>
-		/// <exception cref="HttpRequestAggregateException"/>
-		/// <exception cref="ApiResponseAggregateException"/>
-		/// <exception cref="ApiDecodeException"/>
-		/// <exception cref="InvalidOperationException"/>
-		/// <exception cref="DatabaseAggregateException"/>
-		/// <exception cref="ServerInMaintenanceException"/>
-		public async Task<LocalCourseNotesView> TryUpdateAndListCourseNotesAsync(Guid courseId, CancellationToken cancellationToken)
-		{
-			try
-			{
-				bool alreadyUpdated;
-				using (var connection = await this.CreateUserDatabaseConnectionAsync(cancellationToken))
-				{
-					// The list-request timestamp is recorded and the database reopen is retried
-					// before the sync, on the same connection.
-					await this.TryUpdateCourseLastListRequestedTimestampAsync(connection, new RemoteCourseId(courseId));
-					await this.RetryOpenUserDatabaseAsync(connection, cancellationToken);
-
-					// UI からは TryUpdateCourseClassesAsync が呼ばれるのが通常なため、
-					// コース一覧に含まれる Note のデータは最初から取得されている状態。
-					//
-					// しかし、
-					// - クリーンインストール
-					// - スキーマバージョン更新伴うアップグレード
-					// などの直後はまだ取得されていないので、
-					// 主 UserContext を開いた時に強制更新しておく。
-					//
-					// なお、子 UserContext (ユーザースレッドのコンテキストに、統合されないオフラインでの処理に使われるスレッドのコンテキスト) から
-					// Note を取得する処理 (コンテンツ復元を含む) があるので、
-					// Note データが未キャッシュだった場合に最悪両方のコンテキストから、異常に激しく API を叩いてしまう懸念がある。
-					// それを防止したい・・・どうだろうか。
-					alreadyUpdated = await this.TryUpdateCourseNotesAsync(courseId, cancellationToken);
-				}
-				// The maintenance state is set back to not-in-maintenance only when the sync
-				// reports it was already updated. The assignment is posted to the app thread
-				// scheduler.
-				if (alreadyUpdated)
-				{
-					var mc = this.Services.Retrieve<IMainUserContext>();
-					var scheduler = this.Services.Retrieve<IAppThreadScheduler>();
-					// Without a main user context there is no state to update, so the post is
-					// skipped.
-					if (mc != null) await scheduler.Post(() => mc.ServerMaintenanceState = ServerMaintenanceState.NotInMaintenance);
-				}
-			}
-			catch (ServerInMaintenanceException ex)
-			{
-				var mc = this.Services.Retrieve<IMainUserContext>();
-				var scheduler = this.Services.Retrieve<IAppThreadScheduler>();
-				if (mc != null) await scheduler.Post(() => mc.ServerMaintenanceState = new ListedState(ex.ScheduledTime, ex.Message));
-				throw;
-			}
-			// The list is read through a new connection after the update's connection has been
-			// disposed.
-			return await this.ListCourseNotesAsync(courseId, cancellationToken);
-		}
-
-		public async Task<LocalCourseNoteView> GetCourseNoteViewAsync(Guid noteId, CancellationToken cancellationToken)
-		{
-			using (var connection = await this.CreateUserDatabaseConnectionAsync(cancellationToken))
-			{
-				return connection.GetCourseNoteView(new NoteId(noteId));
-			}
-		}
-
-		public async Task<LocalNoteView> GetNoteViewAsync(Guid noteId, CancellationToken cancellationToken)
-		{
-			using (var connection = await this.CreateUserDatabaseConnectionAsync(cancellationToken))
-			{
-				return connection.GetNoteView(new NoteId(noteId));
-			}
-		}
-
-		public async Task<LocalNote> FindLastAccessedNoteAsync(CancellationToken cancellationToken)
-		{
-			using (var connection = await this.CreateUserDatabaseConnectionAsync(cancellationToken))
-			{
-				return connection.FindLastAccessedNote();
-			}
-		}
-
-		public async Task<LocalNote> RenameNoteAsync(Guid noteId, string newName, CancellationToken cancellationToken)
-		{
-			using (var connection = await this.CreateUserDatabaseConnectionAsync(cancellationToken))
-			{
-				return await this.RenameNoteAsync(connection, noteId, newName, cancellationToken);
-			}
-		}
-
-		public async Task DeleteNoteAsync(Guid noteId, CancellationToken cancellationToken)
-		{
-			// The note file is moved to the trash before its database row is deleted. If
-			// GetFileAsync fails because the file is missing, the row is left untouched.
-			var dstStorageFile = await this.GetUserNoteDataFolder(cancellationToken).GetFileAsync(noteId.ToString() + LocalFileExtensions.Note);
-			await this.MoveToTrashAsync(dstStorageFile);
-
-			using (var connection = await this.CreateUserDatabaseConnectionAsync(cancellationToken))
-			{
-				await connection.DeleteNoteAsync(noteId, cancellationToken);
-			}
-		}
-
-		/// <exception cref="UnexpectedFileFormatException"/>
-		private async Task<StorageFile> SaveNoteFileAsync(SQLiteConnection connection, Guid noteId, CardClip cardClip, CancellationToken cancellationToken)
-		{
-			var localStore = connection.GetNoteLocalStore(new NoteId(noteId));
-			// A note without a local store row cannot be saved, because the store is required
-			// before the file is encrypted and written.
-			if (localStore == null) throw new InvalidOperationException();
-
-			StorageFile userDataFile;
-
-			// 暗号化。
-			using (var encryptedMemento = new EncryptedMemento(this.RandomProvider.GetBytes))
-			{
-				// Note ファイルは、資源情報、部品レイアウトを含んでいる。
-				// また Note ファイルを開くには Note ファイル固有の暗号化キーが必要で、
-				// このキーは Course ファイルにしか書かれない。
-
-				// やや言語センスに欠けるが、
-				// 保存するファイルの中身を上書きするつもりだが、保存したいユーザーデータ本体はまだ後で作成するというタイミングで
-				// ひとまず「君のデータ格納場所をくれ」と OS にねだっておかないと、
-				// 後で作ったユーザーデータ本体の「ファイル名を使い回して」しまうことなる・・・
-				// ↑原因は ReplacingCreator でロックを使っていないこと・・・
-				userDataFile = await this.GetUserNoteDataFolder(cancellationToken).CreateUniqueFileAsync(noteId.ToString() + ".note", new Mime("application/x-note+zip").ToReadable(), false);
-
-				IResourceResolver resourceResolver = this;
-
-				IList<CardStrokeReference> referedStrokes;
-				// Strokes referenced by the clip are fetched before serialization, so they can be
-				// written together with the cards.
-				await cardClip.DownloadStrokeAsDsxIfNeeded(resourceResolver, out referedStrokes);
-
-				await CardSerializeUtil.WriteIntoAsync(encryptedMemento, cardClip.ForSerialization(), referedStrokes);
-
-				// The file is written through a buffered stream. Both streams are disposed before
-				// the file is returned, so the data is flushed by then.
-				using (var dstStream = await userDataFile.OpenStreamForWriteAsync())
-				using (var dstBufferedStream = new BufferedStream(dstStream))
-				{
-					await new NoteDataWriter(cardClip.PageKind).WriteAsync(new NoteDataStreamSource(), dstBufferedStream, encryptedMemento, cardClip, cancellationToken);
-				}
-			}
-
-			return userDataFile;
 		}
 
 		/// <exception cref="DirectoryNotFoundException"/>
@@ -551,14 +297,6 @@ namespace QuataTix.Services.Sessions
 			}
 		}
 
-		public async Task<NoteConflictState> GetNoteConflictStateAsync(Guid noteId, CancellationToken cancellationToken)
-		{
-			using (var connection = await this.CreateUserDatabaseConnectionAsync(cancellationToken))
-			{
-				return connection.GetConflictState(new NoteId(noteId));
-			}
-		}
-
 		/// <exception cref="UnexpectedFileFormatException"/>
 		private async Task<Tuple<long, CardClip>> DeserializeDownloadedNoteAsync(IStorageFile downloadedFile, long headVersion, bool checkCompatibility, CancellationToken cancellationToken)
 		{
@@ -612,28 +350,6 @@ namespace QuataTix.Services.Sessions
 		/// <exception cref="EncryptedFileException"/>
 		/// <exception cref="HttpRequestAggregateException"/>
 		/// <exception cref="ApiResponseAggregateException"/>
-		private async Task<StorageFile> GetNoteFileAsync(Guid noteId, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress)
-		{
-			try
-			{
-				using (var connection = await this.CreateUserDatabaseConnectionAsync(cancellationToken))
-				{
-					return await this.GetNoteFileAsync(connection, noteId, cancellationToken, downloadProgress);
-				}
-			}
-			catch (AggregateException ex)
-			{
-				throw new DatabaseAggregateException(ex);
-			}
-		}
-
-		/// <exception cref="PartException"/>
-		/// <exception cref="DatabaseAggregateException"/>
-		/// <exception cref="WhiteboardMigrationException"/>
-		/// <exception cref="NoteMigrationException"/>
-		/// <exception cref="EncryptedFileException"/>
-		/// <exception cref="HttpRequestAggregateException"/>
-		/// <exception cref="ApiResponseAggregateException"/>
 		public async Task EnsureNoteFileAsync(Guid noteId, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress)
 		{
 			await this.GetNoteFileAsync(noteId, cancellationToken, downloadProgress);
@@ -671,64 +387,6 @@ namespace QuataTix.Services.Sessions
 			catch (FileFormatException ex)
 			{
 				throw new UnexpectedFileFormatException(ex.Interpretable, ex);
-			}
-		}
-
-		/// <exception cref="ArgumentNullException"/>
-		/// <exception cref="UnexpectedFileFormatException"/>
-		/// <exception cref="OperationCanceledException"/>
-		private async Task ReadAndWriteNoteFileWithoutCheckCompatibilityAsync(StorageFile srcFile, Guid dstNoteId, CancellationToken cancellationToken)
-		{
-			if (srcFile == null) throw new ArgumentNullException(nameof(srcFile));
-
-			// The source's note state is validated before any stream is opened, so a bad source
-			// fails without creating the destination file.
-			ValidateNoteFileWithoutCheckCompatibility(await srcFile.GetNoteStateProviderAsync());
-
-			var dstFileName = dstNoteId.ToString() + LocalFileExtensions.Note;
-			var dstFolder = this.GetUserNoteDataFolder(cancellationToken);
-			using (var srcStream = await srcFile.OpenStreamForReadAsync())
-			using (var srcBufferedStream = new BufferedStream(srcStream, LocalIOUtil.QuataTixDefaultBufferSize * 2)) // HACK: 変換処理率からくる限界かは不明。
-			using (var dstBufferedStream = new StorageFileCachingLoader(dstFileName).ConnectToWriter(dstFolder))
-			using (var encryptedMemento = new EncryptedMemento(this.RandomProvider.GetBytes))
-			using (var buffered2StreamHub = new Buffered2StreamHub(srcBufferedStream, dstBufferedStream))
-			{
-				var resourceResolver = this;
-
-				// 一元化しない理由については Models/Local/NoteDataReader.cs 参照。
-				// 一元化できると処理系統がキレイになるが、うまいこと遅延を小さくできない。
-				using (var stream = await buffered2StreamHub.ReaderSource.OpenReadableStreamAsync()) // .Stream を使わず、ReadAsync の例外を統一して、ダウンロード読み取りの進捗を得る効率的な手段を使っている。
-				{
-					while (true)
-					{
-						// 構造ヘッダを得る。
-						await LocalIOUtil.ReadAsync(stream, cancellationToken);
-
-						var chunk = await ChunkConsumers.Of((RawChunk x) => x).ConsumeAsync(stream, cancellationToken);
-						Debug.Assert(chunk != null);
-						// EndOfFileChunk is compared by reference against its single instance. The
-						// footer is written before the loop breaks, so every copied file ends with
-						// it.
-						if (chunk == EndOfFileChunk.Instance)
-						{
-							// フッタを書き込む。
-							await buffered2StreamHub.WriterSource.WriteChunkAsync(chunk);
-							break;
-						}
-						else
-						{
-							// ヘッダを書き込む。
-							await buffered2StreamHub.WriterSource.WriteChunkAsync(chunk);
-
-							// 構造の書き込み。
-							await resourceResolver.UploadCardsAsync(stream, buffered2StreamHub, encryptedMemento, chunk);
-						}
-					}
-				}
-
-				bool checkOnlineRequired = true;
-				// A local source always requests an online check when saving.
-				ensureCompatible(await buffered2StreamHub.WriterSource.SaveAllAsync(dstNoteId, checkOnlineRequired));
 			}
 		}
 
@@ -924,30 +582,6 @@ namespace QuataTix.Services.Sessions
 			Services.Retrieve<IPartsManageService>().PartsChangedProcess(gatherConflictParts: conflictParts => conflictParts.Count);
 
 			return dstLocalNoteView;
-		}
-
-		/// <exception cref="WhiteboardMigrationException"/>
-		/// <exception cref="NoteMigrationException"/>
-		/// <exception cref="ArgumentNullException"/>
-		/// <exception cref="UploadPermissionException"/>
-		/// <exception cref="HttpRequestAggregateException"/>
-		/// <exception cref="ApiResponseAggregateException"/>
-		/// <exception cref="InvalidOperationException"/>
-		/// <exception cref="DatabaseAggregateException"/>
-		/// <exception cref="OperationCanceledException"/>
-		public async Task<Guid> CreateNoteAsync(Guid courseId, string title, CancellationToken cancellationToken)
-		{
-			using (var connection = await this.CreateUserDatabaseConnectionAsync(cancellationToken))
-			{
-				try
-				{
-					return await connection.CreateIncompleteRemoteNoteAndLocalResourcesAsync(this.ConnectionContext, this.RequestContext, new RemoteCourseId(courseId), title, cancellationToken);
-				}
-				catch (AggregateException ex)
-				{
-					throw new ApiResponseAggregateException(ex);
-				}
-			}
 		}
 	}
 }

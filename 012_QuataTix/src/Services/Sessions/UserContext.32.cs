@@ -8,11 +8,8 @@ namespace QuataTix.Services.Sessions
 	using DravoNia.Foundation;
 	using QuataTix.Models.Cards;
 	using QuataTix.Models.Documents;
-	using QuataTix.Models.Flows;
-	using QuataTix.Models.Service;
 	using QuataTix.Services.Local;
 	using QuataTix.Services.Remote;
-	using QuataTix.Services.Storage;
 
 	/// <summary>
 	/// The UserContext provides some services in the user scope.

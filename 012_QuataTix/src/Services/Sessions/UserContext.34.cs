@@ -1,10 +1,8 @@
-using Faye.Infrastructure;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Documents;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
 using QuataTix.Services.Sessions;
-using QuataTix.Services.Topic;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading;

@@ -5,7 +5,7 @@ using QuataTix.Models;
 using QuataTix.Models.Cards;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

@@ -3,37 +3,14 @@ using DravoNia.Foundation;
 using DravoNia.UI;
 using DravoNia.Series;
 using DravoNiaDX;
-using DravoNiaDX.Collections;
-using QuataTix.Diagnostics;
 using QuataTix.Models;
 using QuataTix.Models.Cards;
-using QuataTix.Models.Cards.Activities;
-using QuataTix.Models.Courses;
 using QuataTix.Models.Documents;
-using QuataTix.Models.History;
-using QuataTix.Models.Lms;
-using QuataTix.Models.Lms.Receivable;
 using QuataTix.Models.Local;
 using QuataTix.Models.Local.Views;
-using QuataTix.Models.Offline;
-using QuataTix.Models.Profiles;
 using QuataTix.Models.Remote;
 using QuataTix.Models.Submissions;
-using QuataTix.Models.Submissions.Remote;
-using QuataTix.Models.Users;
-using QuataTix.Models.Watermarks;
-using QuataTix.Models.Watermarks.Views;
-using QuataTix.Services.Api;
-using QuataTix.Services.Api.Apis;
-using QuataTix.Services.Foundation;
-using QuataTix.Services.Logging;
-using QuataTix.Services.Offline;
 using QuataTix.Services.Sessions.Dispensers;
-using QuataTix.Services.Sessions.Loggers.Downloads;
-using QuataTix.Services.Sessions.Loggers.Peformance;
-using QuataTix.Services.Sessions.Loggers.Syncs;
-using QuataTix.UI.Editor;
-using QuataTix.Validation;
 using SQLite;
 using System;
 using System.Collections.Generic;
@@ -461,58 +438,6 @@ namespace QuataTix.Services.Sessions
         }
 
         /// <summary>
-        ///     ローカルデータベース内に、指定した ID を持つ空のドキュメントデータを作成します。
-        /// </summary>
-        /// <param name="remoteId">
-        ///     <see cref="long" />。ドキュメントの ID。
-        /// </param>
-        /// <param name="extension">
-        ///     <see cref="string" />。ドキュメントの拡張子。
-        /// </param>
-        /// <param name="frameCount">
-        ///     <see cref="int" />。ページ数。
-        /// </param>
-        /// <param name="cancellationToken">
-        ///     <see cref="CancellationToken" />. キャンセル通知。
-        /// </param>
-        /// <returns>
-        ///     <see cref="Task" />
-        ///     &lt;<see cref="Document" />&gt;。
-        /// </returns>
-        public async Task<Document> PrepareLocalDocumentAsync(long remoteId, string extension, int frameCount, CancellationToken cancellationToken)
-        {
-            cancellationToken.ThrowIfCancellationRequested();
-
-            Document document;
-            var graph = await _offlineDataGraph.Lazy;
-            // ReSharper disable once UsePatternMatching
-            var changes = graph as IDataObjectChangeManager<Document>;
-
-            // Without a change manager, the inserts run on a write-locked connection with no
-            // enclosing transaction, so a failed second insert leaves the first row in place.
-            if (changes == null)
-            {
-                using (var connection = await _databaseAgent.OpenReadWriteLockedConnectionAsync(cancellationToken))
-                {
-                    document = await PrepareLocalDocumentAsync(connection, remoteId, extension, frameCount);
-                }
-            }
-            else
-            {
-                document = (LocalDocument)await changes.TransactAsync(async (connection, token) =>
-                {
-                    return await PrepareLocalDocumentAsync(connection, remoteId, extension, frameCount);
-                });
-            }
-            // The in-memory set learns of the new document only when the graph is in effect.
-            if (graph.EffectiveInContext)
-            {
-                graph.Documents.PostCreate(document);
-            }
-            return document;
-        }
-
-        /// <summary>
         /// Writes the document row and, only when exactly one row changed, advances both thumbnail
         /// generations by one, both on the document row and on every snapshot of the document. Zero
         /// changed rows skips everything silently. More than one changed row throws, so callers
@@ -917,30 +842,6 @@ namespace QuataTix.Services.Sessions
             }
         }
 
-        async Task StoreDocumentFileAsync(long documentId, string documentlExtension, int frameCount, IStorageFile file,
-                                          CancellationToken cancellationToken)
-        {
-            cancellationToken.ThrowIfCancellationRequested();
-
-            // An existing local document is reused by remote id; only a missing one gets new rows.
-            var document = await TryResolveDocumentAsync(documentId, cancellationToken)
-                           ?? await PrepareLocalDocumentAsync(documentId, documentlExtension, frameCount, cancellationToken);
-
-            var root   = await GetDocumentFolder();
-            // ReplaceExisting overwrites any earlier body for the same document.
-            var target = await root.CreateFileAsync(GetDocumentFileName(document), CreationCollisionOption.ReplaceExisting);
-            await file.CopyAndReplaceAsync(target);
-
-            // The size is taken from the copied file, before the row update that advances the
-            // thumbnail generations.
-            document.Size = (long)(await target.GetBasicPropertiesAsync()).Size;
-
-            using (var connection = await _databaseAgent.OpenReadWriteLockedConnectionAsync(cancellationToken))
-            {
-                await EnsureLocalDocumentAsync(connection, document);
-            }
-        }
-
         async Task<CardClip> GetDocumentBodyAsync(Document document, CancellationToken cancellationToken,
                                                   IProgress<AmountOfDataTransferred> downloadProgress = null)
         {
@@ -1009,20 +910,6 @@ namespace QuataTix.Services.Sessions
             }
 
             return await GetDocumentBodyAsync(document, cancellationToken, downloadProgress);
-        }
-
-        async Task <CardClip> GetDocumentBodyAsync(SubmittedDocumentInfo document, CancellationToken cancellationToken,
-                                                   IProgress<AmountOfDataTransferred> downloadProgress = null)
-        {
-            using (var webTempFile = _temporaryFileFactory.CreateLocal(".data"))
-            {
-                using (await webTempFile.Lock.LockAsync())
-                {
-                    await GetUploadApi().DownloadAsync(new Uri(document.DownloadableUri), webTempFile.StorageFile, asPortableFile: true, cancellationToken:cancellationToken, progress: downloadProgress);
-                }
-
-                return await DeserializeDocumentBodyAsync(webTempFile.StorageFile, cancellationToken);
-            }
         }
 
         void SetDocumentTag(long documentId, long authorId, DocumentAttachment attachment, CardClip documentData)
@@ -1147,31 +1034,7 @@ namespace QuataTix.Services.Sessions
             // page is a 0-based offset along the series; a page past the end returns null.
             return firstCard.EnumerateUntilEndOfSeries().Skip(page).FirstOrDefault();
         }
-
-        // ReSharper disable once CommentTypo
         #region ViewerDataser
-
-
-        async Task<Tuple<StorageFile, long>> TryGetDocumentThumbnailFileCacheAsync(Document document, ThumbnailSize size, uint frameIndex,
-                                                                                  CancellationToken cancellationToken)
-        {
-            // A cache hit needs both a DocumentThumbnail row and a file on disk. A file without a
-            // row, or a row without a file, counts as a miss and triggers a download.
-            var generation = await TryGetDocumentThumbnailGenerationAsync(document.Id, size, frameIndex, cancellationToken);
-            if (generation == null)
-            {
-                return null;
-            }
-
-            // -1 selects the non-snapshot file name.
-            var file = await TryGetDocumentThumbnailSnapshotFileCacheAsync(document, -1L, size, frameIndex, cancellationToken);
-            if (file == null)
-            {
-                return null;
-            }
-
-            return Tuple.Create(file, generation.Value);
-        }
 
         async Task<StorageFile> GetImmutableDocumentThumbnailFileAsync(Document document, ThumbnailSize size, uint frameIndex,
                                                                        CancellationToken cancellationToken,
@@ -1190,34 +1053,6 @@ namespace QuataTix.Services.Sessions
 
             cached = await TryGetDocumentThumbnailFileCacheAsync(document, size, frameIndex, cancellationToken);
             return cached?.Item1;
-        }
-
-        async Task<long?> TryGetDocumentThumbnailGenerationAsync(long documentId, ThumbnailSize size, uint frameIndex,
-                                                                  CancellationToken cancellationToken)
-        {
-            // With no data store available, no generation is reported, which every caller treats
-            // as a cache miss.
-            if (!await _dataStorePool.HasAsync(cancellationToken))
-            {
-                return null;
-            }
-
-            // A read transaction keeps the lookup consistent with concurrent writers holding the
-            // write lock. Size and frame index do not narrow the query, so one generation covers
-            // every frame of the document.
-            using (var connection = await _databaseAgent.OpenReadLockedConnectionAsync(cancellationToken))
-            using (connection.EnterTransaction(LockMode.Read))
-            {
-                var thumbnails = await connection.QueryAsync<LocalDocumentThumbnail>(
-                    "SELECT * FROM DocumentThumbnail WHERE DocumentId = ?",
-                    documentId);
-                var thumbnail = thumbnails.FirstOrDefault();
-                if (thumbnail == null)
-                {
-                    return null;
-                }
-                return thumbnail.ThumbnailGeneration;
-            }
         }
 
         public async Task<StorageFile> GetDocumentThumbnailFileAsync(Document document, ThumbnailSize size, uint frameIndex,
@@ -1312,24 +1147,6 @@ namespace QuataTix.Services.Sessions
             _tileUpdater.EnqueueThumbnailDocumentData(document, cancellationToken: CancellationToken.None);
         }
 
-        async Task<StorageFile> TryGetDocumentThumbnailSnapshotFileCacheAsync(Document document, long snapshotId, ThumbnailSize size, uint frameIndex,
-                                                                               CancellationToken cancellationToken)
-        {
-            cancellationToken.ThrowIfCancellationRequested();
-
-            var root     = await GetDocumentFolder();
-            // A negative snapshotId selects the plain document thumbnail name; zero or more adds
-            // the snapshot id between document id and frame. Document 42, snapshot 7, frame 3
-            // gives "42_7_3.jpg".
-            var fileName = snapshotId < 0L
-                ? String.Format(CultureInfo.InvariantCulture, "{0}_{1}.jpg", document.Id, frameIndex)
-                : String.Format(CultureInfo.InvariantCulture, "{0}_{1}_{2}.jpg", document.Id, snapshotId, frameIndex);
-
-            // TryGetItemAsync returns null rather than throwing when the file is absent, so
-            // callers treat null as a cache miss.
-            return await root.TryGetItemAsync(fileName) as StorageFile;
-        }
-
         public async Task<StorageFile> GetDocumentThumbnailSnapshotFileAsync(Document document, long snapshotId, ThumbnailSize size, uint frameIndex,
                                                                      CancellationToken cancellationToken,
                                                                      IProgress<AmountOfDataTransferred> downloadProgress = null)
@@ -1349,29 +1166,6 @@ namespace QuataTix.Services.Sessions
 
             return await TryGetDocumentThumbnailSnapshotFileCacheAsync(document, snapshotId, size, frameIndex,
                                                                        cancellationToken);
-        }
-
-        async Task<long?> TryGetDocumentAnnotationThumbnailGenerationAsync(long documentId, ThumbnailSize thumbnailSize,
-                                                                   uint index, CancellationToken cancellationToken)
-        {
-            if (!await _dataStorePool.HasAsync(cancellationToken))
-            {
-                return null;
-            }
-
-            using (var connection = await _databaseAgent.OpenReadLockedConnectionAsync(cancellationToken))
-            using (connection.EnterTransaction(LockMode.Read))
-            {
-                var thumbnails = await connection.QueryAsync<LocalDocumentThumbnail>(
-                    "SELECT * FROM DocumentThumbnail WHERE DocumentId = ?",
-                    documentId);
-                var thumbnail = thumbnails.FirstOrDefault();
-                if (thumbnail == null)
-                {
-                    return null;
-                }
-                return thumbnail.AnnotationThumbnailGeneration;
-            }
         }
         #endregion
     }

@@ -11,13 +11,9 @@ using DravoNia.Foundation;
 using DravoNia.Logging;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Local.Entities;
-using QuataTix.Models.Remote.Entities;
-using QuataTix.Models.Settings;
 using QuataTix.Models.Submissions;
-using QuataTix.Models.Users;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
-using QuataTix.Utilities.Helpers;
 using DravoNiaPdf;
 
 namespace QuataTix.Services.Sessions

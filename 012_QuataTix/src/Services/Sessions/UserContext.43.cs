@@ -7,20 +7,15 @@ using System.Threading.Tasks;
 using Windows.Storage;
 using Windows.Storage.Streams;
 using DravoNia.Foundation;
-using DravoNia.Web.Http;
 using QuataTix.Models;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Imaging;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Remote;
-using QuataTix.Models.Remote.Entities;
 using QuataTix.Services.Local;
-using QuataTix.Services.Remote.ContentServiceClient;
-using QuataTix.Services.Resources;
 using QuataTix.UI;
 using QuataTix.UI.DX;
-using NoteDatabase;
 
 namespace QuataTix.Services.Sessions
 {

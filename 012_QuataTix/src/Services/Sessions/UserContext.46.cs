@@ -1,23 +1,11 @@
 using System;
 using System.Threading.Tasks;
-using QuataTix.Models.Accounts;
 using System.Threading;
 using DravoNia.Foundation;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Documents;
-using QuataTix.Models.Remote.Accounts;
-using QuataTix.Models.Local.Accounts;
-using QuataTix.Models.Documents.Annotations;
-using QuataTix.Models.Local.Documents;
-using QuataTix.Models.Local.Tags;
-using QuataTix.Models.Tags;
-using QuataTix.Models.Remote.Documents;
-using QuataTix.Models.Remote.Tags;
-using QuataTix.Diagnostics;
-using QuataTix.Models.Remote.Organizations;
-using QuataTix.Models.Local.Organizations;
 using Windows.Storage;
 
 namespace QuataTix.Services.Sessions

@@ -12,24 +12,11 @@ using QuataTix.Models.Cards.Imaging;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Remote;
-using QuataTix.Models.Remote.ApiFormats;
-using QuataTix.Models.Remote.ApiFormats.AttachmentLayers;
-using QuataTix.Models.Remote.ApiFormats.Cards;
-using QuataTix.Models.Remote.ApiFormats.Documents;
-using QuataTix.Models.Users;
-using QuataTix.Network;
 using QuataTix.Services.Local;
-using QuataTix.Services.Networks;
-using QuataTix.Services.Permissions;
 
-using DravoNia.Extensions;
 using DravoNia.Foundation;
-using DravoNia.Foundation.Security;
-using DravoNia.Imaging.Ink.Serialization;
-using DravoNia.ImageProcessing;
 using System.Runtime.InteropServices.WindowsRuntime;
 
-using QuataTix.Services.Sessions.Logging;
 using DravoNia.UI;
 using DravoNiaDX;
 

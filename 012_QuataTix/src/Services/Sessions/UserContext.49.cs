@@ -5,19 +5,10 @@ using DravoNia.Foundation;
 using DravoNia.UI;
 using DravoNiaDX;
 using QuataTix.Models;
-using QuataTix.Models.Collection;
 using QuataTix.Models.Documents;
-using QuataTix.Models.Groups;
-using QuataTix.Models.Groups.MembershipCalculations;
-using QuataTix.Models.LocalSettings;
 using QuataTix.Models.Remote;
-using QuataTix.Models.Sharing;
-using QuataTix.Services.InkObjects;
 using QuataTix.Services.Local;
-using QuataTix.Services.Local.Repositories;
-using QuataTix.Services.Locking;
 using QuataTix.Services.Remote;
-using QuataTix.Services.Search;
 using RemoteUser = QuataTix.Models.Sharing.User;
 using RemoteGroup = QuataTix.Models.Sharing.Group;
 using RemoteAll = QuataTix.Models.Sharing.All;
@@ -25,11 +16,6 @@ using System.Threading;
 using QuataTix.Serializing;
 using Windows.Storage;
 using Windows.ApplicationModel.Appointments;
-using QuataTix.Services.Remote.MeetingServices;
-using QuataTix.Models.Ink;
-using QuataTix.Models.Signatures;
-using QuataTix.Services.Ink;
-using QuataTix.Phone.Services;
 
 namespace QuataTix.Services.Sessions
 {

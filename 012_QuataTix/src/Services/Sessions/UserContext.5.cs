@@ -3,24 +3,13 @@ using DravoNia.Foundation;
 using DravoNia.Logging;
 using DravoNia.UI;
 using QuataTix.Events.BackgroundTasks;
-using QuataTix.Events.Redirections;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Gadgets;
-using QuataTix.Models.Common;
-using QuataTix.Models.Courses;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Materials;
-using QuataTix.Models.Preferences;
 using QuataTix.Models.Publishes;
 using QuataTix.Models.Remote;
-using QuataTix.Models.ResourceMigration;
 using QuataTix.Models.Submissions;
-using QuataTix.Services.Acdm;
-using QuataTix.Services.Azure.Storage;
-using QuataTix.Services.Azure.TableStorage;
-using QuataTix.Services.Configurations;
-using QuataTix.Services.Management;
-using QuataTix.Services.Record;
 using QuataTix.Services.Remote;
 using DravoNiaDX;
 using System;
@@ -34,7 +23,6 @@ using Windows.Data.Json;
 using Windows.Storage;
 using Windows.Storage.Streams;
 using Windows.UI.Popups;
-using QuataTix.Data;
 
 namespace QuataTix.Services.Sessions {
 	/// <summary>

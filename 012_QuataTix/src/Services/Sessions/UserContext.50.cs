@@ -3,10 +3,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using DravoNia.Foundation;
 using DravoNia.Logging;
-using QuataTix.Foundation;
 using QuataTix.Models;
 using QuataTix.Models.Documents;
-using QuataTix.Models.ServiceRelation;
 using Windows.Storage;
 using DravoNiaDX;
 

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using DravoNia;
 using DravoNia.Foundation;
 using DravoNiaDX;
-using QuataTix.Environment;
 using QuataTix.Models;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Gadgets;
@@ -13,10 +12,8 @@ using QuataTix.Models.Documents;
 using QuataTix.Models.Local;
 using QuataTix.Models.Remote;
 using QuataTix.Serializing;
-using QuataTix.Services.Documents;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
-using QuataTix.Threading;
 using QuataTix.UI.DX;
 
 namespace QuataTix.Services.Sessions

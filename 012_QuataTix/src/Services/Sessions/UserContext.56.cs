@@ -11,11 +11,9 @@ using Windows.Storage.FileProperties;
 using Windows.Storage.Streams;
 using DravoNia.Foundation;
 using DravoNia.UI;
-using QuataTix.Api;
 using QuataTix.Models.Assets;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Thumbnails;
-using QuataTix.Services.Api;
 using QuataTix.Services.Local;
 
 namespace QuataTix.Services.Sessions

@@ -8,15 +8,10 @@ using Windows.Graphics.Imaging;
 using Windows.Storage;
 using Windows.Storage.Streams;
 using DravoNia.Foundation;
-using DravoNia.Graphics;
-using DravoNia.Storage;
-using QuataTix.Cataloging;
-using QuataTix.Extensions;
 using QuataTix.Models.Assets;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Publishes;
-using QuataTix.Models.Remote.Entities;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
 

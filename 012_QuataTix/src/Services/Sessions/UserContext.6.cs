@@ -9,8 +9,6 @@ namespace QuataTix.Services.Sessions
     using Windows.Storage;
     using DravoNia.Foundation;
     using DravoNia.Logging;
-    using QuataTix.DataAccess;
-    using QuataTix.Extensions;
     using QuataTix.Models;
     using QuataTix.Models.Assets;
     using QuataTix.Models.Cards;
@@ -18,7 +16,6 @@ namespace QuataTix.Services.Sessions
     using QuataTix.Models.Publishes;
     using QuataTix.Models.Remote;
     using QuataTix.Repositories;
-    using QuataTix.RetrofitInterfaces;
 
     public sealed partial class UserContext : DravoNia.Foundation.IAsyncDisposable, IUserContext, IUserTemporaryFileFactory, ISignedInToken, IResourceResolver, IAssetResolver, IDocumentResolver, IDocumentPublisher
     {
@@ -123,83 +120,6 @@ namespace QuataTix.Services.Sessions
         }
 
         /// <summary>
-        /// Runs at most four request rounds, 15 seconds apart, until every id in missingAssets has
-        /// been accounted for. When the rounds run out, the combined distinct id list is logged
-        /// once more before giving up.
-        /// </summary>
-        private async Task UploadMissingAssetsAsync(List<Guid> missingAssets, CancellationToken cancellationToken)
-        {
-            const int RETRY_COUNT = 4;
-            const int RETRY_INTERVAL_MILLISECONDS = 15000;
-
-            var retryCount = RETRY_COUNT;
-            var uploded = new List<Guid>();
-
-            while (true)
-            {
-                // Cancellation is checked at the top of each round, so a cancelled token also ends
-                // the wait between rounds.
-                cancellationToken.ThrowIfCancellationRequested();
-
-                if (retryCount > 0)
-                {
-                    retryCount--;
-                }
-                else
-                {
-                    // Logs every id seen, both the handled ones and the originally missing ones,
-                    // with duplicates removed.
-                    this.PostAssetLogs(uploded.Concat(missingAssets).Distinct());
-                    break;
-                }
-
-                var ticketedItems = new Map<PostUnusableMaterialTicket>();
-
-                foreach (var item in missingAssets)
-                {
-                    var ticket = await this.PostUnusableMaterialTicketAsync(item, cancellationToken).ConfigureAwait(false);
-                    if (ticket.IsFailure)
-                    {
-                        switch (ticket.StatusCode)
-                        {
-                            // A NoContent failure counts as handled for that asset, so it is not
-                            // requested again in later rounds.
-                            case System.Net.HttpStatusCode.NoContent:
-                                uploded.Add(item);
-                                break;
-                        }
-
-                        continue;
-                    }
-
-                    ticketedItems.Add(item, ticket);
-                }
-
-                foreach (var ticket in ticketedItems.Values)
-                {
-                    uploded.Add(ticket.AssetId);
-                }
-
-                foreach (var ticket in ticketedItems.Values)
-                {
-                    await this.UploadUnusableMaterialItemAsync(ticket, cancellationToken, null);
-                }
-
-                // Exits as soon as no id in missingAssets is still absent from the handled list.
-                if (missingAssets.Except(uploded).Count() < 1)
-                {
-                    break;
-                }
-
-                this.PostAssetLogs(uploded.Concat(missingAssets).Distinct());
-
-                // The delay takes the token, so cancelling during the 15-second wait throws
-                // instead of starting another round.
-                await Task.Delay(RETRY_INTERVAL_MILLISECONDS, cancellationToken).ConfigureAwait(false);
-            }
-        }
-
-        /// <summary>
         /// Returns the first modified note that can be locked for this screen, or null when none
         /// can. After each failed lock it pauses 100 ms before trying the next note.
         /// </summary>
@@ -224,36 +144,6 @@ namespace QuataTix.Services.Sessions
         }
 
         /// <summary>
-        /// The entry is only assigned inside the save callback after the inner save succeeds. Any
-        /// failed save therefore yields null instead of a half-built entry.
-        /// </summary>
-        private async Task<UploadingNoteEntry> TryPrepareUploadingNoteEntryAsync(LocalNote noteEntity, CancellationToken cancellationToken)
-        {
-            UploadingNoteEntry entry = null;
-
-            var saveResult = await this.UserContextNoteManager.SaveAsync(noteEntity, async note =>
-            {
-                cancellationToken.ThrowIfCancellationRequested();
-
-                await this.ArchiveNoteEntityCardsAsync(note, cancellationToken).ConfigureAwait(false);
-
-                var newSaveResult = this.UserContextNoteManager.Save(note);
-                if (newSaveResult.Status != QuataTixSaveStatuses.Success)
-                {
-                    return SaveResultModel.Identity(QuataTixSaveStatuses.Failure);
-                }
-
-                entry = new UploadingNoteEntry(note);
-
-                return newSaveResult;
-            });
-
-            return saveResult.Status == QuataTixSaveStatuses.Success
-                ? entry
-                : null;
-        }
-
-        /// <summary>
         /// Get uplodable target
         /// Acquire a note and write.
         /// </summary>
@@ -270,77 +160,6 @@ namespace QuataTix.Services.Sessions
 
                 return await this.TryPrepareUploadingNoteEntryAsync(noteEntity, cancellationToken);
             });
-        }
-
-        /// <summary>
-        /// In local the note body and uploaded note body, Processing the transmission by leaving only the differential data.
-        /// </summary>
-        private async Task UploadNoteBodyAsync(LocalNote localNote, CardClip cardClip, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
-        {
-            PostNoteUploadNoteBodyResultModel request;
-            {
-                // A null directory result means there is nothing valid to send, so the upload is
-                // aborted with InvalidDataException.
-                var createUploadingDirectoryResult = await this.NoteClipContentManager.TryCreateNoteUploadingDirectory(cardClip);
-                if (createUploadingDirectoryResult == null)
-                {
-                    throw new InvalidDataException();
-                }
-
-                // The uploading directory is disposed once the post request is built, before the
-                // resource upload starts.
-                using (createUploadingDirectoryResult)
-                {
-                    // Use item 1 (Difference between card of clip and body)
-                    var uploadingFile = createUploadingDirectoryResult[1];
-                    request = await this.PostNoteUploadNoteBodyAsync(
-                        this.SignedInUser,
-                        (Guid)localNote.Id,
-                        new NoteUploadMutableAdoptionsModel
-                        {
-                            UploadingAssetIds = createUploadingDirectoryResult.CandidateAssetIds,
-                            UploadingClipUrl = createUploadingDirectoryResult.Url.AddFragment(uploadingFile.Name),
-                        },
-                        cancellationToken);
-                }
-
-                cancellationToken.ThrowIfCancellationRequested();
-
-                await this.UploadNoteBodyResourceAsync(
-                    request.Content,
-                    cancellationToken,
-                    progress);
-            }
-
-            // Completion is sent only after the resource upload has returned without throwing.
-            await this.CompleteNoteUploadNoteBodyAsync(request, cancellationToken);
-        }
-
-        /// <summary>
-        /// Keeps only dangling references whose file still exists in the temporary Asset folder. A
-        /// missing folder or file maps to null through the failure callback and is skipped.
-        /// </summary>
-        private async Task<List<LocalTemporaryAssetReference>> ListUnreferencedAssetsAsync(LocalNote localNote, CancellationToken cancellationToken)
-        {
-            var references = await this.NoteClipContentManager.ListDanglingTemporaryAssetsAsync(this.UserContextNoteManager.GetLoader(localNote), cancellationToken);
-
-            var assetFolder = await this.NoteClipContentManager.GetTemporaryStorageFolderAsync(nameof(Asset));
-
-            var result = new List<LocalTemporaryAssetReference>();
-
-            foreach (var reference in references)
-            {
-                var file = await assetFolder.GetFolderAsync(reference.AssetId.ToString())
-                    .Then(folder => folder.GetFileAsync(reference.FileName), _ => null);
-                if (file == null)
-                {
-                    continue;
-                }
-
-                result.Add(reference);
-            }
-
-            return result;
         }
 
         /// <summary>
@@ -371,46 +190,6 @@ namespace QuataTix.Services.Sessions
         }
 
         /// <summary>
-        /// Uploads one locked note body, then deletes temporary asset files the note no longer
-        /// references. The lock is released in finally on both success and failure. The success
-        /// handler runs only after the lock has been released.
-        /// </summary>
-        private async Task<bool> TryUploadAsync(CancellationToken cancellationToken)
-        {
-            var uploadingTarget = await this.TryGetUplodingTargetAsync(cancellationToken);
-            if (uploadingTarget == null)
-            {
-                return false;
-            }
-
-            try
-            {
-                await UploadNoteBodyAsync(uploadingTarget.Owner, uploadingTarget.CardClip, cancellationToken, null);
-
-                cancellationToken.ThrowIfCancellationRequested();
-
-                await this.DeleteUnreferencedAssetsAsync(uploadingTarget.Owner, cancellationToken);
-            }
-            catch (Exception ex)
-            {
-                // Any failure is logged and reported as a failed upload. The method then returns
-                // false, which stops the current upload pass.
-                this.GetLogger().Error(ex);
-
-                await this.UserContextNoteManager.OnUploadFailedAsync(uploadingTarget);
-                return false;
-            }
-            finally
-            {
-                this.UserContextNoteManager.ReleaseLock(uploadingTarget.Owner);
-            }
-
-            await this.UserContextNoteManager.OnUploadSucceededAsync(uploadingTarget);
-
-            return true;
-        }
-
-        /// <summary>
         /// Same locking rule as for modified notes, but applied to notes marked deleted.
         /// </summary>
         private async Task<LocalNote> PeekNoteDeletingTargetAsync(CancellationToken cancellationToken)
@@ -434,23 +213,6 @@ namespace QuataTix.Services.Sessions
         }
 
         /// <summary>
-        /// The server delete runs first. The local entity is removed only if that call returns
-        /// without throwing.
-        /// </summary>
-        private async Task<bool> TryDeleteNoteAsync(CancellationToken cancellationToken)
-        {
-            var noteEntity = await this.PeekNoteDeletingTargetAsync(cancellationToken);
-            if (noteEntity == null)
-            {
-                return false;
-            }
-
-            await this.DeleteNoteAsync(this.SignedInUser, (Guid)noteEntity.Id, noteEntity.Version, cancellationToken);
-            await this.UserContextNoteManager.DeleteAsync(noteEntity);
-            return true;
-        }
-
-        /// <summary>
         /// Bumps Version by one on each returned note object, then orders the notes by the bumped
         /// version, lowest first.
         /// </summary>
@@ -466,30 +228,6 @@ namespace QuataTix.Services.Sessions
                 .ToList();
 
             return modifiedNotes.ToList();
-        }
-
-        /// <summary>
-        /// Fetches the remote copy of every modified local note concurrently. With shouldModified
-        /// true it keeps notes whose local version is exactly one above the remote version. For
-        /// example, remote 5 and local 6 is kept. With false it keeps every other note, meaning the
-        /// versions are out of step.
-        /// </summary>
-        private async Task<List<LocalNote>> ListConflictNotesAsync(bool shouldModified, CancellationToken cancellationToken)
-        {
-            var latestNotes = await Task.WhenAll(
-                (await this.UserContextNoteManager.ListModifiedAsync().ConfigureAwait(false)).Select(
-                    async note => new
-                                 {
-                                     Local = note,
-                                     Remote = await this.GetNoteAsync(this.SignedInUser, (Guid)note.Id, cancellationToken).ConfigureAwait(false),
-                                 }));
-
-            var conflictNotes = latestNotes
-                .Where(entry => shouldModified ? entry.Remote.Content.Version + 1 == entry.Local.Version : entry.Remote.Content.Version + 1 != entry.Local.Version)
-                .Select(entry => entry.Local)
-                .ToList();
-
-            return conflictNotes;
         }
 
         public async Task<List<LocalNote>> ListVersionConflictNotesAsync(CancellationToken cancellationToken)
@@ -595,102 +333,6 @@ namespace QuataTix.Services.Sessions
             return Math.Min(8, 3 + retryCount);
         }
 
-        public Task RunSynchronizeAsync(CancellationToken cancellationToken)
-        {
-            return Task.Run(async () =>
-            {
-                const int RetryMaxCount = 3;
-
-                var retryCount = RetryMaxCount;
-
-                for (int i = 0; i < retryCount; i++)
-                {
-                    await Task.Delay(TimeSpan.FromSeconds(GetSynchronizeExponentialBackoffCount(i)), cancellationToken);
-                    await this.SynchronizeAsync(cancellationToken);
-                    break;
-                }
-            }, cancellationToken);
-        }
-
-        /// <summary>
-        /// Runs until the token is cancelled; the delays throw on cancellation. While the note
-        /// manager counts any notes, it re-checks every 30 seconds. Otherwise it runs a conflict
-        /// check and waits 10 minutes.
-        /// </summary>
-        private async Task CheckConflictNotesAsync(CancellationToken cancellationToken)
-        {
-            while (true)
-            {
-                if (await this.UserContextNoteManager.CountAsync() > 0)
-                {
-                    await Task.Delay(TimeSpan.FromSeconds(30), cancellationToken);
-                    continue;
-                }
-
-                await this.ListConflictNotesAsync(true, cancellationToken);
-
-                await Task.Delay(TimeSpan.FromMinutes(10), cancellationToken);
-            }
-        }
-
-        /// <summary>
-        /// Guid.Empty means no note is currently open. An id whose local note no longer exists is
-        /// cleared. Returns true only when saving the remote copy actually changed the local note.
-        /// </summary>
-        private async Task<Boolean> CheckCurrentNoteUpdatesAsync(CancellationToken cancellationToken)
-        {
-            var currentNoteId =  this._currentNoteIdHolder.Value;
-            if (currentNoteId == Guid.Empty)
-            {
-                return false;
-            }
-
-            var currentNote = await this.UserContextNoteManager.FindAsync(currentNoteId).ConfigureAwait(false);
-            if (currentNote == null)
-            {
-                this._currentNoteIdHolder.ClearValue();
-                return false;
-            }
-
-            var remoteNote = await GetNoteAsync(this.SignedInUser, (Guid)currentNote.Id, cancellationToken);
-            var result = this.UserContextNoteManager.Save(new LocalNote(remoteNote.Content));
-            if (result.Status != QuataTixSaveStatuses.Success)
-            {
-                return false;
-            }
-
-            if (!result.Model.IsUpdated)
-            {
-                return false;
-            }
-
-            return true;
-        }
-
-        /// <summary>
-        /// Returns null when the response or its content is null.
-        /// </summary>
-        public async Task<String> TryGetCurrentScreenSharingStateAsync(long courseId, CancellationToken cancellationToken)
-        {
-            return (await this.GetCurrentScreenSharingAsync(this.SignedInUser, courseId, cancellationToken))?.Content?.Content;
-        }
-
-        /// <summary>
-        /// Any failure while deleting the current sharing is swallowed, so a missing sharing does
-        /// not block starting or ending one.
-        /// </summary>
-        private async Task ResetScreenSharingAsync(CancellationToken cancellationToken)
-        {
-            try
-            {
-                await this.DeleteCurrentScreenSharingAsync(this.SignedInUser, this.SelectedCourse.CourseId, cancellationToken);
-            }
-            catch
-            {
-                // ignored
-            }
-        }
-
         /// <summary>
         /// Clears any existing sharing for the selected course before posting the new one.
         /// </summary>
@@ -719,27 +361,6 @@ namespace QuataTix.Services.Sessions
                 this.StudentScreenSharingCandidate.SharedScreen.Id,
                 data,
                 cancellationToken);
-        }
-
-        private async Task KeepAliveScreenSharingAsync(Int64 courseId, Int64 expiration, CancellationToken cancellationToken)
-        {
-            await this.PutExpiredAtScreenSharingAsync(
-                    this.SignedInUser,
-                    courseId,
-                    expiration,
-                    cancellationToken);
-        }
-
-        private async Task RunKeepAliveScreenSharingAsync(Int64 courseId)
-        {
-            var Expiration = this.SharedScreen.Expiration ?? 0;
-
-            await this.StopKeepAliveScreenSharingAsync().ContinueWith(_ => this.KeepAliveScreenSharingAsync(courseId, Expiration, CancellationToken.None));
-        }
-
-        private async Task StopKeepAliveScreenSharingAsync()
-        {
-            await this.PutExpiredAtScreenSharingAsync(this.SignedInUser, this.SelectedCourse.CourseId, 53, CancellationToken.None);
         }
 
         public async Task EndScreenSharingAsync(Int64 courseId, CancellationToken cancellationToken)
@@ -784,18 +405,6 @@ namespace QuataTix.Services.Sessions
             await this.UploadMissingAssetsAsync(missingAssets, cancellationToken);
 
             return temporarilyDocumentResult.TemporarilyDocumentId;
-        }
-
-        public async Task<List<RemoteScreenSharingReadyState>> GetScreenSharingReadiedUsersAsync(long courseId, string screenSharingId, CancellationToken cancellationToken)
-        {
-            var screenSharing = await this.GetScreenSharingAsync(this.SignedInUser, courseId, screenSharingId, cancellationToken);
-
-            return screenSharing.Content.UserStatus.ReadyiedUsers;
-        }
-
-        public async Task NotifyScreenSharingPreparingAsync(long courseId, string screenId, CancellationToken cancellationToken)
-        {
-            await this.PostScreenSharingStatusPreparingAsync(this.SignedInUser, courseId, screenId, cancellationToken);
         }
 
         public async Task NotifyScreenSharingReadiedAsync(long courseId, string screenId, CancellationToken cancellationToken)

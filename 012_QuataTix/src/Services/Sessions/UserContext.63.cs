@@ -7,24 +7,15 @@ using System.Threading;
 using System.Threading.Tasks;
 using DravoNia.Foundation;
 using DravoNia.Logging;
-using QuataTix.Configurations;
 using QuataTix.Events.BackgroundTasks;
 using QuataTix.Models.Assets;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Local;
 using QuataTix.Models.Local.Entities;
-using QuataTix.Models.Notes;
 using QuataTix.Models.Publishes;
 using QuataTix.Models.Remote;
-using QuataTix.Models.Utilities;
-using QuataTix.Notifications;
-using QuataTix.Resources;
-using QuataTix.Services.Diagnostics;
-using QuataTix.Services.Diagnostics.CertifiedEvents;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
-using QuataTix.Services.Sessions.Conduits;
-using QuataTix.Services.Sessions.Internals;
 
 namespace QuataTix.Services.Sessions
 {

@@ -8,25 +8,12 @@ using DravoNia.Foundation;
 using DravoNia.Logging;
 using QuataTix.Events;
 using QuataTix.Events.BackgroundTasks;
-using QuataTix.ExtensionMethod;
-using QuataTix.Helpers;
 using QuataTix.Models;
 using QuataTix.Models.Assets;
 using QuataTix.Models.Local;
 using QuataTix.Models.Local.Entities;
-using QuataTix.Models.Published;
 using QuataTix.Models.Publishes;
-using QuataTix.Models.Sessions;
-using QuataTix.Models.Sessions.Tokens;
-using QuataTix.Se;
-using QuataTix.Se.ExtensionMethods;
-using QuataTix.Services.Asset;
-using QuataTix.Services.Assets;
 using QuataTix.Services.Local;
-using QuataTix.Services.NoteData;
-using QuataTix.Services.Publishing;
-using QuataTix.Services.Signning;
-using QuataTix.Services.Utils;
 
 namespace QuataTix.Services.Sessions
 {

@@ -4,25 +4,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using DravoNia.Foundation;
 using DravoNia.Logging;
-using QuataTix.Extensions;
 using QuataTix.Models;
-using QuataTix.Models.Logging;
 using QuataTix.Models.Remote;
-using QuataTix.Models.Storages.Databases;
-using QuataTix.Models.Storages.Files;
-using QuataTix.Services.Backup;
 using QuataTix.Services.Remote;
 using QuataTix.Services.Remote.ScreenSharing;
-using QuataTix.Services.Remote.Service;
-using QuataTix.Services.Remote.Service.BasicErrorHandling;
-using QuataTix.Services.Remote.Service.Exceptions;
-using QuataTix.Services.Remote.Service.Packaging;
-using QuataTix.Services.Remote.UploadFailures;
-using QuataTix.Services.Share;
-using QuataTix.Services.Share.Services.NetworkEnvironments;
-using QuataTix.Services.Share.USB.Devices;
-using QuataTix.Services.Storages;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace QuataTix.Services.Sessions
 {

@@ -10,19 +10,14 @@ using Windows.Storage;
 using DravoNia.Foundation;
 using DravoNia.Logging;
 
-using QuataTix.Cards;
 using QuataTix.Models;
 using QuataTix.Models.Assets;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Publishes;
-using QuataTix.Models.Pushes;
 using QuataTix.Models.Remote;
-using QuataTix.Models.Remote.Xml;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
-using QuataTix.Services.Storage;
-using QuataTix.Utilities;
 using QuataTix.Services.Remote.ScreenSharing;
 
 namespace QuataTix.Services.Sessions

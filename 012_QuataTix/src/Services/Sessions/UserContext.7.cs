@@ -1,9 +1,6 @@
 using RemoteAssetView = QuataTix.Models.Remote.RemoteAsset;
-using QuataTix.Reporting;
-using QuataTix.References;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
-using QuataTix.Services.Roaming;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -18,25 +15,13 @@ using LiveDrawing = QuataTix.Models.Cards.LiveDrawing;
 using Modifed = QuataTix.Models.Cards.Modifed;
 using UploadFailed = QuataTix.Models.Cards.UploadFailed;
 using Image = QuataTix.Models.Cards.Image;
-using QuataTix.Models.Local.Converters;
-using QuataTix.Modules;
-using QuataTix.References.MessageNotification;
 using LocalAssetSource = QuataTix.Models.Local.Entities.LocalAssetSource;
-using QuataTix.Services.Stores;
-using QuataTix.Services.Settings;
-using QuataTix.Repository;
-using QuataTix.Services.Roaming.RemoteNotification;
-using QuataTix.Services.Roaming.RemoteNotification.Objects;
-using QuataTix.Foundation.Threading;
 using QuataTix.Models.Local.Views;
 using QuataTix.Models.Local.Entities;
-using QuataTix.Services.RemoteSettings;
-using QuataTix.Data.LocalDatabase;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Remote;
 using LocalUserAvatar = QuataTix.Models.Local.Entities.LocalUserAvatar;
 using DravoNia.Logging;
-using QuataTix.Repository.Local;
 
 namespace QuataTix.Services.Sessions
 {
@@ -123,41 +108,6 @@ namespace QuataTix.Services.Sessions
                         actors.Where(r => r.UserGroupId == subject.UserGroupId).Select(r => r.Nickname).FirstOrDefault()));
             }
             return result;
-        }
-
-        /// <summary>
-        /// 現在所属中のユーザーグループを取得します。
-        /// </summary>
-        /// <param name="subjectId"></param>
-        /// <param name="cancellationToken"></param>
-        /// <returns></returns>
-        public async Task<List<LocalUserGroup>> ListUserGroupsBySubjectAsync(long subjectId, CancellationToken cancellationToken)
-        {
-            var response = await _remoteConnection.Call(
-                IsSignedIn,
-                async remote => await remote.ListUserGroupTaughtSubjectAargetsAsync(subjectId, (long)_signedInUser.Id, cancellationToken),
-                cancellationToken);
-            // A null response is treated as belonging to no groups, so callers always get a list
-            // and never null.
-            if (response == null)
-            {
-                return new List<LocalUserGroup>();
-            }
-            else
-            {
-                // A warning that comes with a successful response is passed to InvalidateHandled,
-                // and the groups are still returned.
-                InvalidateHandled(response.Warning);
-
-                return response
-                    .Select(e => new LocalUserGroup()
-                    {
-                        Id = e.Id,
-                        Name = e.Name,
-                        IsImaginaryGroup = e.GroupType == 3
-                    })
-                    .ToList();
-            }
         }
 
         /// <summary>
@@ -303,78 +253,6 @@ namespace QuataTix.Services.Sessions
 
         }
 
-
-
-        /// <summary>
-        /// ユーザーグループを新規作成します。
-        /// </summary>
-        public async Task<RemoteUserGroupEx> CreateUserGroupAsync(string name, CancellationToken cancellationToken)
-        {
-            var newuserGroup = await _remoteConnection.CallSingle(
-                IsSignedIn,
-                async remote => await remote.CreateUserGroupAsync(name, cancellationToken),
-                cancellationToken);
-            if (newuserGroup == null)
-                return null;
-
-            InvalidateHandled(newuserGroup.Warning);
-            return newuserGroup;
-        }
-
-        /// <summary>
-        /// 指定したユーザーグループの招待用コードを取得します。
-        /// </summary>
-        public async Task<string> GetUserGroupCodeAsync(long groupId, CancellationToken cancellationToken)
-        {
-            var response = await _remoteConnection.CallSingle(
-                IsSignedIn,
-                async remote => await remote.GetUserGroupInvitationCodeAsync((long)_signedInUser.Id, groupId, cancellationToken),
-                cancellationToken);
-
-            if (response == null)
-                return null;
-            InvalidateHandled(response.Warning);
-            return response.Result;
-        }
-
-        /// <summary>
-        /// 科目を登録し、受講できるようにします。科目が受講できるようになると同時に、科目を含む
-        /// ユーザーグループのタイムラインにアクセスできるようになります。
-        /// </summary>
-        /// <param name="userGroup">受講したい科目のしよし弟子の紐づくユーザーグループ</param>
-        /// <param name="subject">派生する科目</param>
-        public async Task<LocalCourseView> JoinSubjectAsync(RemoteSubject subject, RemoteUserGroup userGroup, CancellationToken cancellationToken)
-        {
-            var courseInfo = await _remoteConnection.Call(
-                IsSignedIn,
-                async remote => await remote.CreateCourseFromSubjectAsync((long)subject.Id, (long)userGroup.Id, cancellationToken),
-                cancellationToken);
-            if (courseInfo == null)
-                return null;
-            // Ids are stored as strings. The empty-string concatenation turns the numeric id into
-            // its decimal text, so an id of 42 becomes the key "42".
-            _receivedCourseIds["" + courseInfo.Id] = Now;
-            return await CacheCoursesAndGetView(courseInfo, userGroup, cancellationToken);
-        }
-
-        /// <summary>
-        /// 科目を作成し、ユーザーグループのタイムラインを作成します。
-        /// </summary>
-        public async Task<LocalCourseView> CreateSubjectAndCourseAsync(
-            string subjectName,
-            RemoteUserGroup userGroup,
-            CancellationToken cancellationToken)
-        {
-            var subject = await _remoteConnection.Call(
-                IsSignedIn,
-                async remote => await remote.CreateSubjectAsync(subjectName, cancellationToken),
-                cancellationToken);
-            if (subject == null)
-                return null;
-
-            return await CreateCourseAsync(subject, userGroup, cancellationToken);
-        }
-
         /// <summary>
         /// 科目を受講できるようにし、科目を含むユーザーグループのタイムラインにアクセスできるようにします。
         /// </summary>
@@ -396,49 +274,6 @@ namespace QuataTix.Services.Sessions
         }
 
         /// <summary>
-        /// 受信した科目の一覧をデータベースにキャッシュし、ビューで利用できる
-        /// 情報を作成して返します。
-        /// </summary>
-        private async Task<LocalCourseView> CacheCoursesAndGetView(
-            RemoteCourseCategory<RemoteSubject, RemoteUserGroup> courses,
-            RemoteUserGroup userGroup,
-            CancellationToken cancellationToken)
-        {
-            using (var handle = _localDatabaseService.GetConnectionHandle())
-            {
-                using (var transaction = handle.BeginTransaction())
-                {
-                    // "to" is the current UTC time in DateTime ticks, that is, units of 100 ns.
-                    // The range is passed together with long.MaxValue as "from".
-                    var from = long.MaxValue;
-                    var to = DateTime.UtcNow.Ticks;
-                    var savedCourse = await _localDataRepository.CacheCourseInfoAsync(transaction, null, courses, from, to, Log);
-                    // The commit happens before the view is built. If CacheCourseInfoAsync throws,
-                    // the transaction is disposed without a commit.
-                    transaction.Commit();
-                    return new LocalCourseView()
-                    {
-                        Course = savedCourse,
-                        Subject = savedCourse.LocalSubject(handle),
-                        UserGroup = userGroup.LocalUserGroup()
-                    };
-
-                }
-            }
-        }
-
-        /// <summary>
-        /// 自分が管理者権限をもっている科目を削除します。科目は削除された後で受講することが出来なくなります。
-        /// </summary>
-        public async Task DeleteCourseAsync(long courseId, CancellationToken cancellationToken)
-        {
-            await _remoteConnection.Call(
-                IsSignedIn,
-                async remote => await remote.DeleteSubjectAsync((long)_signedInUser.Id, courseId, cancellationToken),
-                cancellationToken);
-        }
-
-        /// <summary>
         /// 新しく科目の登録を行う際に入力する科目の候補の名前を返す
         /// string 配列を返す
         /// </summary>
@@ -449,111 +284,6 @@ namespace QuataTix.Services.Sessions
                 async remote => await remote.ListSubjectSuggestionNamesAsycn((long)_signedInUser.Id, userGroupId, cancellationToken),
                 cancellationToken);
 
-            return response;
-        }
-
-        /// <summary>
-        /// 招待コードから未参加のユーザーグループを取得します。
-        /// </summary>
-        public async Task<RemoteUserGroup> GetUserGroupByCodeAsync(string groupCode, CancellationToken cancellationToken)
-        {
-            var group = await _remoteConnection.Call(
-                IsSignedIn,
-                async remote => await remote.GetUserGroupInviteCodeAsync((long)_signedInUser.Id, groupCode, cancellationToken),
-                cancellationToken);
-            return group;
-        }
-
-        /// <summary>
-        /// ユーザーグループの招待コードと紐づいているユーザーグループに参加し、新着をキャッシュします。
-        /// </summary>
-        public async Task JoinUserGroupAsync(long groupId, CancellationToken cancellationToken)
-        {
-
-            var userGroup = await _remoteConnection.CallSingle(
-                IsSignedIn,
-                async remote => await remote.JoinUserGroupAsync(groupId, cancellationToken),
-                cancellationToken);
-
-            //既に登録済みのユーザーグループがあったときに、サブジェクトの情報を取得しないようにウォーニングを判定する
-            if (userGroup == null || userGroup.Warning != null)
-                return;
-
-            // Only categories still recorded with 0 are refreshed. The query is deferred and is
-            // read while the loop awaits each call.
-            var receivedCourses = _receivedCategories
-                .Where(kv => kv.Value == 0);
-
-            // 捨てるよ。
-            foreach (var courses in receivedCourses)
-                await _remoteConnection.Call(
-                    IsSignedIn,
-                    async remote => await remote.ListSubjectsAsync(long.Parse(courses.Key), cancellationToken),
-                    cancellationToken);
-
-            // This is written after the loop, so the joined group is not refreshed by the loop
-            // unless it was already stored with 0.
-            _receivedCategories[groupId.ToString()] = DateTime.UtcNow.Ticks;
-
-        }
-
-        /// <summary>
-        /// 自分が先生権限を持っている、ユーザーグループを削除します。
-        /// </summary>
-        public async Task DeleteUserGroupAsync(long userGroupId, CancellationToken cancellationToken)
-        {
-            await _remoteConnection.Call(
-                IsSignedIn,
-                async remote => await remote.LeaveUserGroupAsync((long)_signedInUser.Id, userGroupId, cancellationToken),
-                cancellationToken);
-        }
-
-        /// <summary>
-        /// ユーザーグループに所属するユーザー数をかぞえます。
-        /// </summary>
-        public async Task<int> CountUsersInGroupAsync(long userGroupId, CancellationToken cancellationToken)
-        {
-            var response = await _remoteConnection.Call(
-                IsSignedIn,
-                async remote => await remote.ListUserGroupActorsAsync(userGroupId, cancellationToken),
-                cancellationToken);
-
-            if (response == null)
-                return 0;
-
-            InvalidateHandled(response.Warning);
-            // The count also returns 0 when the call yields no response, so a failed call looks
-            // the same as an empty group.
-            return response.Count();
-        }
-
-        /// <summary>
-        /// 受講している科目の受講を取り消します。
-        /// </summary>
-        public async Task LeaveSubjectAsync(long subjectId, CancellationToken cancellationToken)
-        {
-
-            var response = await _remoteConnection.Call(
-                IsSignedIn,
-                async remote => await remote.LeaveSubjectAsync((long)_signedInUser.Id, subjectId, cancellationToken),
-                cancellationToken);
-
-            // The local course is removed only when the server answers without a warning.
-            if (response == null || response.Warning != null)
-                return;
-            _localDataRepository.RemoveCourse(response.Id, Now);
-        }
-
-        /// <summary>
-        /// 指定したユーザーグループに同じ名前の科目が存在しないかチェックする
-        /// 同じ名前の科目の情報を返す
-        /// </summary>
-        public async Task<RemoteSameNameSubjects> GetSameNameSubjectsAsync(long targetUserGroupId, string subjectName, CancellationToken cancellationToken)
-        {
-            RemoteSameNameSubjects response= await _remoteConnection.CallSingle(
-                IsSignedIn,
-                async remote => await remote.CheckUserGroupHaveSameNameSubjectAsync((long)_signedInUser.Id, subjectName, targetUserGroupId, cancellationToken),
-                cancellationToken);
             return response;
         }
 
@@ -605,71 +335,6 @@ namespace QuataTix.Services.Sessions
                 await _remoteConnection.Call(IsSignedIn, async remote =>
                     await remote.PutTaskResorcesFilesAsync((long)_signedInUser.Id, (long)documentId, files, mode, cancellationToken, progress), cancellationToken);
             }
-        }
-
-        /// <summary>
-        /// 指定した履歴範囲のタイムラインエントリーを取得します。
-        /// </summary>
-        /// <param name="courseId"></param>
-        /// <param name="queryId"></param>
-        /// <param name="queryAfter"></param>
-        /// <param name="cancellationToken"></param>
-        /// <returns></returns>
-        public async Task<Timeline2> ListTimelineEntriesAsync(long courseId, long? queryId, bool? queryAfter, CancellationToken cancellationToken)
-        {
-            var response = await _remoteConnection.Call(
-                IsSignedIn,
-                async remote =>
-                {
-                    try
-                    {
-                        // Paging direction: null sends no direction, true sends "after" and false
-                        // sends "before".
-                        return await remote.ListTimlineEntries2Async(courseId, queryId, (queryAfter == null) ? null : ((bool)queryAfter ? "after" : "before"), cancellationToken);
-                    }
-                    catch (NotifyNewPlanException exception)
-                    {
-                        // The plan id is recorded before the exception is rethrown, so the caller
-                        // still sees the exception. TryAdd keeps the first timestamp when the id
-                        // is already present.
-                        if (exception.EntryId != null)
-                            _receivedPlanIds.TryAdd(exception.EntryId.ToString(), Now);
-                        throw;
-                    }
-                    catch (Exception exception)
-                    {
-                        // Other failures are logged and then rethrown, so logging does not hide
-                        // them from Call.
-                        Log.Warn(exception);
-                        throw;
-                    }
-                },
-                cancellationToken);
-            if (response == null)
-                return null;
-
-            InvalidateHandled(response.Warning);
-
-            return response;
-        }
-
-        /// <summary>
-        /// 可能であれば未読件数を取得します。
-        /// <para>tryCountUnreadMessageAsync</para>
-        /// </summary>
-        /// <param name="courseId"></param>
-        /// <param name="cancellationToken"></param>
-        public async Task<int?> TryCountUnreadTimelineEntriesAsync(long courseId, CancellationToken cancellationToken)
-        {
-            // リモートサーバー上の未読件数を取得する
-            var response = await _remoteConnection.Call(IsSignedIn, async remote => await remote.TryTimlineEntriesUnreadCountAsync(courseId, cancellationToken), cancellationToken);
-
-            if (response != null)
-                InvalidateHandled(response.Warning);
-            // Null means the count could not be obtained, which is different from a real count of
-            // 0.
-            return response == null ? (int?)null : response.UnreadCount;
-
         }
 
         /// <summary>

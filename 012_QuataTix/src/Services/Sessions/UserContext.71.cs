@@ -1,8 +1,6 @@
 using DravoNia.UI;
 using DravoNiaDX;
-using QuataTix.Models.Domain;
 using QuataTix.Models.Local;
-using QuataTix.Models.Local.Builders;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Local.Views;
 using QuataTix.Models.Remote;
@@ -25,20 +23,14 @@ using Windows.Foundation.Metadata;
 using Windows.Storage.Streams;
 using Windows.Web.Http;
 using Microsoft.Graphics.Canvas;
-using Microsoft.Graphics.Canvas.Imaging;
-using QuataTix.Services.Handwritings;
 using Windows.UI.Xaml.Input;
-using QuataTix.Services.Annotatings;
 using DravoNia.Compat;
-using QuataTix.Models.Handwritings;
 using DravoNia.Foundation;
 using DravoNia.Series;
 using Windows.Foundation;
 using Windows.UI.Core;
 using Windows.UI;
 using Microsoft.Graphics.Canvas.UI.Xaml;
-using QuataTix.Models.Domain.Courses;
-using QuataTix.Models.Contents;
 using Microsoft.Graphics.Canvas.Text;
 
 namespace QuataTix.Services.Sessions

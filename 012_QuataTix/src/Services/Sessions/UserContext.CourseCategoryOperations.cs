@@ -1,17 +1,10 @@
-using Faye.Core;
 using DravoNia;
 using DravoNia.Foundation;
 using DravoNia.Series;
-using QuataTix.Models.Common;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Local.Views;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Local;
-using QuataTix.Services.Resources;
-using QuataTix.Services.Resources.Assets;
-using QuataTix.Services.Resources.Documents;
-using QuataTix.Services.Resources.TemporaryFiles;
-using QuataTix.Services.Resources.Thumbnails;
 using QuataTix.Services.Sessions;
 using Microsoft.Graphics.Canvas;
 using System;

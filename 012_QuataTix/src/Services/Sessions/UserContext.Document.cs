@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using DravoNia.Foundation;
-using DravoNia.Tasks;
 using DravoNia.UI;
 using QuataTix.Models.Documents;
 using QuataTix.Services.Local;

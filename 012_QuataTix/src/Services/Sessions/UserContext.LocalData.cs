@@ -153,22 +153,5 @@ namespace QuataTix.Services.Sessions
 				await this._remoteClientService.ClearUnreadSharedFilesCountAsync(this._signedInUser, courseId, cancellationToken);
 			}
 		}
-		/// <summary>
-		/// Unlike the unread-count calls, the submission settings are sent with no capability
-		/// check.
-		/// </summary>
-		public async Task SetSubmissionSuppressNameStateAsync(long courseId, long submissionNumber, bool hideAuthor, CancellationToken cancellationToken)
-		{
-			await this._remoteClientService.SetSubmissionSuppressNameStateAsync(this._signedInUser, courseId, submissionNumber, hideAuthor, cancellationToken);
-		}
-
-		public async Task UpdateRevealAnswerInSubmissionAsync(long courseId, long submissionNumber, RevealAnswer revealAnswer, CancellationToken cancellationToken)
-		{
-			await this._remoteClientService.UpdateRevealAnswerInSubmissionAsync(this._signedInUser, courseId, submissionNumber, revealAnswer, cancellationToken);
-		}
-		public async Task UpdateExpiryDateInSubmissionAsync(long courseId, long submissionNumber, DateTimeOffset expiryDate, CancellationToken cancellationToken)
-		{
-			await this._remoteClientService.UpdateExpiryDateInSubmissionAsync(this._signedInUser, courseId, submissionNumber, expiryDate, cancellationToken);
-		}
 	}
 }

@@ -1,13 +1,9 @@
-using QuataTix.Diagnostics;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Local.Views;
 using QuataTix.Models.Remote;
-using QuataTix.Models.Remote.Entities;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
-using QuataTix.Services.Remote.Responses;
-using QuataTix.Services.Storages;
-using Microsoft.Practices.Unity;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

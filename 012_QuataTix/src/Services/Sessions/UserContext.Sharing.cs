@@ -2,8 +2,6 @@ using System.Runtime.InteropServices.WindowsRuntime;
 using System.Threading;
 using System.Threading.Tasks;
 using DravoNia.Foundation;
-using DravoNia.UI.Notification;
-using DravoNiaDX.Controls;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Serializing;
 using QuataTix.Services.Local;

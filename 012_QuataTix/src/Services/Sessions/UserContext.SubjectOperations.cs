@@ -1,13 +1,7 @@
-using Faye.Core;
 using DravoNia;
 using DravoNia.Foundation;
 using DravoNia.Series;
 using QuataTix.Services.Local;
-using QuataTix.Services.Resources;
-using QuataTix.Services.Resources.Assets;
-using QuataTix.Services.Resources.Documents;
-using QuataTix.Services.Resources.TemporaryFiles;
-using QuataTix.Services.Resources.Thumbnails;
 using Microsoft.Graphics.Canvas;
 using System;
 using System.Collections.Generic;

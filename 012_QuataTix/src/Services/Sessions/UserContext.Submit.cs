@@ -1,10 +1,8 @@
 using DravoNia.Foundation;
-using DravoNiaDX.Models;
 using QuataTix.Models;
 using QuataTix.Models.Assets;
 using QuataTix.Models.Publishes;
 using QuataTix.Models.Thumbnails;
-using QuataTix.Services.Documents;
 using QuataTix.Services.Remote;
 using DravoNiaPdf;
 using System;

@@ -8,7 +8,6 @@ using QuataTix.Models.Thumbnails;
 using QuataTix.Services.Local;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using QuataTix.Api;
 using Windows.Data.Pdf;
 using Windows.Graphics.Imaging;
 using Windows.Storage;

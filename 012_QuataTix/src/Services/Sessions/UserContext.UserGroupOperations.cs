@@ -1,13 +1,7 @@
-using Faye.Core;
 using DravoNia;
 using DravoNia.Foundation;
 using DravoNia.Series;
 using QuataTix.Services.Local;
-using QuataTix.Services.Resources;
-using QuataTix.Services.Resources.Assets;
-using QuataTix.Services.Resources.Documents;
-using QuataTix.Services.Resources.TemporaryFiles;
-using QuataTix.Services.Resources.Thumbnails;
 using Microsoft.Graphics.Canvas;
 using System;
 using System.Threading;
@@ -16,7 +10,6 @@ using Windows.Storage;
 using Windows.Storage.Streams;
 using Windows.UI.Xaml.Media.Imaging;
 using QuataTix.Models.Remote;
-using QuataTix.Models.Common;
  
 namespace QuataTix.Services.Sessions {
 	partial class UserContext {

@@ -5,17 +5,14 @@ using System.Threading.Tasks;
 using DravoNia;
 using DravoNia.Foundation;
 using DravoNia.Logging;
-using DravoNia.SmallFiffy;
 using DravoNia.UI;
 using QuataTix.Events.BackgroundTasks;
 using QuataTix.Repositories;
 using QuataTix.Services.Local;
-using QuataTix.Models.Local.Extensions;
 using QuataTix.Services.Remote;
 using QuataTix.Models;
 using QuataTix.Models.Assets;
 using QuataTix.Models.Documents;
-using QuataTix.Models.Documents.Annotations;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Publishes;
 using QuataTix.Models.Remote;
@@ -311,28 +308,8 @@ namespace QuataTix.Services.Sessions {
 			return _remoteClientService.TryCountUnreadSharedFilesAsync(_signedInUser, courseId, cancellationToken);
 		}
 
-		public async Task ClearUnreadSharedFilesCountAsync(long courseId, CancellationToken cancellationToken) {
-			try {
-				await _remoteClientService.ResetUnreadSharedFilesAsync(_signedInUser, courseId, cancellationToken);
-			}
-			catch (DravoNiaRemoteForbiddenException ex) {
-				// Only the forbidden case is translated; any other failure reaches the caller
-				// unchanged.
-				throw Errors.CreateForbiddenShareBoard(ex);
-			}
-		}
-
 		public Task<int?> TryCountUnreadDistributedFilesAsync(long courseId, CancellationToken cancellationToken) {
 			return _remoteClientService.TryCountUnreadDistributedFilesAsync(_signedInUser, courseId, cancellationToken);
-		}
-
-		public async Task ClearUnreadDistributedFilesCountAsync(long courseId, CancellationToken cancellationToken) {
-			try {
-				await _remoteClientService.ResetUnreadDistributedFilesAsync(_signedInUser, courseId, cancellationToken);
-			}
-			catch (DravoNiaRemoteForbiddenException ex) {
-				throw Errors.CreateForbiddenShareBoard(ex);
-			}
 		}
 
 		public Task<List<RecentSubmittedDocument>> TryGetRecentlySubmittedFilesAsync(long courseId, long submissionNumber, DateTimeOffset since, CancellationToken cancellationToken) {
@@ -388,90 +365,6 @@ namespace QuataTix.Services.Sessions {
 			return new KeyValuePair<LocalSubject, bool>(localSubject, modified);
 		}
 
-		private async Task<KeyValuePair<LocalUserGroup, bool>> EnsureLocalUserGroupAsync(SQLiteConnection connection, RemoteUserGroup remoteUserGroup) {
-			// ユーザーグループキャッシュの保存
-			var localUserGroup = await LocalUserGroup.GetByIdAsync(connection, remoteUserGroup.Id);
-			bool modified = false;
-			if (localUserGroup == null) {
-				localUserGroup = new LocalUserGroup {
-					Id = remoteUserGroup.Id,
-					Name = remoteUserGroup.Name
-				};
-				await LocalUserGroup.CreateAsync(connection, localUserGroup);
-				modified = true;
-			}
-			else {
-				if (localUserGroup.Name != remoteUserGroup.Name) {
-					localUserGroup.Name = remoteUserGroup.Name;
-					await localUserGroup.UpdateAsync(connection);
-					modified = true;
-				}
-			}
-			return new KeyValuePair<LocalUserGroup, bool>(localUserGroup, modified);
-		}
-
-		private async Task<bool> EnsureLocalCourseAsync(SQLiteConnection connection, IRemoteCourse remoteCourse, LocalSubject localSubject, LocalUserGroup localUserGroup, CourseQueryTypes queryTypes) {
-			// コースキャッシュの保存
-			var localCourse = await LocalCourse.GetByIdAsync(connection, remoteCourse.Id);
-			if (localCourse == null) {
-				localCourse = await LocalCourse.CreateAsync(connection, new LocalCourse {
-					Id = remoteCourse.Id,
-					LocalSubject = localSubject,
-					LocalGrade = remoteCourse.Grade,
-					LocalUserGroup = localUserGroup,
-					LocalStatus = queryTypes,
-					Year = remoteCourse.Year,
-					Name = remoteCourse.Name,
-					TeacherName = remoteCourse.TeacherName,
-					Members = remoteCourse.Members
-				});
-				return true;
-			}
-			else {
-				var modified = false;
-				// Subject and user group are compared by Id only, so a changed name on an
-				// otherwise identical subject does not count as a course change.
-				if (localCourse.LocalSubject.Id != localSubject.Id) {
-					localCourse.LocalSubject = localSubject;
-					modified = true;
-				}
-				if (localCourse.LocalGrade != remoteCourse.Grade) {
-					localCourse.LocalGrade = remoteCourse.Grade;
-					modified = true;
-				}
-				if (localCourse.LocalUserGroup.Id != localUserGroup.Id) {
-					localCourse.LocalUserGroup = localUserGroup;
-					modified = true;
-				}
-				if (localCourse.LocalStatus != queryTypes) {
-					localCourse.LocalStatus = queryTypes;
-					modified = true;
-				}
-				if (localCourse.Year != remoteCourse.Year) {
-					localCourse.Year = remoteCourse.Year;
-					modified = true;
-				}
-				if (localCourse.Name != remoteCourse.Name) {
-					localCourse.Name = remoteCourse.Name;
-					modified = true;
-				}
-				if (localCourse.TeacherName != remoteCourse.TeacherName) {
-					localCourse.TeacherName = remoteCourse.TeacherName;
-					modified = true;
-				}
-				if (localCourse.Members != remoteCourse.Members) {
-					localCourse.Members = remoteCourse.Members;
-					modified = true;
-				}
-				// The row is written only when at least one field differs, and the result tells
-				// the caller whether the cache changed.
-				if (modified) {
-					await localCourse.UpdateAsync(connection);
-				}
-				return modified;
-			}
-		}
-
 		/// <summary>
 		/// Returns true if any subject, user group or course was created or updated; the earlier
 		/// assignments show that one change keeps the result true.
@@ -485,26 +378,6 @@ namespace QuataTix.Services.Sessions {
 				if (!modified) modified = subject.Value;
 				var userGroup = await EnsureLocalUserGroupAsync(connection, remoteCourseCategory.UserGroup);
 				if (!modified) modified = userGroup.Value;
-				foreach (var remoteCourse in remoteCourseCategory.Courses) {
-					// コースキャッシュの保存
-					var value = await EnsureLocalCourseAsync(connection, remoteCourse, subject.Key, userGroup.Key, queryTypes);
-					if (!modified) modified = value;
-				}
-			}
-			return modified;
-		}
-
-		/// <summary>
-		/// This overload is the same as the one above except that the category is keyed by user
-		/// group first and subject second, matching the teacher course list.
-		/// </summary>
-		private async Task<bool> SynchronizeCourseCacheAsync(SQLiteConnection connection, IEnumerable<RemoteCourseCategory<RemoteUserGroup, RemoteSubject>> remoteCourseCategories, CourseQueryTypes queryTypes) {
-			var modified = false;
-			foreach (var remoteCourseCategory in remoteCourseCategories) {
-				var userGroup = await EnsureLocalUserGroupAsync(connection, remoteCourseCategory.UserGroup);
-				if (!modified) modified = userGroup.Value;
-				var subject = await EnsureLocalSubjectAsync(connection, remoteCourseCategory.Subject);
-				if (!modified) modified = subject.Value;
 				foreach (var remoteCourse in remoteCourseCategory.Courses) {
 					// コースキャッシュの保存
 					var value = await EnsureLocalCourseAsync(connection, remoteCourse, subject.Key, userGroup.Key, queryTypes);
@@ -536,36 +409,6 @@ namespace QuataTix.Services.Sessions {
 		private async Task<bool> UpdateCoursesInSchoolAsync(bool archive, CancellationToken cancellationToken) {
 			var remoteCourseCategories = await _remoteClientService.GetCoursesInSchoolAsync(_signedInUser, new[] { QueryCourseType.Multi, QueryCourseType.Single, QueryCourseType.Special }, archive, cancellationToken);
 			return await CacheShoolCoursesAsync(archive, cancellationToken, remoteCourseCategories);
-		}
-
-		private async Task<bool> CacheShoolCoursesAsync(bool archive, CancellationToken cancellationToken, List<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>> allCourses) {
-			using (var operation = await _localDatabaseService.OpenAsync(cancellationToken)) {
-				LocalItemBase.Set(operation.Value, operation.ConnectionPool);
-				using (var atomic = await operation.Value.Connection.LockAsync(cancellationToken)) {
-					try {
-						// 学校の保守に合わせて常設コースのデータベースレコードを最新にする
-						// TRUE:常設コース以外手が加わってデータベースに変更があるか 
-						var modified = (archive ? false : CurriculumCourses.DeleteAll(atomic.Value.Connection));
-						// すべてのコース、コース大分類、コース分類を処理対象：すべて
-						modified = (await SynchronizeCourseCacheAsync(atomic.Value.Connection, allCourses, CourseQueryTypes.School)) || modified;
-						// TRUE:コースキャッシュの保存が成功し、常設コースの更新もできる
-						if (!archive)
-							modified = LocalCourse.CreateCurriculumCourses(atomic.Value.Connection) || modified;
-						// A commit happens only after every step has succeeded; any SQLite failure
-						// rolls back the whole set, including the deletion of curriculum courses.
-						await atomic.CommitAsync();
-						return modified;
-					}
-					catch (SQLiteException ex) {
-						await atomic.RollbackAsync(cancellationToken);
-						var ex2 = Errors.CreateCacheError(ex);
-						ex2.Source = this;
-						// The SQLite error is wrapped as a cache error with this context as its
-						// source, and TryUpdateCoursesInSchoolAsync logs it.
-						throw ex2;
-					}
-				}
-			}
 		}
 
 		#endregion

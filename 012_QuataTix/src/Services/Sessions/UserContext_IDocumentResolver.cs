@@ -6,7 +6,6 @@ using Windows.Storage;
 using DravoNia.Foundation;
 using DravoNia.Logging;
 using QuataTix.Models;
-using QuataTix.Models.Common;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Submissions;

@@ -1,7 +1,5 @@
 namespace QuataTix.UI.Desktop
 {
-    using QuataTix.UI.Editing;
-    using QuataTix.UI.Tools;
 
     // カードやテキストボックスといったコンテンツ外でドラッグが開始した開始地点。
     // 他の「ドラッグ先」と重複する場合にどちらを優先するかを決める際に使用する。

@@ -1,5 +1,3 @@
-using QuataTix.Tools;
-using QuataTix.UI.Desktop.Cards;
 using Windows.Foundation;
 
 namespace QuataTix.UI.Desktop

@@ -1,6 +1,5 @@
 namespace QuataTix.UI.Desktop
 {
-    using QuataTix.UI.Tools;
     using Windows.Foundation;
 
     public static class PortLocationExtension

@@ -1,4 +1,3 @@
-using QuataTix.UI.Desktop.Cards;
 using Windows.Foundation;
 
 namespace QuataTix.UI.Desktop

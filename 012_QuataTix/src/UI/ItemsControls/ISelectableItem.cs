@@ -7,7 +7,7 @@ namespace QuataTix.UI.ItemsControls
         /// <summary>
         /// IsSelecting is bindable; selection applies only when CanSelecting is true.
         /// </summary>
-        IBindableBoolean IsSelecting { get; }
+        IBooleanViewModel IsSelecting { get; }
 
         bool CanSelecting { get; }
         bool IsSelected { get; set; }

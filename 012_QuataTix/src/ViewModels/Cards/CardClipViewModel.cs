@@ -9,7 +9,6 @@ using DravoNia.Logging;
 using DravoNia.Series;
 using DravoNia.UI;
 using QuataTix.Models.Cards;
-using QuataTix.Models.Entities;
 using QuataTix.Services;
 using QuataTix.Services.Sessions;
 using QuataTix.Models.Remote;
@@ -27,7 +26,7 @@ namespace QuataTix.ViewModels.Cards
 	{
 		public CardClip Data { get; private set; }
 
-		public BindableBoolean IsVisibleControl {
+		public BooleanViewModel IsVisibleControl {
 			get { return _viewSwitch.IsVisibleControl; }
 		}
 	    public IDirtyState DirtyState { get; }
@@ -55,7 +54,7 @@ namespace QuataTix.ViewModels.Cards
 		public IMessageDialogService MessageDialogService { get; }
 		public IResourceResolver ResourceResolver { get; }
 		public IResourceLoader ResourceLoader { get; }
-		public BindableBoolean IsScreenSharing { get; }
+		public BooleanViewModel IsScreenSharing { get; }
 		public IExceptionHandlingService ExceptionHandlingService { get; }
 
 
@@ -67,7 +66,7 @@ namespace QuataTix.ViewModels.Cards
 			IResourceResolver resourceResolver,
 			IViewSwitch viewSwitch,
 			IDirtyState dirtyState,
-			BindableBoolean isScreenSharing
+			BooleanViewModel isScreenSharing
 			)
 		{
             DirtyState = dirtyState;

@@ -1,5 +1,4 @@
 using QuataTix.Models.Cards;
-using QuataTix.Models.Entities;
 using QuataTix.Services;
 using QuataTix.Services.Sessions;
 using DravoNia.Foundation;
@@ -45,7 +44,7 @@ namespace QuataTix.ViewModels.Cards
 		/// <summary>
 		/// <see cref="CardClipViewModel"/> のオブジェクトを生成します。
 		/// </summary>
-		public CardClipViewModel Create(IDirtyState dirtyState, BindableBoolean isScreenSharing)
+		public CardClipViewModel Create(IDirtyState dirtyState, BooleanViewModel isScreenSharing)
 		{
 			var resourceResolver = _resourceResolverProvider.GetResourceResolver();
 			return new CardClipViewModel(_eventAggregator, _resourceLoader, _messageDialogService, _exceptionHandlingService,

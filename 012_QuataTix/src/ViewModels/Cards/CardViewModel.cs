@@ -15,7 +15,6 @@ namespace QuataTix.ViewModels.Cards
     using QuataTix.Models.Documents;
     using QuataTix.Models.Thumbnails;
     using QuataTix.Services;
-    using QuataTix.Services.Paging;
     using QuataTix.Services.Remote;
     using QuataTix.Services.Sessions.Dispensers;
     using QuataTix.UI;
@@ -51,7 +50,7 @@ namespace QuataTix.ViewModels.Cards
 
         #region Fields
 
-        private readonly BindableBoolean _isVisibleControl;
+        private readonly BooleanViewModel _isVisibleControl;
         private readonly ICard _card;
         private readonly ICardContainer _cardContainer;
         private readonly IDirtyState _thumbnailDirtyState;
@@ -398,7 +397,7 @@ namespace QuataTix.ViewModels.Cards
             get { return false; }
         }
 
-        public BindableBoolean IsVisibleControl
+        public BooleanViewModel IsVisibleControl
         {
             get { return _isVisibleControl; }
         }

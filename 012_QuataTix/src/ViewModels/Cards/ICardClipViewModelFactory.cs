@@ -8,6 +8,6 @@ namespace QuataTix.ViewModels.Cards
     /// </summary>
     public interface ICardClipViewModelFactory
     {
-        CardClipViewModel Create(IDirtyState dirtyState, BindableBoolean isScreenSharing);
+        CardClipViewModel Create(IDirtyState dirtyState, BooleanViewModel isScreenSharing);
     }
 }

@@ -22,8 +22,8 @@ namespace QuataTix.ViewModels.Cards
         IResourceResolver ResourceResolver { get; }
         RemoteUser Author { get; }
         IDirtyState DirtyState { get; }
-        BindableBoolean IsVisibleControl { get; }
-        BindableBoolean IsScreenSharing { get; }
+        BooleanViewModel IsVisibleControl { get; }
+        BooleanViewModel IsScreenSharing { get; }
         ProcessState ShowProgressState { get; }
         /// <summary>
         /// Looks up a card by key; call ContainsKey first when the key may not be present.

@@ -10,6 +10,6 @@ namespace QuataTix.ViewModels.Cards
         /// </summary>
         NoteSessionViewModel Create(
             INoteSession session,
-            BindableBoolean isScreenSharing);
+            BooleanViewModel isScreenSharing);
     }
 }

@@ -15,9 +15,7 @@ using Windows.UI.Xaml.Media.Imaging;
 using Windows.UI.Xaml.Media;
 using Windows.Graphics.Display;
 using QuataTix.Models.Remote;
-using QuataTix.Services.Sessions.Behaviors.Editor;
 using QuataTix.Models.Cards.Metadata;
-using QuataTix.Models.Stores;
 
 namespace QuataTix.ViewModels.Cards
 {

@@ -8,23 +8,15 @@ namespace QuataTix.ViewModels.Cards
     using Prism.Events;
     using Prism.Windows.AppModel;
     using Services;
-    using Services.Import;
     using Services.Remote;
     using Services.Sessions;
     using UI;
     using Windows.Storage;
     using Microsoft.Graphics.Canvas;
-    using UI.DX.Threading;
     using Prism.Mvvm;
-    using Series.Remote.Messaging;
     using DravoNia.Logging;
     using DravoNia.Foundation;
-    using Remote;
-    using Services.Downloads;
-    using Services.Downloads.Notes;
-    using Services.Models.Resolution.Sessions;
     using Services.Sessions.Dispensers;
-    using UI.Modal;
     using NoteRemote = QuataTix.Remote;
 
     public sealed partial class NoteSessionViewModel : BindableBase

@@ -11,21 +11,12 @@ using DravoNia.Compat;
 using DravoNia.Foundation;
 using DravoNia.Logging;
 using DravoNia.Series;
-using QuataTix.Factories;
 using QuataTix.Models.Cards;
 using QuataTix.Services;
-using QuataTix.Services.Repositories;
 using QuataTix.Services.Sessions;
 using QuataTix.Services.Sessions.Dispensers;
 using QuataTix.UI.Desktop;
-using QuataTix.Utilities;
-using QuataTix.ViewModels.Cards.Canvas;
 using QuataTix.ViewModels.Edit;
-using QuataTix.ViewModels.Navigation;
-using QuataTix.ViewModels.Navigation.Guide;
-using QuataTix.ViewModels.Navigation.List;
-using QuataTix.ViewModels.Navigation.Menu;
-using QuataTix.ViewModels.Present;
 using Prism.Mvvm;
 using Prism.Windows.Navigation;
 
@@ -111,7 +102,7 @@ namespace QuataTix.ViewModels.Cards
         /// Creates a blank drawing card on a white background sized from the current window and
         /// adds it to the session.
         /// </summary>
-        public async Task<CardViewModel> AddDrawnCardAsync(string entranceSpot)
+        public async Task<CardViewModel> AddDrawnCardAsync(string entranceSpot = null)
         {
             using (ISemaphoreToken token = _semaphoreContext.GetToken())
             using (IDisposable handle = await ConcurrentRestrictor.WaitAsync(token.Semaphore))
@@ -139,7 +130,7 @@ namespace QuataTix.ViewModels.Cards
         /// <summary>
         /// Creates a title card using the preset default background and foreground colours.
         /// </summary>
-        public async Task<CardViewModel> AddTitleCardAsync(string entranceSpot)
+        public async Task<CardViewModel> AddTitleCardAsync(string entranceSpot = null)
         {
             using (ISemaphoreToken token = _semaphoreContext.GetToken())
             using (IDisposable handle = await ConcurrentRestrictor.WaitAsync(token.Semaphore))
@@ -167,7 +158,7 @@ namespace QuataTix.ViewModels.Cards
         /// <summary>
         /// Creates a title card taking its colours from the template.
         /// </summary>
-        public async Task<CardViewModel> AddTitleCardAsync(TextCardTemplate textCardTemplate, string entranceSpot)
+        public async Task<CardViewModel> AddTitleCardAsync(TextCardTemplate textCardTemplate, string entranceSpot = null)
         {
             using (ISemaphoreToken token = _semaphoreContext.GetToken())
             using (IDisposable handle = await ConcurrentRestrictor.WaitAsync(token.Semaphore))
@@ -195,7 +186,7 @@ namespace QuataTix.ViewModels.Cards
         /// <summary>
         /// Creates a title card with the given colours, alignment and font size.
         /// </summary>
-        public async Task<CardViewModel> AddTitleCardAsync(SolidColorBrush background, SolidColorBrush foreground, TextAlignment horizontalAlignment, VerticalAlignment verticalAlignment, double fontSize, string entranceSpot)
+        public async Task<CardViewModel> AddTitleCardAsync(SolidColorBrush background, SolidColorBrush foreground, TextAlignment horizontalAlignment, VerticalAlignment verticalAlignment, double fontSize, string entranceSpot = null)
         {
             using (ISemaphoreToken token = _semaphoreContext.GetToken())
             using (IDisposable handle = await ConcurrentRestrictor.WaitAsync(token.Semaphore))

@@ -1,13 +1,8 @@
 using DravoNia.Foundation;
 using DravoNia.Logging;
 using QuataTix.Models.Cards;
-using QuataTix.Models.Cards.Assets;
 using QuataTix.Models.Cards.Contents;
-using QuataTix.Models.Cards.Inputs;
-using QuataTix.Models.Cards.Serialization;
-using QuataTix.Models.Tools;
 using QuataTix.Services.Sessions.Dispensers;
-using QuataTix.Services.Sessions.Workspaces;
 using Prism.Commands;
 using Prism.Mvvm;
 using System;

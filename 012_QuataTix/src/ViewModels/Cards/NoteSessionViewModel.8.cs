@@ -18,15 +18,12 @@ using Windows.UI.Xaml.Printing;
 
 using DravoNia.Foundation;
 using DravoNia.Logging;
-using DravoNia.Series.DataModels;
 using DravoNia.UI;
 using DravoNiaDX;
 using QuataTix.Models.Cards;
 using QuataTix.Services;
-using QuataTix.Services.Models;
 using QuataTix.Services.Sessions;
 using QuataTix.Services.Sessions.Dispensers;
-using QuataTix.Services.HandWriting;
 using QuataTix.ViewModels.Cards.Gadgets;
 using Prism.Mvvm;
 

@@ -5,16 +5,14 @@ using System.Diagnostics.CodeAnalysis;
 using System.Threading;
 using System.Threading.Tasks;
 using Windows.Foundation;
-using Microsoft.Practices.Unity;
+using Unity;
 using DravoNia.Foundation;
 using QuataTix.UI.DX;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Gadgets;
 using QuataTix.Models.Documents;
-using QuataTix.UI.Extensions.Views;
 using QuataTix.Services.Sessions;
 using QuataTix.Services.Sessions.Dispensers;
-using QuataTix.UI.DX.Surfaces;
 using Windows.Storage;
 using Windows.Storage.Streams;
 

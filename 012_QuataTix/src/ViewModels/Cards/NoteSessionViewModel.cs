@@ -10,22 +10,17 @@ using System.Threading;
 using System.Threading.Tasks;
 using DravoNia.Foundation;
 using DravoNia.UI;
-using DravoNia.Windows.UI.Xaml;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Contents;
 using QuataTix.Models.Local.Views;
 using QuataTix.Models.Remote;
-using QuataTix.Models.Remote.Requests;
 using QuataTix.Services;
 using QuataTix.Services.Sessions;
 using QuataTix.Services.Sessions.Dispensers;
-using QuataTix.Services.Sessions.Timeline;
 using QuataTix.UI;
 using QuataTix.UI.Desktop;
-using QuataTix.ViewModels.Bar;
 using QuataTix.ViewModels.Edit;
 using QuataTix.Views;
-using QuataTix.Views.Cards;
 using Microsoft.Graphics.Canvas;
 using Prism.Events;
 using Prism.Mvvm;
@@ -75,7 +70,7 @@ namespace QuataTix.ViewModels.Cards
             INetworkStatusMonitor networkStatusMonitor,
             ICardClipViewModelFactory clipViewModelFactory,
             INoteSession session,
-            BindableBoolean isScreenSharing)
+            BooleanViewModel isScreenSharing)
         {
             _resourceLoader = resourceLoader;
             _eventAggregator = eventAggregator;
@@ -309,14 +304,6 @@ namespace QuataTix.ViewModels.Cards
             }
 
             return titleBuilder.ToString();
-        }
-
-        public async Task UpdateCourseDataAsync(CancellationToken cancellationToken)
-        {
-            var course = await Session.UpdateCourseAsync(cancellationToken);
-            OnPropertyChanged(nameof(CurrentRole));
-            OnPropertyChanged(nameof(CourseTitle));
-            OnPropertyChanged(nameof(InCourse));
         }
 
         public async Task<List<RemoteUser>> ListRecipientTeachersAsync()
@@ -689,100 +676,11 @@ namespace QuataTix.ViewModels.Cards
             Debug.WriteLine($"NoteSessionViewModel.AddDocumentAsync({entranceSpot}) {end - start}, {received}, {hideAuthor}, {addingViewModels.Count}, ({cancellationToken.IsCancellationRequested})");
         }
 
-        /// <summary>
-        ///     手書きカードを作成してカードのコレクションに追加し、データの保存処理に回します。
-        /// </summary>
-        public async Task<CardViewModel> AddDrawnCardAsync(string entranceSpot = null)
-        {
-            BeginDisplayCell(Session.FullNameOfNote, DisplayType.Drawing);
-
-            var blankCard = BlankCard.Create();
-            var drawingCard = new DrawingCard(blankCard);
-            drawingCard.Validate();
-
-            return await AddCardToAndWriteEditedEventAsync(drawingCard, entranceSpot);
-        }
-
-        /// <summary>
-        ///     タイトルカードを作成してカードのコレクションに追加し、データの保存処理に回します。
-        /// </summary>
-        public async Task<CardViewModel> AddTitleCardAsync(string entranceSpot = null)
-        {
-            BeginDisplayCell(Session.FullNameOfNote, DisplayType.Title);
-
-            var title = new TextCardTemplate
-            {
-                Background = new SolidColorBrush(ColorExtensions.FromHtml("#FFFFFF")),
-                Foreground = new SolidColorBrush(ColorExtensions.FromHtml("#000000")),
-                Alignment = TextAlignment.Center
-            };
-
-            return await AddTitleCardAsync(title, entranceSpot);
-        }
-
-        /// <summary>
-        ///     テキストタイトルカードを作成してカードのコレクションに追加し、データの保存処理に回します。
-        /// </summary>
-        public async Task<CardViewModel> AddTitleCardAsync(TextCardTemplate textCardTemplate, string entranceSpot = null)
-        {
-            var card = new TextCard(textCardTemplate);
-            card.Validate();
-
-            return await AddCardToAndWriteEditedEventAsync(card, entranceSpot);
-        }
-
-        public async Task<CardViewModel> AddTitleCardAsync(SolidColorBrush background, SolidColorBrush foreground, TextAlignment horizontalAlignment, VerticalAlignment verticalAlignment, double fontSize, string entranceSpot = null)
-        {
-            var title = new TextCardTemplate
-            {
-                Background = background,
-                Foreground = foreground,
-                Alignment = horizontalAlignment,
-                VerticalAlignment = verticalAlignment,
-                FontSize = fontSize
-            };
-
-            return await AddTitleCardAsync(title, entranceSpot);
-        }
-
         public async Task<CardViewModel> AddWebPageCardAsync(string entranceSpot = null)
         {
             using (var capture = new WebViewCapture())
             {
                 return await AddWebPageCardAsync(entranceSpot, capture, CancellationToken.None);
-            }
-        }
-
-        async Task<WebPageContent> CreateWebPageContentAsync(IWebViewCapture capture, CancellationToken cancellationToken)
-        {
-            var count = 0;
-            while (true)
-            {
-                if (capture.Initialize())
-                {
-                    // HACK: シークレットモード（ブラウザがプライベートモードかどうか）の取得方法が不明なので
-                    //       完了通知が来ない、かつ ユーザーアクションが無い状態が 2 秒続いたら、必ず読込完了したと見做す
-                    if (!await capture.WaitNavigateCompletedOrUserActionAsync(TimeSpan.FromSeconds(2), cancellationToken))
-                    {
-                        capture.TryStop();
-                    }
-
-                    return new WebPageContent
-                    {
-                        WebSite = new Uri(await capture.GetCurrentSite()),
-                        Source = await capture.GetSourceAsync(),
-                        Title = await capture.GetTitleAsync(),
-                        Width = await capture.GetDocumentWidth(),
-                        Height = await capture.GetDocumentHeight()
-                    };
-                }
-
-                if (count++ >= 10)
-                {
-                    throw new TimeoutException("WebViewの初期化失敗");
-                }
-
-                await Task.Delay(TimeSpan.FromMilliseconds(100));
             }
         }
 
@@ -842,56 +740,6 @@ namespace QuataTix.ViewModels.Cards
             return null;
         }
 
-        async Task<MapContent> CreateMapContentAsync(IMapView mapView, CancellationToken cancellationToken)
-        {
-            const double defaultMinimumAltitude = 500;
-            const double defaultMinimumAltitudeWithMargin = defaultMinimumAltitude * 0.80;
-
-            var location = await mapView.GetCenterCoordinateAsync(cancellationToken);
-
-            double minimumAltitude;
-            double maximumAltitude;
-
-            do
-            {
-                minimumAltitude = await mapView.GetMinimumAltitudeAsync(cancellationToken);
-
-                // altitude の値は 0 が設定されていることがある。その時は defaultMinimumAltitudeWithMargin を代替にする
-                if (minimumAltitude < 1)
-                    minimumAltitude = defaultMinimumAltitudeWithMargin;
-
-                maximumAltitude = await mapView.GetMaximumAltitudeAsync(cancellationToken);
-            } while (double.IsNaN(minimumAltitude) || double.IsInfinity(minimumAltitude) ||
-                     double.IsNaN(maximumAltitude) || double.IsInfinity(maximumAltitude));
-
-            if (minimumAltitude == 0)
-                minimumAltitude = defaultMinimumAltitude;
-
-            var northwest = await mapView.GetCoordinateAsync(0, 0, cancellationToken);
-            var northeast = await mapView.GetCoordinateAsync(mapView.ActualWidth ?? mapView.Width, 0, cancellationToken);
-            var southwest = await mapView.GetCoordinateAsync(0, mapView.ActualHeight ?? mapView.Height, cancellationToken);
-            var southeast = await mapView.GetCoordinateAsync(mapView.ActualWidth ?? mapView.Width, mapView.ActualHeight ?? mapView.Height, cancellationToken);
-            var bounds = new GeoBounds(
-                    new GeoCoordinate(southwest.Latitude, northwest.Longitude),
-                    new GeoCoordinate(northeast.Latitude, southeast.Longitude)
-            );
-
-            await _dirtyHandler.SuspendAsync();
-
-            var mapContent = await Data.SaveNewMapContentAsync(mapView, selector =>
-            {
-                selector.DisplayCenter = location;
-                selector.DisplayBounds = bounds;
-                selector.Heading = mapView.Heading ?? 0.0;
-                selector.Pitch = mapView.Pitch ?? 0.0;
-                selector.ViewType = mapView.ViewType;
-                selector.MinimumAltitude = minimumAltitude;
-                selector.MaximumAltitude = maximumAltitude;
-            }, -1, cancellationToken);
-
-            return mapContent;
-        }
-
         public async Task<CardViewModel> AddMapCardAsync(string entranceSpot, IMapView mapView, CancellationToken cancellationToken)
         {
             BeginDisplayCell(Session.FullNameOfNote, DisplayType.Map);
@@ -906,30 +754,6 @@ namespace QuataTix.ViewModels.Cards
         public async Task UpdateMapContentAsync(IMapView mapView, MapCardViewModel cardViewModel, CancellationToken cancellationToken)
         {
             await Task.FromResult(0);
-        }
-
-        public async Task<CardViewModel> AddPictureCardAsync(StorageFile file, bool isTemporaryFile, string entranceSpot)
-        {
-            BeginDisplayCell(Session.FullNameOfNote, DisplayType.Image);
-
-            var card = isTemporaryFile ?
-                await QuataTix.ViewModels.PictureCardExtensions.CreateCardFromTemporaryFileAsync(file, new CancellationToken()) :
-                await QuataTix.ViewModels.PictureCardExtensions.CreateCardFromFileAsync(file, new CancellationToken());
-            card.Validate();
-
-            return await AddCardToAndWriteEditedEventAsync(card, entranceSpot);
-        }
-
-        public async Task<CardViewModel> AddVideoCardAsync(StorageFile file, bool isTemporaryFile, string entranceSpot)
-        {
-            BeginDisplayCell(Session.FullNameOfNote, DisplayType.Movie);
-
-            var card = isTemporaryFile ?
-                await QuataTix.ViewModels.VideoCardExtensions.CreateCardFromTemporaryFileAsync(file, new CancellationToken()) :
-                await QuataTix.ViewModels.VideoCardExtensions.CreateCardFromFileAsync(file, new CancellationToken());
-            card.Validate();
-
-            return await AddCardToAndWriteEditedEventAsync(card, entranceSpot);
         }
 
         public async Task<ICard> CreatePictureCardFromFileAsync(StorageFile file, bool isTemporaryFile, CancellationToken cancellationToken)

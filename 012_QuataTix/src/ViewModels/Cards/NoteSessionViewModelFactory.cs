@@ -28,7 +28,7 @@ namespace QuataTix.ViewModels.Cards
             _clipViewModelFactory = clipViewModelFactory;
         }
 
-        public NoteSessionViewModel Create(INoteSession session, BindableBoolean isScreenSharing)
+        public NoteSessionViewModel Create(INoteSession session, BooleanViewModel isScreenSharing)
         {
             return new NoteSessionViewModel(_resourceLoader, _eventAggregator, _exceptionHandlingService, _windowInformationService, _networkStatusMonitor, _clipViewModelFactory, session, isScreenSharing);
         }

@@ -15,7 +15,7 @@ namespace QuataTix.ViewModels.Common
         BindableCompatListViewMode ViewMode { get; }
         IEnumerable<IListItemGroupViewModel> ItemGroups { get; }
         ProcessState LoadingState { get; }
-        IBindableString EmptyMessage { get; }
+        IStringViewModel EmptyMessage { get; }
         bool HasHeaderButton { get; }
         string HeaderButtonText { get; }
         ICommand HeaderButtonClickCommand { get; }

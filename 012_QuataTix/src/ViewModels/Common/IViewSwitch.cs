@@ -10,6 +10,6 @@ namespace QuataTix.ViewModels.Common
     {
         ProcessState ShowProgressBarState { get; }
         ProcessState ShowProgressRingState { get; }
-        BindableBoolean IsVisibleControl { get; }
+        BooleanViewModel IsVisibleControl { get; }
     }
 }

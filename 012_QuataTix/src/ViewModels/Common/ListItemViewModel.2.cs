@@ -1,7 +1,6 @@
 using DravoNia.Compat;
 using DravoNia.Foundation;
 using DravoNia.UI;
-using QuataTix.Views.Common;
 using Prism.Mvvm;
 using System.Windows.Input;
 

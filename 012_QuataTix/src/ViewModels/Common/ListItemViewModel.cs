@@ -1,7 +1,6 @@
 using DravoNia.Foundation;
 using DravoNia.UI;
 using QuataTix.Models;
-using QuataTix.Views.Common;
 
 namespace QuataTix.ViewModels.Common
 {

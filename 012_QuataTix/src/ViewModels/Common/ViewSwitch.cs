@@ -11,19 +11,19 @@ namespace QuataTix.ViewModels.Common
     {
         private readonly ProcessState _showProgressBarState;
         private readonly ProcessState _showProgressRingState;
-        private readonly BindableBoolean _isVisibleControl;
+        private readonly BooleanViewModel _isVisibleControl;
 
         public ViewSwitch()
         {
             _showProgressBarState = new ProcessState();
             _showProgressRingState = new ProcessState();
-            _isVisibleControl = new BindableBoolean {Value = true};
+            _isVisibleControl = new BooleanViewModel {Value = true};
         }
 
         public ProcessState ShowProgressBarState => _showProgressBarState;
 
         public ProcessState ShowProgressRingState => _showProgressRingState;
 
-        public BindableBoolean IsVisibleControl => _isVisibleControl;
+        public BooleanViewModel IsVisibleControl => _isVisibleControl;
     }
 }

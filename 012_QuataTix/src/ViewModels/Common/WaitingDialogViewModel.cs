@@ -3,7 +3,6 @@ using System.Threading;
 using System.Windows.Input;
 using DravoNia.Foundation;
 using DravoNia.UI;
-using QuataTix.Resources;
 using Prism.Mvvm;
 
 namespace QuataTix.ViewModels.Common

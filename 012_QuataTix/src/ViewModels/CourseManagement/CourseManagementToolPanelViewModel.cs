@@ -24,7 +24,7 @@ namespace QuataTix.ViewModels.CourseManagement
         public CourseManagementToolPanelViewModel(IEventAggregator eventAggregator,
                                                   ISafeCommandFactory safeCommandFactory,
                                                   IResourceLoader resourceLoader,
-                                                  IBindableBoolean appealAttendanceListButton)
+                                                  IBooleanViewModel appealAttendanceListButton)
         {
             AppealAttendanceListButton = appealAttendanceListButton;
 
@@ -398,7 +398,7 @@ namespace QuataTix.ViewModels.CourseManagement
             get { return _attendanceListDialogViewModel; }
         }
 
-        public IBindableBoolean AppealAttendanceListButton { get; }
+        public IBooleanViewModel AppealAttendanceListButton { get; }
     }
 
     public sealed class ScreenLockChangedEventArgs : EventArgs

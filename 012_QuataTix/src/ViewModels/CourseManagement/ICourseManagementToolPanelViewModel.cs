@@ -25,7 +25,7 @@ namespace QuataTix.ViewModels.CourseManagement
         /// <summary>
         /// When set, the attendance button draws attention to itself.
         /// </summary>
-        IBindableBoolean AppealAttendanceListButton { get; }
+        IBooleanViewModel AppealAttendanceListButton { get; }
         bool CanShowUserAttendanceList { get; }
     }
 }

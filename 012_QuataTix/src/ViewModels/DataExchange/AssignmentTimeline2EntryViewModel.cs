@@ -1,5 +1,4 @@
 using QuataTix.Models.Remote;
-using QuataTix.ViewModels.Rooms;
 using Prism.Mvvm;
 using Prism.Windows.AppModel;
 using System;

@@ -37,7 +37,7 @@ namespace QuataTix.ViewModels.DataExchange
         private readonly DocumentPreviewDialogViewModel _previewDialogViewModel;
         private readonly IPrintService _printService;
         private readonly ProcessState _processState;
-        private readonly BindableBoolean _showSentBackNotification;
+        private readonly BooleanViewModel _showSentBackNotification;
         private readonly ITrajectoryPointerViewViewModel _trajectoryPointerViewViewModel;
         private CompareDocumentCollection _documents;
         private bool _isDocumentPreviewing;
@@ -63,7 +63,7 @@ namespace QuataTix.ViewModels.DataExchange
             IServerCapabilitiesViewModel serverCapabilities,
             DrawingSettingsViewModel drawingSettingsViewModel,
             ProcessState showProgressState,
-            BindableBoolean isScreenSharing,
+            BooleanViewModel isScreenSharing,
             IScreenSharingStatusViewViewModel screenSharingStatusViewViewModel,
             ITrajectoryPointerViewViewModel trajectoryPointerViewViewModel,
             IUserSettingsRepository userSettingsRepository)
@@ -77,7 +77,7 @@ namespace QuataTix.ViewModels.DataExchange
             IsScreenSharing = isScreenSharing;
             _trajectoryPointerViewViewModel = trajectoryPointerViewViewModel;
 
-            _showSentBackNotification = new BindableBoolean();
+            _showSentBackNotification = new BooleanViewModel();
             _previewDialogViewModel = new DocumentPreviewDialogViewModel(
                 appPackageInformationService,
                 resourceLoader,
@@ -108,7 +108,7 @@ namespace QuataTix.ViewModels.DataExchange
             UseAllCommand = safeCommandFactory.FromSyncHandler(_processState, UseAllDocuments);
         }
 
-        public IBindableBoolean ShowSentBackNotification => _showSentBackNotification;
+        public IBooleanViewModel ShowSentBackNotification => _showSentBackNotification;
 
         public bool IsTeacher
         {
@@ -143,7 +143,7 @@ namespace QuataTix.ViewModels.DataExchange
 
         public IDocumentPreviewDialogViewModel PreviewDialogViewModel => _previewDialogViewModel;
 
-        public BindableBoolean IsScreenSharing { get; }
+        public BooleanViewModel IsScreenSharing { get; }
         public ICommand ToggleScreenSharingCommand { get; }
 
         public IServerCapabilitiesViewModel ServerCapabilities { get; }

@@ -351,7 +351,7 @@ namespace QuataTix.ViewModels.DataExchange
 			if (cardClip.Count <= 0)
 				throw new InvalidDataException();
 
-			_documentData = _clipViewModelFactory.Create(new DirtyState(), new BindableBoolean());
+			_documentData = _clipViewModelFactory.Create(new DirtyState(), new BooleanViewModel());
 			_documentData.LoadClip(cardClip);
 
 			// update.

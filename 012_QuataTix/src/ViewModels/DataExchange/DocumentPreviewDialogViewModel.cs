@@ -64,7 +64,7 @@ namespace QuataTix.ViewModels.DataExchange
         private readonly ScreenSharingAuthorPresentationEndEvent _screenSharingAuthorPresentationEndEvent;
         private readonly SemaphoreContext _semaphoreContext;
         private readonly ProcessState _showProgressState;
-        private readonly BindableBoolean _showSentBackNotification;
+        private readonly BooleanViewModel _showSentBackNotification;
         private readonly ITrajectoryPointerViewViewModel _trajectoryPointerViewViewModel;
         private readonly ReadOnlyWebCardBrowserDialogViewModel _webCardBrowserDialogViewModel;
         private DocumentPreviewDialogArgs _args;
@@ -106,7 +106,7 @@ namespace QuataTix.ViewModels.DataExchange
                                               IServerCapabilitiesViewModel serverCapabilities,
                                               DrawingSettingsViewModel drawingSettingsViewModel,
                                               ProcessState showProgressState,
-                                              BindableBoolean isScreenSharing,
+                                              BooleanViewModel isScreenSharing,
                                               IScreenSharingStatusViewViewModel screenSharingStatusViewViewModel,
                                               ITrajectoryPointerViewViewModel trajectoryPointerViewViewModel,
                                               bool isAutoHideControlEnabled,
@@ -129,7 +129,7 @@ namespace QuataTix.ViewModels.DataExchange
             ScreenSharingStatusViewViewModel = screenSharingStatusViewViewModel;
             _trajectoryPointerViewViewModel = trajectoryPointerViewViewModel;
             _isAutoHideControlEnabled = isAutoHideControlEnabled;
-            _showSentBackNotification = new BindableBoolean();
+            _showSentBackNotification = new BooleanViewModel();
             _unloadingPosition = -1;
             _semaphoreContext = new SemaphoreContext(1, 1);
             _moveCurrentState = new ProcessState();
@@ -292,7 +292,7 @@ namespace QuataTix.ViewModels.DataExchange
             get { return ScreenSharingStatusViewViewModel?.SyncState; }
         }
 
-        public BindableBoolean IsScreenSharing { get; }
+        public BooleanViewModel IsScreenSharing { get; }
 
         public IWebCardBrowserDialogViewModel WebCardBrowserDialogViewModel
         {
@@ -341,7 +341,7 @@ namespace QuataTix.ViewModels.DataExchange
             private set { SetProperty(ref _downloadPercentage, value); }
         }
 
-        public IBindableBoolean ShowSentBackNotification
+        public IBooleanViewModel ShowSentBackNotification
         {
             get { return _showSentBackNotification; }
         }
@@ -399,11 +399,11 @@ namespace QuataTix.ViewModels.DataExchange
             }
         }
 
-        public BindableBoolean IsVisibleControl
+        public BooleanViewModel IsVisibleControl
         {
             get {
                 if (SourceViewModel?.DocumentData == null) {
-                    return new BindableBoolean { Value = true };
+                    return new BooleanViewModel { Value = true };
                 }
                 return SourceViewModel.DocumentData.IsVisibleControl;
             }

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using DravoNia.Foundation;
 using DravoNia.Logging;
 using DravoNia.UI;
-using QuataTix.Models.IO;
 using QuataTix.Models.Remote;
 using QuataTix.Repositories;
 using QuataTix.Services;

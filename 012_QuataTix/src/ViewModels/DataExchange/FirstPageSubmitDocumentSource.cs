@@ -190,7 +190,7 @@ namespace QuataTix.ViewModels.DataExchange
         }
 
         public Task<FullsetSubmitDocumentSource> LoadFullsetAsync(ICardClipViewModelFactory clipViewModelFactory,
-            BindableBoolean isScreenSharing, IFullscreenDocumentOperationReporter operationReporter,
+            BooleanViewModel isScreenSharing, IFullscreenDocumentOperationReporter operationReporter,
             ScreenSharingSyncState syncState, CancellationToken cancellationToken,
             IProgress<AmountOfDataTransferred> downloadProgress)
         {

@@ -193,7 +193,7 @@ namespace QuataTix.ViewModels.DataExchange
 			this._monitor.Dispose();
 		}
 
-		public static async Task<FullsetSubmitDocumentSource> LoadAsync(Services.Sessions.IDocumentResolver documentResolver, ICardClipViewModelFactory clipViewModelFactory, BindableBoolean isScreenSharing, IFullscreenDocumentOperationReporter operationReporter, ScreenSharingSyncState syncState, Models.Submissions.SubmittedDocumentInfo documentInfo, IEnumerable<KeyValuePair<MipmapLevel, Windows.UI.Xaml.Media.Imaging.BitmapImage>> firstPageThumbnailCache, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress)
+		public static async Task<FullsetSubmitDocumentSource> LoadAsync(Services.Sessions.IDocumentResolver documentResolver, ICardClipViewModelFactory clipViewModelFactory, BooleanViewModel isScreenSharing, IFullscreenDocumentOperationReporter operationReporter, ScreenSharingSyncState syncState, Models.Submissions.SubmittedDocumentInfo documentInfo, IEnumerable<KeyValuePair<MipmapLevel, Windows.UI.Xaml.Media.Imaging.BitmapImage>> firstPageThumbnailCache, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress)
 		{
 			if (documentInfo == null)
 			{

@@ -25,7 +25,7 @@ namespace QuataTix.ViewModels.DataExchange
         ICommand RemoveCommand { get; set; }
         IDocumentPreviewDialogViewModel PreviewDialogViewModel { get; }
 
-        BindableBoolean IsScreenSharing { get; }
+        BooleanViewModel IsScreenSharing { get; }
         ICommand ToggleScreenSharingCommand { get; }
         IServerCapabilitiesViewModel ServerCapabilities { get; }
 
@@ -44,7 +44,7 @@ namespace QuataTix.ViewModels.DataExchange
         ICommand PrintCommand { get; }
 
         bool IsDocumentPreviewing { get; }
-        IBindableBoolean ShowSentBackNotification { get; }
+        IBooleanViewModel ShowSentBackNotification { get; }
         /// <summary>
         /// When true, author names are hidden while documents are compared.
         /// </summary>

@@ -38,7 +38,7 @@ namespace QuataTix.ViewModels.DataExchange
 
         string Title { get; }
         bool IsAsset { get; }
-        BindableBoolean IsVisibleControl { get; }
+        BooleanViewModel IsVisibleControl { get; }
         /// <summary>
         /// True while animation is paused, for instance during a transition.
         /// </summary>
@@ -53,7 +53,7 @@ namespace QuataTix.ViewModels.DataExchange
         double DownloadPercentage { get; }
         bool InTransition { get; }
 
-        BindableBoolean IsScreenSharing { get; }
+        BooleanViewModel IsScreenSharing { get; }
         ICommand ToggleScreenSharingCommand { get; }
         /// <summary>
         /// The annotation commands switch editing on and off; the drawing commands pick pen, eraser
@@ -133,6 +133,6 @@ namespace QuataTix.ViewModels.DataExchange
         string ActionMessage { get; }
         bool IsVisibleActionMessage { get; }
         IScreenSharingStatusViewViewModel ScreenSharingStatusViewViewModel { get; }
-        IBindableBoolean ShowSentBackNotification { get; }
+        IBooleanViewModel ShowSentBackNotification { get; }
     }
 }

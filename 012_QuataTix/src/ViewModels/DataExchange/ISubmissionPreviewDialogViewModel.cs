@@ -72,7 +72,7 @@ namespace QuataTix.ViewModels.DataExchange
         /// Compare mode: documents are selected first, then CompareCommand opens the comparison
         /// dialog.
         /// </summary>
-        IBindableBoolean IsReadyComparing { get; }
+        IBooleanViewModel IsReadyComparing { get; }
         bool IsSelectedAll { get; }
         bool IsSelectedAny { get; }
         int SelectedCount { get; }
@@ -85,7 +85,7 @@ namespace QuataTix.ViewModels.DataExchange
 
         IEnumerable<ISubmitDocumentViewModel> Documents { get; }
         IDocumentPreviewDialogViewModel DocumentPreviewDialogViewModel { get; }
-        IBindableBoolean ShowSentBackNotification { get; }
+        IBooleanViewModel ShowSentBackNotification { get; }
 
         IExpiryDateSettingDialogViewModel ExpiryDateSettingDialogViewModel { get; }
         /// <summary>

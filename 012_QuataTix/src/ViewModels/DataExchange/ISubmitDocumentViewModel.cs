@@ -17,7 +17,7 @@ namespace QuataTix.ViewModels.DataExchange
         IDocumentPreviewSourceViewModel,
         IUpdateTrackableDocumentSourceViewModel
     {
-        IBindableBoolean IsPrepareing { get; }
+        IBooleanViewModel IsPrepareing { get; }
 
         long PublisherId { get; }
 

@@ -31,9 +31,7 @@ using Windows.Storage.Streams;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Media.Imaging;
-using QuataTix.ViewModels.Documents;
 using DravoNia.UI;
-using QuataTix.UI.Documents;
 using DravoNia.Compat;
 using DravoNia.Series;
 
@@ -296,10 +294,10 @@ namespace QuataTix.ViewModels.DataExchange {
                 throw new InvalidDataException();
             }
 
-            // The preview clip gets a fresh DirtyState and BindableBoolean that are never read
+            // The preview clip gets a fresh DirtyState and BooleanViewModel that are never read
             // back here, so edits made during preview are not saved through this view model.
             // SaveChangedAsync does nothing.
-            _documentData = _cardClipViewModelFactory.Create(new DirtyState(), new BindableBoolean());
+            _documentData = _cardClipViewModelFactory.Create(new DirtyState(), new BooleanViewModel());
             _documentData.LoadClip(cardClip);
             // This seeds card 0 with the first-page mipmap cache that already served the
             // thumbnails, so the first frame can show without rendering the page again.

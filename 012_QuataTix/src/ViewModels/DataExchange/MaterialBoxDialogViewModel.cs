@@ -4,7 +4,6 @@ using DravoNia.UI;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Documents;
 using QuataTix.Services;
-using QuataTix.Services.Documents;
 using QuataTix.Services.Print;
 using QuataTix.Services.Remote;
 using QuataTix.Services.Sessions;
@@ -84,7 +83,7 @@ namespace QuataTix.ViewModels.DataExchange
             _materialBoxViewModel = new MaterialBoxViewModel(resourceLoader, safeCommandFactory, windowInformationService, networkStatusMonitor, clipViewModelFactory, false, OnItemClickAsync, OnItemDeleteAsync);
             _selectMaterialBoxFolderDialogViewModel = new SelectMaterialBoxFolderDialogViewModel(resourceLoader, safeCommandFactory, windowInformationService, networkStatusMonitor, clipViewModelFactory);
             _previewDialogViewModel = new DocumentPreviewDialogViewModel(appPackageInformationService, resourceLoader,
-                eventAggregator, safeCommandFactory, exceptionHandlingService, messageDialogService, printService, networkStatusMonitor, webBrowseInformationService, serverCapabilities, new DrawingSettingsViewModel(), new ProcessState(), new BindableBoolean(), screenSharingStatusViewViewModel, new NullTrajectoryPointerViewViewModel(), isEditMode: false, userSettingsRepository: userSettingsRepository);
+                eventAggregator, safeCommandFactory, exceptionHandlingService, messageDialogService, printService, networkStatusMonitor, webBrowseInformationService, serverCapabilities, new DrawingSettingsViewModel(), new ProcessState(), new BooleanViewModel(), screenSharingStatusViewViewModel, new NullTrajectoryPointerViewViewModel(), isEditMode: false, userSettingsRepository: userSettingsRepository);
             // Each edit command below shares this ProcessState, so the commands share one busy
             // state rather than each tracking its own.
             _unsupportedItemDialogViewModel = new MaterialBoxUnsupportedItemDialogViewModel(resourceLoader, safeCommandFactory, messageDialogService);

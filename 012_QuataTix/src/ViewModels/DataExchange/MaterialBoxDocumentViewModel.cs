@@ -199,7 +199,7 @@ namespace QuataTix.ViewModels.DataExchange
 			// state is changed.
 			if (clip.Count <= 0)
 				throw new InvalidDataException();
-			this.DocumentData = this._cardClipViewModelFactory.Create(new DirtyState(), new BindableBoolean());
+			this.DocumentData = this._cardClipViewModelFactory.Create(new DirtyState(), new BooleanViewModel());
 			this.DocumentData.LoadClip(clip);
 			// Seeds the loaded first card's thumbnail cache from the first-page mipmap so the
 			// preview can reuse images already rendered.

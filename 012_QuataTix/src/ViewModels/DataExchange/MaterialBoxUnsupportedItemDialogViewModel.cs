@@ -1,7 +1,6 @@
 using DravoNia.Foundation;
 using DravoNia.Logging;
 using DravoNia.UI;
-using QuataTix.Log;
 using QuataTix.Services;
 using QuataTix.ViewModels.Common;
 using Prism.Windows.AppModel;

@@ -6,7 +6,6 @@ using QuataTix.Models.Remote;
 using QuataTix.Services.Sessions;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.Cards;
-using QuataTix.ViewModels.Rooms;
 using Prism.Mvvm;
 using Prism.Windows.AppModel;
 using System;

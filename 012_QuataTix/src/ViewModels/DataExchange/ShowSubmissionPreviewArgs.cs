@@ -14,7 +14,7 @@ namespace QuataTix.ViewModels.DataExchange
     {
         public ShowSubmissionPreviewArgs(
             INoteSession noteSession,
-            BindableBoolean isScreenSharing,
+            BooleanViewModel isScreenSharing,
             ServerClock serverClock,
             long submissionNumber,
             string submissionMessage,
@@ -38,7 +38,7 @@ namespace QuataTix.ViewModels.DataExchange
 
         public INoteSession NoteSession { get; }
 
-        public BindableBoolean IsScreenSharing { get; }
+        public BooleanViewModel IsScreenSharing { get; }
 
         public ServerClock ServerClock { get; }
 

@@ -26,7 +26,7 @@ namespace QuataTix.ViewModels.DataExchange {
     /// </summary>
     public sealed class SubmissionDialogViewModel
         : DialogSource<IEnumerable<SubmittedDocumentData>>, ISubmissionDialogViewModel {
-        readonly BindableBoolean _isScreenSharing;
+        readonly BooleanViewModel _isScreenSharing;
         readonly IMessageDialogService _messageDialogService;
         readonly INetworkStatusMonitor _networkStatusMonitor;
         readonly SubmissionPreviewDialogViewModel _previewDialogViewModel;
@@ -34,7 +34,7 @@ namespace QuataTix.ViewModels.DataExchange {
         readonly ISafeCommandFactory _safeCommandFactory;
         SubmissionHeadlineCollectionViewModel _collectionViewModel;
 
-        public SubmissionDialogViewModel(IAppPackageInformationService appPackageInformationService, IEventAggregator eventAggregator, IResourceLoader resourceLoader, IExceptionHandlingService exceptionHandlingService, ISafeCommandFactory safeCommandFactory, IMessageDialogService messageDialogService, IPrintService printService, INetworkStatusMonitor networkStatusMonitor, IWebBrowseInformationService webBrowseInformationService, ISubmissionSettingsRepository submissionSettingsRepository, ICardClipViewModelFactory clipViewModelFactory, IServerCapabilitiesViewModel serverCapabilities, DrawingSettingsViewModel drawingSettingsViewModel, ProcessState showProgressState, BindableBoolean isScreenSharing, IScreenSharingStatusViewViewModel screenSharingStatusViewViewModel, ITrajectoryPointerViewViewModel trajectoryPointerViewViewModel, IUserSettingsRepository userSettingsRepository) {
+        public SubmissionDialogViewModel(IAppPackageInformationService appPackageInformationService, IEventAggregator eventAggregator, IResourceLoader resourceLoader, IExceptionHandlingService exceptionHandlingService, ISafeCommandFactory safeCommandFactory, IMessageDialogService messageDialogService, IPrintService printService, INetworkStatusMonitor networkStatusMonitor, IWebBrowseInformationService webBrowseInformationService, ISubmissionSettingsRepository submissionSettingsRepository, ICardClipViewModelFactory clipViewModelFactory, IServerCapabilitiesViewModel serverCapabilities, DrawingSettingsViewModel drawingSettingsViewModel, ProcessState showProgressState, BooleanViewModel isScreenSharing, IScreenSharingStatusViewViewModel screenSharingStatusViewViewModel, ITrajectoryPointerViewViewModel trajectoryPointerViewViewModel, IUserSettingsRepository userSettingsRepository) {
             _resourceLoader = resourceLoader;
             _safeCommandFactory = safeCommandFactory;
             _messageDialogService = messageDialogService;

@@ -2,8 +2,6 @@ namespace QuataTix.ViewModels.DataExchange
 {
     using DravoNia.Foundation;
     using DravoNia.Logging;
-    using DravoNia.UI.Data;
-    using QuataTix.Extensions;
     using QuataTix.Models.Remote;
     using QuataTix.Services;
     using QuataTix.Services.Sessions;

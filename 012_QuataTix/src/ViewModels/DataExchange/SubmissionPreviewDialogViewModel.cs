@@ -96,7 +96,7 @@ namespace QuataTix.ViewModels.DataExchange
 
 		private readonly ProcessState _showProgressState;
 
-		private readonly BindableBoolean _isScreenSharing;
+		private readonly BooleanViewModel _isScreenSharing;
 
 		private readonly IScreenSharingStatusViewViewModel _screenSharingStatusViewViewModel;
 
@@ -104,7 +104,7 @@ namespace QuataTix.ViewModels.DataExchange
 
 		private readonly List<ISubmitDocumentViewModel> _selection;
 
-		private readonly BindableBoolean _showSentBackNotification;
+		private readonly BooleanViewModel _showSentBackNotification;
 
 		private SubmitDocumentCollection _documents;
 
@@ -145,7 +145,7 @@ namespace QuataTix.ViewModels.DataExchange
 			IServerCapabilitiesViewModel serverCapabilities,
 			DrawingSettingsViewModel drawingSettingsViewModel,
 			ProcessState showProgressState,
-			BindableBoolean isScreenSharing,
+			BooleanViewModel isScreenSharing,
 			IScreenSharingStatusViewViewModel screenSharingStatusViewViewModel,
 			ITrajectoryPointerViewViewModel trajectoryPointerViewViewModel,
 			IUserSettingsRepository userSettingsRepository)
@@ -194,8 +194,8 @@ namespace QuataTix.ViewModels.DataExchange
 			};
 			_countDownTimer.Tick += _countDownTimer_Tick;
 
-			_isReadyComparing = new BindableBoolean();
-			_showSentBackNotification = new BindableBoolean();
+			_isReadyComparing = new BooleanViewModel();
+			_showSentBackNotification = new BooleanViewModel();
 			_expiryDateSettingDialogViewModel = new ExpiryDateSettingDialogViewModel(safeCommandFactory, showProgressState);
 			_querySubmissionMessageDialogViewModel = new QueryTextDialogViewModel(safeCommandFactory, resourceLoader.GetString("Code_QuerySubmissionMessage"));
 
@@ -1176,14 +1176,14 @@ namespace QuataTix.ViewModels.DataExchange
 
 		#region 並べて閲覧
 
-		public IBindableBoolean IsReadyComparing
+		public IBooleanViewModel IsReadyComparing
 		{
 			get
 			{
 				return _isReadyComparing;
 			}
 		}
-		private readonly BindableBoolean _isReadyComparing;
+		private readonly BooleanViewModel _isReadyComparing;
 
 		public bool IsSelectedAll
 		{
@@ -1270,7 +1270,7 @@ namespace QuataTix.ViewModels.DataExchange
 			}
 		}
 
-		public IBindableBoolean ShowSentBackNotification
+		public IBooleanViewModel ShowSentBackNotification
 		{
 			get { return _showSentBackNotification; }
 		}

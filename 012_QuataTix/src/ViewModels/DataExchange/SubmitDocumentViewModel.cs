@@ -6,18 +6,14 @@ using System.Threading.Tasks;
 using Windows.Foundation;
 using QuataTix.Events.ScreenSharing;
 using QuataTix.Formatting;
-using QuataTix.Models.DataExchange;
 using QuataTix.Models.Documents;
 using DravoNia.Foundation;
 using DravoNia.Logging;
 using DravoNia.UI;
-using DravoNia.UI.Controls;
 using Prism.Events;
 using Prism.Mvvm;
 using QuataTix.Models.Remote;
-using QuataTix.Models.Sessions;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.Annotations;
 using QuataTix.UI.DX;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.Cards;
@@ -28,7 +24,6 @@ using Prism.Windows.AppModel;
 using Windows.UI.Xaml.Media.Imaging;
 using System.Windows.Input;
 using Windows.UI.Xaml.Data;
-using QuataTix.Models.Documents.Submissions;
 using QuataTix.UI.ItemsControls;
 
 namespace QuataTix.ViewModels.DataExchange
@@ -47,7 +42,7 @@ namespace QuataTix.ViewModels.DataExchange
 		private readonly Func<IDocumentPreviewSourceViewModel, Task> _comparePreviewFunc;
 		private readonly Func<IDocumentPreviewSourceViewModel, Task> _documentPreviewFunc;
 
-		private readonly BindableBoolean _isScreenSharing;
+		private readonly BooleanViewModel _isScreenSharing;
 		private readonly IFullscreenDocumentOperationReporter _operationReporter;
 		private readonly IResourceLoader _resourceLoader;
 		private readonly IReference<string> _submissionMessage;
@@ -80,10 +75,10 @@ namespace QuataTix.ViewModels.DataExchange
 			IFullscreenDocumentOperationReporter operationReporter,
 			Func<IDocumentPreviewSourceViewModel, Task> documentPreviewFunc,
 			Func<IDocumentPreviewSourceViewModel, Task> comparePreviewFunc,
-			IBindableBoolean isPrepareing,
+			IBooleanViewModel isPrepareing,
 			long publisherId,
 			RemoteUser publisher,
-			BindableBoolean isScreenSharing,
+			BooleanViewModel isScreenSharing,
 			ScreenSharingSyncState syncState,
 			IReference<string> submissionMessage,
 			DateTimeOffset? expiryDate,
@@ -110,7 +105,7 @@ namespace QuataTix.ViewModels.DataExchange
 			_isReveal = isReveal;
 			_isMasked = isMasked;
 			OriginRectProxy = new KnownScreenRectProxy();
-			IsSelecting = new BindableBoolean();
+			IsSelecting = new BooleanViewModel();
 			_documentSource = new NullSubmitDocumentSource();
 			var processState = new ProcessState();
 			ContentTimestamp = DateTime.UtcNow;
@@ -378,9 +373,9 @@ namespace QuataTix.ViewModels.DataExchange
 
 		public INoteSession NoteSession { get; }
 
-		public IBindableBoolean IsPrepareing { get; }
+		public IBooleanViewModel IsPrepareing { get; }
 
-		public IBindableBoolean IsSelecting { get; }
+		public IBooleanViewModel IsSelecting { get; }
 
 		public DocumentAttachment Attachment => DocumentAttachment.Latest;
 

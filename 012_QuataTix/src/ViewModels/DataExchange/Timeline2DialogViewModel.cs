@@ -56,7 +56,7 @@ namespace QuataTix.ViewModels.DataExchange
                 safeCommandFactory, exceptionHandlingService,
                 messageDialogService, printService, networkStatusMonitor, webBrowseInformationService,
                 serverCapabilities,
-                new DrawingSettingsViewModel(), new ProcessState(), new BindableBoolean(),
+                new DrawingSettingsViewModel(), new ProcessState(), new BooleanViewModel(),
                 screenSharingStatusViewViewModel,
                 new NullTrajectoryPointerViewViewModel(),
                 false,

@@ -76,7 +76,7 @@ namespace QuataTix.ViewModels.DataExchange
                 serverCapabilities,
                 new DrawingSettingsViewModel(),
                 new ProcessState(),
-                new BindableBoolean(),
+                new BooleanViewModel(),
                 screenSharingStatusViewViewModel,
                 new NullTrajectoryPointerViewViewModel(),
                 isModalDialog: false,

@@ -105,7 +105,7 @@ namespace QuataTix.ViewModels.DataExchange
             }
 
             // 文書データを閲覧ビューモデルに設定して生成
-            this.DocumentData = _clipViewModelFactory.Create(new DirtyState(), new BindableBoolean());
+            this.DocumentData = _clipViewModelFactory.Create(new DirtyState(), new BooleanViewModel());
             this.DocumentData.LoadClip(cardClip);
             // Seeds the first card's thumbnails from the mipmap cache already filled by the
             // timeline.

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using DravoNia.Foundation;
-using DravoNia.Foundation.Availability;
 using DravoNia.UI;
 using QuataTix.Models.Cards.Contents;
 using QuataTix.UI.Transitions;

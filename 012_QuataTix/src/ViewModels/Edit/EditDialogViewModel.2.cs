@@ -1,34 +1,13 @@
 using DravoNia.Compat;
-using DravoNia.Encoding;
 using DravoNia.Foundation;
-using DravoNia.IO;
 using DravoNia.Logging;
 using DravoNia.Series;
 using DravoNia.UI;
-using DravoNia.Windows.Capture;
-using DravoNia.Windows.Storage.Capture;
 using QuataTix.Events;
-using QuataTix.Events.Cards;
-using QuataTix.Events.Cards.State;
-using QuataTix.Events.DataExchange;
 using QuataTix.Events.Print;
-using QuataTix.Models.Media;
-using QuataTix.Models.RecentUse;
 using QuataTix.Models.Remote;
-using QuataTix.Messaging;
-using QuataTix.Models.Work;
-using QuataTix.Resources;
-using QuataTix.Services.Agent;
-using QuataTix.Services.Cards;
-using QuataTix.Services.Cards.SocketPlate;
-using QuataTix.Services.Common.MemoryMonitoring;
-using QuataTix.Services.DataSources;
-using QuataTix.Services.HotKeys;
 using QuataTix.Services.Print;
-using QuataTix.Services.ScreenSharing;
 using QuataTix.Services.Sessions;
-using QuataTix.Services.Urls;
-using QuataTix.Services.Works;
 using QuataTix.UI.Desktop;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.BackgroundTaskMonitor;
@@ -36,15 +15,7 @@ using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.Common;
 using QuataTix.ViewModels.Controls;
 using QuataTix.ViewModels.DataExchange;
-using QuataTix.ViewModels.Messaging;
-using QuataTix.ViewModels.Network;
-using QuataTix.ViewModels.Providing;
 using QuataTix.ViewModels.ScreenSharing;
-using QuataTix.ViewModels.Services.LocalServer;
-using QuataTix.ViewModels.Sessions;
-using QuataTix.ViewModels.Works;
-using QuataTix.Views.Common;
-using QuataTix.Models.Data;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;
@@ -69,33 +40,14 @@ using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Media.Imaging;
-using QuataTix.Data.Remote;
-using QuataTix.Storage.Extensions;
-using QuataTix.Data.Local;
 using DravoNiaDX;
 using Microsoft.Graphics.Canvas;
 using DravoNiaPdf;
-using DravoNiaPdf.Models.Entitys;
-using QuataTix.Workflows;
-using QuataTix.Storage.Entitys;
-using QuataTix.Models.Print;
-using QuataTix.Models.Sessions;
 using QuataTix.UI.Converters;
-using QuataTix.Data.Remote.Resources;
-using QuataTix.Services.Browse;
-using QuataTix.Services.Public;
 using QuataTix.Services.Local;
-using QuataTix.Services.LocalServer;
 using QuataTix.UI.DX;
-using DravoNia.UI.Controls;
-using QuataTix.Messaging.Requests.ScreenSharing;
-using QuataTix.Messaging.Commands.ScreenSharing;
-using QuataTix.Messaging.Requests;
 using QuataTix.Services;
 using QuataTix.Models;
-using QuataTix.ViewModels.Localization;
-using QuataTix.Messaging.Commands.Localization;
-using QuataTix.Models.Media.Extensions;
 
 namespace QuataTix.ViewModels.Edit
 {
@@ -439,7 +391,7 @@ namespace QuataTix.ViewModels.Edit
 
         #region IsScreenSharingProperty
 
-        public BindableBoolean IsScreenSharing => _isScreenSharing;
+        public BooleanViewModel IsScreenSharing => _isScreenSharing;
 
         #endregion
 

@@ -2,7 +2,6 @@
 
 using System.Threading;
 using System.Threading.Tasks;
-using QuataTix.Services.Keyboard;
 using QuataTix.Services.Sessions.Dispensers;
 using QuataTix.UI;
 using QuataTix.UI.DX;

@@ -9,21 +9,13 @@ using Windows.Foundation;
 using Windows.Storage;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Media;
-using QuataTix.Models.Annotation;
 using QuataTix.Models.Cards;
-using QuataTix.Models.Shares;
 using QuataTix.Services;
-using QuataTix.Services.Audios;
-using QuataTix.Services.Cards;
-using QuataTix.Services.CardSeries;
 using QuataTix.Services.Sessions;
 using QuataTix.Services.Sessions.Dispensers;
 using QuataTix.UI.DX;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.Cards;
-using QuataTix.ViewModels.Shares;
-using QuataTix.ViewModels.Shares.Controls;
-using QuataTix.ViewModels.Shares.Toolbars;
 using QuataTix.Views;
 
 namespace QuataTix.ViewModels.Edit

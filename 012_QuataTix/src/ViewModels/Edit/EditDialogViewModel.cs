@@ -126,7 +126,7 @@ namespace QuataTix.ViewModels.Edit
         /// <summary>
         /// 画面共有中状態を表す値。
         /// </summary>
-        private readonly BindableBoolean _isScreenSharing;
+        private readonly BooleanViewModel _isScreenSharing;
 
         /// <summary>
         /// 画面共有ステータス表示ビューViewModel。
@@ -379,7 +379,7 @@ namespace QuataTix.ViewModels.Edit
             DrawingSettingsViewModel drawingSettingsViewModel,
             ProcessState editState,
             ProcessState showProgressState,
-            BindableBoolean isScreenSharing,
+            BooleanViewModel isScreenSharing,
             IScreenSharingStatusViewViewModel screenSharingStatusViewModel,
             ITrajectoryPointerViewViewModel trajectoryPointerViewViewModel,
             ICourseManagementToolPanelViewModel courseManagementToolPanelViewModel,

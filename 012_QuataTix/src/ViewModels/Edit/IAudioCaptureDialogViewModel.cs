@@ -1,9 +1,9 @@
 using DravoNia.UI;
 using DravoNia;
-using QuataTix.Logic.ViewModels.Cards;
+using QuataTix.ViewModels.Cards;
 using System.Windows.Input;
 
-namespace QuataTix.Logic.ViewModels.Edit
+namespace QuataTix.ViewModels.Edit
 {
     /// <summary>
     /// Commands for capture, playback, and submit or cancel of the dialog; State exposes the

@@ -5,20 +5,15 @@ using QuataTix.UI.DX;
 using System.Windows.Input;
 using Windows.Foundation;
 using Windows.UI.Xaml.Data;
-using QuataTix.ViewModels.Cards.Details;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.Cards;
 using QuataTix.Services;
 using QuataTix.Services.Sessions;
-using QuataTix.Models.Cards.Details;
-using QuataTix.Services.Collections;
 using QuataTix.ViewModels.ScreenSharing;
 using QuataTix.Models.Remote;
-using QuataTix.Models.Cards.Details.Printing;
 using QuataTix.ViewModels.Common;
 using QuataTix.ViewModels.Trajectory;
 using QuataTix.ViewModels.DataExchange;
-using QuataTix.Models.Print;
 using QuataTix.ViewModels.BackgroundTaskMonitor;
 
 namespace QuataTix.ViewModels.Edit
@@ -36,7 +31,7 @@ namespace QuataTix.ViewModels.Edit
 
         bool IsAnimationSuspended { get; }
 
-        BindableBoolean IsVisibleControl { get; }
+        BooleanViewModel IsVisibleControl { get; }
 
 
         ICommand GoBackCommand { get; }
@@ -143,7 +138,7 @@ namespace QuataTix.ViewModels.Edit
         /// </summary>
         bool ShouldDrawPaletteShowing { get; }
 
-        BindableBoolean IsScreenSharing { get; }
+        BooleanViewModel IsScreenSharing { get; }
 
         ICommand ToggleScreenSharingCommand { get; }
 

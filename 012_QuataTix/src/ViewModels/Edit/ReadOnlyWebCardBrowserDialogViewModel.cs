@@ -8,7 +8,6 @@ using QuataTix.Services;
 using QuataTix.ViewModels.Cards;
 
 using SR = QuataTix.StringResources;
-using DravoNia.Foundation.Availability;
 
 namespace QuataTix.ViewModels.Edit
 {

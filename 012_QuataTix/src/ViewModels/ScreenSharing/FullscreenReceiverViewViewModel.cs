@@ -164,7 +164,7 @@ namespace QuataTix.ViewModels.ScreenSharing
 
         public ITrajectoryPointerSwitch TrajectoryPointerSwitch => _trajectoryPointerViewViewModel;
 
-        public BindableBoolean IsVisibleControl => _viewSwitch.IsVisibleControl;
+        public BooleanViewModel IsVisibleControl => _viewSwitch.IsVisibleControl;
 
         public ICommand ToggleVisibleControlCommand { get; }
 

@@ -27,7 +27,7 @@ namespace QuataTix.ViewModels.ScreenSharing
         FlexViewboxLayout ViewboxLayout { get; }
 
         // UI を表示するか否かを示す値。
-        BindableBoolean IsVisibleControl { get; }
+        BooleanViewModel IsVisibleControl { get; }
 
         // UI の表示 / 非表示を切りかえる。
         ICommand ToggleVisibleControlCommand { get; }

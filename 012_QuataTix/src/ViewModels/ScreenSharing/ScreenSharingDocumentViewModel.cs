@@ -1,9 +1,7 @@
 using Prism.Events;
 using DravoNia.Foundation;
-using DravoNia.Services.Documents;
 using DravoNia.UI;
 using QuataTix.UI.DX;
-using QuataTix.Events.Cards;
 using QuataTix.Events.ScreenSharing;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Sessions;
@@ -20,7 +18,6 @@ using Windows.Foundation;
 using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media;
-using QuataTix.Services.LoggingProtocol;
 using System.Threading;
 using Windows.UI.Xaml.Media.Imaging;
 using Microsoft.Graphics.Canvas.Geometry;
@@ -33,15 +30,10 @@ using Prism.Mvvm;
 using Windows.Foundation.Collections;
 using Windows.System;
 using Windows.UI.Input;
-using DravoNia.ToolKit;
 using QuataTix.Formatting;
-using QuataTix.ManagedResources.Formatting;
 using DravoNia.Logging;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Documents;
-using QuataTix.ViewModels.Assignments;
-using QuataTix.ViewModels.Resources;
-using QuataTix.Services.Resources;
 using Microsoft.Graphics.Canvas;
 using QuataTix.UI.Transitions;
 
@@ -383,7 +375,7 @@ namespace QuataTix.ViewModels.ScreenSharing
                 cancellationToken.ThrowIfCancellationRequested();
 
                 var cvm = _clipViewModelFactory.Create(new DirtyState(),
-                                                       new BindableBoolean() { Value = true });
+                                                       new BooleanViewModel() { Value = true });
                 cvm.LoadClip(clip);
 
                 // Only the first element of the loaded clip view model is shown, as a grouped

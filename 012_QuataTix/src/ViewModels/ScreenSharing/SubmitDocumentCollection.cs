@@ -29,8 +29,8 @@ namespace QuataTix.ViewModels.ScreenSharing
         private readonly IDictionary<Int64, ISubmitDocumentViewModel> _dictionary;
         private readonly Func<IDocumentPreviewSourceViewModel, System.Threading.Tasks.Task> _documentPreviewFunc;
         private readonly IEventAggregator _eventAggregator;
-        private readonly IBindableBoolean _isPrepareing;
-        private readonly BindableBoolean _isScreenSharing;
+        private readonly IBooleanViewModel _isPrepareing;
+        private readonly BooleanViewModel _isScreenSharing;
         private readonly INoteSession _noteSession;
         private readonly IFullscreenDocumentOperationReporter _operationReporter;
         private readonly IDictionary<ISubmitDocumentViewModel, Int32> _orderIndex;
@@ -46,7 +46,7 @@ namespace QuataTix.ViewModels.ScreenSharing
         private Boolean _suspendOrderChanged;
         private DateTimeOffset? _expiryDate;
 
-        public SubmitDocumentCollection(IEventAggregator eventAggregator, IResourceLoader resourceLoader, ISafeCommandFactory safeCommandFactory, INoteSession noteSession, ICardClipViewModelFactory clipViewModelFactory, IFullscreenDocumentOperationReporter operationReporter, Func<IDocumentPreviewSourceViewModel, System.Threading.Tasks.Task> documentPreviewFunc, Func<IDocumentPreviewSourceViewModel, System.Threading.Tasks.Task> comparePreviewFunc, IBindableBoolean isPrepareing, BindableBoolean isScreenSharing, ScreenSharingSyncState syncState, IReference<String> submissionMessage, DateTimeOffset? expiryDate, SubmissionPreviewMode previewMode, Boolean isReveal, Boolean isMasked)
+        public SubmitDocumentCollection(IEventAggregator eventAggregator, IResourceLoader resourceLoader, ISafeCommandFactory safeCommandFactory, INoteSession noteSession, ICardClipViewModelFactory clipViewModelFactory, IFullscreenDocumentOperationReporter operationReporter, Func<IDocumentPreviewSourceViewModel, System.Threading.Tasks.Task> documentPreviewFunc, Func<IDocumentPreviewSourceViewModel, System.Threading.Tasks.Task> comparePreviewFunc, IBooleanViewModel isPrepareing, BooleanViewModel isScreenSharing, ScreenSharingSyncState syncState, IReference<String> submissionMessage, DateTimeOffset? expiryDate, SubmissionPreviewMode previewMode, Boolean isReveal, Boolean isMasked)
         {
             this._expiryDate = expiryDate;
             this._isMasked = isMasked;

@@ -8,14 +8,11 @@ using System.Windows.Input;
 using QuataTix.ViewModels.Common;
 using Prism.Commands;
 using Prism.Mvvm;
-using Prism.Windows.AppModel.Toolkit;
 using DravoNia.Foundation;
 using DravoNia.Logging;
 using DravoNia.UI;
 using DravoNia.Compat;
 using QuataTix.Services;
-using QuataTix.Services.Storage;
-using QuataTix.Services.Logging;
 using QuataTix.Services.Sessions;
 using QuataTix.Models.Local;
 using QuataTix.Models.Local.Views;
@@ -66,9 +63,9 @@ namespace QuataTix.ViewModels.SelectNote
                 this._showProgressState = showProgressState;
                 this.LoadingState = new ProcessState();
 #pragma warning disable SA1107 // Code must not contain multiple statements on one line
-                // The writable BindableString is handed to the item collection, which sets it,
+                // The writable StringViewModel is handed to the item collection, which sets it,
                 // while the page exposes it only through the read-only interface.
-                var emptyMessage = new BindableString(); this.EmptyMessage = emptyMessage;
+                var emptyMessage = new StringViewModel(); this.EmptyMessage = emptyMessage;
 #pragma warning restore SA1107 // Code must not contain multiple statements on one line
                 this._itemGroups = new ItemGroupCollection(
                     safeCommandFactory, userSession, processState, this.LoadingState, emptyMessage, serialExecutor, showSubjectList, ChangedEventSources.Empty);
@@ -98,7 +95,7 @@ namespace QuataTix.ViewModels.SelectNote
 
             public string Message => this._resourceLoader.GetString("Code_SelectGroupToAddCourse");
 
-            public IBindableString EmptyMessage { get; }
+            public IStringViewModel EmptyMessage { get; }
 
             public bool HasHeaderButton => true;
 
@@ -182,7 +179,7 @@ namespace QuataTix.ViewModels.SelectNote
             {
                 private readonly IChangedEventSource _changedEventSource;
 
-                private readonly BindableString _emptyMessage;
+                private readonly StringViewModel _emptyMessage;
 
                 private readonly IProcessState _loadingState;
 
@@ -200,7 +197,7 @@ namespace QuataTix.ViewModels.SelectNote
                     IUserSession userSession,
                     IProcessState processState,
                     IProcessState loadingState,
-                    BindableString emptyMessage,
+                    StringViewModel emptyMessage,
                     TaskQueue serialExecutor,
                     Func<RemoteUserGroup, Task> showSubjectList,
                     IChangedEventSource changedEventSource)
@@ -314,262 +311,6 @@ namespace QuataTix.ViewModels.SelectNote
             public CourseEntryType EntryType { get; }
 
             public string UserGroupCode { get; }
-        }
-
-        private async Task SubmitNewSubjectAsync(CourseEntry entry)
-        {
-            IList<RemoteSubject> newList;
-            // The progress state is held only for the server call and ends before the dialog is
-            // closed.
-            using (this._showProgressState.BeginProcessing())
-            {
-                newList = await this._userSession.AddCourseAsync(
-                    entry.UserGroup.GroupId, new[] { entry.Subject }, default);
-            }
-
-            // Close returns non-null when the step transition could not be closed; the steps after
-            // this run back to back, so the method leaves here rather than releasing the dialog.
-            if (!(this._stepTransition.Close() is null))
-            {
-                // 連続して動作するので失敗した場合は抜ける
-                return;
-            }
-
-            await this.ReleaseDialogAsync()
-                .ContinueWithWatchErrorAsync(ex =>
-                {
-                    this._messageDialogService.ShowError(ex);
-                })
-                .ConfigureAwait(false);
-
-            // A subject whose id is below the temporary-id threshold is reported as added without
-            // building a local course view or setting it on the current note.
-            if (entry.Subject.SubjectId < RemoteIdGenerator.TemporaryIdThreshold)
-            {
-                this.ShowCompletedMessageAsync(entry)
-                    .ContinueWithWatchErrorAsync(ex =>
-                    {
-                        Log.Warn(ex);
-                    })
-                    .ConfigureAwait(false);
-                return;
-            }
-
-            var account = this._userSession.GetAccount();
-            // The new subject is looked up in the list returned by the server by the id that was
-            // submitted; when it is absent, no course is set, but the completion message still
-            // shows.
-            var subject = newList.FirstOrDefault(
-                v => v.SubjectId == entry.Subject.SubjectId);
-            if (!(subject is null))
-            {
-                var course = new LocalCourseView(
-                    new LocalCourse(
-                        new LocalCourseIds(account.UserId, subject.SubjectId, 0),
-                        subject.SubjectCode, subject.SubjectName, 0, true),
-                    ++this._batchCount);
-                // Setting the course and showing the message are not awaited; their failures are
-                // only logged, so SubmitNewSubjectAsync returns before either one finishes.
-                this._currentNote.SetCourseAsync(course, default)
-                    .ContinueWithWatchErrorAsync(ex =>
-                    {
-                        Log.Warn(ex);
-                    })
-                    .ConfigureAwait(false);
-            }
-
-            this.ShowCompletedMessageAsync(entry)
-                .ContinueWithWatchErrorAsync(ex =>
-                {
-                    Log.Warn(ex);
-                })
-                .ConfigureAwait(false);
-        }
-
-        private async Task ShowCompletedMessageAsync(CourseEntry entry)
-        {
-            await this._messageDialogService.ShowResourceAsync(
-                new ResourceStringResolver("Code_AddCourseCompleted"),
-                new StaticStringProvider(entry.Subject.SubjectName));
-        }
-
-        private async Task ShowUserGroupCodeDialogAsync(RemoteUserGroupEx userGroup)
-        {
-            var defaultValues = new Dictionary<char, string>()
-            {
-                { '6', "" },
-                { 'B', "B" },
-                { 'G', "G" },
-                { 'H', "H" },
-                { 'M', "M" },
-            };
-            // This counts the leading characters of the group code that are keys of the table
-            // above; the scan stops at the first character that is not a key.
-            int i = 0;
-            for (; i < userGroup.GroupCode.Length; ++i)
-            {
-                if (!defaultValues.ContainsKey(userGroup.GroupCode[i]))
-                    break;
-            }
-            // defaultGroupCode is the matched prefix. For a code "BG1234" it is "BG", and the user
-            // then has to type only the remaining "1234".
-            var defaultGroupCode = userGroup.GroupCode.Substring(0, i);
-
-            using (var vm = new InputUserGroupCodeDialogViewModel())
-            {
-                // The dialog reopens until the user enters an accepted code or dismisses it; each
-                // pass clears the previous error and builds a new dialog bound to the same view
-                // model.
-                for (; ; )
-                {
-                    vm.ErrorMessage.Value = string.Empty;
-                    object result;
-                    var dialog = new InputUserGroupCodeDialog
-                    {
-                        DataContext = vm
-                    };
-                    using (var native = dialog.GetNativeSource<Windows.UI.Xaml.Controls.ContentDialog>())
-                    {
-                        vm.ViewSource.Value = native.Object;
-                        result = await native.ShowAsync();
-                    }
-                    // The native dialog source is released once ShowAsync completes, so the view
-                    // model must not keep a reference to it.
-                    vm.ViewSource.Value = null;
-
-                    // Any result other than the primary button, including a null result, ends the
-                    // flow without joining.
-                    if (!(result is Windows.UI.Xaml.Controls.ContentDialogResult cdr)
-                        || cdr != Windows.UI.Xaml.Controls.ContentDialogResult.Primary)
-                    {
-                        return;
-                    }
-
-                    // validation
-                    var inputValue = vm.GroupCode.Value.Trim();
-                    // The pattern accepts letters of either case, digits and the characters . @ _
-                    // , % ' -, and matches an empty string as well.
-                    if (Regex.Match(inputValue, @"^[A-Z0-9\.@_,%'-]*$", RegexOptions.IgnoreCase).Success == false)
-                    {
-                        vm.ErrorMessage.Value = this._resourceLoader.GetString("Code_InvalidUserEcode");
-                        continue;
-                    }
-                    // Input may be no longer than the part of the group code after the prefix; for
-                    // a six-character code with a two-character prefix, at most four characters
-                    // are allowed.
-                    if (inputValue.Length > (userGroup.GroupCode.Length - defaultGroupCode.Length))
-                    {
-                        vm.ErrorMessage.Value = this._resourceLoader.GetString("Code_InvalidUserEcode");
-                        continue;
-                    }
-
-                    var userGroupCode = defaultGroupCode + inputValue;
-                    // Only the text before the first '|' is compared with the group's code.
-                    var groupCodeSplit = userGroupCode.Split('|');
-                    var groupCode = groupCodeSplit.Length > 0 ? groupCodeSplit[0] : userGroupCode;
-                    if (groupCode != userGroup.GroupCode)
-                    {
-                        vm.ErrorMessage.Value = this._resourceLoader.GetString("Code_InvalidUserEcode");
-                        continue;
-                    }
-
-                    using (this._showProgressState.BeginProcessing())
-                    {
-                        // The join call sends the value typed by the user exactly as held in the
-                        // view model.
-                        await this._userSession.JoinUserGroupAsync(userGroup.GroupId, vm.GroupCode.Value);
-                    }
-                    this.ShowListSubject(userGroup);
-                    break;
-                }
-            }
-        }
-
-        private async Task ShowHowToAddUserGroupMemberDialogAsync()
-        {
-            using (var vm = new HowToAddUserGroupMemberDialogViewModel())
-            {
-                var dialog = new HowToAddUserGroupMemberDialog
-                {
-                    DataContext = vm
-                };
-                using (var native = dialog.GetNativeSource<Windows.UI.Xaml.Controls.ContentDialog>())
-                {
-                    await native.ShowAsync();
-                }
-            }
-        }
-
-        public async Task<DialogResult<LocalCourseView>> ShowAsync(
-            IUserSession userSession, ICurrentNoteProxy currentNote)
-        {
-            // The session and note are checked inside the UI callback, so a null argument throws
-            // there rather than before ShowAsync begins.
-            return await this.ShowAsync(uiSource =>
-            {
-                this._userSession = userSession
-                    ?? throw new ArgumentNullException(nameof(userSession));
-                this._currentNote = currentNote
-                    ?? throw new ArgumentNullException(nameof(currentNote));
-
-                INavigationPage nativeToAttach = null;
-                // Organisation accounts get the group list page, which is assigned straight to the
-                // view source; free accounts get their own add page through nativeToAttach; any
-                // other account type throws.
-                switch (this._userSession.AccountType)
-                {
-                    case AccountType.AirCampus:
-                    case AccountType.SmartClass:
-                        {
-                            var itemList = new SelectUserGroupPageViewModel(
-                                this._safeCommandFactory,
-                                this._messageDialogService,
-                                this._resourceLoader,
-                                userSession,
-                                this._processState,
-                                this._showProgressState,
-                                this._serialExecutor,
-                                async newUG => await this.ShowSubjectList(newUG),
-                                async () => await this.ShowUserGroupCodeDialogAsync(null));
-                            uiSource.ViewSource.Value = new ListPageNavigationPage
-                            {
-                                   DataContext = new ListPageNavigationViewModel(
-                                    this,
-                                    this._safeCommandFactory,
-                                    this._processState)
-                                    .InitializeContent(itemList)
-                                    .WithFooter(new ListPageNavigationFooterViewModel
-                                    {
-                                        InfoButtonCommand = this._safeCommandFactory.FromAsyncHandler(
-                                            this._processState,
-                                            async () => await this.ShowHowToAddUserGroupMemberDialogAsync())
-                                    })
-                            };
-                            break;
-                        }
-                    case AccountType.Quatatix:
-                        nativeToAttach = new FreeUserAddCoursePage
-                        {
-                            DataContext = new FreeUserAddCourseViewModel(
-                                this._safeCommandFactory,
-                                this._messageDialogService,
-                                this._processState,
-                                userSession,
-                                currentNote),
-                        };
-                        break;
-                    default:
-                        throw new InvalidOperationException("アカウント状態異常");
-                }
-
-                if (!(nativeToAttach is null))
-                {
-                    uiSource.ViewSource.Value = nativeToAttach;
-                }
-
-                // The UI source is kept so that OnReleaseDialogAsync can clear its view.
-                this._currentUI = uiSource;
-            });
         }
 
         protected override async Task OnReleaseDialogAsync()

@@ -11,7 +11,6 @@ using QuataTix.Models.Local.Views;
 using QuataTix.Models.Remote;
 using QuataTix.Services;
 using QuataTix.Services.Sessions;
-using QuataTix.Settings;
 using QuataTix.ViewModels.Common;
 using Prism.Windows.AppModel;
 using Windows.ApplicationModel.Search;
@@ -38,7 +37,7 @@ namespace QuataTix.ViewModels.SelectNote
                 _goBack = goBack;
 
                 LoadingState = new ProcessState();
-                EmptyMessage = new BindableString();
+                EmptyMessage = new StringViewModel();
 
                 // Opens the new-subject flow for the current group instead of picking an existing
                 // subject.
@@ -72,7 +71,7 @@ namespace QuataTix.ViewModels.SelectNote
             public string Subtitle => string.Empty;
             public bool HasMessage => true;
             public string Message => _resourceLoader.GetString("Code_SelectSubjectToAdd");
-            public IBindableString EmptyMessage { get; }
+            public IStringViewModel EmptyMessage { get; }
             public bool HasHeaderButton => true;
             public string HeaderButtonText => _resourceLoader.GetString("Code_CreateNewSubject");
             public ICommand HeaderButtonClickCommand { get; }

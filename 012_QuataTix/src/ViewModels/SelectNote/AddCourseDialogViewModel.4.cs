@@ -1,17 +1,9 @@
 namespace QuataTix.ViewModels.SelectNote {
     using Common;
-    using Controllers;
-    using DataModels;
-    using Foundation;
-    using Foundation.AutoDisposes;
     using Models.Cards.Metadata;
-    using Models.Domains;
     using Models.Local.Entities;
-    using Models.Local.Entities.Enums;
     using Models.Local.Views;
-    using Models.Mappings;
     using Models.Remote;
-    using Models.Remote.Filters;
     using Prism.Windows.AppModel;
     using Services;
     using System;

@@ -10,9 +10,7 @@ using DravoNia.UI;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Local.Views;
 using QuataTix.Models.Remote;
-using QuataTix.UI.Xaml.Dialogs;
 using QuataTix.ViewModels.Common;
-using QuataTix.ViewModels.Helpers;
 using Prism.Windows.AppModel;
 
 namespace QuataTix.ViewModels.SelectNote

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using DravoNia.Foundation;
 using DravoNia.UI;
 using QuataTix.Models.Local.Entities;
-using QuataTix.Models.Local.Repositories;
 using QuataTix.Models.Local.Views;
 using QuataTix.Models.Remote;
 using QuataTix.Services;
@@ -24,7 +23,7 @@ namespace QuataTix.ViewModels.SelectNote
         /// <summary>
         /// Held only to be kept by this dialog; nothing shown here reads or changes it.
         /// </summary>
-        private readonly BindableBoolean _appealAttendanceListButton;
+        private readonly BooleanViewModel _appealAttendanceListButton;
 
         private readonly CancellationTokenContext _cancellationTokenContext;
         /// <summary>
@@ -47,7 +46,7 @@ namespace QuataTix.ViewModels.SelectNote
         private readonly UserGroupCodeDialogViewModel _groupCodeDialogViewModel;
 
 
-        public AddCourseDialogViewModel(IResourceLoader resourceLoader, ISafeCommandFactory safeCommandFactory, IMessageDialogService messageDialogService, INetworkStatusMonitor networkStatusMonitor, DialogViewModel howToAddUserGroupMemberDialogViewModel, BindableBoolean appealAttendanceListButton)
+        public AddCourseDialogViewModel(IResourceLoader resourceLoader, ISafeCommandFactory safeCommandFactory, IMessageDialogService messageDialogService, INetworkStatusMonitor networkStatusMonitor, DialogViewModel howToAddUserGroupMemberDialogViewModel, BooleanViewModel appealAttendanceListButton)
         {
             _resourceLoader = resourceLoader;
             _safeCommandFactory = safeCommandFactory;
@@ -613,148 +612,5 @@ namespace QuataTix.ViewModels.SelectNote
             SetContent(PageIndex.Confirm_FromResolveConflict_FromNewSubject_FromSelectUserGroup, vm);
         }
 
-        private async Task SubmitCourseAsync(CourseEntry entry)
-        {
-            await ProcessState.NotifyProcessStartAsync();
-
-            // Only these two entry types can be submitted; any other value throws before anything
-            // is sent.
-            switch (entry.EntryType)
-            {
-                case CourseEntryType.MySubject:
-                    await SubmitMySubjectAsync(entry);
-                    break;
-                case CourseEntryType.OtherTeacherSubject:
-                    await SubmitOtherTeacherSubjectAsync(entry);
-                    break;
-                default:
-                    throw new ArgumentOutOfRangeException("entry");
-            }
-
-            // The dialog completes with a null result; callers get no course view back from this
-            // path.
-            LocalCourseView view = null;
-            SendResult(view);
-
-            ProcessState.NotifyProcessFinish();
-        }
-
-        private async Task SubmitOtherTeacherSubjectAsync(CourseEntry entry)
-        {
-            using (var remote = new RemoteOperation(ProcessState, _listExecutor, _safeCommandFactory, false))
-            using (var local = new LocalOperation())
-            using (var scope = _currentNote.CreateChildScope())
-            {
-                // Result states other than the two handled here fall through. Nothing is changed
-                // locally and the dialog still completes.
-                var result = await remote.PostJoinCourseAsync(entry.Subject, entry.UserGroup.ToSingle());
-                switch (result.State)
-                {
-                    case CourseResult.CourseResultState.AlreadyJoinedSameUserGroup:
-                        await _howToAddUserGroupMemberDialogViewModel.OpenDialogAndWaitAsync();
-                        return;
-                    case CourseResult.CourseResultState.Ok:
-                        // On Ok the result is read as holding at least one added group. The first
-                        // one becomes the current course.
-                        var userGroup = result.AddedUserGroups[0];
-                        var target = CourseEntry.Create(_currentNote, entry.Subject, userGroup);
-
-                        await scope.ChangeCurrentCourseAsync(target, remote);
-                        // Converts bytes to GiB, for example 536870912 bytes becomes 0.5.
-                        entry.DownloadInRangeOfStorage = (await remote.GetAttendanceMemoImagesSizeAsync()) / (1024.0 * 1024.0 * 1024.0);
-                        entry.AttendanceMemoImageCount = await remote.GetAttendanceImagesCountAsync();
-
-                        await remote.DownloadAllAsync(target);
-                        try
-                        {
-                            var tree = await remote.ReadTreeAndFilesAsync(_currentNote);
-                            var progressCounter = new ExtendedCounter((int)tree.Count);
-                            foreach (var filePath in tree.GetSortedFilePaths())
-                            {
-                                using (var stream = scope.ReferenceFileSystem.TryOpenFile(filePath))
-                                {
-                                    // A file listed in the tree but not openable is skipped. It
-                                    // also does not advance the progress counter.
-                                    if (stream == null)
-                                        continue;
-                                    using (var writeStream = await local.BeginWriteAsync(filePath))
-                                    {
-                                        // ストリーム操作：失敗時プログレス取消し
-                                        using (var ct = ProcessState.CreateCancellationTokenSource())
-                                        {
-                                            try
-                                            {
-                                                await stream.CopyExAsync(writeStream, ct.Token);
-                                            }
-                                            catch (Exception)
-                                            {
-                                                // Progress is cleared before the failure reaches the
-                                                // outer handler, so no partial count stays visible.
-                                                progressCounter.ResetProgress();
-                                                throw;
-                                            }
-                                        }
-                                        // Committed only after the whole stream has been copied.
-                                        await local.CompleteWriteAsync(filePath, writeStream);
-                                    }
-                                }
-                                progressCounter.IncrementAndUpdateProgress(ProcessState);
-                            }
-
-                            // ここまで来たら授業参加完了！
-                        }
-                        catch (Exception)
-                        {
-                            try
-                            {
-                                // Undoes a failed join. The partial local folder is removed, and
-                                // the server side is left via the queue rather than awaited here.
-                                local.DeleteCourseDirectory(userGroup);
-                                _listExecutor.Post(async () =>
-                                {
-                                    await remote.DisjoinCourseAsync(entry.Subject, entry.UserGroup.ToSingle());
-                                });
-                            }
-                            catch (Exception)
-                            {
-                                // Do Nothing
-                            }
-                            throw;
-                        }
-                        break;
-                }
-            }
-        }
-
-        private async Task SubmitMySubjectAsync(CourseEntry entry)
-        {
-            using (var remote = new RemoteOperation(ProcessState, _listExecutor, _safeCommandFactory, false))
-            using (var local = new LocalOperation())
-            using (var scope = _currentNote.CreateChildScope())
-            {
-                var result = await remote.PostJoinCourseAsync(entry.Subject, entry.UserGroup.ToSingle());
-                switch (result.State)
-                {
-                    case CourseResult.CourseResultState.AlreadyJoinedSameUserGroup:
-                        // 複数回送信対策のためにここでキャンセルを受け付けるようにする
-                        ProcessState.IsCancellationPossible = true;
-
-                        await _howToAddUserGroupMemberDialogViewModel.OpenDialogAndWaitAsync();
-                        return;
-                    case CourseResult.CourseResultState.Ok:
-                        var userGroup = result.AddedUserGroups[0];
-                        var target = CourseEntry.Create(_currentNote, entry.Subject, userGroup);
-
-                        await scope.ChangeCurrentCourseAsync(target, remote);
-                        entry.DownloadInRangeOfStorage = (await remote.GetAttendanceMemoImagesSizeAsync()) / (1024.0 * 1024.0 * 1024.0);
-                        entry.AttendanceMemoImageCount = await remote.GetAttendanceImagesCountAsync();
-
-                        // For one's own subject the local content is pushed to the server; joining
-                        // another teacher's subject downloads instead.
-                        await remote.UploadAllAsync(target);
-                        break;
-                }
-            }
-        }
     }
 }

@@ -1,8 +1,8 @@
 using DravoNia.Foundation;
 using DravoNia.UI;
-using QuataTix.Logic.ViewModels.SelectNote.Course;
+using QuataTix.ViewModels.SelectNote.Course;
 
-namespace QuataTix.Logic.ViewModels.SelectNote
+namespace QuataTix.ViewModels.SelectNote
 {
     /// <summary>
     /// 授業選択ダイアログで使用する

@@ -2,9 +2,7 @@ using DravoNia.UI;
 using DravoNia.Foundation;
 using Windows.UI.Xaml.Data;
 using QuataTix.Models.Local.Views;
-using QuataTix.Models.Remote.Entities;
 using QuataTix.ViewModels.Common;
-using QuataTix.ViewModels.SelectNote.Description;
 using QuataTix.ViewModels.Controls;
 
 namespace QuataTix.ViewModels.SelectNote

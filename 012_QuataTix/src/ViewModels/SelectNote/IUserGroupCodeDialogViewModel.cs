@@ -1,4 +1,3 @@
-using QuataTix.Models.Remote.Entities;
 using System.Windows.Input;
 
 namespace QuataTix.ViewModels.SelectNote

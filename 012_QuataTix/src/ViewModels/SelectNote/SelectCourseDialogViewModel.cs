@@ -6,7 +6,6 @@ using System.Windows.Input;
 using DravoNia.UI;
 using Prism.Windows.AppModel;
 using QuataTix.Services;
-using QuataTix.Services.Accessor;
 using QuataTix.Services.Sessions;
 using QuataTix.Models.Local;
 using QuataTix.Models.Local.Views;

@@ -51,7 +51,7 @@ namespace QuataTix.ViewModels.SelectNote
         public SelectNoteDialogViewModel(IResourceLoader resourceLoader, ISafeCommandFactory safeCommandFactory,
             IMessageDialogService messageDialogService, INetworkStatusMonitor networkStatusMonitor,
             IViewSwitch viewSwitch, DialogViewModel howToAddUserGroupMemberDialogViewModel,
-            BindableBoolean appealAttendanceListButton)
+            BooleanViewModel appealAttendanceListButton)
         {
             _resourceLoader = resourceLoader;
             _safeCommandFactory = safeCommandFactory;

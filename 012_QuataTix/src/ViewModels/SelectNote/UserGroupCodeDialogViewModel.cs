@@ -1,15 +1,14 @@
 using DravoNia.Foundation;
 using DravoNia.UI;
-using QuataTix.Logic.Models.Remote;
-using QuataTix.Resources;
-using Microsoft.Practices.Prism.StoreApps.Interfaces;
+using QuataTix.Models.Remote;
+using Prism.Windows.AppModel;
 using System;
 using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 
-namespace QuataTix.Logic.ViewModels.SelectNote
+namespace QuataTix.ViewModels.SelectNote
 {
     /// <summary>
     /// Dialog that shows a user group's name and join code and, while open, refreshes the member

@@ -1,5 +1,3 @@
-using QuataTix.Models.Remote.Commands;
-using QuataTix.Models.Remote.Entities;
 using DravoNia.UI;
 using System.ComponentModel;
 using Windows.UI.Xaml.Data;
@@ -9,7 +7,7 @@ namespace QuataTix.ViewModels.Trial
     /// <summary>
     /// Trial school registration fields, checked through the validation base.
     /// </summary>
-    public interface ITrialSchoolEntryViewModel : IValidatableBindableBaseEx, INotifyPropertyChanged
+    public interface ITrialSchoolEntryViewModel : IValidatableBindableBase, INotifyPropertyChanged
     {
         /// <summary>
         /// These flags decide which fields the form shows and in which order the name fields

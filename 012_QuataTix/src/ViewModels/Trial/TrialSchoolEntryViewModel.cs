@@ -11,7 +11,7 @@ namespace QuataTix.ViewModels.Trial
     /// Trial sign-up form; values are validated through data annotations plus the Name, StateCode
     /// and country rules below.
     /// </summary>
-    public sealed class TrialSchoolEntryViewModel : ValidatableBindableBaseEx, ITrialSchoolEntryViewModel
+    public sealed class TrialSchoolEntryViewModel : ValidatableBindableBase, ITrialSchoolEntryViewModel
     {
         public TrialSchoolEntryViewModel()
         {

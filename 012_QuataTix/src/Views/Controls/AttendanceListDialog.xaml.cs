@@ -1,6 +1,3 @@
-using QuataTix.Controllers;
-using QuataTix.ViewModels.Messages;
-using QuataTix.ViewModels.Messaging;
 using PropertyChanged;
 using Windows.Foundation;
 using Windows.Foundation.Collections;

@@ -1,5 +1,4 @@
 using DravoNia.UI;
-using QuataTix.Controllers;
 using QuataTix.UI.Controls;
 using PropertyChanged;
 using System;

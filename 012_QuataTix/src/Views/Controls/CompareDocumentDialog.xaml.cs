@@ -20,7 +20,6 @@ using Windows.UI.Xaml.Media.Animation;
 using Windows.UI.Xaml.Media.Imaging;
 using Windows.UI.Xaml.Navigation;
 using DravoNia.Foundation;
-using QuataTix.Messages;
 using QuataTix.ViewModels.Common;
 using QuataTix.ViewModels.DataExchange;
 namespace QuataTix.Views.Controls

@@ -1,7 +1,6 @@
 using System;
 using System.CodeDom.Compiler;
 using DravoNia.UI;
-using QuataTix.UI.Operators;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.DataExchange;
 using Windows.ApplicationModel;

@@ -2,7 +2,6 @@
 
 using System;
 using System.Linq;
-using QuataTix.UI.Operators;
 using QuataTix.ViewModels.DataExchange;
 using Windows.Foundation;
 using Windows.Graphics.Display;

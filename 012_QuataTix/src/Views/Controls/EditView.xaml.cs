@@ -1,9 +1,7 @@
 using System;
 using DravoNia.UI;
 using QuataTix.UI.Controls;
-using QuataTix.UI.Flyouts;
 using QuataTix.UI.ItemsControls;
-using QuataTix.UI.Operators;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.Edit;
 using QuataTix.ViewModels.ScreenSharing;

@@ -1,7 +1,6 @@
 using Windows.UI.Xaml.Media.Animation;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Input;
-using QuataTix.Data;
 
 namespace QuataTix.Views.Controls
 {

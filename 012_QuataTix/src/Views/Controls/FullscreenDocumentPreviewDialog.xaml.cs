@@ -1,5 +1,4 @@
 using System;
-using QuataTix.UI.Operators;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.DataExchange;
 using QuataTix.ViewModels.ScreenSharing;

@@ -1,5 +1,4 @@
 using System;
-using QuataTix.UI.Operators;
 using System.Windows.Input;
 using Windows.Foundation;
 using Windows.UI.Xaml;

@@ -1,4 +1,3 @@
-using QuataTix.UI.Operators;
 using System;
 using Windows.Foundation;
 using Windows.Foundation.Collections;

@@ -8,9 +8,9 @@ using DravoNia.Foundation;
 using DravoNia.UI;
 using DravoNia.UI.DX;
 using DravoNiaDX;
-using QuataTix.Logic.Models.Cards.Imaging;
-using QuataTix.Logic.Models.Thumbnails;
-using QuataTix.Logic.Services.Sessions;
+using QuataTix.Models.Cards.Imaging;
+using QuataTix.Models.Thumbnails;
+using QuataTix.Services.Sessions;
 using Windows.Foundation;
 using Windows.Storage;
 using Windows.Storage.FileProperties;
@@ -18,7 +18,7 @@ using Windows.Storage.Streams;
 using Windows.UI;
 using Windows.UI.Xaml.Media.Imaging;
 
-namespace QuataTix.Logic.Models.Assets.Imaging
+namespace QuataTix.Models.Assets.Imaging
 {
 	public sealed class AssetMipmap
 	{

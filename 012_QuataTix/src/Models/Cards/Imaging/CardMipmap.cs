@@ -7,15 +7,15 @@ using System.Threading.Tasks;
 using Windows.UI.Xaml.Media.Imaging;
 using Windows.UI.Xaml.Media;
 using Windows.Foundation;
-using Microsoft.Practices.Prism.StoreApps.Interfaces;
+using Prism.Windows.AppModel;
 using DravoNia.UI;
 using DravoNia.UI.DX;
 using DravoNiaDX;
-using QuataTix.Logic.Services.Sessions;
+using QuataTix.Services.Sessions;
 using DravoNia.Foundation;
 using Windows.Storage.Streams;
 
-namespace QuataTix.Logic.Models.Cards.Imaging
+namespace QuataTix.Models.Cards.Imaging
 {
     /// <summary>
     /// Holds one card's images at several mipmap levels. It serves cached images, reports a

@@ -4,15 +4,14 @@ using System.Threading;
 using System.Threading.Tasks;
 using DravoNia.Foundation;
 using DravoNia.UI;
-using QuataTix.Logic.Models.Thumbnails;
+using QuataTix.Models.Thumbnails;
 using Windows.Foundation;
 using Windows.Storage.Streams;
 using Windows.UI.Xaml.Media.Imaging;
 using DravoNia.UI.DX;
 using DravoNiaDX;
-using QuataTix.Logic.Models.Frames;
 
-namespace QuataTix.Logic.Models.Cards.Imaging
+namespace QuataTix.Models.Cards.Imaging
 {
     public static class DXCardRenderer
     {

@@ -9,7 +9,7 @@ using Windows.Storage;
 using Windows.Storage.Streams;
 using Windows.UI;
 
-namespace QuataTix.Logic.Models.Cards.Imaging
+namespace QuataTix.Models.Cards.Imaging
 {
     /// <summary>
     /// Layer factory for a photo file, decoded no larger than the render size needs.

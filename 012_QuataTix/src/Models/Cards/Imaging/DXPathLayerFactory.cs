@@ -7,7 +7,7 @@ using Windows.Storage;
 using Windows.UI;
 using Windows.UI.Xaml;
 
-namespace QuataTix.Logic.Models.Cards.Imaging
+namespace QuataTix.Models.Cards.Imaging
 {
     /// <summary>
     /// Layer factory for a vector path drawn on the layout's canvas.

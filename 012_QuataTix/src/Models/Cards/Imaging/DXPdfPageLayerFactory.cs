@@ -10,7 +10,7 @@ using Windows.Storage;
 using Windows.Storage.Streams;
 using Windows.UI;
 
-namespace QuataTix.Logic.Models.Cards.Imaging
+namespace QuataTix.Models.Cards.Imaging
 {
     /// <summary>
     /// Layer factory that renders one PDF page to a bitmap and shows it on white.

@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using QuataTix.Logic.Models.Cards.Gadgets;
+using QuataTix.Models.Cards.Gadgets;
 using Windows.Foundation;
 using Windows.UI;
 using Windows.UI.Xaml;
@@ -7,7 +7,7 @@ using DravoNiaDX;
 using System.Runtime.InteropServices.WindowsRuntime;
 using System.Threading;
 
-namespace QuataTix.Logic.Models.Cards.Imaging
+namespace QuataTix.Models.Cards.Imaging
 {
     /// <summary>
     /// Title を描画する IDXLayerFactory

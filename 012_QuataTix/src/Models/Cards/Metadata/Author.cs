@@ -1,4 +1,4 @@
-namespace QuataTix.Logic.Models.Cards.Metadata
+namespace QuataTix.Models.Cards.Metadata
 {
     /// <summary>
     /// Immutable record of a card's author: serial and name are fixed at construction and never

@@ -7,16 +7,16 @@ using DravoNia.Foundation;
 using DravoNia.UI;
 using DravoNia.UI.DX;
 using DravoNiaDX;
-using QuataTix.Logic.Models.Cards.Imaging;
-using QuataTix.Logic.Models.Thumbnails;
-using QuataTix.Logic.Services.Sessions;
+using QuataTix.Models.Cards.Imaging;
+using QuataTix.Models.Thumbnails;
+using QuataTix.Services.Sessions;
 using Windows.Storage;
 using Windows.Storage.FileProperties;
 using Windows.Storage.Streams;
 using Windows.UI;
 using Windows.UI.Xaml.Media.Imaging;
 
-namespace QuataTix.Logic.Models.Documents.Imaging
+namespace QuataTix.Models.Documents.Imaging
 {
     public sealed class DocumentPageMipmap
     {

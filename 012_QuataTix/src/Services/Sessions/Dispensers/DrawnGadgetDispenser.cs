@@ -7,7 +7,6 @@ using DravoNia.Foundation;
 using DravoNia.UI;
 using Windows.Storage.Streams;
 using QuataTix.Serializing;
-using QuataTix.Imaging;
 using QuataTix.Models.Assets;
 using QuataTix.Models.Cards.Gadgets;
 using QuataTix.Models.Cards.Imaging;

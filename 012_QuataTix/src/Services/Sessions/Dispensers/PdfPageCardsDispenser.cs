@@ -1,10 +1,10 @@
 using DravoNia.Foundation;
-using QuataTix.Logic.Models.Assets;
+using QuataTix.Models.Assets;
 using System.Threading;
 using System.Threading.Tasks;
 using Windows.Storage;
 
-namespace QuataTix.Logic.Services.Sessions.Dispensers
+namespace QuataTix.Services.Sessions.Dispensers
 {
     /// <summary>
     /// ローカルに保存された PDF ファイルから、ノートに追加するカードを生成します。

@@ -1,6 +1,5 @@
 using DravoNia.Foundation;
 using DravoNia.UI;
-using DravoNiaDX.Materials.Smart;
 using QuataTix.Models.Assets;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Contents;

@@ -1,8 +1,3 @@
-using DravoNia.Contents.Graphics;
-using DravoNiaDX.Encoding.Attachments;
-using DravoNiaDX.Materials.Smart;
-using DravoNiaDX.Rendering;
-using DravoNiaDX.Terminal;
 using QuataTix.Formatting;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Contents;

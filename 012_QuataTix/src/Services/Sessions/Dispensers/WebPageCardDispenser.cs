@@ -1,7 +1,6 @@
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Contents;
 using QuataTix.Models.Cards.Gadgets;
-using QuataTix.Models.Locals;
 using QuataTix.Models.Remote;
 using System;
 using System.Threading.Tasks;

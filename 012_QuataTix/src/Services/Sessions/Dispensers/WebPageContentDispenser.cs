@@ -1,6 +1,5 @@
 using QuataTix.Models.Assets;
 using QuataTix.Models.Cards.Contents;
-using QuataTix.Models.Locals;
 using QuataTix.Models.Remote;
 using DravoNia.Foundation;
 using DravoNia.UI;

@@ -23,7 +23,7 @@ namespace QuataTix.ViewModels.ScreenSharing.Reporters
         private CardViewModel _currentItem;
 
         // フルスクリーン配信のオペレーターを制御するクラスの新しいインスタンスを生成する
-        public CardClipOperationMonitor(IEventAggregator eventAggregator, ICourseSession courseSession, ICollectionView cardClip, BindableBoolean isScreenSharing, ScreenSharingSyncState syncState)
+        public CardClipOperationMonitor(IEventAggregator eventAggregator, ICourseSession courseSession, ICollectionView cardClip, BooleanViewModel isScreenSharing, ScreenSharingSyncState syncState)
         {
             _reporter = new CardClipOperationReporter(eventAggregator, courseSession, isScreenSharing, syncState);
             _cardClip = cardClip;

@@ -24,7 +24,7 @@ namespace QuataTix.ViewModels.ScreenSharing.Reporters {
     public sealed class CardClipOperationReporter : IAsyncDisposable {
         private bool _isDisposed;
         private readonly ICourseSession _courseSession;
-        private readonly BindableBoolean _isScreenSharing;
+        private readonly BooleanViewModel _isScreenSharing;
         private readonly ScreenSharingSyncState _syncState;
         private readonly TaskQueue _messageAgent;
         private int _currentPosition;
@@ -37,7 +37,7 @@ namespace QuataTix.ViewModels.ScreenSharing.Reporters {
         private readonly ScreenSharingCommandFactory _commandFactory;
         private readonly RealtimeCommunicationErrorEvent _realtimeCommunicationErrorEvent;
 
-        public CardClipOperationReporter(Prism.Events.IEventAggregator eventAggregator, ICourseSession courseSession, BindableBoolean isScreenSharing, ScreenSharingSyncState syncState) {
+        public CardClipOperationReporter(Prism.Events.IEventAggregator eventAggregator, ICourseSession courseSession, BooleanViewModel isScreenSharing, ScreenSharingSyncState syncState) {
             _messageAgent = new TaskQueue();
 
             _courseSession = courseSession;

@@ -11,17 +11,13 @@ using DravoNia.Compat;
 using DravoNia.Foundation;
 using DravoNia.Logging;
 using DravoNia.UI;
-using DravoNia.UI.TextEditing;
 using QuataTix.Events.ScreenSharing;
-using QuataTix.Models.Annotations.Comments;
-using QuataTix.Models.Container;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Sessions;
 using QuataTix.UI.ItemsControls;
 using QuataTix.UI.Pointing;
 using QuataTix.ViewModels.Cards;
-using QuataTix.ViewModels.ScreenSharing.Serializable;
 using QuataTix.ViewModels.ScreenSharing.Trajectory;
 using Prism.Events;
 using Windows.Foundation;
@@ -37,7 +33,7 @@ namespace QuataTix.ViewModels.ScreenSharing.Reporters
         bool _isDisposed;
         long _fullscreenDocumentId;
         readonly ICourseSession _courseSession;
-        readonly BindableBoolean _isScreenSharing;
+        readonly BooleanViewModel _isScreenSharing;
         readonly TaskQueue _messageAgent;
         readonly ScreenSharingCommandFactory _commandFactory;
 
@@ -60,7 +56,7 @@ namespace QuataTix.ViewModels.ScreenSharing.Reporters
 
         bool _anonymous;
 
-        public DocumentsOperationReporter(IEventAggregator eventAggregator, ICourseSession courseSession, BindableBoolean isScreenSharing, ScreenSharingSyncState syncState)
+        public DocumentsOperationReporter(IEventAggregator eventAggregator, ICourseSession courseSession, BooleanViewModel isScreenSharing, ScreenSharingSyncState syncState)
         {
             this._messageAgent = new TaskQueue();
             this._courseSession = courseSession;

@@ -25,7 +25,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
 
         private readonly ISafeCommandFactory _safeCommandFactory;
         private readonly IResourceLoader _resourceLoader;
-        private readonly BindableString _emptyMessage;
+        private readonly StringViewModel _emptyMessage;
 
         private readonly IUserSession _userSession;
         private readonly ICurrentNoteProxy _currentNote;
@@ -52,7 +52,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
             IResourceLoader resourceLoader,
             DravoNia.Foundation.ProcessState loadingState,
             DravoNia.Foundation.ProcessState processState,
-            BindableString emptyMessage,
+            StringViewModel emptyMessage,
             IUserSession userSession,
             ICurrentNoteProxy currentNote,
             Func<LocalCourseView, Task> selectFunc,

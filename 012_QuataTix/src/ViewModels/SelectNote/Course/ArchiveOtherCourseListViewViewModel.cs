@@ -43,9 +43,9 @@ namespace QuataTix.ViewModels.SelectNote.Course
             _resourceLoader = resourceLoader;
             _year = year;
 
-            // The same BindableString is handed to the collection, so messages the collection
+            // The same StringViewModel is handed to the collection, so messages the collection
             // writes show up here as EmptyMessage.
-            var subjectListViewEmptyMessage = new BindableString();
+            var subjectListViewEmptyMessage = new StringViewModel();
             this.EmptyMessage = subjectListViewEmptyMessage;
 
             // A loading state separate from the processState passed in, so the page's loading
@@ -73,7 +73,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
 
         #endregion
 
-        public IBindableString EmptyMessage { get; }
+        public IStringViewModel EmptyMessage { get; }
 
         public ICommand HeaderButtonClickCommand => null;
         public bool HasHeaderButton => false;

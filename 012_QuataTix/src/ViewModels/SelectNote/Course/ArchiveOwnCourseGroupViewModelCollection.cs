@@ -25,7 +25,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
         private bool _isDisposed;
         private readonly IResourceLoader _resourceLoader;
         private readonly ISafeCommandFactory _safeCommandFactory;
-        private readonly BindableString _emptyMessage;
+        private readonly StringViewModel _emptyMessage;
         private readonly IUserSession _userSession;
         private readonly ICurrentNoteProxy _currentNote;
         private readonly Func<LocalCourseView, Task> _selectFunc;
@@ -37,7 +37,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
 
         public ArchiveOwnCourseGroupViewModelCollection(
             IResourceLoader resourceLoader, ISafeCommandFactory safeCommandFactory,
-            ProcessState loadingState, ProcessState processState, BindableString emptyMessage, IUserSession userSession, ICurrentNoteProxy currentNote,
+            ProcessState loadingState, ProcessState processState, StringViewModel emptyMessage, IUserSession userSession, ICurrentNoteProxy currentNote,
             Func<LocalCourseView, Task> selectFunc, Func<string, Task> showOtherCourseAction, string year, bool isCourseOnly)
         {
             _resourceLoader = resourceLoader;

@@ -37,7 +37,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
             _year = year;
             // The view reads this message through EmptyMessage, and the collection gets the
             // writable instance so it can set the text.
-            var emptyMessage = new BindableString();
+            var emptyMessage = new StringViewModel();
             this.EmptyMessage = emptyMessage;
             // A new state for each screen, so this list's loading indicator is separate from the
             // shared processState passed in for item actions.
@@ -64,7 +64,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
 
         public string Message => string.Empty;
 
-        public IBindableString EmptyMessage { get; }
+        public IStringViewModel EmptyMessage { get; }
 
         public bool HasHeaderButton => false;
 

@@ -22,7 +22,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
         private bool _isDisposed;
         private readonly IResourceLoader _resourceLoader;
         private readonly ISafeCommandFactory _safeCommandFactory;
-        private readonly BindableString _emptyMessage;
+        private readonly StringViewModel _emptyMessage;
         private readonly IUserSession _userSession;
         private readonly ICurrentNoteProxy _currentNote;
         private readonly Func<string, Task> _showArchiveCourseAction;
@@ -31,7 +31,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
 
         public ArchiveYearGroupViewModelCollection(
             IResourceLoader resourceLoader, ISafeCommandFactory safeCommandFactory,
-            ProcessState loadingState, ProcessState processState, BindableString emptyMessage, IUserSession userSession, ICurrentNoteProxy currentNote,
+            ProcessState loadingState, ProcessState processState, StringViewModel emptyMessage, IUserSession userSession, ICurrentNoteProxy currentNote,
             Func<string, Task> showArchiveCourseAction)
         {
             _resourceLoader = resourceLoader;

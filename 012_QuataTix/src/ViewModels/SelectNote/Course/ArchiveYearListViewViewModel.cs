@@ -29,7 +29,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
 
 			// The same instance is shared with the item-group collection, which fills in the
 			// empty-list text; this property only exposes it for binding.
-			BindableString emptyMessage = new BindableString();
+			StringViewModel emptyMessage = new StringViewModel();
 			this.EmptyMessage = emptyMessage;
 			// This page has its own loading state, separate from the processState passed in, which
 			// the group collection uses for item commands.
@@ -95,7 +95,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
 		/// <summary>
 		/// リストが空の場合に表示するメッセージを取得します。
 		/// </summary>
-		public IBindableString EmptyMessage { get; }
+		public IStringViewModel EmptyMessage { get; }
 
 		#endregion
 

@@ -1,7 +1,7 @@
 using DravoNia.UI;
 using System.Collections.Generic;
 
-namespace QuataTix.Logic.ViewModels.SelectNote.Course
+namespace QuataTix.ViewModels.SelectNote.Course
 {
     /// <summary>
     /// <see cref="ICourseViewModel"/> のコレクションを分類するグループ

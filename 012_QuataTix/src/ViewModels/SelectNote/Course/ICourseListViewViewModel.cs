@@ -2,7 +2,7 @@ using DravoNia.Foundation;
 using DravoNia.UI;
 using System.Collections.Generic;
 
-namespace QuataTix.Logic.ViewModels.SelectNote.Course
+namespace QuataTix.ViewModels.SelectNote.Course
 {
     /// <summary>
     /// 授業一覧のインターフェイスを表現するインターフェイス

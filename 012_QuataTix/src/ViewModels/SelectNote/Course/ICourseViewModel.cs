@@ -1,6 +1,6 @@
 using DravoNia.UI.Lite;
 
-namespace QuataTix.Logic.ViewModels.SelectNote.Course
+namespace QuataTix.ViewModels.SelectNote.Course
 {
     /// <summary>
     /// 授業選択ビューで使われる授業を表現するインターフェイス

@@ -22,7 +22,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
         private bool _isDisposed;
         private readonly IResourceLoader _resourceLoader;
         private readonly ISafeCommandFactory _safeCommandFactory;
-        private readonly BindableString _emptyMessage;
+        private readonly StringViewModel _emptyMessage;
         private readonly IUserSession _userSession;
         private readonly ICurrentNoteProxy _currentNote;
         private readonly Func<LocalCourseView, Task> _selectFunc;
@@ -35,7 +35,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
             ISafeCommandFactory safeCommandFactory,
             ProcessState loadingState, 
             ProcessState processState,
-            BindableString emptyMessage,
+            StringViewModel emptyMessage,
             IUserSession userSession, 
             ICurrentNoteProxy currentNote,
             Func<LocalCourseView, Task> selectFunc, 

@@ -33,9 +33,9 @@ namespace QuataTix.ViewModels.SelectNote.Course
             Func<LocalCourseView, Task> selectFunc, bool isCourseOnly)
         {
             _resourceLoader = resourceLoader;
-            // The same BindableString is given to the collection, which writes the empty or error
+            // The same StringViewModel is given to the collection, which writes the empty or error
             // text into it, and is exposed here for binding.
-            var emptyMessage = new BindableString();
+            var emptyMessage = new StringViewModel();
             this.EmptyMessage = emptyMessage;
             // Its own ProcessState, separate from the passed processState, so loading progress
             // does not mark item commands busy.
@@ -65,7 +65,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
             get { return string.Empty; }
         }
 
-        public IBindableString EmptyMessage { get; }
+        public IStringViewModel EmptyMessage { get; }
 
         public bool HasHeaderButton
         {

@@ -18,7 +18,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
 
         readonly IResourceLoader _resourceLoader;
         readonly ISafeCommandFactory _safeCommandFactory;
-        readonly BindableString _emptyMessage;
+        readonly StringViewModel _emptyMessage;
         readonly IUserSession _userSession;
         readonly ICurrentNoteProxy _currentNote;
         readonly Func<LocalCourseView, Task> _selectFunc;
@@ -31,7 +31,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
 
         readonly TaskQueue _serialExecutor;
 
-        public OwnCourseGroupViewModelCollection(IResourceLoader resourceLoader, ISafeCommandFactory safeCommandFactory, ProcessState loadingState, ProcessState processState, BindableString emptyMessage, IUserSession userSession, ICurrentNoteProxy currentNote, Func<LocalCourseView,Task> selectFunc, Func<Task> showOtherCourseFunc, Func<Task> showArchiveCourseFunc, Func<Task<bool>> addCourseFunc, Func<Task<bool>> joinUserGroupFunc, bool isCourseOnly, IChangedEventSource changedEventSource)
+        public OwnCourseGroupViewModelCollection(IResourceLoader resourceLoader, ISafeCommandFactory safeCommandFactory, ProcessState loadingState, ProcessState processState, StringViewModel emptyMessage, IUserSession userSession, ICurrentNoteProxy currentNote, Func<LocalCourseView,Task> selectFunc, Func<Task> showOtherCourseFunc, Func<Task> showArchiveCourseFunc, Func<Task<bool>> addCourseFunc, Func<Task<bool>> joinUserGroupFunc, bool isCourseOnly, IChangedEventSource changedEventSource)
         {
             _resourceLoader = resourceLoader;
             _safeCommandFactory = safeCommandFactory;

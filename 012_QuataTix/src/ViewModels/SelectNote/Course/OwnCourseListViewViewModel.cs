@@ -45,7 +45,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
 			_userSession = userSession;
 			_currentNote = currentNote;
 			Title = title;
-			var emptyMessage = new BindableString();
+			var emptyMessage = new StringViewModel();
 			EmptyMessage = emptyMessage;
 			LoadingState = new ProcessState();
 			_itemGroups = new OwnCourseGroupViewModelCollection(resourceLoader, safeCommandFactory, LoadingState, processState, emptyMessage, userSession, currentNote,
@@ -223,7 +223,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
 		{
 			get { return string.Empty; }
 		}
-		public IBindableString EmptyMessage { get; }
+		public IStringViewModel EmptyMessage { get; }
 		public ProcessState LoadingState { get; }
 
 		public bool IsEditing

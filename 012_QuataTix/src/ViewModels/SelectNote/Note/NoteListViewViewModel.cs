@@ -14,7 +14,7 @@ using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Local.Views;
 using QuataTix.Services;
 using QuataTix.Services.Sessions;
-using Microsoft.Practices.Unity;
+using Unity;
 using Prism.Mvvm;
 using Prism.Windows.AppModel;
 using Windows.UI.Popups;
@@ -31,7 +31,7 @@ namespace QuataTix.ViewModels.SelectNote.Note
         private readonly Func<Guid, Task> _createNoteFunc;
         private readonly Func<Task<DialogResult<LocalCourseView>>> _queryCopyTargetAsync;
         private readonly NoteViewModelCollection _noteViewModels;
-        private readonly BindableBoolean _isRenaming;
+        private readonly BooleanViewModel _isRenaming;
         private readonly ChangedEventSource _changedEventSource;
         private bool _isDeleting;
         private bool _isCopying;
@@ -61,7 +61,7 @@ namespace QuataTix.ViewModels.SelectNote.Note
             this._currentNoteProxy = currentNoteProxy;
             this._createNoteFunc = createNoteFunc;
             this._queryCopyTargetAsync = queryCopyTargetAsync;
-            this._isRenaming = new BindableBoolean();
+            this._isRenaming = new BooleanViewModel();
             this.LoadingState = new ProcessState();
             this._changedEventSource = new ChangedEventSource();
             this._changedEventSource.Changed += _changedEventSource_Changed;
@@ -151,7 +151,7 @@ namespace QuataTix.ViewModels.SelectNote.Note
                     return;
                 }
 
-                // The renaming flag is a shared BindableBoolean that the note collection also
+                // The renaming flag is a shared BooleanViewModel that the note collection also
                 // receives. Change notifications are raised here only when the value differs, and
                 // IsEditing is raised together with it.
                 this._isRenaming.Value = value;

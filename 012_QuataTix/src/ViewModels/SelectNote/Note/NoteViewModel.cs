@@ -18,7 +18,7 @@ namespace QuataTix.ViewModels.SelectNote.Note
         private readonly ChangedEventSource _changedEventSource;
         private readonly Action<Guid> _openAction;
         private readonly Func<Models.Local.Entities.LocalNote, Task<DialogResult<Models.Local.Entities.LocalNote>>> _renameFunc;
-        private readonly BindableBoolean _isRenaming;
+        private readonly BooleanViewModel _isRenaming;
         private bool _isSelected;
         private Models.Local.Entities.LocalNote _note;
 
@@ -27,7 +27,7 @@ namespace QuataTix.ViewModels.SelectNote.Note
             ChangedEventSource changedEventSource,
             ProcessState processState,
             Models.Local.Entities.LocalNote note,
-            BindableBoolean isRenaming,
+            BooleanViewModel isRenaming,
             bool isItemChecked,
             Action<Guid> openAction,
             Func<Models.Local.Entities.LocalNote, Task<DialogResult<Models.Local.Entities.LocalNote>>> renameFunc)

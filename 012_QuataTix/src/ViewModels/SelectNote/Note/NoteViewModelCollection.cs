@@ -23,7 +23,7 @@ namespace QuataTix.ViewModels.SelectNote.Note
         private readonly ChangedEventSource _changedEventSource;
         private readonly IUserSession _userSession;
         private readonly Guid _courseId;
-        private readonly BindableBoolean _isRenaming;
+        private readonly BooleanViewModel _isRenaming;
         private readonly ICurrentNoteProxy _currentNote;
         private readonly Action<Guid> _openAction;
         private readonly Func<LocalNote, Task<DialogResult<LocalNote>>> _renameFunc;
@@ -45,7 +45,7 @@ namespace QuataTix.ViewModels.SelectNote.Note
             ProcessState processState,
             IUserSession userSession,
             Guid courseId,
-            BindableBoolean isRenaming,
+            BooleanViewModel isRenaming,
             ICurrentNoteProxy currentNote,
             Action<Guid> openAction,
             Func<LocalNote, Task<DialogResult<LocalNote>>> renameFunc)

@@ -1,0 +1,9 @@
+namespace QuataTix.Repositories
+{
+    /// <summary>
+    /// Represents the persisted activity of a user session.
+    /// </summary>
+    public interface IUserSessionActivityRepository : IScreenSharingActivityRepository
+    {
+    }
+}
