@@ -20,6 +20,14 @@ namespace DravoNia.Foundation
             // path.
             return new UsingContext<TAsyncDisposable>(() => Task.FromResult(createFunc()));
         }
+
+        /// <summary>
+        /// Starts an async try block; it runs when one of the context's Finally overloads is awaited.
+        /// </summary>
+        public static TryContext Try(Func<Task> tryAsync)
+        {
+            return new TryContext(tryAsync);
+        }
     }
 
 }

@@ -7,6 +7,12 @@ namespace DravoNia.UI
     {
         Unknown,
         Pointer,
-        Manipulation
+        Manipulation,
+        // A single pointer dragged past the threshold, or the left mouse button.
+        Swipe,
+        // The names other recognizers and views use for the same states.
+        Flick = Swipe,
+        None = Unknown,
+        Stroke = Pointer
     }
 }

@@ -293,7 +293,7 @@ namespace DravoNia.UI
             private static double GetThresholdPixels(uint thresholdPhysicalMillimeters)
             {
                 var result = DisplayCallibration.MillimetersToPixels(
-                    (double) thresholdPhysicalMillimeters);
+                    thresholdPhysicalMillimeters);
                 return result;
             }
 

@@ -1,0 +1,10 @@
+namespace DravoNia.UI
+{
+    /// <summary>
+    /// List item that shows whether it is checked.
+    /// </summary>
+    public interface ICheckableItem
+    {
+        bool IsItemChecked { get; }
+    }
+}
