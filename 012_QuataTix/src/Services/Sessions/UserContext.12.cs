@@ -11,9 +11,6 @@ using DravoNia.Foundation;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Local.Views;
 using QuataTix.Services.Local;
-using Image = QuataTix.Pdf.Image;
-using NetworkListResponse = QuataTix.Models.Network.Responses.ListResponse;
-using ResourcesNamespace = QuataTix.Resources;
 
 namespace QuataTix.Services.Sessions
 {

@@ -9,10 +9,10 @@ namespace QuataTix.Services.Sessions
         IUserContext,
         IUserTemporaryFileFactory,
         ISignedInToken,
-        QuataTix.Models.IResourceResolver,
-        QuataTix.Models.IAssetResolver,
-        QuataTix.Models.IDocumentResolver,
-        QuataTix.Models.IDocumentPublisher
+        IResourceResolver,
+        IAssetResolver,
+        IDocumentResolver,
+        IDocumentPublisher
     {
         #region Methods
 

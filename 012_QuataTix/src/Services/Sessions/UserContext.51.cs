@@ -34,7 +34,6 @@ namespace QuataTix.Services.Sessions
         /// <param name="dataSet">アップロードするデータ</param>
         /// <param name="uploadProgress">アップロードの進捗を報告する IProgress</param>
         /// <param name="cancellationToken">キャンセルトークン</param>
-        [global::DravoNiaCodeAnalysis.IsResourceAccessMethod]
         public async Task PushDocumentAttachmentLayerAsync(long documentId, int page, DocumentAttachmentLayerType targetLayer, IInkObjectDataSet dataSet, IProgress<AmountOfDataTransferred> uploadProgress, CancellationToken cancellationToken)
         {
             var capabilities = this._signedInUser.GetCapabilities();
@@ -45,7 +44,6 @@ namespace QuataTix.Services.Sessions
             }
         }
 
-        [global::DravoNiaCodeAnalysis.NotResourceAccessMethod]
         public async Task<IInkObjectDataSet> TryGetDocumentAttachmentAsBuildedDrawnGadgetMaterial(long documentId, int page, DocumentAttachmentLayerType layerType, DrawnGadget drawnGadget, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress = null)
         {
             // The layer download and the asset download report through this one progress object.
@@ -83,7 +81,6 @@ namespace QuataTix.Services.Sessions
             }
         }
 
-        [global::DravoNiaCodeAnalysis.IsResourceAccessMethod]
         public async Task<IInkObjectDataSet> TryGetDocumentAttachmentLayerAsync(long documentId, int page, DocumentAttachmentLayerType layerType, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress, bool isImmutable)
         {
             var capabilities = this._signedInUser.GetCapabilities();

@@ -23,7 +23,7 @@ namespace QuataTix.Services.Sessions
         /// エントリのスナップショットが取得されると、そのエントリはUploading状態となります。</summary>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
-        public async Task<UploadingNoteEntry> TryPrepareUploadingNoteEntryAsync(CancellationToken cancellationToken)
+        private async Task<UploadingNoteEntry> TryPrepareUploadingNoteEntryAsync(CancellationToken cancellationToken)
         {
             // A note whose entry comes back null (conflict, or a missing file) is skipped and the
             // next waiting note is tried; null is returned only when none remains.

@@ -23,7 +23,7 @@ namespace QuataTix.Services.Sessions
         /// サインアウトが要求されるまでクラウドとローカルのデータの同期を繰り返す
         /// </summary>
         /// <param name="cancellationToken">メソッドを終了させるためのキャンセルトークン</param>
-        private async Task RunSynchronizeAsync(CancellationToken cancellationToken)
+        public async Task RunSynchronizeAsync(CancellationToken cancellationToken)
         {
             Log.Info("[Start]SynchronizeAsync");
 

@@ -1,4 +1,3 @@
-using RemoteAssetView = QuataTix.Models.Remote.RemoteAsset;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
 using System;
@@ -11,16 +10,10 @@ using Windows.Storage;
 using System.ComponentModel.DataAnnotations;
 using DravoNia.UI;
 using DravoNia.Foundation;
-using LiveDrawing = QuataTix.Models.Cards.LiveDrawing;
-using Modifed = QuataTix.Models.Cards.Modifed;
-using UploadFailed = QuataTix.Models.Cards.UploadFailed;
-using Image = QuataTix.Models.Cards.Image;
-using LocalAssetSource = QuataTix.Models.Local.Entities.LocalAssetSource;
 using QuataTix.Models.Local.Views;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Remote;
-using LocalUserAvatar = QuataTix.Models.Local.Entities.LocalUserAvatar;
 using DravoNia.Logging;
 
 namespace QuataTix.Services.Sessions

@@ -56,7 +56,7 @@ namespace QuataTix.Services.Sessions
 		/// <summary>
 		/// ユーザ情報が異なる等や、コースリストに更新されたサブジェクト情報があれば、ローカルDBを更新します。
 		/// </summary>
-		private async Task<KeyValuePair<Models.LocalSubject, bool>> ResolveSubjectAsync(RemoteSubject remoteSubject, SQLiteConnection connection)
+		private async Task<KeyValuePair<LocalSubject, bool>> ResolveSubjectAsync(RemoteSubject remoteSubject, SQLiteConnection connection)
 		{
 			// A subject is local per server and per user: the same RemoteId under another server
 			// URI or user serial is a separate row.
@@ -78,7 +78,7 @@ namespace QuataTix.Services.Sessions
 				await connection.InsertAsync(localSubject);
 				// The bool is true when the local database was written (insert or rename) and
 				// false when nothing changed.
-				return new KeyValuePair<Models.LocalSubject, bool>(localSubject, true);
+				return new KeyValuePair<LocalSubject, bool>(localSubject, true);
 			}
 			else
 			{
@@ -88,11 +88,11 @@ namespace QuataTix.Services.Sessions
 				{
 					localSubject.Name = remoteSubject.SubjectName;
 					await connection.UpdateAsync(localSubject);
-					return new KeyValuePair<Models.LocalSubject, bool>(localSubject, true);
+					return new KeyValuePair<LocalSubject, bool>(localSubject, true);
 				}
 				else
 				{
-					return new KeyValuePair<Models.LocalSubject, bool>(localSubject, false);
+					return new KeyValuePair<LocalSubject, bool>(localSubject, false);
 				}
 			}
 		}
@@ -100,7 +100,7 @@ namespace QuataTix.Services.Sessions
 		/// <summary>
 		/// Same matching and result rules as ResolveSubjectAsync, applied to user groups.
 		/// </summary>
-		private async Task<KeyValuePair<Models.LocalUserGroup, bool>> ResolveUserGroupAsync(RemoteUserGroup remoteUserGroup, SQLiteConnection connection)
+		private async Task<KeyValuePair<LocalUserGroup, bool>> ResolveUserGroupAsync(RemoteUserGroup remoteUserGroup, SQLiteConnection connection)
 		{
 			var localUserGroup = await connection
 				.FindAsync<Models.LocalUserGroup>(entry =>
@@ -118,7 +118,7 @@ namespace QuataTix.Services.Sessions
 					UserSerial = this._signedInUser.PersonalUser.Id,
 				};
 				await connection.InsertAsync(localUserGroup);
-				return new KeyValuePair<Models.LocalUserGroup, bool>(localUserGroup, true);
+				return new KeyValuePair<LocalUserGroup, bool>(localUserGroup, true);
 			}
 			else
 			{
@@ -126,11 +126,11 @@ namespace QuataTix.Services.Sessions
 				{
 					localUserGroup.Name = remoteUserGroup.UserGroupName;
 					await connection.UpdateAsync(localUserGroup);
-					return new KeyValuePair<Models.LocalUserGroup, bool>(localUserGroup, true);
+					return new KeyValuePair<LocalUserGroup, bool>(localUserGroup, true);
 				}
 				else
 				{
-					return new KeyValuePair<Models.LocalUserGroup, bool>(localUserGroup, false);
+					return new KeyValuePair<LocalUserGroup, bool>(localUserGroup, false);
 				}
 			}
 		}

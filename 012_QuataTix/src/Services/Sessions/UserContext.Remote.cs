@@ -4,6 +4,7 @@ using QuataTix.Models.Remote;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
 using Unity;
+using SQLite;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using Windows.Foundation;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Media;
-using static DravoNiaDX.Terminal.ResolutionConverter;
 
 namespace QuataTix.Services.Sessions.Dispensers
 {
