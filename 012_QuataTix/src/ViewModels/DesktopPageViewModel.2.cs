@@ -39,6 +39,7 @@ namespace QuataTix.ViewModels
     using Windows.UI.Text;
     using Windows.UI.Xaml;
     using Windows.UI.Xaml.Media.Imaging;
+    using DravoNia.UI.Desktop;
 
     public sealed partial class DesktopPageViewModel :
         ViewModelBase,

@@ -28,6 +28,8 @@ using Windows.UI.Popups;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media.Imaging;
+using DravoNia.UI.Desktop;
+using QuataTix.ViewModels.DataExchange;
 
 namespace QuataTix.ViewModels
 {

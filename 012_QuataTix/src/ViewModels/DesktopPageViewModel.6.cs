@@ -26,8 +26,6 @@ using Windows.Storage;
 using Windows.UI.Notifications;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Media.Imaging;
-using InkToolbarMouseButtonSettingChangedEventArgs = QuataTix.ViewModels.Desktop.InkToolbarMouseButtonSettingChangedEventArgs;
-using InkNewPageEntryMode = QuataTix.ViewModels.Desktop.InkNewPageEntryMode;
 using Object = System.Object;
 using Point = Windows.Foundation.Point;
 

@@ -13,7 +13,6 @@ using QuataTix.Repositories;
 using QuataTix.Services;
 using Prism.Events;
 using Prism.Windows.AppModel;
-using Prism.Windows.Validation;
 
 namespace QuataTix.ViewModels
 {

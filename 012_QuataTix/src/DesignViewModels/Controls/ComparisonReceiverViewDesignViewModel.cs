@@ -4,6 +4,7 @@ using QuataTix.UI.ItemsControls;
 using QuataTix.ViewModels.ScreenSharing;
 using Windows.Foundation;
 using Windows.Graphics.Display;
+using DravoNia.UI.Lite;
 // ReSharper disable UnusedAutoPropertyAccessor.Local
 
 namespace QuataTix.DesignViewModels.Controls

@@ -1,6 +1,7 @@
 using System.Windows.Input;
 using QuataTix.UI.Pointing;
 using QuataTix.ViewModels.ScreenSharing;
+using DravoNia.UI.Lite;
 
 namespace QuataTix.DesignViewModels.Controls
 {

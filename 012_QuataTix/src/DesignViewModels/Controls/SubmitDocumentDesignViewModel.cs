@@ -21,6 +21,7 @@ using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Media.Imaging;
 using QuataTix.Models.Cards;
 using System.Windows.Input;
+using DravoNia.UI.DX;
 
 namespace QuataTix.DesignViewModels.Controls
 {

@@ -14,6 +14,7 @@ using Windows.Foundation;
 using Windows.Storage;
 using Windows.UI;
 using Windows.UI.Xaml.Media;
+using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.Cards
 {

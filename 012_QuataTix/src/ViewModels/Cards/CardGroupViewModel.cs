@@ -6,6 +6,7 @@ using Windows.Foundation;
 using DravoNia.Series;
 using QuataTix.Models.Cards;
 using QuataTix.UI.Desktop;
+using DravoNia.UI.Desktop;
 using NodeExtension = DravoNia.Series.NodeExtension;
 
 namespace QuataTix.ViewModels.Cards

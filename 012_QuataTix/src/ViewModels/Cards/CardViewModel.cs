@@ -37,6 +37,7 @@ namespace QuataTix.ViewModels.Cards
     using QuataTix.UI.Desktop;
     using DravoNia.UI.DX;
     using Windows.Graphics.Imaging;
+    using DravoNia.UI.Desktop;
 
     #endregion
 
@@ -1731,12 +1732,4 @@ namespace QuataTix.ViewModels.Cards
         public event EventHandler PreviewSourceLoadingCompleted;
     }
 
-    public enum CardEditMode
-    {
-        Nothing,
-        TitleEditing,
-        Drawing,
-        AnnotationEditing,
-        AudioCapturing
-    }
 }

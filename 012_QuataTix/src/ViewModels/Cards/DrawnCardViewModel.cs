@@ -6,6 +6,7 @@ using QuataTix.Models.Cards;
 using QuataTix.UI.DX;
 using Windows.UI;
 using Windows.UI.Xaml.Media;
+using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.Cards
 {

@@ -12,6 +12,7 @@ using QuataTix.Services.Sessions;
 using QuataTix.UI.DX;
 using Prism.Events;
 using Windows.Foundation;
+using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.Cards
 {

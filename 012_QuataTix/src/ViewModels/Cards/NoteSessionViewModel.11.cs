@@ -17,7 +17,6 @@ namespace QuataTix.ViewModels.Cards
     using DravoNia.Logging;
     using DravoNia.Foundation;
     using Services.Sessions.Dispensers;
-    using NoteRemote = QuataTix.Remote;
 
     public sealed partial class NoteSessionViewModel : BindableBase
     {

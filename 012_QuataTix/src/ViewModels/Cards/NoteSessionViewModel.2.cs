@@ -13,6 +13,7 @@ namespace QuataTix.ViewModels.Cards
     using QuataTix.Models.Cards;
     using QuataTix.Models.Remote;
     using QuataTix.UI.Desktop;
+    using DravoNia.UI.Desktop;
 
     public sealed partial class NoteSessionViewModel : BindableBase
     {

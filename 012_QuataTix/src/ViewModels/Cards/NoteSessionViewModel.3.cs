@@ -19,6 +19,7 @@ using QuataTix.UI.Desktop;
 using QuataTix.ViewModels.Edit;
 using Prism.Mvvm;
 using Prism.Windows.Navigation;
+using DravoNia.UI.Desktop;
 
 namespace QuataTix.ViewModels.Cards
 {

@@ -13,6 +13,7 @@ using QuataTix.UI.Desktop;
 using Prism.Mvvm;
 using Windows.Storage;
 using Windows.UI;
+using DravoNia.UI.Desktop;
 
 namespace QuataTix.ViewModels.Cards
 {

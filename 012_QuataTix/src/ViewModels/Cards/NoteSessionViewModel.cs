@@ -28,6 +28,7 @@ using Prism.Windows.AppModel;
 using Windows.Storage;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Media;
+using DravoNia.UI.Desktop;
 
 
 namespace QuataTix.ViewModels.Cards

@@ -13,6 +13,7 @@ namespace QuataTix.ViewModels.Cards
     using Windows.Storage;
     using Windows.UI.Xaml;
     using Windows.UI.Xaml.Media;
+    using DravoNia.UI.DX;
 
     public sealed class PdfPageCardViewModel : CardViewModel, IDXPdfPageSource
     {

@@ -14,6 +14,7 @@ using System.Runtime.InteropServices.WindowsRuntime;
 using Windows.Foundation;
 using Windows.Storage;
 using DravoNiaDX;
+using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.Cards
 {

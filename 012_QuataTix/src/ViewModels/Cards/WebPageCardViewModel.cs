@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using Windows.Storage;
 using Windows.UI;
 using Windows.UI.Xaml.Media;
+using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.Cards
 {

@@ -20,6 +20,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Windows.Foundation;
 using Windows.UI.Xaml.Data;
+using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.DataExchange
 {

@@ -44,6 +44,7 @@ using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Media.Imaging;
+using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.DataExchange
 {

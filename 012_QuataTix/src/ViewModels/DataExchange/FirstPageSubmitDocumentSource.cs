@@ -13,6 +13,7 @@ using Prism.Windows.AppModel;
 using Windows.Foundation;
 using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Media.Imaging;
+using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.DataExchange
 {

@@ -58,5 +58,6 @@ namespace QuataTix.ViewModels.DataExchange
 
         bool IsDeleting { get; }
         ICommand BeginDeleteCommand { get; }
+        ICommand DeleteSelectionCommand { get; }
     }
 }

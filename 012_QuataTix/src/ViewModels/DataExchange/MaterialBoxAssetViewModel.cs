@@ -34,6 +34,7 @@ using Windows.UI.Xaml.Media.Imaging;
 using DravoNia.UI;
 using DravoNia.Compat;
 using DravoNia.Series;
+using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.DataExchange {
     /// <summary>

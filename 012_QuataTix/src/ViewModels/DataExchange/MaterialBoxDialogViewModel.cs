@@ -24,37 +24,6 @@ using System.Windows.Input;
 
 namespace QuataTix.ViewModels.DataExchange
 {
-    public interface IMaterialBoxDialogViewModel
-    {
-        QuataTix.Models.Remote.Role CurrentRole { get; }
-        IMaterialBoxViewModel MaterialBoxViewModel { get; }
-        IQueryTextDialogViewModel QueryNameDialogViewModel { get; }
-        ISelectMaterialBoxFolderDialogViewModel SelectMaterialBoxFolderDialogViewModel { get; }
-        IDocumentPreviewDialogViewModel PreviewDialogViewModel { get; }
-        IMaterialBoxUnsupportedItemDialogViewModel UnsupportedItemDialogViewModel { get; }
-
-        ICommand HideCommand { get; }
-
-        ICommand CancelEditCommand { get; }
-
-        ICommand AddSubfolderCommand { get; }
-
-        bool IsRenaming { get; }
-        ICommand BeginRenameCommand { get; }
-
-        bool IsMoving { get; }
-        ICommand BeginMoveCommand { get; }
-        ICommand MoveSelectionCommand { get; }
-
-        bool IsCopying { get; }
-        ICommand BeginCopyCommand { get; }
-        ICommand CopySelectionCommand { get; }
-
-        bool IsDeleting { get; }
-        ICommand BeginDeleteCommand { get; }
-        ICommand DeleteSelectionCommand { get; }
-    }
-
     /// <summary>
     /// Dialog that browses the material box and completes with a CardClip when a previewed document
     /// or asset is submitted; closing it any other way ends without that clip.

@@ -25,6 +25,7 @@ using QuataTix.ViewModels.Cards;
 using Prism.Windows.AppModel;
 using Windows.UI.Xaml.Media.Imaging;
 using Prism.Windows.Mvvm;
+using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.DataExchange
 {

@@ -8,6 +8,7 @@ using DravoNia.Logging;
 using DravoNia.UI;
 using QuataTix.ViewModels.Cards;
 using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.DataExchange
 {

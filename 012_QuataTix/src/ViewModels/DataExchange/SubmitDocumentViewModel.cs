@@ -25,6 +25,7 @@ using Windows.UI.Xaml.Media.Imaging;
 using System.Windows.Input;
 using Windows.UI.Xaml.Data;
 using QuataTix.UI.ItemsControls;
+using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.DataExchange
 {

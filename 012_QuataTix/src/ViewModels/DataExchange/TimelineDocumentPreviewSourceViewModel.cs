@@ -20,6 +20,7 @@ using System.Threading.Tasks;
 using Windows.Foundation;
 using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Media.Imaging;
+using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.DataExchange
 {

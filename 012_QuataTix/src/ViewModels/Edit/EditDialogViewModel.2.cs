@@ -48,6 +48,8 @@ using QuataTix.Services.Local;
 using QuataTix.UI.DX;
 using QuataTix.Services;
 using QuataTix.Models;
+using DravoNia.UI.DX;
+using DravoNia.UI.Desktop;
 
 namespace QuataTix.ViewModels.Edit
 {

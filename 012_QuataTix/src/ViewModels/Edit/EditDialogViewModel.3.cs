@@ -31,6 +31,7 @@ using QuataTix.Views;
 using DravoNiaDX;
 using Microsoft.Graphics.Canvas;
 using Prism.Events;
+using DravoNia.UI.DX;
 
 // ReSharper disable FunctionComplexityOverflow
 

@@ -13,6 +13,7 @@ using QuataTix.ViewModels.ScreenSharing;
 using QuataTix.Views;
 using Prism.Commands;
 using Prism.Windows.Mvvm;
+using QuataTix.Services;
 
 namespace QuataTix.ViewModels.Edit
 {

@@ -7,6 +7,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Windows.UI.Xaml.Data;
+using DravoNia.UI.Desktop;
 
 namespace QuataTix.ViewModels.Edit
 {

@@ -18,6 +18,7 @@ using QuataTix.ViewModels.Common;
 using QuataTix.ViewModels.DataExchange;
 using Windows.Foundation;
 using Windows.Storage;
+using DravoNia.UI.Desktop;
 
 namespace QuataTix.ViewModels.Edit
 {

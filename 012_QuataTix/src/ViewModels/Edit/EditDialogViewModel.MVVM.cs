@@ -17,6 +17,7 @@ using QuataTix.UI.DX;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.Cards;
 using QuataTix.Views;
+using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.Edit
 {

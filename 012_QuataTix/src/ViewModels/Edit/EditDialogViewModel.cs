@@ -26,6 +26,9 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Windows.Foundation;
 using Windows.UI.Xaml.Data;
+using DravoNia.UI.DX;
+using DravoNia.UI.Desktop;
+using QuataTix.Models.Cards.Gadgets;
 
 namespace QuataTix.ViewModels.Edit
 {

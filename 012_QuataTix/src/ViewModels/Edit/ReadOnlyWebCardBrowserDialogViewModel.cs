@@ -7,7 +7,6 @@ using System.Windows.Input;
 using QuataTix.Services;
 using QuataTix.ViewModels.Cards;
 
-using SR = QuataTix.StringResources;
 
 namespace QuataTix.ViewModels.Edit
 {

@@ -7,6 +7,7 @@ using QuataTix.Services.Remote.ScreenSharing;
 using QuataTix.UI.ItemsControls;
 using Prism.Mvvm;
 using Windows.Foundation;
+using DravoNia.UI.Lite;
 
 namespace QuataTix.ViewModels.ScreenSharing
 {

@@ -2,6 +2,7 @@ using QuataTix.UI.ItemsControls;
 using Windows.Foundation;
 using System;
 using System.Collections.ObjectModel;
+using DravoNia.UI.Lite;
 
 namespace QuataTix.ViewModels.ScreenSharing
 {

@@ -1,5 +1,6 @@
 using QuataTix.UI.Pointing;
 using System.Windows.Input;
+using DravoNia.UI.Lite;
 
 namespace QuataTix.ViewModels.ScreenSharing
 {

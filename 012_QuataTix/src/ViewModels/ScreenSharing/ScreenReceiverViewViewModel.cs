@@ -20,6 +20,7 @@ using QuataTix.Models;
 using QuataTix.Services;
 using QuataTix.Services.Sessions;
 using QuataTix.Services.Remote.ScreenSharing;
+using DravoNia.UI.Lite;
 
 namespace QuataTix.ViewModels.ScreenSharing
 {

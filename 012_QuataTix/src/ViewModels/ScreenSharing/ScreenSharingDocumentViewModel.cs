@@ -36,6 +36,7 @@ using QuataTix.Models.Cards;
 using QuataTix.Models.Documents;
 using Microsoft.Graphics.Canvas;
 using QuataTix.UI.Transitions;
+using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.ScreenSharing
 {

@@ -14,6 +14,7 @@ using QuataTix.Services.Sessions;
 using QuataTix.UI.ItemsControls;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.ScreenSharing.Reporters;
+using QuataTix.ViewModels.DataExchange;
 
 namespace QuataTix.ViewModels.ScreenSharing
 {

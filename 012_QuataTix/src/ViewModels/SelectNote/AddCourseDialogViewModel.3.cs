@@ -16,6 +16,7 @@ using Prism.Windows.AppModel;
 using Windows.ApplicationModel.Search;
 using Windows.UI.Xaml.Controls;
 using DravoNia.Logging;
+using DravoNia.Compat;
 
 namespace QuataTix.ViewModels.SelectNote
 {

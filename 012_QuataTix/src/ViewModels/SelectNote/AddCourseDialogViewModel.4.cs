@@ -12,6 +12,8 @@ namespace QuataTix.ViewModels.SelectNote {
     using System.Threading.Tasks;
     using System.Windows.Input;
     using UI;
+    using DravoNia.Foundation;
+    using DravoNia.UI;
 
     public sealed partial class AddCourseDialogViewModel
         : DialogSource<LocalCourseView>, IAddCourseDialogViewModel, IListPageNavigationDialogViewModel

@@ -1,4 +1,5 @@
 using QuataTix.UI.Pointing;
+using DravoNia.UI.Lite;
 
 namespace QuataTix.ViewModels.Trajectory
 {

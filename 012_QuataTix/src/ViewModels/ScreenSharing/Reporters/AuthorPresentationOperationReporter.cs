@@ -14,6 +14,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Windows.Foundation;
+using DravoNia.UI.Lite;
 
 namespace QuataTix.ViewModels.ScreenSharing.Reporters
 {

@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using DravoNia.UI.Lite;
 
 namespace QuataTix.ViewModels.ScreenSharing.Reporters {
     /// <summary>

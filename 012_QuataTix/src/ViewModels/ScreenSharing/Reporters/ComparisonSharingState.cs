@@ -2,6 +2,7 @@ using QuataTix.UI;
 using QuataTix.UI.ItemsControls;
 using QuataTix.ViewModels.DataExchange;
 using System.Collections.Generic;
+using DravoNia.UI.Lite;
 
 namespace QuataTix.ViewModels.ScreenSharing.Reporters {
     /// <summary>

@@ -5,6 +5,7 @@ using QuataTix.Models.Documents;
 using QuataTix.UI.ItemsControls;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.ScreenSharing;
+using DravoNia.UI.Lite;
 
 namespace QuataTix.ViewModels.ScreenSharing.Reporters
 {

@@ -21,6 +21,7 @@ using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.ScreenSharing.Trajectory;
 using Prism.Events;
 using Windows.Foundation;
+using DravoNia.UI.Lite;
 
 namespace QuataTix.ViewModels.ScreenSharing.Reporters
 {

@@ -9,6 +9,7 @@ using QuataTix.UI.ItemsControls;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.ScreenSharing.Trajectory;
 using Windows.Foundation;
+using DravoNia.UI.Lite;
 
 namespace QuataTix.ViewModels.ScreenSharing.Reporters
 {

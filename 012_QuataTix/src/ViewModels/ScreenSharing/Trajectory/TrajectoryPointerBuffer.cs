@@ -5,6 +5,7 @@ namespace QuataTix.ViewModels.ScreenSharing.Trajectory
 
     using DravoNia.Foundation;
     using QuataTix.UI.Pointing;
+    using DravoNia.UI.Lite;
 
     /// <summary>
     /// ポインターバッファーを表します。

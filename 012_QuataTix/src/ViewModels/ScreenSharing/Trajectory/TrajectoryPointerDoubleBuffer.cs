@@ -4,6 +4,7 @@ namespace QuataTix.ViewModels.ScreenSharing.Trajectory
 
     using DravoNia.Foundation;
     using QuataTix.UI.Pointing;
+    using DravoNia.UI.Lite;
 
     /// <summary>
     /// ポインターのダブルバッファーを表します。

@@ -5,6 +5,7 @@ namespace QuataTix.ViewModels.ScreenSharing.Trajectory
     using DravoNia.Foundation;
     using DravoNia.Logging;
     using QuataTix.UI.Pointing;
+    using DravoNia.UI.Lite;
 
     /// <summary>
     /// フレームの軌跡情報を指定したバイト列へ変換する機能を提供します。
