@@ -8,7 +8,7 @@ using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media.Imaging;
 using Windows.UI.Xaml.Navigation;
 using DravoNia.Foundation;
-using QuataTix.UI.Desktop;
+using DravoNia.UI.Desktop;
 using QuataTix.Views.Controls;
 using Prism.Windows.Mvvm;
 using QuataTix.ViewModels;

@@ -49,6 +49,11 @@ namespace QuataTix.Views
         public VersionInformationSettingsFlyout()
         {
             this.InitializeComponent();
+            var viewModel = this.DataContext as QuataTix.ViewModels.IFlyoutViewModel;
+            if (viewModel != null)
+            {
+                viewModel.CloseFlyout = this.Hide;
+            }
             this.LoadContent();
         }
 

@@ -1,4 +1,3 @@
-using PropertyChanged;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
 using Windows.UI.Xaml;

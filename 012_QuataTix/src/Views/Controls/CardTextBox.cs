@@ -1,6 +1,5 @@
 using DravoNia.UI;
 using QuataTix.UI.Controls;
-using PropertyChanged;
 using System;
 using System.Windows.Input;
 using Windows.Foundation;

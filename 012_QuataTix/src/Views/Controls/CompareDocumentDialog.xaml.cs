@@ -196,23 +196,23 @@ namespace QuataTix.Views.Controls
         #region InitializeComponent
 
         [GeneratedCode("Microsoft.Windows.UI.Xaml.Build.Tasks", " 4.0.0.0")]
-        private global::QuataTix.UI.Operators.DoubleProxy BottomPaddingProxy;
+        private global::DravoNia.UI.Lite.DoubleProxy BottomPaddingProxy;
         [GeneratedCode("Microsoft.Windows.UI.Xaml.Build.Tasks", " 4.0.0.0")]
-        private global::QuataTix.UI.Operators.DoubleProxy BottomPaddingForPlayerProxy;
+        private global::DravoNia.UI.Lite.DoubleProxy BottomPaddingForPlayerProxy;
         [GeneratedCode("Microsoft.Windows.UI.Xaml.Build.Tasks", " 4.0.0.0")]
-        private global::QuataTix.UI.Operators.BooleanAnd CanScreenSharing;
+        private global::DravoNia.UI.Lite.BooleanAnd CanScreenSharing;
         [GeneratedCode("Microsoft.Windows.UI.Xaml.Build.Tasks", " 4.0.0.0")]
-        private global::QuataTix.UI.Operators.BooleanAnd IsNotLayoutModeAndInNotTrajectoryPointerEnabled;
+        private global::DravoNia.UI.Lite.BooleanAnd IsNotLayoutModeAndInNotTrajectoryPointerEnabled;
         [GeneratedCode("Microsoft.Windows.UI.Xaml.Build.Tasks", " 4.0.0.0")]
-        private global::QuataTix.UI.Operators.BooleanProxy IsTrajectoryPointerEnabled;
+        private global::DravoNia.UI.Lite.BooleanProxy IsTrajectoryPointerEnabled;
         [GeneratedCode("Microsoft.Windows.UI.Xaml.Build.Tasks", " 4.0.0.0")]
-        private global::QuataTix.UI.Operators.BooleanAnd IsVisibleScreenSharingStatus;
+        private global::DravoNia.UI.Lite.BooleanAnd IsVisibleScreenSharingStatus;
         [GeneratedCode("Microsoft.Windows.UI.Xaml.Build.Tasks", " 4.0.0.0")]
-        private global::QuataTix.UI.ItemsControls.RealTimeLayoutView PrintTarget;
+        private global::DravoNia.UI.Lite.RealTimeLayoutView PrintTarget;
         [GeneratedCode("Microsoft.Windows.UI.Xaml.Build.Tasks", " 4.0.0.0")]
         private global::Windows.UI.Xaml.Controls.Border DummyImageContainer;
         [GeneratedCode("Microsoft.Windows.UI.Xaml.Build.Tasks", " 4.0.0.0")]
-        private global::QuataTix.UI.Flyouts.LiteFlyout MoreFlyout;
+        private global::DravoNia.UI.Lite.LiteFlyout MoreFlyout;
         [GeneratedCode("Microsoft.Windows.UI.Xaml.Build.Tasks", " 4.0.0.0")]
         private global::Windows.UI.Xaml.Controls.Image DummyImage;
 
@@ -231,15 +231,15 @@ namespace QuataTix.Views.Controls
             _contentLoaded = true;
             global::Windows.UI.Xaml.Application.LoadComponent(this, new global::System.Uri("ms-appx:///Views/Controls/CompareDocumentDialog.xaml"), global::Windows.UI.Xaml.Controls.Primitives.ComponentResourceLocation.Application);
  
-            BottomPaddingProxy = (global::QuataTix.UI.Operators.DoubleProxy)this.FindName("BottomPaddingProxy");
-            BottomPaddingForPlayerProxy = (global::QuataTix.UI.Operators.DoubleProxy)this.FindName("BottomPaddingForPlayerProxy");
-            CanScreenSharing = (global::QuataTix.UI.Operators.BooleanAnd)this.FindName("CanScreenSharing");
-            IsNotLayoutModeAndInNotTrajectoryPointerEnabled = (global::QuataTix.UI.Operators.BooleanAnd)this.FindName("IsNotLayoutModeAndInNotTrajectoryPointerEnabled");
-            IsTrajectoryPointerEnabled = (global::QuataTix.UI.Operators.BooleanProxy)this.FindName("IsTrajectoryPointerEnabled");
-            IsVisibleScreenSharingStatus = (global::QuataTix.UI.Operators.BooleanAnd)this.FindName("IsVisibleScreenSharingStatus");
-            PrintTarget = (global::QuataTix.UI.ItemsControls.RealTimeLayoutView)this.FindName("PrintTarget");
+            BottomPaddingProxy = (global::DravoNia.UI.Lite.DoubleProxy)this.FindName("BottomPaddingProxy");
+            BottomPaddingForPlayerProxy = (global::DravoNia.UI.Lite.DoubleProxy)this.FindName("BottomPaddingForPlayerProxy");
+            CanScreenSharing = (global::DravoNia.UI.Lite.BooleanAnd)this.FindName("CanScreenSharing");
+            IsNotLayoutModeAndInNotTrajectoryPointerEnabled = (global::DravoNia.UI.Lite.BooleanAnd)this.FindName("IsNotLayoutModeAndInNotTrajectoryPointerEnabled");
+            IsTrajectoryPointerEnabled = (global::DravoNia.UI.Lite.BooleanProxy)this.FindName("IsTrajectoryPointerEnabled");
+            IsVisibleScreenSharingStatus = (global::DravoNia.UI.Lite.BooleanAnd)this.FindName("IsVisibleScreenSharingStatus");
+            PrintTarget = (global::DravoNia.UI.Lite.RealTimeLayoutView)this.FindName("PrintTarget");
             DummyImageContainer = (global::Windows.UI.Xaml.Controls.Border)this.FindName("DummyImageContainer");
-            MoreFlyout = (global::QuataTix.UI.Flyouts.LiteFlyout)this.FindName("MoreFlyout");
+            MoreFlyout = (global::DravoNia.UI.Lite.LiteFlyout)this.FindName("MoreFlyout");
             DummyImage = (global::Windows.UI.Xaml.Controls.Image)this.FindName("DummyImage");
         }
 

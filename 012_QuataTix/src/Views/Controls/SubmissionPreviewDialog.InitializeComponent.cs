@@ -1,0 +1,20 @@
+// Does what the UWP XAML compiler would generate for SubmissionPreviewDialog.xaml, which no compiler builds on Linux:
+// the named fields, and InitializeComponent loading the markup, finding each field and attaching its events.
+namespace QuataTix.Views.Controls
+{
+    partial class SubmissionPreviewDialog : global::Windows.UI.Xaml.Controls.UserControl
+    {
+        private global::DravoNia.UI.Lite.DoubleProxy BottomPaddingProxy;
+        private global::DravoNia.UI.Lite.DoubleProxy BottomPaddingForPlayerProxy;
+        private bool _contentLoaded;
+
+        public void InitializeComponent()
+        {
+            if (_contentLoaded) return;
+            _contentLoaded = true;
+            global::Windows.UI.Xaml.Application.LoadComponent(this, new global::System.Uri("ms-appx:///Views/Controls/SubmissionPreviewDialog.xaml"));
+            BottomPaddingProxy = (global::DravoNia.UI.Lite.DoubleProxy)this.FindName("BottomPaddingProxy");
+            BottomPaddingForPlayerProxy = (global::DravoNia.UI.Lite.DoubleProxy)this.FindName("BottomPaddingForPlayerProxy");
+        }
+    }
+}
