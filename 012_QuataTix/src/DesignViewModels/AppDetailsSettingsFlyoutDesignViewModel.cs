@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using QuataTix.ViewModels;
-using Prism.Commands;
 
 namespace QuataTix.DesignViewModels
 {

@@ -1,6 +1,5 @@
 using System.Windows.Input;
 using QuataTix.ViewModels;
-using Prism.Commands;
 using DravoNia.Foundation;
 
 namespace QuataTix.DesignViewModels

@@ -49,7 +49,7 @@ namespace QuataTix.DesignViewModels
 
         public ICommand PickFileCommand { get; private set; }
 
-        public IAsyncCommand<QuataTix.UI.Desktop.EditCardFrameCommandArgs> EditCommand { get; private set; }
+        public IAsyncCommand<DravoNia.UI.Desktop.EditCardFrameCommandArgs> EditCommand { get; private set; }
 
         public ICommand CameraCommand { get; private set; }
 

@@ -5,7 +5,7 @@ using QuataTix.Models.Cards;
 using QuataTix.Models.Remote;
 using QuataTix.Models.Submissions;
 using QuataTix.Services.Print;
-using QuataTix.UI.Desktop;
+using DravoNia.UI.Desktop;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.Common;
 using QuataTix.ViewModels.DataExchange;

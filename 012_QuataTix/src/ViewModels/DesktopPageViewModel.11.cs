@@ -95,7 +95,7 @@ namespace QuataTix.ViewModels
 					// cards no link is made.
 					for (var i = 0; i < cards.Count - 1; i++)
 					{
-						cards[i].TryConnectTo(cards[i + 1], false, ConnectingOption.None);
+						cards[i].TryConnectTo(cards[i + 1], ConnectingOption.AsSameGroupIfPossible, false);
 					}
 
 					await this.NoteSessionViewModel.AddVariousCardsAsGroupAsync(cards, "Picture", waitingDialog.CancellationToken);

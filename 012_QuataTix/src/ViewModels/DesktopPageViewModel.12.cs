@@ -3,7 +3,6 @@ using DravoNia.UI;
 using QuataTix.Services.Sessions;
 using QuataTix.Services.Sessions.Dispensers;
 using QuataTix.ViewModels.SelectNote;
-using Prism.Commands;
 using Prism.Windows.AppModel;
 using Prism.Windows.Mvvm;
 using System;

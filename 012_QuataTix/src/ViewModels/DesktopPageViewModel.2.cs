@@ -16,7 +16,6 @@ namespace QuataTix.ViewModels
     using QuataTix.Models.Cards;
     using QuataTix.Models.Cards.Gadgets;
     using QuataTix.Services.Print;
-    using QuataTix.UI.Desktop;
     using QuataTix.ViewModels.Cards;
     using QuataTix.ViewModels.Common;
     using QuataTix.ViewModels.Controls;
@@ -27,7 +26,6 @@ namespace QuataTix.ViewModels
     using QuataTix.ViewModels.SelectNote;
     using QuataTix.ViewModels.Trajectory;
     using Microsoft.Graphics.Canvas;
-    using Prism.Commands;
     using Prism.Windows.Mvvm;
     using Prism.Windows.Navigation;
     using Windows.Devices.Input;

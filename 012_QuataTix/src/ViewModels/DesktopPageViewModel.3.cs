@@ -6,7 +6,6 @@ using QuataTix.Models.Thumbnails;
 using QuataTix.Services;
 using QuataTix.Services.Print;
 using QuataTix.UI;
-using QuataTix.UI.Desktop;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.Edit;
 using Microsoft.Graphics.Canvas.Brushes;

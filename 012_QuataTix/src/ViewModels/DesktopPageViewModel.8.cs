@@ -6,7 +6,7 @@ using DravoNia.Foundation;
 using DravoNia.Series;
 using DravoNia.UI;
 using QuataTix.Services.Print;
-using QuataTix.UI.Desktop;
+using DravoNia.UI.Desktop;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.Common;
 using QuataTix.ViewModels.SelectNote;
@@ -118,7 +118,7 @@ namespace QuataTix.ViewModels
 					card.ResetAuthor();
 
 					if (prevCard != null)
-						prevCard.TryConnectTo(card, false, item.Prev.AsDifferentGroup ? ConnectingOption.Total : ConnectingOption.Single);
+						prevCard.TryConnectTo(card, item.Socket.AsDifferentGroup ? ConnectingOption.AsDifferentGroup : ConnectingOption.AsSameGroup, false);
 
 					cards.Add(card);
 					prevCard = card;

@@ -10,8 +10,8 @@ using QuataTix.Repositories;
 using QuataTix.Services;
 using QuataTix.Services.Print;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.Desktop;
-using QuataTix.UI.DX;
+using DravoNia.UI.Desktop;
+using DravoNia.UI.DX;
 using QuataTix.UI.Pointing;
 using QuataTix.ViewModels.BackgroundTaskMonitor;
 using QuataTix.ViewModels.Cards;
@@ -531,33 +531,33 @@ namespace QuataTix.ViewModels
 
             PickFileCommand = safeCommandFactory.FromAsyncHandler(ProcessState, PickMultipleFilesAsync);
 
-            var signOutCommand = safeCommandFactory.FromAsyncHandler(ProcessState, SignOutAsync);
+            var signOutCommand = safeCommandFactory.FromAsyncHandler(ProcessState, SignOut);
             
-            DistributeCommand = safeCommandFactory.FromAsyncHandler<CardsUploadingArgs>(ProcessState, DistributeAsync);
+            DistributeCommand = safeCommandFactory.FromAsyncHandler<CardsUploadingArgs>(ProcessState, UploadAsDistribute);
 
-            ShareCommand = safeCommandFactory.FromAsyncHandler<CardsUploadingArgs>(ProcessState, ShareAsync);
+            ShareCommand = safeCommandFactory.FromAsyncHandler<CardsUploadingArgs>(ProcessState, UploadAsSubmission);
 
             // Submit is the one send command that runs synchronously, and it shows progress
             // through the main progress state.
             SubmitCommand = safeCommandFactory.FromSyncHandler<CardsUploadingArgs>(mainProcessState, Submit);
 
             ShowSelectSubmissionDialogCommand = safeCommandFactory.FromAsyncHandler<CardsUploadingArgs>(
-                ProcessState, ShowSelectSubmissionDialogAsync);
+                ProcessState, DoConfirmedSubmissionToSelected);
 
             // Uploading material can only run for a teacher; the check reads CurrentRole each time
             // it is evaluated, so it follows the user who is signed in now.
             UploadMaterialCommand = safeCommandFactory.FromAsyncHandler<CardsUploadingArgs>(
                 ProcessState,
-                UploadMaterialAsync,
+                UploadAsMaterial,
                 args => CurrentRole == Role.Teacher);
 
             RemoveCommand = safeCommandFactory.FromAsyncHandler<RemoveCardArgs>(
-                ProcessState, RemoveAsync);
+                ProcessState, OnRemoveCards);
 
             RequestUnlockScreenCommand = safeCommandFactory.FromAsyncHandler(
-                mainProcessState, UnlockScreenAsync);
+                mainProcessState, OnPlaybackErrorOccurred);
 
-            MenuCommand = safeCommandFactory.FromSyncHandler(ProcessState, GoToMenu);
+            MenuCommand = safeCommandFactory.FromSyncHandler(ProcessState, OpenNote);
 
             // All the dialog commands share DialogState, so only one of these dialogs can be
             // opening at a time.
@@ -568,16 +568,16 @@ namespace QuataTix.ViewModels
                 DialogState, ShowSubmissionTimelineDialogAsync);
 
             ShowSubmissionDialogCommand = safeCommandFactory.FromAsyncHandler<string>(
-                DialogState, ShowSubmissionDialogAsync);
+                DialogState, DoConfirmedSubmission);
 
             ShowDirectSubmissionPreviewDialogCommand = safeCommandFactory.FromAsyncHandler(
-                DialogState, ShowDirectSubmissionPreviewDialogAsync);
+                DialogState, DoConfirmedStudentSubmissionPreview);
 
             ShowDocumentBoxDialogCommand = safeCommandFactory.FromAsyncHandler(
                 DialogState, ShowMaterialBoxDialogAsync);
 
             EditCommand = safeCommandFactory.FromAsyncHandler<EditCardFrameCommandArgs>(
-                DialogState, EditAsync);
+                DialogState, OpenContent);
 
             // This one capabilities view model is shared by every child below, so they all see the
             // same server capabilities.
@@ -604,8 +604,8 @@ namespace QuataTix.ViewModels
                 resourceLoader,
                 showChildrenControlsSubject);
 
-            var callSupportPageCommand = safeCommandFactory.FromAsyncHandler(ProcessState, LaunchSupportPageAsync);
-            var callServiceStatusPageCommand = safeCommandFactory.FromAsyncHandler(ProcessState, LaunchServiceStatusPageAsync);
+            var callSupportPageCommand = safeCommandFactory.FromAsyncHandler(ProcessState, () => ExecuteShowSupportPageCommand(null));
+            var callServiceStatusPageCommand = safeCommandFactory.FromAsyncHandler(ProcessState, OpenServicePageAsync);
 
             _userProfileControlViewModel = new UserProfileControlViewModel(
                 userSessionService.SignedInUser,

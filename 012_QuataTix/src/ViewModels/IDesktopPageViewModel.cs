@@ -3,7 +3,7 @@ using System.Windows.Input;
 using DravoNia.Foundation;
 using DravoNia.UI;
 using QuataTix.Models.Remote;
-using QuataTix.UI.Desktop;
+using DravoNia.UI.Desktop;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.CourseManagement;
 using QuataTix.ViewModels.Controls;

@@ -8,7 +8,6 @@ using QuataTix.Models.Remote;
 using QuataTix.Models.Submissions;
 using QuataTix.Services.Sessions;
 using QuataTix.UI.Controls;
-using QuataTix.UI.DX;
 using QuataTix.UI.ItemsControls;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.Cards;

@@ -4,7 +4,6 @@ using DravoNia.UI;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Contents;
 using QuataTix.Services.Remote;
-using QuataTix.UI.DX;
 using System;
 using System.IO;
 using System.Runtime.InteropServices.WindowsRuntime;

@@ -98,7 +98,7 @@ namespace QuataTix.ViewModels.Cards
 			try {
 				// Only cards without a Prev start a series, so each series is walked once from its
 				// head and cards keep their series order.
-				var original = data.Where(it => it.Prev == null)
+				var original = data.Where(it => it.Socket == null)
 					.SelectMany(it => it.EnumerateUntilEndOfSeries())
 					.Select(CreateViewModel).ToList();
 
@@ -132,7 +132,7 @@ namespace QuataTix.ViewModels.Cards
             try
             {
                 // Creating the ViewModels, so slow way.
-                List<CardViewModel> viewModels = await Task.Run(() => data.Where(it => it.Prev == null)
+                List<CardViewModel> viewModels = await Task.Run(() => data.Where(it => it.Socket == null)
                     .SelectMany(it => it.EnumerateUntilEndOfSeries())
                     .Select(CreateViewModel).ToList(), cancellationToken);
 

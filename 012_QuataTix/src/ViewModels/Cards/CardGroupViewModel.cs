@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Windows.Foundation;
 using DravoNia.Series;
 using QuataTix.Models.Cards;
-using QuataTix.UI.Desktop;
 using DravoNia.UI.Desktop;
 using NodeExtension = DravoNia.Series.NodeExtension;
 
@@ -85,12 +84,12 @@ namespace QuataTix.ViewModels.Cards
             CardViewModel existItem = Items[index];
             bool existFolded = existItem.IsFolded;
 
-            if (existItem.Prev != null)
+            if (existItem.Socket != null)
             {
-                var option = ((IEndPoint)existItem.Prev).AsDifferentGroup
-                    ? ConnectingOption.DifferentGroup
-                    : ConnectingOption.SameGroup;
-                existItem.Prev.Source.TryConnectTo(item, false, option);
+                var option = existItem.Socket.AsDifferentGroup
+                    ? ConnectingOption.AsDifferentGroup
+                    : ConnectingOption.AsSameGroup;
+                existItem.Socket.Source.TryConnectTo(item, option, false);
             }
             item.TryConnectTo(existItem);
 
@@ -110,12 +109,12 @@ namespace QuataTix.ViewModels.Cards
                 CardViewModel lastItem = Items[index - 1];
                 bool existFolded = lastItem.IsFolded;
 
-                if (lastItem.Next != null)
+                if (lastItem.Connector != null)
                 {
-                    var option = ((IEndPoint)lastItem.Next).AsDifferentGroup
-                        ? ConnectingOption.DifferentGroup
-                        : ConnectingOption.SameGroup;
-                    item.TryConnectTo(lastItem.Next.Outlet, false, option);
+                    var option = lastItem.Connector.AsDifferentGroup
+                        ? ConnectingOption.AsDifferentGroup
+                        : ConnectingOption.AsSameGroup;
+                    item.TryConnectTo(lastItem.Connector.Destination, option, false);
                 }
                 lastItem.TryConnectTo(item);
 

@@ -19,7 +19,6 @@ namespace QuataTix.ViewModels.Cards
     using QuataTix.Services.Sessions.Dispensers;
     using QuataTix.UI;
     using QuataTix.UI.Controls;
-    using QuataTix.UI.DX;
     using QuataTix.ViewModels.Cards.Gadgets;
     using Prism.Mvvm;
     using System;
@@ -34,14 +33,13 @@ namespace QuataTix.ViewModels.Cards
     using Windows.Storage.Streams;
     using Windows.UI;
     using Windows.UI.Xaml.Media.Imaging;
-    using QuataTix.UI.Desktop;
     using DravoNia.UI.DX;
     using Windows.Graphics.Imaging;
     using DravoNia.UI.Desktop;
 
     #endregion
 
-    public abstract class CardViewModel : BindableBase, ICardViewModel, INode<ICardViewModel>, INode<CardViewModel>, IDXViewSource, IDXViewLayerSource, IDXThumbnailSource2, IDXThumbnailSource, IUpdateTrackable, ISupportPreloading, IDXMovieSceneWithSlaveAudioFile, IDXMovieScene
+    public abstract class CardViewModel : Prism.Mvvm.BindableBase, ICardViewModel, INode<ICardViewModel>, INode<CardViewModel>, IDXViewSource, IDXViewLayerSource, IDXThumbnailSource2, IDXThumbnailSource, IUpdateTrackable, ISupportPreloading, IDXMovieSceneWithSlaveAudioFile, IDXMovieScene
     {
         #region Constants
 
@@ -1071,37 +1069,37 @@ namespace QuataTix.ViewModels.Cards
             SetDirty(false);
         }
 
-        IPlug<ICardViewModel> INode<ICardViewModel>.Prev
+        ISocket<ICardViewModel> INode<ICardViewModel>.Socket
         {
-            get { return this.Prev; }
+            get { return this.Socket; }
             set
             {
                 if (value == null)
                 {
-                    this.Prev = null;
+                    this.Socket = null;
                 }
                 else {
                     // Peer nodes are assumed to be CardViewModels; any other implementation fails
                     // this cast.
                     var source = (CardViewModel) value.Source;
-                    this.Prev = new Plug<CardViewModel>(source, value.AsDifferentGroup);
+                    this.Socket = new Socket<CardViewModel>(source, value.AsDifferentGroup);
                 }
             }
         }
 
-        ISocket<ICardViewModel> INode<ICardViewModel>.Next
+        IConnector<ICardViewModel> INode<ICardViewModel>.Connector
         {
-            get { return this.Next; }
+            get { return this.Connector; }
             set
             {
                 if (value == null)
                 {
-                    this.Next = null;
+                    this.Connector = null;
                 }
                 else
                 {
-                    var source = (CardViewModel) value.Outlet;
-                    this.Next = new Socket<CardViewModel>(source, value.AsDifferentGroup);
+                    var source = (CardViewModel) value.Destination;
+                    this.Connector = new Connector<CardViewModel>(source, value.AsDifferentGroup);
                 }
             }
         }
@@ -1111,32 +1109,32 @@ namespace QuataTix.ViewModels.Cards
             OnPropertyChanged(nameof(State));
         }
 
-        public IPlug<CardViewModel> Prev
+        public ISocket<CardViewModel> Socket
         {
             get { return _plugProvider.GetPlug(); }
             set
             {
                 if (value == null)
                 {
-                    if (Card.Prev == null)
+                    if (Card.Socket == null)
                     {
                         return;
                     }
-                    Card.Prev = null;
+                    Card.Socket = null;
                 }
                 else
                 {
                     CardViewModel sourceCard = value.Source;
                     // Relinking to the same source card with the same group flag is a no-op, so
                     // the document is not marked dirty.
-                    if (this.Card.Prev != null &&
-                        Equals(Card.Prev.Source, sourceCard.Card) &&
-                        Card.Prev.AsDifferentGroup == value.AsDifferentGroup)
+                    if (this.Card.Socket != null &&
+                        Equals(Card.Socket.Source, sourceCard.Card) &&
+                        Card.Socket.AsDifferentGroup == value.AsDifferentGroup)
                     {
                         return;
                     }
 
-                    Card.Prev = new Plug<ICard>(sourceCard.Card, value.AsDifferentGroup);
+                    Card.Socket = new Socket<ICard>(sourceCard.Card, value.AsDifferentGroup);
                 }
                 // Changing a link changes connection state, so State and IsConnected are re-raised
                 // along with the link.
@@ -1147,32 +1145,32 @@ namespace QuataTix.ViewModels.Cards
             }
         }
 
-        public ISocket<CardViewModel> Next
+        public IConnector<CardViewModel> Connector
         {
             get { return _socketProvider.GetSocket(); }
             set
             {
                 if (value == null)
                 {
-                    if (Card.Next == null)
+                    if (Card.Connector == null)
                     {
                         return;
                     }
-                    Card.Next = null;
+                    Card.Connector = null;
                 }
                 else
                 {
-                    CardViewModel outlet = value.Outlet;
+                    CardViewModel outlet = value.Destination;
                     // Same check as Prev: an identical outlet and group flag leave the link
                     // untouched.
-                    if (Card.Next != null &&
-                        Equals(Card.Next.Outlet, outlet.Card) &&
-                        Card.Next.AsDifferentGroup == value.AsDifferentGroup)
+                    if (Card.Connector != null &&
+                        Equals(Card.Connector.Destination, outlet.Card) &&
+                        Card.Connector.AsDifferentGroup == value.AsDifferentGroup)
                     {
                         return;
                     }
 
-                    Card.Next = new Socket<ICard>(outlet.Card, value.AsDifferentGroup);
+                    Card.Connector = new Connector<ICard>(outlet.Card, value.AsDifferentGroup);
                 }
                 SetDirty(false);
                 OnPropertyChanged();
@@ -1183,7 +1181,7 @@ namespace QuataTix.ViewModels.Cards
 
         public bool IsConnected
         {
-            get { return Card.Next != null || Card.Prev != null; }
+            get { return Card.Connector != null || Card.Socket != null; }
         }
 
         public TitleGadgetViewModel TitleGadget

@@ -12,7 +12,7 @@ namespace QuataTix.ViewModels.Cards
 			_plug = new CardViewModelPlug(card, cardContainer);
 		}
 
-		public IPlug<CardViewModel> GetPlug()
+		public ISocket<CardViewModel> GetPlug()
 		{
 			// Callers get null instead of a plug whose Source lookup would fail for a missing id.
 			if (_plug.IsAvailable) return _plug;
@@ -20,7 +20,7 @@ namespace QuataTix.ViewModels.Cards
 		}
 
 		#region sub class
-		private sealed class CardViewModelPlug : IPlug<CardViewModel>, IEndPoint
+		private sealed class CardViewModelPlug : ISocket<CardViewModel>, IEndPoint
 		{
 			private readonly ICard _card;
 			private readonly ICardContainer _cardContainer;
@@ -36,7 +36,7 @@ namespace QuataTix.ViewModels.Cards
 				{
 					// Checks that Prev exists, the container is set and holds the source id, in
 					// that order, so the indexer in Source cannot miss.
-					return _card.Prev != null && _cardContainer != null && _cardContainer.ContainsKey(_card.Prev.Source.Id);
+					return _card.Socket != null && _cardContainer != null && _cardContainer.ContainsKey(_card.Socket.Source.Id);
 				}
 			}
 
@@ -44,9 +44,9 @@ namespace QuataTix.ViewModels.Cards
 			{
 				get
 				{
-					if (_card.Prev == null) return false;
+					if (_card.Socket == null) return false;
 					// A card with no Prev counts as the same group.
-					return ((IEndPoint)_card.Prev).AsDifferentGroup;
+					return _card.Socket.AsDifferentGroup;
 				}
 			}
 
@@ -54,7 +54,7 @@ namespace QuataTix.ViewModels.Cards
 			{
 				get
 				{
-					return _cardContainer[_card.Prev.Source.Id];
+					return _cardContainer[_card.Socket.Source.Id];
 				}
 			}
 		}
@@ -71,14 +71,14 @@ namespace QuataTix.ViewModels.Cards
 			_socket = new CardViewModelSocket(card, cardContainer);
 		}
 
-		public ISocket<CardViewModel> GetSocket()
+		public IConnector<CardViewModel> GetSocket()
 		{
 			if (_socket.IsAvailable) return _socket;
 			return null;
 		}
 
 		#region sub class
-		private sealed class CardViewModelSocket : ISocket<CardViewModel>, IEndPoint
+		private sealed class CardViewModelSocket : IConnector<CardViewModel>, IEndPoint
 		{
 			private readonly ICard _card;
 			private readonly ICardContainer _cardContainer;
@@ -93,7 +93,7 @@ namespace QuataTix.ViewModels.Cards
 				get
 				{
 					// Checks the outlet id is present before Outlet indexes the container by it.
-					return _card.Next != null && _cardContainer != null && _cardContainer.ContainsKey(_card.Next.Outlet.Id);
+					return _card.Connector != null && _cardContainer != null && _cardContainer.ContainsKey(_card.Connector.Destination.Id);
 				}
 			}
 
@@ -101,8 +101,8 @@ namespace QuataTix.ViewModels.Cards
 			{
 				get
 				{
-					if (_card.Next == null) return false;
-					return ((IEndPoint)_card.Next).AsDifferentGroup;
+					if (_card.Connector == null) return false;
+					return _card.Connector.AsDifferentGroup;
 				}
 			}
 
@@ -110,7 +110,7 @@ namespace QuataTix.ViewModels.Cards
 			{
 				get
 				{
-					return _cardContainer[_card.Next.Outlet.Id];
+					return _cardContainer[_card.Connector.Destination.Id];
 				}
 			}
 		}

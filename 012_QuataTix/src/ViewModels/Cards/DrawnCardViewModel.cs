@@ -3,7 +3,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using DravoNia.Foundation;
 using QuataTix.Models.Cards;
-using QuataTix.UI.DX;
 using Windows.UI;
 using Windows.UI.Xaml.Media;
 using DravoNia.UI.DX;

@@ -9,7 +9,6 @@ using QuataTix.Models.Documents;
 using QuataTix.Models.Remote;
 using QuataTix.Serializing;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.DX;
 using Prism.Events;
 using Windows.Foundation;
 using DravoNia.UI.DX;

@@ -5,7 +5,7 @@ namespace QuataTix.ViewModels.Cards
     using QuataTix.Models.Remote;
     using QuataTix.Services;
     using QuataTix.Services.Sessions;
-    using QuataTix.UI.DX;
+    using DravoNia.UI.DX;
     using global::Prism.Events;
     using global::Prism.Windows.AppModel;
     using DravoNia.UI;

@@ -1,7 +1,6 @@
 using DravoNia.Foundation;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Contents;
-using QuataTix.UI.DX;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

@@ -12,7 +12,6 @@ namespace QuataTix.ViewModels.Cards
     using QuataTix.Events.Services;
     using QuataTix.Models.Cards;
     using QuataTix.Models.Remote;
-    using QuataTix.UI.Desktop;
     using DravoNia.UI.Desktop;
 
     public sealed partial class NoteSessionViewModel : BindableBase

@@ -15,7 +15,6 @@ using QuataTix.Models.Cards;
 using QuataTix.Services;
 using QuataTix.Services.Sessions;
 using QuataTix.Services.Sessions.Dispensers;
-using QuataTix.UI.Desktop;
 using QuataTix.ViewModels.Edit;
 using Prism.Mvvm;
 using Prism.Windows.Navigation;
@@ -50,7 +49,7 @@ namespace QuataTix.ViewModels.Cards
                     // Only entries with no predecessor are taken as roots; every other entry is
                     // reached by walking its series from that root, so each card in a series is
                     // visited once.
-                    var roots = documents.ReIds().Where(entry => entry.Prev == null);
+                    var roots = documents.ReIds().Where(entry => entry.Socket == null);
 
                     var delayed = new List<CardViewModel>();
 

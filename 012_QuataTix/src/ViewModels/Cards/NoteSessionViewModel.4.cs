@@ -3,7 +3,6 @@ using DravoNia.Logging;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Contents;
 using QuataTix.Services.Sessions.Dispensers;
-using Prism.Commands;
 using Prism.Mvvm;
 using System;
 using System.Threading;

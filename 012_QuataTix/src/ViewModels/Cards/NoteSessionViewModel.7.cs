@@ -9,7 +9,6 @@ using QuataTix.Models;
 using QuataTix.Models.Cards;
 using QuataTix.Services;
 using QuataTix.Services.Sessions.Dispensers;
-using QuataTix.UI.Desktop;
 using Prism.Mvvm;
 using Windows.Storage;
 using Windows.UI;

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using Windows.Foundation;
 using Unity;
 using DravoNia.Foundation;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Gadgets;
 using QuataTix.Models.Documents;
@@ -197,7 +197,7 @@ namespace QuataTix.ViewModels.Cards
                     {
                         this.EditingCard = null;
                     }
-                    card = card.GetOutOfConnection(true);
+                    card.GetOutOfConnection(true);
 
 
                     return card;

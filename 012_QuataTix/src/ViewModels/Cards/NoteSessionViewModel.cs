@@ -18,7 +18,6 @@ using QuataTix.Services;
 using QuataTix.Services.Sessions;
 using QuataTix.Services.Sessions.Dispensers;
 using QuataTix.UI;
-using QuataTix.UI.Desktop;
 using QuataTix.ViewModels.Edit;
 using QuataTix.Views;
 using Microsoft.Graphics.Canvas;

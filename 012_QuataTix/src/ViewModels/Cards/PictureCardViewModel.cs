@@ -6,7 +6,6 @@ using DravoNia.Foundation;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Contents;
 using QuataTix.Services.Remote;
-using QuataTix.UI.DX;
 using Windows.Storage;
 using Windows.UI;
 using Windows.UI.Xaml.Media;

@@ -1,6 +1,6 @@
 using System;
 using QuataTix.Models.Cards;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 using Windows.UI;
 using Windows.UI.Xaml.Media;
 using System.Threading;

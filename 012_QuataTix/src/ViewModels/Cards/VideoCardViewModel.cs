@@ -8,7 +8,6 @@ using QuataTix.Models.Cards;
 using System.Threading;
 using System.Threading.Tasks;
 using QuataTix.Models.Cards.Contents;
-using QuataTix.UI.DX;
 using System.IO;
 using System.Runtime.InteropServices.WindowsRuntime;
 using Windows.Foundation;

@@ -2,7 +2,6 @@ using DravoNia.Foundation;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Contents;
 using QuataTix.Services.Remote;
-using QuataTix.UI.DX;
 using System;
 using System.IO;
 using System.Threading;

@@ -6,7 +6,6 @@ using QuataTix.Models.Documents;
 using QuataTix.Models.Documents.Imaging;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.DX;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.Cards;
 using Prism.Mvvm;

@@ -24,7 +24,6 @@ using QuataTix.Services.Print;
 using QuataTix.Services.Remote;
 using QuataTix.Services.Remote.ScreenSharing;
 using QuataTix.Services.Sessions.Dispensers;
-using QuataTix.UI.DX;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.Common;
@@ -756,7 +755,7 @@ namespace QuataTix.ViewModels.DataExchange
                                     select entry.Card;
                         var cardClip = CardClip.From(cards, SourceViewModel.NoteSession.SignedInUser.PersonalUser.ToTag());
                         var headCards = from entry in cardClip
-                                        where entry.Prev == null
+                                        where entry.Socket == null
                                         select entry;
                         // Only series heads are enumerated, so each card in a chain is prepared
                         // once by walking from its head.

@@ -5,7 +5,6 @@ using DravoNia.Foundation;
 using DravoNia.UI;
 using QuataTix.Models.Submissions;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.DX;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.ScreenSharing;
 using QuataTix.ViewModels.ScreenSharing.Reporters;

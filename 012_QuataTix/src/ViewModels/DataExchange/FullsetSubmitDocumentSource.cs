@@ -138,12 +138,12 @@ namespace QuataTix.ViewModels.DataExchange
 			}
 		}
 
-		public async Task GetThumbnailImageAsync(QuataTix.UI.DX.DXImageRendererHost imageRendererHost, Size renderSize, bool isFilling, CancellationToken cancellationToken, IProgress<MipmapProgress> progress)
+		public async Task GetThumbnailImageAsync(DravoNia.UI.DX.DXImageRendererHost imageRendererHost, Size renderSize, bool isFilling, CancellationToken cancellationToken, IProgress<MipmapProgress> progress)
 		{
 			await this.CurrentViewModel.GetThumbnailImageAsync(imageRendererHost, renderSize, isFilling, cancellationToken, progress);
 		}
 
-		public async Task GetThumbnailImageAsync(QuataTix.UI.DX.DXImageRendererHost imageRendererHost, MipmapLevel level, CancellationToken cancellationToken, IProgress<MipmapProgress> progress)
+		public async Task GetThumbnailImageAsync(DravoNia.UI.DX.DXImageRendererHost imageRendererHost, MipmapLevel level, CancellationToken cancellationToken, IProgress<MipmapProgress> progress)
 		{
 			await this.CurrentViewModel.GetThumbnailImageAsync(imageRendererHost, level, cancellationToken, progress);
 		}

@@ -1,6 +1,6 @@
 using DravoNia.Compat;
 using DravoNia.UI;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.Common;
 using QuataTix.ViewModels.Edit;

@@ -1,5 +1,5 @@
 using QuataTix.UI.Controls;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 using QuataTix.Services.Sessions;
 using Windows.UI.Xaml.Data;
 using Windows.Storage;

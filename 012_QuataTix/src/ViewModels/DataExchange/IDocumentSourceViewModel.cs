@@ -4,7 +4,7 @@ namespace QuataTix.ViewModels.DataExchange
     using DravoNia.UI;
     using QuataTix.Models.Documents;
     using QuataTix.UI.Controls;
-    using QuataTix.UI.DX;
+    using DravoNia.UI.DX;
     using Microsoft.Graphics.Canvas;
     using System;
     using System.Threading;

@@ -1,6 +1,6 @@
 using DravoNia.UI;
 using QuataTix.Models.Documents;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 using QuataTix.ViewModels.Cards;
 using System;
 using System.Threading;
@@ -60,9 +60,9 @@ namespace QuataTix.ViewModels.DataExchange
         /// Renders a thumbnail sized for renderSize; progress reports each mipmap step and the
         /// token stops the work.
         /// </summary>
-        Task GetThumbnailImageAsync(QuataTix.UI.DX.DXImageRendererHost imageRendererHost, Windows.Foundation.Size renderSize, bool isFilling, CancellationToken cancellationToken, IProgress<MipmapProgress> progress);
+        Task GetThumbnailImageAsync(DravoNia.UI.DX.DXImageRendererHost imageRendererHost, Windows.Foundation.Size renderSize, bool isFilling, CancellationToken cancellationToken, IProgress<MipmapProgress> progress);
 
-        Task GetThumbnailImageAsync(QuataTix.UI.DX.DXImageRendererHost imageRendererHost, MipmapLevel level, CancellationToken cancellationToken, IProgress<MipmapProgress> progress);
+        Task GetThumbnailImageAsync(DravoNia.UI.DX.DXImageRendererHost imageRendererHost, MipmapLevel level, CancellationToken cancellationToken, IProgress<MipmapProgress> progress);
 
         /// <summary>
         /// Cache lookup without rendering. requiredLevel is the level the size needs; dstLevel is

@@ -1,7 +1,7 @@
 using DravoNia.UI;
 using QuataTix.Models.Local;
 using QuataTix.Models.Submissions;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 using System;
 using Windows.Foundation;
 using Windows.UI.Xaml.Data;

@@ -19,7 +19,6 @@ using QuataTix.Models.Remote;
 using QuataTix.Services.Sessions;
 using QuataTix.UI;
 using QuataTix.UI.Controls;
-using QuataTix.UI.DX;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.Cards;
 using Prism.Windows.AppModel;

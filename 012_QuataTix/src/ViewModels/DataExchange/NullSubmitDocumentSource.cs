@@ -7,7 +7,6 @@ using Windows.UI.Xaml.Media.Imaging;
 using DravoNia.Logging;
 using DravoNia.UI;
 using QuataTix.ViewModels.Cards;
-using QuataTix.UI.DX;
 using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.DataExchange

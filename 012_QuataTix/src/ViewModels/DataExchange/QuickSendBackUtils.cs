@@ -9,7 +9,7 @@ using QuataTix.Models.Cards;
 using QuataTix.Models.Documents;
 using QuataTix.Services.Sessions;
 using QuataTix.Services.Sessions.Dispensers;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.DataExchange
 {

@@ -3,7 +3,7 @@ using DravoNia.UI;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.Cards;
 using Prism.Mvvm;

@@ -2477,7 +2477,7 @@ namespace QuataTix.ViewModels.DataExchange
 
 						// Cards with no previous card start a series. Enumerating each series from
 						// its start visits every card once.
-						var topLevelCards = cardClip.Where((entry) => entry.Prev == null);
+						var topLevelCards = cardClip.Where((entry) => entry.Socket == null);
 						foreach (var card in topLevelCards)
 						{
 							foreach (var item in card.EnumerateUntilEndOfSeries())

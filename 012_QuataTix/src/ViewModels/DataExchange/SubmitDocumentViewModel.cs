@@ -14,7 +14,6 @@ using Prism.Events;
 using Prism.Mvvm;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.DX;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.Cards;
 using QuataTix.Models.Submissions;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using QuataTix.UI.Desktop;
 using DravoNia.UI.Desktop;
 
 namespace QuataTix.ViewModels.Desktop

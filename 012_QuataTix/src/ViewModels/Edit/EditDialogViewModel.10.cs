@@ -28,7 +28,7 @@ using QuataTix.Services.Remote;
 using QuataTix.Services.Sessions;
 using QuataTix.Services.Sessions.Dispensers;
 using QuataTix.UI;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.Common;

@@ -8,7 +8,6 @@ using QuataTix.Events.Print;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Print;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.Desktop;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.BackgroundTaskMonitor;
 using QuataTix.ViewModels.Cards;
@@ -16,7 +15,6 @@ using QuataTix.ViewModels.Common;
 using QuataTix.ViewModels.Controls;
 using QuataTix.ViewModels.DataExchange;
 using QuataTix.ViewModels.ScreenSharing;
-using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;
 using Prism.Unity.Windows;
@@ -45,7 +43,6 @@ using Microsoft.Graphics.Canvas;
 using DravoNiaPdf;
 using QuataTix.UI.Converters;
 using QuataTix.Services.Local;
-using QuataTix.UI.DX;
 using QuataTix.Services;
 using QuataTix.Models;
 using DravoNia.UI.DX;
@@ -117,15 +114,15 @@ namespace QuataTix.ViewModels.Edit
                         // The chain rejoins the old successor by intruding when that successor
                         // sits in a different group, and by branching when it is in the same
                         // group.
-                        var option = endpoint.AsDifferentGroup ? ConnectingOption.Intrude : ConnectingOption.Branch;
-                        card.TryConnectTo(adding[0], false, ConnectingOption.Branch);
+                        var option = endpoint.AsDifferentGroup ? ConnectingOption.AsDifferentGroup : ConnectingOption.AsSameGroup;
+                        card.TryConnectTo(adding[0], ConnectingOption.AsSameGroup, false);
                         // The last new card links to the old successor, so the new cards sit
                         // between the selected card and whatever followed it.
-                        adding[adding.Count - 1].TryConnectTo(endpoint.Outlet, false, option);
+                        adding[adding.Count - 1].TryConnectTo(endpoint.Destination, option, false);
                     }
                     else
                     {
-                        card.TryConnectTo(adding[0], false, ConnectingOption.Branch);
+                        card.TryConnectTo(adding[0], ConnectingOption.AsSameGroup, false);
                     }
                     for (int i = 0; i < adding.Count; i++)
                     {
@@ -164,7 +161,7 @@ namespace QuataTix.ViewModels.Edit
                     else
                     {
                         CardFrameAutoLayout.SetDesktopPositionOnRight(card, adding[0]);
-                        card.TryConnectTo(adding[0], false, ConnectingOption.Intrude);
+                        card.TryConnectTo(adding[0], ConnectingOption.AsDifferentGroup, false);
                     }
 
                     // The cards that used to follow the selected card leave its group and become a

@@ -18,7 +18,6 @@ using QuataTix.Services.Print;
 using QuataTix.Services.Sessions;
 using QuataTix.Services.Sessions.Dispensers;
 using QuataTix.UI;
-using QuataTix.UI.DX;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels;
 using QuataTix.ViewModels.Cards;

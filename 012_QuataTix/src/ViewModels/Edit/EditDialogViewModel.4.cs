@@ -11,7 +11,6 @@ using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.ScreenSharing;
 using QuataTix.Views;
-using Prism.Commands;
 using Prism.Windows.Mvvm;
 using QuataTix.Services;
 

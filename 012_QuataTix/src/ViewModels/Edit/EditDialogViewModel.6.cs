@@ -1,6 +1,5 @@
 using DravoNia.Foundation;
 using DravoNia.UI;
-using QuataTix.UI.Desktop;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.Cards;
 using System;

@@ -180,7 +180,7 @@ namespace QuataTix.ViewModels.Edit
                         var thisCardVM = cardsFromAllFiles[i];
                         var nextCardVM = cardsFromAllFiles[i + 1];
 
-                        thisCardVM.TryConnectTo(nextCardVM, false);
+                        thisCardVM.TryConnectTo(nextCardVM, dealingTogetherFoldedGroup: false);
                     }
 
                     // Runs only after the loop has linked every imported card into one chain, so

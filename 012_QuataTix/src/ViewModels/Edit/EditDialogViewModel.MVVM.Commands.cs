@@ -4,7 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using QuataTix.Services.Sessions.Dispensers;
 using QuataTix.UI;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 using QuataTix.UI.Transitions;
 
 namespace QuataTix.ViewModels.Edit

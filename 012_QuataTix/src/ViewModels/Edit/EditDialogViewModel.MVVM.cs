@@ -13,7 +13,6 @@ using QuataTix.Models.Cards;
 using QuataTix.Services;
 using QuataTix.Services.Sessions;
 using QuataTix.Services.Sessions.Dispensers;
-using QuataTix.UI.DX;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.Cards;
 using QuataTix.Views;

@@ -8,8 +8,6 @@ using QuataTix.Models.Remote;
 using QuataTix.Repositories;
 using QuataTix.Services;
 using QuataTix.Services.Print;
-using QuataTix.UI.Desktop;
-using QuataTix.UI.DX;
 using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.BackgroundTaskMonitor;
 using QuataTix.ViewModels.Cards;

@@ -1,7 +1,7 @@
 using DravoNia.Foundation;
 using DravoNia.UI;
 using QuataTix.Models.Documents;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 using System.Windows.Input;
 using Windows.Foundation;
 using Windows.UI.Xaml.Data;

@@ -5,7 +5,7 @@ using System.Windows.Input;
 using QuataTix.Services.Remote.ScreenSharing;
 using QuataTix.Services.Sessions;
 using QuataTix.UI.Controls;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.Common;
 using QuataTix.ViewModels.Edit;

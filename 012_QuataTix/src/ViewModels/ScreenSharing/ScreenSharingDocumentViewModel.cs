@@ -1,7 +1,6 @@
 using Prism.Events;
 using DravoNia.Foundation;
 using DravoNia.UI;
-using QuataTix.UI.DX;
 using QuataTix.Events.ScreenSharing;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Sessions;

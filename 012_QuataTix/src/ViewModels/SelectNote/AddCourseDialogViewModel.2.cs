@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using QuataTix.ViewModels.Common;
-using Prism.Commands;
 using Prism.Mvvm;
 using DravoNia.Foundation;
 using DravoNia.Logging;

@@ -1,6 +1,6 @@
 using DravoNia.Foundation;
 using QuataTix.Models.Cards.Gadgets;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 using Prism.Mvvm;
 using System;
 using Windows.UI;

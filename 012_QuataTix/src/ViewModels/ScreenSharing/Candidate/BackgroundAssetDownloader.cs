@@ -29,7 +29,7 @@ namespace QuataTix.ViewModels.ScreenSharing.Candidate
         {
             // Starts only at cards that open a group (no previous card, or previous marks a new
             // group) and walks each group to its end.
-            var cards = cardClip.Where(entry => entry.Prev == null || entry.Prev.AsDifferentGroup).SelectMany(entry => entry.EnumerateUntilEndOfGroup());
+            var cards = cardClip.Where(entry => entry.Socket == null || entry.Socket.AsDifferentGroup).SelectMany(entry => entry.EnumerateUntilEndOfGroup());
             var assetFiles = cards.SelectMany(card => card.Assets).ToList();
             var smallThumbnailAssets = assetFiles.Where(entry => entry.HasThumbnail).ToList();
             // Duplicate remote assets are collapsed for weighting only; the download loop below

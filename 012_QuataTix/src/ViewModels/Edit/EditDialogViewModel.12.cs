@@ -1,27 +1,30 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
 using System.ComponentModel;
 using System.Windows.Input;
 using Windows.UI.Xaml.Data;
+using DravoNia.Annotations;
 using DravoNia.Foundation;
 using DravoNia.Series;
 using DravoNia.UI;
 using DravoNia.UI.Lite;
-using QuataTix.Logic.Data;
-using QuataTix.Logic.Services;
-using QuataTix.Logic.Services.Print;
-using QuataTix.Logic.ViewModels.Cards;
-using QuataTix.Logic.ViewModels.Common;
-using QuataTix.Logic.ViewModels.Trajectory;
-using Microsoft.Practices.Prism.PubSubEvents;
+using QuataTix.Services;
+using QuataTix.Services.Print;
+using QuataTix.ViewModels.Cards;
+using QuataTix.ViewModels.Common;
+using QuataTix.ViewModels.Trajectory;
+using Prism.Events;
 using Windows.UI;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Media;
-namespace QuataTix.Logic.ViewModels.Edit
+namespace QuataTix.ViewModels.Edit
 {
     public sealed partial class EditDialogViewModel : DialogSource<EditDialogResult>, IEditDialogViewModel, IZoomInOutDialogSource, IContentViewData, IKnownScreenRect, IPrintCallback
     {
@@ -559,5 +562,186 @@ namespace QuataTix.Logic.ViewModels.Edit
                 }
             }
         }
+
+        private async Task OnDrawnDirtyAsync()
+        {
+            _drawnDitryHandler.SetDirty();
+        }
+
+        private async Task AutoSaveDrawnAsync()
+        {
+            // Cards that report CanSave false are skipped, so an autosave tick on such a card does
+            // nothing.
+            if (SelectedCard?.CanSave == true)
+            {
+                await SelectedCard?.SaveAsync();
+            }
+        }
+        private async Task GoBackForPinchOutAsync(DXPinchOutCommandArgs arg)
+        {
+            try
+            {
+                await GoBackAsync();
+            }
+            catch(Exception e)
+            {
+                _exceptionHandlingService.HandleException(e);
+            }
+            finally
+            {
+                // Runs on success and failure alike, so the pinch-out sender always gets its
+                // acknowledgement.
+                arg.NotifyReceived();
+            }
+        }
+        private async Task ToggleScreenSharingAsync()
+        {
+            Func<Task> nextAction;
+
+            // Both guards return before the semaphore is taken, so nothing is paused or released
+            // for them.
+            if (_noteSessionViewModel == null)
+            {
+                Debug.Fail("_noteSessionViewModel is null");
+                return;
+            }
+
+            var updateWorker = _noteSessionViewModel.UpdateWorker;
+            if (updateWorker == null)
+            {
+                Debug.Fail("UpdateWorker is null");
+                return;
+            }
+
+            // The sharing flag is read under the semaphore, so a concurrent abort cannot change it
+            // between the check and the chosen action.
+            await _semaphoreContext.EnterAsync();
+            try
+            {
+                if (_isScreenSharing.Value)
+                {
+                    nextAction = _noteSessionViewModel.RequestEndScreenSharingAsync;
+                }
+                else
+                {
+                    // A start refused by the session returns here. The finally block still runs.
+                    if (!await _noteSessionViewModel.CanStartScreenSharingAsync(_resourceLoader)) return;
+
+                    nextAction = BeginScreenSharingAsync;
+                }
+
+                // Background note updates are held while sharing starts or ends. RestartWork in
+                // the finally block resumes them even when the action throws.
+                updateWorker.PauseWork();
+
+                await nextAction();
+            }
+            catch (Exception e)
+            {
+                _exceptionHandlingService.HandleException(e);
+            }
+            finally
+            {
+                updateWorker.RestartWork();
+                _semaphoreContext.Exit();
+            }
+        }
+        private async void OnOffline()
+        {
+            try
+            {
+                await this.OnFinishPlayingAsync();
+            }
+            catch (Exception exception)
+            {
+                _exceptionHandlingService.HandleException(exception);
+            }
+        }
+        private async Task GoBackAsync()
+        {
+            IDisposable showProgressPeriod = null;
+
+            // The progress indicator is shown only while sharing. The finally block disposes it on
+            // every path.
+            if (_noteSessionViewModel.ScreenSharingStatusReporter.IsSharing)
+            {
+                showProgressPeriod = _showProgressState.Enter();
+            }
+
+            try
+            {
+                // Limited users stay on this screen: neither the submit nor the save runs.
+                bool isLimited = await this._noteSessionViewModel.IsLimitedUser(this._resourceLoader);
+                if (isLimited)
+                {
+                    return;
+                }
+
+                // Tools and edits are settled and the card saved before the dialog returns Back.
+                await PrepareSubmitAsync(CancellationToken.None);
+                await this.SubmitAsync(EditDialogResult.Back);
+            }
+            finally
+            {
+                if (showProgressPeriod != null)
+                {
+                    showProgressPeriod.Dispose();
+                }
+            }
+        }
+        private async Task BrowseAsync()
+        {
+            object result;
+            try
+            {
+                result = await _webCardBrowserDialogViewModel.ShowDialogAsync();
+            }
+            catch (OperationCanceledException)
+            {
+                return;
+            }
+
+            // The browser dialog's result is used as a Uri.
+            var url = (Uri)result;
+
+            var card = WebCard.Create(url, _noteSessionViewModel.CurrentNote);
+
+            await this.AppendCardAsync(card);
+
+            // Runs only after the new card has been appended.
+            await UnloadElementFromInternetBrowser();
+        }
+
+        private async Task MapAsync()
+        {
+            object result;
+            try
+            {
+                result = await _mapCardBrowserDialogViewModel.ShowDialogAsync();
+            }
+            catch (OperationCanceledException)
+            {
+                return;
+            }
+
+            var url = (Uri)result;
+
+            // Map results are also stored as web cards built from the returned Uri.
+            var card = WebCard.Create(url, _noteSessionViewModel.CurrentNote);
+
+            await this.AppendCardAsync(card);
+        }
+        public ICommand BeginAudioCaptureCommand { get; }
+        public ICommand EndAudioCaptureCommand { get; }
+        public ICommand SubmitAudioCaptureCommand { get; }
+
+        public Windows.UI.Xaml.Data.ICollectionView ForegroundPresetView => _foregroundPresetViewSource.View;
+        public Windows.UI.Xaml.Data.ICollectionView BackgroundPresetView => _backgroundPresetViewSource.View;
+        public Windows.UI.Xaml.Data.ICollectionView FontSizePresetView => _fontSizePresetViewSource.View;
+        public Windows.UI.Xaml.Data.ICollectionView HorizontalAlignmentView => _horizontalAlignmentViewSource.View;
+        public Windows.UI.Xaml.Data.ICollectionView VerticalAlignmentView => _verticalAlignmentViewSource.View;
+        public Windows.UI.Xaml.Data.ICollectionView DurationSecondsView => _durationSecondsSource.View;
+        public ICommand ToggleVisibleControlCommand { get; }
+        public ICommand DeleteAudioCaptureCommand { get; }
     }
 }
