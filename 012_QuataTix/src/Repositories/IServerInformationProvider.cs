@@ -1,3 +1,6 @@
+using System.Threading.Tasks;
+using QuataTix.Models.Remote;
+
 namespace QuataTix.Repositories
 {
     /// <summary>
@@ -5,5 +8,6 @@ namespace QuataTix.Repositories
     /// </summary>
     public interface IServerInformationProvider : IServerInformationRepository, ISignedInUserRepository
     {
+        Task<ServerInformation> GetServerInformationAsync();
     }
 }

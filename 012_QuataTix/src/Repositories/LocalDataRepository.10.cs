@@ -89,7 +89,7 @@ namespace QuataTix.Repositories
         /// progress report carries a fixed total, then deletes the contents of each. The servers
         /// folders themselves are kept. Throws only after both passes, if anything failed.
         /// </summary>
-        public async Task DeleteAllDataAsync(IProgress<DravoNia.Foundation.AmountOfData> progress, CancellationToken cancellationToken, string serversRoot, IResourceLoader resourceLoader)
+        public static async Task DeleteAllDataAsync(string serversRoot, IResourceLoader resourceLoader, CancellationToken cancellationToken, IProgress<DravoNia.Foundation.AmountOfData> progress)
         {
             Log.Info("Start deleting all cache.");
 

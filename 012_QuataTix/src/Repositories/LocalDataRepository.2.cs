@@ -19,68 +19,6 @@ namespace QuataTix.Repositories
     {
         # region User Local Data
 
-        public async Task<TemporaryFile> CreateUserTemporaryFileAsync(string extension, CancellationToken cancellationToken)
-        {
-            StorageFile localFile = null;
-
-            try
-            {
-                // 非常駐キャッシュ フォルダ
-                var folderPath = await GetServerLocalFolderPathRootAsync();
-
-                // ユーザ毎のキャッシュ用フォルダ
-                var uniqueId = _signedInUser.SignInId;
-                folderPath = GetServerLocalFolderPath(folderPath, uniqueId);
-
-                // The number is long.MaxValue minus the current UTC time in microseconds. A later
-                // file therefore gets a smaller number and, while the digit count stays the same,
-                // sorts ahead of earlier ones. For a timestamp of 1,000,000 the number is
-                // 9223372036853775807. D16 only pads to at least 16 digits and never shortens a
-                // longer value. The "temp\\" prefix matches the path TryGetUserTemporaryFileAsync
-                // builds, and GenerateUniqueName adds a suffix when two calls land on the same
-                // microsecond.
-                localFile = await RuntimeHelper.ToCrossPlatform(
-                    await StorageFolder.GetFolderFromPathAsync(folderPath)
-                        .AsTask(cancellationToken)
-                        .RunAndCatch(_ => Task.FromResult(default(StorageFolder))))
-                    .CreateFileAsync("temp\\" + (long.MaxValue - (long)DateTimes.GetUtcNowTimestampMicroseconds()).ToString("D16") + extension,
-                        CreationCollisionOption.GenerateUniqueName)
-                    .AsTask(cancellationToken);
-                var localUri = localFile.Path;
-
-                // The delete action looks the file up again by path and ignores a missing file, so
-                // calling it after the file is gone does nothing. CancellationToken.None keeps
-                // cleanup from being cancelled by the creator's token.
-                return new TemporaryFile(localUri,
-                    async() =>
-                    {
-                        var file = await TryGetStorageFileAsync(localUri,
-                            CancellationToken.None);
-
-                        if (file != null) await file.DeleteAsync();
-                    });
-            }
-            catch (OperationCanceledException)
-            {
-                // localFile is still null if cancellation came before the file existed. Only
-                // cancellation is caught; other exceptions propagate unchanged.
-                localFile?.DeleteAsync();
-
-                throw;
-            }
-        }
-
-        /// <summary>
-        /// The name is relative to the user's temp folder. The result is null when the file cannot
-        /// be opened.
-        /// </summary>
-        public async Task<StorageFile> TryGetUserTemporaryFileAsync(string name, CancellationToken cancellationToken)
-        {
-            // ユーザ毎のキャッシュ用フォルダ
-            var folderPath = await GetServerLocalFolderPathRootAsync(_signedInUser.SignInId);
-
-            return await TryGetStorageFileAsync(Path.Combine(folderPath, "temp", name), cancellationToken);
-        }
         # endregion
 
         # region Local Note Data
@@ -924,36 +862,6 @@ namespace QuataTix.Repositories
 
         # endregion
 
-        #region Backup and Restore
-
-        public static async Task DeleteAllDataAsync(string serversRoot, IResourceLoader resourceLoader, CancellationToken cancellationToken, IProgress<AmountOfData> progress)
-        {
-            var localFolder = await StorageFolder.GetFolderFromPathAsync(serversRoot).AsTask(cancellationToken);
-
-            var failedItems = new List<string>();
-
-            // 削除対象の合計サイズ
-            var totalSize = await MeasureFolderSizeAsync(localFolder);
-            // Progress<T> posts each report to the context captured at construction, so this sum
-            // runs there rather than on the deleting thread. Reports run asynchronously, so the
-            // last one can arrive after this method has returned.
-            var deletedSize = (ulong)0;
-
-            // 削除
-            await DeleteFolderContentsAsync(localFolder, failedItems, cancellationToken,
-                new Progress<ulong>(size =>
-                {
-                    deletedSize += size;
-                    if (progress != null)
-                        progress.Report(new AmountOfData(deletedSize, totalSize));
-                }));
-
-            // Raised only after the whole tree has been attempted. The message is "FR:" followed
-            // by the failed paths joined with single spaces.
-            if (failedItems.Count > 0)
-                throw new IOException(string.Format("FR:{0}", string.Join(" ", failedItems)));
-        }
-        #endregion
         #region helper
 
         /// <summary>
@@ -1013,84 +921,6 @@ namespace QuataTix.Repositories
             }
         }
 
-        /// <summary>
-        /// Recursive sum of file sizes. An empty folder gives 0. A failure anywhere propagates,
-        /// because nothing is caught here, and the walk takes no cancellation token.
-        /// </summary>
-        private static async Task<ulong> MeasureFolderSizeAsync(IStorageFolder root)
-        {
-            var r = (ulong)0;
-            foreach (var folder in await root.GetFoldersAsync())
-            {
-                r += await MeasureFolderSizeAsync(folder);
-            }
-
-            foreach (var file in await root.GetFilesAsync())
-            {
-                r += (await file.GetBasicPropertiesAsync()).Size;
-            }
-
-            return r;
-        }
-
-        private static async Task<ulong> DeleteFolderContentsAsync(IStorageFolder root, List<string> failedItems, CancellationToken cancellationToken, IProgress<ulong> progress)
-        {
-            var deletedSize = (ulong)0;
-
-            // サブフォルダの中身を削除してからフォルダを削除する
-            foreach (var folder in await root.GetFoldersAsync().AsTask(cancellationToken))
-            {
-                // Progress is reported only per file, never per folder. The bytes returned by the
-                // recursive call are added to the local total but not reported again, so each file
-                // is counted exactly once.
-                deletedSize += await DeleteFolderContentsAsync(folder, failedItems, cancellationToken, progress);
-
-                try
-                {
-                    // A failure here is usually a folder that still holds an item that failed
-                    // below. Both paths end up in failedItems.
-                    await folder.DeleteAsync(StorageDeleteOption.PermanentDelete).AsTask(cancellationToken);
-                }
-                catch (OperationCanceledException)
-                {
-                    // Cancellation stops the whole walk. Any other error only records the path and
-                    // moves on to the next item.
-                    throw;
-                }
-                catch (Exception)
-                {
-                    failedItems.Add(folder.Path);
-                }
-            }
-
-            foreach (var file in await root.GetFilesAsync().AsTask(cancellationToken))
-            {
-                try
-                {
-                    // The size is read before the delete because the file's properties cannot be
-                    // read once it is gone. If reading or deleting fails, nothing is added and
-                    // nothing is reported.
-                    var size = (await file.GetBasicPropertiesAsync().AsTask(cancellationToken)).Size;
-                    await file.DeleteAsync(StorageDeleteOption.PermanentDelete).AsTask(cancellationToken);
-
-                    deletedSize += size;
-                    if (progress != null)
-                        progress.Report(size);
-                }
-                catch (OperationCanceledException)
-                {
-                    // Rethrown so cancellation stops the whole walk instead of being recorded as a
-                    // failed item.
-                    throw;
-                }
-                catch (Exception)
-                {
-                    failedItems.Add(file.Path);
-                }
-            }
-
-            return deletedSize;
-        }
         #endregion
     }
 }

@@ -14,15 +14,6 @@ namespace QuataTix.Repositories
 {
     public sealed partial class LocalDataRepository
     {
-        static async Task<StorageFolder> GetServerLocalFolderAsync(string serverLocalDataPathRoot, string name, CancellationToken cancellationToken)
-        {
-            // Looks up the name under the temporary root. A missing item gives null and the cast
-            // keeps it null, but an existing file with that name makes the cast throw.
-            var item = await ((IStorageFolder2)(await GetServerTemporaryFolderAsync(serverLocalDataPathRoot, null, cancellationToken))).TryGetItemAsync(name).AsTask(cancellationToken);
-
-            return (StorageFolder)item;
-        }
-
         public async Task<StorageFile> TryGetServerFileAsync(Asset asset, CancellationToken cancellationToken)
         {
             // Lookup order is the permanent path, then the temporary path, then the legacy
@@ -57,25 +48,6 @@ namespace QuataTix.Repositories
             }
 
             return null;
-        }
-
-        async Task MoveFolderAsync(IStorageFolder fromFolder, IStorageFolder toFolder)
-        {
-            foreach (var item in (await fromFolder.GetItemsAsync()))
-            {
-                if (item is IStorageFile)
-                {
-                    await (item as IStorageFile).MoveAsync(toFolder, item.Name, NameCollisionOption.ReplaceExisting);
-                }
-                else if (item is IStorageFolder)
-                {
-                    // ReplaceExisting discards any same-named subfolder already in the
-                    // destination, along with its contents, before the recursive move fills it.
-                    var folder = await toFolder.CreateFolderAsync(item.Name, CreationCollisionOption.ReplaceExisting);
-
-                    await this.MoveFolderAsync(item as IStorageFolder, folder);
-                }
-            }
         }
 
         public async Task SaveAssetFolderPathAsync(Guid assetId, CancellationToken cancellationToken)

@@ -17,21 +17,6 @@ namespace QuataTix.Repositories
 
 		// 1ノート1データファイル方式
 
-		public async Task<StorageFile> GetNoteFileAsync(Guid noteLocalId, CancellationToken cancellationToken)
-		{
-			var folder = await GetNoteFolderAsync(noteLocalId, null, cancellationToken);
-			// Throws when the note file is absent, unlike TryGetNoteFileAsync.
-			return await folder.GetFileAsync(NoteFileName).AsTask(cancellationToken);
-		}
-
-		public async Task<StorageFile> TryGetNoteFileAsync(Guid noteLocalId, CancellationToken cancellationToken)
-		{
-			var folder = await GetNoteFolderAsync(noteLocalId, null, cancellationToken);
-			// A missing item yields null, which the cast passes through; an item that is a folder
-			// makes the cast throw.
-			return (StorageFile)await ((IStorageFolder2)folder).TryGetItemAsync(NoteFileName).AsTask(cancellationToken);
-		}
-
 		public async Task SaveNoteFileAsync(Guid noteLocalId, IStorageFile file, CancellationToken cancellationToken)
 		{
 			var folder = await GetNoteFolderAsync(noteLocalId, null, cancellationToken);
@@ -39,27 +24,9 @@ namespace QuataTix.Repositories
 			await file.MoveAsync(folder, NoteFileName, NameCollisionOption.ReplaceExisting).AsTask(cancellationToken);
 		}
 
-		private async Task<IStorageFolder> GetNoteFolderAsync(Guid noteLocalId, string name, CancellationToken cancellationToken)
-		{
-			var folderName = GetNoteFolderName(noteLocalId, name);
-			return await GetUserLocalFolderAsync(folderName, cancellationToken);
-		}
-
-		private async Task<IStorageFolder> TryGetNoteFolderAsync(Guid noteLocalId, string name, CancellationToken cancellationToken)
-		{
-			var folderName = GetNoteFolderName(noteLocalId, name);
-			return await TryGetUserLocalFolderAsync(folderName, cancellationToken);
-		}
-
 		#endregion
 
 		#region LocalFolder
-
-		public async Task<StorageFile> TryGetUserLocalFileAsync(string name, CancellationToken cancellationToken)
-		{
-			var folder = await GetUserLocalFolderAsync(null, cancellationToken);
-			return (StorageFile)await ((IStorageFolder2)folder).TryGetItemAsync(name).AsTask(cancellationToken);
-		}
 
 		#endregion
 

@@ -55,18 +55,6 @@ namespace QuataTix.Repositories
 
 		#region Document attachment layer behaviors
 
-		public async Task<StorageFile> TryGetDocumentAttachmentLayerFileAsync(
-			long documentId,
-			int page,
-			DocumentAttachmentLayerType layerType,
-			CancellationToken cancellationToken)
-		{
-			var path = DocumentPathResolver.GetLocalAttachmentLayerFilePath(documentId, page, layerType);
-			// Returns whatever the Try helper returns when the file is absent, so callers should
-			// expect a missing layer rather than an exception.
-			return await TryGetServerTemporaryFileAsync(path, cancellationToken);
-		}
-
 		public async Task CreateDocumentAttachmentLayerFileAsync(
 			long documentId,
 			int page,

@@ -58,12 +58,6 @@ namespace QuataTix.Repositories
 			return file;
 		}
 
-		async Task<string> GetServerLocalFolderPathRootAsync()
-		{
-			var pathRoot = await _pathRootProvider.GetServerLocalDataPathRootAsync();
-			return pathRoot;
-		}
-
 
 		/// <summary>
 		/// A null or empty name returns the root itself. Path.Combine also discards the root when
@@ -97,95 +91,9 @@ namespace QuataTix.Repositories
 		public async Task<StorageFile> TryGetServerLocalFileAsync(string name, CancellationToken cancellationToken)
 		{
 			var serverLocalFolder = await GetServerLocalFolderAsync(name, cancellationToken);
-			var isSuccess = await serverLocalFolder.TryGetItemAsync(NoteFileName).AsTask(cancellationToken);
+			var isSuccess = await ((IStorageFolder2)serverLocalFolder).TryGetItemAsync(NoteFileName).AsTask(cancellationToken);
 			var file = isSuccess as StorageFile;
 			return file;
-		}
-
-		public async Task<IStorageFolder> GetServerLocalFolderAsync(string name, CancellationToken cancellationToken)
-		{
-			string serverLocalDataPathRoot = await GetServerLocalFolderPathRootAsync();
-
-			var folder = await GetServerLocalFolderAsync(serverLocalDataPathRoot, name, cancellationToken);
-			return folder;
-		}
-
-		public static async Task<IStorageFolder> GetServerLocalFolderAsync(string serverLocalDataPathRoot, string name, CancellationToken cancellationToken)
-		{
-			var serverLocalFolderPath = GetServerLocalFolderPath(serverLocalDataPathRoot, name);
-			var folder = await StorageFolder.GetFolderFromPathAsync(serverLocalFolderPath).AsTask(cancellationToken);
-
-			return folder;
-		}
-
-		public async Task<IStorageFolder> TryGetServerLocalFolderAsync(string name, CancellationToken cancellationToken)
-		{
-			string serverLocalDataPathRoot = await GetServerLocalFolderPathRootAsync();
-
-			var folder = await TryGetServerLocalFolderAsync(serverLocalDataPathRoot, name, cancellationToken);
-			return folder;
-		}
-
-		/// <summary>
-		/// Any failure, including cancellation, is swallowed and turned into null.
-		/// </summary>
-		public static async Task<StorageFolder> TryGetServerLocalFolderAsync(string serverLocalDataPathRoot, string name, CancellationToken cancellationToken)
-		{
-			var serverLocalFolderPath = GetServerLocalFolderPath(serverLocalDataPathRoot, name);
-			StorageFolder folder;
-			try
-			{
-				folder = await StorageFolder.GetFolderFromPathAsync(serverLocalFolderPath).AsTask(cancellationToken);
-			}
-			catch
-			{
-				folder = null;
-			}
-
-			return folder;
-		}
-
-		public async Task<IStorageFolder> GetServerTemporaryFolderAsync(string name, CancellationToken cancellationToken)
-		{
-			string serverLocalDataPathRoot = await GetServerLocalFolderPathRootAsync();
-
-			var folder = await GetServerTemporaryFolderAsync(serverLocalDataPathRoot, name, cancellationToken);
-			return folder;
-		}
-
-		/// <summary>
-		/// Unlike GetServerLocalFolderAsync, this creates the folder on demand, so the later lookup
-		/// does not fail because the folder is missing.
-		/// </summary>
-		public static async Task<IStorageFolder> GetServerTemporaryFolderAsync(string serverLocalDataPathRoot, string name, CancellationToken cancellationToken)
-		{
-			var serverLocalFolderPath = GetServerLocalFolderPath(serverLocalDataPathRoot, name);
-
-			// Directory.CreateDirectory also creates any missing parents, and it does nothing if
-			// the folder already exists.
-			if (!Directory.Exists(serverLocalFolderPath))
-			{
-				Directory.CreateDirectory(serverLocalFolderPath);
-			}
-
-			var folder = await StorageFolder.GetFolderFromPathAsync(serverLocalFolderPath).AsTask(cancellationToken);
-			return folder;
-		}
-
-		public async Task<TemporaryFile> CreateServerTemporaryFileAsync(string extension, CancellationToken cancellationToken)
-		{
-			cancellationToken.ThrowIfCancellationRequested();
-
-			var name = MakeTemporaryFileName(extension);
-
-			// A fresh temporary folder is created for the generated name. The body file is usually
-			// absent, so file is normally null.
-			var folder = await GetServerTemporaryFolderAsync(name, cancellationToken);
-			var isSuccess = await folder.TryGetItemAsync(NoteFileName).AsTask(cancellationToken);
-			var file = isSuccess as StorageFile;
-
-			var temporaryFile = new TemporaryFile(folder, file);
-			return temporaryFile;
 		}
 
 		/// <summary>
@@ -194,25 +102,9 @@ namespace QuataTix.Repositories
 		public async Task<StorageFile> TryGetServerTemporaryFileAsync(string name, CancellationToken cancellationToken)
 		{
 			var serverLocalFolder = await GetServerTemporaryFolderAsync(name, cancellationToken);
-			var isSuccess = await serverLocalFolder.TryGetItemAsync(NoteFileName).AsTask(cancellationToken);
+			var isSuccess = await ((IStorageFolder2)serverLocalFolder).TryGetItemAsync(NoteFileName).AsTask(cancellationToken);
 			var file = isSuccess as StorageFile;
 			return file;
-		}
-
-		public static async Task<StorageFolder> TryGetServerTemporaryFolderAsync(string serverLocalDataPathRoot, string name, CancellationToken cancellationToken)
-		{
-			var serverLocalFolderPath = GetServerLocalFolderPath(serverLocalDataPathRoot, name);
-			StorageFolder folder;
-			try
-			{
-				folder = await StorageFolder.GetFolderFromPathAsync(serverLocalFolderPath).AsTask(cancellationToken);
-			}
-			catch
-			{
-				folder = null;
-			}
-
-			return folder;
 		}
 
 		public async Task<StorageFile> TryGetAssetFileAsync(Asset asset, CancellationToken cancellationToken)
@@ -387,7 +279,7 @@ namespace QuataTix.Repositories
 			// The relative path is built from the guest area name, the assets folder name and the
 			// id, and is looked up under the server root. It is not looked up in the signed-in
 			// user's area.
-			var assetFolder = await localFolder.TryGetItemAsync(RemoteSignedInUser.NotSignedInLocalName + @"/" + RemoteSignedInUser.Assets + @"/" + assetLocalId.ToString()).AsTask(cancellationToken) as IStorageFolder;
+			var assetFolder = await ((IStorageFolder2)localFolder).TryGetItemAsync(RemoteSignedInUser.NotSignedInLocalName + @"/" + RemoteSignedInUser.Assets + @"/" + assetLocalId.ToString()).AsTask(cancellationToken) as IStorageFolder;
 			if (assetFolder != null)
 			{
 				// The parent of the asset folder is deleted, not the asset folder alone, so
@@ -465,69 +357,17 @@ namespace QuataTix.Repositories
 			return isSuccess;
 		}
 
-		/// <summary>
-		/// <see cref="GetUserLocalFolderAsync(string, System.Threading.CancellationToken)" /> 以下のパスが返されます。
-		/// </summary>
-		/// <returns>
-		/// ユーザーのローカルフォルダーの以下のパス。
-		/// </returns>
-		async Task<string> GetUserLocalFolderPathRootAsync()
-		{
-			var folder = await GetUserLocalFolderAsync(null, CancellationToken.None);
-			var folderPath = folder.Path;
-
-			return folderPath;
-		}
-
-		async Task<string> GetUserLocalFolderPathAsync(string name)
-		{
-			var folder = await GetUserLocalFolderAsync(null, CancellationToken.None);
-			// A null name resolves to the root folder itself.
-			var childFolderPath = Path.Combine(folder.Path, name ?? "");
-			return childFolderPath;
-		}
-
-		/// <summary>
-		/// <para>ユーザーのローカルフォルダーを取得します。ユーザーが未サインインの場合は、ペアリングII用ユーザーのローカルフォルダーを取得します。</para>
-		/// <para>ペアリングII用ユーザーのローカルフォルダーは、ユーザーが<see cref="_signedInUser"/>.<see cref="ISignedInUser.SignIn(RemoteSignedInUserCredential)" /> 時にローカルのサインイン情報を取得できない場合に利用されます。</para>
-		/// </summary>
-		public async Task<IStorageFolder> GetUserLocalFolderAsync(string name, CancellationToken cancellationToken)
-		{
-			string pathRoot;
-			try
-			{
-				// If resolving the signed-in user's path throws, this falls back to the guest area
-				// under the server root.
-				pathRoot = await _signedInUser.GetUserLocalFolderPathAsync(string.Empty, cancellationToken);
-			}
-			catch (Exception ex)
-			{
-				Debug.WriteLine(ex.Message);
-
-				// まだサインインされてない
-				pathRoot = Path.Combine( 
-					await GetServerLocalFolderPathRootAsync(),
-					RemoteSignedInUser.NotSignedInLocalName);
-			}
-			
-			var combinedPath = Path.Combine(pathRoot, name ?? "");
-			
-			// The folder must already exist, because no folder is created on either path.
-			var folder = await StorageFolder.GetFolderFromPathAsync(combinedPath).AsTask(cancellationToken);
-			return folder;
-		}
-
 		public async Task<IStorageFolder> TryGetUserLocalFolderAsync(string name, CancellationToken cancellationToken)
 		{
 			// Unlike GetUserLocalFolderAsync, there is no guest fallback. An exception here
 			// propagates, and only the folder lookup failure gives null.
-			var pathRoot = await _signedInUser.GetUserLocalFolderPathAsync(string.Empty, cancellationToken);
+			var pathRoot = await GetUserLocalFolderPathRootAsync();
 			var combinedPath = Path.Combine(pathRoot, name ?? "");
 
 			StorageFolder folder;
 			try
 			{
-				folder = await StorageFolder.GetFolderFromPathAsync(combinedPath).AsTask(cancellationToken);
+				folder = await ApplicationData.Current.LocalFolder.GetFolderAsync(combinedPath).AsTask(cancellationToken);
 			}
 			catch (Exception ex)
 			{
@@ -547,16 +387,43 @@ namespace QuataTix.Repositories
 				return null;
 			}
 
-			var isSuccess = await userLocalFolder.TryGetItemAsync(NoteFileName).AsTask(cancellationToken);
+			var isSuccess = await ((IStorageFolder2)userLocalFolder).TryGetItemAsync(NoteFileName).AsTask(cancellationToken);
 			var file = isSuccess as StorageFile;
 			return file;
 		}
 
-		public async Task<IStorageFolder> GetUserTemporaryFolderAsync(string name, CancellationToken cancellationToken)
+		static string MakeAssetFileName(Asset asset)
 		{
-			// A null name gives a path ending in a separator after the temporary segment.
-			var folder = await GetUserLocalFolderAsync(RemoteSignedInUser.Temporary + @"/" + name, cancellationToken);
-			return folder;
+			return PathResolvers.AssetPathResolver.GetLocalFolderPath(asset);
+		}
+
+		static string MakeAssetFileName(Guid assetLocalId)
+		{
+			return PathResolvers.AssetPathResolver.GetLocalFolderPath(assetLocalId);
+		}
+
+		static string MakeDocumentFileName(Document document)
+		{
+			return PathResolvers.DocumentPathResolver.GetLocalFolderPath(document);
+		}
+
+		static string MakeDocumentFileName(long remoteDocumentId)
+		{
+			return PathResolvers.DocumentPathResolver.GetLocalFolderPath(remoteDocumentId);
+		}
+
+		/// <summary>
+		/// The thumbnail folder lies under the asset or document folder, one per size, type and
+		/// frame, in the layout of the path resolvers.
+		/// </summary>
+		static string MakeThumbnailFolderName(string name, string thumbnailExtension, ThumbnailSize size, uint frameIndex)
+		{
+			return Path.Combine(name, "Thumbnails", PathResolvers.ThumbnailPathResolver.GetLocalFileName(size, thumbnailExtension, frameIndex));
+		}
+
+		static string GetUpLoadType(string fileType)
+		{
+			return fileType.ToLowerInvariant();
 		}
 	}
 }

@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using DravoNia.Foundation;
 using DravoNia.UI;
-using QuataTix.Logic.Models.Assets;
+using QuataTix.Models.Assets;
 using Windows.Data.Json;
 
-namespace QuataTix.Logic.Serializing
+namespace QuataTix.Serializing
 {
     public static class AssetJsonExtension
     {
@@ -51,7 +51,7 @@ namespace QuataTix.Logic.Serializing
             };
         }
 
-        public static IJsonValue CreateAssetValue(Asset asset, bool isUploading)
+        public static IJsonValue CreateAssetValue(this Asset asset, bool isUploading)
         {
             // A missing asset is written as JSON null, not as an empty object.
             if (asset == null)
@@ -131,7 +131,7 @@ namespace QuataTix.Logic.Serializing
             }
         }
 
-        public static IJsonValue CreateThumbnailExtensionsValue(IEnumerable<KeyValuePair<ThumbnailSize, string>> thumbnails)
+        public static IJsonValue CreateThumbnailExtensionsValue(this IEnumerable<KeyValuePair<ThumbnailSize, string>> thumbnails)
         {
             var thumbnailsValues = new JsonObject();
 

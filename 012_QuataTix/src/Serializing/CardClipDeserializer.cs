@@ -688,7 +688,7 @@ namespace QuataTix.Serializing
                         var to = icc[toId];
                         // An "as_different_group" value of true connects the cards with
                         // AfterDifferentGroup; otherwise the connection is Normal.
-                        from.TryConnectTo(to, false, asDifferentGroup ? ConnectingOption.AfterDifferentGroup : ConnectingOption.Normal);
+                        from.TryConnectTo(to, asDifferentGroup ? ConnectingOption.AsDifferentGroup : ConnectingOption.AsSameGroup, false);
                     }
                 }
             }

@@ -456,14 +456,14 @@ namespace QuataTix.Serializing
 				// A link is written only when its target card is also in this clip. Links that
 				// point outside the clip are dropped, so every "to" id matches a frame in the same
 				// output.
-				if (card.Next != null && note.ContainsKey(card.Next.Outlet.Id))
+				if (card.Connector != null && note.ContainsKey(card.Connector.Destination.Id))
 				{
 					var connection =
 						new JsonObject
 							{
 								{"from", card.Id.ToString().SafeCreateStringValue()},
-								{"to", card.Next.Outlet.Id.ToString().SafeCreateStringValue()},
-								{"as_different_group", JsonValue.CreateBooleanValue(card.Next.AsDifferentGroup)}
+								{"to", card.Connector.Destination.Id.ToString().SafeCreateStringValue()},
+								{"as_different_group", JsonValue.CreateBooleanValue(card.Connector.AsDifferentGroup)}
 							};
 					connections.Add(connection);
 				}
@@ -476,7 +476,7 @@ namespace QuataTix.Serializing
 			var nodeState = card.GetNodeState();
 			// These three node states count as the top of a group, and that includes a folded
 			// group. Any other state is never listed in group_states.
-			return nodeState == NodeState.BeginGroup || nodeState == NodeState.BeginGroupEmpty || nodeState == NodeState.FoldedGroup;
+			return nodeState == NodeState.TopOfGroup || nodeState == NodeState.TopOfFoldedGroup || nodeState == NodeState.TopOfFoldedGroupAndConnectingToGroup;
 		}
 
 		private static IJsonValue PickGroupStates(CardClip note, CancellationToken cancellationToken)
@@ -487,7 +487,7 @@ namespace QuataTix.Serializing
 				cancellationToken.ThrowIfCancellationRequested();
 				// As with connections, a group state is written only when the card after the group
 				// top is in this clip. Without that card the group has nothing to refer to.
-				if (IsTopOfGroup(card) && note.ContainsKey(card.Next.Outlet.Id))
+				if (IsTopOfGroup(card) && note.ContainsKey(card.Connector.Destination.Id))
 				{
 					var groupState =
 						new JsonObject

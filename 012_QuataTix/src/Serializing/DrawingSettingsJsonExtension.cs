@@ -83,7 +83,7 @@ namespace QuataTix.Serializing {
 		/// <summary>Converts a <see cref="DrawingSettings"/> value into JSON format.</summary>
 		/// <param name="settings">The <see cref="DrawingSettings"/> value.</param>
 		/// <returns>A <see cref="IJsonValue"/> value.</returns>
-		public static IJsonValue CreateDrawingSettingsValue(DrawingSettings settings) {
+		public static IJsonValue CreateDrawingSettingsValue(this DrawingSettings settings) {
 			var jsonObject = new JsonObject();
 			jsonObject.Add("mode", CreateTouchModeValue(settings.DrawingTouchMode));
 			jsonObject.Add("tool", CreateDrawingToolValue(settings.SelectedTool));

@@ -7,7 +7,7 @@ namespace QuataTix.Serializing
 {
     public static class MapLocationJsonExtension
     {
-        public static IJsonValue CreateMapLocationValue(MapLocation location)
+        public static IJsonValue CreateMapLocationValue(this MapLocation location)
         {
             return new JsonObject
             {

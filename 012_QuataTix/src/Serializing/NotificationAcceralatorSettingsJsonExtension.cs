@@ -6,7 +6,7 @@ namespace QuataTix.Serializing
 {
     public static class NotificationAcceralatorSettingsJsonExtension
     {
-        public static IJsonValue CreateNotificationAcceralatorSettingsValue(NotificationAcceralatorSettings settings)
+        public static IJsonValue CreateNotificationAcceralatorSettingsValue(this NotificationAcceralatorSettings settings)
         {
             return new JsonObject
             {

@@ -57,7 +57,7 @@ namespace QuataTix.Serializing
             return new SignedInToken(serverInformation, authToken, apiVersion);
         }
 
-        public static IJsonValue CreateSignedInTokenValue(SignedInToken token)
+        public static IJsonValue CreateSignedInTokenValue(this SignedInToken token)
         {
             return new JsonObject
             {

@@ -160,5 +160,13 @@ namespace QuataTix.Services
 
             return false;
         }
+
+        /// <summary>
+        /// The same handling as HandleException, for callers that await it.
+        /// </summary>
+        public Task<bool> HandleExceptionAsync(Exception exception)
+        {
+            return Task.FromResult(HandleException(exception));
+        }
     }
 }

@@ -69,8 +69,8 @@ namespace QuataTix.Models.Cards
 			}
 		}
 		public bool IsFolded { get; set; }
-		public ISocket<ICard> Next { get; set; }
-		public IPlug<ICard> Prev { get; set; }
+		public IConnector<ICard> Connector { get; set; }
+		public ISocket<ICard> Socket { get; set; }
 
 		protected Card() { _id = Guid.NewGuid(); }
 		protected Card(Guid id) { _id = id; }

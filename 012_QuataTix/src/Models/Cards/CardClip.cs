@@ -81,23 +81,23 @@ namespace QuataTix.Models.Cards
 
             // Only cards with no Prev start a series; a card reachable from no such top card, as
             // in a closed loop, is never copied.
-            var topCards = this.Where(entry => entry.Prev == null);
+            var topCards = this.Where(entry => entry.Socket == null);
             foreach (var topCard in topCards)
             {
                 var newTopCard = topCard.ReId();
                 var origCard = topCard;
                 var nowTopCard = newTopCard;
-                while (origCard.Next != null)
+                while (origCard.Connector != null)
                 {
-                    var nextCard = origCard.Next.Outlet.ReId();
+                    var nextCard = origCard.Connector.Destination.ReId();
 
-                    var newConnection = new Connection<ICard>(nowTopCard, nextCard, origCard.Next.AsDifferentGroup);
-                    nowTopCard.Next = newConnection;
-                    nextCard.Prev = newConnection;
+                    var newConnection = new Connection<ICard>(nowTopCard, nextCard, origCard.Connector.AsDifferentGroup);
+                    nowTopCard.Connector = newConnection;
+                    nextCard.Socket = newConnection;
 
                     // Advance through the original chain, not the copies, since copies are linked
                     // only as far as they have been built.
-                    origCard = origCard.Next.Outlet;
+                    origCard = origCard.Connector.Destination;
                     nowTopCard = nextCard;
                 }
 
@@ -120,21 +120,21 @@ namespace QuataTix.Models.Cards
         {
             var clone = new CardClip();
 
-            var topCards = this.Where(entry => entry.Prev == null);
+            var topCards = this.Where(entry => entry.Socket == null);
             foreach (var topCard in topCards)
             {
                 var newTopCard = topCard.Clone();
                 var origCard = topCard;
                 var nowTopCard = newTopCard;
-                while (origCard.Next != null)
+                while (origCard.Connector != null)
                 {
-                    var nextCard = origCard.Next.Outlet.Clone();
+                    var nextCard = origCard.Connector.Destination.Clone();
 
-                    var newConnection = new Connection<ICard>(nowTopCard, nextCard, origCard.Next.AsDifferentGroup);
-                    nowTopCard.Next = newConnection;
-                    nextCard.Prev = newConnection;
+                    var newConnection = new Connection<ICard>(nowTopCard, nextCard, origCard.Connector.AsDifferentGroup);
+                    nowTopCard.Connector = newConnection;
+                    nextCard.Socket = newConnection;
 
-                    origCard = origCard.Next.Outlet;
+                    origCard = origCard.Connector.Destination;
                     nowTopCard = nextCard;
                 }
 
@@ -154,7 +154,7 @@ namespace QuataTix.Models.Cards
 
             // For each top card (card series), traverse all series and enum all annotation gadgets.
 
-            var topCards = this.Where(entry => entry.Prev == null);
+            var topCards = this.Where(entry => entry.Socket == null);
             // One inner list per series, in series order, holding each card's AnnotationGadget,
             // which may be null.
             gadgets.AddRange(topCards.Select(top => top.EnumerateUntilEndOfSeries().Select(card => card.AnnotationGadget).ToList()));
@@ -178,8 +178,8 @@ namespace QuataTix.Models.Cards
 
             // For each top card (card series), traverse all series and create thumbnails files.
 
-            var topCards = this.Where(entry => entry.Prev == null);
-            var thumbnailArea = ThumbnailSpecifications.GetThumbnailArea(ThumbnailSize.Standard);
+            var topCards = this.Where(entry => entry.Socket == null);
+            var thumbnailArea = ThumbnailSpecifications.GetThumbnailArea(ThumbnailSize.Small);
             foreach (var topCard in topCards)
             {
                 var thumbnails = new List<IStorageFile>();
@@ -198,7 +198,7 @@ namespace QuataTix.Models.Cards
                         // with the invalid-card color, so each list stays aligned with its series.
                         layerFactories = await (card
                             .GetThumbnailLayerFactoriesAsync(resourceLoader, resourceResolver,
-                                ThumbnailSize.Standard, withAnnotations, false, cancellationToken,
+                                ThumbnailSize.Small, withAnnotations, false, cancellationToken,
                                 new Progress<AmountOfDataTransferred>()));
                     }
                     catch (ServerResourceMissingException)

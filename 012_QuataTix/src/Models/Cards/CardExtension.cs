@@ -10,35 +10,35 @@ namespace QuataTix.Models.Cards
     {
         /// <summary>
         /// A card counts as top when it starts a visual run: it has no inbound link, or its inbound
-        /// link crosses groups. Cards fed from the same group and closed loops are not tops.
+        /// link crosses groups. Cards fed from the same group are not tops.
         /// </summary>
         public static bool IsTopCard(this ICard entry)
         {
             var nodeState = entry.GetNodeState();
             switch (nodeState)
             {
-                case NodeState.Single:
+                case NodeState.Unconnected:
                     return true;
-                case NodeState.Outlet:
+                case NodeState.ConnectingToGroup:
+                    return true;
+                case NodeState.TopOfGroup:
+                    return true;
+                case NodeState.TopOfFoldedGroup:
+                    return true;
+                case NodeState.TopOfFoldedGroupAndConnectingToGroup:
+                    return true;
+                case NodeState.Isolated:
+                    return true;
+                case NodeState.IsolatedAndConnectingToGroup:
+                    return true;
+                case NodeState.InGroup:
                     return false;
-                case NodeState.OutletToDifferentGroup:
-                    return true;
-                case NodeState.Bend:
-                    return true;
-                case NodeState.Relay:
-                    return true;
-                case NodeState.BendInDifferentGroup:
-                    return true;
-                case NodeState.Inlet:
+                case NodeState.EndOfGroup:
                     return false;
-                case NodeState.InletToDifferentGroup:
+                case NodeState.EndOfGroupAndConnectingToGroup:
                     return false;
-                case NodeState.ClosedLoop:
+                case NodeState.Folded:
                     return false;
-                case NodeState.Block:
-                    return true;
-                case NodeState.BlockInDifferentGroup:
-                    return true;
                 default:
                     // A NodeState value not handled above throws rather than guessing.
                     throw new ArgumentOutOfRangeException();

@@ -105,7 +105,7 @@ namespace QuataTix.Models.Cards
             else if (this.Content.SnapshotFile != null)
             {
                 StorageFile file = await resourceResolver.GetAssetThumbnailFileAsync(this.Content.SnapshotFile.Asset, thumbnailSize, this.Content.SnapshotFile.FrameIndex, cancellationToken, transferProgress);
-                if (thumbnailSize == ThumbnailSize.Origin)
+                if (thumbnailSize == ThumbnailSize.Small)
                 {
                     ImageProperties properties = await file.Properties.GetImagePropertiesAsync();
                     // Only the Origin request reads the file's image properties, since only an
@@ -116,7 +116,7 @@ namespace QuataTix.Models.Cards
                         // whole layer list is rebuilt from the Large thumbnail instead, so the
                         // result never mixes sizes. The recursion ends because the retry passes
                         // Large, which never enters this branch.
-                        IEnumerable<IDXLayerFactory> currentLayers = await this.GetThumbnailLayerFactoriesAsync(resourceLoader, resourceResolver, ThumbnailSize.Large, withAnnotations, forPrinting, cancellationToken, transferProgress);
+                        IEnumerable<IDXLayerFactory> currentLayers = await this.GetThumbnailLayerFactoriesAsync(resourceLoader, resourceResolver, ThumbnailSize.Medium, withAnnotations, forPrinting, cancellationToken, transferProgress);
                         return currentLayers;
                     }
                 }
@@ -175,7 +175,7 @@ namespace QuataTix.Models.Cards
             else if (this.Content.SnapshotFile != null)
             {
                 StorageFile file = await resourceResolver.GetAssetThumbnailFileAsync(this.Content.SnapshotFile.Asset, thumbnailSize, this.Content.SnapshotFile.FrameIndex, cancellationToken, transferProgress);
-                if (thumbnailSize == ThumbnailSize.Origin)
+                if (thumbnailSize == ThumbnailSize.Small)
                 {
                     ImageProperties properties = await file.Properties.GetImagePropertiesAsync();
                     if (ThumbnailSpecifications.IsScaleUpRequired(properties.Width, properties.Height))
@@ -183,7 +183,7 @@ namespace QuataTix.Models.Cards
                         // Rebuilds the whole list from the Large thumbnail, keeping the same
                         // replacement drawing. The retry ends after one step because Large never
                         // reaches this check again.
-                        IEnumerable<IDXLayerFactory> currentLayers = await this.GetThumbnailLayerFactoriesReplaceDrawnWithoutAnnotationAsync(resourceLoader, resourceResolver, ThumbnailSize.Large, replacementDrawnLayerFactory, cancellationToken, transferProgress);
+                        IEnumerable<IDXLayerFactory> currentLayers = await this.GetThumbnailLayerFactoriesReplaceDrawnWithoutAnnotationAsync(resourceLoader, resourceResolver, ThumbnailSize.Medium, replacementDrawnLayerFactory, cancellationToken, transferProgress);
                         return currentLayers;
                     }
                 }

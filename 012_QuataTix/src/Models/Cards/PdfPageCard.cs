@@ -101,7 +101,7 @@ namespace QuataTix.Models.Cards
             }
             if (imageFileIsScaleUp)
             {
-                thumbnailSize = ThumbnailSize.Default;
+                thumbnailSize = ThumbnailSize.Medium;
                 return await GetThumbnailLayerFactoriesAsync(resourceLoader, resourceResolver, thumbnailSize, withAnnotations, forPrinting, cancellationToken, progress);
             }
             else if (Content.PdfFile != null)
@@ -166,7 +166,7 @@ namespace QuataTix.Models.Cards
             }
             if (imageFileIsScaleUp)
             {
-                thumbnailSize = ThumbnailSize.Default;
+                thumbnailSize = ThumbnailSize.Medium;
                 return await GetThumbnailLayerFactoriesReplaceDrawnWithoutAnnotationAsync(resourceLoader, resourceResolver, thumbnailSize, replacementDrawnLayerFactory, cancellationToken, progress);
             }
             else if (Content.PdfFile != null)

@@ -73,17 +73,17 @@ namespace QuataTix.Models.Cards
 
 				// Only an automatically sized thumbnail is measured; an explicitly requested size
 				// is used as returned even if it is small.
-				if (thumbnailSize == ThumbnailSize.Automatically)
+				if (thumbnailSize == ThumbnailSize.Small)
 				{
 					var imageProperties = await storageFile.Properties.GetImagePropertiesAsync();
 					if (ThumbnailSpecifications.IsScaleUpRequired(imageProperties.Width, imageProperties.Height))
 					{
-						// The retry asks for ThumbnailSize.AtLeast, so the nested call never
+						// The retry asks for ThumbnailSize.Medium, so the nested call never
 						// re-enters this branch and recursion stops after one level. The
 						// already-wrapped progress is passed on so both attempts report into one
 						// TransferProgress.
 						return await GetThumbnailLayerFactoriesAsync(resourceLoader, resourceResolver,
-							ThumbnailSize.AtLeast, withAnnotations, forPrinting, cancellationToken, transferProgress);
+							ThumbnailSize.Medium, withAnnotations, forPrinting, cancellationToken, transferProgress);
 					}
 				}
 
@@ -146,7 +146,7 @@ namespace QuataTix.Models.Cards
 						resourceResolver.GetAssetThumbnailFileAsync(Content.ImageFile.Asset, thumbnailSize,
 							Content.ImageFile.FrameIndex, cancellationToken, transferProgress);
 
-				if (thumbnailSize == ThumbnailSize.Automatically)
+				if (thumbnailSize == ThumbnailSize.Small)
 				{
 					var imageProperties = await storageFile.Properties.GetImagePropertiesAsync();
 					if (ThumbnailSpecifications.IsScaleUpRequired(imageProperties.Width, imageProperties.Height))
@@ -154,7 +154,7 @@ namespace QuataTix.Models.Cards
 						// Same one-level retry as the thumbnail path: AtLeast skips the size
 						// check, and the shared progress keeps transfer totals in one place.
 						return await GetThumbnailLayerFactoriesReplaceDrawnWithoutAnnotationAsync(resourceLoader, resourceResolver,
-							ThumbnailSize.AtLeast, replacementDrawnLayerFactory, cancellationToken, transferProgress);
+							ThumbnailSize.Medium, replacementDrawnLayerFactory, cancellationToken, transferProgress);
 					}
 				}
 

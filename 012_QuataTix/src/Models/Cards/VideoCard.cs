@@ -109,12 +109,12 @@ namespace QuataTix.Models.Cards
                         // Only a Normal thumbnail is checked. When its pixel size makes
                         // IsScaleUpRequired true, the whole list is rebuilt at Large, so that the
                         // drawn and annotation layers are also fetched at the size the frame uses.
-                        if (thumbnailSize == ThumbnailSize.Normal)
+                        if (thumbnailSize == ThumbnailSize.Small)
                         {
                             var p = await thumbnailFile.Properties.GetImagePropertiesAsync();
                             if (ThumbnailSpecifications.IsScaleUpRequired(p.Width, p.Height))
                             {
-                                thumbnailSize = ThumbnailSize.Large;
+                                thumbnailSize = ThumbnailSize.Medium;
                                 // The call repeats with Large only once: this branch runs only
                                 // when the size is Normal, so the second pass cannot come back
                                 // here. The progress passed on is the wrapper already made, not
@@ -170,12 +170,12 @@ namespace QuataTix.Models.Cards
                 var file = await resourceResolver.GetAssetThumbnailFileAsync(this.Content.VideoFile.Asset, thumbnailSize, this.Content.VideoFile.FrameIndex, cancellationToken, transferProgress);
                 {
                     var thumbnailFile = file;
-                    if (thumbnailSize == ThumbnailSize.Normal)
+                    if (thumbnailSize == ThumbnailSize.Small)
                     {
                         var p = await thumbnailFile.Properties.GetImagePropertiesAsync();
                         if (ThumbnailSpecifications.IsScaleUpRequired(p.Width, p.Height))
                         {
-                            thumbnailSize = ThumbnailSize.Large;
+                            thumbnailSize = ThumbnailSize.Medium;
                             // This mirrors the scale-up retry in GetThumbnailLayerFactoriesAsync:
                             // it runs once, moving from Normal to Large, and the replacement drawn
                             // layer is passed through unchanged.
@@ -226,7 +226,7 @@ namespace QuataTix.Models.Cards
                 {
                     // The full-size image uses the Large thumbnail of the chosen frame, so it
                     // needs no size check and no retry.
-                    var file = await resourceResolver.GetAssetThumbnailFileAsync(this.Content.VideoFile.Asset, ThumbnailSize.Large, this.Content.VideoFile.FrameIndex, cancellationToken, transferProgress);
+                    var file = await resourceResolver.GetAssetThumbnailFileAsync(this.Content.VideoFile.Asset, ThumbnailSize.Medium, this.Content.VideoFile.FrameIndex, cancellationToken, transferProgress);
                     {
                         var thumbnailFile = file;
                         layerFactories.Add(new DXImageLayerFactory(thumbnailFile, Colors.Transparent));

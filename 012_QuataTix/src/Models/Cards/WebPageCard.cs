@@ -81,7 +81,7 @@ namespace QuataTix.Models.Cards
                 var file = await resourceResolver.GetAssetThumbnailFileAsync(
                     Content.SnapshotFile.Asset, thumbnailSize, Content.SnapshotFile.FrameIndex, cancellationToken, transferProgress);
 
-                if (thumbnailSize == ThumbnailSize.Low)
+                if (thumbnailSize == ThumbnailSize.Small)
                 {
                     var properties = await file.Properties.GetImagePropertiesAsync();
                     // A Low thumbnail too small to show without upscaling is dropped and the whole
@@ -94,7 +94,7 @@ namespace QuataTix.Models.Cards
                         // 解像度が足りない場合
                         // 高解像度ファイルのかわりに、レンダリングサムネイルを使用する
                         return await GetThumbnailLayerFactoriesAsync(
-                            resourceLoader, resourceResolver, ThumbnailSize.Middle, withAnnotations,
+                            resourceLoader, resourceResolver, ThumbnailSize.Medium, withAnnotations,
                             forPrinting, cancellationToken, transferProgress);
                     }
                 }
@@ -162,7 +162,7 @@ namespace QuataTix.Models.Cards
                 var file = await resourceResolver.GetAssetThumbnailFileAsync(
                     Content.SnapshotFile.Asset, thumbnailSize, Content.SnapshotFile.FrameIndex, cancellationToken, transferProgress);
 
-                if (thumbnailSize == ThumbnailSize.Low)
+                if (thumbnailSize == ThumbnailSize.Small)
                 {
                     var properties = await file.Properties.GetImagePropertiesAsync();
                     // Same fallback as the compatible thumbnail path: rebuild at Middle when the
@@ -173,7 +173,7 @@ namespace QuataTix.Models.Cards
                         // 解像度が足りない場合
                         // 高解像度ファイルのかわりに、レンダリングサムネイルを使用する
                         return await GetThumbnailLayerFactoriesReplaceDrawnWithoutAnnotationAsync(
-                            resourceLoader, resourceResolver, ThumbnailSize.Middle, replacementDrawnLayerFactory, cancellationToken, transferProgress);
+                            resourceLoader, resourceResolver, ThumbnailSize.Medium, replacementDrawnLayerFactory, cancellationToken, transferProgress);
                     }
                 }
                 layerFactories.Add(new DXImageLayerFactory(file, Colors.Transparent));

@@ -67,10 +67,10 @@ namespace QuataTix.Models.Submissions
 
             // Some standard thumbnails are too small to scale up acceptably; the Wide thumbnail is
             // fetched instead and its size is the one returned.
-            if (thumbnailSize == ThumbnailSize.Standard && ThumbnailSpecifications.IsScaleUpRequired(imageProperties.Width, imageProperties.Height))
+            if (thumbnailSize == ThumbnailSize.Small && ThumbnailSpecifications.IsScaleUpRequired(imageProperties.Width, imageProperties.Height))
             {
                 // スケールアップ
-                return await GetThumbnailLayerFactoriesAsync(ThumbnailSize.Wide, withAnnotations, cancellationToken, transfer);
+                return await GetThumbnailLayerFactoriesAsync(ThumbnailSize.Medium, withAnnotations, cancellationToken, transfer);
             }
             else
             {
@@ -99,12 +99,12 @@ namespace QuataTix.Models.Submissions
             if (level <= MipmapLevel.Level100)
             {
                 // Thumbnail.
-                return await GetThumbnailLayerFactoriesAsync(ThumbnailSize.Standard, withAnnotations, cancellationToken, progress);
+                return await GetThumbnailLayerFactoriesAsync(ThumbnailSize.Small, withAnnotations, cancellationToken, progress);
             }
             else
             {
                 // Wide.
-                return await GetThumbnailLayerFactoriesAsync(ThumbnailSize.Wide, withAnnotations, cancellationToken, progress);
+                return await GetThumbnailLayerFactoriesAsync(ThumbnailSize.Medium, withAnnotations, cancellationToken, progress);
             }
         }
 
@@ -157,7 +157,7 @@ namespace QuataTix.Models.Submissions
                 {
                     CreateOptions = BitmapCreateOptions.IgnoreImageCache,
                     DecodePixelType = DecodePixelType.Physical,
-                    DecodePixelHeight = pixelSize.Height,
+                    DecodePixelHeight = (int)pixelSize.Height,
                 };
 
                 await dstImage.SetSourceAsync(stream);

@@ -127,8 +127,8 @@ namespace QuataTix.Models.Thumbnails
 
         public static MipmapLevel ToMipmapLevel(ThumbnailSize thumbnailSize)
         {
-            // Any size other than Medium maps to the Small mipmap level.
-            return (thumbnailSize == ThumbnailSize.Medium ? MipmapLevel.Medium : MipmapLevel.Small);
+            // Any size other than Medium maps to Level100.
+            return (thumbnailSize == ThumbnailSize.Medium ? MipmapLevel.Level400 : MipmapLevel.Level100);
         }
     }
 }

@@ -33,6 +33,28 @@ namespace QuataTix.Services.Print {
 
 		readonly PrintCustomOption _customOption;
 
+		public PrintScene(IExceptionHandlingService exceptionHandlingService, IPrintCallback callback) {
+			_exceptionHandlingService = exceptionHandlingService;
+			_callback = callback;
+			_cancellationTokenContext = new CancellationTokenContext();
+			_targetInformationHolder = new Holder<PrintTargetInformaion>();
+			_customOption = new PrintCustomOption();
+			_document = new PrintDocument();
+			_document.Paginate += _document_Paginate;
+			_document.GetPreviewPage += _document_GetPreviewPage;
+			_document.AddPages += _document_AddPages;
+		}
+
+		/// <summary>Detaches the document's events and cancels the pages still being made.</summary>
+		public void Dispose() {
+			if (_isDisposed) return;
+			_isDisposed = true;
+			_document.Paginate -= _document_Paginate;
+			_document.GetPreviewPage -= _document_GetPreviewPage;
+			_document.AddPages -= _document_AddPages;
+			_cancellationTokenContext.Cancel();
+		}
+
 		/// <summary>印刷ソースを取得する</summary>
 		public IPrintDocumentSource Source {
 			get { return _document.DocumentSource; }

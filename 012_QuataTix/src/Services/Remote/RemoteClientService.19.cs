@@ -18,6 +18,7 @@ using Windows.Web.Http.Headers;
 
 namespace QuataTix.Services.Remote
 {
+    using DravoNia.Foundation; // its OrderedDictionary, before the framework's
     public sealed partial class RemoteClientService : IRemoteClientService, IDisposable
     {
         public async Task<RemoteCourseDetails> GetCourseDetailsAsync(long courseId, ISignedInUserCore user, CancellationToken cancellationToken)

@@ -25,7 +25,7 @@ namespace QuataTix.Services.Remote
         /// returns the new document id, or 0 when the reply is not a JSON object or has no
         /// "document_id".
         /// </summary>
-        public async Task<long> SendBackDocumentAsync(ISendBackUploadPackage uploadPackage, ISignedInUserCore user,
+        public async Task<long> SendBackDocumentAsync(ISignedInUserCore user, ISendBackUploadPackage uploadPackage,
             CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
         {
             using (var response = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
@@ -82,7 +82,7 @@ namespace QuataTix.Services.Remote
         /// Uploads the document file with its asset ids, thumbnails and, when the server supports
         /// it, annotations, and returns the new document id or 0 as for a sendback.
         /// </summary>
-        public async Task<long> ShareDocumentAsync(IShareUploadPackage uploadPackage, ISignedInUserCore user,
+        public async Task<long> ShareDocumentAsync(ISignedInUserCore user, IShareUploadPackage uploadPackage,
             CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
         {
             using (var response = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>

@@ -18,7 +18,6 @@ namespace QuataTix.Services.Remote
     using QuataTix.Models;
     using System.Linq;
     using System.Globalization;
-    using Annotations;
 
     public sealed partial class RemoteClientService : IRemoteClientService, IDisposable
     {
@@ -28,10 +27,10 @@ namespace QuataTix.Services.Remote
         /// "document_id".
         /// </summary>
         public async Task<long> DistributeDocumentAsync(
-            IDistributeUploadPackage uploadPackage,
-            IProgress<DravoNia.Foundation.AmountOfDataTransferred> progress,
             ISignedInUserCore user,
-            CancellationToken cancellationToken)
+            IDistributeUploadPackage uploadPackage,
+            CancellationToken cancellationToken,
+            IProgress<DravoNia.Foundation.AmountOfDataTransferred> progress)
         {
             // The lambda receives the user token and its own cancel token, so every value taken
             // from the token (server, auth token, capabilities) is read inside it rather than
@@ -145,10 +144,10 @@ namespace QuataTix.Services.Remote
         /// parsed.
         /// </summary>
         public async Task<long> SubmitDocumentAsync(
-            ISubmitUploadPackage uploadPackage,
-            IProgress<DravoNia.Foundation.AmountOfDataTransferred> progress,
             ISignedInUserCore user,
-            CancellationToken cancellationToken)
+            ISubmitUploadPackage uploadPackage,
+            CancellationToken cancellationToken,
+            IProgress<DravoNia.Foundation.AmountOfDataTransferred> progress)
         {
             using (var response = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
             {

@@ -120,7 +120,7 @@ namespace QuataTix.Services.Remote
         /// Builds the same form post as SubmitDocumentAsync; the document content is read through
         /// IRandomAccessStreamReference.
         /// </summary>
-        public async Task<long> SubmitDocumentToSelectedAsync(ISubmitUploadPackage uploadPackage, long submissionNumber, ISignedInUserCore user, IProgress<AmountOfDataTransferred> progress, CancellationToken cancellationToken)
+        public async Task<long> SubmitDocumentToSelectedAsync(ISignedInUserCore user, ISubmitUploadPackage uploadPackage, long submissionNumber, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
         {
             using (var response = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
             {

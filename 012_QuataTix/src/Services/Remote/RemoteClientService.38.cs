@@ -22,8 +22,8 @@ namespace QuataTix.Services.Remote
 	{
 		#region IRemoteClientService members
 
-		public async Task<long> UploadFileToMaterialBoxAsync(IMaterialBoxUploadPackage uploadPackage,
-			IProgress<AmountOfDataTransferred> progress, ISignedInUserCore user, CancellationToken cancellationToken)
+		public async Task<long> UploadFileToMaterialBoxAsync(ISignedInUserCore user,
+			IMaterialBoxUploadPackage uploadPackage, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
 		{
 			using (var response = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
 			{
@@ -116,8 +116,8 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		public async Task<string> UploadUnusableFileToMaterialBoxAsync(string groupId, IStorageFile file,
-			IProgress<AmountOfDataTransferred> progress, ISignedInUserCore user, CancellationToken cancellationToken)
+		public async Task<string> UploadUnusableFileToMaterialBoxAsync(ISignedInUserCore user, string groupId,
+			IStorageFile file, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
 		{
 			using (var response = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
 			{

@@ -33,7 +33,7 @@ namespace QuataTix.Services.Remote
         /// <param name="user">取得処理の実行者。 The user of this method.</param>
         /// <param name="cancellationToken"></param>
         /// <returns>タイムラインエントリの情報群。 Timeline information.</returns>
-        public async Task<RemoteTimeline> ListShareTimelineAsync(long beforeId, long courseId, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task<RemoteTimeline> ListShareTimelineAsync(ISignedInUserCore user, long courseId, long beforeId, CancellationToken cancellationToken)
         {
             HttpResponseMessage response;
 
@@ -92,7 +92,7 @@ namespace QuataTix.Services.Remote
         /// <param name="cancellationToken"></param>
         /// <returns>タイムラインエントリの情報群。 Timeline information.</returns>
         /// <exception cref="NotSupportedServerVersionApiException">サーバAPIバージョン12が必要です。Required server api version 12.</exception>
-        public async Task<Timeline2> ListTimelineEntriesAsync(long courseId, long? queryId, bool? queryAfter, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task<Timeline2> ListTimelineEntriesAsync(ISignedInUserCore user, long courseId, long? queryId, bool? queryAfter, CancellationToken cancellationToken)
         {
             using (var response = await RunPersonalUserFunctionAsync(
                 async (userToken, cancelToken) =>

@@ -28,7 +28,7 @@ namespace QuataTix.Services.Remote
         /// response all run inside the per-user function, so they happen each time that function
         /// invokes it.
         /// </summary>
-        public async Task ReplyDocumentAsync(ReplyDocumentPackage package, ISignedInUserCore user, IProgress<AmountOfDataTransferred> progress, CancellationToken cancellationToken)
+        public async Task ReplyDocumentAsync(ISignedInUserCore user, ReplyDocumentPackage package, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
         {
             Func<SignedInToken, CancellationToken, Task<HttpResponseMessage>> execute = async (userToken, cancelToken) =>
             {
@@ -281,7 +281,7 @@ namespace QuataTix.Services.Remote
         /// Fetches one page of a course timeline. Without beforeTimestamp, the newest page is
         /// requested. With it, only entries before that time are requested.
         /// </summary>
-        public async Task<RemoteTimeline> ListSubmissionTimelineAsync(DateTimeOffset? beforeTimestamp, long courseId, long currentSubmissionNumber, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task<RemoteTimeline> ListSubmissionTimelineAsync(ISignedInUserCore user, long courseId, DateTimeOffset? beforeTimestamp, long currentSubmissionNumber, CancellationToken cancellationToken)
         {
             Func<SignedInToken, CancellationToken, Task<HttpResponseMessage>> func = async delegate(SignedInToken userToken, CancellationToken cancelToken)
             {

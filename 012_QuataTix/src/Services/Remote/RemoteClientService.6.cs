@@ -21,7 +21,7 @@ namespace QuataTix.Services.Remote
         /// Reads api_version from the signed-in API root; servers answering 404 are reported as
         /// Unknown capabilities, while other failures propagate.
         /// </summary>
-        private async Task<ServerCapabilities> QueryServerCapabilitiesAsync(CancellationToken cancellationToken)
+        public async Task<ServerCapabilities> QueryServerCapabilitiesAsync(CancellationToken cancellationToken)
         {
             try {
                 var singedInApiUri = new Uri(

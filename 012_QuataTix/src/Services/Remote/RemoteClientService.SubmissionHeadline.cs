@@ -1,4 +1,4 @@
-namespace QuataTix.Logic.Services.Remote
+namespace QuataTix.Services.Remote
 {
     using System;
     using System.Linq;
@@ -18,10 +18,10 @@ namespace QuataTix.Logic.Services.Remote
         /// <param name="user">サインインしたユーザの詳細</param>
         /// <param name="cancellationToken">正常に終了するかキャンセルが要求されたときに完了した状態に設定されるキャンセル トークン。</param>
         /// <returns>非同期操作を表すタスク。</returns>
-        public async System.Threading.Tasks.Task MarkDocumentAsReadAsync(long documentId, Models.Remote.ISignedInUserCore user, System.Threading.CancellationToken cancellationToken)
+        public async System.Threading.Tasks.Task MarkDocumentAsReadAsync(Models.Remote.ISignedInUserCore user, long documentId, System.Threading.CancellationToken cancellationToken)
         {
             using (var response = await this.RunPersonalUserFunctionAsync(
-                (userToken, cancelToken) => this.HookPostJsonAsync(userToken, ServerApiUriBuilder.GetDocumentMarkUrl(userToken, documentId), "{ \"action\": \"read\" }", cancelToken),
+                (userToken, cancelToken) => this._httpClient.HookPostAsync(ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, "/api/documents/{0}/mark", documentId), new MutableHttpJsonContent(new JsonObject { { "auth_token", userToken.AuthToken.SafeCreateStringValue() }, { "action", JsonValue.CreateStringValue("read") } }), cancelToken),
                 user,
                 cancellationToken))
             {
@@ -42,13 +42,13 @@ namespace QuataTix.Logic.Services.Remote
         /// <param name="serverClock">サーバ時間計算クラス。 <c>null</c>の場合は、本端末での時刻を使います。</param>
         /// <returns>非同期操作を表すタスク。</returns>
         public async System.Threading.Tasks.Task<Models.Remote.SubmissionList> ListSubmissionHeadlineAsync(
-           long courseId, 
            Models.Remote.ISignedInUserCore user,
+           long courseId, 
            bool isMultiSubmissionEnabled,
            long legacyCurrentSubmissionNumber, 
            long? beforeSubmissionNumber, 
-           System.Threading.CancellationToken cancellationToken, 
-           Models.Remote.ServerClock serverClock = null)
+           Models.Remote.ServerClock serverClock,
+           System.Threading.CancellationToken cancellationToken)
         {
             using (var response = await this.RunPersonalUserFunctionAsync(
                (userToken, cancelToken) => this.UncheckListSubmissionHeadlineAsync(userToken, courseId, 0, beforeSubmissionNumber, cancelToken),
@@ -178,83 +178,6 @@ namespace QuataTix.Logic.Services.Remote
             // The first argument is true only when no "before" number was given, which marks this
             // result as the first page.
             return new Models.Remote.SubmissionList(!beforeSubmissionNumber.HasValue, isOldestSubmission, myClock, items, nextPagingBeforeSubmissionNumber);
-        }
-
-
-        /// <summary>
-        /// 提出ヘッドラインを取得します。
-        /// </summary>
-        /// <param name="response">HTTP通信結果</param>
-        /// <param name="user">サインインしたユーザの詳細</param>
-        /// <param name="cancellationToken">正常に終了するかキャンセルが要求されたときに完了した状態に設定されるキャンセル トークン。</param>
-        /// <returns>非同期操作を表すタスク。</returns>
-        private static async System.Threading.Tasks.Task<Models.Remote.OpenSubmissionList> PerseOpenSubmissionListAsync(
-           Windows.Web.Http.HttpResponseMessage response,
-           Models.Remote.ISignedInUser user,
-           System.Threading.CancellationToken cancellationToken)
-        {
-            // This always uses a fresh clock from this response, because the open state must be
-            // judged against the server's current time.
-            Models.Remote.ServerClock serverClock = new Models.Remote.ServerClock(System.DateTimeOffset.Now, response.Headers.Date);
-            var serverCapabilities = user.GetCapabilities();
-            bool isMultiSubmissionSupported = serverCapabilities.IsMultiSubmissionSupported;
-
-            var json = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
-            Log.Debug(json);
-            var obj = JsonObject.Parse(json);
-            var submissions = obj.SafeGetNamedArray("submissions", new JsonArray());
-
-            // As with the headline list, one server instant is shared by every tag on this page.
-            System.DateTimeOffset serverNow = serverClock.ServerNow;
-            var items = submissions
-                .Select(entry =>
-                {
-                    var tag = PeraseOpenSubmissionTag(entry.SafeGetObject(), serverNow);
-
-                    // Closed submissions are removed only when the server supports
-                    // multi-submission. Without that capability every tag is kept, whatever its
-                    // open state.
-                    if (isMultiSubmissionSupported && !tag.IsOpened)
-                    {
-                        return null;
-                    }
-
-                    return tag;
-                })
-                .Where((entry) =>
-                {
-                    return (entry != null);
-                })
-                .ToList();
-
-            // The open tags are sorted after filtering, so only the kept tags are ordered.
-            items.Sort();
-
-            return new Models.Remote.OpenSubmissionList(serverClock, items, isMultiSubmissionSupported);
-        }
-
-
-        /// <summary>
-        /// アクティブな提出をマーキングする提出ヘッドラインを取得します。
-        /// </summary>
-        /// <param name="user">サインインしたユーザの詳細</param>
-        /// <param name="courseId">講座のID</param>
-        /// <param name="cancellationToken">正常に終了するかキャンセルが要求されたときに完了した状態に設定されるキャンセル トークン。</param>
-        /// <returns>非同期操作を表すタスク。</returns>
-        public async System.Threading.Tasks.Task<Models.Remote.OpenSubmissionList> ListOpenSubmissionsAsync(long courseId, Models.Remote.ISignedInUserCore user, System.Threading.CancellationToken cancellationToken)
-        {
-            // http://<ホスト名>/api/courses/<講座ID>/submissions?auth_token=XXXXXXで、ログイン後の提出リストを取得
-            using (var response = await this.RunPersonalUserFunctionAsync(
-               (userToken, cancelToken) => this.UncheckListSubmissionHeadlineAsync(userToken, courseId, 1, null, cancelToken),
-               user,
-               cancellationToken))
-            {
-                // The status is checked before parsing for the same reason as in the headline
-                // listing.
-                this.EnsureSuccessStatusCode(response);
-
-                return await PerseOpenSubmissionListAsync(response, user, cancellationToken);
-            }
         }
     }
 }

@@ -566,7 +566,7 @@ namespace QuataTix.Services.Remote
         /// A missing value gives null, 1 gives Yes, 2 gives YesIfClosed, and any other number gives
         /// No.
         /// </summary>
-        private static RevealAnswer? SafeGetNamedNullableRevealAnswer(JsonObject jsonObject, string name)
+        internal static RevealAnswer? SafeGetNamedNullableRevealAnswer(JsonObject jsonObject, string name)
         {
             var answer = jsonObject.SafeGetNamedNullableInt32(name);
             if (answer == null) return null;

@@ -9,6 +9,7 @@ using System.Linq;
 
 namespace QuataTix.Services.Sessions
 {
+    using DravoNia.Foundation; // its OrderedDictionary, before the framework's
     /// <summary>
     /// コースに参加してセッションを開始するために必要な情報を管理します。
     /// </summary>

@@ -1,6 +1,7 @@
 namespace QuataTix.Services.Sessions
 {
     using System;
+    using IAsyncDisposable = DravoNia.Foundation.IAsyncDisposable;
     using System.IO;
     using System.Runtime.InteropServices;
     using System.Threading;

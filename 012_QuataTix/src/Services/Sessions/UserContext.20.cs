@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 namespace QuataTix.Services.Sessions
 {
 	using System;
+	using IAsyncDisposable = DravoNia.Foundation.IAsyncDisposable;
 	using System.Collections.Generic;
 	using QuataTix.Exceptions;
 	using QuataTix.Models.Assets;

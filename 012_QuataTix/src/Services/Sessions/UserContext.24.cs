@@ -7,6 +7,7 @@ namespace QuataTix.Services.Sessions
     using QuataTix.Services.Remote;
     using DravoNia.Foundation;
     using System;
+    using IAsyncDisposable = DravoNia.Foundation.IAsyncDisposable;
     using System.Globalization;
     using System.IO;
     using System.IO.Compression;

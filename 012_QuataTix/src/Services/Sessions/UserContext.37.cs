@@ -170,7 +170,7 @@ namespace QuataTix.Services.Sessions
 
             // The head of the series is the first card with no previous entry. ToList enumerates
             // every entry before the first one is taken.
-            var card = tag.Where(entry => entry.Prev == null).ToList().FirstOrDefault();
+            var card = tag.Where(entry => entry.Socket == null).ToList().FirstOrDefault();
             // A body with no head card cannot be paged, so this is treated as a format error
             // rather than an empty result.
             if (card == null)

@@ -923,7 +923,7 @@ namespace QuataTix.Services.Sessions
 
             // The series head is the card with no Prev. Pages are numbered from 0 along the
             // series, so the third card gets page number 2. An empty clip sets no tags.
-            var firstCard = documentData.Where(entry => entry.Prev == null).ToList().FirstOrDefault();
+            var firstCard = documentData.Where(entry => entry.Socket == null).ToList().FirstOrDefault();
 
             if (firstCard != null)
             {
@@ -1025,7 +1025,7 @@ namespace QuataTix.Services.Sessions
                 return null;
             }
 
-            var firstCard = documentData.Where(entry => entry.Prev == null).ToList().FirstOrDefault();
+            var firstCard = documentData.Where(entry => entry.Socket == null).ToList().FirstOrDefault();
             if (firstCard == null)
             {
                 return null;

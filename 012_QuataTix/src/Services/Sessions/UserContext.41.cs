@@ -8,6 +8,7 @@ using Windows.Storage;
 using Windows.Storage.Streams;
 using DravoNia.Compat;
 using DravoNia.Foundation;
+using DravoNia.UI;
 using DravoNia.Logging;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Local.Entities;

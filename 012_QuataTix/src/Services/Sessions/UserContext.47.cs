@@ -4,6 +4,7 @@ namespace QuataTix.Services.Sessions
     using QuataTix.Models.Local.Entities;
     using QuataTix.Services.Local;
     using System;
+    using DravoNia.UI;
     using System.Threading;
     using System.Threading.Tasks;
 

@@ -1,6 +1,7 @@
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
 using DravoNia.Foundation;
+using DravoNia.UI;
 
 using System;
 using System.Threading;

@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Windows.Storage;
 using DravoNia.Foundation;
+using DravoNia.UI;
 using DravoNia.Logging;
 using QuataTix.Models;
 using QuataTix.Models.Documents;

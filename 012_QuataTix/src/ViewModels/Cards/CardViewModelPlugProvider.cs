@@ -92,7 +92,7 @@ namespace QuataTix.ViewModels.Cards
 			{
 				get
 				{
-					// Checks the outlet id is present before Outlet indexes the container by it.
+					// Checks the outlet id is present before Destination indexes the container by it.
 					return _card.Connector != null && _cardContainer != null && _cardContainer.ContainsKey(_card.Connector.Destination.Id);
 				}
 			}
@@ -106,7 +106,7 @@ namespace QuataTix.ViewModels.Cards
 				}
 			}
 
-			public CardViewModel Outlet
+			public CardViewModel Destination
 			{
 				get
 				{

@@ -59,7 +59,7 @@ namespace QuataTix.Models.Assets.Imaging
 			// returned size is the large file's size, so callers always get the size of the file
 			// actually used.
 			if (thumbnailSize == ThumbnailSize.Small && ThumbnailSpecifications.IsScaleUpRequired(imageProperties.Width, imageProperties.Height)) {
-				var larger = await GetThumbnailLayerFactoriesAsync(ThumbnailSize.Large, cancellationToken, downloadProgress);
+				var larger = await GetThumbnailLayerFactoriesAsync(ThumbnailSize.Medium, cancellationToken, downloadProgress);
 				return larger;
 			}
 			else {
@@ -79,7 +79,7 @@ namespace QuataTix.Models.Assets.Imaging
 				return mipmaps;
 			}
 			else {
-				var mipmaps = await GetThumbnailLayerFactoriesAsync(ThumbnailSize.Large, cancellationToken, progress);
+				var mipmaps = await GetThumbnailLayerFactoriesAsync(ThumbnailSize.Medium, cancellationToken, progress);
 				return mipmaps;
 			}
 		}

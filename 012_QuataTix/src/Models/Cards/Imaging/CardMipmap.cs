@@ -63,21 +63,21 @@ namespace QuataTix.Models.Cards.Imaging
             CancellationToken cancellationToken,
             IProgress<AmountOfDataTransferred> progress)
         {
-            // Levels up to Thumbnail100 draw from small thumbnails, and levels up to Thumbnail400
+            // Levels up to Level100 draw from small thumbnails, and levels up to Level400
             // from medium ones. Anything higher loads the full image layers.
-            if (level <= MipmapLevel.Thumbnail100)
+            if (level <= MipmapLevel.Level100)
             {
                 return await _card.GetThumbnailLayerFactoriesAsync(_resourceLoader, _resourceResolver,
-                    ThumbnailSize.Small, withAnnotations, cancellationToken: cancellationToken, progress: progress);
+                    ThumbnailSize.Small, withAnnotations, forPrinting: false, cancellationToken: cancellationToken, downloadProgress: progress);
             }
-            else if (level <= MipmapLevel.Thumbnail400)
+            else if (level <= MipmapLevel.Level400)
             {
                 return await _card.GetThumbnailLayerFactoriesAsync(_resourceLoader, _resourceResolver,
-                    ThumbnailSize.Medium, withAnnotations, cancellationToken: cancellationToken, progress: progress);
+                    ThumbnailSize.Medium, withAnnotations, forPrinting: false, cancellationToken: cancellationToken, downloadProgress: progress);
             }
 
             return await _card.GetImageLayerFactoriesAsync(_resourceLoader, _resourceResolver,
-                withAnnotations, cancellationToken: cancellationToken, progress: progress);
+                withAnnotations, forPrinting: false, cancellationToken: cancellationToken, downloadProgress: progress);
         }
 
 
@@ -241,7 +241,7 @@ namespace QuataTix.Models.Cards.Imaging
             // 比較的小さな画像、例えばプレビューを生成します。
             {
                 // alternativeLevel is meaningful only when alternativeImage is non-null.
-                MipmapLevel alternativeLevel = MipmapLevel.Source;
+                MipmapLevel alternativeLevel = MipmapLevel.Level100;
                 BitmapImage alternativeImage = null;
 
                 // Goes through the lower levels in reverse of EnumerateLowerLevels order and stops
@@ -262,13 +262,13 @@ namespace QuataTix.Models.Cards.Imaging
                     progress.Report(new MipmapProgress(level, alternativeLevel, alternativeImage));
                 }
 
-                if (level > MipmapLevel.Preview && (alternativeImage == null || alternativeLevel < MipmapLevel.Preview))
+                if (level > MipmapLevel.Level400 && (alternativeImage == null || alternativeLevel < MipmapLevel.Level400))
                 {
                     // Here the target level is the requested level, but the processing level is
-                    // Preview. Progress therefore tells the caller which image this is and what it
+                    // Level400. Progress therefore tells the caller which image this is and what it
                     // stands in for.
                     await CreateAndStoreImageAsync(imageRendererHost, level,
-                        MipmapLevel.Preview, withAnnotations, cancellationToken, progress);
+                        MipmapLevel.Level400, withAnnotations, cancellationToken, progress);
                 }
             }
 
@@ -363,9 +363,9 @@ namespace QuataTix.Models.Cards.Imaging
                 }
             }
 
-            // On a miss, Source with a null image is only a placeholder. Callers must check the
+            // On a miss, Level100 with a null image is only a placeholder. Callers must check the
             // return value.
-            dstLevel = MipmapLevel.Source;
+            dstLevel = MipmapLevel.Level100;
             dstImage = null;
             return false;
         }

@@ -63,11 +63,11 @@ namespace QuataTix.Models.Documents.Imaging
             var imageProperties = await storageFile.Properties.GetImagePropertiesAsync();
             Windows.Foundation.Size renderSize;
             // A Default thumbnail too small to display without scaling up is dropped, and the call
-            // recurses with ThumbnailSize.Second instead; the same progress wrapper is reused so
+            // recurses with ThumbnailSize.Medium instead; the same progress wrapper is reused so
             // download amounts keep adding up.
-            if (thumbnailSize == ThumbnailSize.Default && ThumbnailSpecifications.IsScaleUpRequired(imageProperties.Width, imageProperties.Height))
+            if (thumbnailSize == ThumbnailSize.Small && ThumbnailSpecifications.IsScaleUpRequired(imageProperties.Width, imageProperties.Height))
             {
-                var pair = await GetThumbnailLayerFactoriesAsync(ThumbnailSize.Second, withAnnotations, cancellationToken, progress);
+                var pair = await GetThumbnailLayerFactoriesAsync(ThumbnailSize.Medium, withAnnotations, cancellationToken, progress);
                 return pair;
             }
             // The page image is added first so it is the bottom layer, with the annotation layer
@@ -94,16 +94,16 @@ namespace QuataTix.Models.Documents.Imaging
 
         async Task<Tuple<IEnumerable<IDXLayerFactory>, Windows.Foundation.Size>> GetLayerFactoriesAsync(MipmapLevel level, bool withAnnotations, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
         {
-            // Optimize when the level is lower than or equal to Original.
-            if (level <= MipmapLevel.Original)
+            // Optimize when the level is lower than or equal to Level100.
+            if (level <= MipmapLevel.Level100)
             {
-                var pair = await GetThumbnailLayerFactoriesAsync(ThumbnailSize.Default, withAnnotations, cancellationToken, progress);
+                var pair = await GetThumbnailLayerFactoriesAsync(ThumbnailSize.Small, withAnnotations, cancellationToken, progress);
                 return pair;
             }
 
             // Acquire image file from resolver.
             {
-                var pair = await GetThumbnailLayerFactoriesAsync(ThumbnailSize.Second, withAnnotations, cancellationToken, progress);
+                var pair = await GetThumbnailLayerFactoriesAsync(ThumbnailSize.Medium, withAnnotations, cancellationToken, progress);
                 return pair;
             }
         }
@@ -197,7 +197,7 @@ namespace QuataTix.Models.Documents.Imaging
 
         async Task ResolveImageAsync(DXImageRendererHost imageRendererHost, MipmapLevel level, bool withAnnotations, CancellationToken cancellationToken, IProgress<MipmapProgress> progress)
         {
-            var restoringLevel = MipmapLevel.Original;
+            var restoringLevel = MipmapLevel.Level100;
             BitmapImage restoredImage = null;
             foreach (var lowerLevel in MipmapSpecifications.EnumerateLowerLevels(level).Reverse())
             {
@@ -213,12 +213,12 @@ namespace QuataTix.Models.Documents.Imaging
             {
                 progress.Report(new MipmapProgress(level, restoringLevel, restoredImage));
             }
-            // Quick preview step: for levels above Level1, Level1 is rendered and reported first
-            // unless a cached image at Level1 or higher was already reported, so the caller gets a
+            // Quick preview step: for levels above Level400, Level400 is rendered and reported first
+            // unless a cached image at Level400 or higher was already reported, so the caller gets a
             // cheap image before the full one.
-            if (level > MipmapLevel.Level1 && !(restoredImage != null && restoringLevel >= MipmapLevel.Level1))
+            if (level > MipmapLevel.Level400 && !(restoredImage != null && restoringLevel >= MipmapLevel.Level400))
             {
-                await CreateAndStoreImageAsync(imageRendererHost, level, MipmapLevel.Level1, withAnnotations, cancellationToken, progress);
+                await CreateAndStoreImageAsync(imageRendererHost, level, MipmapLevel.Level400, withAnnotations, cancellationToken, progress);
             }
             await CreateAndStoreImageAsync(imageRendererHost, level, level, withAnnotations, cancellationToken, progress);
         }
@@ -227,9 +227,9 @@ namespace QuataTix.Models.Documents.Imaging
         public MipmapLevel GetLevel(Windows.Foundation.Size renderSize, bool isFilling)
         {
             var level = MipmapSpecifications.Estimate(renderSize.Width * renderSize.Height);
-            // The estimated level is capped at Level1, so a size-based request never asks for more
-            // than Level1; isFilling does not change the result.
-            return (level <= MipmapLevel.Level1) ? level : MipmapLevel.Level1;
+            // The estimated level is capped at Level400, so a size-based request never asks for more
+            // than Level400; isFilling does not change the result.
+            return (level <= MipmapLevel.Level400) ? level : MipmapLevel.Level400;
         }
 
 
@@ -301,7 +301,7 @@ namespace QuataTix.Models.Documents.Imaging
                     return true;
                 }
             }
-            dstLevel = MipmapLevel.Original;
+            dstLevel = MipmapLevel.Level100;
             dstImage = null;
             return false;
         }

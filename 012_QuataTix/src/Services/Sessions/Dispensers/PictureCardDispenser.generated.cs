@@ -3,6 +3,7 @@
 namespace QuataTix.Services.Sessions.Dispensers
 {
     using System;
+    using IAsyncDisposable = DravoNia.Foundation.IAsyncDisposable;
     using System.Threading;
     using System.Threading.Tasks;
     using Windows.Graphics.Imaging;

@@ -1,0 +1,46 @@
+// Stands in for Bing.Maps.Location and Bing.Maps.LocationRect of the Bing Maps control (not served): plain values.
+namespace Bing.Maps
+{
+    public sealed class Location
+    {
+        public Location()
+        {
+        }
+
+        public Location(double latitude, double longitude)
+        {
+            Latitude = latitude;
+            Longitude = longitude;
+        }
+
+        public double Latitude { get; set; }
+
+        public double Longitude { get; set; }
+    }
+
+    public sealed class LocationRect
+    {
+        public LocationRect()
+        {
+        }
+
+        public LocationRect(LocationRect rect)
+        {
+            if (rect != null)
+            {
+                North = rect.North;
+                West = rect.West;
+                South = rect.South;
+                East = rect.East;
+            }
+        }
+
+        public double North { get; set; }
+
+        public double West { get; set; }
+
+        public double South { get; set; }
+
+        public double East { get; set; }
+    }
+}
