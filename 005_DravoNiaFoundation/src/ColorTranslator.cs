@@ -6,7 +6,7 @@ namespace DravoNia.Foundation
 {
     public static class ColorTranslator
     {
-        public static string ToColorString(Color value)
+        public static string ToColorString(this Color value)
         {
             return string.Format(CultureInfo.InvariantCulture, "#{0:X2}{1:X2}{2:X2}{3:X2}", value.A, value.R, value.G, value.B);
         }

@@ -511,7 +511,7 @@ namespace DravoNia.Foundation
         }
 
 
-        public static IJsonValue CreateUriValue (Uri value)
+        public static IJsonValue CreateUriValue (this Uri value)
         {
             if (value == null)
                 return JsonExtension.CreateNullValue();
@@ -560,7 +560,7 @@ namespace DravoNia.Foundation
         }
 
 
-        public static IJsonValue CreatePointValue(Point point)
+        public static IJsonValue CreatePointValue(this Point point)
         {
             JsonObject jsonObject = new JsonObject();
 
@@ -600,7 +600,7 @@ namespace DravoNia.Foundation
         }
 
 
-        public static IJsonValue CreateLeftTopValue(Point point)
+        public static IJsonValue CreateLeftTopValue(this Point point)
         {
             JsonObject jsonObject = new JsonObject();
 
@@ -640,7 +640,7 @@ namespace DravoNia.Foundation
         }
 
 
-        public static IJsonValue CreateSizeValue(Size size)
+        public static IJsonValue CreateSizeValue(this Size size)
         {
             JsonObject jsonObject = new JsonObject();
 
@@ -678,7 +678,7 @@ namespace DravoNia.Foundation
         }
 
 
-        public static IJsonValue CreateColorValue(Color color)
+        public static IJsonValue CreateColorValue(this Color color)
         {
             return JsonExtension.SafeCreateStringValue(ColorTranslator.ToColorString(color));
         }
@@ -715,7 +715,7 @@ namespace DravoNia.Foundation
         }
 
 
-        public static IJsonValue CreateTextAlignmentValue(TextAlignment textAlignment)
+        public static IJsonValue CreateTextAlignmentValue(this TextAlignment textAlignment)
         {
             switch (textAlignment)
             {
@@ -754,7 +754,7 @@ namespace DravoNia.Foundation
         }
 
 
-        public static IJsonValue CreateHorizontalAlignmentValue(HorizontalAlignment textAlignment)
+        public static IJsonValue CreateHorizontalAlignmentValue(this HorizontalAlignment textAlignment)
         {
             switch (textAlignment)
             {
@@ -795,7 +795,7 @@ namespace DravoNia.Foundation
         }
 
 
-        public static IJsonValue CreateVerticalAlignmentValue(VerticalAlignment verticalAlignment)
+        public static IJsonValue CreateVerticalAlignmentValue(this VerticalAlignment verticalAlignment)
         {
             switch (verticalAlignment)
             {
@@ -846,7 +846,7 @@ namespace DravoNia.Foundation
         }
 
 
-        public static IJsonValue CreateGuidValue (Guid guid)
+        public static IJsonValue CreateGuidValue (this Guid guid)
         {
             // Guid.ToString gives the hyphenated 36-character form, which Guid.TryParse reads
             // back.
@@ -879,7 +879,7 @@ namespace DravoNia.Foundation
         /// <summary>
         /// Enumerates guids once; a null sequence throws.
         /// </summary>
-        public static IJsonValue CreateGuidsValue (IEnumerable<Guid> guids)
+        public static IJsonValue CreateGuidsValue (this IEnumerable<Guid> guids)
         {
             JsonArray jsonArray = new JsonArray();
 

@@ -33,7 +33,7 @@ namespace DravoNia.Foundation
         /// <summary>
         /// Returns true if value is NaN or Infinity or Zero; otherwise, false.
         /// </summary>
-        public static bool IsNaNOrInfinityOrZero(double value, double epsilon = Epsilon)
+        public static bool IsNaNOrInfinityOrZero(this double value, double epsilon = Epsilon)
         {
             if (Double.IsNaN(value))
             {
@@ -1171,7 +1171,7 @@ namespace DravoNia.Foundation
         /// </summary>
         /// <param name="size">Size value to convert.</param>
         /// <returns></returns>
-        public static PixelSize ToPixelSize(Size size)
+        public static PixelSize ToPixelSize(this Size size)
         {
             return ToPixelSize(size.Width, size.Height);
         }

@@ -354,19 +354,19 @@ namespace QuataTix.QuataTix_XamlTypeInfo {
         }
         
         private object get_620_TextCardTemplate_Foreground (object instance) {
-            return ((global::QuataTix.Logic.ViewModels.Edit.TextCardTemplate)instance).Foreground;
+            return ((global::QuataTix.ViewModels.Edit.TextCardTemplate)instance).Foreground;
         }
         
         private void set_620_TextCardTemplate_Foreground (object instance, object Value) {
-            ((global::QuataTix.Logic.ViewModels.Edit.TextCardTemplate)instance).Foreground = (global::Windows.UI.Xaml.Media.SolidColorBrush)Value;
+            ((global::QuataTix.ViewModels.Edit.TextCardTemplate)instance).Foreground = (global::Windows.UI.Xaml.Media.SolidColorBrush)Value;
         }
         
         private object get_621_TextCardTemplate_Background (object instance) {
-            return ((global::QuataTix.Logic.ViewModels.Edit.TextCardTemplate)instance).Background;
+            return ((global::QuataTix.ViewModels.Edit.TextCardTemplate)instance).Background;
         }
         
         private void set_621_TextCardTemplate_Background (object instance, object Value) {
-            ((global::QuataTix.Logic.ViewModels.Edit.TextCardTemplate)instance).Background = (global::Windows.UI.Xaml.Media.SolidColorBrush)Value;
+            ((global::QuataTix.ViewModels.Edit.TextCardTemplate)instance).Background = (global::Windows.UI.Xaml.Media.SolidColorBrush)Value;
         }
         
         private object get_622_HorizontalAlignmentTemplateSelector_LeftTemplate (object instance) {

@@ -77,7 +77,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
 
         private object get_0_MvvmAppBase_IsSuspending(object instance)
         {
-            return ((global::Microsoft.Practices.Prism.Mvvm.MvvmAppBase)instance).IsSuspending;
+            return ((global::Prism.Windows.PrismApplication)instance).IsSuspending;
         }
         private object get_1_DateTimeFormatConverter_IsDateOnly(object instance)
         {
@@ -125,27 +125,27 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         }
         private object get_7_VisualStateAwarePage_MinimalLayoutWidth(object instance)
         {
-            return ((global::Microsoft.Practices.Prism.StoreApps.VisualStateAwarePage)instance).MinimalLayoutWidth;
+            return ((global::Prism.Windows.Mvvm.SessionStateAwarePage)instance).MinimalLayoutWidth;
         }
         private void set_7_VisualStateAwarePage_MinimalLayoutWidth(object instance, object Value)
         {
-            ((global::Microsoft.Practices.Prism.StoreApps.VisualStateAwarePage)instance).MinimalLayoutWidth = (int)Value;
+            ((global::Prism.Windows.Mvvm.SessionStateAwarePage)instance).MinimalLayoutWidth = (int)Value;
         }
         private object get_8_VisualStateAwarePage_GoBackCommand(object instance)
         {
-            return ((global::Microsoft.Practices.Prism.StoreApps.VisualStateAwarePage)instance).GoBackCommand;
+            return ((global::Prism.Windows.Mvvm.SessionStateAwarePage)instance).GoBackCommand;
         }
         private void set_8_VisualStateAwarePage_GoBackCommand(object instance, object Value)
         {
-            ((global::Microsoft.Practices.Prism.StoreApps.VisualStateAwarePage)instance).GoBackCommand = (global::Microsoft.Practices.Prism.Commands.DelegateCommand)Value;
+            ((global::Prism.Windows.Mvvm.SessionStateAwarePage)instance).GoBackCommand = (global::Prism.Commands.DelegateCommand)Value;
         }
         private object get_9_ViewModelLocator_AutoWireViewModel(object instance)
         {
-            return global::Microsoft.Practices.Prism.Mvvm.ViewModelLocator.GetAutoWireViewModel((global::Windows.UI.Xaml.DependencyObject)instance);
+            return global::Prism.Windows.Mvvm.ViewModelLocator.GetAutoWireViewModel((global::Windows.UI.Xaml.DependencyObject)instance);
         }
         private void set_9_ViewModelLocator_AutoWireViewModel(object instance, object Value)
         {
-            global::Microsoft.Practices.Prism.Mvvm.ViewModelLocator.SetAutoWireViewModel((global::Windows.UI.Xaml.DependencyObject)instance, (bool)Value);
+            global::Prism.Windows.Mvvm.ViewModelLocator.SetAutoWireViewModel((global::Windows.UI.Xaml.DependencyObject)instance, (bool)Value);
         }
         private object get_10_Switch_Content(object instance)
         {

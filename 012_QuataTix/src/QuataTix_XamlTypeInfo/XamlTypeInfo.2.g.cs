@@ -401,7 +401,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
 
             case 49:
                 {
-                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Microsoft.Practices.Prism.Commands.DelegateCommandBase"));
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Prism.Commands.DelegateCommandBase"));
                     userXamlType.SetIsReturnTypeStub();
                     xamlType = userXamlType;
                 }
@@ -435,7 +435,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
 
             case 53:
                 {
-                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Microsoft.Practices.Prism.StoreApps.VisualStateAwarePage")) {
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Prism.Windows.Mvvm.SessionStateAwarePage")) {
                         Activator = Activate_53_AutoSignInPage };
                     userXamlType.SetIsLocalType();
                     xamlType = userXamlType;
@@ -1176,7 +1176,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
 
             case 128:
                 {
-                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Microsoft.Practices.Prism.StoreApps.VisualStateAwarePage")) {
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Prism.Windows.Mvvm.SessionStateAwarePage")) {
                         Activator = Activate_128_ImpersonatePage };
                     userXamlType.SetIsLocalType();
                     xamlType = userXamlType;
@@ -1208,7 +1208,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
 
             case 132:
                 {
-                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("DravoNia.UI.Behaviors.Behavior`1<Windows.UI.Xaml.FrameworkElement>")) {
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Microsoft.Xaml.Interactivity.Behavior`1<Windows.UI.Xaml.FrameworkElement>")) {
                         Activator = Activate_132_SelectStyleBehavior };
                     userXamlType.AddMemberName("Condition");
                     userXamlType.AddMemberName("FalseStyle");
@@ -1227,7 +1227,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
 
             case 134:
                 {
-                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("DravoNia.UI.Behaviors.Behavior`1<Windows.UI.Xaml.FrameworkElement>")) {
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Microsoft.Xaml.Interactivity.Behavior`1<Windows.UI.Xaml.FrameworkElement>")) {
                         Activator = Activate_134_HighlightFormFieldOnErrors };
                     userXamlType.AddMemberName("PropertyErrors");
                     userXamlType.AddMemberName("NormalStyle");
@@ -1934,8 +1934,8 @@ namespace QuataTix.QuataTix_XamlTypeInfo
             case 195:
                 {
                     XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("System.Enum"));
-                    userXamlType.AddEnumValue("Student", global::QuataTix.Logic.Models.Remote.Role.Student);
-                    userXamlType.AddEnumValue("Teacher", global::QuataTix.Logic.Models.Remote.Role.Teacher);
+                    userXamlType.AddEnumValue("Student", global::QuataTix.Models.Remote.Role.Student);
+                    userXamlType.AddEnumValue("Teacher", global::QuataTix.Models.Remote.Role.Teacher);
                     xamlType = userXamlType;
                 }
                 break;
@@ -1952,7 +1952,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
 
             case 197:
                 {
-                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Microsoft.Practices.Prism.Mvvm.BindableBase"));
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Prism.Mvvm.BindableBase"));
                     userXamlType.SetIsReturnTypeStub();
                     xamlType = userXamlType;
                 }
@@ -3525,7 +3525,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
 
             case 333:
                 {
-                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Microsoft.Practices.Prism.StoreApps.VisualStateAwarePage")) {
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Prism.Windows.Mvvm.SessionStateAwarePage")) {
                         Activator = Activate_333_DesktopPage };
                     userXamlType.SetIsLocalType();
                     xamlType = userXamlType;
@@ -3543,7 +3543,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
 
             case 335:
                 {
-                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Microsoft.Practices.Prism.StoreApps.VisualStateAwarePage")) {
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Prism.Windows.Mvvm.SessionStateAwarePage")) {
                         Activator = Activate_335_ResetPage };
                     userXamlType.SetIsLocalType();
                     xamlType = userXamlType;
@@ -3561,7 +3561,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
 
             case 337:
                 {
-                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Microsoft.Practices.Prism.StoreApps.VisualStateAwarePage")) {
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Prism.Windows.Mvvm.SessionStateAwarePage")) {
                         Activator = Activate_337_SignInPage };
                     userXamlType.SetIsLocalType();
                     xamlType = userXamlType;

@@ -37,7 +37,7 @@ namespace QuataTix.ViewModels
 				ServerCapabilities capabilities = signedInUser.GetCapabilities();
 				if (capabilities.IsMaterialBoxUploadDestinationSelectable)
 				{
-					await this.UploadMaterialWithDestinationSelectionAsync(args);
+					await this.UploadAsFolderSelect(args);
 				}
 				else
 				{
@@ -48,7 +48,7 @@ namespace QuataTix.ViewModels
 					{
 						throw new NotSupportedServerVersionApiException();
 					}
-					await this.UploadMaterialToDefaultAsync(args);
+					await this.UploadAsMaterial(args);
 				}
 			}
 			else

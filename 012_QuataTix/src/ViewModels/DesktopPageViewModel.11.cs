@@ -44,7 +44,7 @@ namespace QuataTix.ViewModels
 			// nothing is imported.
 			if (files.Any(FileExtensions.IsUnusable))
 			{
-				await this.UploadUnusableMaterialToDestinationAsync(files);
+				await this.UploadLocalFilesAsync(files);
 				return;
 			}
 

@@ -72,7 +72,7 @@ namespace QuataTix.ViewModels
                 if (_userSettingsRepository.GetInternalCameraEnabledSetting())
                 {
                     // アプリ内撮影
-                    file = await DravoNiaCameraCaptureAsync();
+                    file = await ShowCameraViewAsync();
                 }
                 else
                 {

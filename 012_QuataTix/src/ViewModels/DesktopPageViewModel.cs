@@ -517,7 +517,7 @@ namespace QuataTix.ViewModels
             // The camera and file picking commands use the bare ProcessState, so they take part in
             // blocking but do not show the progress bar; adding cards uses the progress state.
             CameraCommand = safeCommandFactory.FromAsyncHandler(
-                ProcessState, CameraCaptureAsync);
+                ProcessState, DravoNiaCameraCaptureAndAddSessionAsync);
 
             TitleCommand = safeCommandFactory.FromAsyncHandler<TextCardTemplate>(
                 mainProcessState, (x) => AddTitleCardAsync(x));
@@ -529,7 +529,7 @@ namespace QuataTix.ViewModels
 
             MapCommand = safeCommandFactory.FromAsyncHandler(mainProcessState, AddMapCardAsync);
 
-            PickFileCommand = safeCommandFactory.FromAsyncHandler(ProcessState, PickMultipleFilesAsync);
+            PickFileCommand = safeCommandFactory.FromAsyncHandler(ProcessState, ImportFilesAsync);
 
             var signOutCommand = safeCommandFactory.FromAsyncHandler(ProcessState, SignOut);
             
@@ -548,7 +548,7 @@ namespace QuataTix.ViewModels
             // it is evaluated, so it follows the user who is signed in now.
             UploadMaterialCommand = safeCommandFactory.FromAsyncHandler<CardsUploadingArgs>(
                 ProcessState,
-                UploadAsMaterial,
+                DoConfirmedMaterialAttachment,
                 args => CurrentRole == Role.Teacher);
 
             RemoveCommand = safeCommandFactory.FromAsyncHandler<RemoveCardArgs>(
@@ -562,10 +562,10 @@ namespace QuataTix.ViewModels
             // All the dialog commands share DialogState, so only one of these dialogs can be
             // opening at a time.
             ShowShareTimelineDialogCommand = safeCommandFactory.FromAsyncHandler(
-                DialogState, ShowShareTimelineDialogAsync);
+                DialogState, DoConfirmedQuickSendback);
 
             ShowSubmissionTimelineDialogCommand = safeCommandFactory.FromAsyncHandler(
-                DialogState, ShowSubmissionTimelineDialogAsync);
+                DialogState, DoConfirmedTimelineDistribution);
 
             ShowSubmissionDialogCommand = safeCommandFactory.FromAsyncHandler<string>(
                 DialogState, DoConfirmedSubmission);
@@ -574,7 +574,7 @@ namespace QuataTix.ViewModels
                 DialogState, DoConfirmedStudentSubmissionPreview);
 
             ShowDocumentBoxDialogCommand = safeCommandFactory.FromAsyncHandler(
-                DialogState, ShowMaterialBoxDialogAsync);
+                DialogState, DoConfirmedScreenShare);
 
             EditCommand = safeCommandFactory.FromAsyncHandler<EditCardFrameCommandArgs>(
                 DialogState, OpenContent);

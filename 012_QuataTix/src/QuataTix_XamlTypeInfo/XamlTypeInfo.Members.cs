@@ -1,0 +1,1390 @@
+// Not in the first commit: the members that the provider's getters and setters reach, by "Type.Member" name.
+namespace QuataTix.QuataTix_XamlTypeInfo
+{
+    internal partial class XamlTypeInfoProvider
+    {
+        private global::Windows.UI.Xaml.Markup.IXamlMember CreateXamlMember(string longMemberName)
+        {
+            XamlMember xamlMember = null;
+            XamlUserType userType;
+
+            switch (longMemberName)
+            {
+            case "QuataTix.Converters.DateTimeFormatConverter.IsDateOnly":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Converters.DateTimeFormatConverter");
+                xamlMember = new XamlMember(this, "IsDateOnly", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1_DateTimeFormatConverter_IsDateOnly;
+                xamlMember.Setter = set_1_DateTimeFormatConverter_IsDateOnly;
+                break;
+            case "QuataTix.Converters.ClosedDateHeaderFormatter.IsDateOnly":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Converters.ClosedDateHeaderFormatter");
+                xamlMember = new XamlMember(this, "IsDateOnly", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_2_ClosedDateHeaderFormatter_IsDateOnly;
+                xamlMember.Setter = set_2_ClosedDateHeaderFormatter_IsDateOnly;
+                break;
+            case "DravoNia.UI.Lite.BooleanProxy.Value":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.BooleanProxy");
+                xamlMember = new XamlMember(this, "Value", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_3_BooleanProxy_Value;
+                xamlMember.Setter = set_3_BooleanProxy_Value;
+                break;
+            case "QuataTix.Converters.GradeStringConverter.IsShortString":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Converters.GradeStringConverter");
+                xamlMember = new XamlMember(this, "IsShortString", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_4_GradeStringConverter_IsShortString;
+                xamlMember.Setter = set_4_GradeStringConverter_IsShortString;
+                break;
+            case "DravoNia.UI.Lite.LiteProgressRing.IsActive":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.LiteProgressRing");
+                xamlMember = new XamlMember(this, "IsActive", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_5_LiteProgressRing_IsActive;
+                xamlMember.Setter = set_5_LiteProgressRing_IsActive;
+                break;
+            case "DravoNia.UI.Lite.LiteProgressRing.TemplateSettings":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.LiteProgressRing");
+                xamlMember = new XamlMember(this, "TemplateSettings", "DravoNia.UI.Lite.LiteProgressRingTemplateSettings");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_6_LiteProgressRing_TemplateSettings;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "Prism.Windows.Mvvm.ViewModelLocator.AutoWireViewModel":
+                userType = (XamlUserType)GetXamlTypeByName("Prism.Windows.Mvvm.ViewModelLocator");
+                xamlMember = new XamlMember(this, "AutoWireViewModel", "Boolean");
+                xamlMember.SetTargetTypeName("Windows.UI.Xaml.DependencyObject");
+                xamlMember.SetIsAttachable();
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_9_ViewModelLocator_AutoWireViewModel;
+                xamlMember.Setter = set_9_ViewModelLocator_AutoWireViewModel;
+                break;
+            case "DravoNia.UI.Lite.Switch.Content":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.Switch");
+                xamlMember = new XamlMember(this, "Content", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_10_Switch_Content;
+                xamlMember.Setter = set_10_Switch_Content;
+                break;
+            case "DravoNia.UI.Lite.Switch.IsChecked":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.Switch");
+                xamlMember = new XamlMember(this, "IsChecked", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_11_Switch_IsChecked;
+                xamlMember.Setter = set_11_Switch_IsChecked;
+                break;
+            case "DravoNia.UI.Lite.Switch.CheckedContent":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.Switch");
+                xamlMember = new XamlMember(this, "CheckedContent", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_12_Switch_CheckedContent;
+                xamlMember.Setter = set_12_Switch_CheckedContent;
+                break;
+            case "QuataTix.Views.Controls.AddCourseViewContentTemplateSelector.ListPageTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.AddCourseViewContentTemplateSelector");
+                xamlMember = new XamlMember(this, "ListPageTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_13_AddCourseViewContentTemplateSelector_ListPageTemplate;
+                xamlMember.Setter = set_13_AddCourseViewContentTemplateSelector_ListPageTemplate;
+                break;
+            case "QuataTix.Views.Controls.AddCourseViewContentTemplateSelector.NewSubjectTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.AddCourseViewContentTemplateSelector");
+                xamlMember = new XamlMember(this, "NewSubjectTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_14_AddCourseViewContentTemplateSelector_NewSubjectTemplate;
+                xamlMember.Setter = set_14_AddCourseViewContentTemplateSelector_NewSubjectTemplate;
+                break;
+            case "QuataTix.Views.Controls.AddCourseViewContentTemplateSelector.ConflictSubjectTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.AddCourseViewContentTemplateSelector");
+                xamlMember = new XamlMember(this, "ConflictSubjectTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_15_AddCourseViewContentTemplateSelector_ConflictSubjectTemplate;
+                xamlMember.Setter = set_15_AddCourseViewContentTemplateSelector_ConflictSubjectTemplate;
+                break;
+            case "QuataTix.Views.Controls.AddCourseViewContentTemplateSelector.ConfirmPageTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.AddCourseViewContentTemplateSelector");
+                xamlMember = new XamlMember(this, "ConfirmPageTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_16_AddCourseViewContentTemplateSelector_ConfirmPageTemplate;
+                xamlMember.Setter = set_16_AddCourseViewContentTemplateSelector_ConfirmPageTemplate;
+                break;
+            case "QuataTix.Views.Controls.AddCourseViewContentTemplateSelector.UnknownTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.AddCourseViewContentTemplateSelector");
+                xamlMember = new XamlMember(this, "UnknownTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_17_AddCourseViewContentTemplateSelector_UnknownTemplate;
+                xamlMember.Setter = set_17_AddCourseViewContentTemplateSelector_UnknownTemplate;
+                break;
+            case "QuataTix.Views.Controls.AddCourseViewContentTemplateSelector.UserGroupListPageTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.AddCourseViewContentTemplateSelector");
+                xamlMember = new XamlMember(this, "UserGroupListPageTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_18_AddCourseViewContentTemplateSelector_UserGroupListPageTemplate;
+                xamlMember.Setter = set_18_AddCourseViewContentTemplateSelector_UserGroupListPageTemplate;
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutPanel.Content":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutPanel");
+                xamlMember = new XamlMember(this, "Content", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_19_EdgeInOutPanel_Content;
+                xamlMember.Setter = set_19_EdgeInOutPanel_Content;
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutPanel.IsVisibleContent":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutPanel");
+                xamlMember = new XamlMember(this, "IsVisibleContent", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_20_EdgeInOutPanel_IsVisibleContent;
+                xamlMember.Setter = set_20_EdgeInOutPanel_IsVisibleContent;
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutPanel.IsDesignTimeVisible":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutPanel");
+                xamlMember = new XamlMember(this, "IsDesignTimeVisible", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_21_EdgeInOutPanel_IsDesignTimeVisible;
+                xamlMember.Setter = set_21_EdgeInOutPanel_IsDesignTimeVisible;
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutPanel.IsAnimationSuspended":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutPanel");
+                xamlMember = new XamlMember(this, "IsAnimationSuspended", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_22_EdgeInOutPanel_IsAnimationSuspended;
+                xamlMember.Setter = set_22_EdgeInOutPanel_IsAnimationSuspended;
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutPanel.Placement":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutPanel");
+                xamlMember = new XamlMember(this, "Placement", "DravoNia.UI.Lite.EdgeInOutPlacement");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_23_EdgeInOutPanel_Placement;
+                xamlMember.Setter = set_23_EdgeInOutPanel_Placement;
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutPanel.ReverseOut":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutPanel");
+                xamlMember = new XamlMember(this, "ReverseOut", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_24_EdgeInOutPanel_ReverseOut;
+                xamlMember.Setter = set_24_EdgeInOutPanel_ReverseOut;
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutPanel.VisibleLength":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutPanel");
+                xamlMember = new XamlMember(this, "VisibleLength", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_25_EdgeInOutPanel_VisibleLength;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutPanel.VisibleState":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutPanel");
+                xamlMember = new XamlMember(this, "VisibleState", "DravoNia.UI.Lite.VisibleState");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_26_EdgeInOutPanel_VisibleState;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutPanel.NotifyVisibleStateCommand":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutPanel");
+                xamlMember = new XamlMember(this, "NotifyVisibleStateCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_27_EdgeInOutPanel_NotifyVisibleStateCommand;
+                xamlMember.Setter = set_27_EdgeInOutPanel_NotifyVisibleStateCommand;
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutPanel.EdgeInOutDuration":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutPanel");
+                xamlMember = new XamlMember(this, "EdgeInOutDuration", "Windows.UI.Xaml.Duration");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_28_EdgeInOutPanel_EdgeInOutDuration;
+                xamlMember.Setter = set_28_EdgeInOutPanel_EdgeInOutDuration;
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutPanel.ToggleVisibleContentCommand":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutPanel");
+                xamlMember = new XamlMember(this, "ToggleVisibleContentCommand", "System.Windows.Input.ICommand");
+                xamlMember.Getter = get_29_EdgeInOutPanel_ToggleVisibleContentCommand;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.DialogPanel.ContentTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.DialogPanel");
+                xamlMember = new XamlMember(this, "ContentTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_30_DialogPanel_ContentTemplate;
+                xamlMember.Setter = set_30_DialogPanel_ContentTemplate;
+                break;
+            case "DravoNia.UI.Lite.DialogPanel.ContentSource":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.DialogPanel");
+                xamlMember = new XamlMember(this, "ContentSource", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_31_DialogPanel_ContentSource;
+                xamlMember.Setter = set_31_DialogPanel_ContentSource;
+                break;
+            case "DravoNia.UI.Lite.DialogPanel.IsVisibleDialog":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.DialogPanel");
+                xamlMember = new XamlMember(this, "IsVisibleDialog", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_32_DialogPanel_IsVisibleDialog;
+                xamlMember.Setter = set_32_DialogPanel_IsVisibleDialog;
+                break;
+            case "DravoNia.UI.Lite.DialogPanel.IsShown":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.DialogPanel");
+                xamlMember = new XamlMember(this, "IsShown", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_33_DialogPanel_IsShown;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.DialogPanel.ContentTemplateSelector":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.DialogPanel");
+                xamlMember = new XamlMember(this, "ContentTemplateSelector", "Windows.UI.Xaml.Controls.DataTemplateSelector");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_34_DialogPanel_ContentTemplateSelector;
+                xamlMember.Setter = set_34_DialogPanel_ContentTemplateSelector;
+                break;
+            case "DravoNia.UI.Lite.DialogPanel.ContentRoot":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.DialogPanel");
+                xamlMember = new XamlMember(this, "ContentRoot", "Windows.UI.Xaml.FrameworkElement");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_35_DialogPanel_ContentRoot;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.DialogPanel.HideWaitTimeSpan":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.DialogPanel");
+                xamlMember = new XamlMember(this, "HideWaitTimeSpan", "TimeSpan");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_36_DialogPanel_HideWaitTimeSpan;
+                xamlMember.Setter = set_36_DialogPanel_HideWaitTimeSpan;
+                break;
+            case "DravoNia.UI.Lite.NaturalProgressRing.IsActive":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.NaturalProgressRing");
+                xamlMember = new XamlMember(this, "IsActive", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_37_NaturalProgressRing_IsActive;
+                xamlMember.Setter = set_37_NaturalProgressRing_IsActive;
+                break;
+            case "DravoNia.UI.Lite.PageStackView.StackDepth":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PageStackView");
+                xamlMember = new XamlMember(this, "StackDepth", "Int32");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_38_PageStackView_StackDepth;
+                xamlMember.Setter = set_38_PageStackView_StackDepth;
+                break;
+            case "DravoNia.UI.Lite.PageStackView.Content1":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PageStackView");
+                xamlMember = new XamlMember(this, "Content1", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_39_PageStackView_Content1;
+                xamlMember.Setter = set_39_PageStackView_Content1;
+                break;
+            case "DravoNia.UI.Lite.PageStackView.Content2":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PageStackView");
+                xamlMember = new XamlMember(this, "Content2", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_40_PageStackView_Content2;
+                xamlMember.Setter = set_40_PageStackView_Content2;
+                break;
+            case "DravoNia.UI.Lite.PageStackView.ContentTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PageStackView");
+                xamlMember = new XamlMember(this, "ContentTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_41_PageStackView_ContentTemplate;
+                xamlMember.Setter = set_41_PageStackView_ContentTemplate;
+                break;
+            case "DravoNia.UI.Lite.PageStackView.ContentTemplateSelector":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PageStackView");
+                xamlMember = new XamlMember(this, "ContentTemplateSelector", "Windows.UI.Xaml.Controls.DataTemplateSelector");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_42_PageStackView_ContentTemplateSelector;
+                xamlMember.Setter = set_42_PageStackView_ContentTemplateSelector;
+                break;
+            case "DravoNia.UI.Lite.HeaderPanel.Part":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.HeaderPanel");
+                xamlMember = new XamlMember(this, "Part", "DravoNia.UI.Lite.HeaderPart");
+                xamlMember.SetTargetTypeName("Windows.UI.Xaml.DependencyObject");
+                xamlMember.SetIsAttachable();
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_43_HeaderPanel_Part;
+                xamlMember.Setter = set_43_HeaderPanel_Part;
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.BottomBackground":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "BottomBackground", "Windows.UI.Xaml.Media.Brush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_44_PlaceResevePanel_BottomBackground;
+                xamlMember.Setter = set_44_PlaceResevePanel_BottomBackground;
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.TopBackground":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "TopBackground", "Windows.UI.Xaml.Media.Brush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_45_PlaceResevePanel_TopBackground;
+                xamlMember.Setter = set_45_PlaceResevePanel_TopBackground;
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.LeftBackground":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "LeftBackground", "Windows.UI.Xaml.Media.Brush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_46_PlaceResevePanel_LeftBackground;
+                xamlMember.Setter = set_46_PlaceResevePanel_LeftBackground;
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.RightBackground":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "RightBackground", "Windows.UI.Xaml.Media.Brush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_47_PlaceResevePanel_RightBackground;
+                xamlMember.Setter = set_47_PlaceResevePanel_RightBackground;
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.BottomReservedHeight":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "BottomReservedHeight", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_48_PlaceResevePanel_BottomReservedHeight;
+                xamlMember.Setter = set_48_PlaceResevePanel_BottomReservedHeight;
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.TopReservedHeight":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "TopReservedHeight", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_49_PlaceResevePanel_TopReservedHeight;
+                xamlMember.Setter = set_49_PlaceResevePanel_TopReservedHeight;
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.LeftReservedWidth":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "LeftReservedWidth", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_50_PlaceResevePanel_LeftReservedWidth;
+                xamlMember.Setter = set_50_PlaceResevePanel_LeftReservedWidth;
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.RightReservedWidth":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "RightReservedWidth", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_51_PlaceResevePanel_RightReservedWidth;
+                xamlMember.Setter = set_51_PlaceResevePanel_RightReservedWidth;
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.PendingLeftLength":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "PendingLeftLength", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_52_PlaceResevePanel_PendingLeftLength;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.PendingTopLength":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "PendingTopLength", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_53_PlaceResevePanel_PendingTopLength;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.PendingRightLength":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "PendingRightLength", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_54_PlaceResevePanel_PendingRightLength;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.PendingBottomLength":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "PendingBottomLength", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_55_PlaceResevePanel_PendingBottomLength;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.PreviousLeftLength":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "PreviousLeftLength", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_56_PlaceResevePanel_PreviousLeftLength;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.PreviousTopLength":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "PreviousTopLength", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_57_PlaceResevePanel_PreviousTopLength;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.PreviousRightLength":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "PreviousRightLength", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_58_PlaceResevePanel_PreviousRightLength;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.PreviousBottomLength":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "PreviousBottomLength", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_59_PlaceResevePanel_PreviousBottomLength;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.CurrentLeftLength":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "CurrentLeftLength", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_60_PlaceResevePanel_CurrentLeftLength;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.CurrentTopLength":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "CurrentTopLength", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_61_PlaceResevePanel_CurrentTopLength;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.CurrentRightLength":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "CurrentRightLength", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_62_PlaceResevePanel_CurrentRightLength;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.CurrentBottomLength":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "CurrentBottomLength", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_63_PlaceResevePanel_CurrentBottomLength;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.PlaceResevePanel.IsAnimationSuspended":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.PlaceResevePanel");
+                xamlMember = new XamlMember(this, "IsAnimationSuspended", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_64_PlaceResevePanel_IsAnimationSuspended;
+                xamlMember.Setter = set_64_PlaceResevePanel_IsAnimationSuspended;
+                break;
+            case "DravoNia.UI.Lite.LiteListView.ItemClickCommand":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.LiteListView");
+                xamlMember = new XamlMember(this, "ItemClickCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_65_LiteListView_ItemClickCommand;
+                xamlMember.Setter = set_65_LiteListView_ItemClickCommand;
+                break;
+            case "DravoNia.UI.Lite.LiteListView.CommandParameterConverter":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.LiteListView");
+                xamlMember = new XamlMember(this, "CommandParameterConverter", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_66_LiteListView_CommandParameterConverter;
+                xamlMember.Setter = set_66_LiteListView_CommandParameterConverter;
+                break;
+            case "DravoNia.UI.Lite.BrushSelector.CheckedBrush":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.BrushSelector");
+                xamlMember = new XamlMember(this, "CheckedBrush", "Windows.UI.Xaml.Media.Brush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_67_BrushSelector_CheckedBrush;
+                xamlMember.Setter = set_67_BrushSelector_CheckedBrush;
+                break;
+            case "DravoNia.UI.Lite.BrushSelector.UncheckedBrush":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.BrushSelector");
+                xamlMember = new XamlMember(this, "UncheckedBrush", "Windows.UI.Xaml.Media.Brush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_68_BrushSelector_UncheckedBrush;
+                xamlMember.Setter = set_68_BrushSelector_UncheckedBrush;
+                break;
+            case "DravoNia.UI.Lite.UIElementLocationPicker.Source":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.UIElementLocationPicker");
+                xamlMember = new XamlMember(this, "Source", "Windows.UI.Xaml.UIElement");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_69_UIElementLocationPicker_Source;
+                xamlMember.Setter = set_69_UIElementLocationPicker_Source;
+                break;
+            case "QuataTix.Views.Controls.SubmitDocumentBrushProvider.AbsentBrush":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SubmitDocumentBrushProvider");
+                xamlMember = new XamlMember(this, "AbsentBrush", "Windows.UI.Xaml.Media.Brush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_70_SubmitDocumentBrushProvider_AbsentBrush;
+                xamlMember.Setter = set_70_SubmitDocumentBrushProvider_AbsentBrush;
+                break;
+            case "QuataTix.Views.Controls.SubmitDocumentBrushProvider.HasNoDocumentBrush":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SubmitDocumentBrushProvider");
+                xamlMember = new XamlMember(this, "HasNoDocumentBrush", "Windows.UI.Xaml.Media.Brush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_71_SubmitDocumentBrushProvider_HasNoDocumentBrush;
+                xamlMember.Setter = set_71_SubmitDocumentBrushProvider_HasNoDocumentBrush;
+                break;
+            case "QuataTix.Views.Controls.SubmitDocumentBrushProvider.HasDocumentBrush":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SubmitDocumentBrushProvider");
+                xamlMember = new XamlMember(this, "HasDocumentBrush", "Windows.UI.Xaml.Media.Brush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_72_SubmitDocumentBrushProvider_HasDocumentBrush;
+                xamlMember.Setter = set_72_SubmitDocumentBrushProvider_HasDocumentBrush;
+                break;
+            case "QuataTix.Views.Controls.SubmitDocumentBrushProvider.InSubmission":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SubmitDocumentBrushProvider");
+                xamlMember = new XamlMember(this, "InSubmission", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_73_SubmitDocumentBrushProvider_InSubmission;
+                xamlMember.Setter = set_73_SubmitDocumentBrushProvider_InSubmission;
+                break;
+            case "QuataTix.Views.Controls.SubmitDocumentBrushProvider.HasDocument":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SubmitDocumentBrushProvider");
+                xamlMember = new XamlMember(this, "HasDocument", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_74_SubmitDocumentBrushProvider_HasDocument;
+                xamlMember.Setter = set_74_SubmitDocumentBrushProvider_HasDocument;
+                break;
+            case "QuataTix.Views.Controls.SubmitDocumentBrushProvider.IsMasked":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SubmitDocumentBrushProvider");
+                xamlMember = new XamlMember(this, "IsMasked", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_75_SubmitDocumentBrushProvider_IsMasked;
+                xamlMember.Setter = set_75_SubmitDocumentBrushProvider_IsMasked;
+                break;
+            case "QuataTix.Views.Controls.SubmitDocumentBrushProvider.HasNoDocumentMaskBrush":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SubmitDocumentBrushProvider");
+                xamlMember = new XamlMember(this, "HasNoDocumentMaskBrush", "Windows.UI.Xaml.Media.Brush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_76_SubmitDocumentBrushProvider_HasNoDocumentMaskBrush;
+                xamlMember.Setter = set_76_SubmitDocumentBrushProvider_HasNoDocumentMaskBrush;
+                break;
+            case "QuataTix.Views.Controls.SubmitDocumentBrushProvider.HasDocumentMaskBrush":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SubmitDocumentBrushProvider");
+                xamlMember = new XamlMember(this, "HasDocumentMaskBrush", "Windows.UI.Xaml.Media.Brush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_77_SubmitDocumentBrushProvider_HasDocumentMaskBrush;
+                xamlMember.Setter = set_77_SubmitDocumentBrushProvider_HasDocumentMaskBrush;
+                break;
+            case "QuataTix.Views.Controls.SubmitDocumentBrushProvider.CurrentBrush":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SubmitDocumentBrushProvider");
+                xamlMember = new XamlMember(this, "CurrentBrush", "Windows.UI.Xaml.Media.Brush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_78_SubmitDocumentBrushProvider_CurrentBrush;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.DX.DXThumbnailView2.ThumbnailSource":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXThumbnailView2");
+                xamlMember = new XamlMember(this, "ThumbnailSource", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_79_DXThumbnailView2_ThumbnailSource;
+                xamlMember.Setter = set_79_DXThumbnailView2_ThumbnailSource;
+                break;
+            case "DravoNia.UI.DX.DXThumbnailView2.AlwaysAsyncLoading":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXThumbnailView2");
+                xamlMember = new XamlMember(this, "AlwaysAsyncLoading", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_80_DXThumbnailView2_AlwaysAsyncLoading;
+                xamlMember.Setter = set_80_DXThumbnailView2_AlwaysAsyncLoading;
+                break;
+            case "DravoNia.UI.DX.DXThumbnailView2.Stretch":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXThumbnailView2");
+                xamlMember = new XamlMember(this, "Stretch", "Windows.UI.Xaml.Media.Stretch");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_81_DXThumbnailView2_Stretch;
+                xamlMember.Setter = set_81_DXThumbnailView2_Stretch;
+                break;
+            case "DravoNia.UI.DX.DXThumbnailView2.IsSuspendiing":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXThumbnailView2");
+                xamlMember = new XamlMember(this, "IsSuspendiing", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_82_DXThumbnailView2_IsSuspendiing;
+                xamlMember.Setter = set_82_DXThumbnailView2_IsSuspendiing;
+                break;
+            case "DravoNia.UI.DX.DXThumbnailView2.LoadingState":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXThumbnailView2");
+                xamlMember = new XamlMember(this, "LoadingState", "DravoNia.Foundation.LoadingState");
+                xamlMember.Getter = get_83_DXThumbnailView2_LoadingState;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.LiteIntermediateProgressBar.IsActive":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.LiteIntermediateProgressBar");
+                xamlMember = new XamlMember(this, "IsActive", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_84_LiteIntermediateProgressBar_IsActive;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "QuataTix.Views.Controls.VolumeSlider.IsMuted":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.VolumeSlider");
+                xamlMember = new XamlMember(this, "IsMuted", "Boolean");
+                xamlMember.Getter = get_572_VolumeSlider_IsMuted;
+                xamlMember.Setter = set_572_VolumeSlider_IsMuted;
+                break;
+            case "QuataTix.Views.Controls.VolumeControlPanel.IsMuted":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.VolumeControlPanel");
+                xamlMember = new XamlMember(this, "IsMuted", "Boolean");
+                xamlMember.Getter = get_573_VolumeControlPanel_IsMuted;
+                xamlMember.Setter = set_573_VolumeControlPanel_IsMuted;
+                break;
+            case "QuataTix.Views.Controls.VolumeControlPanel.Volume":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.VolumeControlPanel");
+                xamlMember = new XamlMember(this, "Volume", "Double");
+                xamlMember.Getter = get_574_VolumeControlPanel_Volume;
+                xamlMember.Setter = set_574_VolumeControlPanel_Volume;
+                break;
+            case "QuataTix.Views.Controls.DraggablePin.InfoBoxText":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.DraggablePin");
+                xamlMember = new XamlMember(this, "InfoBoxText", "String");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_575_DraggablePin_InfoBoxText;
+                xamlMember.Setter = set_575_DraggablePin_InfoBoxText;
+                break;
+            case "QuataTix.Views.Controls.DraggablePin.IsInfoBoxTextModified":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.DraggablePin");
+                xamlMember = new XamlMember(this, "IsInfoBoxTextModified", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_576_DraggablePin_IsInfoBoxTextModified;
+                xamlMember.Setter = set_576_DraggablePin_IsInfoBoxTextModified;
+                break;
+            case "QuataTix.Views.Controls.DraggablePin.Draggable":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.DraggablePin");
+                xamlMember = new XamlMember(this, "Draggable", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_577_DraggablePin_Draggable;
+                xamlMember.Setter = set_577_DraggablePin_Draggable;
+                break;
+            case "QuataTix.Views.Controls.DraggablePin.IsVisibleInfoBox":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.DraggablePin");
+                xamlMember = new XamlMember(this, "IsVisibleInfoBox", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_578_DraggablePin_IsVisibleInfoBox;
+                xamlMember.Setter = set_578_DraggablePin_IsVisibleInfoBox;
+                break;
+            case "QuataTix.Views.Controls.DraggablePin.IsSelected":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.DraggablePin");
+                xamlMember = new XamlMember(this, "IsSelected", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_579_DraggablePin_IsSelected;
+                xamlMember.Setter = set_579_DraggablePin_IsSelected;
+                break;
+            case "QuataTix.Views.Controls.PlayControlPanel.IsPlaying":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.PlayControlPanel");
+                xamlMember = new XamlMember(this, "IsPlaying", "Boolean");
+                xamlMember.Getter = get_580_PlayControlPanel_IsPlaying;
+                xamlMember.Setter = set_580_PlayControlPanel_IsPlaying;
+                break;
+            case "QuataTix.Views.Controls.PlayControlPanel.DurationSeconds":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.PlayControlPanel");
+                xamlMember = new XamlMember(this, "DurationSeconds", "Double");
+                xamlMember.Getter = get_581_PlayControlPanel_DurationSeconds;
+                xamlMember.Setter = set_581_PlayControlPanel_DurationSeconds;
+                break;
+            case "QuataTix.Views.Controls.PlayControlPanel.CurrentSeconds":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.PlayControlPanel");
+                xamlMember = new XamlMember(this, "CurrentSeconds", "Double");
+                xamlMember.Getter = get_582_PlayControlPanel_CurrentSeconds;
+                xamlMember.Setter = set_582_PlayControlPanel_CurrentSeconds;
+                break;
+            case "QuataTix.Views.Controls.PlayControlPanel.ClipDurationSeconds":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.PlayControlPanel");
+                xamlMember = new XamlMember(this, "ClipDurationSeconds", "Object");
+                xamlMember.Getter = get_583_PlayControlPanel_ClipDurationSeconds;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "QuataTix.Views.Controls.PlayControlPanel.DisplayCurrentSeconds":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.PlayControlPanel");
+                xamlMember = new XamlMember(this, "DisplayCurrentSeconds", "Object");
+                xamlMember.Getter = get_584_PlayControlPanel_DisplayCurrentSeconds;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "QuataTix.Views.Controls.PlayControlPanel.InSeconds":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.PlayControlPanel");
+                xamlMember = new XamlMember(this, "InSeconds", "Double");
+                xamlMember.Getter = get_585_PlayControlPanel_InSeconds;
+                xamlMember.Setter = set_585_PlayControlPanel_InSeconds;
+                break;
+            case "QuataTix.Views.Controls.PlayControlPanel.OutSeconds":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.PlayControlPanel");
+                xamlMember = new XamlMember(this, "OutSeconds", "Double");
+                xamlMember.Getter = get_586_PlayControlPanel_OutSeconds;
+                xamlMember.Setter = set_586_PlayControlPanel_OutSeconds;
+                break;
+            case "QuataTix.Views.Controls.PlayControlPanel.BeginSeekingCommand":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.PlayControlPanel");
+                xamlMember = new XamlMember(this, "BeginSeekingCommand", "System.Windows.Input.ICommand");
+                xamlMember.Getter = get_587_PlayControlPanel_BeginSeekingCommand;
+                xamlMember.Setter = set_587_PlayControlPanel_BeginSeekingCommand;
+                break;
+            case "QuataTix.Views.Controls.PlayControlPanel.EndSeekingCommand":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.PlayControlPanel");
+                xamlMember = new XamlMember(this, "EndSeekingCommand", "System.Windows.Input.ICommand");
+                xamlMember.Getter = get_588_PlayControlPanel_EndSeekingCommand;
+                xamlMember.Setter = set_588_PlayControlPanel_EndSeekingCommand;
+                break;
+            case "QuataTix.Views.Controls.PlayControlPanel.IsSeeking":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.PlayControlPanel");
+                xamlMember = new XamlMember(this, "IsSeeking", "Boolean");
+                xamlMember.Getter = get_589_PlayControlPanel_IsSeeking;
+                xamlMember.Setter = set_589_PlayControlPanel_IsSeeking;
+                break;
+            case "QuataTix.Views.Controls.PlayControlPanel.TogglePlayCommand":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.PlayControlPanel");
+                xamlMember = new XamlMember(this, "TogglePlayCommand", "System.Windows.Input.ICommand");
+                xamlMember.Getter = get_590_PlayControlPanel_TogglePlayCommand;
+                xamlMember.Setter = set_590_PlayControlPanel_TogglePlayCommand;
+                break;
+            case "DravoNia.UI.Lite.LiteProgressBar.TemplateSettings":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.LiteProgressBar");
+                xamlMember = new XamlMember(this, "TemplateSettings", "DravoNia.UI.Lite.LiteProgressBarTemplateSettings");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_591_LiteProgressBar_TemplateSettings;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.MakeRange.Minimum":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.MakeRange");
+                xamlMember = new XamlMember(this, "Minimum", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_592_MakeRange_Minimum;
+                xamlMember.Setter = set_592_MakeRange_Minimum;
+                break;
+            case "DravoNia.UI.Lite.MakeRange.Maximum":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.MakeRange");
+                xamlMember = new XamlMember(this, "Maximum", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_593_MakeRange_Maximum;
+                xamlMember.Setter = set_593_MakeRange_Maximum;
+                break;
+            case "DravoNia.UI.Lite.MakeRange.Range":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.MakeRange");
+                xamlMember = new XamlMember(this, "Range", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_594_MakeRange_Range;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Desktop.CardSeriesThumbnailView.TouchControlCommand":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Desktop.CardSeriesThumbnailView");
+                xamlMember = new XamlMember(this, "TouchControlCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_595_CardSeriesThumbnailView_TouchControlCommand;
+                xamlMember.Setter = set_595_CardSeriesThumbnailView_TouchControlCommand;
+                break;
+            case "DravoNia.UI.Lite.FillBox.Stretch":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FillBox");
+                xamlMember = new XamlMember(this, "Stretch", "Windows.UI.Xaml.Media.Stretch");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_596_FillBox_Stretch;
+                xamlMember.Setter = set_596_FillBox_Stretch;
+                break;
+            case "DravoNia.UI.Lite.FillBox.ContentSize":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FillBox");
+                xamlMember = new XamlMember(this, "ContentSize", "Windows.Foundation.Size");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_597_FillBox_ContentSize;
+                xamlMember.Setter = set_597_FillBox_ContentSize;
+                break;
+            case "DravoNia.UI.Lite.FillBox.TargetSize":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FillBox");
+                xamlMember = new XamlMember(this, "TargetSize", "Windows.Foundation.Size");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_598_FillBox_TargetSize;
+                xamlMember.Setter = set_598_FillBox_TargetSize;
+                break;
+            case "DravoNia.UI.Lite.FillBox.ClipRect":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FillBox");
+                xamlMember = new XamlMember(this, "ClipRect", "Windows.Foundation.Rect");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_599_FillBox_ClipRect;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.FillBox.ViewTransform":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FillBox");
+                xamlMember = new XamlMember(this, "ViewTransform", "Windows.UI.Xaml.Media.MatrixTransform");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_600_FillBox_ViewTransform;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.LiteTextBox.Text":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.LiteTextBox");
+                xamlMember = new XamlMember(this, "Text", "String");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_601_LiteTextBox_Text;
+                xamlMember.Setter = set_601_LiteTextBox_Text;
+                break;
+            case "DravoNia.UI.Lite.LiteTextBox.TextAlignment":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.LiteTextBox");
+                xamlMember = new XamlMember(this, "TextAlignment", "Windows.UI.Xaml.TextAlignment");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_602_LiteTextBox_TextAlignment;
+                xamlMember.Setter = set_602_LiteTextBox_TextAlignment;
+                break;
+            case "DravoNia.UI.Lite.LiteTextBox.TextWrapping":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.LiteTextBox");
+                xamlMember = new XamlMember(this, "TextWrapping", "Windows.UI.Xaml.TextWrapping");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_603_LiteTextBox_TextWrapping;
+                xamlMember.Setter = set_603_LiteTextBox_TextWrapping;
+                break;
+            case "DravoNia.UI.Lite.LiteTextBox.IsFocusRequested":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.LiteTextBox");
+                xamlMember = new XamlMember(this, "IsFocusRequested", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_604_LiteTextBox_IsFocusRequested;
+                xamlMember.Setter = set_604_LiteTextBox_IsFocusRequested;
+                break;
+            case "DravoNia.UI.Lite.LiteTextBox.LineHeightRatio":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.LiteTextBox");
+                xamlMember = new XamlMember(this, "LineHeightRatio", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_605_LiteTextBox_LineHeightRatio;
+                xamlMember.Setter = set_605_LiteTextBox_LineHeightRatio;
+                break;
+            case "DravoNia.UI.Lite.LiteTextBox.IsActive":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.LiteTextBox");
+                xamlMember = new XamlMember(this, "IsActive", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_606_LiteTextBox_IsActive;
+                xamlMember.Setter = set_606_LiteTextBox_IsActive;
+                break;
+            case "DravoNia.UI.Lite.LiteTextBox.HasFocus":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.LiteTextBox");
+                xamlMember = new XamlMember(this, "HasFocus", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_607_LiteTextBox_HasFocus;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.LiteTextBox.SelectionHighlightColor":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.LiteTextBox");
+                xamlMember = new XamlMember(this, "SelectionHighlightColor", "Windows.UI.Xaml.Media.Brush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_608_LiteTextBox_SelectionHighlightColor;
+                xamlMember.Setter = set_608_LiteTextBox_SelectionHighlightColor;
+                break;
+            case "Microsoft.Xaml.Interactions.Core.EventTriggerBehavior.Actions":
+                userType = (XamlUserType)GetXamlTypeByName("Microsoft.Xaml.Interactions.Core.EventTriggerBehavior");
+                xamlMember = new XamlMember(this, "Actions", "Object");
+                xamlMember.Getter = get_609_EventTriggerBehavior_Actions;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "Microsoft.Xaml.Interactions.Core.EventTriggerBehavior.EventName":
+                userType = (XamlUserType)GetXamlTypeByName("Microsoft.Xaml.Interactions.Core.EventTriggerBehavior");
+                xamlMember = new XamlMember(this, "EventName", "String");
+                xamlMember.Getter = get_610_EventTriggerBehavior_EventName;
+                xamlMember.Setter = set_610_EventTriggerBehavior_EventName;
+                break;
+            case "Microsoft.Xaml.Interactions.Core.EventTriggerBehavior.SourceObject":
+                userType = (XamlUserType)GetXamlTypeByName("Microsoft.Xaml.Interactions.Core.EventTriggerBehavior");
+                xamlMember = new XamlMember(this, "SourceObject", "Object");
+                xamlMember.Getter = get_611_EventTriggerBehavior_SourceObject;
+                xamlMember.Setter = set_611_EventTriggerBehavior_SourceObject;
+                break;
+            case "Microsoft.Xaml.Interactions.Core.EventTriggerBehavior.AssociatedObject":
+                userType = (XamlUserType)GetXamlTypeByName("Microsoft.Xaml.Interactions.Core.EventTriggerBehavior");
+                xamlMember = new XamlMember(this, "AssociatedObject", "Object");
+                xamlMember.Getter = get_612_EventTriggerBehavior_AssociatedObject;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "Microsoft.Xaml.Interactions.Core.InvokeCommandAction.Command":
+                userType = (XamlUserType)GetXamlTypeByName("Microsoft.Xaml.Interactions.Core.InvokeCommandAction");
+                xamlMember = new XamlMember(this, "Command", "System.Windows.Input.ICommand");
+                xamlMember.Getter = get_613_InvokeCommandAction_Command;
+                xamlMember.Setter = set_613_InvokeCommandAction_Command;
+                break;
+            case "Microsoft.Xaml.Interactions.Core.InvokeCommandAction.CommandParameter":
+                userType = (XamlUserType)GetXamlTypeByName("Microsoft.Xaml.Interactions.Core.InvokeCommandAction");
+                xamlMember = new XamlMember(this, "CommandParameter", "Object");
+                xamlMember.Getter = get_614_InvokeCommandAction_CommandParameter;
+                xamlMember.Setter = set_614_InvokeCommandAction_CommandParameter;
+                break;
+            case "Microsoft.Xaml.Interactions.Core.InvokeCommandAction.InputConverter":
+                userType = (XamlUserType)GetXamlTypeByName("Microsoft.Xaml.Interactions.Core.InvokeCommandAction");
+                xamlMember = new XamlMember(this, "InputConverter", "Windows.UI.Xaml.Data.IValueConverter");
+                xamlMember.Getter = get_615_InvokeCommandAction_InputConverter;
+                xamlMember.Setter = set_615_InvokeCommandAction_InputConverter;
+                break;
+            case "Microsoft.Xaml.Interactions.Core.InvokeCommandAction.InputConverterParameter":
+                userType = (XamlUserType)GetXamlTypeByName("Microsoft.Xaml.Interactions.Core.InvokeCommandAction");
+                xamlMember = new XamlMember(this, "InputConverterParameter", "Object");
+                xamlMember.Getter = get_616_InvokeCommandAction_InputConverterParameter;
+                xamlMember.Setter = set_616_InvokeCommandAction_InputConverterParameter;
+                break;
+            case "Microsoft.Xaml.Interactions.Core.InvokeCommandAction.InputConverterLanguage":
+                userType = (XamlUserType)GetXamlTypeByName("Microsoft.Xaml.Interactions.Core.InvokeCommandAction");
+                xamlMember = new XamlMember(this, "InputConverterLanguage", "String");
+                xamlMember.Getter = get_617_InvokeCommandAction_InputConverterLanguage;
+                xamlMember.Setter = set_617_InvokeCommandAction_InputConverterLanguage;
+                break;
+            case "Microsoft.Xaml.Interactions.Core.CallMethodAction.TargetObject":
+                userType = (XamlUserType)GetXamlTypeByName("Microsoft.Xaml.Interactions.Core.CallMethodAction");
+                xamlMember = new XamlMember(this, "TargetObject", "Object");
+                xamlMember.Getter = get_618_CallMethodAction_TargetObject;
+                xamlMember.Setter = set_618_CallMethodAction_TargetObject;
+                break;
+            case "Microsoft.Xaml.Interactions.Core.CallMethodAction.MethodName":
+                userType = (XamlUserType)GetXamlTypeByName("Microsoft.Xaml.Interactions.Core.CallMethodAction");
+                xamlMember = new XamlMember(this, "MethodName", "String");
+                xamlMember.Getter = get_619_CallMethodAction_MethodName;
+                xamlMember.Setter = set_619_CallMethodAction_MethodName;
+                break;
+            case "QuataTix.ViewModels.Edit.TextCardTemplate.Foreground":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.ViewModels.Edit.TextCardTemplate");
+                xamlMember = new XamlMember(this, "Foreground", "Windows.UI.Xaml.Media.SolidColorBrush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_620_TextCardTemplate_Foreground;
+                xamlMember.Setter = set_620_TextCardTemplate_Foreground;
+                break;
+            case "QuataTix.ViewModels.Edit.TextCardTemplate.Background":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.ViewModels.Edit.TextCardTemplate");
+                xamlMember = new XamlMember(this, "Background", "Windows.UI.Xaml.Media.SolidColorBrush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_621_TextCardTemplate_Background;
+                xamlMember.Setter = set_621_TextCardTemplate_Background;
+                break;
+            case "QuataTix.Views.Controls.HorizontalAlignmentTemplateSelector.LeftTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.HorizontalAlignmentTemplateSelector");
+                xamlMember = new XamlMember(this, "LeftTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_622_HorizontalAlignmentTemplateSelector_LeftTemplate;
+                xamlMember.Setter = set_622_HorizontalAlignmentTemplateSelector_LeftTemplate;
+                break;
+            case "QuataTix.Views.Controls.HorizontalAlignmentTemplateSelector.CenterTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.HorizontalAlignmentTemplateSelector");
+                xamlMember = new XamlMember(this, "CenterTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_623_HorizontalAlignmentTemplateSelector_CenterTemplate;
+                xamlMember.Setter = set_623_HorizontalAlignmentTemplateSelector_CenterTemplate;
+                break;
+            case "QuataTix.Views.Controls.HorizontalAlignmentTemplateSelector.RightTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.HorizontalAlignmentTemplateSelector");
+                xamlMember = new XamlMember(this, "RightTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_624_HorizontalAlignmentTemplateSelector_RightTemplate;
+                xamlMember.Setter = set_624_HorizontalAlignmentTemplateSelector_RightTemplate;
+                break;
+            case "QuataTix.Views.Controls.HorizontalAlignmentTemplateSelector.UnknownTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.HorizontalAlignmentTemplateSelector");
+                xamlMember = new XamlMember(this, "UnknownTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_625_HorizontalAlignmentTemplateSelector_UnknownTemplate;
+                xamlMember.Setter = set_625_HorizontalAlignmentTemplateSelector_UnknownTemplate;
+                break;
+            case "QuataTix.Views.Controls.HorizontalAlignmentTemplateSelector.StretchTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.HorizontalAlignmentTemplateSelector");
+                xamlMember = new XamlMember(this, "StretchTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_626_HorizontalAlignmentTemplateSelector_StretchTemplate;
+                xamlMember.Setter = set_626_HorizontalAlignmentTemplateSelector_StretchTemplate;
+                break;
+            case "QuataTix.Views.Controls.VerticalAlignmentTemplateSelector.TopTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.VerticalAlignmentTemplateSelector");
+                xamlMember = new XamlMember(this, "TopTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_627_VerticalAlignmentTemplateSelector_TopTemplate;
+                xamlMember.Setter = set_627_VerticalAlignmentTemplateSelector_TopTemplate;
+                break;
+            case "QuataTix.Views.Controls.VerticalAlignmentTemplateSelector.CenterTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.VerticalAlignmentTemplateSelector");
+                xamlMember = new XamlMember(this, "CenterTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_628_VerticalAlignmentTemplateSelector_CenterTemplate;
+                xamlMember.Setter = set_628_VerticalAlignmentTemplateSelector_CenterTemplate;
+                break;
+            case "QuataTix.Views.Controls.VerticalAlignmentTemplateSelector.BottomTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.VerticalAlignmentTemplateSelector");
+                xamlMember = new XamlMember(this, "BottomTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_629_VerticalAlignmentTemplateSelector_BottomTemplate;
+                xamlMember.Setter = set_629_VerticalAlignmentTemplateSelector_BottomTemplate;
+                break;
+            case "QuataTix.Views.Controls.VerticalAlignmentTemplateSelector.UnknownTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.VerticalAlignmentTemplateSelector");
+                xamlMember = new XamlMember(this, "UnknownTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_630_VerticalAlignmentTemplateSelector_UnknownTemplate;
+                xamlMember.Setter = set_630_VerticalAlignmentTemplateSelector_UnknownTemplate;
+                break;
+            case "QuataTix.Views.Controls.VerticalAlignmentTemplateSelector.StretchTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.VerticalAlignmentTemplateSelector");
+                xamlMember = new XamlMember(this, "StretchTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_631_VerticalAlignmentTemplateSelector_StretchTemplate;
+                xamlMember.Setter = set_631_VerticalAlignmentTemplateSelector_StretchTemplate;
+                break;
+            case "DravoNia.UI.Lite.BrushList.Brushes":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.BrushList");
+                xamlMember = new XamlMember(this, "Brushes", "System.Collections.Generic.List<Windows.UI.Xaml.Media.Brush>");
+                xamlMember.Getter = get_632_BrushList_Brushes;
+                xamlMember.Setter = set_632_BrushList_Brushes;
+                break;
+            case "DravoNia.UI.Lite.StyleList.Styles":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.StyleList");
+                xamlMember = new XamlMember(this, "Styles", "System.Collections.Generic.List<Windows.UI.Xaml.Style>");
+                xamlMember.Getter = get_633_StyleList_Styles;
+                xamlMember.Setter = set_633_StyleList_Styles;
+                break;
+            case "DravoNia.UI.Lite.VerticalScrollViewer.ClipRect":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.VerticalScrollViewer");
+                xamlMember = new XamlMember(this, "ClipRect", "Windows.Foundation.Rect");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_634_VerticalScrollViewer_ClipRect;
+                xamlMember.Setter = set_634_VerticalScrollViewer_ClipRect;
+                break;
+            case "DravoNia.UI.Lite.VerticalScrollViewer.ScrollableHeight":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.VerticalScrollViewer");
+                xamlMember = new XamlMember(this, "ScrollableHeight", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_635_VerticalScrollViewer_ScrollableHeight;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.VerticalScrollViewer.ComputedVerticalScrollBarVisibility":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.VerticalScrollViewer");
+                xamlMember = new XamlMember(this, "ComputedVerticalScrollBarVisibility", "Windows.UI.Xaml.Visibility");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_636_VerticalScrollViewer_ComputedVerticalScrollBarVisibility;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.VerticalScrollViewer.ViewportHeight":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.VerticalScrollViewer");
+                xamlMember = new XamlMember(this, "ViewportHeight", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_637_VerticalScrollViewer_ViewportHeight;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.MakeRect.X":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.MakeRect");
+                xamlMember = new XamlMember(this, "X", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_638_MakeRect_X;
+                xamlMember.Setter = set_638_MakeRect_X;
+                break;
+            case "DravoNia.UI.Lite.MakeRect.Y":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.MakeRect");
+                xamlMember = new XamlMember(this, "Y", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_639_MakeRect_Y;
+                xamlMember.Setter = set_639_MakeRect_Y;
+                break;
+            case "DravoNia.UI.Lite.MakeRect.Width":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.MakeRect");
+                xamlMember = new XamlMember(this, "Width", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_640_MakeRect_Width;
+                xamlMember.Setter = set_640_MakeRect_Width;
+                break;
+            case "DravoNia.UI.Lite.MakeRect.Height":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.MakeRect");
+                xamlMember = new XamlMember(this, "Height", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_641_MakeRect_Height;
+                xamlMember.Setter = set_641_MakeRect_Height;
+                break;
+            case "DravoNia.UI.Lite.MakeRect.Rect":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.MakeRect");
+                xamlMember = new XamlMember(this, "Rect", "Windows.Foundation.Rect");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_642_MakeRect_Rect;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.SlideInPanel.ContentLocation":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.SlideInPanel");
+                xamlMember = new XamlMember(this, "ContentLocation", "DravoNia.UI.Lite.SlideInPanelContentLocation");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_643_SlideInPanel_ContentLocation;
+                xamlMember.Setter = set_643_SlideInPanel_ContentLocation;
+                break;
+            case "DravoNia.UI.Lite.SlideInPanel.OnSlideInCompletedCommand":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.SlideInPanel");
+                xamlMember = new XamlMember(this, "OnSlideInCompletedCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_644_SlideInPanel_OnSlideInCompletedCommand;
+                xamlMember.Setter = set_644_SlideInPanel_OnSlideInCompletedCommand;
+                break;
+            case "DravoNia.UI.Lite.SlideInPanel.SlideOutContent":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.SlideInPanel");
+                xamlMember = new XamlMember(this, "SlideOutContent", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_645_SlideInPanel_SlideOutContent;
+                xamlMember.Setter = set_645_SlideInPanel_SlideOutContent;
+                break;
+            case "DravoNia.UI.Lite.SlideInPanel.InTransition":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.SlideInPanel");
+                xamlMember = new XamlMember(this, "InTransition", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_646_SlideInPanel_InTransition;
+                xamlMember.Setter = set_646_SlideInPanel_InTransition;
+                break;
+            case "DravoNia.UI.Lite.SlideInPanel.PullingX":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.SlideInPanel");
+                xamlMember = new XamlMember(this, "PullingX", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_647_SlideInPanel_PullingX;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.SlideInPanel.SlideOutContentOffsetX":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.SlideInPanel");
+                xamlMember = new XamlMember(this, "SlideOutContentOffsetX", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_648_SlideInPanel_SlideOutContentOffsetX;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.DX.DXTrajectoryPointerView.IsActive":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXTrajectoryPointerView");
+                xamlMember = new XamlMember(this, "IsActive", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_649_DXTrajectoryPointerView_IsActive;
+                xamlMember.Setter = set_649_DXTrajectoryPointerView_IsActive;
+                break;
+            case "DravoNia.UI.DX.DXTrajectoryPointerView.Source":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXTrajectoryPointerView");
+                xamlMember = new XamlMember(this, "Source", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_650_DXTrajectoryPointerView_Source;
+                xamlMember.Setter = set_650_DXTrajectoryPointerView_Source;
+                break;
+            case "DravoNia.UI.DX.DXTrajectoryPointerView.BufferingSeconds":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXTrajectoryPointerView");
+                xamlMember = new XamlMember(this, "BufferingSeconds", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_651_DXTrajectoryPointerView_BufferingSeconds;
+                xamlMember.Setter = set_651_DXTrajectoryPointerView_BufferingSeconds;
+                break;
+            case "DravoNia.UI.DX.DXTrajectoryPointerView.RenderPanel":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXTrajectoryPointerView");
+                xamlMember = new XamlMember(this, "RenderPanel", "DravoNiaDX.DXVSyncPanel");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_652_DXTrajectoryPointerView_RenderPanel;
+                xamlMember.Setter = set_652_DXTrajectoryPointerView_RenderPanel;
+                break;
+            case "DravoNia.UI.DX.DXTrajectoryPointerView.ClipRect":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXTrajectoryPointerView");
+                xamlMember = new XamlMember(this, "ClipRect", "Windows.Foundation.Rect");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_653_DXTrajectoryPointerView_ClipRect;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "QuataTix.Views.Controls.ScreenReceiverView.BottomPadding":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.ScreenReceiverView");
+                xamlMember = new XamlMember(this, "BottomPadding", "Double");
+                xamlMember.Getter = get_654_ScreenReceiverView_BottomPadding;
+                xamlMember.Setter = set_654_ScreenReceiverView_BottomPadding;
+                break;
+            case "QuataTix.Views.Controls.ScreenReceiverView.BottomPaddingForPlayer":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.ScreenReceiverView");
+                xamlMember = new XamlMember(this, "BottomPaddingForPlayer", "Double");
+                xamlMember.Getter = get_655_ScreenReceiverView_BottomPaddingForPlayer;
+                xamlMember.Setter = set_655_ScreenReceiverView_BottomPaddingForPlayer;
+                break;
+            case "QuataTix.Views.Controls.SelectNotePageTemplateSelector.UnknownTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SelectNotePageTemplateSelector");
+                xamlMember = new XamlMember(this, "UnknownTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_656_SelectNotePageTemplateSelector_UnknownTemplate;
+                xamlMember.Setter = set_656_SelectNotePageTemplateSelector_UnknownTemplate;
+                break;
+            case "QuataTix.Views.Controls.SelectNotePageTemplateSelector.ListPageContentTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SelectNotePageTemplateSelector");
+                xamlMember = new XamlMember(this, "ListPageContentTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_657_SelectNotePageTemplateSelector_ListPageContentTemplate;
+                xamlMember.Setter = set_657_SelectNotePageTemplateSelector_ListPageContentTemplate;
+                break;
+            case "QuataTix.Views.Controls.SelectNotePageTemplateSelector.NoteListTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SelectNotePageTemplateSelector");
+                xamlMember = new XamlMember(this, "NoteListTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_658_SelectNotePageTemplateSelector_NoteListTemplate;
+                xamlMember.Setter = set_658_SelectNotePageTemplateSelector_NoteListTemplate;
+                break;
+            case "QuataTix.Views.Controls.SelectNotePageTemplateSelector.OwnCourseListTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SelectNotePageTemplateSelector");
+                xamlMember = new XamlMember(this, "OwnCourseListTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_659_SelectNotePageTemplateSelector_OwnCourseListTemplate;
+                xamlMember.Setter = set_659_SelectNotePageTemplateSelector_OwnCourseListTemplate;
+                break;
+            case "QuataTix.Converters.TextValidator.InitialText":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Converters.TextValidator");
+                xamlMember = new XamlMember(this, "InitialText", "String");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_660_TextValidator_InitialText;
+                xamlMember.Setter = set_660_TextValidator_InitialText;
+                break;
+            case "QuataTix.Converters.TextValidator.ShouldChanged":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Converters.TextValidator");
+                xamlMember = new XamlMember(this, "ShouldChanged", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_661_TextValidator_ShouldChanged;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "Bing.Maps.Directions.ItineraryItemDataSource.Index":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.ItineraryItemDataSource");
+                xamlMember = new XamlMember(this, "Index", "UInt32");
+                xamlMember.Setter = set_848_ItineraryItemDataSource_Index;
+                break;
+            case "Bing.Maps.Directions.ItineraryItemDataSource.RouteLegIndex":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.ItineraryItemDataSource");
+                xamlMember = new XamlMember(this, "RouteLegIndex", "UInt32");
+                xamlMember.Getter = get_849_ItineraryItemDataSource_RouteLegIndex;
+                xamlMember.Setter = set_849_ItineraryItemDataSource_RouteLegIndex;
+                break;
+            case "Bing.Maps.Directions.ItineraryItemDataSource.TransitStop":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.ItineraryItemDataSource");
+                xamlMember = new XamlMember(this, "TransitStop", "String");
+                xamlMember.Getter = get_850_ItineraryItemDataSource_TransitStop;
+                xamlMember.Setter = set_850_ItineraryItemDataSource_TransitStop;
+                break;
+            case "Bing.Maps.Directions.ItineraryItemDataSource.TransitDepartureTime":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.ItineraryItemDataSource");
+                xamlMember = new XamlMember(this, "TransitDepartureTime", "String");
+                xamlMember.Getter = get_851_ItineraryItemDataSource_TransitDepartureTime;
+                xamlMember.Setter = set_851_ItineraryItemDataSource_TransitDepartureTime;
+                break;
+            case "Bing.Maps.Directions.ItineraryItemDataSource.TransitArrivalTime":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.ItineraryItemDataSource");
+                xamlMember = new XamlMember(this, "TransitArrivalTime", "String");
+                xamlMember.Getter = get_852_ItineraryItemDataSource_TransitArrivalTime;
+                xamlMember.Setter = set_852_ItineraryItemDataSource_TransitArrivalTime;
+                break;
+            case "Bing.Maps.Directions.ItineraryItemDataSource.TransitArrivalInstructionHeader":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.ItineraryItemDataSource");
+                xamlMember = new XamlMember(this, "TransitArrivalInstructionHeader", "String");
+                xamlMember.Getter = get_853_ItineraryItemDataSource_TransitArrivalInstructionHeader;
+                xamlMember.Setter = set_853_ItineraryItemDataSource_TransitArrivalInstructionHeader;
+                break;
+            case "Bing.Maps.Directions.ItineraryItemDataSource.TransitArrivalInstruction":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.ItineraryItemDataSource");
+                xamlMember = new XamlMember(this, "TransitArrivalInstruction", "String");
+                xamlMember.Getter = get_854_ItineraryItemDataSource_TransitArrivalInstruction;
+                xamlMember.Setter = set_854_ItineraryItemDataSource_TransitArrivalInstruction;
+                break;
+            case "Bing.Maps.Directions.ItineraryItemDataSource.TransitInstructionHeader":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.ItineraryItemDataSource");
+                xamlMember = new XamlMember(this, "TransitInstructionHeader", "String");
+                xamlMember.Getter = get_855_ItineraryItemDataSource_TransitInstructionHeader;
+                xamlMember.Setter = set_855_ItineraryItemDataSource_TransitInstructionHeader;
+                break;
+            case "Bing.Maps.Directions.ItineraryItemDataSource.DisplayIndex":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.ItineraryItemDataSource");
+                xamlMember = new XamlMember(this, "DisplayIndex", "String");
+                xamlMember.Getter = get_856_ItineraryItemDataSource_DisplayIndex;
+                xamlMember.Setter = set_856_ItineraryItemDataSource_DisplayIndex;
+                break;
+            case "Bing.Maps.Directions.ItineraryItemDataSource.Instruction":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.ItineraryItemDataSource");
+                xamlMember = new XamlMember(this, "Instruction", "String");
+                xamlMember.Getter = get_857_ItineraryItemDataSource_Instruction;
+                xamlMember.Setter = set_857_ItineraryItemDataSource_Instruction;
+                break;
+            case "Bing.Maps.Directions.ItineraryItemDataSource.Distance":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.ItineraryItemDataSource");
+                xamlMember = new XamlMember(this, "Distance", "String");
+                xamlMember.Getter = get_858_ItineraryItemDataSource_Distance;
+                xamlMember.Setter = set_858_ItineraryItemDataSource_Distance;
+                break;
+            case "Bing.Maps.Directions.RouteLegDataSource.Items":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.RouteLegDataSource");
+                xamlMember = new XamlMember(this, "Items", "Object");
+                xamlMember.Getter = get_859_RouteLegDataSource_Items;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "Bing.Maps.Directions.RouteLegDataSource.AutomationName":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.RouteLegDataSource");
+                xamlMember = new XamlMember(this, "AutomationName", "String");
+                xamlMember.Getter = get_860_RouteLegDataSource_AutomationName;
+                xamlMember.Setter = set_860_RouteLegDataSource_AutomationName;
+                break;
+            case "Bing.Maps.Directions.RouteLegDataSource.Header":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.RouteLegDataSource");
+                xamlMember = new XamlMember(this, "Header", "String");
+                xamlMember.Getter = get_861_RouteLegDataSource_Header;
+                xamlMember.Setter = set_861_RouteLegDataSource_Header;
+                break;
+            case "Bing.Maps.Directions.TransitRouteDataSource.AutomationName":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.TransitRouteDataSource");
+                xamlMember = new XamlMember(this, "AutomationName", "String");
+                xamlMember.Getter = get_862_TransitRouteDataSource_AutomationName;
+                xamlMember.Setter = set_862_TransitRouteDataSource_AutomationName;
+                break;
+            case "Bing.Maps.Directions.TransitRouteDataSource.Icon":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.TransitRouteDataSource");
+                xamlMember = new XamlMember(this, "Icon", "String");
+                xamlMember.Getter = get_863_TransitRouteDataSource_Icon;
+                xamlMember.Setter = set_863_TransitRouteDataSource_Icon;
+                break;
+            case "Bing.Maps.Directions.TransitRouteDataSource.Summary":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.TransitRouteDataSource");
+                xamlMember = new XamlMember(this, "Summary", "String");
+                xamlMember.Getter = get_864_TransitRouteDataSource_Summary;
+                xamlMember.Setter = set_864_TransitRouteDataSource_Summary;
+                break;
+            case "Bing.Maps.Directions.RouteLegDataTemplateSelector.RouteLegHeaderItemTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.RouteLegDataTemplateSelector");
+                xamlMember = new XamlMember(this, "RouteLegHeaderItemTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_865_RouteLegDataTemplateSelector_RouteLegHeaderItemTemplate;
+                xamlMember.Setter = set_865_RouteLegDataTemplateSelector_RouteLegHeaderItemTemplate;
+                break;
+            case "Bing.Maps.Directions.RouteLegDataTemplateSelector.GroupRouteLegHeaderItemTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.RouteLegDataTemplateSelector");
+                xamlMember = new XamlMember(this, "GroupRouteLegHeaderItemTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_866_RouteLegDataTemplateSelector_GroupRouteLegHeaderItemTemplate;
+                xamlMember.Setter = set_866_RouteLegDataTemplateSelector_GroupRouteLegHeaderItemTemplate;
+                break;
+            case "Bing.Maps.Directions.RouteLegDataTemplateSelector.WalkItineraryItemTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.RouteLegDataTemplateSelector");
+                xamlMember = new XamlMember(this, "WalkItineraryItemTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_867_RouteLegDataTemplateSelector_WalkItineraryItemTemplate;
+                xamlMember.Setter = set_867_RouteLegDataTemplateSelector_WalkItineraryItemTemplate;
+                break;
+            case "Bing.Maps.Directions.RouteLegDataTemplateSelector.TransitWaypointTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.RouteLegDataTemplateSelector");
+                xamlMember = new XamlMember(this, "TransitWaypointTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_868_RouteLegDataTemplateSelector_TransitWaypointTemplate;
+                xamlMember.Setter = set_868_RouteLegDataTemplateSelector_TransitWaypointTemplate;
+                break;
+            case "Bing.Maps.Directions.RouteLegDataTemplateSelector.TransitItineraryItemTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.RouteLegDataTemplateSelector");
+                xamlMember = new XamlMember(this, "TransitItineraryItemTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_869_RouteLegDataTemplateSelector_TransitItineraryItemTemplate;
+                xamlMember.Setter = set_869_RouteLegDataTemplateSelector_TransitItineraryItemTemplate;
+                break;
+            case "Bing.Maps.Directions.RouteLegDataTemplateSelector.ItineraryItemTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.RouteLegDataTemplateSelector");
+                xamlMember = new XamlMember(this, "ItineraryItemTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_870_RouteLegDataTemplateSelector_ItineraryItemTemplate;
+                xamlMember.Setter = set_870_RouteLegDataTemplateSelector_ItineraryItemTemplate;
+                break;
+            case "Bing.Maps.Directions.RouteLegDataTemplateSelector.WaypointTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.RouteLegDataTemplateSelector");
+                xamlMember = new XamlMember(this, "WaypointTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_871_RouteLegDataTemplateSelector_WaypointTemplate;
+                xamlMember.Setter = set_871_RouteLegDataTemplateSelector_WaypointTemplate;
+                break;
+            case "Bing.Maps.Directions.DirectionsContainerSelector.UnSelectableStyle":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.DirectionsContainerSelector");
+                xamlMember = new XamlMember(this, "UnSelectableStyle", "Windows.UI.Xaml.Style");
+                xamlMember.Getter = get_872_DirectionsContainerSelector_UnSelectableStyle;
+                xamlMember.Setter = set_872_DirectionsContainerSelector_UnSelectableStyle;
+                break;
+            case "Bing.Maps.Directions.DirectionsContainerSelector.SelectableStyle":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.DirectionsContainerSelector");
+                xamlMember = new XamlMember(this, "SelectableStyle", "Windows.UI.Xaml.Style");
+                xamlMember.Getter = get_873_DirectionsContainerSelector_SelectableStyle;
+                xamlMember.Setter = set_873_DirectionsContainerSelector_SelectableStyle;
+                break;
+            case "Bing.Maps.Directions.Warning.Type":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.Warning");
+                xamlMember = new XamlMember(this, "Type", "Object");
+                xamlMember.Getter = get_874_Warning_Type;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "Bing.Maps.Directions.Warning.Severity":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.Warning");
+                xamlMember = new XamlMember(this, "Severity", "Object");
+                xamlMember.Getter = get_875_Warning_Severity;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "Bing.Maps.Directions.Warning.Message":
+                userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.Warning");
+                xamlMember = new XamlMember(this, "Message", "Object");
+                xamlMember.Getter = get_876_Warning_Message;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNiaDX.DXInkLayer.Generation":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNiaDX.DXInkLayer");
+                xamlMember = new XamlMember(this, "Generation", "Int64");
+                xamlMember.Getter = get_877_DXInkLayer_Generation;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNiaDX.DXInkLayer.Size":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNiaDX.DXInkLayer");
+                xamlMember = new XamlMember(this, "Size", "Windows.Foundation.Size");
+                xamlMember.Getter = get_878_DXInkLayer_Size;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNiaDX.DXInkLayer.Opacity":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNiaDX.DXInkLayer");
+                xamlMember = new XamlMember(this, "Opacity", "Double");
+                xamlMember.Getter = get_879_DXInkLayer_Opacity;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNiaDX.DXInkLayer.IsDrawSuspending":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNiaDX.DXInkLayer");
+                xamlMember = new XamlMember(this, "IsDrawSuspending", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_880_DXInkLayer_IsDrawSuspending;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNiaDX.DXInkLayer.CanErase":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNiaDX.DXInkLayer");
+                xamlMember = new XamlMember(this, "CanErase", "Boolean");
+                xamlMember.Getter = get_881_DXInkLayer_CanErase;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNiaDX.DXInkLayer.CanRedo":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNiaDX.DXInkLayer");
+                xamlMember = new XamlMember(this, "CanRedo", "Boolean");
+                xamlMember.Getter = get_882_DXInkLayer_CanRedo;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNiaDX.DXInkLayer.CanUndo":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNiaDX.DXInkLayer");
+                xamlMember = new XamlMember(this, "CanUndo", "Boolean");
+                xamlMember.Getter = get_883_DXInkLayer_CanUndo;
+                xamlMember.SetIsReadOnly();
+                break;
+            }
+            return xamlMember;
+        }
+    }
+}

@@ -1,0 +1,735 @@
+using DravoNia.Series;
+using QuataTix.Models.Thumbnails;
+using QuataTix.Services;
+using QuataTix.UI;
+using QuataTix.ViewModels.Edit;
+using Microsoft.Graphics.Canvas.Brushes;
+using Prism.Events;
+using Windows.Storage;
+using Windows.Storage.Pickers;
+using Windows.Storage.Provider;
+using Windows.System;
+using Windows.UI.Popups;
+using Windows.UI.Xaml.Controls;
+using QuataTix.ViewModels.DataExchange;
+
+namespace QuataTix.ViewModels
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Text;
+    using System.Threading;
+    using System.Threading.Tasks;
+    using System.Windows.Input;
+    using DravoNia.Compat;
+    using DravoNia.Foundation;
+    using DravoNia.Logging;
+    using DravoNia.UI;
+    using QuataTix.Events;
+    using QuataTix.Events.BackgroundTasks;
+    using QuataTix.Models.Cards;
+    using QuataTix.Models.Cards.Gadgets;
+    using QuataTix.Services.Print;
+    using QuataTix.ViewModels.Cards;
+    using QuataTix.ViewModels.Common;
+    using QuataTix.ViewModels.Controls;
+    using QuataTix.ViewModels.CourseManagement;
+    using QuataTix.ViewModels.Desktop;
+    using QuataTix.ViewModels.Print;
+    using QuataTix.ViewModels.ScreenSharing;
+    using QuataTix.ViewModels.SelectNote;
+    using QuataTix.ViewModels.Trajectory;
+    using Microsoft.Graphics.Canvas;
+    using Prism.Windows.Mvvm;
+    using Prism.Windows.Navigation;
+    using Windows.Devices.Input;
+    using Windows.Foundation;
+    using Windows.Graphics.Imaging;
+    using Windows.Graphics.Printing;
+    using Windows.System.Threading;
+    using Windows.UI;
+    using Windows.UI.Text;
+    using Windows.UI.Xaml;
+    using Windows.UI.Xaml.Media.Imaging;
+    using DravoNia.UI.Desktop;
+
+    public sealed partial class DesktopPageViewModel :
+        ViewModelBase,
+        IDesktopPageViewModel,
+        ICurrentNoteProxy,
+        IPrintCallback
+    {
+        /// <summary>
+        /// Changes are saved and uploaded before the notes are removed from the cache, so removal
+        /// does not race with synchronisation of the open note.
+        /// </summary>
+        async private Task RemoveAsync(RemoveCardArgs args)
+        {
+            // (取得しないまま単に削除すると、本文ノートの同期は、するかも知れないし、しないかも知れない)
+            await this.SaveDirtyAsync(false);
+            await this.UploadAllChangeAsync();
+
+            var notes = new List<INoteListEntry>();
+            foreach (var item in args.SelectedItems)
+            {
+                notes.Add(item.Model);
+            }
+            await _selectNoteCacheService.RemoveAsync(notes);
+
+            this.CloseNote();
+        }
+
+        async private Task UnlockScreenAsync()
+        {
+            // 講師に対して申請する。
+
+            var dialog = _systemPopupDialogFactory();
+            try
+            {
+                // The unlock request is sent to the presenter first. The note then waits on the
+                // system popup until it completes or its token is cancelled.
+                await _courseManagementToolPanelViewModel.PerformScreenLock(ScreenLockMessageKind.ViewerToPresenter);
+
+                await dialog.ShowAsync(this._systemPopupCancellationTokenSource.Token);
+
+                _courseManagementToolPanelViewModel.CancelScreenLock();
+
+                this._navigationService.Navigate("Unlock", null);
+                this._navigationService.ClearHistory();
+            }
+            catch
+            {
+                _systemPopupCancellationTokenContext.Reset();
+
+                var message = Resources.GetString("UnlockFailed");
+                _customMessageDialogService.Show(message);
+                await _courseManagementToolPanelViewModel.PerformScreenLock(ScreenLockMessageKind.ViewerToPresenterFailureReport);
+                return;
+            }
+        }
+
+        async private Task LaunchSupportPageAsync()
+        {
+            var request = new WriteAnInquiryRequest
+            {
+                Area = this.LatestServerCapabilities.Domain,
+                UserId = this._userSessionService.SignedInUser.Id,
+                NoteFileName = this.NoteSessionViewModel.Workspace.NoteHeader.FileUri.ToString(false, false),
+                ContentsText = string.Empty,
+            };
+
+            try
+            {
+                // On an inquiry failure, the message is shown and changes are uploaded again.
+                await LaunchUriAsync(await request.ToUriAsync(), "UnableToWriteAnInquiry");
+            }
+            catch (InquiryException ex)
+            {
+                Log.Error($"Failed to process an inquiry. {ex.ResponseContent}");
+                var message = Resources.GetString(ex.ErrorTextKey);
+                _customMessageDialogService.Show($"{message} {Resources.GetString("PleaseWaitAWhileAndTryAgain")}");
+
+                await this.UploadAllChangeAsync();
+            }
+        }
+
+        async private Task LaunchServiceStatusPageAsync()
+        {
+            try
+            {
+                var uri = await _uriFactory.CreateNotificationsUriAsync(this._backendSubdomain, NotificationCategory.ServiceInformation);
+
+                // The status page is launched only when its host matches the service's backend
+                // subdomain.
+                if (uri.Host != this.LatestServerCapabilities.BackendSubdomain)
+                {
+                    // Notification URI should be follow Service URI for UI Settings feature.
+                    // But if Notification host is different with Service host, advise user to visit notification site.
+                    _customMessageDialogService.Show(Resources.GetString("ServiceStatusPageIsDifferent"));
+                    return;
+                }
+
+                await Windows.System.Launcher.LaunchUriAsync(uri);
+            }
+            catch (Exception ex)
+            {
+                _customMessageDialogService.Show(Resources.GetString("UnableToOpenAnServiceStatusPage"));
+
+                _exceptionHandlingService.HandleException(ex);
+            }
+        }
+
+        async private Task SignOutAsync()
+        {
+            Log.Debug("begin");
+
+            // Sign-out stops when preparation fails. The note is saved with upload and closed
+            // before the session is ended.
+            if (!await this.PrepareSignOutAsync())
+            {
+                return;
+            }
+
+            await this.SaveDirtyAsync(true);
+
+            this.CloseNote();
+            // なお、サインアウトしたのでこの直後にアップロードが構築されるケースに注意。
+            // 特に、失敗原因として資源不足が疑われるケースがあるので、可能なかぎり
+            // 無条件にサインインするべきである。
+
+            _userSessionService.NotifySignOut();
+
+            NavigateToSignInPage();
+
+            Log.Debug("end");
+        }
+
+        async private void GoToMenu()
+        {
+            this.ProfileStart($"{nameof(this.GoToMenu)}");
+
+            if (!await this.PrepareSignOutAsync())
+            {
+                return;
+            }
+            await HandleFailureInUploading();
+
+            if (IsAPiOrFileStateExceptionHandled)
+            {
+                this.CloseNote();
+
+                // Value throws InvalidOperationException if there is no last selected note.
+                var localNoteId = _lastSelectedNote.GetLocalNoteId();
+
+                if (this._selectNoteCacheService.GetIsValidLocalNote(localNoteId.Value))
+                {
+                    await this._selectNoteCacheService.RemoveAsync(localNoteId.Value);
+                }
+
+                _navigationService.ClearHistory();
+                _customMessageDialogService.Show(Resources.GetString("BeInvalidNoteFile"));
+            }
+            else
+            {
+                this.CloseNote();
+
+                var localNoteId = _lastSelectedNote.GetLocalNoteId();
+
+                // Both branches navigate to note selection. The failure message is shown only when
+                // the local note is no longer valid.
+                if (this._selectNoteCacheService.GetIsValidLocalNote(localNoteId.Value))
+                {
+                    _navigationService.Navigate("SelectNote", null);
+                    _navigationService.ClearHistory();
+                }
+                else
+                {
+                    _navigationService.Navigate("SelectNote", null);
+                    _navigationService.ClearHistory();
+                    _customMessageDialogService.Show(Resources.GetString("NoteFileSavingFailedAndHaveToGoBack"));
+                }
+            }
+
+            this.ProfileEnd();
+        }
+
+        async private Task EditAsync(EditCardFrameCommandArgs args)
+        {
+            // An existing object status means another operation is running, so the user must
+            // confirm before it is replaced.
+            if (this.ObjectStatus != null)
+            {
+                var confirmContainer = new ConfirmContainerMessage(Resources.GetString("Edit"),
+                     Resources.GetString("EditEventMessage"),
+                     Resources.GetString("Edit"),
+                     Resources.GetString("Cancel"));
+
+                if (!await _customMessageDialogService.ShowAsync(confirmContainer))
+                {
+                    return;
+                }
+            }
+
+            // Finished frame operations are cleared before saving, so the upload reflects only
+            // pending work.
+            await this.CleanupCompletedFrameOperationsAsync();
+
+            try
+            {
+                // (画像やオブジェクトの即時アップロードが潜在している可能性に備える)
+                await this.SaveDirtyAsync(false);
+
+                // 本処理で内容をダウンロードせず操作を行うため、アップロードする。
+                await this.UploadAllChangeAsync();
+            }
+
+            catch (Exception ex)
+            {
+                this.HandleFailureInUploading();
+                return;
+            }
+
+            this.ObjectStatus = new ObjectStatusViewModel<ICardViewModel[]>(args.SelectedItems, _workspaceFactory, _applicationTransaction, _messageBroadcasterService,
+                workspace => this.UploadAllChangeAsync());
+
+            // If preparation fails, editing is refused. The note is closed and the user is signed
+            // out.
+            if (!await this.ObjectStatus.PrepareAsync())
+            {
+                this.ObjectStatus.Dispose();
+                this.ObjectStatus = null;
+                this._customMessageDialogService.Show(Resources.GetString("YouCannotEidit"));
+                this.CloseNote();
+                this.ForceSignOut();
+                return;
+            }
+
+            // The handler disposes the status and then defers saving until the current application
+            // transaction ends. The inner handler removes itself, so each completion triggers only
+            // one save and upload.
+            this.ObjectStatus.Completed += delegate
+            {
+                this.ObjectStatus.Dispose();
+                this.ObjectStatus = null;
+
+                // ステータスが変化した旨の通知を飛ばす
+                DispatchReviserStatus();
+
+                async void onTransactionEnded(object sender1, EventArgs e1)
+                {
+                    this._applicationTransaction.Ended -= onTransactionEnded;
+
+                    // (オブジェクト編集結果のアップロードが潜在している可能性はないが、
+                    //  サーバーへの負荷が大きくなるとデッドロックしそうなので、
+                    //  途中で損なわれにくくするのが目的で処理を分ける)
+                    await this.SaveDirtyAsync(false);
+
+                    await this.UploadAllChangeAsync();
+                }
+
+                this._applicationTransaction.Ended += onTransactionEnded;
+            };
+
+            // ステータスが変化した旨の通知を行う
+            this.DispatchReviserStatus();
+        }
+
+        async private Task ShareAsync(CardsUploadingArgs args)
+        {
+            await this.CleanupCompletedFrameOperationsAsync();
+
+            try
+            {
+                // (画像やオブジェクトの即時アップロードが潜在している可能性に備える)
+                await this.SaveDirtyAsync(false);
+
+                // 本処理で内容をダウンロードせず操作を行うため、アップロードする。
+                await this.UploadAllChangeAsync();
+            }
+            catch (Exception ex)
+            {
+                this.HandleFailureInUploading();
+                return;
+            }
+
+            // Manual sharing is checked only after the upload, so local changes are already saved
+            // when sharing is refused.
+            if (this.LatestServerCapabilities.AllowManualSharing == false)
+            {
+                var message = Resources.GetString("IsNotEnableToManualSharing");
+                this._customMessageDialogService.Show(message);
+                return;
+            }
+
+            this.ObjectStatus = new ShareStatusViewModel(args.SelectedItems, _workspaceFactory, _applicationTransaction, _messageBroadcasterService, _multiCardSharingService, _userSessionService,
+                                                         _customMessageDialogService, _comparisonStateService,
+                                                         workspace => this.UploadAllChangeAsync());
+
+            // Failed preparation cancels the status before disposing it and leaves the note open.
+            if (!await this.ObjectStatus.PrepareAsync())
+            {
+                // 権限がなくて共有できないと言った今さらの結論を得た場合は、解除して無条件に中止できる。
+                this.ObjectStatus.Cancel();
+                this.ObjectStatus.Dispose();
+                this.ObjectStatus = null;
+                return;
+            }
+
+            this.ObjectStatus.Completed += delegate
+            {
+                this.ObjectStatus.Dispose();
+                this.ObjectStatus = null;
+
+                // ステータスが変化した旨の通知を飛ばす
+                DispatchReviserStatus();
+
+                async void onTransactionEnded(object sender1, EventArgs e1)
+                {
+                    this._applicationTransaction.Ended -= onTransactionEnded;
+
+                    // (オブジェクト編集結果のアップロードが潜在している可能性はないが、
+                    //  サーバーへの負荷が大きくなるとデッドロックしそうなので、
+                    //  途中で損なわれにくくするのが目的で処理を分ける)
+                    await this.SaveDirtyAsync(false);
+
+                    await this.UploadAllChangeAsync();
+                }
+
+                this._applicationTransaction.Ended += onTransactionEnded;
+            };
+
+            // ステータスが変化した旨の通知を行う
+            this.DispatchReviserStatus();
+        }
+
+        async private Task DistributeAsync(CardsUploadingArgs args)
+        {
+            await this.CleanupCompletedFrameOperationsAsync();
+
+            try
+            {
+                // (画像やオブジェクトの即時アップロードが潜在している可能性に備える)
+                await this.SaveDirtyAsync(false);
+
+                // 本処理で内容をダウンロードせず操作を行うため、アップロードする。
+                await this.UploadAllChangeAsync();
+            }
+            catch (Exception ex)
+            {
+                this.HandleFailureInUploading();
+                return;
+            }
+            // Handing out cards needs both sharing-change permission and the Standard license
+            // flag.
+            if (this.LatestServerCapabilities.AllowSharingChange == false)
+            {
+                var message = Resources.GetString("IsNotEnableToSharingChange");
+                this._customMessageDialogService.Show(message);
+                return;
+            }
+            if (this.LatestServerCapabilities.ProductLicense.HasFlag(ProductLicense.Standard) == false)
+            {
+                var message = Resources.GetString("IsNotProductLicenseStandard");
+                this._customMessageDialogService.Show(message);
+                return;
+            }
+
+            this.ObjectStatus = new DistributeStatusViewModel(args.SelectedItems, _workspaceFactory, _applicationTransaction, _messageBroadcasterService, _multiCardSharingService, _userSessionService,
+                                                         _customMessageDialogService,
+                                                         workspace => this.UploadAllChangeAsync());
+
+            // Failed preparation cancels the status before disposing it and leaves the note open.
+            if (!await this.ObjectStatus.PrepareAsync())
+            {
+                // 権限がなくて共有できないと言った今さらの結論を得た場合は、解除して無条件に中止できる。
+                this.ObjectStatus.Cancel();
+                this.ObjectStatus.Dispose();
+                this.ObjectStatus = null;
+                return;
+            }
+
+            // The completion handler works the same way as the one for sharing: it disposes the
+            // status, then saves and uploads once when the transaction ends.
+            this.ObjectStatus.Completed += delegate
+            {
+                this.ObjectStatus.Dispose();
+                this.ObjectStatus = null;
+
+                // ステータスが変化した旨の通知を飛ばす
+                DispatchReviserStatus();
+
+                async void onTransactionEnded(object sender1, EventArgs e1)
+                {
+                    this._applicationTransaction.Ended -= onTransactionEnded;
+
+                    // (オブジェクト編集結果のアップロードが潜在している可能性はないが、
+                    //  サーバーへの負荷が大きくなるとデッドロックしそうなので、
+                    //  途中で損なわれにくくするのが目的で処理を分ける)
+                    await this.SaveDirtyAsync(false);
+
+                    await this.UploadAllChangeAsync();
+                }
+
+                this._applicationTransaction.Ended += onTransactionEnded;
+            };
+
+            // ステータスが変化した旨の通知を行う
+            this.DispatchReviserStatus();
+        }
+
+		/// <summary>
+		/// 印刷プレビュー用のコンテンツを作成します。
+		/// </summary>
+		public async Task<UIElement> CreatePreviewContentAsync( PrintPageDescription desc, bool isContentLayoutAdjusting, CancellationToken cancellationToken )
+		{
+			// Preview images are capped at the large thumbnail area, which keeps preview captures
+			// small, while printing below uses the full render size of the page.
+			var size = Math2D.FitWithinArea( ThumbnailSpecifications.GetThumbnailArea( ThumbnailSize.Large ), new Size( desc.ImageableRect.Width, desc.ImageableRect.Height ) );
+			var image = await CaptureDesktopAsync( size, isContentLayoutAdjusting, cancellationToken );
+			return PrintElementFactory.CreatePrintContent( desc, isContentLayoutAdjusting, image );
+		}
+
+		/// <summary>
+		/// 印刷用のコンテンツを作成します。
+		/// </summary>
+		public async Task<UIElement> CreatePrintContentAsync( PrintPageDescription desc, bool isContentLayoutAdjusting, CancellationToken cancellationToken )
+		{
+			var size = PrintSpecification.GetImageRenderSize( desc );
+			var image = await CaptureDesktopAsync( size, isContentLayoutAdjusting, cancellationToken );
+			return PrintElementFactory.CreatePrintContent( desc, isContentLayoutAdjusting, image );
+		}
+
+		private async Task UploadMaterialToDefaultAsync( QuataTix.ViewModels.Desktop.CardsUploadingArgs args )
+		{
+			if ( NoteSessionViewModel.Header.IsTutor ) {
+				await this.WithLoadingAsync(
+					async cancellationToken => {
+						var conversion = new ConversionNoteToPdfData( NoteSessionViewModel.Note );
+						foreach ( var card in args.Cards ) {
+							// Stops between cards once canceled, so the PDF is never built from
+							// part of the selection.
+							if ( card.CancelIfRequested( cancellationToken ) )
+								return;
+
+							await conversion.BuildAsync( (Cards.CardViewModel)card, cancellationToken );
+						}
+
+						// Covers a cancel that arrives after the last card, before Finish commits
+						// the conversion.
+						cancellationToken.ThrowIfCancellationRequested();
+						conversion.Finish();
+
+						var pdf = SeriesPdfNoteSerializer.SectionGenerator.GenerateSection( conversion );
+
+						// The certificate is added to disposables so it is released with the view
+						// model, not at the end of this call.
+						var certificate = disposables.Add( await Client.CertificateProvider.GetAsync( cancellationToken ) );
+						await tutor.UploadMaterialPdfNoteAsync( args.BlockId, courseId, settings.LocalAccountId, certificate, EstimateMaterialName( args ), pdf );
+
+						// The upload has finished by this point; leaving through
+						// NavigationException hands the tutor page event up past WithLoadingAsync
+						// instead of returning normally.
+						throw new NavigationException( NavigationKind.NavigateEventMessage ) {
+							NavigateEvent = new Desktop.TutorPageNavigateEvent {
+								ProfileId = settings.LocalAccountId,
+								CourseId = courseId
+							}
+						};
+					}
+				);
+			}
+			else
+				this.NavigateToSelectNote( SelectNotePageMode.BlockId, args.BlockId, EstimateMaterialName( args ), args.Cards );
+		}
+
+		private async Task UploadMaterialWithDestinationSelectionAsync( QuataTix.ViewModels.Desktop.CardsUploadingArgs args )
+		{
+			if ( NoteSessionViewModel.Header.IsTutor ) {
+				try {
+					await this.WithLoadingAsync(
+						async cancellationToken => {
+							var destination = new TutorDestinationSelectDialogViewModel();
+							await ShowSelectingBlockDialogAsync( destination, cancellationToken );
+							// The material goes to the chosen profile, yet the navigation
+							// afterwards still uses the local account; a selection without a
+							// source profile ends the upload quietly.
+							var profileId = destination.SelectedItem.SourceProfileId;
+							if ( !profileId.HasValue )
+								return;
+
+							var conversion = new ConversionNoteToPdfData( NoteSessionViewModel.Note );
+							foreach ( var card in args.Cards ) {
+								if ( card.CancelIfRequested( cancellationToken ) )
+									return;
+
+								await conversion.BuildAsync( (Cards.CardViewModel)card, cancellationToken );
+							}
+
+							cancellationToken.ThrowIfCancellationRequested();
+							conversion.Finish();
+
+							var pdf = SeriesPdfNoteSerializer.SectionGenerator.GenerateSection( conversion );
+
+							var certificate = disposables.Add( await Client.CertificateProvider.GetAsync( cancellationToken ) );
+							await tutor.UploadMaterialPdfNoteAsync( args.BlockId, courseId, profileId.Value, certificate, EstimateMaterialName( args ), pdf );
+
+							throw new NavigationException( NavigationKind.NavigateEventMessage ) {
+								NavigateEvent = new Desktop.TutorPageNavigateEvent {
+									ProfileId = settings.LocalAccountId,
+									CourseId = courseId
+								}
+							};
+						}
+					);
+				}
+				catch ( NavigationException ) {
+					// Rethrown ahead of the general handler below so the navigation raised after a
+					// successful upload is not reported as an error.
+					throw;
+				}
+				catch ( TutorException e ) when ( e.ReasonCode == TutorExceptionReasonCode.ArchiveUnavilable ) {
+					this.Message( TextCardUserMessage.TutorArchiveConflict );
+				}
+				catch ( TutorException e ) when ( e.ReasonCode == TutorExceptionReasonCode.IllegalBlockId ) {
+					this.Message( TextCardUserMessage.TutorBlockIdIllegal );
+				}
+				catch ( Exception e ) {
+					this.ReportException( e, Desktop.Pages.PageId.Desktop );
+				}
+			}
+			else
+				this.NavigateToSelectNote( SelectNotePageMode.SelectingDestination, null, EstimateMaterialName( args ), args.Cards );
+		}
+
+		private async Task UploadUnusableMaterialToDestinationAsync( IEnumerable<StorageFile> files )
+		{
+			// OfType also drops null entries; items whose Item is null are skipped, so the card
+			// list may end up shorter than the list of picked files.
+			var folder = await files.OfType<StorageFile>().CreateRootFolderAsync();
+			await this.UploadMaterialWithDestinationSelectionAsync( new QuataTix.ViewModels.Desktop.CardsUploadingArgs( await (
+				from item in folder.GetFilesAndPackagesAsync()
+				where item.Item != null
+				select CardViewModel.NewCard( item.Item ) as ICardViewModel ).ToArrayAsync() ) );
+		}
+
+		private async Task UploadMaterialAsync( QuataTix.ViewModels.Desktop.CardsUploadingArgs args )
+		{
+			// Manual output mode lets the user choose the destination; any other mode uploads
+			// straight to the default one.
+			if ( settings.DesktopNoteOutputMode == DesktopNoteOutputMode.Manual )
+				await UploadMaterialWithDestinationSelectionAsync( args );
+			else
+				await UploadMaterialToDefaultAsync( args );
+		}
+
+		private async Task ShowSubmissionTimelineDialogAsync()
+		{
+			// The key is passed to ShowSubmissionDialogAsync, which does not read it; both menu
+			// entries open the same dialog.
+			await ShowSubmissionDialogAsync( "寺子屋" );
+		}
+
+		private async Task ShowShareTimelineDialogAsync()
+		{
+			await ShowSubmissionDialogAsync( "持ち込み" );
+		}
+
+		private async Task ShowSubmissionDialogAsync( string key )
+		{
+			// Pending edits are saved first so the dialog works on the current content of the
+			// note.
+			await NoteSessionViewModel.SaveOnEditingAsync();
+
+			var dialog = new TeraServiceSubmitDialog();
+
+			await dialog.ShowAsync();
+		}
+
+		private async Task ShowSelectSubmissionDialogAsync( QuataTix.ViewModels.Desktop.CardsUploadingArgs args )
+		{
+			await NoteSessionViewModel.SaveOnEditingAsync();
+
+			var dialog = new SelectSubmitDialog();
+			dialog.Title = "提出方法選択";
+
+			await dialog.ShowAsync();
+
+			if ( dialog.SelectedSubmitMethod == ServiceSubmissionMethod.Tutor ) {
+				this.NavigateToSelectNote( SelectNotePageMode.Tutor, args.BlockId, null, args.Cards );
+			}
+			else {
+				this.Navigate
+					.SubmissionPage()
+					.WithNavigationTransition( new Windows.UI.Xaml.Media.Animation.SlideNavigationTransitionInfo { Effect = Windows.UI.Xaml.Media.Animation.SlideNavigationTransitionEffect.FromRight } )
+					.With( c => c.Cards = (Cards.CardViewModel[])args.Cards );
+			}
+		}
+
+		private async Task ShowMaterialBoxDialogAsync()
+		{
+			await NoteSessionViewModel.SaveOnEditingAsync();
+
+			var dialog = new MaterialBoxDialog();
+
+			if ( dialog.DataContext is MaterialBoxDialogViewModel dialogViewModel ) {
+				switch ( NoteSessionViewModel.Header.NoteMemoryIsolator ) {
+					case NoteMemoryIsolator.Internal:
+						dialogViewModel.Page.MaterialBoxPageKind = MaterialBoxPageKinds.InternalNote;
+						break;
+					case NoteMemoryIsolator.Share:
+					case NoteMemoryIsolator.Remote:
+						dialogViewModel.Page.MaterialBoxPageKind = MaterialBoxPageKinds.Timeline;
+						break;
+					case NoteMemoryIsolator.Tutor:
+						dialogViewModel.Page.MaterialBoxPageKind = MaterialBoxPageKinds.Course;
+						break;
+					case NoteMemoryIsolator.Archive:
+					default:
+						// Archive notes and any unknown isolator have no material box page, so the
+						// dialog is not shown for them.
+						throw new ArgumentOutOfRangeException();
+				}
+				// The page kind is set only when the DataContext is a MaterialBoxDialogViewModel;
+				// otherwise the dialog opens with its defaults.
+				dialogViewModel.Page.AllowRegisteringCard = true;
+			}
+
+			await dialog.ShowAsync();
+		}
+
+		private async Task ShowDirectSubmissionPreviewDialogAsync()
+		{
+			await NoteSessionViewModel.SaveOnEditingAsync();
+
+			var dialog = new FilePrintDialog();
+			dialog.NavigationKind = NoteSessionViewModel.Header.IsTutor
+				? NavigationKind.Tutor
+				: NavigationKind.Submit;
+
+			await dialog.ShowAsync();
+		}
+
+		private async Task PickMultipleFilesAsync()
+		{
+			var picker = new FileOpenPicker {
+				ViewMode = PickerViewMode.List,
+				SuggestedStartLocation = PickerLocationId.DocumentsLibrary
+			};
+			// The wildcard accepts every file type, since each picked file becomes a card through
+			// NewCard.
+			picker.FileTypeFilter.Add( "*" );
+
+			var files = await picker.PickMultipleFilesAsync();
+			// Cancelling the picker yields an empty list, which skips the upload.
+			if ( files.Count > 0 )
+				await this.UploadUnusableMaterialToDestinationAsync( files );
+
+		}
+
+		private async Task<StorageFile> DravoNiaCameraCaptureAsync()
+		{
+			var dialog = new CameraCaptureDialog();
+
+			// The captured photo is mirrored before use; a dismissed dialog returns null, and the
+			// caller then adds no card.
+			if ( await dialog.ShowAsync() is StorageFile file )
+				return await file.CreateMirroredImageAsync();
+
+			return null;
+		}
+
+		private async Task CameraCaptureAsync()
+		{
+			Cards.Sanitizer.TrimBlankSurfaceEdges( NoteSessionViewModel.Cards );
+
+			var file = await DravoNiaCameraCaptureAsync();
+			if ( file == null )
+				return;
+
+			// Adds the card only when creation produced a CardViewModel and was not cancelled.
+			if ( await CardViewModel.NewCardAsync( file, NoteSessionViewModel.CardCollection.ConstraintSizePack.TotalSize ) is CardViewModel card && !card.CancelIfRequested( default ) )
+				NoteSessionViewModel.Cards.AddCard( card );
+		}
+    }
+}
