@@ -10,6 +10,12 @@ namespace QuataTix.QuataTix_XamlTypeInfo
 
             switch (longMemberName)
             {
+            case "Prism.Windows.PrismApplication.IsSuspending":
+                userType = (XamlUserType)GetXamlTypeByName("Prism.Windows.PrismApplication");
+                xamlMember = new XamlMember(this, "IsSuspending", "Boolean");
+                xamlMember.Getter = get_0_MvvmAppBase_IsSuspending;
+                xamlMember.SetIsReadOnly();
+                break;
             case "QuataTix.Converters.DateTimeFormatConverter.IsDateOnly":
                 userType = (XamlUserType)GetXamlTypeByName("QuataTix.Converters.DateTimeFormatConverter");
                 xamlMember = new XamlMember(this, "IsDateOnly", "Boolean");
@@ -51,6 +57,18 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 xamlMember.SetIsDependencyProperty();
                 xamlMember.Getter = get_6_LiteProgressRing_TemplateSettings;
                 xamlMember.SetIsReadOnly();
+                break;
+            case "Prism.Windows.Mvvm.SessionStateAwarePage.MinimalLayoutWidth":
+                userType = (XamlUserType)GetXamlTypeByName("Prism.Windows.Mvvm.SessionStateAwarePage");
+                xamlMember = new XamlMember(this, "MinimalLayoutWidth", "Int32");
+                xamlMember.Getter = get_7_VisualStateAwarePage_MinimalLayoutWidth;
+                xamlMember.Setter = set_7_VisualStateAwarePage_MinimalLayoutWidth;
+                break;
+            case "Prism.Windows.Mvvm.SessionStateAwarePage.GoBackCommand":
+                userType = (XamlUserType)GetXamlTypeByName("Prism.Windows.Mvvm.SessionStateAwarePage");
+                xamlMember = new XamlMember(this, "GoBackCommand", "Prism.Commands.DelegateCommand");
+                xamlMember.Getter = get_8_VisualStateAwarePage_GoBackCommand;
+                xamlMember.Setter = set_8_VisualStateAwarePage_GoBackCommand;
                 break;
             case "Prism.Windows.Mvvm.ViewModelLocator.AutoWireViewModel":
                 userType = (XamlUserType)GetXamlTypeByName("Prism.Windows.Mvvm.ViewModelLocator");
@@ -653,13 +671,13 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 break;
             case "QuataTix.Views.Controls.PlayControlPanel.ClipDurationSeconds":
                 userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.PlayControlPanel");
-                xamlMember = new XamlMember(this, "ClipDurationSeconds", "Object");
+                xamlMember = new XamlMember(this, "ClipDurationSeconds", "Double");
                 xamlMember.Getter = get_583_PlayControlPanel_ClipDurationSeconds;
                 xamlMember.SetIsReadOnly();
                 break;
             case "QuataTix.Views.Controls.PlayControlPanel.DisplayCurrentSeconds":
                 userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.PlayControlPanel");
-                xamlMember = new XamlMember(this, "DisplayCurrentSeconds", "Object");
+                xamlMember = new XamlMember(this, "DisplayCurrentSeconds", "Double");
                 xamlMember.Getter = get_584_PlayControlPanel_DisplayCurrentSeconds;
                 xamlMember.SetIsReadOnly();
                 break;
@@ -722,7 +740,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 break;
             case "DravoNia.UI.Lite.MakeRange.Range":
                 userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.MakeRange");
-                xamlMember = new XamlMember(this, "Range", "Object");
+                xamlMember = new XamlMember(this, "Range", "DravoNia.Foundation.Range");
                 xamlMember.SetIsDependencyProperty();
                 xamlMember.Getter = get_594_MakeRange_Range;
                 xamlMember.SetIsReadOnly();
@@ -827,7 +845,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 break;
             case "Microsoft.Xaml.Interactions.Core.EventTriggerBehavior.Actions":
                 userType = (XamlUserType)GetXamlTypeByName("Microsoft.Xaml.Interactions.Core.EventTriggerBehavior");
-                xamlMember = new XamlMember(this, "Actions", "Object");
+                xamlMember = new XamlMember(this, "Actions", "Microsoft.Xaml.Interactivity.ActionCollection");
                 xamlMember.Getter = get_609_EventTriggerBehavior_Actions;
                 xamlMember.SetIsReadOnly();
                 break;
@@ -845,7 +863,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 break;
             case "Microsoft.Xaml.Interactions.Core.EventTriggerBehavior.AssociatedObject":
                 userType = (XamlUserType)GetXamlTypeByName("Microsoft.Xaml.Interactions.Core.EventTriggerBehavior");
-                xamlMember = new XamlMember(this, "AssociatedObject", "Object");
+                xamlMember = new XamlMember(this, "AssociatedObject", "Windows.UI.Xaml.DependencyObject");
                 xamlMember.Getter = get_612_EventTriggerBehavior_AssociatedObject;
                 xamlMember.SetIsReadOnly();
                 break;
@@ -1234,7 +1252,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 break;
             case "Bing.Maps.Directions.RouteLegDataSource.Items":
                 userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.RouteLegDataSource");
-                xamlMember = new XamlMember(this, "Items", "Object");
+                xamlMember = new XamlMember(this, "Items", "Windows.Foundation.Collections.IObservableVector`1<Object>");
                 xamlMember.Getter = get_859_RouteLegDataSource_Items;
                 xamlMember.SetIsReadOnly();
                 break;
@@ -1324,19 +1342,19 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 break;
             case "Bing.Maps.Directions.Warning.Type":
                 userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.Warning");
-                xamlMember = new XamlMember(this, "Type", "Object");
+                xamlMember = new XamlMember(this, "Type", "Bing.Maps.Directions.WarningType");
                 xamlMember.Getter = get_874_Warning_Type;
                 xamlMember.SetIsReadOnly();
                 break;
             case "Bing.Maps.Directions.Warning.Severity":
                 userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.Warning");
-                xamlMember = new XamlMember(this, "Severity", "Object");
+                xamlMember = new XamlMember(this, "Severity", "Bing.Maps.Directions.WarningSeverity");
                 xamlMember.Getter = get_875_Warning_Severity;
                 xamlMember.SetIsReadOnly();
                 break;
             case "Bing.Maps.Directions.Warning.Message":
                 userType = (XamlUserType)GetXamlTypeByName("Bing.Maps.Directions.Warning");
-                xamlMember = new XamlMember(this, "Message", "Object");
+                xamlMember = new XamlMember(this, "Message", "String");
                 xamlMember.Getter = get_876_Warning_Message;
                 xamlMember.SetIsReadOnly();
                 break;

@@ -739,37 +739,37 @@ namespace QuataTix.QuataTix_XamlTypeInfo
 
         private void VectorAdd_130_BehaviorCollection(object instance, object item)
         {
-            ((global::Microsoft.Xaml.Interactivity.BehaviorCollection)instance).Add((ITEM_Microsoft.Xaml.Interactivity.BehaviorCollection)item);
+            ((global::Microsoft.Xaml.Interactivity.BehaviorCollection)instance).Add((global::Windows.UI.Xaml.DependencyObject)item);
         }
 
         private void VectorAdd_143_MapUIElementCollection(object instance, object item)
         {
-            ((global::Bing.Maps.MapUIElementCollection)instance).Add((ITEM_Bing.Maps.MapUIElementCollection)item);
+            ((global::Bing.Maps.MapUIElementCollection)instance).Add((global::Windows.UI.Xaml.UIElement)item);
         }
 
         private void VectorAdd_150_MapTileLayerCollection(object instance, object item)
         {
-            ((global::Bing.Maps.MapTileLayerCollection)instance).Add((ITEM_Bing.Maps.MapTileLayerCollection)item);
+            ((global::Bing.Maps.MapTileLayerCollection)instance).Add((global::Bing.Maps.MapTileLayer)item);
         }
 
         private void VectorAdd_152_LocationRectCollection(object instance, object item)
         {
-            ((global::Bing.Maps.LocationRectCollection)instance).Add((ITEM_Bing.Maps.LocationRectCollection)item);
+            ((global::Bing.Maps.LocationRectCollection)instance).Add((global::Bing.Maps.LocationRect)item);
         }
 
         private void VectorAdd_155_MapShapeLayerCollection(object instance, object item)
         {
-            ((global::Bing.Maps.MapShapeLayerCollection)instance).Add((ITEM_Bing.Maps.MapShapeLayerCollection)item);
+            ((global::Bing.Maps.MapShapeLayerCollection)instance).Add((global::Bing.Maps.MapShapeLayer)item);
         }
 
         private void VectorAdd_157_MapShapeCollection(object instance, object item)
         {
-            ((global::Bing.Maps.MapShapeCollection)instance).Add((ITEM_Bing.Maps.MapShapeCollection)item);
+            ((global::Bing.Maps.MapShapeCollection)instance).Add((global::Bing.Maps.MapShape)item);
         }
 
         private void VectorAdd_275_ActionCollection(object instance, object item)
         {
-            ((global::Microsoft.Xaml.Interactivity.ActionCollection)instance).Add((ITEM_Microsoft.Xaml.Interactivity.ActionCollection)item);
+            ((global::Microsoft.Xaml.Interactivity.ActionCollection)instance).Add((global::Windows.UI.Xaml.DependencyObject)item);
         }
 
         private void VectorAdd_284_List(object instance, object item)
@@ -784,7 +784,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
 
         private void VectorAdd_329_EntranceSpotCollection(object instance, object item)
         {
-            ((global::DravoNia.UI.Desktop.EntranceSpotCollection)instance).Add((ITEM_DravoNia.UI.Desktop.EntranceSpotCollection)item);
+            ((global::DravoNia.UI.Desktop.EntranceSpotCollection)instance).Add((global::DravoNia.UI.Desktop.EntranceSpot)item);
         }
 
         private void VectorAdd_344_IObservableVector(object instance, object item)
@@ -794,7 +794,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
 
         private void VectorAdd_347_LocationCollection(object instance, object item)
         {
-            ((global::Bing.Maps.LocationCollection)instance).Add((ITEM_Bing.Maps.LocationCollection)item);
+            ((global::Bing.Maps.LocationCollection)instance).Add((global::Bing.Maps.Location)item);
         }
     }
 }

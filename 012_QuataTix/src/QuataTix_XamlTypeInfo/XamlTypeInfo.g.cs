@@ -113,7 +113,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         }
         private object Activate_23_VolumeFormatter()
         {
-            return new global::QuataTix.Converters.VolumeFormatter();
+            return new global::QuataTix.UI.Converters.VolumeFormatter();
         }
         private object Activate_24_UserNameFormatConverter()
         {
@@ -189,7 +189,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         }
         private object Activate_47_VisualStateAwarePage()
         {
-            return new global::Microsoft.Practices.Prism.StoreApps.VisualStateAwarePage();
+            return new global::Prism.Windows.Mvvm.SessionStateAwarePage();
         }
         private object Activate_52_Switch()
         {
@@ -385,11 +385,11 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         }
         private object Activate_132_SelectStyleBehavior()
         {
-            return new global::DravoNia.UI.Behaviors.SelectStyleBehavior();
+            return new global::QuataTix.UI.Behaviors.SelectStyleBehavior();
         }
         private object Activate_134_HighlightFormFieldOnErrors()
         {
-            return new global::DravoNia.UI.Behaviors.HighlightFormFieldOnErrors();
+            return new global::QuataTix.UI.Behaviors.HighlightFormFieldOnErrors();
         }
         private object Activate_135_ServerSettingDialog()
         {
@@ -789,7 +789,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         }
         private object Activate_279_TextCardTemplate()
         {
-            return new global::QuataTix.Logic.ViewModels.Edit.TextCardTemplate();
+            return new global::QuataTix.ViewModels.Edit.TextCardTemplate();
         }
         private object Activate_281_HorizontalAlignmentTemplateSelector()
         {
@@ -937,7 +937,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         }
         private object Activate_320_BooleanNegationRoleFilter()
         {
-            return new global::QuataTix.Converters.BooleanNegationRoleFilter();
+            return new global::QuataTix.UI.Converters.BooleanNegationRoleFilter();
         }
         private object Activate_321_VisibilityRoleFilter()
         {

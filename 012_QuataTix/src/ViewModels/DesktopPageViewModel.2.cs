@@ -176,8 +176,8 @@ namespace QuataTix.ViewModels
                 _trajectoryPointerViewViewModel.Subscribe();
                 // Removing the handler before adding it keeps a second navigation to this page
                 // from subscribing twice.
-                _backgroundTaskMonitorService.NoteVersionConflictNotified -= _backgroundTaskMonitorService_NoteVersionConflictNotified;
-                _backgroundTaskMonitorService.NoteVersionConflictNotified += _backgroundTaskMonitorService_NoteVersionConflictNotified;
+                _backgroundTaskMonitorService.NoteVersionConflictNotified -= OnNoteVersionConflict;
+                _backgroundTaskMonitorService.NoteVersionConflictNotified += OnNoteVersionConflict;
                 _backgroundTaskMonitorViewModel.Subscribe();
                 _userSession = _userSessionService.GetUserSession();
                 _courseManagementToolPanelViewModel.SetUserSession(_userSession);
@@ -235,7 +235,7 @@ namespace QuataTix.ViewModels
                 _serverCapabilitiesViewModel.Unsubscribe();
                 _courseManagementToolPanelViewModel.ResetUserSession();
                 _userSession = null;
-                _backgroundTaskMonitorService.NoteVersionConflictNotified -= _backgroundTaskMonitorService_NoteVersionConflictNotified;
+                _backgroundTaskMonitorService.NoteVersionConflictNotified -= OnNoteVersionConflict;
                 _backgroundTaskMonitorViewModel.Unsubscribe();
                 _trajectoryPointerViewViewModel.Unsubscribe();
                 if (_exceptionHandlingService.HandleException(ex))
@@ -256,20 +256,15 @@ namespace QuataTix.ViewModels
                 await this.SaveDirtyAsync(false);
                 await this.UploadAllChangeAsync();
 
-                this.CloseNote();
+                // noteId is read before the note closes and used only in the log message.
+                var noteId = this.NoteSessionViewModel.Header.LocalNoteId;
+
+                // Closing the note also aborts its dialogs and releases the tool panel.
+                await this.CloseNoteAsync();
 
                 try
                 {
-                    using (var ctx = new NoteResetContext())
                     {
-                        // noteId is read after CloseNote and used only in the log message.
-                        var noteId = this.NoteSessionViewModel.Workspace.LocalNoteId;
-
-                        // ツール・パネルを解除。
-                        this.IsOpenedNoteSideControlPanelActivated = false;
-
-                        this.ResetAllSidePanels();
-
                         this.OpenNoteWithDialog();
 
                         Log.Debug($"The note {noteId} was reset for screen adjustion.");
@@ -290,19 +285,13 @@ namespace QuataTix.ViewModels
                 await this.SaveDirtyAsync(false);
                 await this.UploadAllChangeAsync();
 
-                this.CloseNote();
+                var noteId = this.NoteSessionViewModel.Header.LocalNoteId;
+
+                await this.CloseNoteAsync();
 
                 try
                 {
-                    using (var ctx = new NoteResetContext())
                     {
-                        var noteId = this.NoteSessionViewModel.Workspace.LocalNoteId;
-
-                        // ツール・パネルを解除。
-                        this.IsOpenedNoteSideControlPanelActivated = false;
-
-                        this.ResetAllSidePanels();
-
                         this.OpenNoteWithDialog();
 
                         Log.Debug($"The note {noteId} was reset for other reasons.");
@@ -327,13 +316,9 @@ namespace QuataTix.ViewModels
                 await this.SaveDirtyAsync(false);
                 await this.UploadAllChangeAsync();
 
-                this.CloseNote();
-
                 try
                 {
-                    var ctx = new NoteResetContext();
-
-                    this.ResetAllSidePanels();
+                    await this.CloseNoteAsync();
                 }
                 catch
                 {
@@ -391,89 +376,6 @@ namespace QuataTix.ViewModels
         }
 
         #region Observe incoming TaskEvents
-
-        async private void _backgroundTaskMonitorService_NoteVersionConflictNotified(object sender, NoteVersionConflictTaskEventData args)
-        {
-            // このメソッドはイベントハンドラであるがゆえに置かれるケースに備えて、
-            // 少し遅く呼び出される (しかし、呼び出し時刻は原因となった非互換変更が入るより前であった) 時のための
-            // 防御処理として、自由形式のメモを閉じる処理を行う。
-            if (_navigationService.Current != this)
-            {
-                try
-                {
-                    var noteFileName = this.NoteSessionViewModel.Workspace.NoteHeader.FileUri.ToString(true, false);
-
-                    await this.SaveDirtyAsync(false);
-                    await this.UploadAllChangeAsync();
-
-                    this.CloseNote();
-
-                    _customMessageDialogService.Show(Resources.GetString("NoteFileUpdatedSoFileIsReadOnly"));
-                }
-                catch (Exception ex)
-                {
-                    Log.Error(ex);
-                }
-                finally
-                {
-                    ForceSignOut();
-                }
-
-                return;
-            }
-            // セッション開始直後の通知の場合は、ハンドラを細工して
-            // 最も起きそうなイベント呼び出しシーケンスに滑り込ませる
-            var tsc = new TaskCompletionSource<IDialogViewModel>();
-            void onCommandCompleted(object nsender, ICommandCompletedMessage nargs)
-            {
-                if (nargs.Command == this.Notification.PositiveCommand ||
-                    nargs.Command == this.Notification.NegativeCommand)
-                {
-                    tsc.SetResult((IDialogViewModel)nsender);
-                }
-            }
-            _messageBroadcasterService.MessageBroadcasted += onCommandCompleted;
-            // The negative command is offered only when the conflict is closeable. Otherwise the
-            // user can only acknowledge.
-            var mode = NotificationMode.WaitForPositionCommand | NotificationMode.AddPositiveCommand | (args.IsCloseable ? NotificationMode.AddNegativeCommand : 0);
-            var dialog = await _customMessageDialogService.ShowAsync(this.Notification, mode);
-            // The awaited value is compared against the notification's commands. A null result, or
-            // a negative result on a non-closeable conflict, saves, uploads, closes and signs out.
-            // A positive result signs out directly.
-            switch (await tsc.Task)
-            {
-                case var t1 when t1 == this.Notification.NegativeCommand && !args.IsCloseable:
-                case var t2 when t2 == null:
-                    {
-                        var noteFileName = this.NoteSessionViewModel.Workspace.NoteHeader.FileUri.ToString(true, false);
-
-                        // Save and upload failures are only logged here so that the note is still
-                        // closed and sign-out still happens.
-                        try
-                        {
-                            await this.SaveDirtyAsync(false);
-                            await this.UploadAllChangeAsync();
-                        }
-                        catch (Exception ex)
-                        {
-                            Log.Error(ex);
-                        }
-
-                        this.CloseNote();
-
-                        _customMessageDialogService.Show(Resources.GetString("NoteFileUpdatedSoFileIsReadOnly"));
-
-                        ForceSignOut();
-                        break;
-                    }
-                case var r when r == this.Notification.PositiveCommand:
-                    ForceSignOut();
-                    break;
-            }
-            // The broadcaster handler is detached only after the switch. It stays attached for the
-            // whole time the dialog is open.
-            _messageBroadcasterService.MessageBroadcasted -= onCommandCompleted;
-        }
 
         #endregion Observe incoming TaskEvents
 
@@ -590,11 +492,9 @@ namespace QuataTix.ViewModels
 
             if (this.NoteSessionViewModel.Workspace.IsDirty)
             {
-                var waitingDialog = new WaitingDialogViewModel
+                var waitingDialog = new WaitingDialogViewModel(this._safeCommandFactory, false, true)
                 {
-                    IsIndeterminate = false,
-                    Message = Resources.GetString("NoteLocalSaveStart"),
-                    MinimumVisibleTime = TimeSpan.FromMilliseconds(500),
+                    Message = this._resourceLoader.GetString("NoteLocalSaveStart"),
                 };
 
                 this.WaitingDialogViewModel = waitingDialog;
@@ -619,12 +519,10 @@ namespace QuataTix.ViewModels
             }
             else
             {
-                var waitingDialog = new WaitingDialogViewModel
+                var waitingDialog = new WaitingDialogViewModel(this._safeCommandFactory, false, true)
                 {
-                    IsIndeterminate = false,
-                    Message = Resources.GetString("NoteLocalSaveComplete"),
-                    MinimumVisibleTime = TimeSpan.FromMilliseconds(500),
-                    MaxProgressPercentage = 99,
+                    Message = this._resourceLoader.GetString("NoteLocalSaveComplete"),
+                    ProgressPercentage = 99,
                 };
 
                 this.WaitingDialogViewModel = waitingDialog;
@@ -704,58 +602,6 @@ namespace QuataTix.ViewModels
         #endregion sign-out process
 
         #region close process
-
-        /// <summary>
-        /// A failed preparation leaves the note open and the page unchanged.
-        /// </summary>
-        async private void GoBackToNoteList(Guid localNoteId)
-        {
-            this.ProfileStart($"{nameof(this.GoBackToNoteList)} : {localNoteId}");
-
-            if (!await this.PrepareSignOutAsync())
-            {
-                return;
-            }
-            await HandleFailureInUploading();
-
-            // (高頻度で発生し得ない事象と仮定する前提)
-            await this.NoteSessionViewModel.SaveDirtyAsync(false, false, TimeSpan.Zero);
-
-            // When an API or file-state exception was handled, the note is treated as invalid and
-            // its cached copy is removed if still valid. Otherwise an upload is attempted, and the
-            // note is closed and history cleared even if that upload fails.
-            if (IsAPiOrFileStateExceptionHandled)
-            {
-                this.CloseNote();
-
-                if (this._selectNoteCacheService.GetIsValidLocalNote(localNoteId))
-                {
-                    await this._selectNoteCacheService.RemoveAsync(localNoteId);
-                }
-
-                _navigationService.ClearHistory();
-                _customMessageDialogService.Show(Resources.GetString("BeInvalidNoteFile"));
-            }
-            else
-            {
-                try
-                {
-                    await this.UploadAllChangeAsync();
-                }
-                catch (Exception ex)
-                {
-                    _exceptionHandlingService.HandleException(ex);
-                }
-                finally
-                {
-                    this.CloseNote();
-                    _navigationService.ClearHistory();
-                    _customMessageDialogService.Show(Resources.GetString("NoteFileSavingFailedAndHaveToGoBack"));
-                }
-            }
-
-            this.ProfileEnd();
-        }
 
         #endregion close process
 

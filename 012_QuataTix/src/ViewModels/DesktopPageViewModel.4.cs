@@ -83,7 +83,7 @@ namespace QuataTix.ViewModels
 
                 this._courseManagementToolPanelViewModel.ResetUserSession();
                 this._userSession = null;
-                this._backgroundTaskMonitorService.NoteVersionConflictNotified -= this._backgroundTaskMonitorService_NoteVersionConflictNotified;
+                this._backgroundTaskMonitorService.NoteVersionConflictNotified -= this.OnNoteVersionConflict;
                 this._backgroundTaskMonitorViewModel.Unsubscribe();
                 this._trajectoryPointerViewViewModel.Unsubscribe();
             }

@@ -63,9 +63,9 @@ namespace QuataTix.ViewModels
                     }
                     else
                     {
-                        // Declining the copy leaves the note list as the current view, because the
-                        // original note cannot be opened in this format.
-                        this.GoBackToNoteList(localNoteId);
+                        // Declining the copy shows the note picker again, because the original note
+                        // cannot be opened in this format.
+                        this.OpenNoteWithDialog();
                     }
                 }
                 finally

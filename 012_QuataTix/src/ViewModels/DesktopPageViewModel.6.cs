@@ -37,7 +37,7 @@ namespace QuataTix.ViewModels
 		/// Runs when the background task reports conflicted notes. Events that arrive while other
 		/// work or a dialog is showing are dropped, not queued.
 		/// </summary>
-		private async void OnNoteVersionConflict(NoteVersionConflictTaskEventData args)
+		private async void OnNoteVersionConflict(object sender, NoteVersionConflictTaskEventData args)
 		{
 			if (ProcessState.IsProcessing)
 				return;

@@ -420,7 +420,7 @@ namespace QuataTix.ViewModels
             IPrintService printService,
             IExceptionHandlingService exceptionHandlingService,
             ISafeCommandFactory safeCommandFactory,
-            ICoreWindowPointerTracker pointerTracker,
+            DravoNia.UI.Lite.ICoreWindowPointerTracker pointerTracker,
             IUserSessionService userSessionService,
             IUserSettingsRepository userSettingsRepository,
             IWebBrowseInformationService webBrowseInformationService,

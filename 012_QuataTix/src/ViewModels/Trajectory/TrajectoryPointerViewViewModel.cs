@@ -1,7 +1,6 @@
 using Prism.Events;
 using Prism.Mvvm;
 using QuataTix.Events.ScreenSharing;
-using QuataTix.UI.Pointing;
 using DravoNia.UI.Lite;
 
 namespace QuataTix.ViewModels.Trajectory
