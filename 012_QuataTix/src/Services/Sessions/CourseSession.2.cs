@@ -19,7 +19,7 @@ namespace QuataTix.Services.Sessions
   {
     #region
 
-    public async Task<OpenSubmissionInfo> PreloadAndGetOpenSubmissionInfoAsync(CancellationToken cancellationToken) {
+    public async Task<OpenSubmissionInfo> GetOpenSubmissionInfoAsync(CancellationToken cancellationToken) {
       await this.PreloadAsync(cancellationToken);
       return _courseData.GetOpenSubmissionInfo();
     }
@@ -45,7 +45,7 @@ namespace QuataTix.Services.Sessions
     /// <summary>
     /// 授業中であるメンバの名簿を返します。
     /// </summary>
-    public async Task<List<RemoteUser>> ListCurrentMembersAsync(CancellationToken cancellationToken) {
+    public async Task<List<RemoteUser>> GetStudentsAsync(CancellationToken cancellationToken) {
       await this.LoadCourseDataAsync(cancellationToken);
       return _courseData.Students.ToList();
     }
@@ -59,7 +59,7 @@ namespace QuataTix.Services.Sessions
     /// </summary>
     /// <exception cref="UnknownException">エラーが発生した場合に発生します。</exception>
     /// <exception cref="OperationCanceledException">ユーザにより中断された場合に発生します。</exception>
-    public async Task<SubmissionTag> GetCurrentSubmissionAsync(CancellationToken cancellationToken) {
+    public async Task<SubmissionTag> GetLegacyCurrentSubmissionAsync(CancellationToken cancellationToken) {
       await this.LoadCourseDataAsync(cancellationToken);
       return _courseData.LegacyCurrentSubmission;
     }
@@ -69,7 +69,7 @@ namespace QuataTix.Services.Sessions
     /// </summary>
     /// <exception cref="UnexpectedException">状態が取得できなかった場合に発生します。</exception>
     /// <exception cref="OperationCanceledException">ユーザにより中断された場合に発生します。</exception>
-    public async Task<bool> UpdateIsTunnelEnabledAsync(CancellationToken cancellationToken) {
+    public async Task<bool> GetTunnelEnableAsync(CancellationToken cancellationToken) {
       await this.UpdateCourseDataAsync(cancellationToken);
       if (!_courseData.IsTunnelEnabled.HasValue) {
         throw new UnexpectedException();
@@ -84,7 +84,7 @@ namespace QuataTix.Services.Sessions
     /// </summary>
     /// <exception cref="UnknownException">エラーが発生した場合に発生します。</exception>
     /// <exception cref="OperationCanceledException">ユーザにより中断された場合に発生します。</exception>
-    public async Task<bool?> GetIsTunnelEnabledAsync(CancellationToken cancellationToken) {
+    public async Task<bool?> TryGetTunnelEnableAsync(CancellationToken cancellationToken) {
       await this.PreloadAsync(cancellationToken);
       return _courseData.IsTunnelEnabled;
     }
@@ -96,7 +96,7 @@ namespace QuataTix.Services.Sessions
     /// </summary>
     /// <exception cref="UnknownException">エラーが発生した場合に発生します。</exception>
     /// <exception cref="OperationCanceledException">ユーザにより中断された場合に発生します。</exception>
-    public async Task<bool?> GetIsScreenLockedAsync(CancellationToken cancellationToken) {
+    public async Task<bool?> TryGetScreenLockStateAsync(CancellationToken cancellationToken) {
       await this.PreloadAsync(cancellationToken);
       return _courseData.IsScreenLocked;
     }
@@ -139,7 +139,7 @@ namespace QuataTix.Services.Sessions
     /// <summary>
     /// 講義に参加している各ユーザの状態を取得する。
     /// </summary>
-    public async Task<List<UserStatusInfo>> ListCourseStatusAsync(bool withoutMe, CancellationToken cancellationToken) {
+    public async Task<List<UserStatusInfo>> ListUserStatusAsync(bool withoutMe, CancellationToken cancellationToken) {
       if (this.Course.RemoteCourseId == 0L) {
         return new List<UserStatusInfo>();
       }

@@ -130,7 +130,7 @@ namespace QuataTix.Services.Sessions
             // Unlike the listing, a course with no remote id yields null here, so callers must
             // check for it.
             if (Course.RemoteCourseId == 0) return null;
-            var details = await _userContext.RetrieveSubmissionDetailsAsync(Course.RemoteCourseId, submissionNumber, cancellationToken);
+            var details = await _userContext.GetSubmissionDetailsAsync(Course.RemoteCourseId, submissionNumber, cancellationToken);
             var documents = new List<SubmittedDocumentInfo>(details.Documents.Count);
             foreach (var result in details.Documents)
             {
@@ -158,9 +158,9 @@ namespace QuataTix.Services.Sessions
                     }
                 }
             }
-            // The submission and deadline flag pass through unchanged; only the documents are
-            // replaced with prepared ones.
-            return new SubmissionDetails(details.Submission, documents, details.IsWithinDeadline);
+            // The message, author hiding and answer reveal pass through unchanged; only the
+            // documents are replaced with prepared ones.
+            return new SubmissionDetails(details.SubmissionMessage, details.HideAuthor, details.RevealAnswer, documents);
         }
     }
 }

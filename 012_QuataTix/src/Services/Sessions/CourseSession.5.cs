@@ -43,7 +43,7 @@ namespace QuataTix.Services.Sessions
 			if (legacyCurrentSubmission == null) return null;
 
 			// In case of old server, we cannot fetch current submission, so we fake it.
-			var clock = new ServerClock(DateTimeOffset.Now);
+			var clock = new ServerClock(DateTimeOffset.Now, null);
 			// The substitute list holds one entry stamped with the local time as the server time,
 			// since the old server gives no clock.
 			var openSubmissions = new List<OpenSubmissionTag>
@@ -133,7 +133,7 @@ namespace QuataTix.Services.Sessions
 			}, cancellationToken);
 		}
 
-		async Task ReloadCourseData(CancellationToken cancellationToken)
+		async Task UpdateCourseDataAsync(CancellationToken cancellationToken)
 		{
 			if (this.Course.RemoteCourseId == 0) return;
 			await this._courseDataUpdater.RunAsync(async () =>
@@ -159,7 +159,8 @@ namespace QuataTix.Services.Sessions
 			if (this._isDisposed) return;
 			try
 			{
-				await this._courseDataUpdater.RunAsync(this.ReloadCourseDataAsync);
+				this.IsRemoteRequestScheduled = true;
+				await this.UpdateCourseDataAsync(CancellationToken.None);
 			}
 			catch (OperationCanceledException)
 			{
@@ -168,6 +169,10 @@ namespace QuataTix.Services.Sessions
 			catch (Exception ex)
 			{
 				Log.Warn(ex);
+			}
+			finally
+			{
+				this.IsRemoteRequestScheduled = false;
 			}
 		}
 	}

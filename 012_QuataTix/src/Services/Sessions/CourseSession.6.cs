@@ -113,7 +113,7 @@ namespace QuataTix.Services.Sessions
         /// <param name="notification">
         ///   受信した通知内容
         /// </param>
-        async void IRemoteNotificationCallback.OnTunnelEnableReceived( EnableTunnelNotification notification )
+        async void IRemoteNotificationCallback.OnEnableTunnelNotified( EnableTunnelNotification notification )
         {
             if ( _isDisposed ) return;
 
@@ -140,7 +140,7 @@ namespace QuataTix.Services.Sessions
         /// <param name="notification">
         ///   受信した通知内容
         /// </param>
-        async void IRemoteNotificationCallback.OnScreenLockReceived( ScreenLockNotification notification )
+        async void IRemoteNotificationCallback.OnScreenLockNotified( ScreenLockNotification notification )
         {
             if ( _isDisposed ) return;
 

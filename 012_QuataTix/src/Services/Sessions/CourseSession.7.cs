@@ -50,9 +50,9 @@ namespace QuataTix.Services.Sessions
                         }
 
                         // OpenSubmissionsに残っている時は操作が可能なので返却しない
-                        return listResult.Submissions
-                            .Where(inspector => inspector.Status != SubmissionStatus.Open)
-                            .Count(inspector => inspector.Number == notification.SubmissionNumber);
+                        return listResult.Headlines
+                            .Where(inspector => !inspector.IsOpened)
+                            .Count(inspector => inspector.SubmissionNumber == notification.SubmissionNumber);
                     }, cancelToken.Token);
 
                     // ICourseSessionのイベントを発行
@@ -77,7 +77,7 @@ namespace QuataTix.Services.Sessions
                         // Null when no document in the submission matches the prepared document's
                         // remote id, so replyStatus can be null even on supporting servers.
                         var submittedDocument = submission.Documents.FirstOrDefault(
-                            (doc => doc.DocumentId == resultDocument.RemoteDocumentId));
+                            (doc => doc.Id == resultDocument.RemoteId));
 
                         replyStatus = submittedDocument?.ReplyStatus;
                     }
@@ -97,9 +97,6 @@ namespace QuataTix.Services.Sessions
                                 resultDocument,
                                 notification.Publisher, publisher,
                                 notification.Timestamp,
-                                isReply: null,
-                                replyUser: null,
-                                replyTimestamp: null,
                                 replyStatus: replyStatus)));
                 }
             }
@@ -173,7 +170,7 @@ namespace QuataTix.Services.Sessions
         /// Unlike the timeline listing, a missing remote course yields null here instead of an
         /// exception.
         /// </summary>
-        public async Task<int?> CountUnreadTimelineEntriesAsync(CancellationToken cancellationToken)
+        public async Task<int?> TryCountUnreadTimelineEntriesAsync(CancellationToken cancellationToken)
         {
             if (Course.RemoteCourseId == 0)
                 return null;

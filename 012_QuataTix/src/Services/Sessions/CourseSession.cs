@@ -13,6 +13,13 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Linq;
+using Prism.Events;
+using Prism.Windows.AppModel;
+using QuataTix.Events.BackgroundTasks;
+using QuataTix.Events.ScreenSharing;
+using QuataTix.Models.Assets;
+using Windows.UI.Xaml;
 using Windows.Storage;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Documents;
@@ -28,15 +35,290 @@ namespace QuataTix.Services.Sessions
     // CourseOpenSessionManager の OnScreenSharingChanged でなんとかしているので、それと依存してる
     public sealed partial class CourseSession : ICourseSession, IResourceResolver, IAssetResolver, ISignedInToken, IDocumentResolver, ICourseUserGroupWatcher, DravoNia.Foundation.IAsyncDisposable, QuataTix.Services.Remote.IRemoteNotificationCallback
     {
+        // 出席の更新は 30 分ごとなので、それより長く有効にしておく
+        private const int AttendCourseTimeoutMinutes = 35;
+
+        private readonly IEventAggregator _eventAggregator;
+        private readonly IWindowActivityMonitor _windowActivityMonitor;
+        private readonly INetworkStatusMonitor _networkStatusMonitor;
+        private readonly INotificationAcceralator _notificationAcceralator;
+        private readonly UserContext _userContext;
+        private readonly CourseData _courseData;
+        private readonly TaskRunner _courseDataUpdater = new TaskRunner(1);
+        private readonly TaskRunner _userStatusProxy = new TaskRunner(1);
+        private readonly TaskQueue _courseAttendanceUpdater = new TaskQueue();
+        private readonly CancellationTokenContext _cancellationTokenContext = new CancellationTokenContext();
+        private readonly DispatcherTimer _submittionCountDownTimer;
+        private readonly ScreenSharingEvent _screenSharingEvent;
+        private readonly ScreenSharingReadyEvent _screenSharingReadyEvent;
+        private readonly UserStatusChangedEvent _userStatusChangedEvent;
+        private readonly DocumentExtensionLayerUpdateEvent _documentExtensionLayerUpdateEvent;
+        private readonly DocumentAnnotationLayerUpdateEvent _documentAnnotationLayerUpdateEvent;
+        private readonly DocumentThumbnailUpdateEvent _documentThumbnailUpdateEvent;
+        private readonly DocumentAnnotationLayerThumbnailUpdateEvent _documentAnnotationLayerThumbnailUpdateEvent;
+        private RemoteSubscription<RemoteCourseChannel> _subscription;
+        private bool _isDisposed;
+
+        /// <summary>
+        /// A course with a remote id subscribes to its notification channel; the attendance
+        /// updates start at once and repeat until the session is disposed.
+        /// </summary>
+        public CourseSession(IResourceLoader resourceLoader, IEventAggregator eventAggregator, IWindowActivityMonitor windowActivityMonitor, INetworkStatusMonitor networkStatusMonitor, INotificationAcceralator notificationAcceralator, UserContext userContext, LocalCourseView course, bool isSelfStudy)
+        {
+            _eventAggregator = eventAggregator;
+            _windowActivityMonitor = windowActivityMonitor;
+            _networkStatusMonitor = networkStatusMonitor;
+            _notificationAcceralator = notificationAcceralator;
+            _userContext = userContext;
+            Course = course;
+            IsSelfStudy = isSelfStudy;
+            _courseData = new CourseData(resourceLoader);
+
+            _screenSharingEvent = eventAggregator.GetEvent<ScreenSharingEvent>();
+            _screenSharingReadyEvent = eventAggregator.GetEvent<ScreenSharingReadyEvent>();
+            _userStatusChangedEvent = eventAggregator.GetEvent<UserStatusChangedEvent>();
+            _documentExtensionLayerUpdateEvent = eventAggregator.GetEvent<DocumentExtensionLayerUpdateEvent>();
+            _documentAnnotationLayerUpdateEvent = eventAggregator.GetEvent<DocumentAnnotationLayerUpdateEvent>();
+            _documentThumbnailUpdateEvent = eventAggregator.GetEvent<DocumentThumbnailUpdateEvent>();
+            _documentAnnotationLayerThumbnailUpdateEvent = eventAggregator.GetEvent<DocumentAnnotationLayerThumbnailUpdateEvent>();
+
+            _submittionCountDownTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+            _submittionCountDownTimer.Tick += OnSubmissionCountDownTick;
+
+            if (Course.RemoteCourseId != 0)
+                _subscription = _userContext.SubscribeCourse(Course.RemoteCourseId, this);
+            if (Course.RemoteCourseId != 0 || IsSelfStudy)
+                _courseAttendanceUpdater.Post(OnUpdateCourseAttendanceRequested, OnUpdateCourseAttendanceCompleted);
+        }
+
+        public LocalCourseView Course { get; }
+
+        public bool IsSelfStudy { get; }
+
+        /// <summary>
+        /// True while a reload of the course data is under way; that reload replaces the open
+        /// submission list itself.
+        /// </summary>
+        private bool IsRemoteRequestScheduled { get; set; }
+
+        public event EventHandler<WillComingNotifiedEventArgs> ShareWillComming;
+        public event EventHandler<WillComingNotifiedEventArgs> DistributeWillComming;
+        public event EventHandler<ShareNotifiedEventArgs> ShareNotified;
+        public event EventHandler<DistributeNotifiedEventArgs> DistributeNotified;
+        public event EventHandler<SubmitNotifiedEventArgs> SubmitNotified;
+        public event EventHandler<ReplyNotifiedEventArgs> ReplyNotified;
+        public event EventHandler OpenSubmissionsChanged;
+        public event EventHandler<SubmissionNotification> SubmissionNotified;
+        public event EventHandler TunnelEnableChanged;
+        public event EventHandler ScreenLockChanged;
+
+        public async Task DisposeAsync()
+        {
+            if (_isDisposed) return;
+            _isDisposed = true;
+
+            _subscription?.Dispose();
+            _subscription = null;
+            _cancellationTokenContext.Cancel();
+            _courseAttendanceUpdater.CancelAll();
+            _submittionCountDownTimer.Tick -= OnSubmissionCountDownTick;
+            UIThreadDispatcher.Post(() => _submittionCountDownTimer.Stop());
+            await _courseAttendanceUpdater.FlushAsync();
+        }
+
+        #region Users
+
+        public async Task<List<RemoteUser>> GetTeachersAsync(CancellationToken cancellationToken)
+        {
+            await LoadCourseDataAsync(cancellationToken);
+            return _courseData.Teachers.ToList();
+        }
+
+        public Task<List<RemoteUser>> GetTemporaryTeachersAsync(CancellationToken cancellationToken)
+        {
+            return _userContext.GetTemporaryTeachersInCourseAsync(Course.RemoteCourseId, cancellationToken);
+        }
+
+        /// <summary>
+        /// Users outside the roster are fetched once and kept as temporary entries; a failed
+        /// lookup gives null.
+        /// </summary>
+        public async Task<RemoteUser> RetrieveUserAsync(long userId, CancellationToken cancellationToken)
+        {
+            await LoadCourseDataAsync(cancellationToken);
+            try
+            {
+                var user = _courseData.PickupUser(userId);
+                if (user == null)
+                {
+                    user = await _userContext.GetUserAsync(userId, cancellationToken);
+                    _courseData.AddTemporaryUser(user);
+                }
+                return user;
+            }
+            catch (OperationCanceledException) { throw; }
+            catch (Exception ex)
+            {
+                Log.Warn(ex);
+                return null;
+            }
+        }
+
+        public async Task<List<RemoteUser>> RetrieveUsersAsync(IEnumerable<long> userIds, CancellationToken cancellationToken)
+        {
+            var users = new List<RemoteUser>();
+            foreach (var userId in userIds)
+                users.Add(await RetrieveUserAsync(userId, cancellationToken));
+            return users;
+        }
+
+        public async Task<bool> IsCourseMemberAsync(long id, CancellationToken cancellationToken)
+        {
+            await LoadCourseDataAsync(cancellationToken);
+            return _courseData.IsMember(id);
+        }
+
+        #endregion
+
+        #region Publishing
+
+        public void DistributeCards(IEnumerable<ICard> cards) => _userContext.DistributeCards(Course.RemoteCourseId, cards);
+
+        public void ShareCards(IEnumerable<ICard> cards, IEnumerable<RemoteUser> sendTo) => _userContext.ShareCards(Course.RemoteCourseId, cards, sendTo);
+
+        public void ShareCardsWithAll(IEnumerable<ICard> cards) => _userContext.ShareCardsWithAll(Course.RemoteCourseId, cards);
+
+        public void SubmitCards(IEnumerable<ICard> cards) => _userContext.SubmitCards(Course.RemoteCourseId, cards);
+
+        public void SubmitCardsToSelected(SubmissionTag submissionTag, IEnumerable<ICard> cards) => _userContext.SubmitCardsToSelected(Course.RemoteCourseId, submissionTag, cards);
+
+        public void UploadCardsToMaterialBox(string name, IEnumerable<ICard> cards, MaterialBoxFolder folder) => _userContext.UploadCardsToMaterialBox(Course.RemoteCourseId, name, cards, folder.Token);
+
+        public void UploadUnusableFilesToMaterialBox(IEnumerable<StorageFile> files, MaterialBoxFolder destination) => _userContext.UploadUnusableFilesToMaterialBox(Course.RemoteCourseId, files, destination.Token);
+
+        #endregion
+
+        #region Counts
+
+        public Task<int?> TryCountUnreadSharedFilesAsync(CancellationToken cancellationToken) => _userContext.TryCountUnreadSharedFilesAsync(Course.RemoteCourseId, cancellationToken);
+
+        public Task<int?> TryCountUnreadDistributedFilesAsync(CancellationToken cancellationToken) => _userContext.TryCountUnreadDistributedFilesAsync(Course.RemoteCourseId, cancellationToken);
+
+        /// <summary>
+        /// Counts the documents submitted since the last check; null when the count is unavailable.
+        /// </summary>
+        public async Task<int?> TryCountRecentlySubmittedFilesAsync(CancellationToken cancellationToken)
+        {
+            if (Course.RemoteCourseId == 0) return null;
+            var since = _userContext.RestoreLastCheckSubmittedFilesAt(Course.RemoteCourseId);
+            var recent = await _userContext.TryGetAllRecentlySubmittedFilesAsync(Course.RemoteCourseId, since, cancellationToken);
+            return recent?.Count;
+        }
+
+        public void ResetLastCheckSubmittedFiles() => _userContext.SaveLastCheckSubmittedFilesAt(Course.RemoteCourseId, DateTimeOffset.Now);
+
+        public Task ClearUnreadSharedFilesCountAsync(CancellationToken cancellationToken) => _userContext.ClearUnreadSharedFilesCountAsync(Course.RemoteCourseId, cancellationToken);
+
+        public Task ClearUnreadDistributedFilesCountAsync(CancellationToken cancellationToken) => _userContext.ClearUnreadDistributedFilesCountAsync(Course.RemoteCourseId, cancellationToken);
+
+        public Task MarkDocumentAsReadAsync(long documentId, CancellationToken cancellationToken) => _userContext.MarkDocumentAsReadAsync(documentId, cancellationToken);
+
+        #endregion
+
+        #region Resolvers
+
+        public Task<Document> PrepareDocumentAsync(long remoteId, string extension, int frameCount, CancellationToken cancellationToken) => _userContext.PrepareLocalDocumentAsync(remoteId, extension, frameCount, cancellationToken);
+
+        public Task<StorageFile> GetAssetFileAsync(Asset asset, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => ((IAssetResolver)_userContext).GetAssetFileAsync(asset, cancellationToken, downloadProgress);
+
+        public Task<StorageFile> GetAssetThumbnailFileAsync(Asset asset, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => ((IAssetResolver)_userContext).GetAssetThumbnailFileAsync(asset, size, frameIndex, cancellationToken, downloadProgress);
+
+        public Task<CardClip> GetDocumentDataAsync(long documentRemoteId, long authorId, DocumentAttachment attachment, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => ((IDocumentResolver)_userContext).GetDocumentDataAsync(documentRemoteId, authorId, attachment, cancellationToken, downloadProgress);
+
+        public Task<CardClip> GetDocumentDataAsync(Document document, long authorId, DocumentAttachment attachment, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => ((IDocumentResolver)_userContext).GetDocumentDataAsync(document, authorId, attachment, cancellationToken, downloadProgress);
+
+        public Task<CardClip> GetDocumentDataAsync(SubmittedDocumentInfo document, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => ((IDocumentResolver)_userContext).GetDocumentDataAsync(document, cancellationToken, downloadProgress);
+
+        public Task<StorageFile> GetDocumentThumbnailFileAsync(Document document, ThumbnailSize size, uint frameIndex, bool isImmutable, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => ((IDocumentResolver)_userContext).GetDocumentThumbnailFileAsync(document, size, frameIndex, isImmutable, cancellationToken, downloadProgress);
+
+        public Task<StorageFile> GetDocumentThumbnailFileAsync(SubmittedDocumentInfo document, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => ((IDocumentResolver)_userContext).GetDocumentThumbnailFileAsync(document, size, frameIndex, cancellationToken, downloadProgress);
+
+        public Task<IInkObjectDataSet> TryGetDocumentAttachmentLayerAsync(long documentId, int page, DocumentAttachmentLayerType layerType, long generation, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => ((IDocumentResolver)_userContext).TryGetDocumentAttachmentLayerAsync(documentId, page, layerType, generation, cancellationToken, downloadProgress);
+
+        public Task<IInkObjectDataSet> TryGetFullsetDocumentAttachmentLayerAsync(long documentId, int page, DocumentAttachmentLayerType layerType, bool isImmutable, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => ((IDocumentResolver)_userContext).TryGetFullsetDocumentAttachmentLayerAsync(documentId, page, layerType, isImmutable, cancellationToken, downloadProgress);
+
+        #endregion
+
+        #region Notifications without course data
+
+        void IRemoteNotificationCallback.OnNotificationConnected()
+        {
+            // Reconnected: what may have been missed meanwhile is read again.
+            ReloadCourseData();
+            ReloadScreenSharingData();
+        }
+
+        void IRemoteNotificationCallback.OnUploadingNotified(UploadingNotification notification)
+        {
+            if (_isDisposed) return;
+
+            // Duration is in seconds; other upload types raise nothing.
+            switch (notification.UploadingType)
+            {
+                case UploadingNotificationType.Share:
+                    ShareWillComming?.Invoke(this, new WillComingNotifiedEventArgs(TimeSpan.FromSeconds(notification.Duration)));
+                    break;
+                case UploadingNotificationType.Distribute:
+                    DistributeWillComming?.Invoke(this, new WillComingNotifiedEventArgs(TimeSpan.FromSeconds(notification.Duration)));
+                    break;
+            }
+        }
+
+        void IRemoteNotificationCallback.OnScreenSharingNotified(ScreenSharingNotification notification)
+        {
+            if (_isDisposed) return;
+            _screenSharingEvent.Publish(notification.Data);
+        }
+
+        void IRemoteNotificationCallback.OnScreenSharingReadyNotified(ScreenSharingReadyNotification notification)
+        {
+            if (_isDisposed) return;
+            _screenSharingReadyEvent.Publish(notification.Data);
+        }
+
+        void IRemoteNotificationCallback.OnDocumentAnnotationUpdateNotified(DocumentAttachmentLayerUpdateNotification notification)
+        {
+            if (_isDisposed) return;
+
+            // Only the extension and annotation layers are published.
+            switch (notification.LayerType)
+            {
+                case DocumentAttachmentLayerType.ExtensionLayer:
+                    _documentExtensionLayerUpdateEvent.Publish(notification);
+                    break;
+                case DocumentAttachmentLayerType.AnnotationLayer:
+                    _documentAnnotationLayerUpdateEvent.Publish(notification);
+                    break;
+            }
+        }
+
+        void IRemoteNotificationCallback.OnDocumentThumbnailUpdateNotified(DocumentThumbnailUpdateNotificatoin notification)
+        {
+            if (_isDisposed) return;
+            _documentThumbnailUpdateEvent.Publish(notification);
+        }
+
+        void IRemoteNotificationCallback.OnDocumentAnnotationLayerThumbnailUpdateNotified(DocumentAnnotationLayerThumbnailUpdateNotification notification)
+        {
+            if (_isDisposed) return;
+            _documentAnnotationLayerThumbnailUpdateEvent.Publish(notification);
+        }
+
+        #endregion
+
         public async Task<RemoteTimeline> ListShareTimelineAsync(long beforeId, CancellationToken cancellationToken)
         {
-            // The timeline is fetched first. If the fetch throws, no open request is answered.
-            var rv = await _courseData.ListTimelineAsync(beforeId, cancellationToken);
-
-            // 実質 LOGGED_USER_LOGGED_COURSE ではあるが、
-            // 画面上は紐付けされてないよう見せているので
-            // ユーザからはコースへの接続だけがハートビートされているように見える
-            await _courseData.RespondOpenRequestAsync(CourseOpenType.LoggedUser, cancellationToken);
+            var rv = await _userContext.ListShareTimelineAsync(Course.RemoteCourseId, beforeId, cancellationToken);
 
             return rv;
         }
@@ -48,68 +330,48 @@ namespace QuataTix.Services.Sessions
         // IsReadOnly の考え方が入ってないうんぬんでバグが出ます
         public async Task<RemoteTimeline> LegacyListSubmissionTimelineAsync(DateTimeOffset? beforeTimestamp, CancellationToken cancellationToken)
         {
-            // Legacy path. The stored UDId is left unchanged here.
-            var rv = await _courseData.LegacyListSubmissionTimelineAsync(beforeTimestamp, cancellationToken);
+            // Legacy path: the timeline of the current (legacy) submission.
+            await LoadCourseDataAsync(cancellationToken);
+            var rv = await _userContext.ListSubmissionTimelineAsync(Course.RemoteCourseId, beforeTimestamp, _courseData.LegacyCurrentSubmission?.Number ?? 0, cancellationToken);
 
-            await _courseData.RespondOpenRequestAsync(CourseOpenType.LoggedUser, cancellationToken);
             return rv;
         }
 
         public async Task<SubmissionList> ListSubmissionHeadlineAsync(bool isMultiSubmissionEnabled, long? beforeSubmissionNumber, ServerClock serverClock, CancellationToken cancellationToken)
         {
-            // Syncs the course data from the open list before loading the headline. The UDId is
-            // taken now but stored only after the open request is answered.
-            var openList = await ListOpenSubmissionsAsync(_courseData.CurrentSubmission, cancellationToken);
-            _courseData.SyncFromList(openList.BaseClock, openList.CurrentSubmissionTag);
+            // Syncs the course data from the open list before loading the headline.
+            await LoadCourseDataAsync(cancellationToken);
+            var openList = await ListOpenSubmissionsAsync(_courseData.LegacyCurrentSubmission, cancellationToken);
+            _courseData.LoadOpenSubmissionList(openList);
 
-            var udId = openList.UDId;
-
-            var headline = await _courseData.ListSubmissionHeadlineAsync(isMultiSubmissionEnabled, beforeSubmissionNumber, serverClock, cancellationToken);
-
-            var isReadyOnly = _courseData.SignedInUser.IsReadOnly;
-            // Read-only users answer the open request as ReadOnlyUser. Every other method in this
-            // class always answers as LoggedUser.
-            await _courseData.RespondOpenRequestAsync(isReadyOnly ? CourseOpenType.ReadOnlyUser : CourseOpenType.LoggedUser, cancellationToken);
-            // Stored last, after the remote calls succeed. If any await before this throws, the
-            // repository keeps its previous value.
-            SubmissionUDIdRepository.Instance.Set(udId); // ここでどうぞ
+            var headline = await _userContext.ListSubmissionHeadlineAsync(Course.RemoteCourseId, isMultiSubmissionEnabled, _courseData.LegacyCurrentSubmission?.Number ?? 0, beforeSubmissionNumber, serverClock, cancellationToken);
 
             return headline;
         }
 
         public async Task SetSubmissionSuppressNameStateAsync(long submissionNumber, bool hideAuthor, CancellationToken cancellationToken)
         {
-            await _courseData.SetSubmissionSuppressNameStateAsync(submissionNumber, hideAuthor, cancellationToken);
-            // Changing name suppression resets the stored UDId to 0 instead of re-reading the open
-            // list, unlike the expiry and message updates.
-            SubmissionUDIdRepository.Instance.Set(0);
+            await _userContext.SetSubmissionSuppressNameStateAsync(Course.RemoteCourseId, submissionNumber, hideAuthor, cancellationToken);
         }
 
         public async Task UpdateRevealAnswerInSubmissionAsync(long submissionNumber, RevealAnswer revealAnswer, CancellationToken cancellationToken)
         {
-            await _courseData.UpdateRevealAnswerInSubmissionAsync(submissionNumber, revealAnswer, cancellationToken);
-            // As with name suppression, the stored UDId is cleared to 0 rather than refreshed.
-            SubmissionUDIdRepository.Instance.Set(0);
+            await _userContext.UpdateRevealAnswerInSubmissionAsync(Course.RemoteCourseId, submissionNumber, revealAnswer, cancellationToken);
         }
 
         public async Task<List<SubmittedDocumentInfo>> ListSubmitDocumentsAsync(long submissionNumber, CancellationToken cancellationToken)
         {
             var rv = new List<SubmittedDocumentInfo>();
             // Submitted documents are fetched before the open list is synced.
-            var submittedList = await _courseData.ListSubmittedDocumentsAsync(submissionNumber, cancellationToken);
+            var submittedList = await ListSubmittedDocumentsAsync(submissionNumber, cancellationToken);
 
-            var openList = await ListOpenSubmissionsAsync(_courseData.CurrentSubmission, cancellationToken);
-            _courseData.SyncFromList(openList.BaseClock, openList.CurrentSubmissionTag);
-            var udId = openList.UDId;
-            await _courseData.RespondOpenRequestAsync(CourseOpenType.LoggedUser, cancellationToken);
-            // Each document id is written while copying. The open-list UDId is written after the
-            // loop, so that is the value left in the repository, even when the list is empty.
+            await LoadCourseDataAsync(cancellationToken);
+            var openList = await ListOpenSubmissionsAsync(_courseData.LegacyCurrentSubmission, cancellationToken);
+            _courseData.LoadOpenSubmissionList(openList);
             foreach (var doc in submittedList)
             {
                 rv.Add(doc);
-                SubmissionUDIdRepository.Instance.Set(doc.DocumentInfo.DocumentId);
             }
-            SubmissionUDIdRepository.Instance.Set(udId);
             return rv;
         }
 
@@ -239,25 +501,23 @@ namespace QuataTix.Services.Sessions
         {
             // A null result from the check is mapped to an empty string. An empty string means no
             // sharing is active, so callers can compare states as strings without null checks.
-            var shared = await _courseData.TryCheckSharingAsync(cancellationToken);
+            var shared = await GetScreenSharingStateAsync(cancellationToken);
             return shared ?? "";
         }
 
         public async Task EnsureNewScreenSharingAsync(string data, CancellationToken cancellationToken)
         {
-            await _courseData.ShareScreenAsync(data, true, cancellationToken);
+            await EnsureAutoScreenSharingAsync(data, cancellationToken);
         }
 
         public async Task UpdateSharedScreenAsync(string screenSharingId, string data, CancellationToken cancellationToken)
         {
-            await _courseData.UpdateSharedScreenAsync(screenSharingId, data, cancellationToken);
+            await ShareAutoScreenSharingAsync(screenSharingId, data, cancellationToken);
         }
 
         public async Task EndScreenSharingAsync(CancellationToken cancellationToken)
         {
-            // Sharing ends by sharing empty data. This matches the empty-string "not sharing"
-            // state returned above.
-            await _courseData.ShareScreenAsync("", false, cancellationToken);
+            await StopAutoScreenSharingAsync(cancellationToken);
         }
 
         public Task PushDocumentAttachmentLayerAsync(long documentId, int page, DocumentAttachmentLayerType targetLayer, IInkObjectDataSet dataSet, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> uploadProgress)
@@ -316,14 +576,18 @@ namespace QuataTix.Services.Sessions
 
         public async Task<RemoteUserGroupEx> GetUserGroupDetailsAsync(CancellationToken cancellationToken)
         {
-            var result = await _courseData.GetUserGroupDetailsAsync(cancellationToken);
+            var result = await GetAccessLinkIdAsync(cancellationToken);
             return result;
         }
 
         public async Task<bool> TryUpdateCourseDataAsync(CancellationToken cancellationToken)
         {
-            var rv = await _courseData.TryUpdateCourseDataAsync(cancellationToken);
-            return rv;
+            // Before the first load there is nothing to refresh; a failed refresh is only logged.
+            if (!_courseData.IsCourseDetailsLoaded) return false;
+            try { await UpdateCourseDataAsync(cancellationToken); }
+            catch (OperationCanceledException) { throw; }
+            catch (Exception ex) { Log.Warn(ex); return false; }
+            return true;
         }
 
         /// <summary>

@@ -71,7 +71,7 @@ namespace QuataTix.Services.Sessions
 						// file holds the complete JSON.
 						await stream.FlushAsync().AsTask(cancellationToken);
 					}
-					await this._localDataRepository.MoveToNoteFolderAsync(noteId, tempFile.Ref, cancellationToken);
+					await this._localDataRepository.SaveNoteFileAsync(noteId, tempFile.Ref, cancellationToken);
 
 					Log.DebugFormat(Log.Current(), "Saved note file. Id={0}", noteId);
 

@@ -68,7 +68,7 @@ namespace QuataTix.Services.Sessions
                         /*
                          * Local File Movement
                          */
-                        await _localDataRepository.MoveNoteFileAsync(srcCourseNote.LocalNoteId, dstNote.LocalId, cancellationToken);
+                        await _localDataRepository.MoveNoteAsync(srcCourseNote.LocalNoteId, dstNote.LocalId, cancellationToken);
 
                         // Commit comes only after the files move, so a failed insert, reset or
                         // move rolls back the database rows while any files already moved stay at
@@ -149,7 +149,7 @@ namespace QuataTix.Services.Sessions
                         /*
                          * Local File Movement
                          */
-                        await _localDataRepository.MoveNoteFileAsync(srcNote.LocalId, dstNote.LocalId, cancellationToken);
+                        await _localDataRepository.MoveNoteAsync(srcNote.LocalId, dstNote.LocalId, cancellationToken);
 
                         progress.Report(currentCount++ / allCount); //処理の②以降の部分
                     }

@@ -109,7 +109,7 @@ namespace QuataTix.Services.Sessions
 							}
 						}
 
-						await _localDataRepository.CopyNoteFileAsync(target.LocalId, insertedNote.LocalId, cancellationToken);
+						await _localDataRepository.CopyNoteAsync(target.LocalId, insertedNote.LocalId, cancellationToken);
 						
 						await transaction.CommitAsync();
 					}

@@ -99,7 +99,7 @@ namespace QuataTix.Services.Sessions
                 }
 
                 // The stored extension is part of how the cached file is located.
-                var file = await this._localDataRepository.TryGetDocumentThumbnailSnapshotFileAsync(document, snapshotId, entry.Extension, size, frameIndex, cancellationToken);
+                var file = await this._localDataRepository.TryGetServerTemporaryThumbnailFileAsync(document, snapshotId, entry.Extension, frameIndex, size, cancellationToken);
                 if (file == null)
                 {
                     using (var tran = await db.BeginTransactionAsync())

@@ -57,7 +57,7 @@ namespace QuataTix.Services.Sessions
                                 await EnsureLocalDocumentSnapshotThumbnailAsync(connection.Connection, document, size, frameIndex, thumbnailExtension, snapshotId);
                                 // The file is moved before the commit, so a failed move aborts the
                                 // transaction and leaves no thumbnail row without a file.
-                                await _localDataRepository.MoveToDocumentThumbnailSnapshotFolderAsync(document, snapshotId, tempFile.Ref, thumbnailExtension, size, frameIndex, cancellationToken);
+                                await _localDataRepository.OverwriteThumbnailFileFileToSnapshotTemporaryFileAsync(document, snapshotId, tempFile.Ref, thumbnailExtension, size, frameIndex, cancellationToken);
                                 await transaction.CommitAsync();
                                 // Detaching hands the file to the caller; otherwise the
                                 // temporary-file wrapper would dispose it.

@@ -38,7 +38,7 @@ namespace QuataTix.Services.Sessions
                         }
                         else
                         {
-                            var localThumbnailFile = await _localDataRepository.TryGetDocumentAnnotationThumbnailFileAsync(document, localThumbnail.Extension, size, frameIndex, cancellationToken);
+                            var localThumbnailFile = await _localDataRepository.TryGetAnnotationThumbnailFileAsync(document, localThumbnail.Extension, size, frameIndex, cancellationToken);
                             if (localThumbnailFile != null)
                             {
                                 using (var tran = await dbhandle.BeginTransactionAsync())

@@ -56,7 +56,7 @@ namespace QuataTix.Services.Sessions
                         }
                         else
                         {
-                            var fileInCache = await this._localDataRepository.TryGetDocumentAnnotationThumbnailFileAsync(document, entry.Extension, size, frameIndex, cancellationToken);
+                            var fileInCache = await this._localDataRepository.TryGetAnnotationThumbnailFileAsync(document, entry.Extension, size, frameIndex, cancellationToken);
                             if (fileInCache != null)
                             {
                                 // The document record is written even on a cache hit, so the
@@ -110,7 +110,7 @@ namespace QuataTix.Services.Sessions
                     {
                         // Progress goes through the sync token, so every waiting caller sees it.
                         await this._localDataRepository.WriteAsync(tempFile, c => this._remoteSessionService.DownloadDocumentAnnotationThumbnailAsync(document.RemoteId, size, frameIndex, c), syncToken.Progress, cancellationToken);
-                        var storageFile = await this._localDataRepository.TryGetDocumentAnnotationThumbnailFileAsync(document, thumbnailExtension, size, frameIndex, cancellationToken);
+                        var storageFile = await this._localDataRepository.TryGetAnnotationThumbnailFileAsync(document, thumbnailExtension, size, frameIndex, cancellationToken);
                         using (var l = await this._localDatabaseService.LockConnectionAsync(cancellationToken))
                         using (var tran = await l.BeginTransactionAsync())
                         {

@@ -93,7 +93,7 @@ namespace QuataTix.Services.Sessions
                         }
                         else
                         {
-                            StorageFile file = await _localDataRepository.TryGetDocumentAnnotationThumbnailSnapshotFileAsync(document, snapshotId, ss.Extension, size, frameIndex, cancellationToken);
+                            StorageFile file = await _localDataRepository.TryGetServerTemporaryAnnotationThumbnailFileAsync(document, snapshotId, ss.Extension, size, frameIndex, cancellationToken);
                             if (file != null)
                             {
                                 using (SQLiteTransaction transaction = await connection.BeginTransactionAsync())
@@ -146,7 +146,7 @@ namespace QuataTix.Services.Sessions
 
                             // The rendered result is fetched back through the repository by
                             // extension, and nothing is returned when it cannot be found there.
-                            var file = await _localDataRepository.TryGetDocumentAnnotationThumbnailSnapshotFileAsync(document, snapshotId, thumbnailExtension, size, frameIndex, cancellationToken).ConfigureAwait(false);
+                            var file = await _localDataRepository.TryGetServerTemporaryAnnotationThumbnailFileAsync(document, snapshotId, thumbnailExtension, size, frameIndex, cancellationToken).ConfigureAwait(false);
                             if (file != null)
                             {
                                 // The database lock is taken again here because the earlier lock

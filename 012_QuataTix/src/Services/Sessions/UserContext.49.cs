@@ -56,7 +56,7 @@ namespace QuataTix.Services.Sessions
                                     {
                                         await EnsureLocalDocumentAsync(localConnection.Connection, document);
                                         await EnsureLocalDocumentSnapshotAnnotationThumbnailAsync(localConnection.Connection, document, size, frameIndex, thumbnailExtension, snapshotId, needsChange: false);
-                                        await _localDataRepository.MoveToDocumentAnnotationThumbnailSnapshotFolderAsync(document, snapshotId, tempFile.Ref, thumbnailExtension, size, frameIndex, cancellationToken);
+                                        await _localDataRepository.OverwriteAnnotationThumbnailFileToSnapshotTemporaryFileAsync(document, snapshotId, tempFile.Ref, thumbnailExtension, size, frameIndex, cancellationToken);
                                         await transaction.CommitAsync();
                                         // Detach hands the file to the caller; the file is
                                         // detached only after a successful commit.

@@ -152,7 +152,7 @@ namespace QuataTix.Services.Sessions
                                 // The file is deserialized before it is moved, so the data is read
                                 // from the temporary file. If either step throws, the file is
                                 // still owned by the using scope.
-                                await this._localDataRepository.MoveToDocumentAttachmentLayerFolderAsync(documentId, page, layerType, tempFile.Ref, cancellationToken);
+                                await this._localDataRepository.MoveDocumentAttachmentLayerFileToTemporaryAsync(documentId, page, layerType, tempFile.Ref, cancellationToken);
                                 // The file is detached only after the move succeeds, so the file
                                 // now in the layer folder is no longer treated as temporary.
                                 tempFile.Detach();

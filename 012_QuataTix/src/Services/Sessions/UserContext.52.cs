@@ -21,7 +21,7 @@ namespace QuataTix.Services.Sessions
 {
     public sealed partial class UserContext : IAsyncDisposable, IUserContext, IUserTemporaryFileFactory, ISignedInToken, IResourceResolver, IAssetResolver, IDocumentResolver, IDocumentPublisher
     {
-        public async Task<DravoNiaDX.IInkObjectDataSet> TryGetDocumentAttachmentLayerSnapshotContentAsync(
+        public async Task<DravoNiaDX.IInkObjectDataSet> TryGetDocumentAttachmentLayerSnapshotAsync(
             long documentId,
             long snapshotId,
             int page,
@@ -54,7 +54,7 @@ namespace QuataTix.Services.Sessions
                     null))
                 using (await ConcurrentRestrictor.WaitAsync(syncToken.Semaphore, cancellationToken))
                 {
-                    var file = await _localDataRepository.TryGetDocumentAttachmentLayerSnapshotFileAsync(
+                    var file = await _localDataRepository.TryGetDocumentLayerSnapshotFileAsync(
                         documentId,
                         snapshotId,
                         page,
@@ -75,11 +75,11 @@ namespace QuataTix.Services.Sessions
                     {
                         // An empty file records that the server has no snapshot, so later calls
                         // are answered from the local cache without asking the server again.
-                        await _localDataRepository.CreateEmptyDocumentAttachmentLayerSnapshotFileAsync(
+                        await _localDataRepository.CreateDocumentAttachmentLayerSnapshotFileAsync(
                              documentId,
                              snapshotId,
-                             page,
                              layerType,
+                             page,
                              cancellationToken);
                         return null;
                     }
@@ -98,11 +98,11 @@ namespace QuataTix.Services.Sessions
                         {
                             // A failed download is cached as empty in the same way as a missing
                             // one.
-                            await _localDataRepository.CreateEmptyDocumentAttachmentLayerSnapshotFileAsync(
+                            await _localDataRepository.CreateDocumentAttachmentLayerSnapshotFileAsync(
                                 documentId,
                                 snapshotId,
-                                page,
                                 layerType,
+                                page,
                                 cancellationToken);
                             return null;
                         }
@@ -110,7 +110,7 @@ namespace QuataTix.Services.Sessions
                         // Deserialized from the temporary file before the move, which takes that
                         // file into the snapshot folder.
                         var inkObjectDataSet = await TryDeserializeInkObjectDataSetAsync(tempFile.Ref, cancellationToken);
-                        await _localDataRepository.MoveToDocumentAttachmentLayerSnapshotFolderAsync(
+                        await _localDataRepository.MoveDocumentAttachmentLayerSnapshotFileToTemporaryAsync(
                             documentId,
                             snapshotId,
                             page,

@@ -32,7 +32,7 @@ namespace QuataTix.Services.Sessions
 		#region Document
 
 		// エクステンションレイヤーのサムネイル更新をキューに追加する
-		private async Task EnqueueExtensionLayerThumbnailUpdateAsync(long documentId, int page, CancellationToken cancellationToken)
+		public async Task ReserveUpdateDocumentThumbnailAsync(long documentId, int page, CancellationToken cancellationToken)
 		{
 			var capabilities = _signedInUser.GetCapabilities();
 			// Users without attachment support get no thumbnail refresh at all.
@@ -47,7 +47,7 @@ namespace QuataTix.Services.Sessions
 		}
 
 		// アノテーションレイヤーのサムネイル更新をキューに追加する
-		private async Task EnqueueAnnotationLayerThumbnailUpdateAsync(long documentId, int page, CancellationToken cancellationToken)
+		public async Task ReserveUpdateDocumentAnnotationThumbnailAsync(long documentId, int page, CancellationToken cancellationToken)
 		{
 			var capabilities = _signedInUser.GetCapabilities();
 			if (!capabilities.IsDocumentAttachmentSupported)

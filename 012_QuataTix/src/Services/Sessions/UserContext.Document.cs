@@ -86,7 +86,7 @@ namespace QuataTix.Services.Sessions
 
 						// The file move sits inside the transaction, so if it throws, the
 						// thumbnail row is never committed.
-						await this._localDataRepository.MoveToDocumentAnnotationThumbnailFolderAsync(
+						await this._localDataRepository.OverwriteAnnotationThumbnailFileToTemporaryFileAsync(
 							document,
 							tempFile.Ref, thumbnailExtension, size,	frameIndex, cancellationToken);
 

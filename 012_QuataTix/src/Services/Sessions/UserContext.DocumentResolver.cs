@@ -56,7 +56,7 @@ namespace QuataTix.Services.Sessions
 
                     await EnsureLocalDocumentAsync(connection.Connection, document);
                     await EnsureLocalDocumentAnnotationThumbnailAsync(connection.Connection, document, size, frameIndex, thumbnailExtension!, lastModified, false);
-                    var temporaryFilePath = await _localDataRepository.MoveToDocumentAnnotationThumbnailFolderAsync(document, tempFile.Ref, thumbnailExtension!, size, frameIndex, cancellationToken);
+                    var temporaryFilePath = await _localDataRepository.OverwriteAnnotationThumbnailFileToTemporaryFileAsync(document, tempFile.Ref, thumbnailExtension!, size, frameIndex, cancellationToken);
 
                     await transaction.CommitAsync();
 

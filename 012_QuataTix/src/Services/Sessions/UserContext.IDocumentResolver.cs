@@ -43,7 +43,7 @@ namespace QuataTix.Services.Sessions
                     if (generation <= 0)
                     {
                         // サーバ上にもデータがないときは、添付データを作って返す
-                        await _localDataRepository.CreateEmptyDocumentAttachmentLayerFileAsync(documentId, page, layerType, cancellationToken);
+                        await _localDataRepository.CreateDocumentAttachmentLayerFileAsync(documentId, page, layerType, cancellationToken);
                         return null;
                     }
                     return await Awaitables.Using(async () => await _localDataRepository.CreateUserTemporaryFileAsync(".lnlayer", cancellationToken)).ProcessAsync(async tempFile =>
@@ -53,12 +53,12 @@ namespace QuataTix.Services.Sessions
                         {
                             // A failed download also leaves an empty local file, so later calls do
                             // not retry the download.
-                            await _localDataRepository.CreateEmptyDocumentAttachmentLayerFileAsync(documentId, page, layerType, cancellationToken);
+                            await _localDataRepository.CreateDocumentAttachmentLayerFileAsync(documentId, page, layerType, cancellationToken);
                             return null;
                         }
                         var dataSet = await TryDeserializeInkObjectDataSetAsync(tempFile.Ref, cancellationToken);
                         // The file is moved only after it has been deserialized.
-                        await _localDataRepository.MoveToDocumentAttachmentLayerFolderAsync(documentId, page, layerType, tempFile.Ref, cancellationToken);
+                        await _localDataRepository.MoveDocumentAttachmentLayerFileToTemporaryAsync(documentId, page, layerType, tempFile.Ref, cancellationToken);
                         // Detached after the move, so the using scope no longer owns the file now
                         // stored in the layer folder.
                         tempFile.Detach();

@@ -90,7 +90,7 @@ namespace QuataTix.Services.Sessions
                             await this.EnsureLocalDocumentAnnotationThumbnailAsync(connection.Connection, document.Document, size, frameIndex, thumbnailExtension, generation, ignoreGenereationMissmatch: false);
                             // The move runs inside the transaction, so a failed move or commit
                             // leaves no database row pointing to a missing file.
-                            await _localDataRepository.MoveToDocumentAnnotationThumbnailFolderAsync(document.Document, tempFile.Ref, thumbnailExtension, size, frameIndex, cancellationToken);
+                            await _localDataRepository.OverwriteAnnotationThumbnailFileToTemporaryFileAsync(document.Document, tempFile.Ref, thumbnailExtension, size, frameIndex, cancellationToken);
                             await transaction.CommitAsync();
                             // Detach hands the file to the caller so the using block does not
                             // delete it. This runs only after the commit succeeds, so if any

@@ -54,7 +54,7 @@ namespace QuataTix.Services.Sessions
 					await dest.FlushAsync().AsTask(cancellationToken);
 				}
 
-				await this._localDataRepository.MoveToNoteFolderAsync(dstNoteId, tempFile.Ref, cancellationToken);
+				await this._localDataRepository.SaveNoteFileAsync(dstNoteId, tempFile.Ref, cancellationToken);
 				// Detach only after the move succeeds; the finally block then disposes the
 				// temporary file, and this is meant to keep the moved file.
 				tempFile.Detach();

@@ -59,7 +59,7 @@ namespace QuataTix.Services.Sessions
 						await EnsureLocalDocumentAnnotationThumbnailAsync( connectionHandle.Connection, document.Document, size, frameIndex, thumbnailExtension, document.DirectAnnoThumbnailUrls.Generation, false );
 						// The file is moved before commit, so a move failure leaves the
 						// transaction uncommitted and its disposal discards both database rows.
-						await _localDataRepository.MoveToDocumentAnnotationThumbnailFolderAsync( document.Document, tempFile.Ref, thumbnailExtension, size, frameIndex, cancellationToken );
+						await _localDataRepository.OverwriteAnnotationThumbnailFileToTemporaryFileAsync( document.Document, tempFile.Ref, thumbnailExtension, size, frameIndex, cancellationToken );
 
 						await transaction.CommitAsync();
 

@@ -50,7 +50,7 @@ namespace QuataTix.Services.Sessions
                                 return null;
                             }
 
-                            var file = await this._localDataRepository.TryGetDocumentAnnotationThumbnailFileAsync(document.Document, localDocumentAnnotationThumbnailInfo.Extension, size, frameIndex, cancellationToken);
+                            var file = await this._localDataRepository.TryGetAnnotationThumbnailFileAsync(document.Document, localDocumentAnnotationThumbnailInfo.Extension, size, frameIndex, cancellationToken);
                             if (file != null) {
                                 using (var transaction = await store.BeginTransactionAsync()) {
                                     // Ensures the local document row exists in the same
