@@ -24,7 +24,7 @@ namespace DravoNia.Foundation
         /// <summary>
         /// Returns true if value is NaN or Infinity; otherwise, false.
         /// </summary>
-        public static bool IsNaNOrInfinity(double value)
+        public static bool IsNaNOrInfinity(this double value)
         {
             // Tests only for NaN and Infinity; finite values pass, including zero.
             return (Double.IsNaN(value) || Double.IsInfinity(value));
@@ -64,7 +64,7 @@ namespace DravoNia.Foundation
         /// <param name="left">The value to compare.</param>
         /// <param name="right">The value to compare.</param>
         /// <returns>Returns true if left-right is almost zero.</returns>
-        public static bool AlmostEquals(double left, double right)
+        public static bool AlmostEquals(this double left, double right)
         {
             // NaN is never equal to NaN under ==, so both-NaN is handled here to make the
             // comparison reflexive.
@@ -96,7 +96,7 @@ namespace DravoNia.Foundation
         /// <param name="left">The value to compare.</param>
         /// <param name="right">The value to compare.</param>
         /// <returns>Returns true if left-right is almost zero.</returns>
-        public static bool AlmostEquals(Rect left, Rect right)
+        public static bool AlmostEquals(this Rect left, Rect right)
         {
             // All four components must match within the tolerance. Empty rects carry infinite or
             // NaN components, which the scalar overload handles.

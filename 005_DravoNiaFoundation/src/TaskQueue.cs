@@ -20,7 +20,68 @@ namespace DravoNia.Foundation {
 
         private readonly HashSet<IJob> _runnings = new HashSet<IJob>();
 
+        private readonly int _maxTaskCount = Concurrency;
+
+        private readonly Queue<QueuedTaskTicket> _tickets = new Queue<QueuedTaskTicket>();
+
+        private int _ticketWorkerCount;
+
         #endregion Fields
+
+        public TaskQueue() {
+        }
+
+        /// <summary>
+        /// At most maxTaskCount registered tasks run at once; Post jobs keep their own single slot.
+        /// </summary>
+        public TaskQueue(int maxTaskCount) {
+            _maxTaskCount = maxTaskCount;
+        }
+
+        /// <summary>
+        /// Raised with the exception of a registered task that failed other than by cancellation.
+        /// </summary>
+        public event QueuedTaskExceptionOccurredEventHandler ExceptionOccurred;
+
+        /// <summary>
+        /// Queues process with its id; the returned handle cancels it while it waits or runs.
+        /// </summary>
+        public IQueuedTaskHandle Register(Func<Guid, CancellationToken, Task> process, Guid id) {
+            var ticket = new QueuedTaskTicket(process, id);
+            lock (_tickets) {
+                _tickets.Enqueue(ticket);
+                if (_ticketWorkerCount >= _maxTaskCount) {
+                    return ticket;
+                }
+                _ticketWorkerCount++;
+            }
+            ProcessTickets();
+            return ticket;
+        }
+
+        /// <summary>
+        /// One worker: runs tickets in order until none is left.
+        /// </summary>
+        private async void ProcessTickets() {
+            for (; ; ) {
+                QueuedTaskTicket ticket;
+                lock (_tickets) {
+                    if (_tickets.Count == 0) {
+                        _ticketWorkerCount--;
+                        return;
+                    }
+                    ticket = _tickets.Dequeue();
+                }
+                using (ticket) {
+                    try {
+                        await ticket.RunAsync(ticket.Id, ticket.CanecllationToken);
+                    } catch (OperationCanceledException) {
+                    } catch (Exception ex) {
+                        ExceptionOccurred?.Invoke(this, new QueuedTaskExceptionOccurredEventArgs(ex));
+                    }
+                }
+            }
+        }
 
         #region Properties
 

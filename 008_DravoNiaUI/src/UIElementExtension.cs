@@ -22,7 +22,7 @@ namespace DravoNia.UI
         /// <summary>
         /// toFrontを最前面、他の要素は最前面でないよう、ZIndexを並び替え
         /// </summary>
-        public static void BringToFront(IEnumerable<UIElement> members, UIElement toFront)
+        public static void BringToFront(this IEnumerable<UIElement> members, UIElement toFront)
         {
             if (members == null)
             {
@@ -44,7 +44,7 @@ namespace DravoNia.UI
         /// <summary>
         /// toFront(降順で並びかえられている)を最前面、他の要素は最前面でないよう、ZIndexを並び替え
         /// </summary>
-        public static void BringToFront(IEnumerable<UIElement> members, IEnumerable<UIElement> toFront)
+        public static void BringToFront(this IEnumerable<UIElement> members, IEnumerable<UIElement> toFront)
         {
             // The chosen elements keep their relative order among themselves above all others.
             var ordered = toFront.OrderBy(Canvas.GetZIndex).ToList();
@@ -66,7 +66,7 @@ namespace DravoNia.UI
         /// <summary>
         /// Packs ZIndex into 0..n-1, keeping order, so the values do not keep growing.
         /// </summary>
-        public static void TrimZIndex(IEnumerable<UIElement> members)
+        public static void TrimZIndex(this IEnumerable<UIElement> members)
         {
             var wrong = members.OrderBy(Canvas.GetZIndex).ToList();
             for (int i = 0; i < wrong.Count; i++)

@@ -46,7 +46,7 @@ namespace DravoNia.UI
         /// Lazy, one level only; children that fail to load or are not UIElements are left out, so
         /// indexes can have gaps.
         /// </summary>
-        public static IEnumerable<UIElement> GetChildren(UIElement element)
+        public static IEnumerable<UIElement> GetChildren(this UIElement element)
         {
             int count;
             if (!TryGetChildrenCount(element, out count)) yield break;

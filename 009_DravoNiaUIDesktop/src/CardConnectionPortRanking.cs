@@ -138,24 +138,24 @@ namespace DravoNia.UI.Desktop
         {
             switch (frameView.NodeState)
             {
-                case NodeState.Undefined:
+                case NodeState.Unconnected:
                     return PortLocation.Nowhere;
-                case NodeState.Source:
+                case NodeState.Folded:
                     return keepSocketPort ? frameView.PrevOutletPort : PortLocation.Nowhere;
-                case NodeState.Operation:
+                case NodeState.ConnectingToGroup:
                     return PortLocation.Nowhere;
-                case NodeState.OperationSrcTop:
-                case NodeState.OperationSrcBottom:
-                case NodeState.OperationSrcMiddle:
+                case NodeState.TopOfGroup:
+                case NodeState.TopOfFoldedGroup:
+                case NodeState.TopOfFoldedGroupAndConnectingToGroup:
                     return PortLocation.Left;
-                case NodeState.Termination:
+                case NodeState.InGroup:
                     return keepSocketPort ? frameView.PrevOutletPort : PortLocation.Nowhere;
-                case NodeState.TerminationOpeTop:
-                case NodeState.TerminationOpeMiddle:
+                case NodeState.EndOfGroup:
+                case NodeState.EndOfGroupAndConnectingToGroup:
                     return keepSocketPort ? frameView.PrevOutletPort : PortLocation.Nowhere;
-                case NodeState.OperationAlone:
+                case NodeState.Isolated:
                     return PortLocation.Left;
-                case NodeState.OperationAloneInTerminationGroup:
+                case NodeState.IsolatedAndConnectingToGroup:
                     return PortLocation.Left;
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -166,25 +166,25 @@ namespace DravoNia.UI.Desktop
         {
             switch (frameView.NodeState)
             {
-                case NodeState.Undefined:
+                case NodeState.Unconnected:
                     return PortLocation.Nowhere;
-                case NodeState.Source:
+                case NodeState.Folded:
                     return PortLocation.Nowhere;
-                case NodeState.Operation:
+                case NodeState.ConnectingToGroup:
                     return keepConnectorPort ? frameView.NextSourcePort : PortLocation.Nowhere;
-                case NodeState.OperationSrcTop:
-                case NodeState.OperationSrcBottom:
-                case NodeState.OperationSrcMiddle:
+                case NodeState.TopOfGroup:
+                case NodeState.TopOfFoldedGroup:
+                case NodeState.TopOfFoldedGroupAndConnectingToGroup:
                     return PortLocation.Right;
-                case NodeState.Termination:
+                case NodeState.InGroup:
                     return keepConnectorPort ? frameView.NextSourcePort : PortLocation.Nowhere;
-                case NodeState.TerminationOpeTop:
+                case NodeState.EndOfGroup:
                     return PortLocation.Nowhere;
-                case NodeState.TerminationOpeMiddle:
+                case NodeState.EndOfGroupAndConnectingToGroup:
                     return keepConnectorPort ? frameView.NextSourcePort : PortLocation.Nowhere;
-                case NodeState.OperationAlone:
+                case NodeState.Isolated:
                     return PortLocation.Right;
-                case NodeState.OperationAloneInTerminationGroup:
+                case NodeState.IsolatedAndConnectingToGroup:
                     return PortLocation.Right;
                 default:
                     throw new ArgumentOutOfRangeException();

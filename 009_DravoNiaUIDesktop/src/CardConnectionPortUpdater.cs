@@ -23,15 +23,15 @@ namespace DravoNia.UI.Desktop
         {
             switch (rootView.NodeState)
             {
-                case NodeState.Undefined:
-                case NodeState.Source:
+                case NodeState.Unconnected:
+                case NodeState.Folded:
                     break;
-                case NodeState.Operation:
+                case NodeState.ConnectingToGroup:
                     yield return rootView;
                     break;
-                case NodeState.OperationSrcTop:
-                case NodeState.OperationSrcMiddle:
-                case NodeState.OperationSrcBottom:
+                case NodeState.TopOfGroup:
+                case NodeState.TopOfFoldedGroupAndConnectingToGroup:
+                case NodeState.TopOfFoldedGroup:
                     var topViewInOpeGroup = rootView.GetTopOfGroupView();
                     yield return topViewInOpeGroup;
                     var srcViewInOpeGroup = topViewInOpeGroup.GetVisiblePrevView();
@@ -40,13 +40,13 @@ namespace DravoNia.UI.Desktop
                         yield return srcViewInOpeGroup;
                     }
                     break;
-                case NodeState.Termination:
-                case NodeState.TerminationOpeTop:
-                case NodeState.TerminationOpeMiddle:
+                case NodeState.InGroup:
+                case NodeState.EndOfGroup:
+                case NodeState.EndOfGroupAndConnectingToGroup:
                     yield return rootView.GetTopOfGroupView();
                     break;
-                case NodeState.OperationAlone:
-                case NodeState.OperationAloneInTerminationGroup:
+                case NodeState.Isolated:
+                case NodeState.IsolatedAndConnectingToGroup:
                     var topView = rootView.GetTopOfGroupView();
                     yield return topView;
                     var prevView = topView.GetVisiblePrevView();
@@ -72,7 +72,7 @@ namespace DravoNia.UI.Desktop
             {
                 yield return currentView;
                 currentView = outView;
-                if (currentView.ViewModel.Prev.AsDifferentGroup)
+                if (currentView.ViewModel.Socket.AsDifferentGroup)
                 {
                     break;
                 }
@@ -92,7 +92,7 @@ namespace DravoNia.UI.Desktop
         private PortLocation DecideDestinationPort(CardFrameView destinationView,
             bool keepDestinationConnectorPort)
         {
-            if ((destinationView.ViewModel.Prev.AsDifferentGroup) ||
+            if ((destinationView.ViewModel.Socket.AsDifferentGroup) ||
                 (keepDestinationConnectorPort))
             {
                 var dstBestDstPortEntry0 = _targetRanking
@@ -184,7 +184,7 @@ namespace DravoNia.UI.Desktop
 
         /// <summary>
         /// While dragging, only the link into the socket card and the link out of the connector
-        /// card are refreshed; a connector card in Source state is handled from the top of its
+        /// card are refreshed; a connector card in Folded state is handled from the top of its
         /// group.
         /// </summary>
         public void UpdatePortsForDragging(CardFrameView socketSide, CardFrameView connectorSide)
@@ -194,7 +194,7 @@ namespace DravoNia.UI.Desktop
             {
                 UpdateConnectionPorts(socketPrevView, socketSide, false);
             }
-            if (connectorSide.NodeState == NodeState.Source)
+            if (connectorSide.NodeState == NodeState.Folded)
             {
                 var connectorParentView = connectorSide.GetTopOfGroupView();
                 var connectorNextView = connectorParentView.GetVisibleNextView();

@@ -1,4 +1,4 @@
-namespace QuataTix.UI.Desktop
+namespace DravoNia.UI.Desktop
 {
     /// <summary>
     /// Raised while a card is being dragged over the desktop.

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 
-namespace QuataTix.UI.Desktop
+namespace DravoNia.UI.Desktop
 {
     /// <summary>
     /// Drop handlers return a Task, so the handler's async work can be awaited.

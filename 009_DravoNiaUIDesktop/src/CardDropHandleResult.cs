@@ -1,4 +1,4 @@
-namespace QuataTix.UI.Desktop
+namespace DravoNia.UI.Desktop
 {
     /// <summary>
     /// Outcome of a drop; Removed means the dragged card was taken off the desktop.

@@ -174,12 +174,12 @@ namespace DravoNia.UI.Desktop
 
         private static void LayoutConnectorDestination(ICardViewModel viewModel)
         {
-            if (viewModel.Next == null || viewModel.Next.AsDifferentGroup)
+            if (viewModel.Connector == null || viewModel.Connector.AsDifferentGroup)
             {
                 return;
             }
             var frameBounds = GetFrameBounds(viewModel);
-            viewModel.Next.Outlet.Position = GetLeftBesidePosition(frameBounds);
+            viewModel.Connector.Destination.Position = GetLeftBesidePosition(frameBounds);
         }
 
         /// <summary>
@@ -193,7 +193,7 @@ namespace DravoNia.UI.Desktop
                 return Rect.Empty;
             }
             // A folded card heading its own group only moves its connector end.
-            if (viewModel.Prev == null || viewModel.Prev.AsDifferentGroup)
+            if (viewModel.Socket == null || viewModel.Socket.AsDifferentGroup)
             {
                 LayoutConnectorDestination(viewModel);
                 return Rect.Empty;

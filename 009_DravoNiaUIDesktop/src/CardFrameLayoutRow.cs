@@ -77,7 +77,7 @@ namespace DravoNia.UI.Desktop
             {
                 // A folded card inside its group is not counted, since it is laid out apart from
                 // the row.
-                if (entry.ViewModel.IsFolded && entry.ViewModel.Prev != null && !entry.ViewModel.Prev.AsDifferentGroup)
+                if (entry.ViewModel.IsFolded && entry.ViewModel.Socket != null && !entry.ViewModel.Socket.AsDifferentGroup)
                 {
                     return false;
                 }

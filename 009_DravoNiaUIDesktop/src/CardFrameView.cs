@@ -8,9 +8,8 @@ using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Media.Animation;
 using DravoNia.Foundation;
-using DravoNia.Foundation.Mementos;
+using DravoNia.Annotations;
 using DravoNia.Series;
-using DravoNia.UI.Desktop.Properties;
 
 namespace DravoNia.UI.Desktop
 {
@@ -61,7 +60,7 @@ namespace DravoNia.UI.Desktop
 
                 if (ViewModel != null)
                 {
-                    if (ViewModel.Next == null || ViewModel.Next.AsDifferentGroup)
+                    if (ViewModel.Connector == null || ViewModel.Connector.AsDifferentGroup)
                     {
                         GetTopOfGroupView()?.NotifyEndTransition();
                     }
@@ -259,7 +258,7 @@ namespace DravoNia.UI.Desktop
         public static readonly DependencyProperty NodeStateProperty =
             DependencyProperty.Register(
                 "NodeState", typeof (NodeState), typeof (CardFrameView), 
-                new PropertyMetadata(NodeState.Unbound, OnNodeStateChanged)
+                new PropertyMetadata(NodeState.Unconnected, OnNodeStateChanged)
                 );
 
         // The connector starts at the frame's top-right corner. The roll view is hidden while the
@@ -362,6 +361,15 @@ namespace DravoNia.UI.Desktop
                 // Without a suck storyboard in the template, the card just moves to the spot.
                 MoveTo(retrievePosition);
             }
+        }
+
+        // The sucked frame settles on the retrieved position, and its link is shown again.
+        private void SuckStoryboard_Completed(object sender, object e)
+        {
+            SuckStoryboard.Completed -= SuckStoryboard_Completed;
+            IsSucked = false;
+            SetFrameLeftTop(ViewModelLeftTop);
+            UpdateConnectionView();
         }
 
         // Returns false when there is no view model, or when both coordinates differ by less than
@@ -514,6 +522,19 @@ namespace DravoNia.UI.Desktop
         // ================================================================
         #region Initialize / Dispose etc.
 
+        public CardFrameView()
+        {
+            DefaultStyleKey = typeof(CardFrameView);
+            // The link and the connector live on the desktop panel beside the card, and are shown
+            // only once a link is made or the connector is dragged.
+            ConnectionView = new CardConnectionView { Owner = this, Visibility = Visibility.Collapsed };
+            ConnectorView = new CardConnectorView { Visibility = Visibility.Collapsed };
+            _viewModelPositionMonitor = new DependencyPropertyReference();
+            _viewModelPositionMonitor.PropertyChanged += _viewModelPositionMonitor_PropertyChanged;
+            DataContextChanged += CardFrameView_DataContextChanged;
+            Loaded += CardFrameView_Loaded;
+        }
+
         protected override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
@@ -604,8 +625,8 @@ namespace DravoNia.UI.Desktop
                     this.SafeClearValue(LabelProperty);
                     _viewModelPositionMonitor.Unsubscribe();
                     // Set after clearing so that the state change callback still fires with
-                    // Unbound.
-                    NodeState = NodeState.Unbound;
+                    // Unconnected.
+                    NodeState = NodeState.Unconnected;
                 }
             }
             finally
@@ -728,10 +749,10 @@ namespace DravoNia.UI.Desktop
             if (!_isLoaded || !_isTemplateAvailable || !IsSizeAvailable || ViewModel == null) { return; }
             if (ConnectionView.Visibility != Visibility.Visible) { return; }
 
-            if (ViewModel.Next == null) { return; }
+            if (ViewModel.Connector == null) { return; }
 
             var state = NodeState;
-            if (state == NodeState.FoldedGroup || state == NodeState.ExpandedGroup)
+            if (state == NodeState.TopOfFoldedGroup || state == NodeState.TopOfFoldedGroupAndConnectingToGroup)
             {
                 // For a group top, right and bottom ports use the frame shifted 5 pixels right but
                 // not down, matching the under frame horizontally.
@@ -754,7 +775,7 @@ namespace DravoNia.UI.Desktop
             if (cardBounds.IsEmpty) { return; }
             // While waiting for an unfold, the port saved before the group was laid out is used,
             // so the link does not jump mid-animation.
-            if (_waitTransitionUsage == WaitTransitionUsage.Unfolded)
+            if (_waitTransitionUsage == WaitTransitionUsage.UnfoldingGroup)
             {
                 ConnectionView.SetSourcePosition(_unfoldingNextSourcePort, GetPortPosition(cardBounds, _unfoldingNextSourcePort));
             }
@@ -769,7 +790,7 @@ namespace DravoNia.UI.Desktop
         {
             if (!_isLoaded || !_isTemplateAvailable || !IsSizeAvailable || ViewModel == null) { return; }
 
-            if (ViewModel.Prev == null) { return; }
+            if (ViewModel.Socket == null) { return; }
 
             if (HasGroupGrip)
             {
@@ -809,12 +830,12 @@ namespace DravoNia.UI.Desktop
             UpdateNextSourcePosition();
             UpdatePrevOutletPosition();
 
-            var foldingTransition = oldState.FoldingTransitionFrom(newState);
+            var foldingTransition = NodeStateExtension.FoldingTransitionFrom(oldState, newState);
             HandleFoldingTransition(foldingTransition);
 
-            ConnectionView.GoToState(newState.ToConnectionState(_waitTransitionUsage), foldingTransition != FoldingTransition.None);
+            ConnectionView.GoToState((ConnectionState)newState.ToConnectorState(_waitTransitionUsage), foldingTransition != FoldingTransition.Unchanged);
 
-            VisualStateManager.GoToState(this, newState.ToCardContainerViewState(), foldingTransition != FoldingTransition.None);
+            VisualStateManager.GoToState(this, newState.ToCardContainerViewState(), foldingTransition != FoldingTransition.Unchanged);
         }
         private void UpdateViewStates()
         {
@@ -823,7 +844,7 @@ namespace DravoNia.UI.Desktop
             UpdateNextSourcePosition();
             UpdatePrevOutletPosition();
 
-            ConnectionView.GoToState(NodeState.ToConnectionState(_waitTransitionUsage), false);
+            ConnectionView.GoToState((ConnectionState)NodeState.ToConnectorState(_waitTransitionUsage), false);
 
             VisualStateManager.GoToState(this, NodeState.ToCardContainerViewState(), false);
         }
@@ -836,12 +857,12 @@ namespace DravoNia.UI.Desktop
 
             switch (foldingTransition)
             {
-                case FoldingTransition.None:
-                case FoldingTransition.FoldGroup:
-                case FoldingTransition.UnfoldGroup:
+                case FoldingTransition.Unchanged:
+                case FoldingTransition.FoldingToOver:
+                case FoldingTransition.UnfoldingFromOver:
                     break;
 
-                case FoldingTransition.ExitToParentGroup:
+                case FoldingTransition.FoldingToUnder:
                 {
                     // Leaving a group means the card's model moves to the centre of the top card's
                     // under frame and animates there over 500 ms. This assumes GetTopOfGroupView
@@ -853,7 +874,7 @@ namespace DravoNia.UI.Desktop
                     break;
                 }
 
-                case FoldingTransition.EnterToParentGroup:
+                case FoldingTransition.UnfoldingFromUnder:
                 {
                     // Entering a group animates from the top card's under-frame centre back to the
                     // card's own place. The model position is not changed.
@@ -884,12 +905,12 @@ namespace DravoNia.UI.Desktop
             }
             else
             {
-                var state = NodeState.ToConnectionState(_waitTransitionUsage);
+                var state = (ConnectionState)NodeState.ToConnectorState(_waitTransitionUsage);
                 switch (state)
                 {
                     case ConnectionState.Invisible:
                         // With a next card, an Invisible state leaves the current link as it is.
-                        if (ViewModel.Next == null)
+                        if (ViewModel.Connector == null)
                         {
                             DisconnectView();
                         }
@@ -899,16 +920,16 @@ namespace DravoNia.UI.Desktop
                         }
                         break;
                     
-                    // A folded group links straight to its own next card.
-                    case ConnectionState.FoldedGroup:
+                    // A node-to-node link goes straight to the next card.
+                    case ConnectionState.Node2Node:
                         ConnectViewToCard();
                         break;
 
-                    case ConnectionState.ConnectingToGroup:
+                    case ConnectionState.Node2Group:
                         ConnectViewToGroup();
                         break;
 
-                    case ConnectionState.ExpandedGroup:
+                    case ConnectionState.Group2Group:
                         ConnectViewToGroup();
                         break;
 
@@ -967,13 +988,13 @@ namespace DravoNia.UI.Desktop
             }
 
             var groupEndView = ViewModel.GetEndOfGroup();
-            if (groupEndView.Next == null)
+            if (groupEndView.Connector == null)
             {
                 DisconnectView();
                 return;
             }
 
-            var targetView = Owner.CardFrameViewFromItem(groupEndView.Next.Outlet);
+            var targetView = Owner.CardFrameViewFromItem(groupEndView.Connector.Destination);
             if (targetView == null)
             {
                 DisconnectView();
@@ -982,7 +1003,7 @@ namespace DravoNia.UI.Desktop
 
             // While waiting for an unfold, the end point is copied once instead of tracked, so the
             // link does not follow cards that are still moving.
-            if (_waitTransitionUsage == WaitTransitionUsage.Unfolded)
+            if (_waitTransitionUsage == WaitTransitionUsage.UnfoldingGroup)
             {
                 UnbindDestinationFrameView();
                 ConnectionView.SetDestinationPosition(targetView.PrevOutletPort, targetView.PrevOutletPosition);
@@ -1002,20 +1023,20 @@ namespace DravoNia.UI.Desktop
         // Links to the next card directly, following the same rules as ConnectViewToGroup.
         private void ConnectViewToCard()
         {
-            if (Owner == null || ViewModel?.Next == null)
+            if (Owner == null || ViewModel?.Connector == null)
             {
                 DisconnectView();
                 return;
             }
 
-            var targetView = Owner.CardFrameViewFromItem(ViewModel.Next.Outlet);
+            var targetView = Owner.CardFrameViewFromItem(ViewModel.Connector.Destination);
             if (targetView == null)
             {
                 DisconnectView();
                 return;
             }
 
-            if (_waitTransitionUsage == WaitTransitionUsage.Unfolded)
+            if (_waitTransitionUsage == WaitTransitionUsage.UnfoldingGroup)
             {
                 UnbindDestinationFrameView();
                 ConnectionView.SetDestinationPosition(targetView.PrevOutletPort, targetView.PrevOutletPosition);
@@ -1031,18 +1052,18 @@ namespace DravoNia.UI.Desktop
             }
         }
 
-        // An Unattached card is hidden in its group, so the group top's previous card is used. If
+        // A Folded card is hidden in its group, so the group top's previous card is used. If
         // the previous card is itself hidden in another group, that group's top view is returned.
         public CardFrameView GetVisiblePrevView()
         {
             if (Owner == null || ViewModel == null) { return null; }
 
-            var prev = ViewModel.State == NodeState.Unattached
-                ? ViewModel.GetTopOfGroup().Prev
-                : ViewModel.Prev;
+            var prev = ViewModel.State == NodeState.Folded
+                ? ViewModel.GetTopOfGroup().Socket
+                : ViewModel.Socket;
             if (prev == null) { return null; }
 
-            if (prev.AsDifferentGroup && prev.Source.State == NodeState.Unattached)
+            if (prev.AsDifferentGroup && prev.Source.State == NodeState.Folded)
             {
                 return Owner.CardFrameViewFromItem(prev.Source.GetTopOfGroup());
             }
@@ -1055,12 +1076,12 @@ namespace DravoNia.UI.Desktop
 
             // For a card inside a group or at a group top, the next card is the one after the end
             // of the group.
-            var next = ViewModel.State == NodeState.Unattached || ViewModel.State == NodeState.ExpandedGroup || ViewModel.State == NodeState.FoldedGroup
-                    ? ViewModel.GetEndOfGroup().Next
-                    : ViewModel.Next;
+            var next = ViewModel.State == NodeState.Folded || ViewModel.State == NodeState.TopOfFoldedGroupAndConnectingToGroup || ViewModel.State == NodeState.TopOfFoldedGroup
+                    ? ViewModel.GetEndOfGroup().Connector
+                    : ViewModel.Connector;
             if (next == null) { return null; }
 
-            return Owner.CardFrameViewFromItem(next.Outlet);
+            return Owner.CardFrameViewFromItem(next.Destination);
         }
 
         public CardFrameView GetTopOfSeriesView()
@@ -1172,12 +1193,12 @@ namespace DravoNia.UI.Desktop
         public bool TryInterruptInto(CardConnectionView connectionView, out CardFrameView fromGroup)
         {
             var view = connectionView.Owner;
-            if (view.NodeState == NodeState.ExpandedGroup || view.NodeState == NodeState.FoldedGroup)
+            if (view.NodeState == NodeState.TopOfFoldedGroupAndConnectingToGroup || view.NodeState == NodeState.TopOfFoldedGroup)
             {
                 view = view.GetEndOfGroupView();
             }
 
-            var conection = view.ViewModel.GetNextConnection();
+            var conection = view.ViewModel.GetOwnedConnection();
             if (conection == null)
             {
                 fromGroup = null;
@@ -1185,7 +1206,7 @@ namespace DravoNia.UI.Desktop
             }
 
             var visiblePrevView = GetVisiblePrevView() ?? GetVisibleNextView();
-            if (!ViewModel.TryInterruptAsBelongToSourceInto(conection))
+            if (!ViewModel.TryInterruptInto(conection))
             {
                 fromGroup = null;
                 return false;
@@ -1204,16 +1225,16 @@ namespace DravoNia.UI.Desktop
         public bool TryConnectTo(CardGroupGripView targetView)
         {
             var targetFrame = targetView.Owner;
-            return ViewModel.TryConnectTo(targetFrame.ViewModel, ConnectingOption.ToTopOfWholeGroupWithAutoExpand);
+            return ViewModel.TryConnectTo(targetFrame.ViewModel, ConnectingOption.AsSameGroup);
         }
 
         // Called by the last card of a group when its transition ends. It clears the wait and
         // redraws with the ordinary connection states.
         void NotifyEndTransition()
         {
-            if (_waitTransitionUsage == WaitTransitionUsage.None) { return; }
+            if (_waitTransitionUsage == WaitTransitionUsage.NotWait) { return; }
 
-            _waitTransitionUsage = WaitTransitionUsage.None;
+            _waitTransitionUsage = WaitTransitionUsage.NotWait;
             UpdateViewStates();
         }
 
@@ -1222,24 +1243,25 @@ namespace DravoNia.UI.Desktop
         // them.
         public void UnfoldGroupView()
         {
-            if (NodeState != NodeState.FoldedGroup && NodeState != NodeState.ExpandedGroup) { return; }
-            if (_waitTransitionUsage != WaitTransitionUsage.None) { return; }
+            if (NodeState != NodeState.TopOfFoldedGroup && NodeState != NodeState.TopOfFoldedGroupAndConnectingToGroup) { return; }
+            if (_waitTransitionUsage != WaitTransitionUsage.NotWait) { return; }
 
             _unfoldingNextSourcePort = _nextSourcePort;
 
             CardFrameAutoLayout.LayoutGroupView(this);
-            // A FoldedGroup waits as Unfolded, and an ExpandedGroup waits as Folded.
-            _waitTransitionUsage = NodeState == NodeState.FoldedGroup ? WaitTransitionUsage.Unfolded : WaitTransitionUsage.Folded;
+            // A TopOfFoldedGroup waits as UnfoldingGroup, and a TopOfFoldedGroupAndConnectingToGroup waits as
+            // UnfoldingConnectedGroup.
+            _waitTransitionUsage = NodeState == NodeState.TopOfFoldedGroup ? WaitTransitionUsage.UnfoldingGroup : WaitTransitionUsage.UnfoldingConnectedGroup;
             ViewModel.UnfoldGroup();
         }
-        // Only a card whose state is ConnectingToGroup can fold, and only when nothing is pending.
+        // Only a card whose state is TopOfGroup can fold, and only when nothing is pending.
         // The wait is set before the view model folds, for the same reason as in UnfoldGroupView.
         public void FoldGroupView()
         {
-            if (NodeState != NodeState.ConnectingToGroup) { return; }
-            if (_waitTransitionUsage != WaitTransitionUsage.None) { return; }
+            if (NodeState != NodeState.TopOfGroup) { return; }
+            if (_waitTransitionUsage != WaitTransitionUsage.NotWait) { return; }
 
-            _waitTransitionUsage = WaitTransitionUsage.ForFold;
+            _waitTransitionUsage = WaitTransitionUsage.FoldingGroup;
             ViewModel.FoldGroup();
         }
 

@@ -244,7 +244,7 @@ namespace DravoNia.UI.Desktop
             // Inside groups the flat index does not address the group's list, so the position is
             // looked up again by item.
             var draggingPosition = GroupLocationFromItem(draggingLocation.Item);
-            view.CollectionGroups[draggingPosition.GroupIndex].GroupItems.RemoveAt(draggingPosition.GroupItemIndex);
+            ((Windows.UI.Xaml.Data.ICollectionViewGroup)view.CollectionGroups[draggingPosition.GroupIndex]).GroupItems.RemoveAt(draggingPosition.GroupItemIndex);
         }
 
         private void root_DragEnter(object sender, DragEventArgs e)
@@ -547,7 +547,7 @@ namespace DravoNia.UI.Desktop
             // group-local indexes. Which branch is taken is still decided from the flat indexes.
             if (draggingPosition.GroupIndex == insertingPosition.GroupIndex)
             {
-                var insertingGroup = view.CollectionGroups[draggingPosition.GroupIndex];
+                var insertingGroup = (Windows.UI.Xaml.Data.ICollectionViewGroup)view.CollectionGroups[draggingPosition.GroupIndex];
                 insertingGroup.GroupItems.RemoveAt(draggingPosition.GroupItemIndex);
                 switch (insertingLocation.Place)
                 {
@@ -594,8 +594,8 @@ namespace DravoNia.UI.Desktop
             {
                 // Across groups, removal from the source group does not shift positions in the
                 // target group, so no "- 1" correction is needed.
-                view.CollectionGroups[draggingPosition.GroupIndex].GroupItems.RemoveAt(draggingPosition.GroupItemIndex);
-                var insertingGroup = view.CollectionGroups[insertingPosition.GroupIndex];
+                ((Windows.UI.Xaml.Data.ICollectionViewGroup)view.CollectionGroups[draggingPosition.GroupIndex]).GroupItems.RemoveAt(draggingPosition.GroupItemIndex);
+                var insertingGroup = (Windows.UI.Xaml.Data.ICollectionViewGroup)view.CollectionGroups[insertingPosition.GroupIndex];
                 switch (insertingLocation.Place)
                 {
                     case InsertingPlace.AtFront:

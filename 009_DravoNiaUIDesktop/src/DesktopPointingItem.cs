@@ -1,4 +1,4 @@
-namespace QuataTix.UI.Desktop
+namespace DravoNia.UI.Desktop
 {
     /// <summary>
     /// What lies under the pointer on the desktop.

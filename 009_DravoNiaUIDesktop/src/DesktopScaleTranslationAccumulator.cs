@@ -97,17 +97,17 @@ namespace DravoNia.UI.Desktop
                 var right = -(screen.Right - screenWidth);
                 var leftLimit = Math.Min(left, right);
                 var rightLimit = Math.Max(left, right);
-                var tx = Math2D.Clamp(transform.TranslateX, leftLimit, rightLimit);
+                var clippedX = Math2D.Clamp(transform.TranslateX, leftLimit, rightLimit);
                 var top = -screen.Top;
                 var bottom = -(screen.Bottom - screenHeight);
                 var topLimit = Math.Min(top, bottom);
                 var bottomLimit = Math.Max(top, bottom);
-                var ty = Math2D.Clamp(transform.TranslateY, topLimit, bottomLimit);
-                return new Point(tx, ty);
+                var clippedY = Math2D.Clamp(transform.TranslateY, topLimit, bottomLimit);
+                return new Point(clippedX, clippedY);
             }
 
             // Do nothing when content is all in bounds.
-            var screenWidthOnlyTransform = transform.ScaleOnly();
+            var screenWidthOnlyTransform = new ScaleTranslation(transform.ScaleX, transform.ScaleY, 0, 0);
             // Passing border margin at least
             var viewportMargin = Math2D.Clamp(ViewportMargin * screenWidthOnlyTransform.ScaleY, MinViewportMargin, Math.Min(screenWidth * 0.5, screenHeight * 0.5));
             var dest = screenWidthOnlyTransform.TransformRect(contentBounds);

@@ -269,7 +269,7 @@ namespace DravoNia.UI.Desktop
 
         /// <summary>
         /// The union of all existing cards, plus their group grips where they have one. Cards in
-        /// the Unexistence state are left out.
+        /// the Folded state are left out.
         /// </summary>
         private Rect GetContentBounds()
         {
@@ -278,7 +278,7 @@ namespace DravoNia.UI.Desktop
             var bounds = Rect.Empty;
             foreach (var frameView in EnumerateFrameViews())
             {
-                if (frameView.NodeState == NodeState.Unexistence)
+                if (frameView.NodeState == NodeState.Folded)
                     continue;
                 bounds.Union(frameView.FrameBounds);
                 if (frameView.HasGroupGrip)
@@ -299,7 +299,7 @@ namespace DravoNia.UI.Desktop
             var newItemBounds = Rect.Empty;
             foreach (var frameView in _newItems)
             {
-                if (frameView.NodeState == NodeState.Unexistence)
+                if (frameView.NodeState == NodeState.Folded)
                     continue;
                 var bounds = frameView.FrameBounds;
                 bounds = bounds.Inflate(new Point(24, 24));
@@ -409,32 +409,32 @@ namespace DravoNia.UI.Desktop
             {
                 switch (frameView.NodeState)
                 {
-                    case NodeState.None:
+                    case NodeState.EndOfGroupAndConnectingToGroup:
                         break;
-                    case NodeState.Unexistence:
+                    case NodeState.Folded:
                         break;
-                    case NodeState.UnfoldedMiddle:
+                    case NodeState.InGroup:
                         break;
-                    case NodeState.UnfoldedEnd:
+                    case NodeState.EndOfGroup:
                         break;
-                    case NodeState.ReceivedUnfoldedMiddle:
+                    case NodeState.Isolated:
                         break;
-                    case NodeState.Single:
+                    case NodeState.Unconnected:
                         topViews.Add(frameView);
                         break;
-                    case NodeState.FoldedTop:
+                    case NodeState.TopOfFoldedGroup:
                         topViews.Add(frameView);
                         break;
-                    case NodeState.FoldedEnd:
+                    case NodeState.ConnectingToGroup:
                         topViews.Add(frameView);
                         break;
-                    case NodeState.UnfoldedTop:
+                    case NodeState.TopOfGroup:
                         topViews.Add(frameView);
                         break;
-                    case NodeState.ReceivedFoldedTop:
+                    case NodeState.TopOfFoldedGroupAndConnectingToGroup:
                         topViews.Add(frameView);
                         break;
-                    case NodeState.ReceivedUnfoldedTop:
+                    case NodeState.IsolatedAndConnectingToGroup:
                         topViews.Add(frameView);
                         break;
                     default:
@@ -449,7 +449,7 @@ namespace DravoNia.UI.Desktop
         }
 
         /// <summary>
-        /// Views outside the viewport, or in the Unexistence state, get Size.Empty. Views inside
+        /// Views outside the viewport, or in the Folded state, get Size.Empty. Views inside
         /// get their on-screen size.
         /// </summary>
         private void UpdateCardScale()
@@ -463,7 +463,7 @@ namespace DravoNia.UI.Desktop
             var scaleTranslation = CurrentDesktopScaleTranslation;
             foreach (var frameView in EnumerateFrameViews())
             {
-                if (frameView.NodeState == NodeState.Unexistence)
+                if (frameView.NodeState == NodeState.Folded)
                 {
                     frameView.SetViewSize(Size.Empty);
                     continue;
@@ -652,7 +652,7 @@ namespace DravoNia.UI.Desktop
             var isGroupView = false;
             // A card hidden inside a folded group is answered for the group's top view, as a 1 x 1
             // rect at that view's center.
-            if (frameView.NodeState == NodeState.Unexistence)
+            if (frameView.NodeState == NodeState.Folded)
             {
                 isGroupView = true;
                 frameView = frameView.GetTopOfGroupView();
@@ -814,7 +814,7 @@ namespace DravoNia.UI.Desktop
         {
             // A folded card whose previous card is in the same group takes its place from the
             // group, so it gets no entrance.
-            if (frameView.ViewModel.IsFolded && frameView.ViewModel.Prev != null && !frameView.ViewModel.Prev.AsDifferentGroup)
+            if (frameView.ViewModel.IsFolded && frameView.ViewModel.Socket != null && !frameView.ViewModel.Socket.AsDifferentGroup)
             {
                 frameView.ViewModel.EntranceTransition = CardEntranceTransition.None;
                 return;
@@ -966,7 +966,7 @@ namespace DravoNia.UI.Desktop
 
         public DesktopView()
         {
-            _cardConnectionPortUpdater = new CardConnectionPortUpdater(this);
+            _cardConnectionPortUpdater = new CardConnectionPortUpdater();
             // Reset in ItemsSourceReferencePropertyChanged.
             _isItemsInitialized = false; // Resetをサポート
             _newItems = new List<CardFrameView>(); // Resetされたらリセットされる
@@ -975,13 +975,15 @@ namespace DravoNia.UI.Desktop
             _pressedPointers = new HashSet<uint>();
             _desktopAccumulator = new DesktopScaleTranslationAccumulator();
 
-            _cardScaleHandler = new DirtyHandler(UpdateCardScale);
+            _cardScaleHandler = DirtyHandler.WithSyncCallback(TimeSpan.Zero, UpdateCardScale);
 
             CacheDisplayCalibration();
             // A DPI change refreshes the thresholds, which depend on physical size.
-            DisplayCallibration.DpiChanged += DesktopView_DpiChanged;
+            Windows.Graphics.Display.DisplayInformation.GetForCurrentView().DpiChanged += DesktopView_DpiChanged;
 
-            _itemsSourceReference = new DependencyPropertyReference(this, ItemsSourceProperty, ItemsSourceReferencePropertyChanged);
+            _itemsSourceReference = new DependencyPropertyReference();
+            _itemsSourceReference.PropertyChanged += ItemsSourceReferencePropertyChanged;
+            _itemsSourceReference.Subscribe(new Windows.UI.Xaml.Data.Binding { Source = this, Path = new PropertyPath("ItemsSource") });
 
             SizeChanged += DesktopView_SizeChanged;
         }
@@ -1545,11 +1547,11 @@ namespace DravoNia.UI.Desktop
                         BringToFront(gripCard);
 
                         // タップしたグリップがトグルボタンでもある
-                        if (gripCard.NodeState == NodeState.FoldedTop || gripCard.NodeState == NodeState.ReceivedFoldedTop)
+                        if (gripCard.NodeState == NodeState.TopOfFoldedGroup || gripCard.NodeState == NodeState.TopOfFoldedGroupAndConnectingToGroup)
                         {
                             gripCard.UnfoldGroupView();
                         }
-                        else if (gripCard.NodeState == NodeState.UnfoldedTop)
+                        else if (gripCard.NodeState == NodeState.TopOfGroup)
                         {
                             gripCard.FoldGroupView();
                         }
@@ -1589,7 +1591,7 @@ namespace DravoNia.UI.Desktop
                 {
                     // When a folded card connects, a target with a previous card in the same group
                     // leaves the auto-layout.
-                    if (container.DraggingView.ViewModel.IsFolded && !frameView.ViewModel.Prev.AsDifferentGroup)
+                    if (container.DraggingView.ViewModel.IsFolded && !frameView.ViewModel.Socket.AsDifferentGroup)
                     {
                         _layoutService.Remove(frameView);
                     }
@@ -1738,7 +1740,7 @@ namespace DravoNia.UI.Desktop
             IEnumerable<ICardViewModel> affectedItemsOnDrop;
             // Dropping a folded top card carries its whole group; any other card carries only
             // itself.
-            if (container.DraggingView.NodeState == NodeState.FoldedTop || container.DraggingView.NodeState == NodeState.ReceivedFoldedTop)
+            if (container.DraggingView.NodeState == NodeState.TopOfFoldedGroup || container.DraggingView.NodeState == NodeState.TopOfFoldedGroupAndConnectingToGroup)
             {
                 affectedItemsOnDrop = container.DraggingView.ViewModel.GetTopOfGroup().EnumerateUntilEndOfGroup().ToList();
             }

@@ -1,7 +1,7 @@
 using Windows.Foundation;
 using DravoNia.Series;
 
-namespace QuataTix.UI.Desktop
+namespace DravoNia.UI.Desktop
 {
     /// <summary>
     /// Card node on the desktop; SetPositionWithoutNotification moves it without raising a Position

@@ -1,6 +1,6 @@
 using Windows.UI.Xaml.Controls;
 
-namespace QuataTix.UI.Desktop
+namespace DravoNia.UI.Desktop
 {
     /// <summary>
     /// Maps a card view model to its frame view on the desktop panel.

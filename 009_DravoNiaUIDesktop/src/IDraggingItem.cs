@@ -1,4 +1,4 @@
-namespace QuataTix.UI.Desktop
+namespace DravoNia.UI.Desktop
 {
     public interface IDraggingItem
     {

@@ -1,6 +1,6 @@
 using Windows.Foundation;
 
-namespace QuataTix.UI.Desktop
+namespace DravoNia.UI.Desktop
 {
     public interface IKnownCardScreenRect
     {

@@ -1,4 +1,4 @@
-namespace QuataTix.UI.Desktop
+namespace DravoNia.UI.Desktop
 {
     /// <summary>
     /// Side of a card where a connector port sits; Nowhere means no port.

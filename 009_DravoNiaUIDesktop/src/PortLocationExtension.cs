@@ -8,7 +8,7 @@ namespace DravoNia.UI.Desktop
 		/// Returns the outward unit direction of a port side in screen coordinates, where Y grows
 		/// downward, so Top is (0, -1).
 		/// </summary>
-		public static Point ToUnitNormal(PortLocation socketPlace)
+		public static Point ToUnitNormal(this PortLocation socketPlace)
 		{
 			switch (socketPlace)
 			{

@@ -38,6 +38,11 @@ namespace DravoNia.UI.Lite
         /// </summary>
         private long _syncCount;
 
+        public AppPanel()
+        {
+            DefaultStyleKey = typeof(AppPanel);
+        }
+
         protected override void OnApplyTemplate()
         {
             base.OnApplyTemplate();

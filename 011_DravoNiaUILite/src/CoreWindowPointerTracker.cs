@@ -9,6 +9,9 @@ using DravoNia.Foundation;
 
 namespace DravoNia.UI.Lite
 {
+    // The platform recognizer, not DravoNia.UI.GestureRecognizer of the enclosing namespace.
+    using GestureRecognizer = Windows.UI.Input.GestureRecognizer;
+
     /// <summary>
     /// 画面上のポインタの移動を追跡するクラスです。
     /// </summary>
@@ -415,6 +418,30 @@ namespace DravoNia.UI.Lite
             Window.Current.CoreWindow.PointerPressed += CoreWindow_PointerPressed;
             Window.Current.CoreWindow.PointerReleased += CoreWindow_PointerReleased;
             _isActive = true;
+            OnStateChanged();
+            return true;
+        }
+
+        /// <summary>
+        /// 軌跡の検知を無効にします。
+        /// </summary>
+        /// <returns>状態が変化したかどうか</returns>
+        private bool Disable()
+        {
+            // Undoes Enable: pending points are dropped and every handler is detached.
+            if (!_isActive)
+            {
+                return false;
+            }
+            Window.Current.CoreWindow.PointerMoved -= CoreWindow_PointerMoved;
+            Window.Current.CoreWindow.PointerPressed -= CoreWindow_PointerPressed;
+            Window.Current.CoreWindow.PointerReleased -= CoreWindow_PointerReleased;
+            ClearPendingPoints();
+            _gestureRecognizer.Tapped -= _gestureRecognizer_Tapped;
+            _gestureRecognizer.ManipulationStarted -= _gestureRecognizer_ManipulationStarted;
+            _gestureRecognizer.ManipulationCompleted -= _gestureRecognizer_ManipulationCompleted;
+            _gestureRecognizer = null;
+            _isActive = false;
             OnStateChanged();
             return true;
         }

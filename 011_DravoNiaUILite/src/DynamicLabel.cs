@@ -63,6 +63,13 @@ namespace DravoNia.UI.Lite
         private readonly LoadingState _loadingState;
         public LoadingState LoadingState { get { return _loadingState; } }
 
+        public DynamicLabel()
+        {
+            DefaultStyleKey = typeof(DynamicLabel);
+            _loadingState = new LoadingState();
+            Loaded += UserNameLabel_Loaded;
+        }
+
         private void UserNameLabel_Loaded(object sender, RoutedEventArgs e)
         {
             if (_isLoaded) return;

@@ -117,6 +117,15 @@ namespace DravoNia.UI.Lite
             private set { SetValue(OnVisibleStateChangedCommandProperty, value); }
         }
 
+        public EdgeInOutDialogPanel()
+        {
+            DefaultStyleKey = typeof(EdgeInOutDialogPanel);
+            // Takes hit testing only while a dialog is shown.
+            IsHitTestVisible = false;
+            OnVisibleStateChangedCommand = UnsafeCommandFactory.FromSyncHandler<VisibleState>(new DravoNia.Foundation.ProcessState(), OnVisibleStateChanged);
+            Loaded += DialogPanel_Loaded;
+        }
+
         /// <summary>
         /// Syncs the hidden event with the transition panel's state, since the panel may already be
         /// hidden before any state change fires.
@@ -147,7 +156,7 @@ namespace DravoNia.UI.Lite
         /// Set while the transition panel is hidden; hide requests wait on it so content is removed
         /// only after the slide-out ends.
         /// </summary>
-        private readonly LiteAsyncManualResetEvent _hiddenEvent = new LiteAsyncManualResetEvent(ignoringCount: true);
+        private readonly LiteAsyncManualResetEvent _hiddenEvent = new LiteAsyncManualResetEvent();
 
         protected override void OnApplyTemplate()
         {

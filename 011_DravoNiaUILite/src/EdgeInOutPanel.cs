@@ -200,6 +200,13 @@ namespace DravoNia.UI.Lite
 		/// </summary>
 		public ICommand ToggleVisibleContentCommand { get; private set; }
 
+		public EdgeInOutPanel()
+		{
+			DefaultStyleKey = typeof(EdgeInOutPanel);
+			ToggleVisibleContentCommand = UnsafeCommandFactory.FromSyncHandler(new ProcessState(), ToggleVisibleContent);
+			SizeChanged += EdgeInOutPanel_SizeChanged;
+		}
+
 		private void EdgeInOutPanel_SizeChanged(object sender, SizeChangedEventArgs e)
 		{
 			_isSizeAvailable = true;

@@ -27,6 +27,11 @@ namespace DravoNia.UI.Lite
             set { SetValue(EnsureHeightProperty, value); }
         }
 
+        public EnsureSizePanel()
+        {
+            SizeChanged += EnsureSizePanel_SizeChanged;
+        }
+
         /// <summary>
         /// Copies the new rendered size into the Ensure values so bindings follow the actual layout
         /// size.

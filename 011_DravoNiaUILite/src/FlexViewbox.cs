@@ -190,14 +190,6 @@ public sealed class FlexViewbox : ContentControl
 
 
 
-public enum FlexViewboxMode
-{
-    None,
-    Stretch,
-    Scaling,
-}
-
-
 /// <summary>
 /// Immutable description of a viewbox layout; build it only through Disabled, Stretch or Scale.
 /// </summary>

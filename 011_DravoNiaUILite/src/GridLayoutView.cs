@@ -178,6 +178,7 @@ namespace DravoNia.UI.Lite
                     ItemsPanel.Children.Add(container);
                     item.Container = container;
 
+                    UpdateItemOrders();
                     _layoutState.IsLayoutDirty = true;
                     InvalidateMeasure();
                     break;
@@ -200,6 +201,7 @@ namespace DravoNia.UI.Lite
                         container.Visibility = Visibility.Collapsed;
                     }
 
+                    UpdateItemOrders();
                     _layoutState.IsLayoutDirty = true;
                     InvalidateMeasure();
                     break;
@@ -443,9 +445,9 @@ namespace DravoNia.UI.Lite
                 var rect = item.CellRect;
 
                 // get visible rect and check adding
-                var visibleRect = inverseTransform.TransformRect(
+                var visibleRect = inverseTransform.TransformRect(new Rect(
                     rect.X + targetTranslation.X, rect.Y + targetTranslation.Y,
-                    rect.Width, rect.Height);
+                    rect.Width, rect.Height));
                 visibleRect.Intersect(viewportRect);
 
                 // don't add/remove now, because it can affect arrange operation is running

@@ -19,6 +19,12 @@ namespace DravoNia.UI.Lite
     [TemplateVisualState(GroupName = "ContentTransformStates", Name = "ContentTransformDecided")]
     public class GridLayoutViewItem : ContentControl
     {
+        public GridLayoutViewItem()
+        {
+            DefaultStyleKey = typeof(GridLayoutViewItem);
+            DataContextChanged += GridLayoutViewItem_DataContextChanged;
+        }
+
         public static readonly DependencyProperty IsSelectingModeProperty =
             DependencyProperty.Register(
                 "IsSelectingMode",

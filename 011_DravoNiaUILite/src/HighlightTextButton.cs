@@ -13,7 +13,7 @@ using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Navigation;
 using DravoNia.UI;
 
-namespace QuataTix.UI.Controls
+namespace DravoNia.UI.Lite
 {
     /// <summary>
     /// 外見機能が追加されたボタンです。

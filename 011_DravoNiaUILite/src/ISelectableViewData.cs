@@ -1,5 +1,3 @@
-using DravoNia.UI.Lite.TemplateSelector;
-using DravoNia.UI.ViewModel;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 

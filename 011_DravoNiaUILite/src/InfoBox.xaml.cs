@@ -40,6 +40,12 @@ namespace DravoNia.UI.Lite
             set { SetValue(EnsureHeightProperty, value); }
         }
 
+        public InfoBox()
+        {
+            DefaultStyleKey = typeof(InfoBox);
+            SizeChanged += InfoBox_SizeChanged;
+        }
+
         /// <summary>
         /// Keeps the Ensure values equal to the last rendered size; EnsureHalfWidth is half of it,
         /// e.g. 300 gives 150.

@@ -50,6 +50,13 @@ namespace DravoNia.UI.Lite
         bool _isTemplateAvailable = false;
         bool _isSizeAvailable = false;
 
+        public LiteIntermediateProgressBar()
+        {
+            DefaultStyleKey = typeof(LiteIntermediateProgressBar);
+            TemplateSettings = new LiteIntermediateProgressBarTemplateSettings();
+            SizeChanged += LiteIntermediateProgressBar_SizeChanged;
+        }
+
         private void LiteIntermediateProgressBar_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             // Only the first size change triggers UpdateActiveState. Later changes just recompute

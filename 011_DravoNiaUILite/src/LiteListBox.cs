@@ -65,6 +65,11 @@ namespace DravoNia.UI.Lite
             set { SetValue(WizardIndexProperty, value); }
         }
 
+        public LiteListBox()
+        {
+            Loaded += LiteListBox_Loaded;
+        }
+
         void LiteListBox_Loaded(object sender, RoutedEventArgs e)
         {
             _isLoaded = true;

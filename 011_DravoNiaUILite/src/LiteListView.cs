@@ -81,6 +81,12 @@ namespace DravoNia.UI.Lite
             return converter.Convert(parameter);
         }
 
+        public LiteListView()
+        {
+            IsItemClickEnabled = true;
+            ItemClick += LiteListView_ItemClick;
+        }
+
         /// <summary>
         /// ItemClickCommand only wins when it can execute; if it is null or refuses, the tap falls
         /// through to the item's own command.

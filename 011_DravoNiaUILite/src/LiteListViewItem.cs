@@ -17,6 +17,11 @@ namespace DravoNia.UI.Lite
         /// </summary>
         private readonly BooleanOr _isEnabled = new BooleanOr();
 
+        public LiteListViewItem()
+        {
+            DataContextChanged += OnDataContextChanged;
+        }
+
         private void OnDataContextChanged(FrameworkElement sender, DataContextChangedEventArgs args)
         {
             if (args.NewValue != null)

@@ -47,6 +47,9 @@ namespace DravoNia.UI.Lite
 
         public LiteProgressRing()
         {
+            DefaultStyleKey = typeof(LiteProgressRing);
+            TemplateSettings = new LiteProgressRingTemplateSettings();
+            SizeChanged += LiteProgressRing_SizeChanged;
         }
 
         private void LiteProgressRing_SizeChanged(object sender, SizeChangedEventArgs e)

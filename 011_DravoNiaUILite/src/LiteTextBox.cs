@@ -138,6 +138,17 @@ namespace DravoNia.UI.Lite {
 
 		private bool _isTextLoaded;
 
+		public LiteTextBox() {
+			DefaultStyleKey = typeof(LiteTextBox);
+			// The line height follows the font size and the alignment.
+			_fontSizeReference = new DependencyPropertyReference();
+			_fontSizeReference.PropertyChanged += _fontSizeReference_PropertyChanged;
+			_fontSizeReference.Subscribe(new Binding { Source = this, Path = new PropertyPath("FontSize") });
+			_textAlignmentReference = new DependencyPropertyReference();
+			_textAlignmentReference.PropertyChanged += _textAlignmentReference_PropertyChanged;
+			_textAlignmentReference.Subscribe(new Binding { Source = this, Path = new PropertyPath("TextAlignment") });
+		}
+
 		private void _textAlignmentReference_PropertyChanged(object sender, DependencyPropertyChangedEventArgs e) {
 			ApplyLineHeightRatioToEditBox();
 		}

@@ -40,6 +40,11 @@ namespace DravoNia.UI.Lite {
     /// <summary>
     /// Only the first size change matters; later resizes leave the state alone.
     /// </summary>
+    public NaturalIntermediateProgressBar() {
+      DefaultStyleKey = typeof(NaturalIntermediateProgressBar);
+      SizeChanged += NaturalIntermediateProgressBar_SizeChanged;
+    }
+
     private void NaturalIntermediateProgressBar_SizeChanged(object sender, SizeChangedEventArgs e) {
       var oldIsSizeAvabilable = _isSizeAvailable;
       _isSizeAvailable = true;

@@ -55,6 +55,11 @@ namespace DravoNia.UI.Lite {
     /// <summary>
     /// Only the first size change triggers a state update; later resizes do nothing here.
     /// </summary>
+    public NaturalProgressRing() {
+      DefaultStyleKey = typeof(NaturalProgressRing);
+      SizeChanged += NaturalProgressRing_SizeChanged;
+    }
+
     private void NaturalProgressRing_SizeChanged(object sender, SizeChangedEventArgs e) {
       var oldIsSizeAvabilable = _isSizeAvailable;
       _isSizeAvailable = true;

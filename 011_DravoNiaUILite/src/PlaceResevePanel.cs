@@ -314,6 +314,12 @@ namespace DravoNia.UI.Lite
             DependencyProperty.Register(nameof(IsAnimationSuspended), typeof (bool), typeof (PlaceResevePanel),
                 new PropertyMetadata(false));
 
+        public PlaceResevePanel()
+        {
+            DefaultStyleKey = typeof(PlaceResevePanel);
+            Loaded += PlaceResevePanel_Loaded;
+        }
+
         private void PlaceResevePanel_Loaded(object sender, RoutedEventArgs e)
         {
             _isLoaded = true;

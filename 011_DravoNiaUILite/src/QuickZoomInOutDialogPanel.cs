@@ -500,6 +500,15 @@ namespace DravoNia.UI.Lite
 
 
 
+        public QuickZoomInOutDialogPanel()
+        {
+            // The default style must supply a ZoomInOutPanel part named "TransitionPanel".
+            DefaultStyleKey = typeof(QuickZoomInOutDialogPanel);
+            // Takes hit testing only while a dialog is shown.
+            IsHitTestVisible = false;
+            _hiddenEvent = new AsyncManualResetEvent();
+        }
+
         #region Private member
         //--------------------------------
         // Private member...

@@ -26,6 +26,11 @@ namespace DravoNia.UI.Lite
         /// A view model that is ISelectableViewModel drives selection two-way and drives enabled
         /// state from CanSelecting. A null context clears both again.
         /// </summary>
+        public SelectableLayoutViewItem()
+        {
+            DataContextChanged += SelectableLayoutViewItem_DataContextChanged;
+        }
+
         private void SelectableLayoutViewItem_DataContextChanged(FrameworkElement sender, DataContextChangedEventArgs args)
         {
             if (args.NewValue != null)

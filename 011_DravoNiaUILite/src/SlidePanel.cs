@@ -425,6 +425,13 @@ namespace DravoNia.UI.Lite
         /// Records the ensured size and refreshes the clip. The first call always refreshes, and
         /// later calls refresh only when a dimension actually changed.
         /// </summary>
+        public SlidePanel()
+        {
+            DefaultStyleKey = typeof(SlidePanel);
+            Loaded += SlidePanel_Loaded;
+            SizeChanged += SlidePanel_SizeChanged;
+        }
+
         private void SlidePanel_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             bool origIsSizeAvailable = _isSizeAvailable;

@@ -132,6 +132,18 @@ namespace DravoNia.UI.Lite
         readonly DependencyPropertyReference _refreshTrigger;
         readonly DependencyPropertyReference _varidateTrigger;
 
+        public ThumbnailView()
+        {
+            DefaultStyleKey = typeof(ThumbnailView);
+            _loadingState = new LoadingState();
+            _refreshTrigger = new DependencyPropertyReference();
+            _refreshTrigger.PropertyChanged += OnSourceRefresh;
+            _varidateTrigger = new DependencyPropertyReference();
+            _varidateTrigger.PropertyChanged += OnSourceValidate;
+            Loaded += ThumbnailView_Loaded;
+            SizeChanged += ThumbnailView_SizeChanged;
+        }
+
         void OnSourceValidate(object sender, DependencyPropertyChangedEventArgs e)
         {
             Validate();

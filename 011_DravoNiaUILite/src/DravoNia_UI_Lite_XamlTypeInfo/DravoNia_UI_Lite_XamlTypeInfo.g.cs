@@ -2,8 +2,6 @@
 
 namespace DravoNia.UI.Lite.DravoNia_UI_Lite_XamlTypeInfo
 {
-    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Windows.UI.Xaml.Build.Tasks","4.0.0.0")]
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     internal partial class XamlTypeInfoProvider
     {
         public global::Windows.UI.Xaml.Markup.IXamlType GetXamlTypeByType(global::System.Type type)
