@@ -26,10 +26,10 @@ namespace QuataTix.Converters
                 // Modes not listed here fall through to an empty string rather than throwing.
                 switch ((SubmissionPreviewMode)value)
                 {
-                    case SubmissionPreviewMode.Submitted: return App.ResourceLoader.GetString("Code_SubmissionOrder");
-                    case SubmissionPreviewMode.Updated: return App.ResourceLoader.GetString("Code_UpdateOrder");
-                    case SubmissionPreviewMode.NameOrderByKana: return App.ResourceLoader.GetString("Code_StudentNoOrder");
-                    case SubmissionPreviewMode.NoNameSubmitted: return App.ResourceLoader.GetString("Code_NameDisplayOff");
+                    case SubmissionPreviewMode.OrderByTimestampAscending: return App.ResourceLoader.GetString("Code_SubmissionOrder");
+                    case SubmissionPreviewMode.OrderByTimestampDescending: return App.ResourceLoader.GetString("Code_UpdateOrder");
+                    case SubmissionPreviewMode.OrderBySignInId: return App.ResourceLoader.GetString("Code_StudentNoOrder");
+                    case SubmissionPreviewMode.SuppressName: return App.ResourceLoader.GetString("Code_NameDisplayOff");
                 }
             }
 

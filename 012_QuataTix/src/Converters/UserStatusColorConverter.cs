@@ -17,11 +17,11 @@ namespace QuataTix.Converters
             {
                 switch ((RemoteUserStatus)value)
                 {
-                    case RemoteUserStatus.NotSignIn: return Color.FromArgb(0xFF, 0xFF, 0x80, 0x80);
-                    case RemoteUserStatus.SameCourse: return Colors.White;
-                    case RemoteUserStatus.OtherCourse: return Color.FromArgb(0xFF, 0xFF, 0xFF, 0x80);
-                    case RemoteUserStatus.OtherApplicationIn: return Color.FromArgb(0xFF, 0xFF, 0xFF, 0x80);
-                    case RemoteUserStatus.CourseInActive: return Color.FromArgb(0xFF, 0xFF, 0xFF, 0x80);
+                    case RemoteUserStatus.LoggedOut: return Color.FromArgb(0xFF, 0xFF, 0x80, 0x80);
+                    case RemoteUserStatus.Good: return Colors.White;
+                    case RemoteUserStatus.InvalidCourse: return Color.FromArgb(0xFF, 0xFF, 0xFF, 0x80);
+                    case RemoteUserStatus.IsClientBackground: return Color.FromArgb(0xFF, 0xFF, 0xFF, 0x80);
+                    case RemoteUserStatus.NoCourse: return Color.FromArgb(0xFF, 0xFF, 0xFF, 0x80);
                 }
             }
 

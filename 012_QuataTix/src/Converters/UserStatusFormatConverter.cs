@@ -13,13 +13,13 @@ namespace QuataTix.Converters
         {
             if (value is RemoteUserStatus)
             {
-                // CourseInActive and any other unlisted status fall through to an empty string.
+                // NoCourse and any other unlisted status fall through to an empty string.
                 switch ((RemoteUserStatus)value)
                 {
-                    case RemoteUserStatus.NotSignIn: return App.ResourceLoader.GetString("Code_UserStatusNotSignIn");
-                    case RemoteUserStatus.SameCourse: return App.ResourceLoader.GetString("Code_UserStatusInSameCourse");
-                    case RemoteUserStatus.OtherCourse: return App.ResourceLoader.GetString("Code_UserStatusInOtherCourse");
-                    case RemoteUserStatus.OtherApplicationIn: return App.ResourceLoader.GetString("Code_UserStatusOtheApplicationActive");
+                    case RemoteUserStatus.LoggedOut: return App.ResourceLoader.GetString("Code_UserStatusNotSignIn");
+                    case RemoteUserStatus.Good: return App.ResourceLoader.GetString("Code_UserStatusInSameCourse");
+                    case RemoteUserStatus.InvalidCourse: return App.ResourceLoader.GetString("Code_UserStatusInOtherCourse");
+                    case RemoteUserStatus.IsClientBackground: return App.ResourceLoader.GetString("Code_UserStatusOtheApplicationActive");
                 }
             }
 

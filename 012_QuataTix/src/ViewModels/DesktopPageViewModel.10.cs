@@ -83,7 +83,7 @@ namespace QuataTix.ViewModels
 				{
 					using (this._viewSwitch.ShowProgressBarState.BeginProcessing())
 					{
-						await this.NoteSessionViewModel.AddDocumentAsync(dialogResult2.Data, false, "Share", false, CancellationToken.None);
+						await this.NoteSessionViewModel.AppendClipAsync(dialogResult2.Data, false, false, "Share", CancellationToken.None);
 					}
 				}
 			}
@@ -94,7 +94,7 @@ namespace QuataTix.ViewModels
 			if (this.IsOpened)
 			{
 				SubmissionDialogViewModel submissionDialogViewModel = this._submissionDialogViewModel;
-				NoteSessionViewModel session = this.NoteSessionViewModel.Session;
+				var session = this.NoteSessionViewModel.Session;
 				DialogResult<IEnumerable<SubmittedDocumentData>> dialogResult = await submissionDialogViewModel.ShowDialogAsync(session);
 				// Annotation drawing settings are saved right after the dialog closes, before any
 				// cards are added.
@@ -113,7 +113,7 @@ namespace QuataTix.ViewModels
 					{
 						foreach (SubmittedDocumentData current in dialogResult.Data)
 						{
-							await this.NoteSessionViewModel.AddDocumentAsync(current.Data, current.HideAuthor, key, false, CancellationToken.None);
+							await this.NoteSessionViewModel.AppendClipAsync(current.Data, current.HideAuthor, false, key, CancellationToken.None);
 						}
 					}
 				}
@@ -151,7 +151,7 @@ namespace QuataTix.ViewModels
 				{
 					using (this._viewSwitch.ShowProgressBarState.BeginProcessing())
 					{
-						await this.NoteSessionViewModel.AddDocumentAsync(dialogResult.Data, false, "Material", false, CancellationToken.None);
+						await this.NoteSessionViewModel.AppendClipAsync(dialogResult.Data, false, false, "Material", CancellationToken.None);
 					}
 				}
 			}
@@ -177,7 +177,7 @@ namespace QuataTix.ViewModels
 						string key = isMultiSubmit ? "TeachersSubmit" : "Students";
 						foreach (SubmittedDocumentData current in dialogResult.Data)
 						{
-							await this.NoteSessionViewModel.AddDocumentAsync(current.Data, current.HideAuthor, key, false, CancellationToken.None);
+							await this.NoteSessionViewModel.AppendClipAsync(current.Data, current.HideAuthor, false, key, CancellationToken.None);
 						}
 					}
 				}
@@ -196,7 +196,7 @@ namespace QuataTix.ViewModels
 				{
 					using (this._viewSwitch.ShowProgressBarState.BeginProcessing())
 					{
-						await this.NoteSessionViewModel.AddDocumentAsync(dialogResult.Data, false, this.NoteSessionViewModel.DistributedCardEntranceSpot, false, CancellationToken.None);
+						await this.NoteSessionViewModel.AppendClipAsync(dialogResult.Data, false, false, this.NoteSessionViewModel.DistributedCardEntranceSpot, CancellationToken.None);
 					}
 				}
 			}

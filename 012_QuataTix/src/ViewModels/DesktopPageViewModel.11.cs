@@ -138,7 +138,7 @@ namespace QuataTix.ViewModels
 				return;
 			}
 
-			await this.NoteSessionViewModel.AddWebPageCardAsync("Web");
+			await this.NoteSessionViewModel.ShareUriAsync("Web");
 			await this.SaveDirtyAsync(false);
 		}
 
@@ -149,7 +149,7 @@ namespace QuataTix.ViewModels
 				return;
 			}
 
-			await this.NoteSessionViewModel.AddMapCardAsync("Map");
+			await this.NoteSessionViewModel.CaptureMapAsync(null, "Map");
 			await this.SaveDirtyAsync(false);
 		}
 

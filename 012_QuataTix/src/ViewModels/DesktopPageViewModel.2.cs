@@ -555,8 +555,7 @@ namespace QuataTix.ViewModels
             }
             catch
             {
-                var message = Resources.GetString("SignOutFailed");
-                _customMessageDialogService.Show(message);
+                await _messageDialogService.ShowResourceAsync("SignOutFailed");
                 return false;
             }
 
@@ -587,7 +586,7 @@ namespace QuataTix.ViewModels
 
             try
             {
-                _userSessionService.NotifySignOut();
+                await _userSessionService.SignOutAsync();
 
                 NavigateToSignInPage();
 

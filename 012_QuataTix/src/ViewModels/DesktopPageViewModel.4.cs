@@ -26,7 +26,7 @@ namespace QuataTix.ViewModels
                 {
                     // On suspend only unsaved work is flushed; the open note, dialogs and
                     // subscriptions stay in place so the screen can carry on after resume.
-                    await this.SaveDirtyAsync(synchronous: true);
+                    await this.SaveDirtyAsync(immediateUpload: true);
                 }
                 catch (Exception error)
                 {
@@ -40,7 +40,7 @@ namespace QuataTix.ViewModels
                 this.IsDeparted = true;
                 try
                 {
-                    await this.SaveDirtyAsync(synchronous: true);
+                    await this.SaveDirtyAsync(immediateUpload: true);
                 }
                 catch (Exception error)
                 {
@@ -211,7 +211,7 @@ namespace QuataTix.ViewModels
             // harmless.
             if (this.NoteSessionViewModel != null)
             {
-                this.NoteSessionViewModel.UnloadSession();
+                this.NoteSessionViewModel.SuspendNotepages();
                 this.NoteSessionViewModel = null;
             }
         }

@@ -118,7 +118,7 @@ namespace QuataTix.ViewModels
                 waitingDialog.Message = this._resourceLoader.GetString("Code_ReadingNoteMessage");
                 waitingDialog.ProgressPercentage = 0;
                 this.NoteSessionViewModel = this._noteSessionViewModelFactory.Create(noteSession, this._isScreenSharing);
-                await this.NoteSessionViewModel.LoadSessionAsync(waitingDialog.CancellationToken, new Progress<AmountOfData>(amountOfData =>
+                await this.NoteSessionViewModel.LoadClipAsync(waitingDialog.CancellationToken, new Progress<AmountOfData>(amountOfData =>
                 {
                     if (this.WaitingDialogViewModel == null)
                         return;
@@ -181,7 +181,7 @@ namespace QuataTix.ViewModels
                 waitingDialog.Message = this._resourceLoader.GetString("Code_ReadingNoteMessage");
                 waitingDialog.ProgressPercentage = 0;
                 this.NoteSessionViewModel = this._noteSessionViewModelFactory.Create(noteSession, this._isScreenSharing);
-                await this.NoteSessionViewModel.LoadSessionAsync(waitingDialog.CancellationToken, new Progress<AmountOfData>(amountOfData =>
+                await this.NoteSessionViewModel.LoadClipAsync(waitingDialog.CancellationToken, new Progress<AmountOfData>(amountOfData =>
                 {
                     if (this.WaitingDialogViewModel == null)
                         return;

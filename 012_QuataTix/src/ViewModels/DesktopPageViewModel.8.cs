@@ -124,7 +124,7 @@ namespace QuataTix.ViewModels
 					prevCard = card;
 				}
 
-				await NoteSessionViewModel.AddCopiedCardsAsync(cards);
+				await NoteSessionViewModel.ApplyClip(cards);
 			}
 		}
 

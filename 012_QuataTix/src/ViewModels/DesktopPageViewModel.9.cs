@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using DravoNia.UI;
 using QuataTix.Models.Materials;
@@ -84,9 +85,9 @@ namespace QuataTix.ViewModels
 
                         // Course data is refreshed first so the teacher and student lists below
                         // reflect current membership.
-                        await NoteSessionViewModel.UpdateCourseDataAsync();
-                        var teachers = await NoteSessionViewModel.ListRecipientTeachersAsync();
-                        var students = await NoteSessionViewModel.ListRecipientStudentsAsync();
+                        await NoteSessionViewModel.UpdateCourseDataAsync(CancellationToken.None);
+                        var teachers = await NoteSessionViewModel.GetOtherTeacherListAsync();
+                        var students = await NoteSessionViewModel.GetOtherStudentListAsync();
 
                         var comparer = new RemoteUserComparer();
                         // Both lists are sorted with RemoteUserComparer so the dialog shows them

@@ -206,155 +206,15 @@ namespace QuataTix.ViewModels
             return NoteSessionViewModel.Header.LocalCourseId == courseId;
         }
 
-        public async Task OnNotifyNoteDeletedAsync(Guid noteId)
-        {
-            // Unlike IsCurrentNote, this does not check IsOpened first, so NoteSessionViewModel
-            // must already be set when a delete notification comes in.
-            if (NoteSessionViewModel.Header.LocalNoteId != noteId)
-            {
-                return;
-            }
-
-            using (var localDatabase = new LocalDatabase())
-            {
-                var repository = new LocalDatabaseRepository(localDatabase);
-
-                // The handed process records for the deleted note are removed before the page
-                // leaves it, so the local database no longer keeps records that point to a note
-                // that is gone.
-                var handedProcesses = repository
-                    .HandedProcessRepository
-                    .GetItems(noteId);
-
-                repository.HandedProcessRepository.RemoveRange(handedProcesses);
-
-                // The change is saved before the update notice below, so anything that reloads on
-                // the notice reads the database with the records already removed.
-                await localDatabase.SaveChangesAsync();
-            }
-
-            // 更新をプロデュースする。
-            NotificationService.Current.ProduceUpdate(NotifyLocation.LocalDatabaseContents, string.Empty);
-
-            // Leaving the screen comes last, after the database and the notice are both updated.
-            GoBackToMenu();
-        }
+        public Task OnNotifyNoteDeletedAsync(Guid noteId) => AskToDeleteNote(noteId);
 
         #endregion
 
-        public async Task OnNotifyCourseDeletedAsync(Guid courseId)
-        {
-            // Does nothing unless the deleted course is the one now open; like the note case, this
-            // needs NoteSessionViewModel to be set.
-            if (NoteSessionViewModel.Header.LocalCourseId != courseId)
-            {
-                return;
-            }
+        public Task OnNotifyCourseDeletedAsync(Guid courseId) => AskToDeleteCourse(courseId);
 
-            using (var localDatabase = new LocalDatabase())
-            {
-                var repository = new LocalDatabaseRepository(localDatabase);
+        public Task OnNotifyCourseAddedAsync() => AskToCloseNote();
 
-                // The records are looked up by the course id here, the same way the note handler
-                // looks them up by the note id.
-                var handedProcesses = repository.HandedProcessRepository.GetItems(courseId);
-
-                repository.HandedProcessRepository.RemoveRange(handedProcesses);
-
-                await localDatabase.SaveChangesAsync();
-            }
-
-            // 更新をプロデュースする。
-            NotificationService.Current.ProduceUpdate(NotifyLocation.LocalDatabaseContents, string.Empty);
-
-            GoBackToMenu();
-        }
-
-        public async Task OnNotifyCourseAddedAsync()
-        {
-            // Here the page leaves the screen before the update notice, the other way round from
-            // the delete handlers.
-            GoBackToMenu();
-
-            // 更新をプロデュースする。
-            NotificationService.Current.ProduceUpdate(NotifyLocation.LocalDatabaseContents, string.Empty);
-        }
-
-        public async Task PrepareCopyAsync(IEnumerable<Guid> noteIds)
-        {
-            // Only a teacher can send copies; for any other role this returns quietly without
-            // writing any files.
-            if (CurrentRole != Role.Teacher)
-            {
-                return;
-            }
-
-            // 該当するノートから、ブロードキャストのファイルを作る。
-
-            var sourceNoteIds = noteIds.ToArray();
-            // A note cannot be sent to itself; the check runs before any folder or file is made,
-            // so a refused request leaves nothing behind.
-            if (sourceNoteIds.Contains(NoteSessionViewModel.Header.LocalNoteId))
-            {
-                throw new Exception(Resources.SendingCopyToYourselfIsNotAllowed);
-            }
-
-            // ブロードキャスト用のフォルダを作成する。
-            var broadcastFolder = await RoamingFolderProvider.CreateWorkFolderAsync(Guid.NewGuid());
-
-            // 送るノート情報は、card clip に格納されているものとする。
-            var bundle = CreateCardClipBundleFromNoteBook();
-
-            // Every chosen note is written into the one broadcast folder before the server is
-            // called, so the files are all in place first.
-            foreach (var sourceNoteId in sourceNoteIds)
-            {
-                await bundle.WriteAsync(broadcastFolder, sourceNoteId);
-            }
-
-            // 待機突入。
-            _isWaitingWithDialog = true;
-            try
-            {
-                _waitingDialogViewModel.ConfirmMessage = Resources.SendingCopy;
-
-                // Server errors go to the exception handling service and are not thrown on to the
-                // caller, so the copy ends normally from the caller's side.
-                try
-                {
-                    // ロックされたノート全てに対して、フォルダを登録する。
-
-                    using (var localDatabase = new LocalDatabase())
-                    using (var remoteDatabaseOperator = new RemoteDatabaseCommand<ClassroomServiceClient>())
-                    {
-                        foreach (var sourceNoteId in sourceNoteIds)
-                        {
-                            var handedProcessRepository = new HandedProcessRepository(localDatabase);
-
-                            // Every source note needs a handed process record here; the result is
-                            // used at once with no null check.
-                            var handedProcess = handedProcessRepository.GetItem(sourceNoteId);
-
-                            // Each note gets its own new folder id, so two notes sent in one
-                            // request never share a folder on the server.
-                            var folderId = Guid.NewGuid();
-
-                            await remoteDatabaseOperator.Client.Proxy.BroadcastFolderingAsync(
-                                handedProcess.Id, folderId);
-                        }
-                    }
-                }
-                catch (Exception ex)
-                {
-                    _exceptionHandlingService.Handle(ex);
-                }
-            }
-            finally
-            {
-                // 待機明け。
-                _isWaitingWithDialog = false;
-            }
-        }
+        public Task PrepareCopyAsync(IEnumerable<Guid> noteIds) => AskToDeleteCourses(noteIds);
 
         public ProcessState ProcessState { get; }
 

@@ -87,6 +87,11 @@ namespace QuataTix.ViewModels
 			LanguageOptionsList.CurrentChanged += LanguageOptionsList_OnCurrentChanged;
 		}
 
+		public void OnClosed()
+		{
+			LanguageOptionsList.CurrentChanged -= LanguageOptionsList_OnCurrentChanged;
+		}
+
 		private void LanguageOptionsList_OnCurrentChanged(object sender, object o)
 		{
 			OnPropertyChanged(nameof(IsLanguageOptionChangePending));

@@ -83,7 +83,7 @@ namespace QuataTix.ViewModels.Cards
                 // attachment carried by their event.
                 var incomingData = await this.Session.GetDocumentDataAsync(shareNotifiedEventArgs.Document, shareNotifiedEventArgs.Publisher, DocumentAttachment.Static, CancellationToken.None, new Progress<DravoNia.Foundation.AmountOfDataTransferred>());
                 var incomingClips = incomingData;
-                await this.AddDocumentAsync(incomingClips, false, "Share", true, CancellationToken.None);
+                await this.AppendClipAsync(incomingClips, false, true, "Share", CancellationToken.None);
             }
             catch (OperationCanceledException) { }
             catch (Exception e)
@@ -120,7 +120,7 @@ namespace QuataTix.ViewModels.Cards
                     foreach (var clip in incomingClips)
                         clip.Author = publisherAuthor;
                 }
-                await this.AddDocumentAsync(incomingClips, false, "Share", true, CancellationToken.None);
+                await this.AppendClipAsync(incomingClips, false, true, "Share", CancellationToken.None);
             }
             catch (OperationCanceledException) { }
             catch (Exception e2)

@@ -2,6 +2,7 @@ namespace QuataTix.ViewModels.Cards
 {
     using System;
     using System.Collections.Concurrent;
+    using System.Threading;
     using System.Threading.Tasks;
     using Models.Local;
     using Models.Remote;
@@ -25,7 +26,7 @@ namespace QuataTix.ViewModels.Cards
             return await Session.PrepareNarrationGadgetAsync();
         }
 
-        private async Task ClearTimelineBadge()
+        public async Task ClearTimelineBadge()
         {
             if (!(IsSessionLoaded && _networkStatusMonitor.IsAvailable)) return;
 
@@ -40,7 +41,7 @@ namespace QuataTix.ViewModels.Cards
                     return;
                 }
 
-                await Session.ClearUnreadSharedFilesCountAsync();
+                await Session.ClearUnreadSharedFilesCountAsync(CancellationToken.None);
                 await UpdateUnreadSharedCountAsync();
             }
             catch (OperationCanceledException) { throw; }
@@ -74,13 +75,13 @@ namespace QuataTix.ViewModels.Cards
             }
         }
 
-        private async Task ClearUnreadDistributedCount()
+        public async Task ClearUnreadDistributedCount()
         {
             if (!(IsSessionLoaded && _networkStatusMonitor.IsAvailable)) return;
 
             try
             {
-                await Session.ClearUnreadDistributedFilesCountAsync();
+                await Session.ClearUnreadDistributedFilesCountAsync(CancellationToken.None);
                 await UpdateUnreadDistributedCountAsync();
             }
             catch (OperationCanceledException) { throw; }
@@ -105,7 +106,7 @@ namespace QuataTix.ViewModels.Cards
             }
         }
 
-        private async Task ResetRecentSubmittedCount()
+        public async Task ResetRecentSubmittedCount()
         {
             if (!(IsSessionLoaded && _networkStatusMonitor.IsAvailable)) return;
 
@@ -143,7 +144,7 @@ namespace QuataTix.ViewModels.Cards
 
             try
             {
-                var info = await Session.GetOpenSubmissionInfoAsync();
+                var info = await Session.GetOpenSubmissionInfoAsync(CancellationToken.None);
 
                 SubmissionMessage = info.SubmissionMessage;
                 OpenSubmissionCount = info.OpenCount;

@@ -32,7 +32,7 @@ namespace QuataTix.ViewModels.Cards
                 }
 
                 return await Awaitables
-                    .Using(this.CreatePictureDispenser)
+                    .Using(this.PreparePictureCardAsync)
                     .ProcessAsync(async dispenser =>
                     {
                         var card = await dispenser.PayoutAsync(file, isTemporaryFile, CancellationToken.None);
@@ -60,7 +60,7 @@ namespace QuataTix.ViewModels.Cards
                 }
 
                 return await Awaitables
-                    .Using(this.CreateVideoDispenser)
+                    .Using(this.PrepareVideoCardAsync)
                     .ProcessAsync(async dispenser =>
                     {
                         var card = await dispenser.PayoutAsync(file, isTemporaryFile, CancellationToken.None);
@@ -117,7 +117,7 @@ namespace QuataTix.ViewModels.Cards
                 }
 
                 return await Awaitables
-                    .Using(this.CreateVideoDispenser)
+                    .Using(this.PrepareVideoCardAsync)
                     .ProcessAsync(async dispenser =>
                     {
                         var card = await dispenser.PayoutAsync(file, isTemporaryFile, cancellationToken);

@@ -75,7 +75,7 @@ namespace QuataTix.ViewModels.Cards
 
                 async Task<VideoCard> ProcessAsync(VideoCardDispenser dispenser)
                 {
-                    var card = await dispenser.PayoutAsync(file, Colors.White, cancellationToken);
+                    var card = await dispenser.PayoutAsync(file, isTemporaryFile, cancellationToken);
                     await dispenser.CommitAsync();
                     return card;
                 }

@@ -51,7 +51,7 @@ namespace QuataTix.ViewModels.Cards
 
             if (FileExtensions.PdfFileExtensions.Contains(type.ToLowerInvariant()))
             {
-                var newCardList = await this.CreatePdfCardListFromFileAsync(file, progress, cancellationToken);
+                var newCardList = await this.CreatePdfPageCardsAsync(file, false, progress, cancellationToken);
                 cardList.AddRange(newCardList);
                 return cardList;
             }
@@ -63,7 +63,7 @@ namespace QuataTix.ViewModels.Cards
                 {
                     // Shrinking writes into a temporary file in the app directory, so the picture
                     // card saves its own copy instead of pointing at the user's original.
-                    await Awaitables.Using(() => this.CreateStoreApplicationDirectoryTemporaryFileAsync())
+                    await Awaitables.Using(() => this.CreatePictureTemporaryFileAsync())
                         .ProcessAsync(async (shrunkFile) =>
                         {
                             await PictureCardDispenser.ShrinkAsync(file, shrunkFile.Ref, cancellationToken);
@@ -112,7 +112,7 @@ namespace QuataTix.ViewModels.Cards
                         return cardList;
                     }
 
-                    var card = await this.CreateVideoCardFromFileAsync(file, false, cancellationToken);
+                    var card = await this.CreateVideoCardAsync(file, false, cancellationToken);
                     cardList.Add(card);
                     progress.Report(100.0);
                     return cardList;
@@ -120,7 +120,7 @@ namespace QuataTix.ViewModels.Cards
 
                 if (streamTypes.HasFlag(MediaStreamTypes.Audio))
                 {
-                    var card = await this.CreateAudioCardFromFileAsync(file, cancellationToken);
+                    var card = await this.CreateAudioCardAsync(file, false, cancellationToken);
                     cardList.Add(card);
                     progress.Report(100.0);
                     return cardList;

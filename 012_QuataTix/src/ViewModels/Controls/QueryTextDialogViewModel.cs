@@ -84,7 +84,7 @@ namespace QuataTix.ViewModels.Controls
         /// The settings are applied inside the callback, so each time the dialog opens it starts
         /// from these values instead of the previous input.
         /// </summary>
-        public Task<bool> ShowDialogAsync(string initialText, bool shouldChanged, bool forRemoteFileName, int maxLength)
+        public Task<bool> ShowDialogAsync(string initialText = "", bool shouldChanged = true, bool forRemoteFileName = false, int maxLength = 0)
         {
             return ShowDialogAsync(
                     () =>

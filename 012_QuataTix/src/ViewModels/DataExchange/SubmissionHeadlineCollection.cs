@@ -286,5 +286,16 @@ namespace QuataTix.ViewModels.DataExchange
                 }
             }
         }
+
+        public void Dispose()
+        {
+            if (_isDisposed)
+                return;
+            // Set first, so loads that finish afterwards add nothing; pending loads are cancelled.
+            _isDisposed = true;
+            _timer.Stop();
+            _timer.Tick -= _timer_Tick;
+            _cancellationTokenContext.Cancel();
+        }
     }
 }

@@ -65,5 +65,13 @@ namespace QuataTix.ViewModels.Edit
 
             this._process();
         }
+
+        public void Dispose()
+        {
+            // The timer is stopped and its handler dropped, so no tick runs the process afterwards.
+            this._timer.Stop();
+            this._timer.Tick -= this._timer_Tick;
+            this._process = null;
+        }
     }
 }

@@ -301,7 +301,7 @@ namespace QuataTix.ViewModels.ScreenSharing
                 {
                     value.ClientReadyState = readied.IsReadied
                         ? ScreenSharingClientReadyState.Readied
-                        : ScreenSharingClientReadyState.NotReadied;
+                        : ScreenSharingClientReadyState.Preparing;
                 }
             }
 
@@ -427,7 +427,7 @@ namespace QuataTix.ViewModels.ScreenSharing
             // Notify to other view(s).
             value.ClientReadyState = command.IsReadied
                 ? ScreenSharingClientReadyState.Readied
-                : ScreenSharingClientReadyState.NotReadied;
+                : ScreenSharingClientReadyState.Preparing;
             // The second argument is true when a client reports not readied, and false when it
             // reports readied.
             _syncState.SetClientReadyState(IsAllReceiversReadied, !command.IsReadied);

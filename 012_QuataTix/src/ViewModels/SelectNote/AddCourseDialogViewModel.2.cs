@@ -312,13 +312,6 @@ namespace QuataTix.ViewModels.SelectNote
             public string UserGroupCode { get; }
         }
 
-        protected override async Task OnReleaseDialogAsync()
-        {
-            // The view is detached first, and the release then waits for the finish task.
-            this._currentUI.ViewSource.Value = null;
-            await this._finishTask.ConfigureAwait(false);
-        }
-
         private int GetBufferIndex(int stackDepth)
         {
             // With two buffers this alternates with depth: depth 0 gives 1, depth 1 gives 0, and

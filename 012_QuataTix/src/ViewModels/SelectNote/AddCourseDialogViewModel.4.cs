@@ -196,8 +196,8 @@ namespace QuataTix.ViewModels.SelectNote {
                     async () => {
                         var result = await _groupNameDialogViewModel.ShowDialogAsync(
                             string.Empty,
-                            isReadOnly: false,
-                            isPassword: false);
+                            shouldChanged: true,
+                            forRemoteFileName: false);
 
                         // Cancelling the name dialog ends the flow without creating anything.
                         if (!result) {

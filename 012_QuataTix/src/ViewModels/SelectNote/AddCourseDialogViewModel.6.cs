@@ -81,13 +81,11 @@ namespace QuataTix.ViewModels.SelectNote
                        SubmitCourseAsync,
                        courseEntry,
                        commentJoinSubject,
-                       onCanceled: () =>
+                       goBack: () =>
                        {
-                           // Keeps the confirm page's navigation result on cancel so the subject
-                           // list can restore it, then clears the dialog's result so a cancelled
-                           // confirm never counts as a submitted course.
-                           _lastCourseViewForSubject = _currentPageViewModel.GetNavigationResult();
-                           SetNavigationResult(null);
+                           // Going back returns to the new-subject page with the chosen name
+                           // filled in.
+                           ShowNewSubjectPageFromSelectSubjectPage(courseEntry.UserGroup, courseEntry.UserGroupCode, subjects, courseEntry.Subject.SubjectName);
                        });
                     // The confirm page replaces the current content only after the comment is
                     // built.

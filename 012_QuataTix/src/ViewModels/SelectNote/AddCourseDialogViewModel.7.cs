@@ -61,7 +61,7 @@ namespace QuataTix.ViewModels.SelectNote
         /// token is cancelled, and the empty RunAsync waits for any running submit to finish before
         /// the session is cleared.
         /// </summary>
-        protected override async Task OnCloseDialogAsync()
+        protected override async Task OnReleaseDialogAsync()
         {
             _appealAttendanceListButton.Value = false;
             _listExecutor.CancelAll();
@@ -91,7 +91,7 @@ namespace QuataTix.ViewModels.SelectNote
 
         #region IAddCourseDialogViewModel implementation
 
-        public async Task SubmitAsync(CourseEntry entry)
+        private async Task SubmitAsync(CourseEntry entry)
         {
             // The token provider is disposed in finally on every path, including when RunAsync
             // throws or is cancelled.
@@ -128,7 +128,7 @@ namespace QuataTix.ViewModels.SelectNote
 
         private async Task SelectUserGroupAsync(RemoteUserGroup userGroup)
         {
-            await SelectUserGroupAsync(userGroup, null);
+            await ShowSelectSubjectPageAsync(userGroup, null);
         }
 
         #region Messages

@@ -176,5 +176,13 @@ namespace QuataTix.ViewModels.ScreenSharing.Reporters
         {
             return _reporter.FlushAsync();
         }
+
+        public void Dispose()
+        {
+            _clip.CurrentChanged -= _clip_CurrentChanged;
+            _syncState.IsSyncWaitingChanged -= _syncState_IsSyncWaitingChanged;
+            UnsubscribeItemEvents();
+            _reporter.Dispose();
+        }
     }
 }

@@ -158,5 +158,15 @@ namespace QuataTix.ViewModels.ScreenSharing.Reporters
 
             _reporter.ReportCurrentPage(documentPageTag, _currentItem);
         }
+
+        public void Dispose()
+        {
+            if (_isDisposed)
+                return;
+            _isDisposed = true;
+            _clip.CurrentChanged -= _clip_CurrentChanged;
+            _syncState.IsSyncWaitingChanged -= _syncState_IsSyncWaitingChanged;
+            UnsubscribeItemEvents();
+        }
     }
 }
