@@ -464,7 +464,7 @@ namespace DravoNia.Foundation
         /// <summary>
         /// A C# null becomes JSON null rather than the string "null".
         /// </summary>
-        public static IJsonValue SafeCreateStringValue (string value)
+        public static IJsonValue SafeCreateStringValue (this string value)
         {
             if (value == null)
                 return JsonExtension.CreateNullValue();

@@ -1050,7 +1050,7 @@ namespace DravoNia.Foundation
         /// <param name="sourceSize">Size of source target.</param>
         /// <param name="screenSize">Size of screen to display.</param>
         /// <returns></returns>
-        public static Rect CreateUniformRect(Size sourceSize, Size screenSize)
+        public static Rect CreateUniformRect(this Size sourceSize, Size screenSize)
         {
             // 引数チェック.
             if (IsNaNOrInfinityOrZero(sourceSize.Width) ||

@@ -37,7 +37,7 @@ namespace QuataTix.Repositories
 			var file = await GetNoteFileAsync(sourceNoteLocalId, cancellationToken);
 			// The source note file is left in place; only a copy goes to the destination note
 			// folder.
-			await CopyToNoteFolderAsync(destinationNoteLocalId, file, cancellationToken);
+			await SetNoteAsync(destinationNoteLocalId, file, cancellationToken);
 		}
 
 		public async Task MoveNoteAsync(
@@ -48,7 +48,7 @@ namespace QuataTix.Repositories
 			var file = await GetNoteFileAsync(sourceNoteLocalId, cancellationToken);
 			// Unlike CopyNoteAsync, the source note folder loses its note file after this
 			// completes.
-			await MoveToNoteFolderAsync(destinationNoteLocalId, file, cancellationToken);
+			await SaveNoteFileAsync(destinationNoteLocalId, file, cancellationToken);
 		}
 
 		#endregion
@@ -100,7 +100,7 @@ namespace QuataTix.Repositories
 			var path = DocumentPathResolver.GetLocalAttachmentLayerSnapshotFilePath(documentId, snapshotId, page, layerType);
 			// Like the live layer lookup, but keyed by snapshotId as well, so each snapshot keeps
 			// its own page files.
-			return await TryGetServerTemporaryFileAsync(path, cancellationToken);
+			return await GetServerTemporaryStorageFileAsync(path, cancellationToken);
 		}
 
 		public async Task MoveDocumentAttachmentLayerSnapshotFileToTemporaryAsync(
@@ -158,7 +158,7 @@ namespace QuataTix.Repositories
 				return null;
 
 			var localPath = DocumentPathResolver.GetLocalAnnotationThumbnailFilePath(document, extension, size, frameIndex);
-			return await TryGetServerTemporaryFileAsync(localPath, cancellationToken);
+			return await GetServerTemporaryStorageFileAsync(localPath, cancellationToken);
 		}
 
 		#endregion

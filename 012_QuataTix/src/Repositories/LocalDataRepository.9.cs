@@ -121,7 +121,7 @@ namespace QuataTix.Repositories
             if (document.RemoteId == 0)
                 return null;
             var path = DocumentPathResolver.GetLocalThumbnailSnapshotFilePath(document, snapshotId, thumbnailExtension, size, frameIndex);
-            return await this.TryGetServerTemporaryFileAsync(path, cancellationToken);
+            return await this.GetServerTemporaryStorageFileAsync(path, cancellationToken);
         }
 
                 /// <summary>
@@ -141,7 +141,7 @@ namespace QuataTix.Repositories
             if (document.RemoteId == 0)
                 return null;
             var path = DocumentPathResolver.GetLocalAnnotationThumbnailSnapshotFilePath(document, snapshotId, extension, size, frameIndex);
-            return await this.TryGetServerTemporaryFileAsync(path, cancellationToken);
+            return await this.GetServerTemporaryStorageFileAsync(path, cancellationToken);
         }
 
         /// <summary>
@@ -161,65 +161,6 @@ namespace QuataTix.Repositories
                 else if (item.IsOfType(StorageItemTypes.Folder))
                 {
                     size += await MeasureFolderSizeAsync(item as IStorageFolder);
-                }
-            }
-
-            return size;
-        }
-
-        /// <summary>
-        /// Like the other overload, but it skips excluded files and folders and reports a running
-        /// byte total through progress. Files whose properties fail to load are collected in
-        /// failedItems. The cancellation token is only passed down to subfolders and is never
-        /// checked. failedItems and progress must not be null.
-        /// </summary>
-        public static async Task<ulong> MeasureFolderSizeAsync(IStorageFolder root, IProgress<ulong> progress, CancellationToken cancellationToken, List<string> failedItems)
-        {
-            ulong size = 0;
-            foreach (var item in await root.GetItemsAsync())
-            {
-                if (item.IsOfType(StorageItemTypes.File))
-                {
-                    var file = item as StorageFile;
-                    var extension = Path.GetExtension(file.Name);
-
-                    // 除外ファイルタイプの場合はスキップ
-                    var exceptExtension = Configurations.ArchiveSettings.ExceptionExtensions.Any(c => c == extension);
-                    if (exceptExtension)
-                        continue;
-
-                    // A file whose properties cannot be read adds nothing to the size. Its path is
-                    // recorded in failedItems so the caller can still list it, and the walk
-                    // carries on with the next item.
-                    try
-                    {
-                        var properties = await item.GetBasicPropertiesAsync();
-                        size += properties.Size;
-                    } catch(Exception e)
-                    {
-                        failedItems.Add(file.Path);
-                    }
-                   
-                    // Progress is reported once per counted file with the running total for this
-                    // folder. It is also reported after a failed read, in which case the value is
-                    // unchanged.
-                    progress.Report(size);
-                }
-                else if (item.IsOfType(StorageItemTypes.Folder))
-                {
-                    var folder = item as StorageFolder;
-
-                    // 除外フォルダの場合はスキップ
-                    var exceptFolder = Configurations.ArchiveSettings.ExceptionPaths.Any(c => folder.Path.Equals(c));
-                    if (exceptFolder)
-                        continue;
-
-                    var offset = size;
-                    // Each subfolder reports its progress from zero, so the child's values are
-                    // shifted by the total counted before it. For example, if 300 bytes are
-                    // already counted and the subfolder reports 50, the caller sees 350. The
-                    // offset is copied into a local because size keeps growing after the call.
-                    size += await MeasureFolderSizeAsync(item as IStorageFolder, new Progress<ulong>(entry => progress.Report(offset + entry)), cancellationToken, failedItems);
                 }
             }
 

@@ -272,26 +272,6 @@ namespace QuataTix.Repositories
 			return isSuccess;
 		}
 
-		public async Task DeleteAssetFilesAsync(Guid assetLocalId, CancellationToken cancellationToken)
-		{
-			// サーバーフォルダーのAssetフォルダー以下を確実に削除する
-			var localFolder = await GetServerLocalFolderAsync(null, cancellationToken);
-			// The relative path is built from the guest area name, the assets folder name and the
-			// id, and is looked up under the server root. It is not looked up in the signed-in
-			// user's area.
-			var assetFolder = await ((IStorageFolder2)localFolder).TryGetItemAsync(RemoteSignedInUser.NotSignedInLocalName + @"/" + RemoteSignedInUser.Assets + @"/" + assetLocalId.ToString()).AsTask(cancellationToken) as IStorageFolder;
-			if (assetFolder != null)
-			{
-				// The parent of the asset folder is deleted, not the asset folder alone, so
-				// everything under that parent goes with it.
-				var item = await ((IStorageItem2)assetFolder).GetParentAsync().AsTask(cancellationToken);
-				await item.DeleteAsync().AsTask(cancellationToken);
-			}
-
-			// アカウント以下のアセットフォルダーも削除
-			await TryDeleteLocalAssetFilesAsync(assetLocalId, cancellationToken);
-		}
-
 		public static async Task<bool> TryDeleteLocalAssetFilesAsync(string serverLocalDataPathRoot, Guid assetLocalId, CancellationToken cancellationToken)
 		{
 			// Unlike the instance overload, this uses the Try lookup, so a missing folder gives

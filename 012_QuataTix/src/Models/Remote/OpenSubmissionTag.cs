@@ -1,4 +1,6 @@
 using System;
+using DravoNia.Foundation;
+using Windows.Data.Json;
 
 namespace QuataTix.Models.Remote
 {
@@ -68,6 +70,27 @@ namespace QuataTix.Models.Remote
         #endregion
 
         #region Public methods
+
+        /// <summary>
+        /// One entry of a submissions list as the server sends it (submission_number,
+        /// submission_message, expiry, submitted). Null when the entry is not an object or has no
+        /// number. The tag keeps no course, so courseIdSelector has nothing to map here.
+        /// </summary>
+        public static OpenSubmissionTag Parse(IJsonValue value, Func<long, long> courseIdSelector, DateTimeOffset serverNow)
+        {
+            var entry = value.SafeGetObject();
+            var submissionNumber = entry?.SafeGetNamedNullableInt64("submission_number");
+            if (submissionNumber == null)
+            {
+                return null;
+            }
+            return new OpenSubmissionTag(
+                submissionNumber.Value,
+                entry.SafeGetNamedString("submission_message", string.Empty),
+                entry.SafeGetNamedNullableDateTimeOffset("expiry"),
+                entry.SafeGetNamedBoolean("submitted", false),
+                serverNow);
+        }
 
         /// <summary>
         /// Sort order is open before closed, then tags with a deadline before those without, then

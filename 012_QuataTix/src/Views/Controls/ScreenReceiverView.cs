@@ -1,0 +1,26 @@
+using Windows.UI.Xaml;
+using Windows.UI.Xaml.Controls;
+
+namespace QuataTix.Views.Controls
+{
+    /// <summary>
+    /// Not in the first commit; the app's XAML type info creates it. Shows a received screen, leaving room at the bottom.
+    /// </summary>
+    public sealed class ScreenReceiverView : UserControl
+    {
+        public static readonly DependencyProperty BottomPaddingProperty = DependencyProperty.Register("BottomPadding", typeof(double), typeof(ScreenReceiverView), new PropertyMetadata(0d));
+        public static readonly DependencyProperty BottomPaddingForPlayerProperty = DependencyProperty.Register("BottomPaddingForPlayer", typeof(double), typeof(ScreenReceiverView), new PropertyMetadata(0d));
+
+        public double BottomPadding
+        {
+            get { return (double)GetValue(BottomPaddingProperty); }
+            set { SetValue(BottomPaddingProperty, value); }
+        }
+
+        public double BottomPaddingForPlayer
+        {
+            get { return (double)GetValue(BottomPaddingForPlayerProperty); }
+            set { SetValue(BottomPaddingForPlayerProperty, value); }
+        }
+    }
+}
