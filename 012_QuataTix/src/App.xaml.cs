@@ -421,7 +421,7 @@ namespace QuataTix
             _container.RegisterType<IWindowInformationService, WindowInformationService>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IPrintScreenService, PrintScreenService>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IAppPackageInformationService, AppPackageInformationService>(new ContainerControlledLifetimeManager());
-            _container.RegisterType<ICoreWindowPointerTracker, CoreWindowPointerTracker>(new ContainerControlledLifetimeManager());
+            _container.RegisterType<DravoNia.UI.Lite.ICoreWindowPointerTracker, DravoNia.UI.Lite.CoreWindowPointerTracker>(new ContainerControlledLifetimeManager());
             _container.RegisterType<IPrintService, PrintService>(new ContainerControlledLifetimeManager());
 
             Func<string, Uri> searchUriFactory = keyword =>

@@ -15,6 +15,8 @@ namespace Bing.Maps
         Road,
         Aerial,
         Birdseye,
+        HighContrast,
+        Empty,
     }
 
     public sealed class ViewChangeStartedEventArgs : EventArgs

@@ -204,7 +204,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
             _typeNameTable[194] = "QuataTix.Converters.TestRole";
             _typeNameTable[195] = "QuataTix.Models.Remote.Role";
             _typeNameTable[196] = "QuataTix.Views.Controls.DrawingSettingsProxy";
-            _typeNameTable[197] = "QuataTix.Logic.ViewModels.Edit.DrawingSettingsViewModel";
+            _typeNameTable[197] = "QuataTix.ViewModels.Edit.DrawingSettingsViewModel";
             _typeNameTable[198] = "Prism.Mvvm.BindableBase";
             _typeNameTable[199] = "DravoNia.UI.Lite.CommandProxy";
             _typeNameTable[200] = "DravoNia.UI.Lite.MakeThickness";
@@ -569,7 +569,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
             _typeTable[194] = typeof(global::QuataTix.Converters.TestRole);
             _typeTable[195] = typeof(global::QuataTix.Models.Remote.Role);
             _typeTable[196] = typeof(global::QuataTix.Views.Controls.DrawingSettingsProxy);
-            _typeTable[197] = typeof(global::QuataTix.Logic.ViewModels.Edit.DrawingSettingsViewModel);
+            _typeTable[197] = typeof(global::QuataTix.ViewModels.Edit.DrawingSettingsViewModel);
             _typeTable[198] = typeof(global::Prism.Mvvm.BindableBase);
             _typeTable[199] = typeof(global::DravoNia.UI.Lite.CommandProxy);
             _typeTable[200] = typeof(global::DravoNia.UI.Lite.MakeThickness);

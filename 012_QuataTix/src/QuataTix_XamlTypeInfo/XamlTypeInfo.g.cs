@@ -557,7 +557,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         }
         private object Activate_197_DrawingSettingsViewModel()
         {
-            return new global::QuataTix.Logic.ViewModels.Edit.DrawingSettingsViewModel();
+            return new global::QuataTix.ViewModels.Edit.DrawingSettingsViewModel();
         }
         private object Activate_199_CommandProxy()
         {

@@ -30,6 +30,9 @@ namespace Prism.Windows
 
         protected INavigationService NavigationService { get; private set; }
 
+        /// <summary>True while the application is being suspended.</summary>
+        public bool IsSuspending { get; private set; }
+
         protected ISessionStateService SessionStateService { get; private set; }
 
         protected abstract Task OnLaunchApplicationAsync(LaunchActivatedEventArgs args);
@@ -89,7 +92,15 @@ namespace Prism.Windows
 
         void OnSuspending(object sender, SuspendingEventArgs e)
         {
-            (NavigationService as FrameNavigationService)?.Suspending();
+            IsSuspending = true;
+            try
+            {
+                (NavigationService as FrameNavigationService)?.Suspending();
+            }
+            finally
+            {
+                IsSuspending = false;
+            }
         }
     }
 }

@@ -25,8 +25,8 @@ namespace QuataTix.Services.Remote
         /// HttpAccessException.
         /// </summary>
         public async Task DeleteUserGroupAsync(
-            long userGroupId,
             ISignedInUserCore signedInUser,
+            long userGroupId,
             CancellationToken cancellationToken)
         {
             using (var response = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
@@ -108,8 +108,8 @@ namespace QuataTix.Services.Remote
         /// The method name is spelled "Asycn"; callers must use that spelling.
         /// </summary>
         public async Task<List<string>> ListSubjectSuggestionNamesAsycn(
-            long userGroupId,
             ISignedInUserCore signedInUser,
+            long userGroupId,
             CancellationToken cancellationToken)
         {
             using (var response = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>

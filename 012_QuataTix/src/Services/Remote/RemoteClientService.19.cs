@@ -21,7 +21,7 @@ namespace QuataTix.Services.Remote
     using DravoNia.Foundation; // its OrderedDictionary, before the framework's
     public sealed partial class RemoteClientService : IRemoteClientService, IDisposable
     {
-        public async Task<RemoteCourseDetails> GetCourseDetailsAsync(long courseId, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task<RemoteCourseDetails> GetCourseDetailsAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
         {
             // Course id 0 short-circuits with no request: an empty details object with empty
             // teacher and student maps, submission closed, number 0 and an empty material root
@@ -132,7 +132,7 @@ namespace QuataTix.Services.Remote
         }
 
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
-        public async Task AttendCourseAsync(long courseId, int timeoutMinutes, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task AttendCourseAsync(ISignedInUserCore user, long courseId, int timeoutMinutes, CancellationToken cancellationToken)
         {
             using (HttpResponseMessage response = await RunPersonalUserFunctionAsync(
                 (userToken, cancelToken) =>
@@ -166,7 +166,7 @@ namespace QuataTix.Services.Remote
         }
 
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
-        public async Task AttendSelfStudyCourseAsync(int timeoutMinutes, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task AttendSelfStudyCourseAsync(ISignedInUserCore user, int timeoutMinutes, CancellationToken cancellationToken)
         {
             using (HttpResponseMessage response = await RunPersonalUserFunctionAsync(
                 (userToken, cancelToken) =>

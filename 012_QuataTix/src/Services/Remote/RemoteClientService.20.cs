@@ -44,7 +44,7 @@ namespace QuataTix.Services.Remote
         //
         // [Student] GET /api/courses/{course_id}/teacher_status
         //
-        public async Task<List<RemoteUserStatusInfo>> ListTeacherStatusAsync(long courseId, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task<List<RemoteUserStatusInfo>> ListTeacherStatusAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
         {
             using (var response = await RunPersonalUserFunctionAsync(
                 (userToken, cancelToken) =>
@@ -69,7 +69,7 @@ namespace QuataTix.Services.Remote
         //
         // [Teacher] GET /api/courses/{course_id}/user_status
         //
-        public async Task<List<RemoteUserStatusInfo>> ListStudentStatusAsync(long courseId, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task<List<RemoteUserStatusInfo>> ListStudentStatusAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
         {
             using (var response = await RunPersonalUserFunctionAsync(
                 (userToken, cancelToken) =>

@@ -23,7 +23,7 @@ namespace QuataTix.Services.Remote
         /// <param name="courseId">コースID</param>
         /// <param name="user">OAuth署名済みユーザー情報</param>
         /// <param name="cancellationToken">キャンセル トークン</param>
-        public async Task LockScreenAsync(long courseId, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task LockScreenAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
         {
             // 認証トークンを使用して、パーソナルユーザーとしてPOSTリクエストを送信する。
             // ダイアログ表示などでログイン操作を促す作りにはしない。
@@ -56,7 +56,7 @@ namespace QuataTix.Services.Remote
         /// <param name="courseId">コースID</param>
         /// <param name="user">OAuth署名済みユーザー情報</param>
         /// <param name="cancellationToken">キャンセル トークン</param>
-        public async Task UnlockScreenAsync(long courseId, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task UnlockScreenAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
         {
             // 認証トークンを使用して、パーソナルユーザーとしてPOSTリクエストを送信する。
             // ダイアログ表示などでログイン操作を促す作りにはしない。
@@ -86,7 +86,7 @@ namespace QuataTix.Services.Remote
         /// <param name="user">OAuth署名済みユーザー情報</param>
         /// <param name="isEnabled">有効状態ならtrue、無効状態ならfalse</param>
         /// <param name="cancellationToken">キャンセル トークン</param>
-        public async Task SetEnableTunnelAsync(long courseId, ISignedInUserCore user, bool isEnabled, CancellationToken cancellationToken)
+        public async Task SetEnableTunnelAsync(ISignedInUserCore user, long courseId, bool isEnabled, CancellationToken cancellationToken)
         {
             // 認証トークンを使用して、パーソナルユーザーとしてPOSTリクエストを送信する。
             // ダイアログ表示などでログイン操作を促す作りにはしない。

@@ -26,7 +26,7 @@ namespace QuataTix.Services.Remote
         /// <param name="toDocumentGroupToken">移動先資料箱フォルダに関する情報を持つトークン</param>
         /// <param name="user">移動を行うユーザー</param>
         /// <param name="cancellationToken">中止トークン</param>
-        public async Task MoveMaterialBoxFoldersAsync(IEnumerable<long> documentGroupIds, string toDocumentGroupToken, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task MoveMaterialBoxFoldersAsync(ISignedInUserCore user, IEnumerable<long> documentGroupIds, string toDocumentGroupToken, CancellationToken cancellationToken)
         {
             //---指定されたユーザーが個人会員でなければ、処理待ちする
             HttpResponseMessage response = await RunPersonalUserFunctionAsync((userToken, cancelToken2) =>
@@ -74,7 +74,7 @@ namespace QuataTix.Services.Remote
         /// <param name="toDocumentGroupToken">コピー先資料箱フォルダに関する情報を持つトークン</param>
         /// <param name="user">コピーを行うユーザー</param>
         /// <param name="cancellationToken">中止トークン</param>
-        public async Task CopyMaterialBoxFoldersAsync(IEnumerable<long> documentGroupIds, string toDocumentGroupToken, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task CopyMaterialBoxFoldersAsync(ISignedInUserCore user, IEnumerable<long> documentGroupIds, string toDocumentGroupToken, CancellationToken cancellationToken)
         {
             //---指定されたユーザーが個人会員でなければ、処理待ちする
             HttpResponseMessage response = await RunPersonalUserFunctionAsync((userToken, cancelToken2) =>
@@ -115,7 +115,7 @@ namespace QuataTix.Services.Remote
         /// <param name="documentGroupIds">削除させる資料箱IDの列挙子</param>
         /// <param name="user">削除を行うユーザー</param>
         /// <param name="cancellationToken">中止トークン</param>
-        public async Task DeleteMaterialBoxFoldersAsync(IEnumerable<long> documentGroupIds, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task DeleteMaterialBoxFoldersAsync(ISignedInUserCore user, IEnumerable<long> documentGroupIds, CancellationToken cancellationToken)
         {
             //---指定されたユーザーが個人会員でなければ、処理待ちする
             HttpResponseMessage response = await RunPersonalUserFunctionAsync((userToken, cancelToken2) =>

@@ -50,7 +50,7 @@ namespace QuataTix.Services.Remote
         /// </summary>
         /// <param name="documentIds">ドキュメント ID のリスト。</param>
         public async Task DeleteMaterialBoxFilesAsync(
-            IEnumerable<long> documentIds, ISignedInUserCore user, CancellationToken cancellationToken)
+            ISignedInUserCore user, IEnumerable<long> documentIds, CancellationToken cancellationToken)
         {
             // Sends every id in one request; ids are enumerated inside the callback, so the
             // sequence is read at call time and again if the callback runs more than once.
@@ -135,7 +135,7 @@ namespace QuataTix.Services.Remote
         }
 
         public async Task<List<RemoteNoteHeader>> ListNoteHeadersAsync(
-            long courseId, ISignedInUserCore user, CancellationToken cancellationToken)
+            ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
         {
             var response = await this.RunPersonalUserFunctionAsync(
                 (userToken, cancelToken) =>

@@ -50,10 +50,10 @@ namespace QuataTix.Services.Remote
         }
 
         public async Task<NoteUploadResult> UploadNoteAsync(
-            INoteUploadPackage noteUploadPackage,
             ISignedInUserCore user,
-            IProgress<AmountOfDataTransferred> progress,
-            CancellationToken cancellationToken)
+            INoteUploadPackage noteUploadPackage,
+            CancellationToken cancellationToken,
+            IProgress<AmountOfDataTransferred> progress)
         {
             using (var response = await this.RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
             {

@@ -57,7 +57,7 @@ namespace QuataTix.Services.Remote
             }
         }
 
-        public async Task<Guid> UploadAssetPackageAsync(ISignedInUserCore user, IAssetUploadPackage assetUploadPackage, IProgress<AmountOfDataTransferred> progress, CancellationToken cancellationToken)
+        public async Task<Guid> UploadAssetPackageAsync(ISignedInUserCore user, IAssetUploadPackage assetUploadPackage, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
         {
             // アップロードタスク生成
             using (var responseMessage = await this
@@ -131,7 +131,7 @@ namespace QuataTix.Services.Remote
         }
 
         // ReSharper disable once MemberCanBePrivate.Global
-        public async Task<IResponseInformation> DownloadAssetAsync(ISignedInUserCore user, Guid assetId, IStorageFile storageFile, IProgress<AmountOfDataTransferred> progress, CancellationToken cancellationToken)
+        public async Task<IResponseInformation> DownloadAssetAsync(ISignedInUserCore user, Guid assetId, IStorageFile storageFile, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
         {
             var responseMessage = await this
                 .RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>

@@ -13,11 +13,11 @@ namespace QuataTix.Services.Remote
     {
         /// <inheritdoc />
         public async Task<IResponseInformation> DownloadAssetAsync(
+            ISignedInUserCore user,
             Guid assetId,
             IStorageFile storageFile,
-            IProgress<AmountOfDataTransferred> progress,
-            ISignedInUserCore user,
-            CancellationToken cancellationToken)
+            CancellationToken cancellationToken,
+            IProgress<AmountOfDataTransferred> progress)
         {
             var response = await RunPersonalUserFunctionAsync(
                 async (userToken, cancelToken) =>
@@ -60,13 +60,13 @@ namespace QuataTix.Services.Remote
 
         /// <inheritdoc />
         public async Task<IResponseInformation> DownloadAssetThumbnailAsync(
-            Guid assetId,
-            uint index,
-            ThumbnailSize thumbnailSize,
-            IStorageFile storageFile,
-            IProgress<AmountOfDataTransferred> progress,
             ISignedInUserCore user,
-            CancellationToken cancellationToken)
+            Guid assetId,
+            ThumbnailSize thumbnailSize,
+            uint index,
+            IStorageFile storageFile,
+            CancellationToken cancellationToken,
+            IProgress<AmountOfDataTransferred> progress)
         {
             /*
              * 下記の仕様は未公開のそれです。
@@ -110,11 +110,11 @@ namespace QuataTix.Services.Remote
 
         /// <inheritdoc />
         public async Task<IResponseInformation> DownloadDocumentAsync(
+            ISignedInUserCore user,
             long documentId,
             IStorageFile storageFile,
-            IProgress<AmountOfDataTransferred> progress,
-            ISignedInUserCore user,
-            CancellationToken cancellationToken)
+            CancellationToken cancellationToken,
+            IProgress<AmountOfDataTransferred> progress)
         {
             var response = await RunPersonalUserFunctionAsync(
                 async (userToken, cancelToken) =>
@@ -145,10 +145,10 @@ namespace QuataTix.Services.Remote
 
         /// <inheritdoc />
         public async Task<long> GetDocumentThumbnailGenerationAsync(
-            long documentId,
-            uint index,
-            ThumbnailSize thumbnailSize,
             ISignedInUserCore user,
+            long documentId,
+            ThumbnailSize thumbnailSize,
+            uint index,
             CancellationToken cancellationToken)
         {
             try
@@ -199,13 +199,13 @@ namespace QuataTix.Services.Remote
 
         /// <inheritdoc />
         public async Task<IResponseInformation> DownloadDocumentThumbnailAsync(
-            long documentId,
-            uint index,
-            ThumbnailSize thumbnailSize,
-            IStorageFile storageFile,
-            IProgress<AmountOfDataTransferred> progress,
             ISignedInUserCore user,
-            CancellationToken cancellationToken)
+            long documentId,
+            ThumbnailSize thumbnailSize,
+            uint index,
+            IStorageFile storageFile,
+            CancellationToken cancellationToken,
+            IProgress<AmountOfDataTransferred> progress)
         {
             /*
              * 過去の法人様の検証において、上記の API を呼び出したレスポンスとして VPN 越えの回線速度で 1KB 前後のファイルで 100～200 ms 程度必要とする事がありました。

@@ -40,63 +40,6 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		public async Task<RemoteCourseDetails> GetCourseDetailsAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
-		{
-			using( var request = new HttpRequestMessage(HttpMethod.Get, new Uri(string.Format("/courses/{0}/course", courseId), UriKind.Relative)) ) {
-				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
-
-				AddHeaders(request, token);
-
-				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) )
-					return response.IsSuccessStatusCode ? await PerseCourseDetailsAsync(user, response, cancellationToken) : null;
-			}
-		}
-
-		/// <summary>
-		/// The body is plain "key:value" lines, one per AppendLine, ended with Environment.NewLine.
-		/// For course 42 and 30 minutes it reads "attend_course_id:42" then "timeout_minutes:30".
-		/// </summary>
-		public async Task AttendCourseAsync(ISignedInUserCore user, long courseId, int timeoutMinutes, CancellationToken cancellationToken)
-		{
-			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri("/users/status.txt", UriKind.Relative)) ) {
-				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
-
-				AddHeaders(request, token);
-
-				var message = new StringBuilder();
-
-				message.AppendLine(string.Format("attend_course_id:{0}", courseId));
-				message.AppendLine(string.Format("timeout_minutes:{0}", timeoutMinutes));
-
-				request.Content = new HttpStringContent(message.ToString(), Windows.Storage.Streams.UnicodeEncoding.Utf8, KnownHttpMediaTypes.TextPlainUtf8);
-
-				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) )
-					response.EnsureSuccessStatusCode();
-			}
-		}
-
-		/// <summary>
-		/// Uses the same endpoint and format as AttendCourseAsync. The only difference is that no
-		/// attend_course_id line is sent.
-		/// </summary>
-		public async Task AttendSelfStudyCourseAsync(ISignedInUserCore user, int timeoutMinutes, CancellationToken cancellationToken)
-		{
-			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri("/users/status.txt", UriKind.Relative)) ) {
-				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
-
-				AddHeaders(request, token);
-
-				var message = new StringBuilder();
-
-				message.AppendLine(string.Format("timeout_minutes:{0}", timeoutMinutes));
-
-				request.Content = new HttpStringContent(message.ToString(), Windows.Storage.Streams.UnicodeEncoding.Utf8, KnownHttpMediaTypes.TextPlainUtf8);
-
-				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) )
-					response.EnsureSuccessStatusCode();
-			}
-		}
-
 		/// <summary>
 		/// Posts an empty body to the same status endpoint, so what separates this call from the
 		/// attend calls is only that both keys are missing.
@@ -155,113 +98,6 @@ namespace QuataTix.Services.Remote
 
 				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) )
 					response.EnsureSuccessStatusCode();
-			}
-		}
-
-		public async Task<List<RemoteUserStatusInfo>> ListStudentStatusAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
-		{
-			// Student and teacher status come from separate endpoints, but both go through the
-			// same parser and both give null on a non-success status.
-			using( var request = new HttpRequestMessage(HttpMethod.Get, new Uri(string.Format("/students/{0}/status.txt", courseId), UriKind.Relative)) ) {
-				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
-
-				AddHeaders(request, token);
-
-				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) )
-					return response.IsSuccessStatusCode ? await PerseUserStatusAsync(response, cancellationToken) : null;
-			}
-		}
-
-		public async Task<List<RemoteUserStatusInfo>> ListTeacherStatusAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
-		{
-			using( var request = new HttpRequestMessage(HttpMethod.Get, new Uri(string.Format("/teachers/{0}/status.txt", courseId), UriKind.Relative)) ) {
-				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
-
-				AddHeaders(request, token);
-
-				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) )
-					return response.IsSuccessStatusCode ? await PerseUserStatusAsync(response, cancellationToken) : null;
-			}
-		}
-
-		public async Task LockScreenAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
-		{
-			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("/students/{0}/setting/lock.txt", courseId), UriKind.Relative)) ) {
-				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
-
-				AddHeaders(request, token);
-
-				using( var stream = new InMemoryRandomAccessStream() )
-				using( var writer = new DataWriter(stream) ) {
-					// Lock and unlock post to the same endpoint. Only this field value differs:
-					// "1" locks and "0" unlocks.
-					await MultipartFormDataRequestHelper.WriteStringAsync(writer, MultipartFormDataRequestHelper.LockCommandFieldKey, "1");
-
-					// The DataWriter buffers in memory. StoreAsync has to run before Position is
-					// read, or the truncation below would cut the body short.
-					await writer.StoreAsync().AsTask(cancellationToken);
-					await writer.FlushAsync().AsTask(cancellationToken);
-
-					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
-
-					request.Content = new HttpStreamContent(stream);
-
-					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
-						response.EnsureSuccessStatusCode();
-					}
-				}
-			}
-		}
-
-		public async Task UnlockScreenAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
-		{
-			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("/students/{0}/setting/lock.txt", courseId), UriKind.Relative)) ) {
-				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
-
-				AddHeaders(request, token);
-
-				using( var stream = new InMemoryRandomAccessStream() )
-				using( var writer = new DataWriter(stream) ) {
-					// "0" is the unlock value for the same lock field used by LockScreenAsync.
-					await MultipartFormDataRequestHelper.WriteStringAsync(writer, MultipartFormDataRequestHelper.LockCommandFieldKey, "0");
-
-					await writer.StoreAsync().AsTask(cancellationToken);
-					await writer.FlushAsync().AsTask(cancellationToken);
-
-					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
-
-					request.Content = new HttpStreamContent(stream);
-
-					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
-						response.EnsureSuccessStatusCode();
-					}
-				}
-			}
-		}
-
-		public async Task SetEnableTunnelAsync(ISignedInUserCore user, long courseId, bool isEnabled, CancellationToken cancellationToken)
-		{
-			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("/teachers/{0}/setting/enable_tunnel.txt", courseId), UriKind.Relative)) ) {
-				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
-
-				AddHeaders(request, token);
-
-				using( var stream = new InMemoryRandomAccessStream() )
-				using( var writer = new DataWriter(stream) ) {
-					// The bool is sent as "1"/"0", matching the lock command's format.
-					await MultipartFormDataRequestHelper.WriteStringAsync(writer, MultipartFormDataRequestHelper.EnableTunnelCommandFieldKey, isEnabled ? "1" : "0");
-
-					await writer.StoreAsync().AsTask(cancellationToken);
-					await writer.FlushAsync().AsTask(cancellationToken);
-
-					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
-
-					request.Content = new HttpStreamContent(stream);
-
-					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
-						response.EnsureSuccessStatusCode();
-					}
-				}
 			}
 		}
 
@@ -351,101 +187,6 @@ namespace QuataTix.Services.Remote
 		}
 
 		/// <summary>
-		/// Each id becomes its own repeated form field, in the order given. Duplicates are sent as
-		/// they are, and an empty sequence posts an empty body.
-		/// </summary>
-		public async Task MoveMaterialBoxFoldersAsync(ISignedInUserCore user, IEnumerable<long> documentGroupIds, string toDocumentGroupToken, CancellationToken cancellationToken)
-		{
-			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("/document_groups/{0}/move.txt", toDocumentGroupToken), UriKind.Relative)) ) {
-				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
-
-				AddHeaders(request, token);
-
-				using( var stream = new InMemoryRandomAccessStream() )
-				using( var writer = new DataWriter(stream) ) {
-					// The sequence is enumerated once, here, so a lazy sequence is evaluated while
-					// the request is being built.
-					foreach( var documentGroupId in documentGroupIds ) {
-						await MultipartFormDataRequestHelper.WriteInt64Async(writer, MultipartFormDataRequestHelper.DocumentGroupMovingSourceFieldKey, documentGroupId);
-					}
-
-					await writer.StoreAsync().AsTask(cancellationToken);
-					await writer.FlushAsync().AsTask(cancellationToken);
-
-					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
-
-					request.Content = new HttpStreamContent(stream);
-
-					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
-						response.EnsureSuccessStatusCode();
-					}
-				}
-			}
-		}
-
-		/// <summary>
-		/// Same body layout as the move call, with the copying field key and the duplicate
-		/// endpoint.
-		/// </summary>
-		public async Task CopyMaterialBoxFoldersAsync(ISignedInUserCore user, IEnumerable<long> documentGroupIds, string toDocumentGroupToken, CancellationToken cancellationToken)
-		{
-			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("/document_groups/{0}/duplicate.txt", toDocumentGroupToken), UriKind.Relative)) ) {
-				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
-
-				AddHeaders(request, token);
-
-				using( var stream = new InMemoryRandomAccessStream() )
-				using( var writer = new DataWriter(stream) ) {
-					foreach( var documentGroupId in documentGroupIds ) {
-						await MultipartFormDataRequestHelper.WriteInt64Async(writer, MultipartFormDataRequestHelper.DocumentGroupCopyingSourceFieldKey, documentGroupId);
-					}
-
-					await writer.StoreAsync().AsTask(cancellationToken);
-					await writer.FlushAsync().AsTask(cancellationToken);
-
-					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
-
-					request.Content = new HttpStreamContent(stream);
-
-					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
-						response.EnsureSuccessStatusCode();
-					}
-				}
-			}
-		}
-
-		/// <summary>
-		/// No target token is needed. The groups to delete are named only by the repeated id fields
-		/// in the body.
-		/// </summary>
-		public async Task DeleteMaterialBoxFoldersAsync(ISignedInUserCore user, IEnumerable<long> documentGroupIds, CancellationToken cancellationToken)
-		{
-			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri("/document_groups/delete.txt", UriKind.Relative)) ) {
-				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
-
-				AddHeaders(request, token);
-
-				using( var stream = new InMemoryRandomAccessStream() )
-				using( var writer = new DataWriter(stream) ) {
-					foreach( var documentGroupId in documentGroupIds ) {
-						await MultipartFormDataRequestHelper.WriteInt64Async(writer, MultipartFormDataRequestHelper.DocumentGroupDeletingSourceFieldKey, documentGroupId);
-					}
-
-					await writer.StoreAsync().AsTask(cancellationToken);
-					await writer.FlushAsync().AsTask(cancellationToken);
-
-					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
-
-					request.Content = new HttpStreamContent(stream);
-
-					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
-						response.EnsureSuccessStatusCode();
-					}
-				}
-			}
-		}
-
-		/// <summary>
 		/// Files are renamed by document id. A null name omits the field, as in the folder rename.
 		/// </summary>
 		public async Task RenameMaterialBoxFileAsync(ISignedInUserCore user, long documentId, string name, CancellationToken cancellationToken)
@@ -476,37 +217,6 @@ namespace QuataTix.Services.Remote
 		}
 
 		/// <summary>
-		/// Each document id becomes a repeated field. An empty sequence still posts a request with
-		/// an empty body.
-		/// </summary>
-		public async Task DeleteMaterialBoxFilesAsync(ISignedInUserCore user, IEnumerable<long> documentIds, CancellationToken cancellationToken)
-		{
-			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri("/documents/delete.txt", UriKind.Relative)) ) {
-				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
-
-				AddHeaders(request, token);
-
-				using( var stream = new InMemoryRandomAccessStream() )
-				using( var writer = new DataWriter(stream) ) {
-					foreach( var documentId in documentIds ) {
-						await MultipartFormDataRequestHelper.WriteInt64Async(writer, MultipartFormDataRequestHelper.DocumentDeletingSourceFieldKey, documentId);
-					}
-
-					await writer.StoreAsync().AsTask(cancellationToken);
-					await writer.FlushAsync().AsTask(cancellationToken);
-
-					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
-
-					request.Content = new HttpStreamContent(stream);
-
-					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
-						response.EnsureSuccessStatusCode();
-					}
-				}
-			}
-		}
-
-		/// <summary>
 		/// The caller owns and must dispose the returned response.
 		/// </summary>
 		private async Task<HttpResponseMessage> UncheckListNoteHeadersAsync(SignedInToken token, long courseId, CancellationToken cancellationToken)
@@ -517,14 +227,6 @@ namespace QuataTix.Services.Remote
 				// 通常のListは200 OKがかえってくるが、Libraryでは302 StateChangedになるため、StatusCodeを評価せずに返している。
 				return await sender_.SendAsync(request).AsTask(cancellationToken);
 			}
-		}
-
-		public async Task<List<RemoteNoteHeader>> ListNoteHeadersAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
-		{
-			var token = await LoadValidSignInTokenAsync(user, cancellationToken);
-
-			using( var response = await UncheckListNoteHeadersAsync(token, courseId, cancellationToken) )
-				return response.IsSuccessStatusCode ? await PerseNoteHeadersAsync(response, cancellationToken) : null;
 		}
 
 		/// <summary>

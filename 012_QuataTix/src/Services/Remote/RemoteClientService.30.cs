@@ -28,7 +28,7 @@ namespace QuataTix.Services.Remote
 	public sealed partial class RemoteClientService : IRemoteClientService, IDisposable
 	{
 
-		public async Task UpdateDocumentThumbnailAsync(long documentId, int page, long generation, IStorageFile thumbnailFile, IProgress<AmountOfDataTransferred> progress, ISignedInUserCore user, CancellationToken cancellationToken)
+		public async Task UpdateDocumentThumbnailAsync(ISignedInUserCore user, long documentId, int page, long generation, IStorageFile thumbnailFile, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
 		{
 			try
 			{
@@ -119,7 +119,7 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		public async Task<IResponseInformation> DownloadDocumentThumbnailSnapshotAsync(long documentId, long snapshotId, uint index, ThumbnailSize thumbnailSize, IStorageFile storageFile, IProgress<AmountOfDataTransferred> progress, ISignedInUserCore user, CancellationToken cancellationToken)
+		public async Task<IResponseInformation> DownloadDocumentThumbnailSnapshotAsync(ISignedInUserCore user, long documentId, long snapshotId, ThumbnailSize thumbnailSize, uint index, IStorageFile storageFile, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
 		{
 			using (var response = Detachable.Attach(await RunPersonalUserFunctionAsync(
 				async (userToken, cancelToken) =>

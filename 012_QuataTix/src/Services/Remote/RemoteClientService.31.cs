@@ -20,7 +20,7 @@ namespace QuataTix.Services.Remote
         /// is absent or the server lacks attachment support; callers cannot tell these cases apart
         /// from a real generation of 0.
         /// </summary>
-        public async Task<long> GetDocumentAttachmentLayerGenerationAsync(DocumentAttachmentLayerType layerType, long documentId, int page, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task<long> GetDocumentAttachmentLayerGenerationAsync(ISignedInUserCore user, long documentId, int page, DocumentAttachmentLayerType layerType, CancellationToken cancellationToken)
         {
             try
             {
@@ -89,7 +89,7 @@ namespace QuataTix.Services.Remote
         /// exception; unlike the generation query, an unsupported server is not caught here and
         /// propagates.
         /// </summary>
-        public async Task<IInkObjectDataSet> TryFastGetDocumentAttachmentLayerAsync(DocumentAttachmentLayerType layerType, long generation, long documentId, int page, IProgress<AmountOfDataTransferred> progress, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task<IInkObjectDataSet> TryFastGetDocumentAttachmentLayerAsync(ISignedInUserCore user, long documentId, int page, DocumentAttachmentLayerType layerType, long generation, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
         {
             try
             {
@@ -148,7 +148,7 @@ namespace QuataTix.Services.Remote
         /// Downloads the layer into storageFile; true on success, false when the layer is missing.
         /// An unsupported server propagates as an exception.
         /// </summary>
-        public async Task<bool> TryGetDocumentAttachmentLayerAsync(DocumentAttachmentLayerType layerType, long documentId, int page, IStorageFile storageFile, IProgress<AmountOfDataTransferred> progress, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task<bool> TryGetDocumentAttachmentLayerAsync(ISignedInUserCore user, long documentId, int page, DocumentAttachmentLayerType layerType, IStorageFile storageFile, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
         {
             try
             {

@@ -31,12 +31,12 @@ namespace QuataTix.Services.Remote
     public sealed partial class RemoteClientService : IRemoteClientService, IDisposable
     {
         public async Task<long> PushDocumentAttachmentLayerAsync(
-            DocumentAttachmentLayerType targetLayer,
+            ISignedInUserCore user,
             long documentId, int page,
+            DocumentAttachmentLayerType targetLayer,
             IInkObjectDataSet dataSet,
             CancellationToken cancellationToken,
-            IProgress<AmountOfDataTransferred> progress,
-            ISignedInUserCore user)
+            IProgress<AmountOfDataTransferred> progress)
         {
             // Sends a page's ink layer as a PATCH and returns the generation the server assigns to
             // it afterwards.
@@ -117,11 +117,11 @@ namespace QuataTix.Services.Remote
         /// <remarks>
         /// 400 Bad Requestが返されても成功扱いです。
         /// </remarks>
-        public async Task UpdateDocumentAnnotationThumbnailAsync(long documentId,
-             int page, long generation, IStorageFile thumbnailFile,
-             IProgress<AmountOfDataTransferred> progress,
-             ISignedInUserCore user,
-             CancellationToken cancellationToken)
+        public async Task UpdateDocumentAnnotationThumbnailAsync(ISignedInUserCore user,
+             long documentId, int page, long generation,
+             IStorageFile thumbnailFile,
+             CancellationToken cancellationToken,
+             IProgress<AmountOfDataTransferred> progress)
         {
             try
             {
@@ -209,8 +209,8 @@ namespace QuataTix.Services.Remote
         /// <param name="cancellationToken">キャンセルトークン。</param>
         /// <returns>現在アップロード済みのドキュメントサムネイルのgeneration。</returns>
         public async Task<long> GetDocumentAnnotationThumbnailGenerationAsync(
-            long documentId, uint index, ThumbnailSize thumbnailSize,
-            CancellationToken cancellationToken, ISignedInUserCore user)
+            ISignedInUserCore user, long documentId, ThumbnailSize thumbnailSize,
+            uint index, CancellationToken cancellationToken)
         {
             HttpResponseMessage response = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
             {

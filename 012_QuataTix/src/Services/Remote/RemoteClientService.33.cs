@@ -17,10 +17,10 @@ namespace QuataTix.Services.Remote {
         #region GetDocumentAnnotationThumbnailGenerationAsync
 
         public async Task<long> GetDocumentAnnotationThumbnailGenerationAsync(
-            long documentId,
-            uint index,
-            ThumbnailSize thumbnailSize,
             ISignedInUserCore user,
+            long documentId,
+            ThumbnailSize thumbnailSize,
+            uint index,
             CancellationToken cancellationToken)
         {
             try {
@@ -77,11 +77,11 @@ namespace QuataTix.Services.Remote {
         #region TryDownloadDocumentAnnotationThumbnailAsync
 
         public async Task<IResponseInformation> TryDownloadDocumentAnnotationThumbnailAsync(
-            long documentId,
-            uint index,
-            ThumbnailSize thumbnailSize,
-            IStorageFile storageFile,
             ISignedInUserCore user,
+            long documentId,
+            ThumbnailSize thumbnailSize,
+            uint index,
+            IStorageFile storageFile,
             CancellationToken cancellationToken,
             IProgress<AmountOfDataTransferred> progress)
         {
@@ -138,11 +138,11 @@ namespace QuataTix.Services.Remote {
         #region ExistDocumentAttachmentLayerSnapshotAsync
 
         public async Task<bool> ExistDocumentAttachmentLayerSnapshotAsync(
-            DocumentAttachmentLayerType layerType,
+            ISignedInUserCore user,
             long documentId,
             long snapshotId,
             int page,
-            ISignedInUserCore user,
+            DocumentAttachmentLayerType layerType,
             CancellationToken cancellationToken)
         {
             try {
@@ -193,12 +193,12 @@ namespace QuataTix.Services.Remote {
         #region TryGetDocumentAttachmentLayerSnapshotAsync
 
         public async Task<bool> TryGetDocumentAttachmentLayerSnapshotAsync(
-            DocumentAttachmentLayerType layerType,
+            ISignedInUserCore user,
             long documentId,
             long snapshotId,
             int page,
+            DocumentAttachmentLayerType layerType,
             IStorageFile storageFile,
-            ISignedInUserCore user,
             CancellationToken cancellationToken,
             IProgress<AmountOfDataTransferred> progress)
         {

@@ -18,7 +18,7 @@ namespace QuataTix.Services.Remote
 {
     public sealed partial class RemoteClientService : IRemoteClientService, IDisposable
     {
-        public async Task<IResponseInformation> TryDownloadDocumentAnnotationThumbnailSnapshotAsync(long documentId, long snapshotId, uint index, ThumbnailSize thumbnailSize, IStorageFile storageFile, IProgress<AmountOfDataTransferred> progress, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task<IResponseInformation> TryDownloadDocumentAnnotationThumbnailSnapshotAsync(ISignedInUserCore user, long documentId, long snapshotId, ThumbnailSize thumbnailSize, uint index, IStorageFile storageFile, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
         {
             try
             {

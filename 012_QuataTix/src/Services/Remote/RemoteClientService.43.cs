@@ -24,8 +24,8 @@ namespace QuataTix.Services.Remote
 		: IRemoteClientService, IDisposable
 	{
 
-		public async Task<RemoteSubmissionDetails> GetSubmissionDetailsAsync(long courseId, long submissionNumber,
-			ISignedInUserCore user, CancellationToken cancellationToken)
+		public async Task<RemoteSubmissionDetails> GetSubmissionDetailsAsync(ISignedInUserCore user, long courseId,
+			long submissionNumber, CancellationToken cancellationToken)
 		{
 			using (var response = await RunPersonalUserFunctionAsync(
 				(userToken, cancelToken) =>
@@ -116,8 +116,8 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		private static async Task<List<RecentSubmittedDocument>> PerseRecentlySubmittedFilesAsync(long courseId,
-			long submissionNumber, HttpResponseMessage response, CancellationToken cancellationToken)
+		private static async Task<List<RecentSubmittedDocument>> PerseRecentlySubmittedFilesAsync(HttpResponseMessage response,
+			long courseId, long submissionNumber, CancellationToken cancellationToken)
 		{
 			// The body is read and parsed whatever the status code, unlike the other two requests,
 			// which call EnsureSuccessStatusCode first.

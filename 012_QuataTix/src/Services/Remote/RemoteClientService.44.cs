@@ -25,8 +25,8 @@ namespace QuataTix.Services.Remote
 {
     public sealed partial class RemoteClientService : IRemoteClientService, IDisposable
     {
-        public async Task<List<RecentSubmittedDocument>> TryGetRecentlySubmittedFilesAsync(long courseId, long submissionNumber, 
-            DateTimeOffset since, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task<List<RecentSubmittedDocument>> TryGetRecentlySubmittedFilesAsync(ISignedInUserCore user, long courseId, 
+            long submissionNumber, DateTimeOffset since, CancellationToken cancellationToken)
         {
             try
             {
@@ -73,7 +73,7 @@ namespace QuataTix.Services.Remote
         }
 
         public async Task<List<RecentSubmittedDocument>> TryGetAllRecentlySubmittedFilesAsync(
-            long courseId, DateTimeOffset since, ISignedInUserCore user, 
+            ISignedInUserCore user, long courseId, DateTimeOffset since, 
             CancellationToken cancellationToken)
         {
             try
@@ -111,7 +111,7 @@ namespace QuataTix.Services.Remote
             }
         }
 
-        public async Task DeleteSubmissionAsync(long courseId, long submissionNumber, ISignedInUserCore user, 
+        public async Task DeleteSubmissionAsync(ISignedInUserCore user, long courseId, long submissionNumber, 
             CancellationToken cancellationToken)
         {
             // Only the course and submission number identify the hand-in; the whole submission is

@@ -22,7 +22,7 @@ namespace QuataTix.Services.Remote
         /// Returns the raw JSON of the course's current sharing state, or null when no session
         /// exists.
         /// </summary>
-        public async Task<string> TryGetCurrentScreenSharingStateAsync(long courseId, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task<string> TryGetCurrentScreenSharingStateAsync(ISignedInUserCore user, long courseId, CancellationToken cancellationToken)
         {
             try
             {
@@ -81,7 +81,7 @@ namespace QuataTix.Services.Remote
         /// Creates a session from the JSON in data and returns the "id" field of the reply, which
         /// later update and keepalive calls use as screenId.
         /// </summary>
-        public async Task<string> StartScreenSharingAsync(long courseId, string data, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task<string> StartScreenSharingAsync(ISignedInUserCore user, long courseId, string data, CancellationToken cancellationToken)
         {
             var response = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
             {
@@ -114,7 +114,7 @@ namespace QuataTix.Services.Remote
         /// Replaces the content of an existing session via PATCH; unlike the keepalive, a 404 here
         /// is not swallowed.
         /// </summary>
-        public async Task UpdateScreenSharingAsync(long courseId, string screenId, string data, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task UpdateScreenSharingAsync(ISignedInUserCore user, long courseId, string screenId, string data, CancellationToken cancellationToken)
         {
             var response = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
             {
@@ -144,7 +144,7 @@ namespace QuataTix.Services.Remote
         /// Extends an existing session; a missing session is treated as already ended and returns
         /// quietly.
         /// </summary>
-        public async Task KeepAliveScreenSharingAsync(long courseId, string screenId, long expiration, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task KeepAliveScreenSharingAsync(ISignedInUserCore user, long courseId, string screenId, long expiration, CancellationToken cancellationToken)
         {
             try
             {

@@ -21,7 +21,7 @@ namespace QuataTix.Services.Remote
         /// Uploads the shared document as multipart form data and returns the server's id for it.
         /// The response is disposed once the id has been read.
         /// </summary>
-        public async Task<long> UploadScreenSharingTemporaryDocumentAsync(IScreenSharingDocumentUploadPackage uploadPackage, IProgress<AmountOfDataTransferred> progress, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task<long> UploadScreenSharingTemporaryDocumentAsync(ISignedInUserCore user, IScreenSharingDocumentUploadPackage uploadPackage, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
         {
             using (var backgroundTask = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
             {
@@ -117,7 +117,7 @@ namespace QuataTix.Services.Remote
         /// <summary>
         /// Ends the share by deleting the screen-sharing resource and logs the response body.
         /// </summary>
-        public async Task EndScreenSharingAsync(long courseId, string screenId, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task EndScreenSharingAsync(ISignedInUserCore user, long courseId, string screenId, CancellationToken cancellationToken)
         {
             using (var backgroundTask = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
             {

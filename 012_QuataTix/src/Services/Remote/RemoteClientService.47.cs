@@ -18,8 +18,8 @@ namespace QuataTix.Services.Remote
         /// cancellation for the user; a non-success status throws and the response is disposed
         /// either way.
         /// </summary>
-        public async Task NotifyScreenSharingPreparingAsync(long courseId, string screenId,
-            ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task NotifyScreenSharingPreparingAsync(ISignedInUserCore user, long courseId,
+            string screenId, CancellationToken cancellationToken)
         {
             Func<SignedInToken, CancellationToken, Task<HttpResponseMessage>> taskFunc =
                 (userToken, cancelToken) =>
@@ -54,8 +54,8 @@ namespace QuataTix.Services.Remote
         /// Reports that a shared screen is ready, posting to the same "ready" path that
         /// GetScreenSharingReadiedUsersAsync reads with GET.
         /// </summary>
-        public async Task NotifyScreenSharingReadiedAsync(long courseId, string screenId, 
-            ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task NotifyScreenSharingReadiedAsync(ISignedInUserCore user, long courseId, 
+            string screenId, CancellationToken cancellationToken)
         {
             Func<SignedInToken, CancellationToken, Task<HttpResponseMessage>> taskFunc =
                 (userToken, cancelToken) =>
@@ -88,8 +88,8 @@ namespace QuataTix.Services.Remote
         /// Returns every listed student with a ready flag: entries from "ready" come first with
         /// true, then entries from "notReady" with false.
         /// </summary>
-        public async Task<List<RemoteScreenSharingReadyState>> GetScreenSharingReadiedUsersAsync(long courseId, string screenId, 
-            ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task<List<RemoteScreenSharingReadyState>> GetScreenSharingReadiedUsersAsync(ISignedInUserCore user, long courseId, 
+            string screenId, CancellationToken cancellationToken)
         {
             Func<SignedInToken, CancellationToken, Task<HttpResponseMessage>> taskFunc = (userToken, cancelToken) =>
             {

@@ -76,7 +76,7 @@ namespace QuataTix.Services.Remote
             }
         }
 
-        public async Task<RemoteUser> GetUserAsync(long userId, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task<RemoteUser> GetUserAsync(ISignedInUserCore user, long userId, CancellationToken cancellationToken)
         {
             // The request is built from the token handed in by RunPersonalUserFunctionAsync, so
             // the URI and auth token come from that token rather than from user directly.

@@ -18,7 +18,7 @@ namespace QuataTix.Services.Remote
         /// <summary>
         /// Creates a group for the signed-in user and returns its server id, name and join code.
         /// </summary>
-        public async Task<RemoteUserGroupEx> CreateUserGroupAsync(string name, ISignedInUserCore signedInUser, CancellationToken cancellationToken = default(CancellationToken))
+        public async Task<RemoteUserGroupEx> CreateUserGroupAsync(ISignedInUserCore signedInUser, string name, CancellationToken cancellationToken = default(CancellationToken))
         {
             // The request is built inside the callback so every attempt uses the token handed in
             // for that attempt, never one captured earlier.
@@ -57,7 +57,7 @@ namespace QuataTix.Services.Remote
             }
         }
 
-        public async Task<string> GetUserGroupCodeAsync(long groupId, ISignedInUserCore signedInUser, CancellationToken cancellationToken = default(CancellationToken))
+        public async Task<string> GetUserGroupCodeAsync(ISignedInUserCore signedInUser, long groupId, CancellationToken cancellationToken = default(CancellationToken))
         {
             using (
                 var response = await RunPersonalUserFunctionAsync(
@@ -87,7 +87,7 @@ namespace QuataTix.Services.Remote
         /// Finds a group by its join code; a wrong code surfaces as an HttpAccessException carrying
         /// a readable message.
         /// </summary>
-        public async Task<RemoteUserGroup> GetUserGroupByCodeAsync(string groupCode, ISignedInUserCore signedInUser, CancellationToken cancellationToken = default(CancellationToken))
+        public async Task<RemoteUserGroup> GetUserGroupByCodeAsync(ISignedInUserCore signedInUser, string groupCode, CancellationToken cancellationToken = default(CancellationToken))
         {
             try
             {

@@ -22,7 +22,7 @@ namespace QuataTix.Services.Remote
 {
     public sealed partial class RemoteClientService : IRemoteClientService, IDisposable
     {
-        private async Task JoinUserGroupAsync(Int64 groupId, ISignedInUserCore signedInUser, CancellationToken cancellationToken)
+        public async Task JoinUserGroupAsync(ISignedInUserCore signedInUser, Int64 groupId, CancellationToken cancellationToken)
         {
             // The response is disposed when the using block ends, so every read of its content
             // must finish inside the block.
@@ -79,7 +79,7 @@ namespace QuataTix.Services.Remote
         /// <param name="signedInUser"></param>
         /// <param name="cancellationToken"></param>
         /// <returns></returns>
-        public async Task<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>> JoinSubjectAsync(RemoteSubject subject, ISignedInUserCore signedInUser,
+        public async Task<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>> JoinSubjectAsync(ISignedInUserCore signedInUser, RemoteSubject subject,
             CancellationToken cancellationToken)
         {
             using (var res = await RunPersonalUserFunctionAsync(
@@ -133,7 +133,7 @@ namespace QuataTix.Services.Remote
         }
 
         public async Task<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>> CreateSubjectAndCourseAsync(
-            string subjectName, RemoteUserGroup userGroup, ISignedInUserCore signedInUser,
+            ISignedInUserCore signedInUser, string subjectName, RemoteUserGroup userGroup,
             CancellationToken cancellationToken)
         {
             using (var res = await RunPersonalUserFunctionAsync(

@@ -22,7 +22,7 @@ namespace QuataTix.Services.Remote
 {
 	public sealed partial class RemoteClientService : IRemoteClientService, IDisposable
 	{
-		private async Task<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>> CreateCourseAsync(RemoteSubject subject, RemoteUserGroup userGroup, ISignedInUserCore signedInUser, CancellationToken cancellationToken)
+		public async Task<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>> CreateCourseAsync(ISignedInUserCore signedInUser, RemoteSubject subject, RemoteUserGroup userGroup, CancellationToken cancellationToken)
 		{
 			var response = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
 			{
@@ -55,7 +55,7 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		private async Task LeaveSubjectAsync(long subjectId, ISignedInUserCore signedInUser, CancellationToken cancellationToken)
+		public async Task LeaveSubjectAsync(ISignedInUserCore signedInUser, long subjectId, CancellationToken cancellationToken)
 		{
 			var response = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
 			{
@@ -75,7 +75,7 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		private async Task DeleteCourseAsync(long courseId, ISignedInUserCore signedInUser, CancellationToken cancellationToken)
+		public async Task DeleteCourseAsync(ISignedInUserCore signedInUser, long courseId, CancellationToken cancellationToken)
 		{
 			var response = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
 			{

@@ -19,7 +19,7 @@ namespace QuataTix.Services.Remote
         /// The message is sent by PATCH with the token inside the multipart form, not in the query
         /// string. A failure status throws before the body is read.
         /// </summary>
-        public async Task UpdateSubmissionMessageAsync(long courseId, long submissionNumber, string message, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task UpdateSubmissionMessageAsync(ISignedInUserCore user, long courseId, long submissionNumber, string message, CancellationToken cancellationToken)
         {
             using (var response = await this.RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
                 {
@@ -43,7 +43,7 @@ namespace QuataTix.Services.Remote
         /// This older endpoint names only the course and sends the fields as a JSON body, unlike
         /// the multipart PATCH above, which also names the submission number.
         /// </summary>
-        public async Task LegacyUpdateSubmissionMessageAsync(long courseId, string message, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task LegacyUpdateSubmissionMessageAsync(ISignedInUserCore user, long courseId, string message, CancellationToken cancellationToken)
         {
             using (var response = await this.RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
                 {
@@ -61,7 +61,7 @@ namespace QuataTix.Services.Remote
             }
         }
 
-        public async Task<long> LegacyReOpenSubmissionAsync(long courseId, long submissionNumber, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task<long> LegacyReOpenSubmissionAsync(ISignedInUserCore user, long courseId, long submissionNumber, CancellationToken cancellationToken)
         {
             using (var response = await this.RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
                 {
@@ -109,7 +109,7 @@ namespace QuataTix.Services.Remote
             return results;
         }
 
-        private async Task<List<RemoteSubmittedDocument>> ListSubmitDocumentsAsync(long courseId, long submittionNumber, ISignedInUserCore user, CancellationToken cancellationToken)
+        public async Task<List<RemoteSubmittedDocument>> ListSubmitDocumentsAsync(ISignedInUserCore user, long courseId, long submittionNumber, CancellationToken cancellationToken)
         {
             using (var response = await this.RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
                 {

@@ -19,7 +19,7 @@ namespace QuataTix.Services.Remote
     /// teacher's own subjects ("mine") and other teachers' subjects ("others"), each with its
     /// courses and classes.
     /// </summary>
-    public async Task<RemoteSameNameSubjects> GetSameNameSubjectsAsync(long targetUserGroupId, string subjectName, ISignedInUserCore signedInUser, CancellationToken cancellationToken)
+    public async Task<RemoteSameNameSubjects> GetSameNameSubjectsAsync(ISignedInUserCore signedInUser, long targetUserGroupId, string subjectName, CancellationToken cancellationToken)
     {
       // The request runs through RunPersonalUserFunctionAsync, which supplies the user token to
       // the lambda.
@@ -122,7 +122,7 @@ namespace QuataTix.Services.Remote
     /// Lists the teachers of one subject; the reply must be a top-level JSON array, otherwise Parse
     /// throws.
     /// </summary>
-    public async Task<List<UserTag>> GetTeachersOfSubjectAsync(long subjectId, ISignedInUserCore signedInUser, CancellationToken cancellationToken)
+    public async Task<List<UserTag>> GetTeachersOfSubjectAsync(ISignedInUserCore signedInUser, long subjectId, CancellationToken cancellationToken)
     {
       using (HttpResponseMessage response = await RunPersonalUserFunctionAsync(
         async (userToken, cancelToken) =>

@@ -8,12 +8,12 @@ namespace QuataTix.ViewModels.Cards
 	/// </summary>
 	public sealed class DrawnChangedEventArgs
 	{
-		public DrawnChangedEventArgs(UI.DX.DXDrawTarget target)
+		public DrawnChangedEventArgs(DravoNia.UI.DX.DXDrawTarget target)
 		{
 			this.Target = target;
 		}
 
-		public UI.DX.DXDrawTarget Target { get; }
+		public DravoNia.UI.DX.DXDrawTarget Target { get; }
 	}
 
 	/// <summary>

@@ -12,7 +12,7 @@ namespace QuataTix.ViewModels.Cards
 	/// <summary>
 	/// View model for a drawing card whose background colour and brush live on the card content.
 	/// </summary>
-	public sealed class DrawnCardViewModel : CardViewModel, IDXDrawnSource, IBackgroundHolder
+	public sealed class DrawnCardViewModel : CardViewModel, IDXDrawnLayerSource, IBackgroundHolder
 	{
 		private readonly DrawnCard _card;
 		public DrawnCardViewModel(DrawnCard card, ICardContainer cardContainer)
@@ -87,7 +87,7 @@ namespace QuataTix.ViewModels.Cards
 			OnPropertyChanged("Background");
 		}
 
-		#region IDXDrawnSource
+		#region IDXDrawnLayerSource
 		public override bool IsValidContent
 		{
 			get { return true; }

@@ -11,7 +11,7 @@ using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.Cards
 {
-    public sealed class MapCardViewModel : CardViewModel, IDXImageSource
+    public sealed class MapCardViewModel : CardViewModel, IDXImageLayerSource
     {
         #region Fields
         // ----------------

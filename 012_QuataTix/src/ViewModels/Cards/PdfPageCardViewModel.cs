@@ -8,14 +8,13 @@ namespace QuataTix.ViewModels.Cards
     using Models.Cards;
     using Models.Cards.Contents;
     using Services.Remote;
-    using UI.DX;
     using Windows.Foundation;
     using Windows.Storage;
     using Windows.UI.Xaml;
     using Windows.UI.Xaml.Media;
     using DravoNia.UI.DX;
 
-    public sealed class PdfPageCardViewModel : CardViewModel, IDXPdfPageSource
+    public sealed class PdfPageCardViewModel : CardViewModel, IDXPdfPageLayerSource
     {
         private readonly PdfPageCard _card;
 
@@ -32,7 +31,7 @@ namespace QuataTix.ViewModels.Cards
                 if (Equals(_card.Content, value)) return;
 
                 _card.Content = value;
-                SetDirty();
+                SetDirty(true);
 
                 OnPropertyChanged();
                 OnPropertyChanged(nameof(ContentSize));
@@ -98,7 +97,7 @@ namespace QuataTix.ViewModels.Cards
             return new PdfPageCardViewModel((PdfPageCard) cardCloneWithNewId, CardContainer);
         }
 
-        #region IDXPdfPageSource implementation
+        #region IDXPdfPageLayerSource implementation
 
         public uint PageIndex => Content.PageIndex;
 
@@ -111,6 +110,6 @@ namespace QuataTix.ViewModels.Cards
             return pdfFile;
         }
 
-        #endregion IDXPdfPageSource implementation
+        #endregion IDXPdfPageLayerSource implementation
     }
 }

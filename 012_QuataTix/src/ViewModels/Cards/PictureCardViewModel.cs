@@ -16,7 +16,7 @@ namespace QuataTix.ViewModels.Cards
 	/// <summary>
 	/// 画像カードのビューモデルです。
 	/// </summary>
-	public sealed class PictureCardViewModel : CardViewModel, IDXImageSource
+	public sealed class PictureCardViewModel : CardViewModel, IDXImageLayerSource
 	{
 		private readonly PictureCard _card;
 

@@ -12,7 +12,7 @@ namespace QuataTix.ViewModels.Cards
 	/// <summary>
 	/// タイトルカードのビューモデルです。
 	/// </summary>
-	public sealed class TitleCardViewModel : CardViewModel, IDXTitleSource, IBackgroundHolder
+	public sealed class TitleCardViewModel : CardViewModel, IDXTitleLayerSource, IBackgroundHolder
 	{
 		private readonly TitleCard _card;
 

@@ -34,8 +34,8 @@ namespace QuataTix.ViewModels.Cards
 			_card = card;
 			var availability = new ProcessState();
 			// Both commands share one ProcessState, so the availability of one follows the other.
-			SetCurrentToInSecondsCommand = availability.FromSyncHandler(SetCurrentToInSeconds);
-			SetCurrentToOutSecondsCommand = availability.FromSyncHandler(SetCurrentToOutSeconds);
+			SetCurrentToInSecondsCommand = UnsafeCommandFactory.FromSyncHandler(availability, SetCurrentToInSeconds);
+			SetCurrentToOutSecondsCommand = UnsafeCommandFactory.FromSyncHandler(availability, SetCurrentToOutSeconds);
 		}
 
 		/// <summary>

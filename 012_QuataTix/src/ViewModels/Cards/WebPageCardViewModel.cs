@@ -17,7 +17,7 @@ namespace QuataTix.ViewModels.Cards
     /// View model for a card showing a captured web page; it never has a background of its own, so
     /// its snapshot image supplies the look.
     /// </summary>
-    public sealed class WebPageCardViewModel : CardViewModel, IDXImageSource, IDXViewSource, IDXViewLayerSource, IDXImageLayerSource
+    public sealed class WebPageCardViewModel : CardViewModel, IDXImageLayerSource, IDXViewSource, IDXViewLayerSource
 	{
         private readonly WebPageCard _card;
 
@@ -135,7 +135,7 @@ namespace QuataTix.ViewModels.Cards
             return await ResolveAssetFileAsync(Content.SnapshotFile, cancellationToken, downloadProgress);
         }
 
-        #region IDXImageSource members
+        #region IDXImageLayerSource members
 
         public PlaceholderIcon ImagePlaceholderIcon => PlaceholderIcons.WebPage;
 

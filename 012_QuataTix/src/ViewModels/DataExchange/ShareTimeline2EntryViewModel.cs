@@ -1,5 +1,6 @@
 using DravoNia.Foundation;
 using DravoNia.UI;
+using DravoNia.UI.DX;
 using QuataTix.Formatting;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Remote;
