@@ -60,7 +60,7 @@ namespace DravoNia.Foundation
 
     public static class Detachable
     {
-        public static IDetachable<TRef> Attach<TRef>(TRef obj)
+        public static IDetachable<TRef> Attach<TRef>(this TRef obj)
             where TRef : class, IDisposable
         {
             return new Detachable<TRef>(obj);

@@ -19,7 +19,7 @@ namespace DravoNia.UI.DX
     /// providers.
     /// </summary>
     DXAudioViewLayerProvider(IDXAudioLayerSource source, StorageFile audioFile, NarrationFile narrationFile, IScopedInkObjectDataProvider drawnDataProvider, IScopedInkObjectDataProvider annotationDataProvider)
-      : base(source, narrationFile, drawnDataProvider, annotationDataProvider, useAudio: true)
+      : base(source, narrationFile, drawnDataProvider, annotationDataProvider, isTextAtBack: true)
     {
       _audioFile = audioFile;
     }

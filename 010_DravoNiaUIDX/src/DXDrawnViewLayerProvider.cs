@@ -16,7 +16,7 @@ namespace DravoNia.UI.DX
   public sealed class DXDrawnViewLayerProvider : DXViewLayerProvider<IDXDrawnLayerSource>
   {
     DXDrawnViewLayerProvider(IDXDrawnLayerSource source, NarrationFile narrationFile, IScopedInkObjectDataProvider drawnDataProvider, IScopedInkObjectDataProvider annotationDataProvider)
-      : base(source, narrationFile, drawnDataProvider, annotationDataProvider, useAudio: false)
+      : base(source, narrationFile, drawnDataProvider, annotationDataProvider, isTextAtBack: false)
     {
     }
 

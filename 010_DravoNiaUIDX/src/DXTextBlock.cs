@@ -29,6 +29,30 @@ namespace DravoNia.UI.DX
 
         private bool _isLoaded;
 
+        public DXTextBlock()
+        {
+            DefaultStyleKey = typeof(DXTextBlock);
+            _textLayout = new DXOutlineTextLayout();
+            _fontSizeRef = Track("FontSize", _fontSizeRef_PropertyChanged);
+            _fontFamilyRef = Track("FontFamily", _fontFamilyRef_PropertyChanged);
+            _fontWeightRef = Track("FontWeight", _fontWeightRef_PropertyChanged);
+            _paddingRef = Track("Padding", _paddingRef_PropertyChanged);
+            OnColorChanged();
+            Loaded += DXTextBlock_Loaded;
+            SizeChanged += DXTextBlock_SizeChanged;
+        }
+
+        /// <summary>
+        /// Follows one of the inherited Control properties, which have no change callback of their own.
+        /// </summary>
+        private DependencyPropertyReference Track(string path, DependencyPropertyChangedEventHandler handler)
+        {
+            var reference = new DependencyPropertyReference();
+            reference.PropertyChanged += handler;
+            reference.Subscribe(new Windows.UI.Xaml.Data.Binding { Source = this, Path = new PropertyPath(path) });
+            return reference;
+        }
+
         #region Text
 
         public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(DXTextBlock),

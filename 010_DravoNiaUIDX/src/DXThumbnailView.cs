@@ -95,6 +95,21 @@ namespace DravoNia.UI.DX
         /// </summary>
         MipmapLevel? _displayLevel = null;
 
+        public DXThumbnailView()
+        {
+            this._loadingState = new LoadingState();
+            this._internalLoadingState = new LoadingState();
+            this._refreshTrigger = new DependencyPropertyReference();
+            this._refreshTrigger.PropertyChanged += this.OnSourceRefresh;
+            this._validateTrigger = new DependencyPropertyReference();
+            this._validateTrigger.PropertyChanged += this.OnSourceValidate;
+            this._viewSizeTrigger = new DependencyPropertyReference();
+            this._viewSizeTrigger.PropertyChanged += this.OnSourceViewSizeChanged;
+            this.DefaultStyleKey = typeof(DXThumbnailView);
+            this.Loaded += this.DXThumbnailView_Loaded;
+            this.SizeChanged += this.DXThumbnailView_SizeChanged;
+        }
+
         #region DependencyProperty "AlwaysAsyncLoading"
 
         public static readonly DependencyProperty AlwaysAsyncLoadingProperty = DependencyProperty.Register(nameof(AlwaysAsyncLoading), typeof(bool), typeof(DXThumbnailView), new PropertyMetadata(false));

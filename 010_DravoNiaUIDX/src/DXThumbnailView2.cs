@@ -54,6 +54,19 @@ namespace DravoNia.UI.DX
         private MipmapLevel? _loadingLevel;
         private MipmapLevel? _displayLevel;
 
+        public DXThumbnailView2()
+        {
+            _loadingState = new LoadingState();
+            _internalLoadingState = new LoadingState();
+            _refreshTrigger = new DependencyPropertyReference();
+            _refreshTrigger.PropertyChanged += OnSourceRefresh;
+            _validateTrigger = new DependencyPropertyReference();
+            _validateTrigger.PropertyChanged += OnSourceValidate;
+            _viewSizeTrigger = new DependencyPropertyReference();
+            DefaultStyleKey = typeof(DXThumbnailView2);
+            Loaded += DXThumbnailView_Loaded;
+        }
+
         #region AlwaysAsyncLoading
 
         public static readonly DependencyProperty AlwaysAsyncLoadingProperty = DependencyProperty.Register("AlwaysAsyncLoading", typeof(bool), typeof(DXThumbnailView2), new PropertyMetadata(false));

@@ -77,10 +77,10 @@ namespace DravoNia.UI.DX
 
 		public static async Task<IDXViewLayerProvider> PrepareAsync(IDXTitleLayerSource source, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
 		{
-			// Invalid content gets a placeholder provider that carries the exception, and no data
-			// is loaded for it.
+			// Invalid content gets a placeholder provider, with the text at back as on a title
+			// card.
 			if (!source.IsValidContent)
-				return await DXInvalidViewLayerProvider.PrepareAsync(source, cancellationToken, progress, includeException: true);
+				return await DXInvalidViewLayerProvider.PrepareAsync(source, cancellationToken, progress, isTextAtBack: true);
 
 			var drawnDataProvider = await source.GetContentDrawnDataAsync(cancellationToken, progress);
 			// Each provider is wrapped so that a cancellation or failure in a later await disposes

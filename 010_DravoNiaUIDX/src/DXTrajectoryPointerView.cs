@@ -13,6 +13,12 @@ namespace DravoNia.UI.DX {
 	/// 軌跡型ポインタビューです。
 	/// </summary>
 	public sealed class DXTrajectoryPointerView : Control {
+		public DXTrajectoryPointerView() {
+			DefaultStyleKey = typeof(DXTrajectoryPointerView);
+			Loaded += OnLoaded;
+			SizeChanged += OnSizeChanged;
+		}
+
 		/// <summary>
 		/// IsActive 依存関係プロパティを識別します。
 		/// </summary>
@@ -121,13 +127,13 @@ namespace DravoNia.UI.DX {
 					foreach(TrajectoryPoint lowPoint in e.NewItems) {
 						DravoNiaDX.DXTrajectoryMode converted;
 						switch(lowPoint.Mode) {
-							case DravoNia.UI.Lite.TrajectoryMode.Circle:
+							case DravoNia.UI.Lite.TrajectoryMode.Spotlight:
 								converted = DXTrajectoryMode.Circle;
 								break;
-							case DravoNia.UI.Lite.TrajectoryMode.Line:
+							case DravoNia.UI.Lite.TrajectoryMode.LaserPointer:
 								converted = DXTrajectoryMode.Line;
 								break;
-							case DravoNia.UI.Lite.TrajectoryMode.Path:
+							case DravoNia.UI.Lite.TrajectoryMode.Stroke:
 								converted = DXTrajectoryMode.Path;
 								break;
 							// Any mode without its own case, including future ones, is drawn as a

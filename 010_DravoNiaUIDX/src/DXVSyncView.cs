@@ -84,6 +84,33 @@ namespace DravoNia.UI.DX
         private readonly AsyncManualResetEvent _activeEvent;
         private readonly SemaphoreContext _loadingContext;
 
+        public DXVSyncView()
+        {
+            DefaultStyleKey = typeof(DXVSyncView);
+            _lastTransform = ScaleTranslation.Identity;
+            // Each layer slot of the panel is known by its token, made by the first swap into it.
+            _backgroundLayerToken = Guid.NewGuid();
+            _iconLayerToken = Guid.NewGuid();
+            _backTextLayerToken = Guid.NewGuid();
+            _contentDrawnLayerToken = Guid.NewGuid();
+            _foreTextLayerToken = Guid.NewGuid();
+            _annotationDrawnLayerToken = Guid.NewGuid();
+            _desktopAccumulator = new ScaleTranslationAccumulator();
+            _pointerGestureRecognizer = new PointerGestureRecognizer();
+            _strokeSmoother = new DXStrokeSmoother();
+            // The three stroke commands share one process state, so none runs while another does.
+            var processState = new ProcessState();
+            _undoStrokesCommand = UnsafeCommandFactory.FromSyncHandler(processState, UndoStrokes, () => CanUndoStrokes);
+            _redoStrokesCommand = UnsafeCommandFactory.FromSyncHandler(processState, RedoStrokes, () => CanRedoStrokes);
+            _eraseStrokesCommand = UnsafeCommandFactory.FromAsyncHandler(processState, EraseStrokesAsync, () => CanEraseStrokes);
+            _contentDrawnDirtyState = new DirtyState();
+            _annotationDrawnDirtyState = new DirtyState();
+            _activeEvent = new AsyncManualResetEvent();
+            _loadingContext = new SemaphoreContext();
+            Loaded += DrawingView_Loaded;
+            SizeChanged += DXVSyncView_SizeChanged;
+        }
+
         public static readonly DependencyProperty IsVisibleSubviewsProperty = DependencyProperty.Register("IsVisibleSubviews", typeof(bool), typeof(DXVSyncView), new PropertyMetadata(true));
         public static readonly DependencyProperty UseSubviewFadeOutTransitionsProperty = DependencyProperty.Register("UseSubviewFadeOutTransitions", typeof(bool), typeof(DXVSyncView), new PropertyMetadata(false));
         public static readonly DependencyProperty IsTrajectoryPointerEnabledProperty = DependencyProperty.Register("IsTrajectoryPointerEnabled", typeof(bool), typeof(DXVSyncView), new PropertyMetadata(false));

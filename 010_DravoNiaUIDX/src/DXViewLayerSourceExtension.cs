@@ -18,7 +18,7 @@ namespace DravoNia.UI.DX
 			{
 				narrationFile = await source.GetNarrationFileAsync(cancellationToken, progress);
 
-				string[] supportedAudioFileExtensions = FileExtensions.AudioFileExtensions;
+				string[] supportedAudioFileExtensions = FileExtensions.AudioFileExtensions.ToArray();
 
 				// The lowercased extension must match an entry in
 				// FileExtensions.AudioFileExtensions exactly. So entries must be lowercase and in

@@ -1,9 +1,7 @@
-using Codeplex.Reactive;
-using Codeplex.Reactive.Extensions;
+using Reactive.Bindings;
+using Reactive.Bindings.Extensions;
 using DravoNia.UI.Lite;
-using DravoNia.UI.Lite.Dialogs;
 using DravoNiaDX;
-using Microsoft.Practices.Prism.Mvvm;
 using System;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;

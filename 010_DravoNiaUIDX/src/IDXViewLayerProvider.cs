@@ -1,8 +1,7 @@
-using Codeplex.Reactive;
-using Codeplex.Reactive.Extensions;
+using Reactive.Bindings;
+using Reactive.Bindings.Extensions;
 using DravoNia.Foundation;
 using DravoNiaDX;
-using Microsoft.Practices.Prism.Mvvm;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

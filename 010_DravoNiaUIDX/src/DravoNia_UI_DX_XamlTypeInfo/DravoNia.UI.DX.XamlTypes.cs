@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+using Windows.UI.Xaml.Markup;
+
+namespace DravoNia.UI.DX.DravoNia_UI_DX_XamlTypeInfo
+{
+    /// <summary>
+    /// The library's XAML metadata, which the app's provider asks for the types of this library.
+    /// </summary>
+    public sealed class XamlMetaDataProvider : IXamlMetadataProvider
+    {
+        private XamlTypeInfoProvider _provider;
+
+        private XamlTypeInfoProvider Provider => _provider ?? (_provider = new XamlTypeInfoProvider());
+
+        public IXamlType GetXamlType(Type type) => Provider.GetXamlTypeByType(type);
+
+        public IXamlType GetXamlType(string fullName) => Provider.GetXamlTypeByName(fullName);
+
+        public XmlnsDefinition[] GetXmlnsDefinitions() => new XmlnsDefinition[0];
+    }
+
+    internal delegate object Activator();
+    internal delegate void AddToCollection(object instance, object item);
+    internal delegate void AddToDictionary(object instance, object key, object item);
+    internal delegate object Getter(object instance);
+    internal delegate void Setter(object instance, object value);
+
+    /// <summary>
+    /// A type that the framework describes itself: only its name and CLR type are known here.
+    /// </summary>
+    internal class XamlSystemBaseType : IXamlType
+    {
+        public XamlSystemBaseType(string fullName, Type underlyingType)
+        {
+            FullName = fullName;
+            UnderlyingType = underlyingType;
+        }
+
+        public string FullName { get; }
+        public Type UnderlyingType { get; }
+        public virtual IXamlType BaseType => throw new NotImplementedException();
+        public virtual IXamlMember ContentProperty => throw new NotImplementedException();
+        public virtual bool IsArray => throw new NotImplementedException();
+        public virtual bool IsCollection => throw new NotImplementedException();
+        public virtual bool IsConstructible => throw new NotImplementedException();
+        public virtual bool IsDictionary => throw new NotImplementedException();
+        public virtual bool IsMarkupExtension => throw new NotImplementedException();
+        public virtual bool IsBindable => throw new NotImplementedException();
+        public virtual bool IsReturnTypeStub => throw new NotImplementedException();
+        public virtual bool IsLocalType => throw new NotImplementedException();
+        public virtual IXamlType ItemType => throw new NotImplementedException();
+        public virtual IXamlType KeyType => throw new NotImplementedException();
+        public virtual IXamlMember GetMember(string name) => throw new NotImplementedException();
+        public virtual object ActivateInstance() => throw new NotImplementedException();
+        public virtual void AddToMap(object instance, object key, object item) => throw new NotImplementedException();
+        public virtual void AddToVector(object instance, object item) => throw new NotImplementedException();
+        public virtual void RunInitializer() => throw new NotImplementedException();
+        public virtual object CreateFromString(string input) => throw new NotImplementedException();
+    }
+
+    /// <summary>
+    /// A type of this library (or one it uses), with the members, content property and enum values the
+    /// provider registers for it.
+    /// </summary>
+    internal class XamlUserType : XamlSystemBaseType
+    {
+        private readonly XamlTypeInfoProvider _provider;
+        private readonly IXamlType _baseType;
+        private bool _isBindable;
+        private bool _isReturnTypeStub;
+        private bool _isLocalType;
+        private string _contentPropertyName;
+        private Dictionary<string, string> _memberNames;
+        private Dictionary<string, object> _enumValues;
+
+        public XamlUserType(XamlTypeInfoProvider provider, string fullName, Type fullType, IXamlType baseType) : base(fullName, fullType)
+        {
+            _provider = provider;
+            _baseType = baseType;
+        }
+
+        public Activator Activator { get; set; }
+        public AddToCollection CollectionAdd { get; set; }
+        public AddToDictionary DictionaryAdd { get; set; }
+
+        public override IXamlType BaseType => _baseType;
+        public override bool IsArray => false;
+        public override bool IsCollection => CollectionAdd != null;
+        public override bool IsConstructible => Activator != null;
+        public override bool IsDictionary => DictionaryAdd != null;
+        public override bool IsMarkupExtension => false;
+        public override bool IsBindable => _isBindable;
+        public override bool IsReturnTypeStub => _isReturnTypeStub;
+        public override bool IsLocalType => _isLocalType;
+        public override IXamlMember ContentProperty => _provider.GetMemberByLongName(_contentPropertyName);
+        public override IXamlType ItemType => null;
+        public override IXamlType KeyType => null;
+
+        public override IXamlMember GetMember(string name)
+        {
+            string longName;
+            if (_memberNames == null || !_memberNames.TryGetValue(name, out longName))
+            {
+                return null;
+            }
+            return _provider.GetMemberByLongName(longName);
+        }
+
+        public override object ActivateInstance() => Activator();
+
+        public override void AddToMap(object instance, object key, object item) => DictionaryAdd(instance, key, item);
+
+        public override void AddToVector(object instance, object item) => CollectionAdd(instance, item);
+
+        public override void RunInitializer() => System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(UnderlyingType.TypeHandle);
+
+        /// <summary>
+        /// Reads an enum value by name or number; comma-separated parts are combined as flags.
+        /// </summary>
+        public override object CreateFromString(string input)
+        {
+            if (_enumValues == null)
+            {
+                throw new ArgumentException(input, FullName);
+            }
+            int value = 0;
+            foreach (var part in input.Split(','))
+            {
+                var key = part.Trim();
+                object partValue;
+                int number;
+                if (_enumValues.TryGetValue(key, out partValue))
+                {
+                    value |= Convert.ToInt32(partValue);
+                }
+                else if (int.TryParse(key, out number))
+                {
+                    value |= number;
+                }
+                else
+                {
+                    throw new ArgumentException(input, FullName);
+                }
+            }
+            return Enum.ToObject(UnderlyingType, value);
+        }
+
+        public void SetContentPropertyName(string contentPropertyName) => _contentPropertyName = contentPropertyName;
+
+        public void SetIsBindable() => _isBindable = true;
+
+        public void SetIsReturnTypeStub() => _isReturnTypeStub = true;
+
+        public void SetIsLocalType() => _isLocalType = true;
+
+        public void AddMemberName(string shortName)
+        {
+            if (_memberNames == null)
+            {
+                _memberNames = new Dictionary<string, string>();
+            }
+            _memberNames.Add(shortName, FullName + "." + shortName);
+        }
+
+        public void AddEnumValue(string name, object value)
+        {
+            if (_enumValues == null)
+            {
+                _enumValues = new Dictionary<string, object>();
+            }
+            _enumValues.Add(name, value);
+        }
+    }
+
+    /// <summary>
+    /// A member of a user type, read and written through the provider's getter and setter.
+    /// </summary>
+    internal class XamlMember : IXamlMember
+    {
+        private readonly XamlTypeInfoProvider _provider;
+        private readonly string _typeName;
+
+        public XamlMember(XamlTypeInfoProvider provider, string name, string typeName)
+        {
+            _provider = provider;
+            Name = name;
+            _typeName = typeName;
+        }
+
+        public string Name { get; }
+        public bool IsAttachable => false;
+        public bool IsDependencyProperty { get; private set; }
+        public bool IsReadOnly { get; private set; }
+        public IXamlType TargetType => null;
+        public IXamlType Type => _provider.GetXamlTypeByName(_typeName);
+        public Getter Getter { get; set; }
+        public Setter Setter { get; set; }
+
+        public void SetIsDependencyProperty() => IsDependencyProperty = true;
+
+        public void SetIsReadOnly() => IsReadOnly = true;
+
+        public object GetValue(object instance)
+        {
+            if (Getter == null)
+            {
+                throw new InvalidOperationException("GetValue");
+            }
+            return Getter(instance);
+        }
+
+        public void SetValue(object instance, object value)
+        {
+            if (Setter == null)
+            {
+                throw new InvalidOperationException("SetValue");
+            }
+            Setter(instance, value);
+        }
+    }
+}
