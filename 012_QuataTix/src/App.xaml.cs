@@ -21,7 +21,7 @@ using QuataTix.Services.Remote;
 using QuataTix.Services.Print;
 using QuataTix.ViewModels.Common;
 using QuataTix.ViewModels.Cards;
-using QuataTix.UI.Pointing;
+using DravoNia.UI.Lite;
 using QuataTix.Services.Local;
 using QuataTix.Models;
 using QuataTix.Models.Remote;

@@ -2,7 +2,7 @@ using Windows.Foundation;
 using Windows.Storage.Streams;
 using DravoNia.Foundation;
 using DravoNiaDX;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 using QuataTix.ViewModels.Cards;
 using DravoNiaPdf;
 using System;

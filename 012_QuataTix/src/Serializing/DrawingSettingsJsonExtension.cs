@@ -2,7 +2,7 @@ using Windows.Data.Json;
 using Windows.UI;
 using DravoNia.Foundation;
 using QuataTix.Models.Cards.Gadgets;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 using System;
 
 namespace QuataTix.Serializing {

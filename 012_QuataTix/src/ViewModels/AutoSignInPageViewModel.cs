@@ -114,7 +114,7 @@ namespace QuataTix.ViewModels
 					var credential = _quickLoginSettingsRepository.GetQuickLoginSettrings();
 
 					await _signInService.GenericSignInAsync(
-						credential);
+						credential, System.Threading.CancellationToken.None);
 
 					// History is cleared after navigating so going back cannot return to this
 					// page.

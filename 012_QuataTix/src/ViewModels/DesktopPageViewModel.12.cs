@@ -93,7 +93,7 @@ namespace QuataTix.ViewModels
                         // The captured file is wrapped so that it is cleaned up afterwards unless
                         // Detach is called. Detach is called after a card takes ownership of the
                         // file.
-                        await Awaitables.Using(() => file).ProcessAsync(async (file2) =>
+                        await Awaitables.Using(() => new TemporaryFile(file)).ProcessAsync(async (file2) =>
                         {
                             var ext = file.FileType.ToLower();
                             if (FileExtensions.PictureFileExtensions.Contains(ext.ToLowerInvariant()))

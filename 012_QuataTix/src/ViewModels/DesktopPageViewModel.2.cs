@@ -339,13 +339,13 @@ namespace QuataTix.ViewModels
 
         private void _screenSharingSyncState_ReceiverStateChanged(object sender, EventArgs e)
         {
-            // NotParticipating resumes the camera dialog. The four participating behaviors cancel
+            // Idle resumes the camera dialog. The four participating behaviors cancel
             // system popups and interrupt the camera. Any other behavior changes nothing.
             var firstBehavior = this.ScreenSharingSyncState.ReceiverState.Behavior;
 
             switch (firstBehavior)
             {
-                case ScreenReceiverBehavior.NotParticipating:
+                case ScreenReceiverBehavior.Idle:
                     _cameraDialogViewModel.Resume();
                     break;
                 case ScreenReceiverBehavior.AsObserverInFullscreen:

@@ -25,7 +25,7 @@ namespace QuataTix.ViewModels
         {
             using (ProcessState.BeginProcessing())
             using (this._viewSwitch.ShowProgressBarState.BeginProcessing())
-            using (var waitingDialog = new WaitingDialogViewModel(this._safeCommandFactory, hasCancelButton: true, isCancelable: true))
+            using (var waitingDialog = new WaitingDialogViewModel(this._safeCommandFactory, canCancel: true, hasProgressPercentage: true))
             {
                 waitingDialog.CancelLabel = this._resourceLoader.GetString("Code_Cancel");
                 waitingDialog.Message = this._resourceLoader.GetString("Code_OpeningNoteMessage");

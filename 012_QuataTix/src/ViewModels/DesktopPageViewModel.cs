@@ -12,7 +12,7 @@ using QuataTix.Services.Print;
 using QuataTix.Services.Sessions;
 using DravoNia.UI.Desktop;
 using DravoNia.UI.DX;
-using QuataTix.UI.Pointing;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.BackgroundTaskMonitor;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.Common;
@@ -39,7 +39,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Windows.Storage;
 using Unity;
-using Prism.Logging;
 using Windows.UI;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
@@ -293,6 +292,7 @@ namespace QuataTix.ViewModels
             // The app name and version are logged first, so each log for a new page starts with
             // the build that wrote it.
             Log.InfoFormat(
+                Log.Current(),
                 "[ctor]{0} Version:{1}",
                 appPackageInformationService.GetAppDisplayName(),
                 appPackageInformationService.GetVersionString());

@@ -1103,7 +1103,7 @@ namespace QuataTix.ViewModels
           // Confirmation text is the formatted grade, the group name and the student name,
           // separated by spaces.
           var detailText = new StringBuilder().Append(
-            GradeFormatter.Format(_resourceLoader, SelectedStudentGrade))
+            GradeFormatter.Format(_resourceLoader, SelectedStudentGrade, false))
             .Append(" ")
             .Append(SelectedStudentGroup.GroupName)
             .Append(" ")

@@ -5,7 +5,7 @@ namespace QuataTix.Views
     partial class ImpersonatePage : global::Prism.Windows.Mvvm.SessionStateAwarePage
     {
         private global::DravoNia.UI.Lite.FlipWizardView Wizard;
-        private global::QuataTix.UI.Controls.EnsureSizePanel InputBoxSize;
+        private DravoNia.UI.Lite.EnsureSizePanel InputBoxSize;
         private global::Windows.UI.Xaml.Media.TranslateTransform InputBoxTransform;
         private global::Windows.UI.Xaml.Controls.Button LoginButton;
         private global::Windows.UI.Xaml.Media.TranslateTransform LoginButtonTransform;
@@ -17,7 +17,7 @@ namespace QuataTix.Views
             _contentLoaded = true;
             global::Windows.UI.Xaml.Application.LoadComponent(this, new global::System.Uri("ms-appx:///Views/ImpersonatePage.xaml"));
             Wizard = (global::DravoNia.UI.Lite.FlipWizardView)this.FindName("Wizard");
-            InputBoxSize = (global::QuataTix.UI.Controls.EnsureSizePanel)this.FindName("InputBoxSize");
+            InputBoxSize = (DravoNia.UI.Lite.EnsureSizePanel)this.FindName("InputBoxSize");
             InputBoxTransform = (global::Windows.UI.Xaml.Media.TranslateTransform)this.FindName("InputBoxTransform");
             LoginButton = (global::Windows.UI.Xaml.Controls.Button)this.FindName("LoginButton");
             LoginButtonTransform = (global::Windows.UI.Xaml.Media.TranslateTransform)this.FindName("LoginButtonTransform");

@@ -1,4 +1,4 @@
-using QuataTix.UI.ItemsControls;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels;
 using Prism.Windows.Mvvm;
 using System;

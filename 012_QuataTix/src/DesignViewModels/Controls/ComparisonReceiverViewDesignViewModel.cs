@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using QuataTix.UI.ItemsControls;
 using QuataTix.ViewModels.ScreenSharing;
 using Windows.Foundation;
 using Windows.Graphics.Display;

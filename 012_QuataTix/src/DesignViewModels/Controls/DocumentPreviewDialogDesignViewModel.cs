@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.Windows.Input;
 using DravoNia.Foundation;
 using DravoNia.UI;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.Common;
 using QuataTix.ViewModels.DataExchange;

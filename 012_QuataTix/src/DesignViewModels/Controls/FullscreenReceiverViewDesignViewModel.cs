@@ -1,5 +1,5 @@
 using DravoNia.UI;
-using QuataTix.UI.Controls;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.Common;
 using QuataTix.ViewModels.DataExchange;
@@ -22,7 +22,7 @@ namespace QuataTix.DesignViewModels.Controls
         {
             // Layout is disabled so the designer shows the content without flexible viewbox
             // scaling.
-            ViewboxLayout = QuataTix.UI.Controls.FlexViewboxLayout.Disabled;
+            ViewboxLayout = DravoNia.UI.Lite.FlexViewboxLayout.Disabled;
         }
 
         public bool IsShowing { get; private set; }

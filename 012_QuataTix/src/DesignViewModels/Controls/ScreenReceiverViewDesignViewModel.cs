@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using QuataTix.UI.Pointing;
 using QuataTix.ViewModels.ScreenSharing;
 using DravoNia.UI.Lite;
 

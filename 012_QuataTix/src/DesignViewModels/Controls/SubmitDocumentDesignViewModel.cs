@@ -7,9 +7,8 @@ using QuataTix.Models.Documents;
 using QuataTix.Models.Remote;
 using QuataTix.Models.Submissions;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.Controls;
+using DravoNia.UI.Lite;
 using QuataTix.UI.ItemsControls;
-using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.DataExchange;
 using Windows.Foundation;
@@ -106,7 +105,7 @@ namespace QuataTix.DesignViewModels.Controls
         /// </summary>
         public MipmapLevel EstimateThumbnailMipmapLevel(Size renderSize, bool isFilling)
         {
-            return MipmapLevel.Invalid;
+            return default(MipmapLevel);
         }
         /// <summary>
         /// Always a cache miss: both levels are Invalid and the image is null.
@@ -116,8 +115,8 @@ namespace QuataTix.DesignViewModels.Controls
             out MipmapLevel dstLevel, 
             out BitmapImage dstImage)
         {
-            requiredLevel = MipmapLevel.Invalid;
-            dstLevel = MipmapLevel.Invalid;
+            requiredLevel = default(MipmapLevel);
+            dstLevel = default(MipmapLevel);
             dstImage = null;
             return false;
         }
@@ -125,7 +124,7 @@ namespace QuataTix.DesignViewModels.Controls
             out MipmapLevel dstLevel,
             out BitmapImage dstImage)
         {
-            dstLevel = MipmapLevel.Invalid;
+            dstLevel = default(MipmapLevel);
             dstImage = null;
             return false;
         }

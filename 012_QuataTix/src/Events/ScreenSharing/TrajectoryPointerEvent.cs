@@ -1,6 +1,5 @@
 using Prism.Events;
 using System.Collections.Generic;
-using QuataTix.UI.Pointing;
 using DravoNia.UI.Lite;
 
 namespace QuataTix.Events.ScreenSharing

@@ -20,7 +20,7 @@ using QuataTix.Models.Documents;
 using QuataTix.Models.Cards.Contents;
 using QuataTix.Models.Cards.Imaging;
 using QuataTix.Models.Cards.Gadgets;
-using DX = QuataTix.UI.DX;
+using DX = DravoNia.UI.DX;
 
 namespace QuataTix.Models.Cards
 {

@@ -1,6 +1,6 @@
 using Windows.UI;
 using Windows.Foundation;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 using DravoNiaDX;
 
 namespace QuataTix.Models.Cards

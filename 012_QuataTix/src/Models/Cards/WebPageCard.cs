@@ -9,7 +9,7 @@ using QuataTix.Models.Cards.Imaging;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Thumbnails;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 using Prism.Windows.AppModel;
 using Windows.Storage;
 using Windows.Storage.FileProperties;

@@ -129,21 +129,5 @@ namespace QuataTix.Services.Remote
                 return responseJson.SafeGetNamedGuid("result");
             }
         }
-
-        // ReSharper disable once MemberCanBePrivate.Global
-        public async Task<IResponseInformation> DownloadAssetAsync(ISignedInUserCore user, Guid assetId, IStorageFile storageFile, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
-        {
-            var responseMessage = await this
-                .RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
-                {
-                    // In the template {0} is the auth token and {1} the asset id, so the token
-                    // ends up in the query string for this request.
-                    var serverUri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, "/api/assets/{1}?auth_token={0}", userToken.AuthToken, assetId);
-                    return await _httpClient.HookClientDownloadAsync(serverUri, storageFile, true, cancelToken, progress, false);
-                }, user, cancellationToken);
-            // The response is returned without a status check, so the caller has to inspect it;
-            // unlike the upload, it is not disposed here.
-            return responseMessage;
-        }
     }
 }

@@ -199,41 +199,5 @@ namespace QuataTix.Services.Remote
                 throw;
             }
         }
-
-        /// <summary>
-        /// 指定のドキュメントページに、指定のサイズで紐つく縮小サムネイルのgenerationを取得します。
-        /// </summary>
-        /// <param name="documentId">対象のドキュメント。</param>
-        /// <param name="index">対象のドキュメントページ。</param>
-        /// <param name="thumbnailSize">サムネイルの種類。</param>
-        /// <param name="cancellationToken">キャンセルトークン。</param>
-        /// <returns>現在アップロード済みのドキュメントサムネイルのgeneration。</returns>
-        public async Task<long> GetDocumentAnnotationThumbnailGenerationAsync(
-            ISignedInUserCore user, long documentId, ThumbnailSize thumbnailSize,
-            uint index, CancellationToken cancellationToken)
-        {
-            HttpResponseMessage response = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
-            {
-                var capabilities = userToken.GetCapabilities();
-
-                // This uses the same capability gate as the layer push, so an unsupported server
-                // fails before the HEAD request.
-                if (!capabilities.IsDocumentAttachmentSupported)
-                {
-                    throw new NotSupportedServerVersionApiException();
-                }
-
-                var uri = userToken.ServerInformation.GetSignedInServerApiUri("/api/documents/{1}/annotation_layers/thumbnail/{2}/{3}?auth_token={0}", userToken.AuthToken, documentId, index, ThumbnailSizeToUriString(thumbnailSize));
-
-                // HEAD fetches only the headers, so no thumbnail body is downloaded just to learn
-                // its generation.
-                var response = await _httpClient.HookHeadAsync(uri, cancelToken);
-
-                return response;
-            },
-            user, cancellationToken);
-
-            return await ConvertResponseToGenerationAsync(response, cancellationToken);
-        }
     }
 }

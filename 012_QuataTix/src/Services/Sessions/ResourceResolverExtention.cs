@@ -16,7 +16,7 @@ using Windows.Storage;
 using Windows.Storage.Streams;
 
 using QuataTix.Serializing;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 
 namespace QuataTix.Services.Sessions
 {

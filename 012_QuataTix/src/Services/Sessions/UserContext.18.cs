@@ -13,7 +13,7 @@ using QuataTix.Models.Cards.Imaging;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Thumbnails;
 using QuataTix.Serializing;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 using DravoNia.UI;
 
 namespace QuataTix.Services.Sessions {

@@ -15,7 +15,7 @@ using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Local;
 using QuataTix.UI;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 
 namespace QuataTix.Services.Sessions
 {

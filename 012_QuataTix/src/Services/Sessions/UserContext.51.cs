@@ -14,7 +14,7 @@ using QuataTix.Models.Remote;
 using QuataTix.Serializing;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 
 namespace QuataTix.Services.Sessions
 {

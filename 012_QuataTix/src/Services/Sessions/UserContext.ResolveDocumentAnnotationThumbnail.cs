@@ -11,7 +11,7 @@ using QuataTix.Models.Local;
 using QuataTix.Models.Submissions;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 using DravoNiaPdf;
 using Windows.Foundation;
 using Windows.Storage;

@@ -18,7 +18,7 @@ namespace QuataTix.ViewModels.Cards
     using QuataTix.Services.Remote;
     using QuataTix.Services.Sessions.Dispensers;
     using QuataTix.UI;
-    using QuataTix.UI.Controls;
+    using DravoNia.UI.Lite;
     using QuataTix.ViewModels.Cards.Gadgets;
     using Prism.Mvvm;
     using System;

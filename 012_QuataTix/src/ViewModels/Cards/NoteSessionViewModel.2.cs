@@ -217,13 +217,15 @@ namespace QuataTix.ViewModels.Cards
                     var traversed = new List<CardViewModel>();
                     foreach (var entry in documents)
                     {
-                        var viewModel = new CardViewModel(entry, hideAuthor, entranceSpot)
+                        if (hideAuthor)
                         {
-                            SuspendViewportAdjusting = true,
-                            EntranceTransition = CardEntranceTransition.AppenderShowing,
-                        };
+                            entry.Author = null;
+                        }
+                        var viewModel = this.Data.CreateViewModel(entry);
+                        viewModel.SuspendViewportAdjusting = true;
+                        viewModel.EntranceTransition = CardEntranceTransition.Tradisional;
                         // Only received cards keep an entrance spot. Cards that were not received
-                        // get null, even though the constructor was given the spot.
+                        // get null.
                         viewModel.EntranceSpot = received ? entranceSpot : null;
                         this.Data.AddToIndex(viewModel);
                         traversed.Add(viewModel);

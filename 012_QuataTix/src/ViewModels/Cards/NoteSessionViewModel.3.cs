@@ -59,7 +59,7 @@ namespace QuataTix.ViewModels.Cards
 
                         foreach (ICard entry in card.EnumerateUntilEndOfSeries())
                         {
-                            await PrepareCardFromDocumentAsync(entry, cancellationToken);
+                            await PrepareDrawnDataAsync(entry, cancellationToken);
                             if (hideAuthor)
                             {
                                 // Clearing the author happens after the card is prepared and
@@ -73,7 +73,7 @@ namespace QuataTix.ViewModels.Cards
                             // Received cards keep their placement and fade in at once; cards
                             // loaded by the user get the delayed fade instead.
                             cvm.SuspendViewportAdjusting = received;
-                            cvm.EntranceTransition = received ? CardEntranceTransition.Fade : CardEntranceTransition.FadeDelayed;
+                            cvm.EntranceTransition = received ? CardEntranceTransition.Receive : CardEntranceTransition.Tradisional;
                             cvm.EntranceSpot = entranceSpot;
 
                             // Indexing happens per card inside the loop, ahead of the final add,

@@ -90,7 +90,7 @@ namespace QuataTix.ViewModels.Cards
                 }
 
                 return await Awaitables
-                    .Using(this.CreateDrawingDispenser)
+                    .Using(this.PreparePictureCardAsync)
                     .ProcessAsync(async dispenser =>
                     {
                         var card = await dispenser.PayoutAsync(file, isTemporaryFile, cancellationToken);

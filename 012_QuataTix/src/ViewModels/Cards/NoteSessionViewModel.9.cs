@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics.CodeAnalysis;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Windows.Foundation;
 using Unity;
 using DravoNia.Foundation;
+using DravoNia.Series;
 using DravoNia.UI.DX;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Gadgets;
@@ -45,7 +47,8 @@ namespace QuataTix.ViewModels.Cards
                     {
                         await Awaitables.Using(() => this.PrepareDrawnGadgetAsync()).ProcessAsync(async (dispenser) =>
                         {
-                            card.DrawnGadget = await dispenser.PayoutAsync(simplified);
+                            card.DrawnGadget = await dispenser.PayoutAsync(card.Content.Size, simplified, cancellationToken);
+                            await dispenser.CommitAsync();
                         });
                     }
                     else
@@ -60,7 +63,8 @@ namespace QuataTix.ViewModels.Cards
                     {
                         await Awaitables.Using(() => this.PrepareDrawnGadgetAsync()).ProcessAsync(async (dispenser) =>
                         {
-                            card.AnnotationGadget = await dispenser.PayoutAsync(simplified);
+                            card.AnnotationGadget = await dispenser.PayoutAsync(card.Content.Size, simplified, cancellationToken);
+                            await dispenser.CommitAsync();
                         });
                     }
                     else
@@ -117,7 +121,7 @@ namespace QuataTix.ViewModels.Cards
                         await dispenser.DisposeAsync();
                         if (exception != null)
                         {
-                            exception.Throw();
+                            ExceptionDispatchInfo.Capture(exception).Throw();
                         }
                     }
                 }

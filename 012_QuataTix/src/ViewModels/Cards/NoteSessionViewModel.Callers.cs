@@ -25,6 +25,11 @@ namespace QuataTix.ViewModels.Cards
         public IDirtyState Workspace => _dirtyHandler;
 
         /// <summary>
+        /// The card being edited; DeleteAsync clears it when asked.
+        /// </summary>
+        public CardViewModel EditingCard { get; set; }
+
+        /// <summary>
         /// Called by the dirty handler before its quiet delay, and by the edit dialog when an edit
         /// completes: brings the cards' pending changes onto the view.
         /// </summary>

@@ -250,7 +250,7 @@ namespace QuataTix.ViewModels.CourseManagement
         {
             // Event arguments carry no value, so the current state is fetched again; failures are
             // logged here because nothing awaits the posted work.
-            var _ = UIThreadDispatcher.Post(async () =>
+            UIThreadDispatcher.Post(async () =>
             {
                 try
                 {
@@ -283,7 +283,7 @@ namespace QuataTix.ViewModels.CourseManagement
 
         private void _courseSession_ScreenLockChanged(object sender, EventArgs e)
         {
-            var _ = UIThreadDispatcher.Post(async () =>
+            UIThreadDispatcher.Post(async () =>
             {
                 try
                 {

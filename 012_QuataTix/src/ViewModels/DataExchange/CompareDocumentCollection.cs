@@ -2,7 +2,6 @@ namespace QuataTix.ViewModels.DataExchange
 {
     using System;
     using System.Collections.ObjectModel;
-    using QuataTix.UI.ItemsControls;
     using DravoNia.UI.Lite;
 
     public sealed class CompareDocumentCollection : ObservableCollection<ISubmitDocumentViewModel>, IRealTimeLayoutObserver

@@ -12,7 +12,7 @@ using QuataTix.Models.Thumbnails;
 using QuataTix.Repositories;
 using QuataTix.Services;
 using QuataTix.Services.Print;
-using QuataTix.UI.ItemsControls;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Common;
 using QuataTix.ViewModels.Edit;
 using QuataTix.ViewModels.ScreenSharing;
@@ -186,7 +186,7 @@ namespace QuataTix.ViewModels.DataExchange
 
             // The preview image is the middle thumbnail area scaled to fit the printable
             // rectangle. This is smaller than the full render size used for the actual print.
-            var size = Math2D.FitWithinArea(ThumbnailSpecifications.GetThumbnailArea(ThumbnailSize.Middle), new Size(desc.ImageableRect.Width, desc.ImageableRect.Height));
+            var size = Math2D.FitWithinArea(ThumbnailSpecifications.GetThumbnailArea(ThumbnailSize.Medium), new Size(desc.ImageableRect.Width, desc.ImageableRect.Height));
             var view = await CaptureViewAsync(size, isContentLayoutAdjusting, cancellationToken);
 
             var element = PrintElementFactory.CreatePrintContent(desc, isContentLayoutAdjusting, view);

@@ -6,7 +6,7 @@ using QuataTix.Models.Documents;
 using QuataTix.Models.Documents.Imaging;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using Prism.Mvvm;
 using Prism.Windows.AppModel;
@@ -438,7 +438,7 @@ namespace QuataTix.ViewModels.DataExchange
 
 			MipmapLevel dummy;
 			// Only the card-level cache is consulted, so nothing is rendered here.
-			return _firstPageMipmap.TryGetCacheImage(KnownThumbnailMipmapLevel.Card, out dummy, out image);
+			return _firstPageMipmap.TryGetCacheImage(MipmapLevel.Level400, out dummy, out image);
 		}
 
 

@@ -24,7 +24,7 @@ using QuataTix.Services.Print;
 using QuataTix.Services.Remote;
 using QuataTix.Services.Remote.ScreenSharing;
 using QuataTix.Services.Sessions.Dispensers;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.Common;
 using QuataTix.ViewModels.Edit;

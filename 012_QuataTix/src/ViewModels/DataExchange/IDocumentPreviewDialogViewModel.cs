@@ -7,7 +7,7 @@ using QuataTix.ViewModels.Edit;
 using QuataTix.ViewModels.ScreenSharing;
 using QuataTix.ViewModels.Trajectory;
 using System.Windows.Input;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using Windows.Storage;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Data;

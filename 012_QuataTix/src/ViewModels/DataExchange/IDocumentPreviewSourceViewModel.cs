@@ -1,10 +1,9 @@
-using QuataTix.UI.Controls;
+using DravoNia.UI.Lite;
 using DravoNia.UI.DX;
 using QuataTix.Services.Sessions;
 using Windows.UI.Xaml.Data;
 using Windows.Storage;
 using System;
-using QuataTix.UI.Transitions;
 using QuataTix.ViewModels.Cards;
 using QuataTix.Models.Remote;
 using System.Threading.Tasks;

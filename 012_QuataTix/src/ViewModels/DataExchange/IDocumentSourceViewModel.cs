@@ -3,7 +3,7 @@ namespace QuataTix.ViewModels.DataExchange
     using DravoNia.Foundation;
     using DravoNia.UI;
     using QuataTix.Models.Documents;
-    using QuataTix.UI.Controls;
+    using DravoNia.UI.Lite;
     using DravoNia.UI.DX;
     using Microsoft.Graphics.Canvas;
     using System;

@@ -15,7 +15,9 @@ namespace QuataTix.ViewModels.DataExchange
     public interface ISubmitDocumentViewModel :
         QuataTix.UI.ItemsControls.ISelectableItem,
         IDocumentPreviewSourceViewModel,
-        IUpdateTrackableDocumentSourceViewModel
+        IUpdateTrackableDocumentSourceViewModel,
+        DravoNia.UI.Lite.ILayoutItemSource,
+        System.IDisposable
     {
         IBooleanViewModel IsPrepareing { get; }
 

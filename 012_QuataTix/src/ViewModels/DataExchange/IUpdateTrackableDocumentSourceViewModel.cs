@@ -1,4 +1,4 @@
-using QuataTix.UI.Controls;
+using DravoNia.UI.Lite;
 
 namespace QuataTix.ViewModels.DataExchange
 {

@@ -11,8 +11,7 @@ using QuataTix.Models.Remote;
 using QuataTix.Services;
 using QuataTix.Services.Sessions;
 using QuataTix.Services.Sessions.Dispensers;
-using QuataTix.UI.Controls;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using Prism.Windows.AppModel;
 using Prism.Mvvm;
@@ -523,9 +522,9 @@ namespace QuataTix.ViewModels.DataExchange {
             }
 
             MipmapLevel cachedLevel;
-            // The placeholder is looked up at MipmapLevel._400 only. cachedLevel receives the
+            // The placeholder is looked up at MipmapLevel.Level400 only. cachedLevel receives the
             // level that was actually found but is not used here.
-            return _firstPageMipmap.TryGetCacheImage(MipmapLevel._400, out cachedLevel, out image);
+            return _firstPageMipmap.TryGetCacheImage(MipmapLevel.Level400, out cachedLevel, out image);
         }
 
         /// <summary>

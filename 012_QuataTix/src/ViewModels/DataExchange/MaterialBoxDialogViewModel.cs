@@ -52,7 +52,7 @@ namespace QuataTix.ViewModels.DataExchange
             _materialBoxViewModel = new MaterialBoxViewModel(resourceLoader, safeCommandFactory, windowInformationService, networkStatusMonitor, clipViewModelFactory, false, OnItemClickAsync, OnItemDeleteAsync);
             _selectMaterialBoxFolderDialogViewModel = new SelectMaterialBoxFolderDialogViewModel(resourceLoader, safeCommandFactory, windowInformationService, networkStatusMonitor, clipViewModelFactory);
             _previewDialogViewModel = new DocumentPreviewDialogViewModel(appPackageInformationService, resourceLoader,
-                eventAggregator, safeCommandFactory, exceptionHandlingService, messageDialogService, printService, networkStatusMonitor, webBrowseInformationService, serverCapabilities, new DrawingSettingsViewModel(), new ProcessState(), new BooleanViewModel(), screenSharingStatusViewViewModel, new NullTrajectoryPointerViewViewModel(), isEditMode: false, userSettingsRepository: userSettingsRepository);
+                eventAggregator, safeCommandFactory, exceptionHandlingService, messageDialogService, printService, networkStatusMonitor, webBrowseInformationService, serverCapabilities, new DrawingSettingsViewModel(), new ProcessState(), new BooleanViewModel(), screenSharingStatusViewViewModel, new NullTrajectoryPointerViewViewModel(), isAutoHideControlEnabled: false, userSettingsRepository: userSettingsRepository);
             // Each edit command below shares this ProcessState, so the commands share one busy
             // state rather than each tracking its own.
             _unsupportedItemDialogViewModel = new MaterialBoxUnsupportedItemDialogViewModel(resourceLoader, safeCommandFactory, messageDialogService);

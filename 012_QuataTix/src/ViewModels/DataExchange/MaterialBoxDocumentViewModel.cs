@@ -18,8 +18,7 @@ using QuataTix.Models.Materials;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Sessions;
 using QuataTix.UI;
-using QuataTix.UI.Controls;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using Prism.Windows.AppModel;
 using Windows.UI.Xaml.Media.Imaging;
@@ -233,7 +232,7 @@ namespace QuataTix.ViewModels.DataExchange
 			}
 
 			MipmapLevel level;
-			return this._firstPageMipmap.TryGetCacheImage(MipmapLevel.Thumbnail, out level, out image);
+			return this._firstPageMipmap.TryGetCacheImage(MipmapLevel.Level400, out level, out image);
 		}
 		public async Task GetThumbnailImageAsync(
 			DXImageRendererHost imageRendererHost,

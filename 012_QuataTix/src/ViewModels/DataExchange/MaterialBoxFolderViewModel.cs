@@ -2,7 +2,7 @@ using DravoNia.Compat;
 using QuataTix.Models.Materials;
 using QuataTix.Models.Remote;
 using QuataTix.UI;
-using QuataTix.UI.Controls;
+using DravoNia.UI.Lite;
 using Prism.Mvvm;
 
 namespace QuataTix.ViewModels.DataExchange

@@ -3,7 +3,7 @@ using DravoNia.Foundation;
 using DravoNia.UI;
 using QuataTix.Models.Materials;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.Controls;
+using DravoNia.UI.Lite;
 using Prism.Mvvm;
 using Prism.Windows.AppModel;
 using System;
@@ -193,7 +193,7 @@ namespace QuataTix.ViewModels.DataExchange
                 try
                 {
                     // プレビュー用のファイルを取得
-                    var file = await CourseSession.GetAssetThumbnailFileAsync(_asset.Asset, ThumbnailSize.Default, 0, cancellationToken, progress);
+                    var file = await CourseSession.GetAssetThumbnailFileAsync(_asset.Asset, ThumbnailSize.Small, 0, cancellationToken, progress);
                     // The stream is opened before the using block, so if opening it fails there is
                     // nothing to dispose.
                     var stream = await file.OpenReadAsync().AsTask(cancellationToken);

@@ -122,7 +122,7 @@ namespace QuataTix.ViewModels.DataExchange
 			// Uses the same area-based estimate as real sources, but the result is capped at
 			// Medium. The size is still honored even though nothing is rendered.
 			var level = QuataTix.Models.Cards.Imaging.MipmapSpecifications.Estimate(renderSize.Width*renderSize.Height);
-			return (level <= MipmapLevel.Medium) ? level : MipmapLevel.Medium;
+			return (level <= MipmapLevel.Level400) ? level : MipmapLevel.Level400;
 		}
 
 		public bool HandleThumbnailUpdate(int index)

@@ -5,7 +5,7 @@ using QuataTix.Formatting;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using Prism.Mvvm;
 using Prism.Windows.AppModel;

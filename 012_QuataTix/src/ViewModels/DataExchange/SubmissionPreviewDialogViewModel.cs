@@ -22,7 +22,7 @@ using QuataTix.ViewModels.Common;
 using QuataTix.ViewModels.Controls;
 using QuataTix.ViewModels.Edit;
 using QuataTix.ViewModels.ScreenSharing;
-using QuataTix.UI.ItemsControls;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.ScreenSharing.Reporters;
 using QuataTix.ViewModels.Trajectory;
@@ -181,7 +181,7 @@ namespace QuataTix.ViewModels.DataExchange
 			_annotationLayerChangedEvent = eventAggregator.GetEvent<DocumentAnnotationLayerUpdateEvent>();
 			_extensionLayerChangedEvent = eventAggregator.GetEvent<DocumentExtensionLayerUpdateEvent>();
 
-			_modeChangeExecutor = new TaskRunner();
+			_modeChangeExecutor = new TaskRunner(1);
 			_cancellationTokenContext = new CancellationTokenContext();
 
 			_selection = new List<ISubmitDocumentViewModel>();
@@ -204,7 +204,7 @@ namespace QuataTix.ViewModels.DataExchange
 				eventAggregator, safeCommandFactory, exceptionHandlingService, messageDialogService, printService, networkStatusMonitor, webBrowseInformationService,
 				serverCapabilities, drawingSettingsViewModel, showProgressState,
 				isScreenSharing,
-				screenSharingStatusViewViewModel, trajectoryPointerViewViewModel, userSettingsRepository: userSettingsRepository);
+				screenSharingStatusViewViewModel, trajectoryPointerViewViewModel, true, userSettingsRepository: userSettingsRepository);
 
 			_compareDocumentDialogViewModel = new CompareDocumentDialogViewModel(
 				appPackageInformationService, resourceLoader,
@@ -2119,7 +2119,7 @@ namespace QuataTix.ViewModels.DataExchange
 		private async Task<bool> ConfirmExitNameSuppressionAsync()
 		{
 			var answer = await _messageDialogService.ShowResourceAsync(
-					new ResourceStringResolver("Code_ConfirmExitSubmitterNameSuppression"),
+					new ResourceStringResolver("Code_ConfirmExitSubmitterNameSuppression"), new IDialogCommand[] {
 					new ResourceDialogCommand
 					{
 						Id = false,
@@ -2131,7 +2131,7 @@ namespace QuataTix.ViewModels.DataExchange
 						Id = true,
 						Label = new ResourceStringResolver("Code_Ok")
 					}
-					);
+					});
 			// Closing the dialog without a button, or any answer that is not a bool, counts as No.
 			return (answer as bool?) ?? false;
 		}
@@ -2139,7 +2139,7 @@ namespace QuataTix.ViewModels.DataExchange
 		private async Task<bool> ConfirmDisplayAnswerAsync()
 		{
 			var answer = await _messageDialogService.ShowResourceAsync(
-					new ResourceStringResolver("Code_ConfirmDisplayAnswer"),
+					new ResourceStringResolver("Code_ConfirmDisplayAnswer"), new IDialogCommand[] {
 					new ResourceDialogCommand
 					{
 						Id = false,
@@ -2151,14 +2151,14 @@ namespace QuataTix.ViewModels.DataExchange
 						Id = true,
 						Label = new ResourceStringResolver("Code_Ok")
 					}
-					);
+					});
 			return (answer as bool?) ?? false;
 		}
 
 		private async Task<bool> ConfirmRevealAnswerAsync()
 		{
 			var answer = await _messageDialogService.ShowResourceAsync(
-					new ResourceStringResolver("Code_ConfirmRevealAnswer"),
+					new ResourceStringResolver("Code_ConfirmRevealAnswer"), new IDialogCommand[] {
 					new ResourceDialogCommand
 					{
 						Id = false,
@@ -2170,7 +2170,7 @@ namespace QuataTix.ViewModels.DataExchange
 						Id = true,
 						Label = new ResourceStringResolver("Code_Ok")
 					}
-					);
+					});
 			return (answer as bool?) ?? false;
 		}
 
@@ -2403,7 +2403,7 @@ namespace QuataTix.ViewModels.DataExchange
 			{
 				_showSentBackNotification.Value = false;
 
-				using (var waitingDialog = new WaitingDialogViewModel(_safeCommandFactory, cancellable: true, immediate: true)
+				using (var waitingDialog = new WaitingDialogViewModel(_safeCommandFactory, canCancel: true, hasProgressPercentage: true)
 					{
 						Message = string.Format(_resourceLoader.GetString("Code_SendingBackAll"), currentItemIndex + 1, itemCount),
 						ProgressPercentage = currentItemIndex * 100.0 / itemCount,
@@ -2450,7 +2450,7 @@ namespace QuataTix.ViewModels.DataExchange
 
 				_showSentBackNotification.Value = false;
 
-				using (var waitingDialog = new WaitingDialogViewModel(_safeCommandFactory, cancellable: true, immediate: true)
+				using (var waitingDialog = new WaitingDialogViewModel(_safeCommandFactory, canCancel: true, hasProgressPercentage: true)
 					{
 						Message = string.Format(_resourceLoader.GetString("Code_SendingBackAll"), currentItemIndex + 1, itemCount),
 						ProgressPercentage = currentItemIndex * 100.0 / itemCount,

@@ -4,7 +4,7 @@ using QuataTix.Models.Documents;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Sessions;
 using DravoNia.UI.DX;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using Prism.Mvvm;
 using Prism.Windows.AppModel;

@@ -14,7 +14,7 @@ using Prism.Events;
 using Prism.Mvvm;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using QuataTix.Models.Submissions;
 using QuataTix.ViewModels.ScreenSharing;
@@ -23,7 +23,6 @@ using Prism.Windows.AppModel;
 using Windows.UI.Xaml.Media.Imaging;
 using System.Windows.Input;
 using Windows.UI.Xaml.Data;
-using QuataTix.UI.ItemsControls;
 using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.DataExchange
@@ -629,7 +628,7 @@ namespace QuataTix.ViewModels.DataExchange
 			}
 
 			MipmapLevel cacheLevel;
-			return _documentSource.TryGetThumbnailCacheImage(MipmapLevel.Mipmap400, out cacheLevel, out image);
+			return _documentSource.TryGetThumbnailCacheImage(MipmapLevel.Level400, out cacheLevel, out image);
 		}
 
 		public async Task PrepareDocumentDataAsync(CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress)

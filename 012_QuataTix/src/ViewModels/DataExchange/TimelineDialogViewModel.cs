@@ -79,7 +79,7 @@ namespace QuataTix.ViewModels.DataExchange
                 new BooleanViewModel(),
                 screenSharingStatusViewViewModel,
                 new NullTrajectoryPointerViewViewModel(),
-                isModalDialog: false,
+                isAutoHideControlEnabled: false,
                 userSettingsRepository: userSettingsRepository);
 
             // This processState is a local that is never stored, so the hide command is tied to a

@@ -6,7 +6,7 @@ using QuataTix.Models.Documents;
 using QuataTix.Models.Documents.Imaging;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using Prism.Mvvm;
 using Prism.Windows.AppModel;
@@ -74,7 +74,7 @@ namespace QuataTix.ViewModels.DataExchange
             }
 
             // Offers the W400 level only if it is already cached; nothing is fetched here.
-            return _firstPageMipmap.TryGetCacheImage(MipmapLevel.W400, out var dstLevel, out image);
+            return _firstPageMipmap.TryGetCacheImage(MipmapLevel.Level400, out var dstLevel, out image);
         }
 
         public async Task PrepareDocumentDataAsync(CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress)

@@ -29,7 +29,7 @@ using QuataTix.Services.Sessions;
 using QuataTix.Services.Sessions.Dispensers;
 using QuataTix.UI;
 using DravoNia.UI.DX;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.Common;
 using QuataTix.Views;
@@ -69,7 +69,7 @@ namespace QuataTix.ViewModels.Edit
                 return;
             }
 
-            using(var waitingDialog = new WaitingDialogViewModel(this._safeCommandFactory, allowsCancel: true, showsBorder: true)) {
+            using(var waitingDialog = new WaitingDialogViewModel(this._safeCommandFactory, canCancel: true, hasProgressPercentage: true)) {
                 waitingDialog.Message = this._resourceLoader.GetString("Code_ExportingToMovie");
                 this.ExportProgressDialog = waitingDialog;
                 try {

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using DravoNia.Foundation;
 using DravoNia.UI;
 using QuataTix.Models.Cards.Contents;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 
 namespace QuataTix.ViewModels.Edit
 {

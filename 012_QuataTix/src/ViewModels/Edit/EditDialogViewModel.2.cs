@@ -8,7 +8,7 @@ using QuataTix.Events.Print;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Print;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.BackgroundTaskMonitor;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.Common;

@@ -18,7 +18,7 @@ using QuataTix.Services.Print;
 using QuataTix.Services.Sessions;
 using QuataTix.Services.Sessions.Dispensers;
 using QuataTix.UI;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.Common;

@@ -7,7 +7,7 @@ using DravoNia.Foundation;
 using DravoNia.Logging;
 using DravoNia.UI;
 using QuataTix.Services.Print;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.ScreenSharing;
 using QuataTix.Views;

@@ -1,7 +1,7 @@
 using DravoNia.Foundation;
 using DravoNia.UI;
 using QuataTix.Services.Print;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using System;
 using System.Threading;

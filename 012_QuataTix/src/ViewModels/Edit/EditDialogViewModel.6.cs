@@ -1,6 +1,6 @@
 using DravoNia.Foundation;
 using DravoNia.UI;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using System;
 using System.Threading;

@@ -12,7 +12,7 @@ using QuataTix.Models;
 using QuataTix.Models.Cards;
 using QuataTix.Services;
 using QuataTix.Services.Print;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.Common;
 using QuataTix.ViewModels.DataExchange;

@@ -7,7 +7,7 @@ using Windows.UI.Xaml.Media.Animation;
 using Windows.UI.Xaml.Navigation;
 using DravoNia.Foundation;
 using DravoNia.UI;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using DravoNia.Logging;
 using QuataTix.Models.Materials;
 using QuataTix.Services;

@@ -17,7 +17,7 @@ using QuataTix.Serializing;
 using QuataTix.Services;
 using QuataTix.Services.Print;
 using QuataTix.Services.Remote;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.Common;
 
@@ -108,7 +108,7 @@ namespace QuataTix.ViewModels.Edit
 			// the user's locale.
 			var producer = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1}", _appPackageInformationService.GetAppName(), _appPackageInformationService.GetVersionString());
 			return await Awaitables.Using<AsyncDetachable<TemporaryFile>>(() => new AsyncDetachable<TemporaryFile>()).ProcessAsync(async candidate => {
-			    using (var waitingDialog = new WaitingDialogViewModel(_safeCommandFactory, isCancellable: true, isCancelCommandVisible: true)) {
+			    using (var waitingDialog = new WaitingDialogViewModel(_safeCommandFactory, canCancel: true, hasProgressPercentage: true)) {
 					waitingDialog.Message = _resourceLoader.GetString("Code_ExportingToPdf");
 					ExportProgressDialog = waitingDialog;
 					try {
@@ -159,7 +159,7 @@ namespace QuataTix.ViewModels.Edit
 			// Unlike the PDF path, nothing is detached here, so the temporary file is always
 			// disposed when this block ends.
 			using (var candidates = new AsyncDetachable<TemporaryFile>()) {
-				var waitingDialog = new WaitingDialogViewModel(_safeCommandFactory, isCancellable: true, isCancelCommandVisible: true);
+				var waitingDialog = new WaitingDialogViewModel(_safeCommandFactory, canCancel: true, hasProgressPercentage: true);
 				waitingDialog.Message = _resourceLoader.GetString("Code_ExportingToVideoFile");
 				ExportProgressDialog = waitingDialog;
 				try {

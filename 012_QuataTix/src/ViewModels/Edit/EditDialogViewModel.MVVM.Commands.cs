@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using QuataTix.Services.Sessions.Dispensers;
 using QuataTix.UI;
 using DravoNia.UI.DX;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 
 namespace QuataTix.ViewModels.Edit
 {

@@ -13,7 +13,7 @@ using QuataTix.Models.Cards;
 using QuataTix.Services;
 using QuataTix.Services.Sessions;
 using QuataTix.Services.Sessions.Dispensers;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using QuataTix.Views;
 using DravoNia.UI.DX;

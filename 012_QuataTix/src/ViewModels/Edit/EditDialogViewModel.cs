@@ -8,7 +8,7 @@ using QuataTix.Models.Remote;
 using QuataTix.Repositories;
 using QuataTix.Services;
 using QuataTix.Services.Print;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.BackgroundTaskMonitor;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.Common;

@@ -5,7 +5,7 @@ using DravoNia.UI.DX;
 using System.Windows.Input;
 using Windows.Foundation;
 using Windows.UI.Xaml.Data;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using QuataTix.Services;
 using QuataTix.Services.Sessions;

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using DravoNia.Foundation;
 using DravoNia.UI;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using System.Windows.Input;
 using QuataTix.Services;
 using QuataTix.ViewModels.Cards;

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using DravoNia.Foundation;
 using QuataTix.Services.Remote.ScreenSharing;
-using QuataTix.UI.ItemsControls;
 using Prism.Mvvm;
 using Windows.Foundation;
 using DravoNia.UI.Lite;

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using QuataTix.Services.Remote.ScreenSharing;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.Controls;
+using DravoNia.UI.Lite;
 using DravoNia.UI.DX;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.Common;

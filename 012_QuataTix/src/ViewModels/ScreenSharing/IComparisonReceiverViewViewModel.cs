@@ -1,4 +1,3 @@
-using QuataTix.UI.ItemsControls;
 using Windows.Foundation;
 using System;
 using System.Collections.ObjectModel;

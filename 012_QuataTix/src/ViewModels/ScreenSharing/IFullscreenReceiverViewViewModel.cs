@@ -1,5 +1,5 @@
 using DravoNia.Foundation;
-using QuataTix.UI.Controls;
+using DravoNia.UI.Lite;
 using System.Windows.Input;
 using Windows.Foundation;
 using Windows.UI.Xaml.Data;

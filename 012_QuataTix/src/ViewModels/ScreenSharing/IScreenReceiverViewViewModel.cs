@@ -1,4 +1,3 @@
-using QuataTix.UI.Pointing;
 using System.Windows.Input;
 using DravoNia.UI.Lite;
 

@@ -12,7 +12,6 @@ using Prism.Windows.AppModel;
 using System.Threading;
 using DravoNia.Foundation;
 using DravoNia.UI;
-using QuataTix.UI.Pointing;
 using Windows.UI;
 using Windows.UI.Xaml;
 using QuataTix.Events.ScreenSharing;
@@ -485,7 +484,7 @@ namespace QuataTix.ViewModels.ScreenSharing
                     IsDownloading = true;
                     DownloadPercentage = entry.Percentage;
                 }));
-                await _fullscreenReceiverViewViewModel.ShowAsync(parser, isPublisher: true, isObserver: false, cancellationToken: cancellationToken, progress: progress);
+                await _fullscreenReceiverViewViewModel.ShowAsync(parser, isPresenter: true, isObserver: false, cancellationToken: cancellationToken, progress: progress);
                 // A load cut short by cancellation ends as cancelled instead of leaving a
                 // half-shown screen looking finished. The finally block always clears the progress
                 // indicator, even on failure.
@@ -511,7 +510,7 @@ namespace QuataTix.ViewModels.ScreenSharing
                     IsDownloading = true;
                     DownloadPercentage = entry.Percentage;
                 }));
-                await _fullscreenReceiverViewViewModel.ShowAsync(parser, isPublisher: false, isObserver: isObserver, cancellationToken: cancellationToken, progress: progress);
+                await _fullscreenReceiverViewViewModel.ShowAsync(parser, isPresenter: false, isObserver: isObserver, cancellationToken: cancellationToken, progress: progress);
                 cancellationToken.ThrowIfCancellationRequested();
             }
             finally

@@ -4,8 +4,7 @@ using DravoNia.UI;
 using QuataTix.Events.ScreenSharing;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.Controls;
-using QuataTix.UI.ItemsControls;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.DataExchange;
 using Prism.Windows;
@@ -34,12 +33,11 @@ using DravoNia.Logging;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Documents;
 using Microsoft.Graphics.Canvas;
-using QuataTix.UI.Transitions;
 using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.ScreenSharing
 {
-    public sealed class ScreenSharingDocumentViewModel : BindableBase, IUpdateTrackableDocumentSourceViewModel
+    public sealed class ScreenSharingDocumentViewModel : BindableBase, IUpdateTrackableDocumentSourceViewModel, IDynamicLabelSource
     {
         private readonly IResourceLoader _resourceLoader;
 

@@ -11,7 +11,7 @@ using QuataTix.Models;
 using QuataTix.Models.Remote;
 using QuataTix.Models.Submissions;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.ItemsControls;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.ScreenSharing.Reporters;
 using QuataTix.ViewModels.DataExchange;
@@ -286,7 +286,7 @@ namespace QuataTix.ViewModels.ScreenSharing
                     ISubmitDocumentViewModel viewModel;
                     if (!this._dictionary.TryGetValue(info.Id, out viewModel))
                     {
-                        viewModel = new SubmitDocumentViewModel(this._eventAggregator, this._resourceLoader, this._safeCommandFactory, this._noteSession, this._clipViewModelFactory, this._operationReporter, this._documentPreviewFunc, this._comparePreviewFunc, this._isPrepareing, info.Id, info.User, this._isScreenSharing, this._syncState, this._submissionMessage, this.ExpiryDate, IsNameSuppressed(this.PreviewMode), this.IsReveal, this.IsMasked);
+                        viewModel = new SubmitDocumentViewModel(this._eventAggregator, this._resourceLoader, this._safeCommandFactory, this._noteSession, this._clipViewModelFactory, this._operationReporter, this._documentPreviewFunc, this._comparePreviewFunc, this._isPrepareing, info.Id, info.User, this._isScreenSharing, this._syncState, this._submissionMessage, this.ExpiryDate, IsNameSuppressed(this.PreviewMode), this.IsReveal, this.IsMasked, null);
                         this.Add(viewModel);
                     }
                     // Any status other than Good counts as not good.
@@ -309,7 +309,7 @@ namespace QuataTix.ViewModels.ScreenSharing
 
                 if (!this._dictionary.TryGetValue(info.Id, out viewModel))
                 {
-                    viewModel = new SubmitDocumentViewModel(this._eventAggregator, this._resourceLoader, this._safeCommandFactory, this._noteSession, this._clipViewModelFactory, this._operationReporter, this._documentPreviewFunc, this._comparePreviewFunc, this._isPrepareing, info.Id, info.User, this._isScreenSharing, this._syncState, this._submissionMessage, this.ExpiryDate, IsNameSuppressed(this.PreviewMode), this.IsReveal, this.IsMasked);
+                    viewModel = new SubmitDocumentViewModel(this._eventAggregator, this._resourceLoader, this._safeCommandFactory, this._noteSession, this._clipViewModelFactory, this._operationReporter, this._documentPreviewFunc, this._comparePreviewFunc, this._isPrepareing, info.Id, info.User, this._isScreenSharing, this._syncState, this._submissionMessage, this.ExpiryDate, IsNameSuppressed(this.PreviewMode), this.IsReveal, this.IsMasked, null);
                     this.Add(viewModel);
                 }
                 viewModel.SetStatus(info.Status == RemoteUserStatus.Good);

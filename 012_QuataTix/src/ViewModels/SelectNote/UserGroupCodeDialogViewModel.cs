@@ -63,7 +63,7 @@ namespace QuataTix.ViewModels.SelectNote
             int count = await this._counter(arg);
             // The count may arrive off the UI thread, so the bound property is set through the
             // dispatcher.
-            await UIThreadDispatcher.DispatchAsync(() =>
+            await UIThreadDispatcher.RunAsync(() =>
                 UserCount = count.ToString(CultureInfo.InvariantCulture));
         }
 

@@ -1,4 +1,3 @@
-using QuataTix.UI.Pointing;
 using DravoNia.UI.Lite;
 
 namespace QuataTix.ViewModels.Trajectory

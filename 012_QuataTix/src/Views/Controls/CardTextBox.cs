@@ -1,5 +1,5 @@
 using DravoNia.UI;
-using QuataTix.UI.Controls;
+using DravoNia.UI.Lite;
 using System;
 using System.Windows.Input;
 using Windows.Foundation;

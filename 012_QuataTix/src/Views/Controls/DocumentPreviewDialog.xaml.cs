@@ -1,7 +1,7 @@
 using System;
 using System.CodeDom.Compiler;
 using DravoNia.UI;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.DataExchange;
 using Windows.ApplicationModel;
 using Windows.Foundation;

@@ -13,7 +13,7 @@ using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Navigation;
-using QuataTix.UI.DX;
+using DravoNia.UI.DX;
 // ReSharper disable AssignNullToNotNullAttribute
 
 namespace QuataTix.Views.Controls

@@ -46,17 +46,17 @@ namespace QuataTix.Views.Controls
         private global::DravoNia.UI.Lite.BooleanAnd IsVisibleAnnotationLayerCheckButton;
         private global::DravoNia.UI.Lite.VirtualFlipView CardFlipView;
         private global::DravoNia.UI.Lite.SlidePanel CourseManagementToolResevePanel;
-        private global::QuataTix.UI.Controls.EnsureSizePanel BottomToolPanel;
+        private DravoNia.UI.Lite.EnsureSizePanel BottomToolPanel;
         private global::QuataTix.Views.Controls.SlideshowControlView SlideshowControl;
         private global::DravoNia.UI.Lite.LiteFlyout MoreFlyout;
         private global::DravoNia.UI.Lite.WizardView MoreWizardView;
         private global::DravoNia.UI.Lite.LiteFlyout AddFlyout;
-        private global::QuataTix.UI.Transitions.FadeInOutPanel DrawnToolFadeInOutPanel;
+        private DravoNia.UI.Lite.FadeInOutPanel DrawnToolFadeInOutPanel;
         private global::DravoNia.UI.Lite.LiteFlyout EditDrawnAddFlyout;
-        private global::QuataTix.UI.Transitions.FadeInOutPanel TitleToolFadeInOutPanel;
+        private DravoNia.UI.Lite.FadeInOutPanel TitleToolFadeInOutPanel;
         private global::DravoNia.UI.Lite.LiteFlyout EditTextAddFlyout;
-        private global::QuataTix.UI.Transitions.FadeInOutPanel WebToolFadeInOutPanel;
-        private global::QuataTix.UI.Transitions.FadeInOutPanel MapToolFadeInOutPanel;
+        private DravoNia.UI.Lite.FadeInOutPanel WebToolFadeInOutPanel;
+        private DravoNia.UI.Lite.FadeInOutPanel MapToolFadeInOutPanel;
         private bool _contentLoaded;
 
         public void InitializeComponent()
@@ -106,17 +106,17 @@ namespace QuataTix.Views.Controls
             IsVisibleAnnotationLayerCheckButton = (global::DravoNia.UI.Lite.BooleanAnd)this.FindName("IsVisibleAnnotationLayerCheckButton");
             CardFlipView = (global::DravoNia.UI.Lite.VirtualFlipView)this.FindName("CardFlipView");
             CourseManagementToolResevePanel = (global::DravoNia.UI.Lite.SlidePanel)this.FindName("CourseManagementToolResevePanel");
-            BottomToolPanel = (global::QuataTix.UI.Controls.EnsureSizePanel)this.FindName("BottomToolPanel");
+            BottomToolPanel = (DravoNia.UI.Lite.EnsureSizePanel)this.FindName("BottomToolPanel");
             SlideshowControl = (global::QuataTix.Views.Controls.SlideshowControlView)this.FindName("SlideshowControl");
             MoreFlyout = (global::DravoNia.UI.Lite.LiteFlyout)this.FindName("MoreFlyout");
             MoreWizardView = (global::DravoNia.UI.Lite.WizardView)this.FindName("MoreWizardView");
             AddFlyout = (global::DravoNia.UI.Lite.LiteFlyout)this.FindName("AddFlyout");
-            DrawnToolFadeInOutPanel = (global::QuataTix.UI.Transitions.FadeInOutPanel)this.FindName("DrawnToolFadeInOutPanel");
+            DrawnToolFadeInOutPanel = (DravoNia.UI.Lite.FadeInOutPanel)this.FindName("DrawnToolFadeInOutPanel");
             EditDrawnAddFlyout = (global::DravoNia.UI.Lite.LiteFlyout)this.FindName("EditDrawnAddFlyout");
-            TitleToolFadeInOutPanel = (global::QuataTix.UI.Transitions.FadeInOutPanel)this.FindName("TitleToolFadeInOutPanel");
+            TitleToolFadeInOutPanel = (DravoNia.UI.Lite.FadeInOutPanel)this.FindName("TitleToolFadeInOutPanel");
             EditTextAddFlyout = (global::DravoNia.UI.Lite.LiteFlyout)this.FindName("EditTextAddFlyout");
-            WebToolFadeInOutPanel = (global::QuataTix.UI.Transitions.FadeInOutPanel)this.FindName("WebToolFadeInOutPanel");
-            MapToolFadeInOutPanel = (global::QuataTix.UI.Transitions.FadeInOutPanel)this.FindName("MapToolFadeInOutPanel");
+            WebToolFadeInOutPanel = (DravoNia.UI.Lite.FadeInOutPanel)this.FindName("WebToolFadeInOutPanel");
+            MapToolFadeInOutPanel = (DravoNia.UI.Lite.FadeInOutPanel)this.FindName("MapToolFadeInOutPanel");
             MoreFlyout.Opening += MoreFlyout_OnOpening;
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("OnHideMoreFlyoutSource")).Click += OnHideMoreFlyout;
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("OnHideMoreFlyoutSource2")).Click += OnHideMoreFlyout;

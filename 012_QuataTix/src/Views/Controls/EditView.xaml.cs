@@ -1,8 +1,6 @@
 using System;
 using DravoNia.UI;
-using QuataTix.UI.Controls;
-using QuataTix.UI.ItemsControls;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Edit;
 using QuataTix.ViewModels.ScreenSharing;
 using Windows.UI.Core;

@@ -1,5 +1,5 @@
 using System;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.DataExchange;
 using QuataTix.ViewModels.ScreenSharing;
 using Windows.UI.Xaml;

@@ -19,7 +19,7 @@ namespace QuataTix.Views.Controls
         private global::DravoNia.UI.Lite.BooleanAnd IsVisiblePlayButton;
         private global::DravoNia.UI.Lite.BooleanAnd IsVisibleSeekSlider;
         private global::DravoNia.UI.Lite.SlidePanel BottomPlaceResevePanel;
-        private global::QuataTix.UI.Controls.EnsureSizePanel BottomToolPanel;
+        private DravoNia.UI.Lite.EnsureSizePanel BottomToolPanel;
         private bool _contentLoaded;
 
         public void InitializeComponent()
@@ -42,7 +42,7 @@ namespace QuataTix.Views.Controls
             IsVisiblePlayButton = (global::DravoNia.UI.Lite.BooleanAnd)this.FindName("IsVisiblePlayButton");
             IsVisibleSeekSlider = (global::DravoNia.UI.Lite.BooleanAnd)this.FindName("IsVisibleSeekSlider");
             BottomPlaceResevePanel = (global::DravoNia.UI.Lite.SlidePanel)this.FindName("BottomPlaceResevePanel");
-            BottomToolPanel = (global::QuataTix.UI.Controls.EnsureSizePanel)this.FindName("BottomToolPanel");
+            BottomToolPanel = (DravoNia.UI.Lite.EnsureSizePanel)this.FindName("BottomToolPanel");
             this.Loaded += FullscreenReceiverView_Loaded;
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("DrawingSelectPenButton_OnClickSource")).Click += DrawingSelectPenButton_OnClick;
         }

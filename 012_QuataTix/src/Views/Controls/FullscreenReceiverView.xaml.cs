@@ -11,7 +11,7 @@ using Windows.UI.Xaml.Controls.Primitives;
 using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Media.Animation;
 using Windows.UI.Xaml.Shapes;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 
 namespace QuataTix.Views.Controls
 {

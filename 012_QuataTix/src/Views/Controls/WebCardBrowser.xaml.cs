@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using DravoNia.Logging;
 using DravoNia.UI;
 using QuataTix.Services;
-using QuataTix.UI.Transitions;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.Edit;
 using Microsoft.Graphics.Canvas;
 using Windows.UI.Xaml;

@@ -1,7 +1,7 @@
 namespace QuataTix.Models.Cards.Gadgets
 {
     using Windows.UI;
-    using QuataTix.UI.DX;
+    using DravoNia.UI.DX;
 
     /// <summary>
     /// DrawnGadget モードにおける描画設定を格納するクラスです。

@@ -1,6 +1,6 @@
 using System.Linq;
 using DravoNia.Foundation;
-using QuataTix.UI.ItemsControls;
+using DravoNia.UI.Lite;
 using QuataTix.ViewModels.ScreenSharing.Reporters;
 using Windows.Data.Json;
 

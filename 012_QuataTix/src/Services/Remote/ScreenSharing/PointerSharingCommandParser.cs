@@ -1,5 +1,5 @@
 using DravoNia.Foundation;
-using QuataTix.UI.Pointing;
+using DravoNia.UI.Lite;
 using Windows.Data.Json;
 using Windows.UI;
 

@@ -5,7 +5,7 @@ namespace QuataTix.Services.Remote.ScreenSharing
     using Windows.Data.Json;
     using Windows.Foundation;
     using DravoNia.Foundation;
-    using QuataTix.UI.Pointing;
+    using DravoNia.UI.Lite;
     using QuataTix.ViewModels.ScreenSharing.Trajectory;
 
     /// <summary>

@@ -4,7 +4,6 @@ using QuataTix.Events.ScreenSharing;
 using QuataTix.Models.Publishes;
 using QuataTix.Services.Remote.ScreenSharing;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.Pointing;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.ScreenSharing.Trajectory;
 using Prism.Events;

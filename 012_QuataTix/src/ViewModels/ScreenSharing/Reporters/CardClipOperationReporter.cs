@@ -6,7 +6,6 @@ using QuataTix.Exceptions;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Publishes;
-using QuataTix.UI.Pointing;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.ScreenSharing.Trajectory;
 using QuataTix.Services.Sessions;

@@ -1,5 +1,4 @@
 using QuataTix.UI;
-using QuataTix.UI.ItemsControls;
 using QuataTix.ViewModels.DataExchange;
 using System.Collections.Generic;
 using DravoNia.UI.Lite;

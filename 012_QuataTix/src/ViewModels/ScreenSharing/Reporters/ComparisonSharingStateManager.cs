@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DravoNia.Foundation;
 using QuataTix.Models.Documents;
-using QuataTix.UI.ItemsControls;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.ScreenSharing;
 using DravoNia.UI.Lite;

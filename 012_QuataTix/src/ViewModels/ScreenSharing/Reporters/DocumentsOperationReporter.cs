@@ -15,8 +15,6 @@ using QuataTix.Events.ScreenSharing;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Sessions;
-using QuataTix.UI.ItemsControls;
-using QuataTix.UI.Pointing;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.ScreenSharing.Trajectory;
 using Prism.Events;

@@ -1,7 +1,6 @@
 using QuataTix.ViewModels.ScreenSharing;
 using QuataTix.ViewModels.ScreenSharing.Reporters;
 using System.Collections.Generic;
-using QuataTix.UI.ItemsControls;
 using DravoNia.UI.Lite;
 
 namespace QuataTix.ViewModels.ScreenSharing.Reporters

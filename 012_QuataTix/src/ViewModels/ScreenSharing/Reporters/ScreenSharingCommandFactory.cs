@@ -5,7 +5,6 @@ using QuataTix.Models;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Remote.ScreenSharing;
-using QuataTix.UI.ItemsControls;
 using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.ScreenSharing.Trajectory;
 using Windows.Foundation;

@@ -3,7 +3,6 @@ namespace QuataTix.ViewModels.ScreenSharing.Trajectory
     using System.Collections.Generic;
 
     using DravoNia.Foundation;
-    using QuataTix.UI.Pointing;
     using DravoNia.UI.Lite;
 
     /// <summary>

@@ -4,7 +4,6 @@ namespace QuataTix.ViewModels.ScreenSharing.Trajectory
 
     using DravoNia.Foundation;
     using DravoNia.Logging;
-    using QuataTix.UI.Pointing;
     using DravoNia.UI.Lite;
 
     /// <summary>

@@ -1,3 +1,4 @@
+using DravoNia.Compat;
 using Prism.Windows.AppModel;
 using System;
 using System.Text;

@@ -61,7 +61,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
 			{
 				// Grouped by user group, the entry shows the group name; in every other grouping
 				// it shows the subject name.
-				if (this._groupBy == LocalCourseGroupBy.UserGroupName)
+				if (this._groupBy == LocalCourseGroupBy.UserGroup)
 					return this.Course.UserGroupName;
 
 				return this.Course.SubjectName;

@@ -86,8 +86,8 @@ namespace QuataTix.ViewModels.SelectNote.Course
                                 view,
                                 _currentNote,
                                 _selectFunc,
-                                isEditable: !_isCourseOnly,
-                                onChanged: ChangedEventSources.Empty));
+                                hasNext: !_isCourseOnly,
+                                changedEventSource: ChangedEventSources.Empty));
                     }
 
                     // A null result leaves the cached rows in place; only a non-null result
@@ -105,8 +105,8 @@ namespace QuataTix.ViewModels.SelectNote.Course
                                     view,
                                     _currentNote,
                                     _selectFunc,
-                                    isEditable: !_isCourseOnly,
-                                    onChanged: ChangedEventSources.Empty));
+                                    hasNext: !_isCourseOnly,
+                                    changedEventSource: ChangedEventSources.Empty));
                         }
                     }
 

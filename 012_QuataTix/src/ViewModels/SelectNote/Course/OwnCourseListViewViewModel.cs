@@ -121,7 +121,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
 					{
 						// If other teachers use the course, the server throws and the flow below
 						// offers leaving the subject instead of deleting.
-						await this._userSession.DeleteCourseAsync(course.Course.RemoteCourseId);
+						await this._userSession.DeleteCourseAsync(course.Course.RemoteCourseId, System.Threading.CancellationToken.None);
 					}
 				}
 				catch (CourseUsedByOtherTeachersException)
@@ -132,7 +132,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
 					{
 						subjects =
 							await
-								this._userSession.ListUserGroupsBySubjectAsync(course.Course.RemoteSubjectId);
+								this._userSession.ListUserGroupsBySubjectAsync(course.Course.RemoteSubjectId, System.Threading.CancellationToken.None);
 					}
 					var commands2 = new List<QuataTix.Services.IDialogCommand>
 					{
@@ -185,7 +185,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
 					{
 						// Reached only after the teacher confirms leaving; deletion and leaving
 						// both fall through to the reload below.
-						await this._userSession.LeaveSubjectAsync(course.Course.RemoteSubjectId);
+						await this._userSession.LeaveSubjectAsync(course.Course.RemoteSubjectId, System.Threading.CancellationToken.None);
 					}
 				}
 
