@@ -21,7 +21,7 @@ namespace QuataTix.ViewModels.DataExchange
     /// and send-back.
     /// </summary>
     public interface IDocumentPreviewDialogViewModel :
-        IDialogSource, UI.Transitions.IZoomInOutDialogSource, IContentViewData, IKnownScreenRect
+        IDialogSource, DravoNia.UI.Lite.IZoomInOutDialogSource, IContentViewData, IKnownScreenRect
     {
         /// <summary>
         /// Frames of the current document; its current position drives DisplayCurrentFramePosition.

@@ -679,7 +679,7 @@ namespace QuataTix.ViewModels.Edit
 
                 // Tools and edits are settled and the card saved before the dialog returns Back.
                 await PrepareSubmitAsync(CancellationToken.None);
-                await this.SubmitAsync(EditDialogResult.Back);
+                await this.SubmitAsync(EditDialogResult.Default);
             }
             finally
             {

@@ -51,7 +51,7 @@ namespace QuataTix.ViewModels.Edit
 					await this._noteSessionViewModel.OnDirtyAsync();
 				}
 
-				return EditDialogResult.Updated;
+				return EditDialogResult.Default;
 			}
 			finally
 			{
@@ -79,7 +79,7 @@ namespace QuataTix.ViewModels.Edit
 					await this.SaveChangedAsync(this.SelectedCard, /*forceUpdateTemporaryFile*/false, CancellationToken.None);
 				}
 
-				return EditDialogResult.Updated;
+				return EditDialogResult.Default;
 			}
 			finally
 			{
