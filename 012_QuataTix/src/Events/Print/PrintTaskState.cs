@@ -19,5 +19,20 @@ namespace QuataTix.Events.Print
         /// Printing now.
         /// </summary>
         Printing,
+
+        /// <summary>
+        /// The print task has ended.
+        /// </summary>
+        Completed,
+
+        /// <summary>
+        /// The print task has failed.
+        /// </summary>
+        Exception,
+
+        /// <summary>
+        /// The print task has been released.
+        /// </summary>
+        Deactive,
     }
 }

@@ -487,6 +487,47 @@ namespace QuataTix.Views.Controls
             }
         }
 
+        /// <summary>
+        /// Puts a draggable pin for the annotation on the map and into _markers, which
+        /// GetCurrentLayout saves.
+        /// </summary>
+        private DraggablePin AddMarker(MapAnnotation annotation)
+        {
+            var marker = new DraggablePin
+            {
+                Draggable = true,
+                InfoBoxText = annotation.Title,
+                IsInfoBoxTextModified = annotation.IsTitleModified
+            };
+            MapLayer.SetPosition(marker, new Location(annotation.Location.Latitude, annotation.Location.Longitude));
+            marker.DragStart += marker_DragStart;
+            marker.DragEnd += marker_DragEnd;
+            marker.Tapped += marker_Tapped;
+            _markers.Add(marker);
+            MapControl.Children.Add(marker);
+            return marker;
+        }
+
+        /// <summary>
+        /// Takes the selected pin off the map and out of _markers, and clears the selection.
+        /// </summary>
+        private void RemoveSelectedMarker()
+        {
+            var marker = _selectedMarker;
+            if (marker == null)
+            {
+                return;
+            }
+            marker.DragStart -= marker_DragStart;
+            marker.DragEnd -= marker_DragEnd;
+            marker.Tapped -= marker_Tapped;
+            _markers.Remove(marker);
+            MapControl.Children.Remove(marker);
+            _selectedMarker = null;
+            PinPropertyEditPanel.IsVisibleContent = false;
+            MarkerTextBox.IsEnabled = false;
+        }
+
         private async void _geolocator_PositionChanged(Geolocator sender, PositionChangedEventArgs args)
         {
             try
@@ -749,7 +790,7 @@ namespace QuataTix.Views.Controls
                 }
                 else
                 {
-                    Log.WarnFormat("Failed to get geoposition. {0}", exception);
+                    Log.WarnFormat(Log.Current(), "Failed to get geoposition. {0}", exception);
                 }
                 return null;
             }

@@ -97,7 +97,7 @@ namespace QuataTix.Views.Controls
             DependencyProperty.Register(nameof(MaybeWillComing), typeof(bool), typeof(CommunicationButton), new PropertyMetadata(false));
 
         /// <summary>
-        /// The setter is private and nothing shown sets it, so from outside this value can only be
+        /// The setter is private and only OnMaybeWillComingAtChanged sets it, so from outside this value can only be
         /// read.
         /// </summary>
         public bool MaybeWillComing
@@ -248,5 +248,31 @@ namespace QuataTix.Views.Controls
             this.HitTestElement = this.GetTemplateChild("ContentPresenter") as FrameworkElement;
         }
         private DispatcherTimer _dispatcherTimer;
+
+        /// <summary>
+        /// MaybeWillComing is true from now until MaybeWillComingAt; the timer clears it when that
+        /// time passes.
+        /// </summary>
+        private void OnMaybeWillComingAtChanged()
+        {
+            _dispatcherTimer?.Stop();
+            var remaining = this.MaybeWillComingAt - DateTimeOffset.Now;
+            this.MaybeWillComing = remaining > TimeSpan.Zero;
+            if (!this.MaybeWillComing)
+            {
+                return;
+            }
+            if (_dispatcherTimer == null)
+            {
+                _dispatcherTimer = new DispatcherTimer();
+                _dispatcherTimer.Tick += (sender, e) =>
+                {
+                    _dispatcherTimer.Stop();
+                    this.MaybeWillComing = false;
+                };
+            }
+            _dispatcherTimer.Interval = remaining;
+            _dispatcherTimer.Start();
+        }
     }
 }

@@ -104,6 +104,30 @@ namespace QuataTix.Views.Controls
 			ViewModel.VideoPlaybackPauseRequested += VideoPlaybackPause_OnPauseRequested;
 		}
 
+		/// <summary>
+		/// Stops playback and detaches every handler that OnLoaded attached.
+		/// </summary>
+		private void OnClosing(object sender, EventArgs e)
+		{
+			_isPlaying = false;
+			CapturedVideoPreviewMediaElement.Stop();
+			var viewModel = sender as IDravoNiaCameraDialogViewModel ?? ViewModel;
+			if (viewModel == null)
+			{
+				return;
+			}
+			viewModel.Closing -= OnClosing;
+			viewModel.LivePreviewSourceChanged -= LivePreview_OnSourceChanged;
+			viewModel.LivePreviewEncodingChanged -= LivePreview_OnEncodingChanged;
+			viewModel.LivePreviewZoomChanging -= LivePreview_OnZoomChanging;
+			viewModel.LivePreviewZoomChanged -= LivePreview_OnZoomChanged;
+			viewModel.CapturedPhotoSourceChanged -= CapturedPhoto_OnSourceChanged;
+			viewModel.CapturedVideoSourceChanged -= CapturedVideo_OnSourceChanged;
+			viewModel.VideoPlaybackStartRequested -= VideoPlayback_OnPlayRequested;
+			viewModel.VideoPlaybackPauseRequested -= VideoPlaybackPause_OnPauseRequested;
+			viewModel.PlaybackTick -= OnPlaybackTick;
+		}
+
 		#endregion
 
 		#region LivePreview

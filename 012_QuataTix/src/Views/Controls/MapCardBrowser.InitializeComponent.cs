@@ -16,11 +16,6 @@ namespace QuataTix.Views.Controls
         private global::DravoNia.Compat.CompatListView QueryResultListView;
         private bool _contentLoaded;
 
-        public MapCardBrowser()
-        {
-            InitializeComponent();
-        }
-
         public void InitializeComponent()
         {
             if (_contentLoaded) return;

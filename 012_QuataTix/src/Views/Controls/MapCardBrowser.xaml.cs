@@ -21,6 +21,24 @@ namespace QuataTix.Views.Controls
 		private readonly ObservableCollection<QueryLocationResult> _queryResults;
 		private readonly ScaleTranslationCoordinator _scaleTranslationCoordinator;
 
+		/// <summary>
+		/// The search runs a moment after the last keystroke, its results fill the popup list, and
+		/// a click on a result takes the map there.
+		/// </summary>
+		public MapCardBrowser()
+		{
+			InitializeComponent();
+			_queryResults = new ObservableCollection<QueryLocationResult>();
+			QueryResultViewSource.Source = _queryResults;
+			_asyncLoader = new AsyncLoader(QueryLocationsAsync);
+			_queryDelayTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(500) };
+			_queryDelayTimer.Tick += _queryDelayTimer_Tick;
+			_scaleTranslationCoordinator = new ScaleTranslationCoordinator();
+			_scaleTranslationCoordinator.SetTarget(CopyTransform);
+			_scaleTranslationCoordinator.Completed += _scaleTranslationCoordinator_Completed;
+			QueryResultListView.ItemClickCommand = UnsafeCommandFactory.FromSyncHandler<CompatListViewItem>(new ProcessState(), GoToQueryResult);
+		}
+
 		public double BottomPadding
 		{
 			get { return (double)GetValue(BottomPaddingProperty); }

@@ -231,7 +231,7 @@ if (anchors) {
 
         private void WebBrowser_UnviewableContentIdentified(WebView sender, WebViewUnviewableContentIdentifiedEventArgs args)
         {
-            Log.DebugFormat("UnviewableContentIdentified {0}", args.Uri);
+            Log.DebugFormat(Log.Current(), "UnviewableContentIdentified {0}", args.Uri);
         }
 
         private void SearchBar_QuerySubmitted(SearchBox sender, SearchBoxQuerySubmittedEventArgs args)
