@@ -145,9 +145,9 @@ namespace QuataTix.ViewModels.DataExchange
 					_queryFolderNameDialogViewModel.Title = null;
 					_queryFolderNameDialogViewModel.Message = _resourceLoader.GetString("Code_NewFolderNameMessage");
 
-					// Empty names are refused but names made only of spaces are allowed, with at
+					// Empty names are refused and the name must be usable as a remote file name, with at
 					// most 255 characters.
-					if (await _queryFolderNameDialogViewModel.ShowDialogAsync(CreateDefaultFolderName(), allowNullOrEmpty: false, allowWhiteSpace: true, maxTextLength: 255))
+					if (await _queryFolderNameDialogViewModel.ShowDialogAsync(CreateDefaultFolderName(), shouldChanged: false, forRemoteFileName: true, maxLength: 255))
 					{
 						// The parent is captured before navigating so that the callback receives
 						// the folder the new one was added to.

@@ -1349,9 +1349,9 @@ namespace QuataTix.ViewModels.DataExchange
 
 				var args = new DocumentPreviewDialogArgs(
 					sourceViewModel,
-					isEditable: false,
-					queryBeingScreenSharing: false,
-					isAnonymized: IsNameSuppressed(PreviewMode))
+					isFolded: false,
+					isComparing: false,
+					isNameSuppressed: IsNameSuppressed(PreviewMode))
 				{
 					TryGetPrevDocument = TryGetPrevDocument,
 					TryGetNextDocument = TryGetNextDocument,

@@ -15,6 +15,7 @@ using DravoNia.Foundation;
 using DravoNia.Series;
 using DravoNia.UI;
 using DravoNia.UI.Lite;
+using DravoNia.UI.DX;
 using QuataTix.Services;
 using QuataTix.Services.Print;
 using QuataTix.ViewModels.Cards;

@@ -309,59 +309,6 @@ namespace QuataTix.ViewModels.Edit
 
         #region AddCommand
 
-        private async Task AddMapCardAsync()
-        {
-            var arguments = _container.Resolve<AddMapDialogArguments>();
-            var result = await _addMapDialogViewModel.ShowDialogAndGetMapCardAsync(arguments);
-            if (result == null)
-                return;
-
-            AddToCurrentSeries(result);
-        }
-
-        private async Task AddWebCardAsync()
-        {
-            var result = await _addWebDialogViewModel.ShowDialogAndGetWebCardAsync();
-            if (result == null)
-                return;
-
-            AddToCurrentSeries(result);
-        }
-
-        private async Task AddDrawnCardAsync()
-        {
-            var arguments = _container.Resolve<AddDrawingDialogArguments>();
-            var result = await _addDrawingDialogViewModel.ShowDialogAndGetDrawnCardAsync(arguments);
-            if (result == null)
-                return;
-
-            AddToCurrentSeries(result);
-        }
-
-        private async Task AddTitleCardAsync()
-        {
-            var card = new CardViewModel(new TitleCardContentViewModel());
-            AddToCurrentSeries(card);
-
-            // Title recognition resumes only when the new card actually became the selected one.
-            // The short delay yields before resuming, and any content other than a title card is
-            // reported as an invalid value.
-            if (SelectedCard == card)
-            {
-                await Task.Delay(TimeSpan.FromMilliseconds(4));
-                bool isRecognized;
-
-                if (card.Content is TitleCardContentViewModel titleCard)
-                {
-                    titleCard.ResumeRecognize(out isRecognized);
-                }
-                else
-                {
-                    ThrowOnly.InvalidValue();
-                }
-            }
-        }
-
         public ICommand CameraCommand { get; }
 
         public ICommand AddTitleCardCommand { get; }
@@ -473,84 +420,6 @@ namespace QuataTix.ViewModels.Edit
 
         #endregion
 
-        #region GetPrintPageAsync(int, PrintPageDescription, bool, CancellationToken)
-
-        /// <summary>
-        /// The page number is used as an index into the view. A card whose content cannot create a
-        /// preview generator gives a null page instead of an exception.
-        /// </summary>
-        public async Task<UIElement> GetPrintPreviewPageAsync(int page, PrintPageDescription desc, bool isContentLayoutAdjusting, CancellationToken cancellationToken)
-        {
-            // This waits for one frame, about 16 ms at 60 fps.
-            await Task.Delay(16); // adjusting to frame render.
-            // With layout adjusting, the page size is taken from the content area; otherwise it is
-            // taken from the imageable area.
-            var area = isContentLayoutAdjusting ? PrintPageArea.Content : PrintPageArea.ImageableArea;
-            var size = PrintPageSizes.GetDpiSize(desc.PageSize, area, desc.DpiX, desc.DpiY);
-            var card = _cardSeries.View[page] as CardViewModel;
-            var content = card.Content;
-
-            Func<CancellationToken, Task<IImage>> generator;
-            try
-            {
-                // ImageSource generation not supported.
-                generator = content.CreatePrintPreviewGenerator(size);
-            }
-            catch
-            {
-                return null;
-            }
-                        
-            // Cancellation is checked before and after rendering, so a cancelled job never returns
-            // a page element.
-            if (cancellationToken.IsCancellationRequested)
-                cancellationToken.ThrowIfCancellationRequested();
-
-            var uiElement = await _printingImgeRendererHost.CreateUIElementAsync(generator, cancellationToken);
-
-            if (cancellationToken.IsCancellationRequested)
-                cancellationToken.ThrowIfCancellationRequested();
-
-            return uiElement;
-        }
-
-        /// <summary>
-        /// This follows the same rules as the preview method, but it uses the print generator and
-        /// skips the frame delay.
-        /// </summary>
-        public async Task<UIElement> GetPrintPageAsync(int page, PrintPageDescription desc, bool isContentLayoutAdjusting, CancellationToken cancellationToken)
-        {
-            var area = isContentLayoutAdjusting
-                ? PrintPageArea.Content
-                : PrintPageArea.ImageableArea;
-            var size = PrintPageSizes.GetDpiSize(desc.PageSize, area, desc.DpiX, desc.DpiY);
-
-            var card = (CardViewModel)_cardSeries.View[page];
-            var content = card.Content;
-            Func<CancellationToken, Task<IImage>> generator;
-            try
-            {
-                // ImageSource generation not supported.
-                generator = content.CreatePrintGenerator(size);
-            }
-            catch
-            {
-                return null;
-            }
-
-            if (cancellationToken.IsCancellationRequested)
-                cancellationToken.ThrowIfCancellationRequested();
-
-            var uiElement = await _printingImgeRendererHost.CreateUIElementAsync(generator, cancellationToken);
-
-            if (cancellationToken.IsCancellationRequested)
-                cancellationToken.ThrowIfCancellationRequested();
-
-            return uiElement;
-        }
-
-        #endregion
-
         #region OnEndPrinting()
 
         public void OnEndPrinting()
@@ -625,42 +494,6 @@ namespace QuataTix.ViewModels.Edit
 
         #endregion
         #region IZoomInOutDialogSource members
-
-        /// <summary>
-        /// This is async void, so an exception after the first await cannot be caught by the
-        /// caller. It records the state first, then reacts to the Initialized and Hidden states,
-        /// and always forwards the state to the selected card.
-        /// </summary>
-        public async void NotifyVisibleState(VisibleState state, bool isClipped)
-        {
-            VisibleState = state;
-
-            if (state == VisibleState.Initialized)
-            {
-                _contentPropertyMonitoringService.NotifyDynamicsChanged(DynamicsNotificationMessages.EditDialogRoot);
-                _contentPropertyMonitoringService.NotifyDynamicsChanged(DynamicsNotificationMessages.CardSeriesSource);
-            }
-            else if (state == VisibleState.Hidden)
-            {
-                // The expression always evaluates to false, so hiding the dialog ends screen
-                // sharing.
-                IsScreenSharing.Value = false && IsScreenSharing.Value;
-                if (_dialogSource != null)
-                {
-                    // The dispatcher yields to idle before the sub dialog is hidden.
-                    await _dispatcher.YieldIdle();
-                    await _dialogSource.HideDialogAsync();
-                }
-                _contentPropertyMonitoringService.NotifyDynamicsChanged(DynamicsNotificationMessages.CardSeriesSource);
-
-                // The notification about the dialog root waits 500 ms of idle after the
-                // notification about the card series.
-                await _dispatcher.DelayIdle(500);
-                _contentPropertyMonitoringService.NotifyDynamicsChanged(DynamicsNotificationMessages.EditDialogRoot);
-            }
-
-            SelectedCard?.NotifyVisibleState(state, isClipped);
-        }
 
         private VisibleState VisibleState
         {

@@ -41,56 +41,6 @@ namespace QuataTix.ViewModels.Edit
 	/// </summary>
 	public sealed partial class EditDialogViewModel : DialogSource<EditDialogResult>, IEditDialogViewModel
 	{
-		private async Task<EditDialogResult> InvokeAsync(CancellationToken cancellationToken)
-		{
-			try
-			{
-				// 表示中のセッション更新
-				if (this._noteSessionViewModel != null)
-				{
-					await this._noteSessionViewModel.OnDirtyAsync();
-				}
-
-				return EditDialogResult.Default;
-			}
-			finally
-			{
-				// ダイアログのキャンセルボタン用のキャンセル
-				this._closeTokenSource.Cancel();
-				// The token source is cancelled, disposed and nulled even if OnDirtyAsync throws,
-				// so any later use of _closeTokenSource in this dialog sees null and fails.
-				this._closeTokenSource.Dispose();
-				this._closeTokenSource = null;
-			}
-		}
-
-		private async Task<EditDialogResult> SaveAsync(CancellationToken cancellationToken)
-		{
-			try
-			{
-				// The flag is cleared before the save starts, so strokes drawn while the save runs
-				// set it again instead of being lost.
-				this._drawnDitryHandler.ClearDirty(); // キャンバスに描いた絵の保存が始まるため。
-				// 現在選択しているカードの変更を保存する
-				if (this.SelectedCard?.IsContentDrawing == true)
-				{
-					// CancellationToken.None keeps this save from being cut short by the dialog
-					// token that is cancelled in the finally block.
-					await this.SaveChangedAsync(this.SelectedCard, /*forceUpdateTemporaryFile*/false, CancellationToken.None);
-				}
-
-				return EditDialogResult.Default;
-			}
-			finally
-			{
-				// ダイアログのキャンセルボタン用のキャンセル
-				this._closeTokenSource.Cancel();
-				// The token source is cancelled, disposed and nulled even when saving throws.
-				this._closeTokenSource.Dispose();
-				this._closeTokenSource = null;
-			}
-		}
-
 		private async Task UpdateNoteSessionAsync()
 		{
 			// 表示中のセッション更新
@@ -180,26 +130,6 @@ namespace QuataTix.ViewModels.Edit
 			else
 			{
 				await this.BeginScreenSharingAsync();
-			}
-		}
-
-		private async Task SaveForCookingAsync(IWebViewCapture capture, CancellationToken token)
-		{
-			await this.ArchiveAsync(this._opMonitor.Session, capture, token);
-		}
-
-		private async Task<TemporaryFile> CookingCorePreparationAsync()
-		{
-			this._networkStatusMonitor.EnsureOnline();
-			return await this._opMonitor.CreatePreProcessedContentAsync();
-		}
-
-		private async Task PreviewAsync(IMapView view, CancellationToken token)
-		{
-			using(await this._processState.BeginProcessingAsync(token))
-			{
-				this._networkStatusMonitor.EnsureOnline();
-				await this._opMonitor.SavePreProcessedContentAsync(view);
 			}
 		}
 

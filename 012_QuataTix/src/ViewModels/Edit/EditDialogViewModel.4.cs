@@ -89,7 +89,7 @@ namespace QuataTix.ViewModels.Edit
 		}
 
 		async Task SubmitEditAsync() {
-			await SubmitAsync(SubmitCoreAsync);
+			await SubmitAsync(SubmitCore1Async);
 		}
 
 		async void OnGoBack() {
@@ -129,7 +129,7 @@ namespace QuataTix.ViewModels.Edit
 
 		async Task DeleteNarrationAsync() {
 			SelectedCard?.Pause();
-			var dr = await ShowConfirmationDialogAsync("Code_ConfirmDeleteAudioData");
+			var dr = await ShowSaveAlert("Code_ConfirmDeleteAudioData");
 			if (dr) {
 				if (SelectedCard != null) {
 					SelectedCard.RemoveNarrationGadget();

@@ -30,7 +30,7 @@ namespace QuataTix.ViewModels.Edit
             {
                 if (this.SelectedCard.HasNarrationFile)
                 {
-                    var applyOverwrite = await this.ShowConfirmationDialogAsync("Code_ConfirmOverwriteAudioData");
+                    var applyOverwrite = await this.ShowSaveAlert("Code_ConfirmOverwriteAudioData");
                     if (applyOverwrite)
                     {
                         // The confirmation dialog is awaited, so the selection or session may have
@@ -80,7 +80,7 @@ namespace QuataTix.ViewModels.Edit
 
             // Declining the confirmation leaves the recording and the card's volume and mute
             // settings unchanged.
-            var applyOverwrite = await this.ShowConfirmationDialogAsync("Code_ConfirmUndoOverwriteAudioData");
+            var applyOverwrite = await this.ShowSaveAlert("Code_ConfirmUndoOverwriteAudioData");
 
             if (applyOverwrite)
             {

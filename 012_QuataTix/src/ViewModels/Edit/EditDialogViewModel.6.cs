@@ -221,7 +221,7 @@ namespace QuataTix.ViewModels.Edit
         {
             if (this.SelectedCard == null) return;
 
-            await SubmitAsync(CreateEditDialogResultAsync);
+            await SubmitAsync(CopyAndReturnAsync);
         }
         /// <summary>
         /// Saves the selected card before copying it, so the copy reflects the latest edits.

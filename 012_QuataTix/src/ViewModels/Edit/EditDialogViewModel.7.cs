@@ -47,7 +47,7 @@ namespace QuataTix.ViewModels.Edit
             if (this.SelectedCard == null || this.CardSeriesView == null)
                 return;
 
-            var cardVM = await this._noteSessionViewModel.AddWebPageCardAsync();
+            var cardVM = await this._noteSessionViewModel.ShareUriAsync(null);
             this.AddToCurrentSeries(cardVM);
 
             await this.SaveDirtyAsync();

@@ -83,7 +83,7 @@ namespace QuataTix.ViewModels.Edit
                                 // this scope ends; only the shrunk copy is kept once the card
                                 // exists.
                                 await PictureCardDispenser.ShrinkAsync(tempFile.Ref, shrinkedFile.Ref, System.Threading.CancellationToken.None);
-                                var card_ = await _noteSessionViewModel.AddPictureCardAsync(shrinkedFile.Ref);
+                                var card_ = await _noteSessionViewModel.AddPictureCardAsync(shrinkedFile.Ref, true);
 
                                 // ここまで成功したらファイルは破棄されないようにする。
                                 shrinkedFile.Detach();
@@ -93,7 +93,7 @@ namespace QuataTix.ViewModels.Edit
                         }
                         else
                         {
-                            var card = await _noteSessionViewModel.AddPictureCardAsync(tempFile.Ref);
+                            var card = await _noteSessionViewModel.AddPictureCardAsync(tempFile.Ref, true);
 
                             // ここまで成功したらファイルは破棄されないようにする。
                             tempFile.Detach();
@@ -104,7 +104,7 @@ namespace QuataTix.ViewModels.Edit
                     }
                     else if (FileExtensions.VideoFileExtensions.Contains(file_.ToLowerInvariant()))
                     {
-                        var card = await _noteSessionViewModel.AddVideoCardAsync(tempFile.Ref);
+                        var card = await _noteSessionViewModel.AddVideoCardAsync(tempFile.Ref, true);
 
                         // ここまで成功したらファイルは破棄されないようにする。
                         tempFile.Detach();

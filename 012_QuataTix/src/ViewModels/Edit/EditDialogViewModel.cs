@@ -519,14 +519,14 @@ namespace QuataTix.ViewModels.Edit
 
             BeginEditDrawnCommand = safeCommandFactory.FromAsyncHandler(
                 compound,
-                BeginEditDrawnAsync);
+                TouchDrawOnContentAsync);
 
             BeginEditTitleCommand = safeCommandFactory.FromAsyncHandler(
                 compound,
-                BeginEditTitleAsync);
+                TouchInputTitleAsync);
 
             EndEditCommand = safeCommandFactory.FromAsyncHandler(compound,
-                EndEditAsync);
+                TouchEndEditSelectedCardAsync);
 
             BrowseCommand = safeCommandFactory.FromAsyncHandler(
                 SubDialogState,
@@ -538,31 +538,31 @@ namespace QuataTix.ViewModels.Edit
 
             BeginAudioCaptureCommand = safeCommandFactory.FromAsyncHandler(
                 compound,
-                BeginAudioCaptureAsync);
+                StartAudioRecordingAsync);
 
             EndAudioCaptureCommand = safeCommandFactory.FromAsyncHandler(
                 compound,
-                EndAudioCaptureAsync);
+                EndAudioRecordingAsync);
 
             SubmitAudioCaptureCommand = safeCommandFactory.FromAsyncHandler(
                 compound,
-                SubmitAudioCaptureAsync);
+                TouchSaveRecordingAsync);
 
             DeleteAudioCaptureCommand = safeCommandFactory.FromAsyncHandler(
                 _processState,
-                DeleteAudioCaptureAsync);
+                DeleteNarrationAsync);
 
             StartAudioCaptureCommand = safeCommandFactory.FromAsyncHandler(
                 _processState,
-                StartAudioCaptureAsync);
+                TouchNewCardAsync);
 
             StopAudioCaptureCommand = safeCommandFactory.FromAsyncHandler(
                 compound,
-                StopAudioCaptureAsync);
+                TouchStopAsync);
 
             UndoAudioCaptureCommand = safeCommandFactory.FromAsyncHandler(
                 _processState,
-                UndoAudioCaptureAsync);
+                TouchUndoRecordingAsync);
 
             DrawingSelectPenCommand = safeCommandFactory.FromSyncHandler(
                 compound,
@@ -580,7 +580,7 @@ namespace QuataTix.ViewModels.Edit
             // running, and it never blocks other commands.
             PlayEndedCommand = safeCommandFactory.FromAsyncHandler(
                 new ProcessState(),
-                OnPlayEndedAsync);
+                PlayEndedAsync);
 
             // Also a fresh state, so toggling the controls is never blocked by an edit or
             // progress.
@@ -590,45 +590,45 @@ namespace QuataTix.ViewModels.Edit
 
             CopySelectedCardCommand = safeCommandFactory.FromAsyncHandler(
                 compound,
-                CopySelectedCardAsync);
+                BackwardCard);
 
             CopyCardSeriesCommand = safeCommandFactory.FromAsyncHandler(
                 compound,
-                CopyCardSeriesAsync);
+                SubmitSelectedCardAsync);
 
             CopyEditingCardCommand = safeCommandFactory.FromAsyncHandler(
                 compound,
-                CopyEditingCard);
+                ForwardCard);
 
 			CameraCommand = safeCommandFactory.FromAsyncHandler(
 				_processState,
-				CameraCaptureAsync);
+				ExternalCameraAsync);
 
 			AddTitleCardCommand = safeCommandFactory.FromAsyncHandler(
                 compound,
-                AddTitleCardAsync);
+                AddTitleCard);
 
             AddDrawnCardCommand = safeCommandFactory.FromAsyncHandler(
                 compound,
-                AddDrawnCardAsync);
+                AddDrawnCard);
 
             AddWebCardCommand = safeCommandFactory.FromAsyncHandler(
                 compound,
-                AddWebCardAsync);
+                AddWebPageCard);
 
             AddMapCardCommand = safeCommandFactory.FromAsyncHandler(
                 compound,
-                AddMapCardAsync);
+                AddMapCard);
 
             // Picking files, removing a card, camera capture and some audio steps use only the
             // edit state, so they stay usable while a progress display is up.
             PickFileCommand = safeCommandFactory.FromAsyncHandler(
                 _processState,
-                PickMultipleFilesAsync);
+                ImportFromFile);
 
             RemoveSelectedCardCommand = safeCommandFactory.FromAsyncHandler(
                 _processState,
-                RemoveSelectedCardAsync);
+                NextCardAsync);
 
             ToggleScreenSharingCommand = safeCommandFactory.FromAsyncHandler(
                 compound,
@@ -638,7 +638,7 @@ namespace QuataTix.ViewModels.Edit
             // the combined state.
             PrintCommand = safeCommandFactory.FromAsyncHandler(
                 ProcessState,
-                PrintAsync);
+                ShowPrintUIAsync);
 
             SaveAsPdfCommand = safeCommandFactory.FromAsyncHandler(
                 ProcessState,

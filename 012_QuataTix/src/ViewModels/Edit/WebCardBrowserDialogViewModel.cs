@@ -145,7 +145,7 @@ namespace QuataTix.ViewModels.Edit
                 {
                     // Refresh runs on the local copy so the card taken before the await is the one
                     // refreshed.
-                    await _noteSessionViewModel.UpdateWebPageContentAsync(capture, _webPageCard, cancellationToken);
+                    await _noteSessionViewModel.ApplyCaptureWebPageContentAsync(_webPageCard, capture, cancellationToken);
                     webPageCard.Refresh();
                     parameter.IsSucceeded = true;
                 });

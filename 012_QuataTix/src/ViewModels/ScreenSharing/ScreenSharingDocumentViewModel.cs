@@ -393,6 +393,20 @@ namespace QuataTix.ViewModels.ScreenSharing
         }
 
         /// <summary>
+        /// Moves the view off its current card, so that the view's current-change handlers release
+        /// it. Returns false when there was no current card or the move was refused.
+        /// </summary>
+        public Task<bool> DetachAsync()
+        {
+            if (SelectedCard == null)
+            {
+                return Task.FromResult(false);
+            }
+            _documentViewSource.View.MoveCurrentToPosition(-1);
+            return Task.FromResult(_documentViewSource.View.CurrentPosition < 0);
+        }
+
+        /// <summary>
         /// Unsubscribes first so queued or new updates see a null token and stop. Then it pauses
         /// and deactivates only the selected card before releasing the source.
         /// </summary>
