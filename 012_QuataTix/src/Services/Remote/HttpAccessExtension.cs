@@ -24,6 +24,14 @@ namespace QuataTix.Services.Remote
 {
 	public static class HttpAccessExtension
 	{
+		/// <summary>
+		/// Sends the request through the Windows.Web.Http client; callers cancel it through AsTask.
+		/// </summary>
+		public static Windows.Foundation.IAsyncOperationWithProgress<HttpResponseMessage, HttpProgress> SendAsync(this HttpClient client, HttpRequestMessage request)
+		{
+			return client.SendRequestAsync(request);
+		}
+
 		public static async Task<HttpResponseMessage> RunWithAutoRetryAsync(
 			INetworkStatusMonitor networkStatusMonitor,
 			Func<Task<HttpResponseMessage>> func,

@@ -2649,5 +2649,50 @@ namespace QuataTix.Services.Remote
                 return null;
             }
         }
+        // from RemoteClientService.cs
+		public async Task CreateTrialSchoolAsync(RemoteTrialSchoolEntry entry, CancellationToken cancellationToken)
+		{
+			using (var request = new HttpRequestMessage(HttpMethod.Post, await _resourceLoader.GetApiUriAsync(ApiUris.CreateTrialSchool)))
+			{
+				// Only the locale Accept-Language is added here, not the default headers used by
+				// the other calls.
+				AddLocaleAcceptLanguage(request);
+
+				using (cancellationToken.Register(request.Abort))
+				{
+					var formList = new List<KeyValuePair<string, string>>
+					{
+						KeyValuePair.Create("school_id", entry.InitialializeParameters.SchoolId),
+						KeyValuePair.Create("school_name", entry.InitialializeParameters.SchoolName),
+						KeyValuePair.Create("username", entry.InitialializeParameters.AdminUserName),
+						KeyValuePair.Create("password", entry.InitialializeParameters.AdminUserPassword),
+						KeyValuePair.Create("first_name", entry.InitialializeParameters.UserFirstName),
+						KeyValuePair.Create("last_name", entry.InitialializeParameters.UserLastName),
+						KeyValuePair.Create("email", entry.Email),
+						KeyValuePair.Create("newsletter", entry.IsAcceptNews ? "1" : "0"),
+						KeyValuePair.Create("comany[name]", entry.CompanyName),
+						KeyValuePair.Create("comany[url]", entry.CompanyUrl),
+						KeyValuePair.Create("comany[address]", entry.CompanyAddress),
+						KeyValuePair.Create("comany[dept]", entry.CompanySection),
+						KeyValuePair.Create("comany[role]", entry.CompanyOccupation),
+						KeyValuePair.Create("used_for", entry.UsedForText),
+						KeyValuePair.Create("when_using", entry.WhenUsingText),
+						KeyValuePair.Create("purpose", entry.PurposeText),
+						KeyValuePair.Create("how_using", entry.HowUsingText),
+					};
+					// The phone field is sent only when a value is present. An empty phone is left
+					// out of the form rather than sent blank.
+					if (!string.IsNullOrEmpty(entry.Phone))
+						formList.Add(KeyValuePair.Create("phone", entry.Phone));
+
+					request.Content = new HttpFormUrlEncodedContent(formList);
+
+					using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+					{
+						EnsureSuccessStatusCode(response);
+					}
+				}
+			}
+		}
     }
 }

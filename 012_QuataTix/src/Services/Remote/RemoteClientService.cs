@@ -144,7 +144,7 @@ namespace QuataTix.Services.Remote
 		/// </summary>
 		public async Task<DateTimeOffset?> QueryServerDateAsync(CancellationToken cancellationToken)
 		{
-			using (var request = new HttpRequestMessage(HttpMethod.Head, _resourceLoader.GetServiceUri(ServiceUris.DevStatus)))
+			using (var request = new HttpRequestMessage(HttpMethod.Head, new Uri(_resourceLoader.GetString("Code_ServiceStatusPageUri"))))
 			{
 				using (cancellationToken.Register(request.Abort))
 				using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
@@ -173,45 +173,38 @@ namespace QuataTix.Services.Remote
 		/// </summary>
 		public async Task CreateTrialSchoolAsync(RemoteTrialSchoolEntry entry, CancellationToken cancellationToken)
 		{
-			using (var request = new HttpRequestMessage(HttpMethod.Post, await _resourceLoader.GetApiUriAsync(ApiUris.CreateTrialSchool)))
+			var uri = new Uri(this._serverInformationProvider.GetServerInformation().FrontendUri, "/api/trial_schools");
+			// Every field is built with SafeCreateStringValue, so a null entry property still
+			// yields a valid JSON value.
+			var json = new JsonObject
 			{
-				// Only the locale Accept-Language is added here, not the default headers used by
-				// the other calls.
-				AddLocaleAcceptLanguage(request);
+				{ "school_name", JsonExtension.SafeCreateStringValue(entry.SchoolName) },
+				{ "school_code", JsonExtension.SafeCreateStringValue(entry.SchoolId) },
+				{ "first_name", JsonExtension.SafeCreateStringValue(entry.FirstName) },
+				{ "last_name", JsonExtension.SafeCreateStringValue(entry.LastName) },
+				{ "email", JsonExtension.SafeCreateStringValue(entry.Email) },
+				{ "phone_number", JsonExtension.SafeCreateStringValue(entry.PhoneNumber) },
+				{ "password", JsonExtension.SafeCreateStringValue(entry.Password) },
+				{ "student_password", JsonExtension.SafeCreateStringValue(entry.StudentPassword) },
+				{ "country", JsonExtension.SafeCreateStringValue(entry.Country) },
+				{ "state", JsonExtension.SafeCreateStringValue(entry.State) }
+			};
+			var content = new ImmutableHttpJsonContent(json);
 
-				using (cancellationToken.Register(request.Abort))
+			using (var response = await this._httpClient.HookPostAsync(uri, content, cancellationToken))
+			{
+				this.EnsureSuccessStatusCode(response);
+
+				var jsonString = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+				Log.Debug(jsonString);
+
+				var jsonRoot = JsonObject.Parse(jsonString);
+				var status = jsonRoot.SafeGetNamedNullableInt64("status");
+				// Creation counts as successful only on an explicit status of 0, so a missing
+				// status is a failure.
+				if (!status.HasValue || status.Value != 0)
 				{
-					var formList = new List<KeyValuePair<string, string>>
-					{
-						KeyValuePair.Create("school_id", entry.InitialializeParameters.SchoolId),
-						KeyValuePair.Create("school_name", entry.InitialializeParameters.SchoolName),
-						KeyValuePair.Create("username", entry.InitialializeParameters.AdminUserName),
-						KeyValuePair.Create("password", entry.InitialializeParameters.AdminUserPassword),
-						KeyValuePair.Create("first_name", entry.InitialializeParameters.UserFirstName),
-						KeyValuePair.Create("last_name", entry.InitialializeParameters.UserLastName),
-						KeyValuePair.Create("email", entry.Email),
-						KeyValuePair.Create("newsletter", entry.IsAcceptNews ? "1" : "0"),
-						KeyValuePair.Create("comany[name]", entry.CompanyName),
-						KeyValuePair.Create("comany[url]", entry.CompanyUrl),
-						KeyValuePair.Create("comany[address]", entry.CompanyAddress),
-						KeyValuePair.Create("comany[dept]", entry.CompanySection),
-						KeyValuePair.Create("comany[role]", entry.CompanyOccupation),
-						KeyValuePair.Create("used_for", entry.UsedForText),
-						KeyValuePair.Create("when_using", entry.WhenUsingText),
-						KeyValuePair.Create("purpose", entry.PurposeText),
-						KeyValuePair.Create("how_using", entry.HowUsingText),
-					};
-					// The phone field is sent only when a value is present. An empty phone is left
-					// out of the form rather than sent blank.
-					if (!string.IsNullOrEmpty(entry.Phone))
-						formList.Add(KeyValuePair.Create("phone", entry.Phone));
-
-					request.Content = new HttpFormUrlEncodedContent(formList);
-
-					using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
-					{
-						EnsureSuccessStatusCode(response);
-					}
+					throw new Exception(this._resourceLoader.GetString("Code_FaildToCreateSchool"));
 				}
 			}
 		}

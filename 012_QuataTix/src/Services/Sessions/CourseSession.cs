@@ -192,7 +192,7 @@ namespace QuataTix.Services.Sessions
 
         public void SubmitCardsToSelected(SubmissionTag submissionTag, IEnumerable<ICard> cards) => _userContext.SubmitCardsToSelected(Course.RemoteCourseId, submissionTag, cards);
 
-        public void UploadCardsToMaterialBox(string name, IEnumerable<ICard> cards, MaterialBoxFolder folder) => _userContext.UploadCardsToMaterialBox(Course.RemoteCourseId, name, cards, folder.Token);
+        public void UploadCardsToMaterialBox(string name, IEnumerable<ICard> cards, MaterialBoxFolder folder) => _userContext.UploadCardsToMaterialBox(Course.RemoteCourseId, name, cards, folder?.Token);
 
         public void UploadUnusableFilesToMaterialBox(IEnumerable<StorageFile> files, MaterialBoxFolder destination) => _userContext.UploadUnusableFilesToMaterialBox(Course.RemoteCourseId, files, destination.Token);
 

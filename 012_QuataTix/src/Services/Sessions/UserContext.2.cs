@@ -13,6 +13,7 @@ using DravoNia.UI;
 using QuataTix.Models;
 using QuataTix.Models.Assets;
 using QuataTix.Models.Local;
+using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Local.Views;
 using QuataTix.Models.Materials;
 using QuataTix.Models.Remote;
@@ -2315,134 +2316,9 @@ namespace QuataTix.Services.Sessions
             return _remoteClientService.SetEnableTunnelAsync(_signedInUser, courseId, isEnabled, cancellationToken);
         }
 
-        /// <summary>
-        /// Loads one material box folder from the server and stores its subfolders and files
-        /// locally. null means the root folder (id 0). The root path runs all inserts and then
-        /// throws NotSupportedException before the commit, so those rows are not committed.
-        /// </summary>
-        public async Task<MaterialBoxContents> TryGetMaterialBoxContentsAsync(MaterialBoxFolder folder, CancellationToken cancellationToken)
-        {
-            // Id 0 asks the server for the root folder.
-            var c = await _remoteClientService.ListMaterialBoxContentsAsync(_signedInUser, (folder != null) ? folder.Id : 0, cancellationToken);
-            // A null result skips all database work and returns null.
-            if (c != null)
-            {
-                // Synchronous connection, unlike the course paths.
-                using (var connection = _signedInUser.OpenConnection())
-                {
-                    // One transaction for folders, files and the folder flag.
-                    connection.StartTransaction();
+        public Task<MaterialBoxContents> TryGetMaterialBoxContentsAsync(MaterialBoxFolder folder, CancellationToken cancellationToken) => PrepareMaterialBoxContentsAsync(folder, cancellationToken);
 
-                    // フォルダを記録
-                    var remoteFolders = c.Folders;
-                    if (remoteFolders != null)
-                    {
-                        foreach (var remoteFolder in remoteFolders)
-                        {
-                            // Debug-only checks: a folder must be non-null and have a positive id.
-                            Debug.Assert(remoteFolder != null);
-                            Debug.Assert(remoteFolder.DocumentGroupId > 0);
-                            // The folder's local key is DocumentGroupId.
-                            var localFolder = connection.Find<MaterialBoxFolder>(remoteFolder.DocumentGroupId);
-                            if (localFolder == null)
-                            {
-                                localFolder = new MaterialBoxFolder();
-                                localFolder.InitializeBase();
-                                localFolder.SetRemote(remoteFolder);
-                                connection.Insert(localFolder);
-                            }
-                            else if (!MaterialBoxFolderEqualityComparer.Default.Equals(localFolder, remoteFolder))
-                            {
-                                localFolder.SetRemote(remoteFolder);
-                                connection.Update(localFolder);
-                            }
-                        }
-                    }
-
-                    // 文書を記録
-                    var remoteFiles = c.Files;
-                    if (remoteFiles != null)
-                    {
-                        foreach (var remoteFile in remoteFiles)
-                        {
-                            // Debug-only checks: a file must be non-null and have a positive id.
-                            Debug.Assert(remoteFile != null);
-                            Debug.Assert(remoteFile.DocumentId > 0);
-                            // The file's local key is DocumentId.
-                            var localFile = connection.Find<MaterialBoxFile>(remoteFile.DocumentId);
-                            if (localFile == null)
-                            {
-                                localFile = new MaterialBoxFile();
-                                localFile.InitializeBase();
-                                localFile.SetRemote(remoteFile);
-                                connection.Insert(localFile);
-                            }
-                            else if (!MaterialBoxFileEqualityComparer.Default.Equals(localFile, remoteFile))
-                            {
-                                localFile.SetRemote(remoteFile);
-                                connection.Update(localFile);
-                            }
-                        }
-                    }
-
-                    // フォルダを記録
-                    if (folder != null)
-                    {
-                        // Marks the folder's contents as loaded once, in the same transaction as
-                        // its children.
-                        folder.IsFilled = true;
-                        connection.Update(folder);
-                    }
-                    else
-                    {
-                        throw new NotSupportedException("root folder");
-                    }
-
-                    // A cancel here discards all rows of this call.
-                    cancellationToken.ThrowIfCancellationRequested();
-                    try
-                    {
-                        connection.Commit();
-                    }
-                    catch (SQLiteException ex)
-                    {
-                        // A commit failure is passed on as cancellation, with the SQLite error as
-                        // the inner exception.
-                        throw new CanceledException(ex.Message, ex);
-                    }
-                }
-            }
-            return c;
-        }
-
-        /// <summary>
-        /// Creates a subfolder on the server and then records it locally. null destination means
-        /// the root (id 0).
-        /// </summary>
-        public async Task<MaterialBoxFolder> AddMaterialBoxSubfolderAsync(MaterialBoxFolder toFolder, string name, CancellationToken cancellationToken)
-        {
-            // サーバを介して登録
-            var remoteFolder = await _remoteClientService.AddMaterialBoxSubfolderAsync(_signedInUser,
-                (toFolder != null) ? toFolder.Id : 0,
-                name,
-                cancellationToken
-            );
-            // Debug-only check; in release builds a null reply reaches SetRemote.
-            Debug.Assert(remoteFolder != null);
-
-            // データベースに記録
-            using (var connection = _signedInUser.OpenConnection())
-            {
-                // Always inserted as a new row. Calling this twice for the same server folder
-                // would try to insert the same key twice.
-                var localFolder = new MaterialBoxFolder();
-                localFolder.InitializeBase();
-                localFolder.SetRemote(remoteFolder);
-                connection.Insert(localFolder);
-                // The row is inserted without a transaction.
-                return localFolder;
-            }
-        }
+        public Task<MaterialBoxFolder> AddMaterialBoxSubfolderAsync(MaterialBoxFolder toFolder, string name, CancellationToken cancellationToken) => AddMaterialBoxFolderAsync(toFolder, name, cancellationToken);
 
         public Task RenameMaterialBoxFolderAsync(long documentGroupId, string name, CancellationToken cancellationToken)
         {
@@ -2489,97 +2365,7 @@ namespace QuataTix.Services.Sessions
             return _remoteClientService.DeleteMaterialBoxFilesAsync(_signedInUser, documentIds, cancellationToken);
         }
 
-        /// <summary>
-        /// Makes an asset's file available locally. Attachments are downloaded into the user
-        /// directory; all other assets are taken from the bundled file cache and renamed. The asset
-        /// row is written in a transaction at the end. forceExtensionOverride is not read.
-        /// </summary>
-        private async Task EnsureLocalAssetAsync(SQLiteConnection connection, Asset asset, bool forceExtensionOverride)
-        {
-            // Local assets need no work.
-            if (asset.IsLocal)
-                return;
-
-            // check naming
-            var localFileName = asset.Name;
-            // The row is saved with LocalFileName set to the asset name. Then the in-memory field
-            // is reset to null, so the object and the row differ until the next load.
-            if (!string.Equals(asset.LocalFileName, localFileName, StringComparison.Ordinal))
-            {
-                asset.LocalFileName = localFileName;
-                connection.Update(asset);
-                asset.LocalFileName = null;
-            }
-
-            // Used only as a label in the debug output.
-            const string sourcePropertyName = "Services.UserContext.GetAssetFileAsync";
-
-            if (asset.IsAttachment)
-            {
-                // The target path is fixed before the download: the asset name under the user
-                // directory, or a path derived from the URI when the name is null.
-                var source = asset.DownloadUri;
-                string destinationPath;
-                if (localFileName != null)
-                    destinationPath = Path.Combine(_signedInUser.UserDirectory.Path, localFileName);
-                else
-                    destinationPath = _signedInUser.UserDirectory.GetDownloadDestination(source);
-                Debug.WriteLine("{0} from {1} to {2}", sourcePropertyName, source, destinationPath);
-
-                // CancellationToken.None: the download cannot be cancelled once started.
-                await RunDownloadAsync(async delegate
-                {
-                    // 署名をつける
-                    var storageFile = await FileIOCompat.TryDownloadAsync(source, destinationPath);
-                    // Debug-only; in release a null file reaches SetLocal.
-                    Debug.Assert(storageFile != null);
-
-                    // 再ダウンロードの準備
-                    asset.SetExpiry();
-                    asset.SetLocal(storageFile, source);
-                    // The row write is wrapped in its own transaction.
-                    connection.RunInTransaction(delegate
-                    {
-                        // assumed attached
-                        asset.ForceUpdate(_signedInUser, connection);
-                    });
-                }, CancellationToken.None);
-            }
-            else
-            {
-                // generate
-                var destinationPath = await TemporaryFile.Factory.CreateTemporaryFileDestinationAsync(this, NameCollisionOption.ReplaceExisting);
-                // ReplaceExisting lets a leftover temporary file be overwritten.
-                var storageFile = await SessionService.Current.BundledFileCache.GetAsync(asset.DownloadUri, destinationPath);
-                Debug.Assert(storageFile != null);
-                // The query part is dropped from the recorded source. Example: a URI with "?v=2"
-                // is stored without it.
-                asset.SetLocal(storageFile, new Uri(asset.DownloadUri.GetLeftPart(UriPartial.Path)));
-
-                // update and rename
-                await asset.LoadStorageFileRecordAsync();
-                {
-                    // Cast to StorageFile because RenameAsync is needed.
-                    var originalStorageFile = (StorageFile)asset.StorageFile;
-
-                    var extension = Path.GetExtension(originalStorageFile.Name);
-                    // The file keeps its cached extension but takes the asset's name. Example:
-                    // NameWithoutExtension "notes" with a cached "x.pdf" gives "notes.pdf". On a
-                    // name clash a unique name is generated.
-                    await originalStorageFile.RenameAsync(Path.ChangeExtension(asset.NameWithoutExtension, extension), NameCollisionOption.GenerateUniqueName);
-
-                    // Set again because the rename can change the file's name and path.
-                    asset.SetLocal(originalStorageFile);
-                }
-
-                // postdownload
-                connection.RunInTransaction(delegate
-                {
-                    // assumed attached
-                    asset.ForceUpdate(_signedInUser, connection);
-                });
-            }
-        }
+        private Task EnsureLocalAssetAsync(SQLiteConnection connection, Asset asset, bool forceExtensionOverride) => RecordLocalAssetAsync(asset, connection, forceExtensionOverride);
 
         /// <summary>
         /// Returns an asset's local file, downloading it when needed. Downloads run one at a time

@@ -15,22 +15,6 @@ namespace QuataTix.Services.Sessions
     {
         #region IDocumentResolver
 
-        /// <summary>
-        /// Resolves the assets a card clip refers to inside one locked connection and one
-        /// transaction, so a failure before the commit leaves no partial asset rows behind.
-        /// </summary>
-        async Task IDocumentResolver.ResolveDocumentAsync(CardClip cardClip, CancellationToken cancellationToken)
-        {
-            using (var holder = await this._localDatabaseService.LockConnectionAsync(cancellationToken).ConfigureAwait(false))
-            {
-                using (var transaction = await holder.BeginTransactionAsync().ConfigureAwait(false))
-                {
-                    await this.SynchronizeAssetInClipAsync(holder.Connection, cardClip, cancellationToken).ConfigureAwait(false);
-
-                    await transaction.CommitAsync().ConfigureAwait(false);
-                }
-            }
-        }
 
         #endregion
 

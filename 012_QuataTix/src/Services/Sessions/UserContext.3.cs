@@ -202,17 +202,6 @@ namespace QuataTix.Services.Sessions
 			}
 		}
 
-		/// <exception cref="HttpRequestAggregateException"/>
-		/// <exception cref="DatabaseAggregateException"/>
-		/// <exception cref="SqlPerformanceMaintainanceInProgressException"/>
-		/// <exception cref="CourseNotFoundException"/>
-		/// <exception cref="WhiteboardMigrationException"/>
-		/// <exception cref="NoteMigrationException"/>
-		private async Task<List<RemoteNoteHeader>> TryListNoteHeadersAsync(SQLiteConnection connection, Guid localCourseId, CancellationToken cancellationToken)
-		{
-			return await ApiRequests.TryListNoteHeadersAsync(this.ConnectionContext, localCourseId, cancellationToken);
-		}
-
 		/// <exception cref="DirectoryNotFoundException"/>
 		/// <exception cref="InvalidOperationException"/>
 		/// <exception cref="DatabaseAggregateException"/>

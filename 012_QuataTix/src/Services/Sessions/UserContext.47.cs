@@ -109,7 +109,7 @@ namespace QuataTix.Services.Sessions
                     return await DravoNia.Foundation.Awaitables.Using(() => this._localDataRepository.CreateUserTemporaryFileAsync(thumbnailExtension, cancellationToken)).ProcessAsync(async tempFile =>
                     {
                         // Progress goes through the sync token, so every waiting caller sees it.
-                        await this._localDataRepository.WriteAsync(tempFile, c => this._remoteSessionService.DownloadDocumentAnnotationThumbnailAsync(document.RemoteId, size, frameIndex, c), syncToken.Progress, cancellationToken);
+                        using (await this._remoteClientService.TryDownloadDocumentAnnotationThumbnailAsync(this._signedInUser, document.RemoteId, size, frameIndex, tempFile.Ref, cancellationToken, syncToken.Progress)) { }
                         var storageFile = await this._localDataRepository.TryGetAnnotationThumbnailFileAsync(document, thumbnailExtension, size, frameIndex, cancellationToken);
                         using (var l = await this._localDatabaseService.LockConnectionAsync(cancellationToken))
                         using (var tran = await l.BeginTransactionAsync())

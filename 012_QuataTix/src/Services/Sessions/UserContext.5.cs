@@ -93,30 +93,6 @@ namespace QuataTix.Services.Sessions {
 		}
 
 		/// <summary>
-		/// ドキュメント注釈再生用画像格納用StorageFileを取得します。（不変キャッシュ対象）
-		/// </summary>
-		/// <param name="document">ドキュメント</param>
-		/// <param name="size">画像サイズ</param>
-		/// <param name="frameIndex">画像のフレームインデックス</param>
-		/// <param name="cancellationToken">キャンセレーショントークン</param>
-		/// <param name="downloadProgress">ダウンロード状態を通知する進捗オブジェクト</param>
-		/// <exception cref="OperationCanceledException">cancellationTokenによって操作が取り消された場合にスローされます。</exception>
-		public async Task<StorageFile> TryGetDocumentAnnotationThumbnailFileAsync(SubmittedDocumentInfo document, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) {
-			Trace.TraceMethodEntrance(() => document, () => size, () => cancellationToken);
-			Trace.HandleIfOperationCanceled(cancellationToken);
-
-			var attachmentLayerKey = DocumentAttachmentLayerKey.FromDocument(document, DocumentAttachmentLayerType.Annotation);
-			var maxGenOfAnnotation = document.HighestAttachmentLayerGeneration.GetValueOrDefault(DocumentAttachmentLayerType.Annotation);
-
-			var accessor = GetReadOnlyAccessor();
-			var filename = accessor.GetDocumentAnnotationThumbnailFileName(attachmentLayerKey, maxGenOfAnnotation, size, frameIndex);
-			var dir = accessor.GetAzureStorageImmutableDocumentAnnotationThumbnailFolderUri(attachmentLayerKey.DocumentId, attachmentLayerKey.PageCode);
-			var blobFolder = CreateLocalCacheShardBlobStorageFolder(CacheDirectory, ShardedRole.Immutable, dir);
-
-			return await TryDownloadAndCopyToTemporaryFileAsync(dir, filename, ApplicationScope.Immutable, blobFolder, filename, cancellationToken, downloadProgress).ConfigureAwait(false);
-		}
-
-		/// <summary>
 		/// ドキュメントの注釈のサムネイルを更新します。
 		/// </summary>
 		private async Task UpdateDocumentAnnotationThumbnailAsync(long documentId, int page, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress) {
@@ -512,64 +488,6 @@ namespace QuataTix.Services.Sessions {
 		}
 
 		/// <summary>
-		/// ドキュメント注釈再生用画像格納用StorageFileを保存を試みます。
-		/// </summary>
-		/// <param name="documentId">ドキュメントID</param>
-		/// <param name="page">ページ</param>
-		/// <param name="targetLayer">対象レイヤ</param>
-		/// <param name="dataSet">更新後のデータセット</param>
-		/// <param name="cancellationToken">キャンセレーショントークン</param>
-		/// <param name="uploadProgress">サーバーアップロードの状態を通知する進捗オブジェクト</param>
-		/// <exception cref="OperationCanceledException">cancellationTokenによって操作が取り消された場合にスローされます。</exception>
-		public async Task PushDocumentAttachmentLayerAsync(long documentId, int page, DocumentAttachmentLayerType targetLayer, IInkObjectDataSet dataSet, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> uploadProgress) {
-			Trace.TraceMethodEntrance(() => documentId, () => dataSet, () => cancellationToken);
-			Trace.HandleIfOperationCanceled(cancellationToken);
-
-			try {
-				// すでに最新のファイルが保存されていればアップロードしない
-				var cacheDataSet = await TryGetDocumentAttachmentLayerCacheDataAsync(documentId, page, targetLayer, cancellationToken);
-				// This compares references only, so an equal but separate data set is still
-				// uploaded.
-				if (cacheDataSet == dataSet) {
-					Log.Debug("データセットが変更されていないため、アップロードは行われませんでした。");
-					return;
-				}
-
-				// 編集リビジョン番号（00,01,02いずれか昇順）を取得する
-				var document = await GetDocumentInfoAsync(documentId, cancellationToken, 0);
-				if (null == document) {
-					return;
-				}
-				// The new generation is one above the highest known, or 1 when none is recorded,
-				// e.g. highest 2 gives 3. Two pushes against the same document information would
-				// choose the same number.
-				var generation = (document.HighestAttachmentLayerGeneration?[targetLayer] ?? 0L) + 1;
-
-				// ファイル名を決定
-				var attachmentLayerKey = new DocumentAttachmentLayerKey(documentId, page, targetLayer, generation);
-
-				// ファイルのコピー（保存用、キャッシュ置き場）
-				var temporaryFile = await DocumentStorage.SaveAttachmentLayerAsync(attachmentLayerKey, dataSet, false, cancellationToken).ConfigureAwait(false);
-				// The copy goes into the Normal shard under the generation-bearing file name, so
-				// local readers can find it before the upload finishes.
-				var cacheFolder = await CacheDirectory.CreateSubdirectoryAsync(ShardedRole.Normal.ToString(), cancellationToken);
-				var filename = DocumentStorage.GetAttachmentLayerFilename(attachmentLayerKey, false);
-				var cacheFile = await cacheFolder.CreateFileAsync(filename, CreationCollisionOption.OpenIfExists);
-				await temporaryFile.CopyAndReplaceAsync(cacheFile);
-
-				// アップロードを実行
-				HandleClientNotoWebServiceOperationContext(AcdmServiceClient.PushAttachmentLayerAsync(new System.IO.FileInfo(temporaryFile.Path), document.Id, page, targetLayer, generation, progress: uploadProgress));
-
-				// ローカルにもキャッシュデータセットを保存しておく
-				await RegisterDocumentAttachmentLayerAsync(new DocumentAttachmentLayerCache(documentId, page, targetLayer, dataSet), cancellationToken).ConfigureAwait(false);
-			} catch (Exception ex) {
-				// Any failure, including cancellation, is logged and swallowed, so callers are
-				// never told that the push failed.
-				Log.Error($"{ex}");
-			}
-		}
-
-		/// <summary>
 		/// ドキュメントの（ドキュメント編集による）Drawingレイヤのデータを、現在開いているNoteに対するものからより最新にしたInkObjectDataSet で取得します。
 		/// </summary>
 		/// <param name="drawnGadget">Drawingデバイス</param>
@@ -726,60 +644,6 @@ namespace QuataTix.Services.Sessions {
 		}
 
 		/// <summary>
-		/// 各アップロードキューを処理するタスクを生成します。
-		/// </summary>
-		/// <param name="ticketType"></param>
-		/// <param name="uploadFunc"></param>
-		/// <param name="cancellationToken"></param>
-		/// <returns></returns>
-		private Task RunPublisherAsync<TTicket>(TicketType ticketType, Func<TTicket, CancellationToken, IProgress<UploadProgressInfo>, Task> uploadFunc, CancellationToken cancellationToken) {
-			return Task.Run(async () => {
-				foreach (var tuple in _publishQueue.Dequeue(ticketType)) {
-					var ticket = (TTicket)tuple.item;
-
-					Log.Info($"ticket が dequeueされました：{ticketType}");
-
-					// Cancellation is checked after dequeueing, so a ticket taken from the queue
-					// is not reported completed when the worker stops here.
-					cancellationToken.ThrowIfCancellationRequested();
-					try {
-						await uploadFunc(ticket, cancellationToken, Progress.Create<UploadProgressInfo>((_) => {
-							Log.Info($"[{ticketType}]]{_.Description}：{_.Progress.ToString("p3")}");
-							_backgroundTaskEvent.Publish(new PublishTaskEventData(ticketType, _publishQueue.GetCount(ticketType), _.State, _.Progress));
-						})).ConfigureAwait(false);
-						_publishQueue.OnCompleted(tuple, true);
-					} catch (NetworkStatusException ex) {
-						// A network failure marks the ticket as unfinished and ends this worker
-						// quietly; the rest of the queue waits for the next run.
-						Log.Warn($"{ex}");
-						_publishQueue.OnCompleted(tuple, false);
-						return;
-					} catch (Microsoft.WindowsAzure.Storage.StorageException ex) {
-						// A storage error marks the ticket as unfinished but keeps going with the
-						// next ticket.
-						Log.Error($"{ex}");
-
-						Log.Info($"エラーデータのためアップロードを破棄します。");
-						_publishQueue.OnCompleted(tuple, false);
-					} catch (Exception ex) {
-						Log.Error($"{ex}");
-
-						Log.Info($"例外が発生しました。アップロードを再度試行します。");
-						_publishQueue.OnCompleted(tuple, false);
-						// Any other exception is rethrown, which faults this worker, and
-						// RunPublishersAsync's WhenAll then faults too.
-						throw;
-					}
-
-					// This runs after success and also after a StorageException, so Completed is
-					// published in both cases.
-					_backgroundTaskEvent.Publish(new PublishTaskEventData(ticketType, _publishQueue.GetCount(ticketType), UploadState.Completed));
-					cancellationToken.ThrowIfCancellationRequested();
-				}
-			}, cancellationToken);
-		}
-
-		/// <summary>
 		/// 全ての各アップロードキューを処理するタスクを生成します。
 		/// </summary>
 		/// <param name="cancellationToken"></param>
@@ -789,31 +653,31 @@ namespace QuataTix.Services.Sessions {
 
 			// 共有タスク
 			if (_publishQueue.IsPrepared(TicketType.Share)) {
-				var task = RunPublisherAsync<ShareTicket>(TicketType.Share, UploadShareItemAsync, cancellationToken);
+				var task = RunPublisherAsync<ShareTicket>(TicketType.Share, cancellationToken, UploadShareItemAsync);
 				tasks.Add(task);
 			}
 
 			// 提出タスク
 			if (_publishQueue.IsPrepared(TicketType.Submit)) {
-				var task = RunPublisherAsync<SubmitTicket>(TicketType.Submit, UploadSubmitItemAsync, cancellationToken);
+				var task = RunPublisherAsync<SubmitTicket>(TicketType.Submit, cancellationToken, UploadSubmitItemAsync);
 				tasks.Add(task);
 			}
 
 			// 配布タスク
 			if (_publishQueue.IsPrepared(TicketType.Distribute)) {
-				var task = RunPublisherAsync<DistributeTicket>(TicketType.Distribute, UploadDistributeItemAsync, cancellationToken);
+				var task = RunPublisherAsync<DistributeTicket>(TicketType.Distribute, cancellationToken, UploadDistributeItemAsync);
 				tasks.Add(task);
 			}
 
 			// 教材箱タスク
 			if (_publishQueue.IsPrepared(TicketType.PostMaterial)) {
-				var task = RunPublisherAsync<PostMaterialTicket>(TicketType.PostMaterial, UploadMaterialItemAsync, cancellationToken);
+				var task = RunPublisherAsync<PostMaterialTicket>(TicketType.PostMaterial, cancellationToken, UploadMaterialItemAsync);
 				tasks.Add(task);
 			}
 
 			// 使えない素材タスク
 			if (_publishQueue.IsPrepared(TicketType.PostUnusableMaterial)) {
-				var task = RunPublisherAsync<PostUnusableMaterialTicket>(TicketType.PostUnusableMaterial, UploadUnusableMaterialItemAsync, cancellationToken);
+				var task = RunPublisherAsync<PostUnusableMaterialTicket>(TicketType.PostUnusableMaterial, cancellationToken, UploadUnusableMaterialItemAsync);
 				tasks.Add(task);
 			}
 

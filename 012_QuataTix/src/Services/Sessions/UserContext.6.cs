@@ -86,40 +86,6 @@ namespace QuataTix.Services.Sessions
         }
 
         /// <summary>
-        /// Each asset group is packed into one in-memory archive and uploaded with its own ticket,
-        /// one group at a time.
-        /// </summary>
-        private async Task UploadAssetsAsync(List<IGrouping<Guid, AssetFile>> uploadingAssetGroup, CancellationToken cancellationToken, IProgress<UploadProgressInfo> progress)
-        {
-            foreach (var assets in uploadingAssetGroup)
-            {
-                using (var stream = new MemoryStream())
-                {
-                    await this.ArchiveAssetsAsync(assets, stream, cancellationToken);
-
-                    // Rewinds to the start, because archiving left the position at the end of the
-                    // stream.
-                    stream.Position = 0;
-
-                    var ticket = await this.PostAssetFileUploadTicketAsync(assets.Key, cancellationToken);
-                    using (var request = await this.PostAssetUploadTicketAsync(ticket, cancellationToken))
-                    {
-                        // Progress is rewritten only when the latest reported asset is this
-                        // request's asset. Reports for other assets pass through unchanged.
-                        await this.UploadFileAsync(
-                            request.Content.UploadUrl,
-                            stream,
-                            cancellationToken,
-                            progress.ToPartialProgress<UploadProgressInfo, DravoNia.Foundation.AmountOfDataTransferred>(
-                            (info, message) => info.LatestAsset == null || info.LatestAsset.Item1 != request.Content.PostContents.AssetId
-                                ? info
-                                : this.CreateUploadProgressInfo(request.Content.PostContents.AssetId, message.Uploaded, message.TotalSize)));
-                    }
-                }                
-            }
-        }
-
-        /// <summary>
         /// Returns the first modified note that can be locked for this screen, or null when none
         /// can. After each failed lock it pauses 100 ms before trying the next note.
         /// </summary>
@@ -236,73 +202,6 @@ namespace QuataTix.Services.Sessions
         }
 
         /// <summary>
-        /// Repeats passes over the modified notes until a pass cannot lock or prepare a note, or
-        /// there is nothing left to upload. Afterwards, notes whose versions are out of step are
-        /// marked failed. Every note still marked modified is then marked succeeded. Returns false
-        /// only when at least one conflict was found.
-        /// </summary>
-        public async Task<Boolean> UploadAllDirtyNotesAsync(CancellationToken cancellationToken, IProgress<ProgressMessage> progress)
-        {
-            var hasError = false;
-
-            while (true)
-            {
-                cancellationToken.ThrowIfCancellationRequested();
-
-                var finishCount = 0;
-                var isFinish = false;
-
-                // The modified count is read again on every pass, because uploads and edits made
-                // during a pass change it.
-                var totalCount = await this.UserContextNoteManager.CountModifiedAsync();
-                // Waits for the server's retry-after moment plus a 3-second skew before each pass.
-                await Task.Delay(TimeSpan.FromMilliseconds(EstimateWatingMillisecondsUntilNextNoteUploadAsync(cancellationToken).Result));
-
-                for (var index = 0; index < totalCount; index++)
-                {
-                    cancellationToken.ThrowIfCancellationRequested();
-
-                    // A false result means either no lockable note remained or an upload failed.
-                    // Either case ends the current pass and then the outer loop.
-                    if (!await this.TryUploadAsync(cancellationToken))
-                    {
-                        isFinish = true;
-                        break;
-                    }
-
-                    finishCount += 1;
-
-                    progress?.Report(new ProgressMessage(finishCount, totalCount));
-                    this.GetReporter().Report(new Event("Upload", "UploadNewNotes"));
-                }
-
-                if (isFinish || totalCount < 1)
-                {
-                    break;
-                }
-            }
-
-            var conflictNotes = await this.ListConflictNotesAsync(false, cancellationToken);
-            foreach (var note in conflictNotes)
-            {
-                await this.UserContextNoteManager.OnUploadFailedAsync(note);
-                hasError = true;
-            }
-
-            await this.UserContextNoteManager.RunForAllAsync(async noteEntity =>
-            {
-                if (!noteEntity.IsModified)
-                {
-                    return;
-                }
-
-                await this.UserContextNoteManager.OnUploadSucceededAsync(noteEntity);
-            });
-
-            return !hasError;
-        }
-
-        /// <summary>
         /// Returns how long to wait before the next upload pass: the time left until the stored
         /// retry-after moment plus a 3000 ms skew. For example, a retry-after 2000 ms from now
         /// gives 5000. A missing or already passed retry-after gives just 3000.
@@ -363,13 +262,6 @@ namespace QuataTix.Services.Sessions
                 cancellationToken);
         }
 
-        public async Task EndScreenSharingAsync(Int64 courseId, CancellationToken cancellationToken)
-        {
-            await this.ResetScreenSharingAsync(cancellationToken);
-
-            await this.StopKeepAliveScreenSharingAsync();
-        }
-
         /// <summary>
         /// Order matters here. Assets are uploaded first, then the current note is published as a
         /// temporary document. Assets the server still reports as missing are re-sent last. Returns
@@ -392,7 +284,7 @@ namespace QuataTix.Services.Sessions
                 throw new Exception("UploadedDocumentSizeMax");
             }
 
-            await this.UploadAssetsAsync(uploadingAssetGroup, cancellationToken, progress);
+            await this.UploadAssetsAsync(uploadingAssetGroup, progress, cancellationToken);
 
             var localNote = await this.UserContextNoteManager.FindAsync(noteId);
             var temporarilyDocumentResult = await this.PublishAsTemporarilyDocumentAsync(localNote, cancellationToken);

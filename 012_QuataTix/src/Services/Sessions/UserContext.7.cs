@@ -26,43 +26,6 @@ namespace QuataTix.Services.Sessions
     public sealed partial class UserContext
         : IAsyncDisposable, IUserContext, IUserTemporaryFileFactory, ISignedInToken, IResourceResolver, IAssetResolver, IDocumentResolver, IDocumentPublisher
     {
-        async Task IAsyncDisposable.DisposeAsync()
-        {
-            // The flag is set before the first await, so a second call made while disposal is
-            // still running returns at once instead of releasing everything twice.
-            if (_isDisposed)
-                return;
-            _isDisposed = true;
-
-            // Screen sharing is stopped while the worker token is still live. Only after that is
-            // the token cancelled for the remaining background work.
-            await this.StopKeepAliveScreenSharingAsync();
-
-            // Cancel first, then await both workers so they can see the cancellation and finish. A
-            // cancelled worker ends in OperationCanceledException, which is expected here and
-            // ignored. Any other failure is only logged, so the rest of disposal still runs.
-            _workerCancellationTokenSource.Cancel();
-            try
-            {
-                await Task.WhenAll(_resetScreenSharingTask, _publishTask);
-            }
-            catch (OperationCanceledException) { } // ignore
-            catch (Exception exception)
-            {
-                Log.Warn(exception);
-            }
-            // The token source is disposed only after every task that holds its token has
-            // completed.
-            _workerCancellationTokenSource.Dispose();
-
-            // These resources are released after the workers have stopped, so no background task
-            // can touch them after disposal.
-            await _remoteNotificationSession.DisposeAsync();
-            _publishQueue.Dispose();
-            _shareScreenSemaphore.Dispose();
-
-        }
-
         /// <summary>
         /// ローカルデータベースの読み書きを開始する前に呼び出します。
         /// </summary>

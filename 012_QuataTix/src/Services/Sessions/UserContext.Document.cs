@@ -16,17 +16,6 @@ namespace QuataTix.Services.Sessions
 	{
 		#region IAssetResolver
 
-		async Task<StorageFile> IAssetResolver.TryGetDocumentAnnotationThumbnailFileAsync(Document document, ThumbnailSize size, uint frameIndex, bool isImmutable, IProgress<AmountOfDataTransferred> downloadProgress, CancellationToken cancellationToken)
-		{
-			// Immutable thumbnails take their own path; only mutable ones are downloaded here on
-			// every call.
-			if (isImmutable)
-			{
-				return await this.TryGetImmutableDocumentAnnotationThumbnailFileAsync(document, size, frameIndex, cancellationToken, downloadProgress);
-			}
-
-			return await RunDownloadAsync(() => this.DownloadDocumentAnnotationThumbnailAsync(document, size, frameIndex, cancellationToken, downloadProgress), cancellationToken);
-		}
 
 		private async Task<StorageFile> DownloadDocumentAnnotationThumbnailAsync(Document document,
 			ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken,

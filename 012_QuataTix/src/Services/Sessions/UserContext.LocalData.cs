@@ -17,40 +17,6 @@ namespace QuataTix.Services.Sessions
 {
     partial class UserContext
 	{
-		/// <summary>
-		/// ファイルの拡張子を元にローカルフォルダに格納し、アセットのローカルサムネイルを保存します。
-		/// </summary>
-		async Task<string> IDocumentResolver.ResolveRemoteAssetIconFile(Asset asset, IStorageFile file, uint frameIndex, ThumbnailSize size, CancellationToken cancellationToken)
-		{
-			// Holds the database lock for the whole insert-and-move, so no other caller can touch
-			// the thumbnail table in between. The transaction makes the inserted record roll back
-			// if the file move fails or the token is cancelled.
-			using(var connection = await _localDatabaseService.LockConnectionAsync(cancellationToken))
-			using(var transaction = await connection.BeginTransactionAsync())
-			{
-				// Each call makes a new record with a fresh LocalId, so repeated calls for the
-				// same asset, frame and size add duplicate rows.
-				var thumbnail = new Models.LocalAssetThumbnail {
-					LocalId = Guid.NewGuid(),
-					LocalAssetId = asset.LocalId,
-					Extension = file.FileType,
-					FrameIndex = (int)frameIndex,
-					ThumbnailSize = size,
-				};
-
-				// データベースレコードを登録
-				await connection.Connection.InsertAsync(thumbnail);
-
-				// 対応したローカルファイルに移動
-				await _localDataRepository.MoveToAssetThumbnailFolderAsync(asset, file, size, frameIndex, cancellationToken);
-				// Commit comes only after the file has been moved, so a committed record always
-				// has its file in the thumbnail folder.
-				await transaction.CommitAsync();
-				// Returns the file's extension, not a path; the stored record keys the thumbnail
-				// by asset, frame index and size.
-				return file.FileType;
-			}
-		}
 
 
 		/// <summary>

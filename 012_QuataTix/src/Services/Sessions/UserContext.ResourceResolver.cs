@@ -13,27 +13,6 @@ namespace QuataTix.Services.Sessions
 {
 	partial class UserContext : IResourceResolver, IDocumentResolver, IDocumentPublisher
 	{
-		async Task IDocumentPublisher.ExportSharingDataToLocalFileAndRaiseBeginOpen(
-			Models.Cards.CardClip.IShareableData shareableData)
-		{
-			using (TemporaryFile clipFile = await this._localDataRepository.CreateUserTemporaryFileAsync(".json"))
-			{
-				await shareableData.ExportToLocalFile(clipFile.Ref);
-				this.OpeningShareableDataPublisher.BeginOpenFileContentRequest(clipFile);
-
-				try
-				{
-					// Once detached, the file is left for the opened content request; if detaching
-					// throws, the file is disposed here and the exception rethrown.
-					clipFile.Detach();
-				}
-				catch
-				{
-					await clipFile.DisposeAsync();
-					throw;
-				}
-			}
-		}
 
 		private async Task ReadAndWriteNoteFileWithoutCheckCompatibilityAsync(
 			StorageFile srcFile, Guid dstNoteId, CancellationToken cancellationToken)
