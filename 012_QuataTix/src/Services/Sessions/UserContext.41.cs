@@ -26,7 +26,7 @@ namespace QuataTix.Services.Sessions
         /// cache entry, the direct link (first frame only), then a server fetch into a temporary
         /// file.
         /// </summary>
-        public async Task<StorageFile> GetDocumentThumbnailFileAsync(SubmittedDocumentInfo document, ThumbnailSize size, uint frameIndex, IProgress<AmountOfDataTransferred> downloadProgress, CancellationToken cancellationToken)
+        public async Task<StorageFile> GetDocumentThumbnailFileAsync(SubmittedDocumentInfo document, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress)
         {
             // Calls for the same document, size and frame share one token and semaphore, so they
             // wait on each other rather than fetching the same preview twice.

@@ -23,7 +23,7 @@ namespace QuataTix.Services.Sessions
         /// <summary>
         /// Downloads one annotation thumbnail frame of a document snapshot into a user temporary
         /// file and records it locally. Returns the file, or null when the server returns no
-        /// response, in which case the local record is marked as needing change.
+        /// response, in which case the local record is marked as not existing.
         /// </summary>
         async Task<StorageFile> GetDocumentAnnotationThumbnailSnapshotAsync(Document document, long snapshotId, ThumbnailSize size, uint frameIndex, IProgress<AmountOfDataTransferred> downloadProgress, CancellationToken cancellationToken)
         {
@@ -55,7 +55,7 @@ namespace QuataTix.Services.Sessions
                                     using (var transaction = await localConnection.BeginTransactionAsync())
                                     {
                                         await EnsureLocalDocumentAsync(localConnection.Connection, document);
-                                        await EnsureLocalDocumentSnapshotAnnotationThumbnailAsync(localConnection.Connection, document, size, frameIndex, thumbnailExtension, snapshotId, needsChange: false);
+                                        await EnsureLocalDocumentSnapshotAnnotationThumbnailAsync(localConnection.Connection, document, size, frameIndex, thumbnailExtension, snapshotId, notExist: false);
                                         await _localDataRepository.OverwriteAnnotationThumbnailFileToSnapshotTemporaryFileAsync(document, snapshotId, tempFile.Ref, thumbnailExtension, size, frameIndex, cancellationToken);
                                         await transaction.CommitAsync();
                                         // Detach hands the file to the caller; the file is
@@ -66,14 +66,14 @@ namespace QuataTix.Services.Sessions
                             }
                             else
                             {
-                                // With no response, a record is still written with needsChange
+                                // With no response, a record is still written with notExist
                                 // set, using the default extension.
                                 using (var localConnection = await _localDatabaseService.LockConnectionAsync(cancellationToken))
                                 {
                                     using (var transaction = await localConnection.BeginTransactionAsync())
                                     {
                                         await EnsureLocalDocumentAsync(localConnection.Connection, document);
-                                        await EnsureLocalDocumentSnapshotAnnotationThumbnailAsync(localConnection.Connection, document, size, frameIndex, thumbnailExtension, snapshotId, needsChange: true);
+                                        await EnsureLocalDocumentSnapshotAnnotationThumbnailAsync(localConnection.Connection, document, size, frameIndex, thumbnailExtension, snapshotId, notExist: true);
                                         await transaction.CommitAsync();
                                     }
                                 }

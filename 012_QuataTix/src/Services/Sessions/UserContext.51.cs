@@ -34,7 +34,7 @@ namespace QuataTix.Services.Sessions
         /// <param name="dataSet">アップロードするデータ</param>
         /// <param name="uploadProgress">アップロードの進捗を報告する IProgress</param>
         /// <param name="cancellationToken">キャンセルトークン</param>
-        public async Task PushDocumentAttachmentLayerAsync(long documentId, int page, DocumentAttachmentLayerType targetLayer, IInkObjectDataSet dataSet, IProgress<AmountOfDataTransferred> uploadProgress, CancellationToken cancellationToken)
+        public async Task PushDocumentAttachmentLayerAsync(long documentId, int page, DocumentAttachmentLayerType targetLayer, IInkObjectDataSet dataSet, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> uploadProgress)
         {
             var capabilities = this._signedInUser.GetCapabilities();
             // Without attachment support, the upload is skipped without an error.

@@ -25,7 +25,7 @@ namespace QuataTix.Services.Sessions
     /// </summary>
     public sealed partial class UserContext : IAsyncDisposable, IUserContext, IUserTemporaryFileFactory, ISignedInToken, IResourceResolver, IAssetResolver, IDocumentResolver, IDocumentPublisher
     {
-        private async Task<bool> UploadAllDirtyNotesAsync(IProgress<ProgressMessage> progress, CancellationToken cancellationToken)
+        public async Task<bool> UploadAllDirtyNotesAsync(CancellationToken cancellationToken, IProgress<ProgressMessage> progress)
         {
             var modifiedNotes = await ListModifiedNotesAsync(cancellationToken);
             // Returns false when nothing was uploaded, so callers can tell an idle run from a

@@ -89,7 +89,7 @@ namespace QuataTix.Services.Sessions
             });
         }
 
-        public async Task EndScreenSharingAsync(CancellationToken cancellationToken, long courseId)
+        public async Task EndScreenSharingAsync(long courseId, CancellationToken cancellationToken)
         {
             // Keep-alive is stopped for every role, and before the role check, so a non-teacher
             // also stops it without contacting the server.

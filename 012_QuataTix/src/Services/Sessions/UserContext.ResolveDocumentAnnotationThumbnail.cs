@@ -57,10 +57,9 @@ namespace QuataTix.Services.Sessions
                                 // recorded against this document.
                                 await this.EnsureLocalDocumentAsync(connection.Connection, document.Document);
                                 // An empty extension with generation 0 marks that the server has
-                                // no thumbnail for this frame. Generation mismatches are ignored
-                                // so this marker can always be written, which keeps later lookups
-                                // from asking the server again.
-                                await this.EnsureLocalDocumentAnnotationThumbnailAsync(connection.Connection, document.Document, size, frameIndex, string.Empty, 0, ignoreGenereationMissmatch: true);
+                                // no thumbnail for this frame; the row is marked not existing,
+                                // which keeps later lookups from asking the server again.
+                                await this.EnsureLocalDocumentAnnotationThumbnailAsync(connection.Connection, document.Document, size, frameIndex, string.Empty, 0, notExist: true);
                                 await transaction.CommitAsync();
                             }
                             return null;
@@ -87,7 +86,7 @@ namespace QuataTix.Services.Sessions
                             // The document row is ensured again in this new transaction, because
                             // the 404 branch above returned before reaching here.
                             await this.EnsureLocalDocumentAsync(connection.Connection, document.Document);
-                            await this.EnsureLocalDocumentAnnotationThumbnailAsync(connection.Connection, document.Document, size, frameIndex, thumbnailExtension, generation, ignoreGenereationMissmatch: false);
+                            await this.EnsureLocalDocumentAnnotationThumbnailAsync(connection.Connection, document.Document, size, frameIndex, thumbnailExtension, generation, notExist: false);
                             // The move runs inside the transaction, so a failed move or commit
                             // leaves no database row pointing to a missing file.
                             await _localDataRepository.OverwriteAnnotationThumbnailFileToTemporaryFileAsync(document.Document, tempFile.Ref, thumbnailExtension, size, frameIndex, cancellationToken);

@@ -21,7 +21,7 @@ namespace QuataTix.Services.Sessions
         /// when attachments are unsupported or the server reports no thumbnail, and throws
         /// FileNotFoundException when no generation is known and no usable cached copy exists.
         /// </summary>
-        Task<StorageFile> TryGetDocumentAnnotationThumbnailFileAsync(SubmittedDocumentInfo document, ThumbnailSize size, uint frameIndex, IProgress<AmountOfDataTransferred> downloadProgress, CancellationToken cancellationToken)
+        public Task<StorageFile> TryGetDocumentAnnotationThumbnailFileAsync(SubmittedDocumentInfo document, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress)
         {
             return Task.Run(async () => {
                 if (!this._signedInUser.GetCapabilities().IsDocumentAttachmentSupported) {
