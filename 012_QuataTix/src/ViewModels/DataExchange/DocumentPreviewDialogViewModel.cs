@@ -47,7 +47,7 @@ using DravoNia.UI.DX;
 
 namespace QuataTix.ViewModels.DataExchange
 {
-    public sealed partial class DocumentPreviewDialogViewModel : DialogSource, IDocumentPreviewDialogViewModel
+    public sealed partial class DocumentPreviewDialogViewModel : DialogSource, IDocumentPreviewDialogViewModel, IPrintCallback
     {
         private readonly IAppPackageInformationService _appPackageInformationService;
         private readonly IExceptionHandlingService _exceptionHandlingService;
@@ -80,6 +80,7 @@ namespace QuataTix.ViewModels.DataExchange
         private DXImageRendererHost _printingImgeRendererHost;
         private IDisposable _printScenePeriod;
         private SubscriptionToken _printTaskEventToken;
+        private SubscriptionToken _authorPresentationEndToken;
         private SubscriptionToken _screenSharingAuthorPresentationEndEventToken;
         private CardViewModel _selectedCard;
         private int _selectedIndex;
@@ -155,7 +156,7 @@ namespace QuataTix.ViewModels.DataExchange
             PrintCommand = safeCommandFactory.FromAsyncHandler(ProcessState, PrintAsync);
             SaveAsPdfCommand = safeCommandFactory.FromAsyncHandler(ProcessState, SaveAsPdfAsync);
             ExtractToFileCommand = safeCommandFactory.FromAsyncHandler(ProcessState, ExtractToFileAsync);
-            HideForPinchOutCommand = safeCommandFactory.FromSyncHandler(ProcessState,
+            HideForPinchOutCommand = safeCommandFactory.FromSyncHandler<DXPinchOutCommandArgs>(ProcessState,
                                                                         CancelDialogForPinchOut,
                                                                         entry => IsComparing || !IsScreenSharing.Value);
             SendBackCommand = safeCommandFactory.FromAsyncHandler(ProcessState, SendBackAsync);
@@ -826,10 +827,42 @@ namespace QuataTix.ViewModels.DataExchange
             // The controls hide automatically after 5 seconds of playback, and only while
             // auto-hide is enabled.
             _delayProcessTimer = new DelayProcessTimer(TimeSpan.FromSeconds(5), AutoHideControl);
-            _screenSharingAuthorPresentationEndEvent.Subscribe(OnAuthorPresentationEnd);
+            _authorPresentationEndToken = _screenSharingAuthorPresentationEndEvent.Subscribe(OnAuthorPresentationEnd);
             ScreenSharingSyncState.ReceiverStateChanged += _screenSharingSyncState_ReceiverStateChanged;
             _printScenePeriod = _printService.PushCallback(this);
             _printTaskEventToken = _printTaskEvent.Subscribe(OnPrintEvent, ThreadOption.UIThread);
+        }
+
+        /// <summary>
+        /// Undoes BindDocumentAsync: saves the selected card's edit and lets go of the document's
+        /// view, its card and the subscriptions made for it.
+        /// </summary>
+        private async Task UnbindDocumentAsync()
+        {
+            _printTaskEventToken?.Dispose();
+            _printTaskEventToken = null;
+            _printScenePeriod?.Dispose();
+            _printScenePeriod = null;
+            _authorPresentationEndToken?.Dispose();
+            _authorPresentationEndToken = null;
+            ScreenSharingSyncState.ReceiverStateChanged -= _screenSharingSyncState_ReceiverStateChanged;
+            _delayProcessTimer?.Dispose();
+            _delayProcessTimer = null;
+            if (SourceViewModel?.DocumentView == null) {
+                return;
+            }
+            SourceViewModel.DocumentView.CurrentChanging -= View_CurrentChanging;
+            SourceViewModel.DocumentView.CurrentChanged -= View_CurrentChanged;
+            SourceViewModel.DocumentData.IsVisibleControl.ValueChanged -= HandleAutoDelayControlEvent;
+            var card = SelectedCard;
+            if (card != null) {
+                await EndEditAsync(card, CancellationToken.None);
+                card.PlayEndedCommand = null;
+                card.IsPlayingChanged -= HandleAutoDelayControlEvent;
+                card.Pause();
+                card.Deactivate();
+                SelectedCard = null;
+            }
         }
 
         protected override async Task OnAbortDialogAsync()

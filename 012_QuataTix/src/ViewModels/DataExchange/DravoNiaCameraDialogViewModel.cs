@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices.WindowsRuntime;
 using System.Threading;
 using System.Threading.Tasks;
@@ -70,6 +71,8 @@ namespace QuataTix.ViewModels.DataExchange
             _showProcessState = new ProgressProcessState(CameraProcessState, viewSwitchProgressBarState);
             IsInPhotoCaptureMode = true;
             _encodingProfilesViewSource = new CollectionViewSource();
+            _imageRecorderManager.Failed += OnMediaCaptureFailed;
+            _imageRecorderManager.RecordLimitationExceeded += OnMediaCaptureLimitationExceeded;
 
             PhotoShutterCommand = safeCommandFactory.FromAsyncHandler(
                 _showProcessState,
@@ -1048,6 +1051,89 @@ namespace QuataTix.ViewModels.DataExchange
             }
 
             PlaybackTick?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Starts the camera of the current mode on the camera used last, else the back camera.
+        /// </summary>
+        private Task StartCameraAsync(CancellationToken cancellationToken)
+        {
+            return StartRecorderAsync(ct => _imageRecorderManager.CreateImageRecorderForFirstDeviceAsync(CurrentMediaStreamType, ct), cancellationToken);
+        }
+
+        /// <summary>
+        /// Restarts the current camera in the current mode; a null profile takes the camera's stored one.
+        /// </summary>
+        private Task StartCurrentCameraAsync(MediaStreamEncodingPropertyProfile profile, CancellationToken cancellationToken)
+        {
+            return StartRecorderAsync(ct => _imageRecorderManager.CreateImageRecorderForCurrentDeviceAsync(CurrentMediaStreamType, profile, ct), cancellationToken);
+        }
+
+        private async Task StartNextCameraAsync()
+        {
+            try
+            {
+                using (var cts = TryGetDialogCancellationToken())
+                {
+                    if (cts == null) return;
+                    await StartRecorderAsync(ct => _imageRecorderManager.CreateImageRecorderForNextDeviceAsync(CurrentMediaStreamType, ct), cts.Token);
+                }
+            }
+            catch (Exception ex)
+            {
+                Submit(CameraCaptureResult.CreateWithError(ex));
+            }
+        }
+
+        private MediaStreamType CurrentMediaStreamType => IsInPhotoCaptureMode ? MediaStreamType.Photo : MediaStreamType.VideoRecord;
+
+        /// <summary>
+        /// Stops the live preview, creates the recorder, shows its encoding profiles and starts
+        /// the live preview of the new recorder.
+        /// </summary>
+        private async Task StartRecorderAsync(Func<CancellationToken, Task> createRecorder, CancellationToken cancellationToken)
+        {
+            if (IsLivePreviewing)
+            {
+                await StopLivePreviewAsync();
+            }
+            IsPreviewingCapturedPhoto = false;
+            IsPreviewingCapturedVideo = false;
+            await createRecorder(cancellationToken);
+            if (EncodingProfilesView != null)
+            {
+                EncodingProfilesView.CurrentChanged -= EncodingProfilesView_OnCurrentChanged;
+            }
+            _encodingProfilesViewSource.Source = _imageRecorderManager.GetEncodingProfiles().ToList();
+            EncodingProfilesView.MoveCurrentToPosition(_imageRecorderManager.CurrentProfileIndex);
+            EncodingProfilesView.CurrentChanged += EncodingProfilesView_OnCurrentChanged;
+            OnPropertyChanged(nameof(EncodingProfilesView));
+            OnPropertyChanged(nameof(HasMultipleEncodingProfiles));
+            LivePreviewSource = _imageRecorderManager.GetLivePreviewSource();
+            ReportCameraControlPropertiesChanged();
+            await TryStartLivePreviewAsync(cancellationToken);
+            IsPreCapture = true;
+        }
+
+        /// <summary>
+        /// Undoes what ShowDialogAsync attached, releases the camera and deletes what was captured
+        /// and not handed over.
+        /// </summary>
+        protected override async Task OnReleaseDialogAsync()
+        {
+            Window.Current.VisibilityChanged -= CurrentWindow_OnVisibilityChanged;
+            _recordingDurationUpdateTimer.Stop();
+            _playbackDurationUpdateTimer.Stop();
+            _recordingDurationUpdateTimer.Tick -= RecordingDurationUpdateTimer_OnTick;
+            _playbackDurationUpdateTimer.Tick -= PlaybackDurationUpdateTimer_OnTick;
+            Closing?.Invoke(this, EventArgs.Empty);
+            IsRecording = false;
+            IsLivePreviewing = false;
+            LivePreviewSource = null;
+            await _imageRecorderManager.DisposeImageRecorderAsync(CancellationToken.None);
+            await TryDeletePhotoFileAsync();
+            await TryDeleteVideoFileAsync();
+            IsClosing = false;
         }
 
         private void UpdateVideoDurationLimit(uint bitrate)

@@ -360,7 +360,7 @@ namespace QuataTix.ViewModels.DataExchange {
                         DrawnGadget = drawnGadget,
                     };
                     if (prevCard != null) {
-                        prevCard.TryConnectTo(newCard);
+                        prevCard.TryConnectTo<ICard>(newCard);
                         cardClip.Add(prevCard);
                     }
                     prevCard = newCard;
@@ -418,7 +418,7 @@ namespace QuataTix.ViewModels.DataExchange {
                 var asset = new AssetFile(materialBoxAsset.Asset, 0, true);
                 // Playback starts at 0 with rate 1.0 and sound on. The same duration is stored on
                 // both the content and the card.
-                var content = new VideoContent(logicalSize, 0, durationSeconds, 1.0, audioMuted: false, asset: asset);
+                var content = new VideoContent(logicalSize, 0, durationSeconds, 1.0, isMuted: false, videoFile: asset);
                 var drawnGadget = new DrawnGadget(DrawnGadget.CanvasSizeFromWindowSize(logicalSize));
                 var titlegadget = new TitleGadget {
                     Forecolor = Windows.UI.Colors.White,
@@ -452,7 +452,7 @@ namespace QuataTix.ViewModels.DataExchange {
                 // Unlike the PDF, picture and video cards, the audio card's AssetFile is built
                 // with false as its third argument.
                 var asset = new AssetFile(materialBoxAsset.Asset, 0, false);
-                var content = new AudioContent(logicalSize, Windows.UI.Colors.White, 0, durationSeconds, 1.0, audioMuted: false, asset: asset);
+                var content = new AudioContent(logicalSize, Windows.UI.Colors.White, 0, durationSeconds, 1.0, isMuted: false, audioFile: asset);
                 var drawnGadget = new DrawnGadget(DrawnGadget.CanvasSizeFromWindowSize(logicalSize));
                 // The title is drawn in black at the top left. The other card types use white text
                 // at the bottom centre.

@@ -29,7 +29,8 @@ namespace QuataTix.ViewModels.DataExchange
 {
 	public sealed class MaterialBoxDocumentViewModel :
 		BindableBase,
-		IMaterialBoxFileViewModel
+		IMaterialBoxFileViewModel,
+		IDocumentPreviewSourceViewModel
 	{
 		private readonly IResourceLoader _resourceLoader;
 		private readonly ICardClipViewModelFactory _cardClipViewModelFactory;

@@ -11,7 +11,6 @@ using QuataTix.ViewModels.Cards;
 using Prism.Windows.AppModel;
 using Windows.Foundation;
 using Windows.UI.Xaml.Data;
-using ILogger = DravoNia.Logging.ILogger;
 using Log = DravoNia.Logging.Log;
 
 namespace QuataTix.ViewModels.DataExchange
@@ -120,6 +119,7 @@ namespace QuataTix.ViewModels.DataExchange
                                     _clipViewModelFactory,
                                     activity,
                                     _documentPreviewFunc,
+                                    submissionPreviewFunc: null,
                                     cancellationToken: token);
                                 token.ThrowIfCancellationRequested();
                                 // Advanced even when no view model is created, so a skipped

@@ -84,7 +84,7 @@ namespace QuataTix.Models.Cards.Gadgets
         /// </summary>
         /// <param name="canvasSize">キャンバスのサイズ。</param>
         /// <param name="drawnFile">描画ファイルの情報。</param>
-        public DrawnGadget(Size canvasSize, AssetFile drawnFile)
+        public DrawnGadget(Size canvasSize, AssetFile drawnFile = null)
         {
             _canvasSize = canvasSize;
             _drawnFile = drawnFile;

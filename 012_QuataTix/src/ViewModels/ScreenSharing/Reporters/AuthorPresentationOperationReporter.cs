@@ -255,7 +255,7 @@ namespace QuataTix.ViewModels.ScreenSharing.Reporters
                     // built, because the factory reads it from _syncState.
                     _syncState.SetUserState(item.PlaySession, item.IsPlaying, item.CanPlaying);
                     var pointer = _trajectoryPointerDoubleBuffer.GetFront();
-                    var data = _commandFactory.CreateFullscreenCommand(_baseParams.ClinetId, _baseParams.Publisher, _baseParams.Document, _baseParams.Author, _baseParams.Anonymous, pageIndex, item, _syncState, pointer, isPlayingControlEnabled: true, presenterId: _baseParams.Presenter, todoItemsDependency: _baseParams.DocumentDependency);
+                    var data = _commandFactory.CreateFullscreenCommand(_baseParams.ClinetId, _baseParams.Publisher, _baseParams.Document, _baseParams.Author, _baseParams.Anonymous, pageIndex, item, _syncState, pointer, isDelegating: true, delegatedPresenter: _baseParams.Presenter, documentDependencyOverride: _baseParams.DocumentDependency, expiration: 0);
                     await SendShareMessageAsync(data, cancellationToken);
                 }
             }
