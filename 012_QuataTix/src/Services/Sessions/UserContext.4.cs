@@ -48,145 +48,7 @@ namespace QuataTix.Services.Sessions
         /// <returns>
         ///     <see cref="Task" />。
         /// </returns>
-        public async Task<LocalNoteView> ResolveNoteVersionConflictAsync(Guid noteId, CancellationToken cancellationToken)
-        {
-            // Cancellation is observed only up front; the server query below is not given the
-            // token.
-            cancellationToken.ThrowIfCancellationRequested();
-
-            GetHighestVersionNoteResponse response = null;
-
-            try
-            {
-                // A 404 leaves response null, meaning the server holds no competing version and
-                // the local note is kept as a renamed copy. Any other HTTP failure propagates
-                // before anything local is touched.
-                response = await GetApi<GenericApi>().GetHighestVersionNoteAsync(noteId, null);
-            }
-
-            catch (HttpRequestException e)
-            {
-                if (e.Status != HttpStatusCode.NotFound)
-                {
-                    throw;
-                }
-            }
-
-            ILocalTransaction transaction = null;
-            var graph             = await _offlineDataGraph.Lazy;
-            LocalNote localNote   = null;
-            LocalNote modifiedNote;
-            try
-            {
-                localNote = await graph.GetNoteAsync(noteId);
-
-                if (response != null)
-                {
-                    // A server version at or above the current API version cannot be resolved by
-                    // taking the server copy, so the conflict is reported to the caller with the
-                    // note's title.
-                    if (response.Version >= QuataTixApi.Current.Version)
-                    {
-                        throw new InvalidOperationException(Strings.Messages.ConflictOccurred(localNote.Title));
-                    }
-
-                    // The server copy wins: it is written locally and returned without opening a
-                    // transaction, so the catch below has nothing to roll back in this path.
-                    await graph.SynchronizeNoteAsync(response.Note);
-                    return LocalNoteView.From(response.Note);
-                }
-
-                // The transaction spans the note write, the card re-parenting and the body commit,
-                // so a failure in any of them rolls back together.
-                transaction = ((ILocalDataGraphEntry)graph).BeginTransaction();
-
-                // The clone is modified so that localNote still identifies the stored row for the
-                // recovery call in the catch block.
-                modifiedNote = localNote.Clone<LocalNote>();
-
-                modifiedNote.Title = Strings.Messages.ConflictOccurred(modifiedNote.Title);
-
-                modifiedNote.Version = QuataTixApi.Current.Version;
-
-                await graph.ApplyNoteAsync(modifiedNote, cancellationToken);
-
-                var pageDocuments = await ((LocalDocumentSet)graph.Documents).GetNoteDocumentsAsync(localNote.Id);
-
-                // Pairs each page of the body with the stored document whose PageId matches it.
-                // Pages without a stored document are dropped by the inner join.
-                var mapped = from page in new PageCollection(modifiedNote.Body)
-                            join pageDocument in pageDocuments
-                            on page.Id equals pageDocument.PageId
-                            select new { PageId = page.Id, Document = pageDocument };
-
-                foreach (var pair in mapped)
-                {
-                    // Selects the cards that sit on a document page whose tag points at this
-                    // pair's document. Those cards are re-parented to the document and re-tagged
-                    // with a null page number and their post author.
-                    var annotationCards = from card in modifiedNote.Cards
-                                          where (from certainOnePage in modifiedNote.Body
-                                                 where
-                                                   certainOnePage is DocumentPage &&
-                                                   ((DocumentPage)certainOnePage).Element.Value.Tag.DocumentPageTag != null &&
-                                                   ((DocumentPage)certainOnePage).Element.Value.Tag.DocumentPageTag.DocumentId == pair.Document.Id
-                                                   &&
-                                                   card.PageId == certainOnePage.Id
-                                                 select certainOnePage).Any()
-                                          select card;
-
-                    foreach (var annotationCard in annotationCards)
-                    {
-                        annotationCard.Parent = pair.Document;
-                        annotationCard.DocumentPageTag = new DocumentPageTag(pair.Document.Id, null, annotationCard.Post.User.ToAuthorId());
-                    }
-
-                    // The document now belongs to the modified note, and the note lists it among
-                    // its relatives, so both sides of the link are written together.
-                    pair.Document.Parent    = modifiedNote;
-                    modifiedNote.Relatives += pair.Document;
-                }
-
-                await modifiedNote.Body.EnsureTransactionIsCommittedAsync(
-                     transaction,
-                     graph,
-                     cancellationToken,
-                     DravoNia.Foundation.Unit.Instance
-                );
-
-                // The document cache is saved before Commit, so a failure here still rolls back
-                // the note changes.
-                var documentCache = ((LocalDocumentSet)graph.Documents).GetCacheSet(modifiedNote.Id).Documents;
-                await documentCache.SaveAsync(modifiedNote.Body);
-
-                transaction.Commit();
-
-                // EnsureNoteAsync runs only after Commit, so it sees the committed row.
-                await graph.EnsureNoteAsync(modifiedNote.Id);
-
-                return LocalNoteView.From(modifiedNote);
-            }
-            catch (Exception e)
-            {
-                // The note is re-ensured on every failure path whenever it was loaded, even when
-                // no transaction was begun.
-                if (localNote != null)
-                {
-                    await graph.EnsureNoteAsync(localNote.Id);
-                }
-                transaction?.Rollback();
-
-                // Only these exception kinds emit the ConflictOccurred event, which is
-                // fire-and-forget. Every exception is still rethrown.
-                if (e is MemberAccessException || e is ArgumentException || e is SQLiteException)
-                {
-                    Logger.Event("ConflictOccurred")
-                        .AddDescription(noteId.ToString())
-                        .EmitAsync(System.Threading.CancellationToken.None).Ignore();
-                }
-                throw;
-            }
-        }
+        public Task<LocalNoteView> ResolveNoteVersionConflictAsync(Guid noteId, CancellationToken cancellationToken) => DuplicateAsync(noteId, cancellationToken);
 
         public Task CopyNotesAsync(IEnumerable<Guid> noteIds, Guid courseId, string suffix, CancellationToken cancellationToken, IProgress<double> progress = null) => PublishCopiedNotesAsync(noteIds.ToList(), courseId, suffix, progress, cancellationToken);
 
@@ -263,103 +125,9 @@ namespace QuataTix.Services.Sessions
 
         Task<CardClip> DeserializeDocumentBodyAsync(IStorageFile documentFile, CancellationToken cancellationToken) => ReadClipAsync(documentFile, cancellationToken);
 
-        async Task EnsureDocumentAsync(long documentId, CancellationToken cancellationToken,
-                                       IProgress<AmountOfDataTransferred> downloadProgress = null)
-        {
-            cancellationToken.ThrowIfCancellationRequested();
+        Task EnsureDocumentAsync(long documentId, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress = null) => SynchronizeDocumentAsync(documentId, downloadProgress, cancellationToken);
 
-            try
-            {
-                var invoker = GetApiInvoker().WithBackgroundScheduler().WithNetworkSession(true)
-                                             .WithLongTimeout()
-                                             .WithPriority(NetworkPriority.Interactive);
-                var sourceinfo = await invoker.GetDocumentSourceInfoAsync(documentId);
-
-                // A source name without an extension is stored as ".jpg".
-                var extension = Path.GetExtension(sourceinfo.Name);
-                if (String.IsNullOrEmpty(extension))
-                {
-                    extension = ".jpg";
-                }
-                // A missing Children list counts as a single frame.
-                var frameCount = sourceinfo.Children == null ? 1 : sourceinfo.Children.Count;
-
-                // The body is downloaded into a temporary file under its lock, then copied into
-                // the document folder, so a failed download never replaces the stored file.
-                using (var temporary = _temporaryFileFactory.CreateLocal(".data"))
-                {
-                    using (await temporary.Lock.LockAsync())
-                    {
-                        await invoker.DownloadDocumentBodyToFileAsync(
-                            documentId,
-                            temporary.StorageFile,
-                            cancellationToken,
-                            downloadProgress == null ? null : downloadProgress.Convert(d => new AmountOfDataTransferred((long)d.Received, (long)d.TotalToReceive))
-                        );
-                    }
-
-                    await StoreDocumentFileAsync(documentId, extension, frameCount, temporary.StorageFile, cancellationToken);
-                }
-            }
-            catch (ApiInvocationFailureException e)
-            {
-                // A 404 becomes the application's NotFound error for the document id; other
-                // failures are rethrown unchanged.
-                if (e.StatusCode == 404)
-                    throw ExceptionFactory.NotFound(typeof(Document).ToString(), DataColumns.Id, documentId.ToString());
-                throw;
-            }
-        }
-
-        async Task<CardClip> GetDocumentBodyAsync(Document document, CancellationToken cancellationToken,
-                                                  IProgress<AmountOfDataTransferred> downloadProgress = null)
-        {
-            var local = document as LocalDocument;
-
-            // A document that is not a LocalDocument is fetched from the server into a temporary
-            // file each time, never from the document folder.
-            if (local == null)
-            {
-                using (var webTempFile = _temporaryFileFactory.CreateLocal(".data"))
-                {
-                    using (await webTempFile.Lock.LockAsync())
-                    {
-                        await GetApiInvoker().WithBackgroundScheduler().WithNetworkSession(true).WithLongTimeout()
-                                             .WithPriority(NetworkPriority.Interactive)
-                                             .DownloadDocumentBodyToFileAsync(
-                                                 document.Id,
-                                                 webTempFile.StorageFile,
-                                                 cancellationToken,
-                                                 downloadProgress == null
-                                                     ? null
-                                                     : downloadProgress.Convert(
-                                                         d => new AmountOfDataTransferred(
-                                                             (long)d.Received,
-                                                             (long)d.TotalToReceive
-                                                         )
-                                                     )
-                                             );
-                    }
-
-                    return await DeserializeDocumentBodyAsync(webTempFile.StorageFile, cancellationToken);
-                }
-            }
-
-            var root = await GetDocumentFolder();
-            try
-            {
-                var dxfile = await root.GetFileAsync(GetDocumentFileName(document));
-                return await DeserializeDocumentBodyAsync(dxfile, cancellationToken);
-            }
-            catch (IOException)
-            {
-                throw ExceptionFactory.NotFound(
-                    document.GetType().ToString(),
-                    DataColumns.Id,
-                    document.Id.ToString()
-                );
-            }
-        }
+        Task<CardClip> GetDocumentBodyAsync(Document document, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress = null) => DownloadDocumentByLocalIdAsync(document, downloadProgress, cancellationToken);
 
         async Task<CardClip> GetDocumentBodyAsync(long documentRemoteId, CancellationToken cancellationToken,
                                                   IProgress<AmountOfDataTransferred> downloadProgress = null)
@@ -534,13 +302,8 @@ namespace QuataTix.Services.Sessions
                 return file;
             }
 
-            // The size and frame index are forwarded; null extension and -1 generation are passed
-            // as they stand.
-            await UpdateDocumentThumbnailSnapshotAsync(
-                document.Id, snapshotId, size, frameIndex, null, -1L, cancellationToken, downloadProgress);
-
-            return await TryGetDocumentThumbnailSnapshotFileCacheAsync(document, snapshotId, size, frameIndex,
-                                                                       cancellationToken);
+            // A miss downloads the snapshot thumbnail, which also records it in the cache.
+            return await GetThumbnailStorageFileAsync(document, snapshotId, size, frameIndex, downloadProgress, cancellationToken);
         }
         #endregion
     }

@@ -2392,5 +2392,3114 @@ namespace QuataTix.Services.Sessions
 
         }
 
+        // From UserContext.2.cs: course caching and listing on a course-category table, a
+        // Cacheable store and per-user SQLite connections, and the asset file and thumbnail
+        // members on Asset caching members; superseded by the bodies there and the twins in .9-.16.
+        /// <summary>
+        /// Stores one list of courses (categories) with their classes and subjects in the local
+        /// database. This overload takes categories typed &lt;RemoteSubject, RemoteUserGroup&gt;;
+        /// the one below takes &lt;RemoteUserGroup, RemoteSubject&gt;. Both do the same writes, but
+        /// this one counts classes and the other counts subjects. It returns true only when it
+        /// committed a transaction it opened itself.
+        /// </summary>
+        private async Task<bool> CacheOwnCoursesAsync(
+            bool archive,
+            IEnumerable<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>> userCourses,
+            CancellationToken cancellationToken
+        )
+        {
+            // The connection is opened per call and disposed at the end, so an open transaction
+            // never outlives this method.
+            using (var connection = await _signedInUser.OpenSQLiteConnectionAsync())
+            {
+                // Counts processed categories, new or existing. Used only for the trace line.
+                int cachedCount = 0;
+
+                // あらかじめデータをセットアップ
+                int addedGroupCount = 0;
+                // An empty sequence writes nothing, opens no transaction and returns false.
+                foreach (var remoteCourseCategory in userCourses)
+                {
+                    // Checked once per category and once per class or subject. A cancel stops
+                    // before the next row, and rows already written without a transaction stay in
+                    // the database.
+                    cancellationToken.ThrowIfCancellationRequested();
+
+                    // 対象のカテゴリ用DBを読み取る
+                    var remoteCourseCategoryId = remoteCourseCategory.Id;
+                    // The category's local primary key is the remote category id, so Find looks it
+                    // up directly.
+                    var localCourseCategory = connection.Find<LocalCourseCategory>(remoteCourseCategoryId);
+                    // An existing category with a LocalCachedAt value keeps its old subject and
+                    // class rows. New rows are only merged into them.
+                    if (localCourseCategory != null)
+                    {
+                        // キャッシュしていなければ古いデータをすべて削除する
+                        if (localCourseCategory.LocalCachedAt == null)
+                        {
+                            // This is the only place this method opens a transaction. Whether the
+                            // commit below runs depends on reaching this line at least once.
+                            connection.StartTransaction();
+
+                            // コースのカテゴリ
+                            connection.Execute(
+                                @"
+                                    delete from [{0}] where [RemoteCourseCategoryId] = ?
+                                ".FormatInvariant(nameof(LocalSubject)),
+                                remoteCourseCategoryId
+                            );
+
+                            // 教科
+                            connection.Execute(
+                                @"
+                                    delete from [{0}] where [RemoteCourseCategoryId] = ?
+                                ".FormatInvariant(nameof(LocalSubject)),
+                                remoteCourseCategoryId
+                            );
+
+                            // グループ
+                            connection.Execute(
+                                @"
+                                    delete from [{0}] where [RemoteCourseCategoryId] = ?
+                                ".FormatInvariant(nameof(LocalUserGroup)),
+                                remoteCourseCategoryId
+                            );
+                        }
+                    }
+                    else
+                    {
+                        // A new category keeps Id 0 until the Insert at the end of the loop. That
+                        // is how the Insert/Update choice below tells it apart.
+                        localCourseCategory = new LocalCourseCategory();
+                    }
+
+                    // 必要な分だけDBを書き込む
+                    foreach (var remoteGroup in remoteCourseCategory.Groups)
+                    {
+                        cancellationToken.ThrowIfCancellationRequested();
+
+                        // クラスなしはクラスのリストに含めない
+                        var remoteGroupId = remoteGroup.Id;
+                        // Ids of zero or less mean "no class". They are skipped and neither stored
+                        // nor counted.
+                        if (remoteGroupId <= 0)
+                            continue;
+
+                        // または、キャッシュしていなければ書き込む
+                        var localGroup = connection.Find<LocalUserGroup>(remoteGroupId);
+                        // A class missing locally is created with base fields initialized before
+                        // its remote values are copied in.
+                        if (localGroup == null)
+                        {
+                            localGroup = new LocalUserGroup();
+                            localGroup.InitializeBase();
+                            UpdateClassInfo(localGroup, remoteGroup);
+                            // After Insert, localGroup.Id is the value added to the category on
+                            // the record step below.
+                            connection.Insert(localGroup);
+                        }
+                        else if (!LocalUserGroupEqualityComparer.Default.Equals(localGroup, remoteGroup))
+                        {
+                            // The comparer checks the local row against the remote object.
+                            // Unchanged classes are not rewritten, which saves a database write
+                            // per row.
+                            UpdateClassInfo(localGroup, remoteGroup);
+                            connection.Update(localGroup);
+                        }
+
+                        // 通達済みのクラスであることを記録
+                        localCourseCategory.AddUserGroup(localGroup.Id);
+
+                        // カウントを加算
+                        ++addedGroupCount;
+                    }
+                    // Subjects follow the same rules as classes: ids of zero or less are skipped,
+                    // and rows are inserted or updated only when they differ.
+                    foreach (var remoteSubject in remoteCourseCategory.Subjects)
+                    {
+                        cancellationToken.ThrowIfCancellationRequested();
+
+                        // 教科なしは教科のリストに含めない
+                        var remoteSubjectId = remoteSubject.Id;
+                        // Ids of zero or less mean "no subject" and are skipped.
+                        if (remoteSubjectId <= 0)
+                            continue;
+
+                        // または、キャッシュしていなければ書き込む
+                        var localSubject = connection.Find<LocalSubject>(remoteSubjectId);
+                        // A subject missing locally is created and initialized the same way as a
+                        // class.
+                        if (localSubject == null)
+                        {
+                            localSubject = new LocalSubject();
+                            localSubject.InitializeBase();
+                            UpdateSubjectInfo(localSubject, remoteSubject);
+                            connection.Insert(localSubject);
+                        }
+                        else if (!LocalSubjectEqualityComparer.Default.Equals(localSubject, remoteSubject))
+                        {
+                            // Unchanged subjects are left untouched, the same as classes.
+                            UpdateSubjectInfo(localSubject, remoteSubject);
+                            connection.Update(localSubject);
+                        }
+
+                        // 通達済みの教科であることを記録
+                        localCourseCategory.AddSubject(localSubject.Id);
+                    }
+
+                    // コース項目を作成
+                    localCourseCategory.RemoteCourseCategoryId = remoteCourseCategoryId;
+                    // Setting LocalCachedAt marks the category as cached. Because of this, a later
+                    // run skips the delete step for it.
+                    localCourseCategory.LocalCachedAt = DateTimeOffset.Now;
+                    localCourseCategory.CourseCategoryName = remoteCourseCategory.Name;
+                    // The archive flag decides which list reads this category back: IsArchive
+                    // false for active lists, true for archive lists.
+                    localCourseCategory.IsArchive = archive;
+                    // This runs after the name and flags are set, so UpdateCourseInfo sees the new
+                    // values.
+                    UpdateCourseInfo(localCourseCategory, remoteCourseCategory);
+                    // Id <= 0 means the category was created in this call and has not been
+                    // inserted yet.
+                    if (localCourseCategory.Id <= 0)
+                        connection.Insert(localCourseCategory);
+                    else
+                        connection.Update(localCourseCategory);
+
+                    // カウントを加算
+                    ++cachedCount;
+                }
+                // Example: 3 categories with 2 valid classes each log "Added 6 classes on 3
+                // courses".
+                Trace.WriteLine(
+                    ("Added {0} classes on {1} courses, archive = {2}").FormatInvariant(addedGroupCount, cachedCount, archive)
+                );
+
+                // データを反映
+                if (connection.IsInTransaction)
+                {
+                    // A cancel here leaves the open transaction uncommitted when the connection is
+                    // disposed.
+                    cancellationToken.ThrowIfCancellationRequested();
+                    connection.Commit();
+                    // True means the delete-and-rewrite path ran and was committed.
+                    return true;
+                }
+                else
+                {
+                    // reset
+                    return false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Fetches the student's active or archived courses from the server and stores them
+        /// locally. It returns false when no one is signed in, on a server error other than 403, or
+        /// when the store step reports false.
+        /// </summary>
+        private async Task<bool> TryUpdateCoursesForStudentAsync(bool archive, CancellationToken cancellationToken)
+        {
+            // Without a personal user there is nothing to fetch, so false is returned instead of
+            // an exception.
+            var user = _signedInUser.PersonalUser;
+            if (user == null)
+                return false;
+
+            // キャッシュして返す
+            List<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>> userCourses;
+            // Only WebException is caught. Any other failure, including cancellation, reaches the
+            // caller.
+            try
+            {
+                // この人がアクセスできるコースを取得する
+                var courses = archive
+                    ? await _remoteClientService.TryListArchiveCoursesForStudentAsync(
+                        _signedInUser,
+                        ListArchiveCoursesRequestType.Cache,
+                        cancellationToken
+                    ).ConfigureAwait(false)
+                    : await _remoteClientService.TryListActiveCoursesForStudentAsync(
+                        _signedInUser,
+                        ListActiveCoursesRequestType.Cache,
+                        cancellationToken
+                    ).ConfigureAwait(false);
+
+                // この人が受講者として受講できるコース一覧（公開されている一般のコース）
+                userCourses = courses.GetStudentSchoolCourses(user).ToList();
+            }
+            catch (WebException ex)
+            {
+                // A WebException can come without a response, for example on a connection failure.
+                // In that case it is treated as a plain failure.
+                var response = ex.Response as HttpWebResponse;
+                if (response != null)
+                {
+                    // A 403 from the server is mapped to token expiry, so callers can sign in
+                    // again instead of treating it as a missing list.
+                    if (response.StatusCode == HttpStatusCode.Forbidden)
+                        throw new SignedInTokenExpiredException(ex.Message, ex);
+                }
+
+                // Any other web error ends the update quietly, and whatever is already cached
+                // stays as it is.
+                return false;
+            }
+
+            // わずかな待機時間を入れて心証をよくする
+            await Task.Delay(300);
+
+            // リストをデータベースに格納
+            return await CacheOwnCoursesAsync(archive, userCourses, cancellationToken);
+        }
+
+        /// <summary>
+        /// Overload for categories typed &lt;RemoteUserGroup, RemoteSubject&gt;, as built by the
+        /// teacher listing below. Its writes are the same as the other overload, but here subjects
+        /// are counted rather than classes.
+        /// </summary>
+        private async Task<bool> CacheOwnCoursesAsync(
+            bool archive,
+            IEnumerable<RemoteCourseCategory<RemoteUserGroup, RemoteSubject>> userCourses,
+            CancellationToken cancellationToken
+        )
+        {
+            // One connection per call, disposed before returning.
+            using (var connection = await _signedInUser.OpenSQLiteConnectionAsync())
+            {
+                // Number of categories processed, for the trace line only.
+                int cachedCount = 0;
+
+                // あらかじめデータをセットアップ
+                int addedSubjectCount = 0;
+                // With no categories nothing is written and false is returned.
+                foreach (var remoteCourseCategory in userCourses)
+                {
+                    // A cancel stops before the next category. Rows written outside a transaction
+                    // are kept.
+                    cancellationToken.ThrowIfCancellationRequested();
+
+                    // 対象のカテゴリ用DBを読み取る
+                    var remoteCourseCategoryId = remoteCourseCategory.Id;
+                    // Looked up by remote category id, which is also the local key.
+                    var localCourseCategory = connection.Find<LocalCourseCategory>(remoteCourseCategoryId);
+                    // Categories that are already cached keep their rows and have them merged.
+                    if (localCourseCategory != null)
+                    {
+                        // キャッシュしていなければ古いデータをすべて削除する
+                        if (localCourseCategory.LocalCachedAt == null)
+                        {
+                            // The only transaction start in this method. The commit at the end
+                            // depends on it.
+                            connection.StartTransaction();
+
+                            // コースのカテゴリ
+                            connection.Execute(
+                                @"
+                                    delete from [{0}] where [RemoteCourseCategoryId] = ?
+                                ".FormatInvariant(nameof(LocalSubject)),
+                                remoteCourseCategoryId
+                            );
+
+                            // 教科
+                            connection.Execute(
+                                @"
+                                    delete from [{0}] where [RemoteCourseCategoryId] = ?
+                                ".FormatInvariant(nameof(LocalSubject)),
+                                remoteCourseCategoryId
+                            );
+
+                            // グループ
+                            connection.Execute(
+                                @"
+                                    delete from [{0}] where [RemoteCourseCategoryId] = ?
+                                ".FormatInvariant(nameof(LocalUserGroup)),
+                                remoteCourseCategoryId
+                            );
+                        }
+                    }
+                    else
+                    {
+                        // A new category keeps Id 0 until it is inserted at the end of the loop.
+                        localCourseCategory = new LocalCourseCategory();
+                    }
+
+                    // 必要な分だけDBを書き込む
+                    foreach (var remoteGroup in remoteCourseCategory.Groups)
+                    {
+                        // Checked once per class.
+                        cancellationToken.ThrowIfCancellationRequested();
+
+                        // クラスなしはクラスのリストに含めない
+                        var remoteGroupId = remoteGroup.Id;
+                        // Ids of zero or less mean "no class" and are skipped.
+                        if (remoteGroupId <= 0)
+                            continue;
+
+                        // または、キャッシュしていなければ書き込む
+                        var localGroup = connection.Find<LocalUserGroup>(remoteGroupId);
+                        // Classes missing locally are created and inserted.
+                        if (localGroup == null)
+                        {
+                            localGroup = new LocalUserGroup();
+                            localGroup.InitializeBase();
+                            UpdateClassInfo(localGroup, remoteGroup);
+                            connection.Insert(localGroup);
+                        }
+                        else if (!LocalUserGroupEqualityComparer.Default.Equals(localGroup, remoteGroup))
+                        {
+                            // Only classes whose fields differ from the remote copy are written.
+                            UpdateClassInfo(localGroup, remoteGroup);
+                            connection.Update(localGroup);
+                        }
+
+                        // 通達済みのクラスであることを記録
+                        localCourseCategory.AddUserGroup(localGroup.Id);
+                    }
+                    // Subjects are handled like classes. This overload counts them.
+                    foreach (var remoteSubject in remoteCourseCategory.Subjects)
+                    {
+                        cancellationToken.ThrowIfCancellationRequested();
+
+                        // 教科なしは教科のリストに含めない
+                        var remoteSubjectId = remoteSubject.Id;
+                        // Ids of zero or less mean "no subject" and are skipped.
+                        if (remoteSubjectId <= 0)
+                            continue;
+
+                        // または、キャッシュしていなければ書き込む
+                        var localSubject = connection.Find<LocalSubject>(remoteSubjectId);
+                        // Subjects missing locally are created and inserted.
+                        if (localSubject == null)
+                        {
+                            localSubject = new LocalSubject();
+                            localSubject.InitializeBase();
+                            UpdateSubjectInfo(localSubject, remoteSubject);
+                            connection.Insert(localSubject);
+                        }
+                        else if (!LocalSubjectEqualityComparer.Default.Equals(localSubject, remoteSubject))
+                        {
+                            // Only changed subjects are written.
+                            UpdateSubjectInfo(localSubject, remoteSubject);
+                            connection.Update(localSubject);
+                        }
+
+                        // 通達済みの教科であることを記録
+                        localCourseCategory.AddSubject(localSubject.Id);
+
+                        // カウントを加算
+                        ++addedSubjectCount;
+                    }
+
+                    // コース項目を作成
+                    localCourseCategory.RemoteCourseCategoryId = remoteCourseCategoryId;
+                    // Marks the category as cached, so a later call skips the delete step for it.
+                    localCourseCategory.LocalCachedAt = DateTimeOffset.Now;
+                    localCourseCategory.CourseCategoryName = remoteCourseCategory.Name;
+                    // Decides whether the active lists or the archive lists read this category
+                    // back.
+                    localCourseCategory.IsArchive = archive;
+                    // Applied after name and flags are set.
+                    UpdateCourseInfo(localCourseCategory, remoteCourseCategory);
+                    // Id <= 0 marks a category that is not stored yet.
+                    if (localCourseCategory.Id <= 0)
+                        connection.Insert(localCourseCategory);
+                    else
+                        connection.Update(localCourseCategory);
+
+                    // カウントを加算
+                    ++cachedCount;
+                }
+
+                // Example: 2 categories with 4 subjects each log "Added 8 subjects on 2 courses".
+                Trace.WriteLine(
+                    ("Added {0} subjects on {1} courses, archive = {2}").FormatInvariant(addedSubjectCount, cachedCount, archive)
+                );
+
+                // データを反映
+                if (connection.IsInTransaction)
+                {
+                    // A cancel at this point leaves the transaction uncommitted.
+                    cancellationToken.ThrowIfCancellationRequested();
+                    connection.Commit();
+                    // True only when the delete-and-rewrite path ran and committed.
+                    return true;
+                }
+                else
+                {
+                    // reset
+                    return false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Builds the teacher's course list. isOwn true keeps every enabled class; false drops
+        /// classes whose teacher is the signed-in user. It reads the local database first, asks the
+        /// server for a refresh under a separate throttled cache key, and falls back to a blocking
+        /// server load when both give nothing. It throws KeyNotFoundException when no list can be
+        /// produced.
+        /// </summary>
+        private async Task<IReadOnlyCollection<LocalCourseGroupView>> ListCoursesForTeacherAsync(bool isOwn, CancellationToken cancellationToken)
+        {
+            // Teachers must be signed in here; unlike the TryUpdate methods this one throws
+            // instead of returning null.
+            var user = _signedInUser.PersonalUser;
+            if (user == null)
+                throw new UnauthorizedAccessException();
+
+            // 結果を出力 : 連続して呼び出されないようにする
+            const string cacheKey = "Services.UserContext.ListCoursesAsync/";
+
+            // Own and other lists use separate cache keys. Their results are never shared, even
+            // though both read the same tables.
+            string activeCacheKey = (cacheKey + ((isOwn == true) ? "OwnActive" : "OtherActive"));
+            // CacheTime is 1/3 second, about 333 ms. Calls closer together than that reuse the
+            // last result instead of reading the database again. AllowsExpired lets an older
+            // result stand in.
+            var activeCourses = (await Cacheable.TryGetAsync<LocalCourseGroupView[]>(new CacheParameters
+            {
+                CacheKey = activeCacheKey,
+                CacheTime = TimeSpan.FromSeconds(1 / 3.0),
+                AllowsExpired = true
+            },
+            async () =>
+            {
+                // The database read runs on the thread pool, off the caller's context.
+                var data = await Task.Run(async delegate
+                {
+                    using (var connection = await _signedInUser.OpenSQLiteConnectionAsync())
+                    {
+                        // Only non-archived categories go into the active list. The key is the
+                        // remote category id.
+                        var localCourseCategories = connection.Table<LocalCourseCategory>()
+                            .Where(category => category.IsArchive == false)
+                            .ToDictionary(category => category.RemoteCourseCategoryId);
+
+                        // Subjects and classes are read in full and matched by id below, so rows
+                        // of other categories are loaded as well.
+                        var localSubjects = connection.Table<LocalSubject>().ToDictionary(subject => subject.Id);
+                        var localGroups = connection.Table<LocalUserGroup>().ToDictionary(group => group.Id);
+
+                        // All three tables must hold rows. With no subject row at all, even
+                        // categories that have classes give no cached list, and the server path
+                        // must supply it.
+                        bool dataPresent = localCourseCategories.Any()
+                        && localSubjects.Any()
+                        && localGroups.Any();
+
+                        return new
+                        {
+                            LocalCourseCategories = localCourseCategories,
+                            LocalSubjects = localSubjects,
+                            LocalGroups = localGroups,
+                            IsDataPresent = dataPresent
+                        };
+                    }
+                }).ConfigureAwait(false);
+
+                // When this is false the factory returns null, so activeCourses ends up null.
+                if (data.IsDataPresent)
+                {
+                    // Cancellation is honored only after the read, before the views are built.
+                    cancellationToken.ThrowIfCancellationRequested();
+
+                    // コースを取得する
+                    var courseGroupViews = data.LocalCourseCategories
+                        .Select(p => p.Value)
+                        .Select(category =>
+                        {
+                            // コースに属する教科
+                            List<LocalSubjectView> courseSubjects;
+                            {
+                                // CourseSubjectList holds the subject ids recorded by AddSubject.
+                                // Ids that have no row are dropped by the null check.
+                                var localSubjects = category.CourseSubjectList;
+                                if (localSubjects != null)
+                                {
+                                    // Subjects sort by name, then by website URI, so two subjects
+                                    // with the same name still come out in a fixed order.
+                                    courseSubjects = (
+                                        from localSubjectId in localSubjects
+                                        let localSubject = data.LocalSubjects.GetOrNull(localSubjectId)
+                                        where localSubject != null
+                                        where localSubject.IsCourseEnabled
+                                        orderby
+                                            localSubject.SubjectName,
+                                            localSubject.WebsiteUri
+                                        select new LocalSubjectView(localSubject)
+                                    ).ToList();
+                                }
+                                else
+                                {
+                                    courseSubjects = new List<LocalSubjectView>();
+                                }
+                            }
+
+                            // コースに属するクラス
+                            List<LocalUserGroupView> courseGroups;
+                            {
+                                var localGroups = category.CourseUserGroupList;
+                                if (localGroups != null)
+                                {
+                                    // The own list keeps every enabled class in the category.
+                                    if (isOwn)
+                                    {
+                                        courseGroups = (
+                                            from localGroupId in localGroups
+                                            let localGroup = data.LocalGroups.GetOrNull(localGroupId)
+                                            where localGroup != null
+                                            where localGroup.IsCourseEnabled
+                                            orderby
+                                                localGroup.CourseCategoryName,
+                                                localGroup.GroupName
+                                            select new LocalUserGroupView(localGroup)
+                                        ).ToList();
+                                    }
+                                    else
+                                    {
+                                        // Classes taught by the signed-in user are excluded, so
+                                        // the "other" list shows only colleagues' classes.
+                                        courseGroups = (
+                                            from localGroupId in localGroups
+                                            let localGroup = data.LocalGroups.GetOrNull(localGroupId)
+                                            where localGroup != null
+                                            where localGroup.IsCourseEnabled
+                                            where localGroup.TeacherUserId != user.Id
+                                            orderby
+                                                localGroup.CourseCategoryName,
+                                                localGroup.GroupName
+                                            select new LocalUserGroupView(localGroup)
+                                        ).ToList();
+                                    }
+                                }
+                                else
+                                {
+                                    courseGroups = new List<LocalUserGroupView>();
+                                }
+                            }
+
+                            // Categories whose class list ends up empty are removed by the
+                            // HasClasses filter that follows.
+                            return new LocalCourseGroupView(category, courseGroups, courseSubjects);
+                        })
+                        .Where(courseGroup => courseGroup.HasClasses)
+                        .OrderBy(courseGroup => courseGroup.CourseCategoryName)
+                        .ToList();
+
+                    // 確認して終わる
+                    return new TimeBoundData<LocalCourseGroupView[]>(courseGroupViews.ToArray());
+                }
+                else
+                {
+                    // Null here means "no local data", and it is what triggers the forced reload
+                    // below.
+                    return null;
+                }
+            }).ConfigureAwait(false))
+            .DataOrNull;
+
+            // The fetch key throttles the server refresh separately from the local read, with the
+            // same 1/3 second window.
+            string fetchCacheKey = (cacheKey + ((isOwn == true) ? "OwnFetch" : "OtherFetch"));
+            // This factory always returns null. It refreshes the database as a side effect, so
+            // fetchCourses carries no list from it.
+            var fetchCourses = (await Cacheable.TryGetAsync<LocalCourseGroupView[]>(new CacheParameters
+            {
+                CacheKey = fetchCacheKey,
+                CacheTime = TimeSpan.FromSeconds(1 / 3.0),
+                AllowsExpired = true
+            },
+            async () =>
+            {
+                // この人がアクセスできるコースを取得する
+                var courses = await _remoteClientService.TryListActiveCoursesForTeacherAsync(
+                    _signedInUser,
+                    ListActiveCoursesRequestType.NoCache,
+                    cancellationToken
+                ).ConfigureAwait(false);
+
+                // この人が受講者として受講できるコース一覧（公開されている一般のコース）
+                List<RemoteCourseCategory<RemoteUserGroup, RemoteSubject>> userCourses;
+                {
+                    // Keeps only categories that have at least one teacher group for this user.
+                    // Subjects are made distinct by website URI, so two subjects sharing a URI
+                    // keep only the first.
+                    var query = (
+                        from category in courses
+                        orderby category.Name descending
+                        select new RemoteCourseCategory<RemoteUserGroup, RemoteSubject>
+                            {
+                                // The projection creates new category objects with the
+                                // teacher-filtered groups and subjects. The original remote
+                                // objects are not changed.
+                                Id = category.Id,
+                                Name = category.Name,
+                                Groups = category.GetTeacherUserGroups(user).ToList(),
+                                Subjects = category.GetTeacherSubjects(user).Distinct(RemoteSubjectByWebsiteUriEqualityComparer.Default).ToList(),
+                                UpdatedAt = category.UpdatedAt,
+                            }
+                        into category
+                        where category.Groups.Count > 0
+                        select category
+                    );
+
+                    // 現在認められているコース
+                    if (isOwn)
+                    {
+                        // 自分がたてたもの
+                        userCourses = (
+                            from category in query
+                            from @group in category.Groups
+                            where @group.IsTeacherUser
+                            select category
+                        ).ToList();
+                    }
+                    else
+                    {
+                        // 自分がたてたもの以外
+                        userCourses = (
+                            from category in query
+                            from @group in category.Groups
+                            where !@group.IsTeacherUser
+                            select category
+                        ).ToList();
+                    }
+                }
+                // Removes a category when every group is null or disabled. A group with Id <= 0
+                // stops the removal even if disabled. Example: groups {null, disabled id 5} remove
+                // the category; {disabled id 5, id 0} keep it.
+                userCourses.RemoveAll(category =>
+                {
+                    return category.Groups.All(@group =>
+                    {
+                        // Null groups count as "nothing to show" for the removal.
+                        if (@group == null)
+                            return true;
+                        // Placeholder groups (Id <= 0) keep the category in the list.
+                        if (@group.Id <= 0)
+                            return false;
+
+                        // Otherwise only the enabled flag decides.
+                        return !@group.IsEnabled;
+                    });
+                });
+
+                // わずかな待機時間を入れて心証をよくする
+                await Task.Delay(300);
+
+                // リストをデータベースに格納
+                await CacheOwnCoursesAsync(false, userCourses, cancellationToken);
+
+                // The refreshed rows are read on the next call through the active key, not
+                // returned from here.
+                return null;
+            }).ConfigureAwait(false))
+            .DataOrNull;
+
+            // キャッシュしていない分については強制的に取り直す
+            if (activeCourses == null && fetchCourses == null)
+            {
+                // Both keys are cleared so the reload below runs its factory now, not a throttled
+                // result.
+                Cacheable.Clear(activeCacheKey);
+                Cacheable.Clear(fetchCacheKey);
+
+                // No CacheTime is given here; only the key and AllowsExpired are set. The list
+                // built here is stored under the active key.
+                activeCourses = (await Cacheable.TryGetAsync<LocalCourseGroupView[]>(new CacheParameters
+                {
+                    CacheKey = activeCacheKey,
+                    AllowsExpired = true
+                },
+                async () =>
+                {
+                    // この人がアクセスできるコースを取得する
+                    var courses = await _remoteClientService.TryListActiveCoursesForTeacherAsync(
+                        _signedInUser,
+                        ListActiveCoursesRequestType.CacheOrNoCache,
+                        cancellationToken
+                    ).ConfigureAwait(false);
+
+                    // Here the whole server result is written in one transaction, instead of row
+                    // by row.
+                    using (var connection = await _signedInUser.OpenSQLiteConnectionAsync())
+                    {
+                        // Subjects by remote id. A subject listed under several categories is
+                        // merged into one entry.
+                        var subjects = new Dictionary<long, LocalSubject>(); // 更新したものをマージ
+                        // Classes by remote id, merged the same way as subjects.
+                        var groups = new Dictionary<long, LocalUserGroup>(); // 更新したものをマージ
+                        // Only categories not yet in the database are added here. Only these are
+                        // written and returned below.
+                        var categories = new Dictionary<long, LocalCourseCategory>(); // ここから記録を拾う
+
+                        // データを列挙
+                        int addedSubjectCount = 0;
+                        int addedGroupCount = 0;
+                        {
+                            // Sorted by name, descending, to match the order used for the refresh
+                            // query.
+                            var remoteCategories = (
+                                from category in courses
+                                orderby category.Name descending
+                                select category
+                            );
+
+                            // コース項目を作成
+                            foreach (var remoteCategory in remoteCategories)
+                            {
+                                // The remote category id is the local key.
+                                var remoteCategoryId = remoteCategory.Id;
+                                // Categories that already exist are updated in memory but are not
+                                // put into the categories map.
+                                var localCategory = connection.Find<LocalCourseCategory>(remoteCategoryId);
+                                if (localCategory == null)
+                                {
+                                    // New categories start with empty group and subject sets,
+                                    // which the matching below fills in.
+                                    localCategory = new LocalCourseCategory();
+                                    localCategory.RemoteCourseCategoryId = remoteCategoryId;
+                                    localCategory.GroupSet = new LongSet();
+                                    localCategory.SubjectSet = new LongSet();
+                                    // Marked as cached at creation, so CacheOwnCoursesAsync later
+                                    // skips the delete step for them.
+                                    localCategory.LocalCachedAt = DateTimeOffset.Now;
+                                    categories[remoteCategoryId] = localCategory;
+                                }
+                                localCategory.CourseCategoryName = remoteCategory.Name;
+                                // Applied to both new and existing categories.
+                                UpdateCourseInfo(localCategory, remoteCategory);
+                            }
+
+                            // コースに属する教科
+                            foreach (var remoteSubject in courses.SelectMany(category => category.Subjects))
+                            {
+                                // キャッシュを取得
+                                var remoteSubjectId = remoteSubject.Id;
+                                // The map is checked first, so a subject listed twice is fetched
+                                // once and updated twice.
+                                var localSubject = subjects.GetOrNull(remoteSubjectId);
+                                // On a miss the database row is used, so local-only fields are
+                                // kept.
+                                if (localSubject == null)
+                                {
+                                    // データベースから取得
+                                    localSubject = connection.Find<LocalSubject>(remoteSubjectId);
+                                }
+                                // The remote values are merged into the existing object.
+                                if (localSubject != null)
+                                {
+                                    // 情報をマージ
+                                    UpdateSubjectInfo(localSubject, remoteSubject);
+                                }
+                                else
+                                {
+                                    // 新しい情報を区別
+                                    localSubject = new LocalSubject();
+                                    // Base fields are initialized before the remote values are
+                                    // copied in.
+                                    localSubject.InitializeBase();
+                                    UpdateSubjectInfo(localSubject, remoteSubject);
+                                }
+                                // The last remote occurrence of a subject id wins.
+                                subjects[remoteSubjectId] = localSubject;
+                                // Counts every subject occurrence, duplicates included. Example:
+                                // one subject in 3 categories counts 3.
+                                ++addedSubjectCount;
+                            }
+
+                            // コースに属するクラス
+                            foreach (var remoteGroup in courses.SelectMany(category => category.Groups))
+                            {
+                                // クラスなしはクラスのリストに含めない
+                                var remoteGroupId = remoteGroup.Id;
+                                // Ids of zero or less mean "no class" and are skipped.
+                                if (remoteGroupId <= 0)
+                                    continue;
+
+                                // キャッシュを取得
+                                var localGroup = groups.GetOrNull(remoteGroupId);
+                                // Falls back to the stored row on a miss.
+                                if (localGroup == null)
+                                {
+                                    // データベースから取得
+                                    localGroup = connection.Find<LocalUserGroup>(remoteGroupId);
+                                }
+                                // Stored or already-merged classes get the remote values merged
+                                // in.
+                                if (localGroup != null)
+                                {
+                                    // 情報をマージ
+                                    UpdateClassInfo(localGroup, remoteGroup);
+                                }
+                                else
+                                {
+                                    // 新しい情報を区別
+                                    localGroup = new LocalUserGroup();
+                                    // New classes are initialized first.
+                                    localGroup.InitializeBase();
+                                    UpdateClassInfo(localGroup, remoteGroup);
+                                }
+                                // The last occurrence of a class id wins.
+                                groups[remoteGroupId] = localGroup;
+                                // Counts occurrences, including repeats across categories.
+                                ++addedGroupCount;
+                            }
+
+                            // 関連するコースごとにクラスを振り分ける
+                            foreach (var group in groups.Values)
+                            {
+                                // Matches by id. A class that occurs in several remote categories
+                                // is added to each of those that is in the map.
+                                long groupId = group.Id;
+                                // Every remote group is scanned for every local group, so the work
+                                // grows with groups × groups.
+                                foreach (var remoteGroup in courses.SelectMany(category => category.Groups))
+                                {
+                                    // 対象ではないか
+                                    if (remoteGroup.Id != groupId)
+                                        continue;
+
+                                    // 存在しないコースか
+                                    long categoryId = remoteGroup.CourseCategoryId;
+                                    LocalCourseCategory category;
+                                    // Categories that already existed in the database are not in
+                                    // the map, so their classes are not linked here.
+                                    if (!categories.TryGetValue(categoryId, out category))
+                                        continue;
+
+                                    // このグループが教師のもの
+                                    category.AddUserGroup(group);
+
+                                    // 同じコース内から探す
+                                    var remoteSubjectByUri = courses.SelectMany(c => c.Subjects)
+                                        .ToLookup(s => new Uri(s.WebsiteUri), s => s);
+
+                                    // 対応する教科
+                                    foreach (var webTag in remoteGroup.Tags)
+                                    {
+                                        RemoteSubject remoteSubject;
+                                        // A tag whose URI matches no subject is skipped.
+                                        if (!remoteSubjectByUri[new Uri(webTag.Uri)].Any())
+                                            continue;
+                                        // When several subjects share a URI, the first one in the
+                                        // lookup is linked.
+                                        remoteSubject = remoteSubjectByUri[new Uri(webTag.Uri)].First();
+
+                                        // 見つけたものを登録
+                                        var localSubject = subjects.GetOrNull(remoteSubject.Id);
+                                        // Only subjects collected above are linked.
+                                        if (localSubject != null)
+                                            category.AddSubject(localSubject);
+                                    }
+                                }
+                            }
+                        }
+                        // Example: 4 class occurrences, 6 subject occurrences and 2 new categories
+                        // log "Added 4 classes on 6 subjects 2 courses".
+                        Trace.WriteLine(
+                            ("Added {0} classes on {1} subjects {2} courses").FormatInvariant(addedGroupCount, addedSubjectCount, categories.Count)
+                        );
+
+                        // データを反映
+                        var wroteSQLite = false;
+                        {
+                            // Opened even when there is nothing to write. The commit runs only if
+                            // some row was written.
+                            connection.StartTransaction();
+                            foreach (var category in categories.Values)
+                            {
+                                // ForceUpdate is used for every entity, new or existing, so
+                                // categories are written first, then classes, then subjects.
+                                ForceUpdate(connection, category);
+                                wroteSQLite = true;
+                            }
+                            foreach (var group in groups.Values)
+                            {
+                                ForceUpdate(connection, group);
+                                wroteSQLite = true;
+                            }
+                            foreach (var subject in subjects.Values)
+                            {
+                                ForceUpdate(connection, subject);
+                                wroteSQLite = true;
+                            }
+                            // With no rows, the transaction is left open and ends when the
+                            // connection is disposed.
+                            if (wroteSQLite)
+                            {
+                                // A cancel just before the commit discards every write of this
+                                // pass.
+                                cancellationToken.ThrowIfCancellationRequested();
+                                connection.Commit();
+                            }
+                        }
+
+                        // クラス一覧のデータ確認 : データベースを利用
+                        {
+                            // Built from the in-memory maps just written, not read back from the
+                            // database.
+                            var localCourses = new List<LocalCourseGroupView>();
+                            foreach (var category in categories.Values)
+                            {
+                                List<LocalSubjectView> courseSubjects;
+                                {
+                                    // The subject ids recorded on the category by the matching
+                                    // above.
+                                    var localSubjects = category.CourseSubjectList;
+                                    if (localSubjects != null)
+                                    {
+                                        // Same filter and order as the local read: enabled
+                                        // subjects, by name, then by URI.
+                                        courseSubjects = (
+                                            from localSubjectId in localSubjects
+                                            let localSubject = subjects.GetOrNull(localSubjectId)
+                                            where localSubject != null
+                                            where localSubject.IsCourseEnabled
+                                            orderby
+                                                localSubject.SubjectName,
+                                                localSubject.WebsiteUri
+                                            select new LocalSubjectView(localSubject)
+                                        ).ToList();
+                                    }
+                                    else
+                                    {
+                                        courseSubjects = new List<LocalSubjectView>();
+                                    }
+                                }
+
+                                List<LocalUserGroupView> courseGroups;
+                                {
+                                    var localGroups = category.CourseUserGroupList;
+                                    if (localGroups != null)
+                                    {
+                                        // Own list: all enabled classes.
+                                        if (isOwn)
+                                        {
+                                            courseGroups = (
+                                                from localGroupId in localGroups
+                                                let localGroup = groups.GetOrNull(localGroupId)
+                                                where localGroup != null
+                                                where localGroup.IsCourseEnabled
+                                                orderby
+                                                    localGroup.CourseCategoryName,
+                                                    localGroup.GroupName
+                                                select new LocalUserGroupView(localGroup)
+                                            ).ToList();
+                                        }
+                                        else
+                                        {
+                                            // Other list: enabled classes not taught by the
+                                            // signed-in user.
+                                            courseGroups = (
+                                                from localGroupId in localGroups
+                                                let localGroup = groups.GetOrNull(localGroupId)
+                                                where localGroup != null
+                                                where localGroup.IsCourseEnabled
+                                                where localGroup.TeacherUserId != user.Id
+                                                orderby
+                                                    localGroup.CourseCategoryName,
+                                                    localGroup.GroupName
+                                                select new LocalUserGroupView(localGroup)
+                                            ).ToList();
+                                        }
+                                    }
+                                    else
+                                    {
+                                        courseGroups = new List<LocalUserGroupView>();
+                                    }
+                                }
+
+                                // Unlike the local read, empty categories are not filtered out and
+                                // the list is not sorted by name.
+                                localCourses.Add(new LocalCourseGroupView(category, courseGroups, courseSubjects));
+                            }
+                            return new TimeBoundData<LocalCourseGroupView[]>(localCourses.ToArray());
+                        }
+                    }
+                }).ConfigureAwait(false))
+                .DataOrNull;
+            }
+
+            // 古い方を返す
+            if (activeCourses == null)
+            {
+                // The fetch entry only has data if a list was stored under its key by some other
+                // path.
+                if (fetchCourses != null)
+                    return fetchCourses;
+                // Nothing local and nothing from the server.
+                throw new KeyNotFoundException("No local cache found.");
+            }
+            return activeCourses;
+        }
+
+        /// <summary>
+        /// Refreshes the teacher's own active courses in the database. It always returns null;
+        /// callers read the result through ListOwnCoursesAsync. A 403 raises
+        /// SignedInTokenExpiredException.
+        /// </summary>
+        private async Task<IReadOnlyCollection<LocalCourseGroupView>> TryUpdateAndListOwnCoursesForTeacherAsync(CancellationToken cancellationToken)
+        {
+            // Returns null instead of throwing when no one is signed in.
+            var user = _signedInUser.PersonalUser;
+            if (user == null)
+                return null;
+
+            // キャッシュして返す
+            List<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>> userCourses;
+            // Only WebException is caught here.
+            try
+            {
+                // この人がアクセスできるコースを取得する
+                var courses = await _remoteClientService.TryListActiveCoursesForTeacherAsync(
+                    _signedInUser,
+                    ListActiveCoursesRequestType.CacheOrNoCache,
+                    cancellationToken
+                ).ConfigureAwait(false);
+
+                // この人が受講者として受講できるコース一覧（公開されている一般のコース）
+                userCourses = courses.GetTeacherSchoolCourses(user).ToList();
+
+                Trace.WriteLine(
+                    ("Teacher own {0} courses").FormatInvariant(userCourses.Count)
+                );
+            }
+            catch (WebException ex)
+            {
+                // Errors without a response are treated as plain failures.
+                var response = ex.Response as HttpWebResponse;
+                if (response != null)
+                {
+                    // 403 means the token has expired.
+                    if (response.StatusCode == HttpStatusCode.Forbidden)
+                        throw new SignedInTokenExpiredException(ex.Message, ex);
+                }
+
+                // Other web errors leave the cache as it is.
+                return null;
+            }
+
+            // わずかな待機時間を入れて心証をよくする
+            await Task.Delay(300);
+        
+            // リストをデータベースに格納
+            await CacheOwnCoursesAsync(false, userCourses, cancellationToken);
+            // Null both on success and on failure, so the return value carries no status.
+            return null;
+        }
+
+        /// <summary>
+        /// Refreshes the teacher's courses that include colleagues' classes. It always returns
+        /// null.
+        /// </summary>
+        private async Task<IReadOnlyCollection<LocalCourseGroupView>> TryUpdateAndListOtherCoursesForTeacherAsync(CancellationToken cancellationToken)
+        {
+            // Null when no one is signed in.
+            var user = _signedInUser.PersonalUser;
+            if (user == null)
+                return null;
+
+            // キャッシュして返す
+            List<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>> userCourses;
+            // Only WebException is caught.
+            try
+            {
+                // この人がアクセスできるコースを取得する
+                var courses = await _remoteClientService.TryListActiveCoursesForTeacherAsync(
+                    _signedInUser,
+                    ListActiveCoursesRequestType.CacheOrNoCache,
+                    cancellationToken
+                ).ConfigureAwait(false);
+
+                // この人が受講者として受講できるコース一覧（公開されている一般のコース）
+                userCourses = courses.GetTeacherSchoolCourses(user).Where(course =>
+                        {
+                            // A course is kept when at least one class is not the user's own, has
+                            // a real id and is enabled. Example: classes {own, other disabled,
+                            // other id 7 enabled} keep the course.
+                            return course.Groups.Any(group =>
+                                {
+                                    return !group.IsTeacherUser && group.Id > 0 && group.IsEnabled;
+                                }
+                            );
+                        }
+                ).ToList();
+
+                Trace.WriteLine(
+                    ("Teacher others {0} courses").FormatInvariant(userCourses.Count)
+                );
+            }
+            catch (WebException ex)
+            {
+                // Errors without a response are treated as plain failures.
+                var response = ex.Response as HttpWebResponse;
+                if (response != null)
+                {
+                    // 403 is turned into token expiry.
+                    if (response.StatusCode == HttpStatusCode.Forbidden)
+                        throw new SignedInTokenExpiredException(ex.Message, ex);
+                }
+
+                // Other web errors return null.
+                return null;
+            }
+
+            // わずかな待機時間を入れて心証をよくする
+            await Task.Delay(300);
+        
+            // リストをデータベースに格納
+            await CacheOwnCoursesAsync(false, userCourses, cancellationToken);
+            // Always null; the data is read through ListOtherCoursesAsync.
+            return null;
+        }
+
+        /// <summary>
+        /// Student version of the course list. It uses the "Own" keys that the teacher own-list
+        /// also uses, so both roles share those cache entries under the same keys. There is no
+        /// own/other split.
+        /// </summary>
+        private async Task<IReadOnlyCollection<LocalCourseGroupView>> ListCoursesForStudentAsync(CancellationToken cancellationToken)
+        {
+            // Throws when no one is signed in.
+            var user = _signedInUser.PersonalUser;
+            if (user == null)
+                throw new UnauthorizedAccessException();
+
+            // 結果を出力 : 連続して呼び出されないようにする
+            const string cacheKey = "Services.UserContext.ListCoursesAsync/";
+
+            // Same key text as the teacher own-active key.
+            string activeCacheKey = (cacheKey + "OwnActive");
+            // 1/3 second throttle, with expired results allowed.
+            var activeCourses = (await Cacheable.TryGetAsync<LocalCourseGroupView[]>(new CacheParameters
+            {
+                CacheKey = activeCacheKey,
+                CacheTime = TimeSpan.FromSeconds(1 / 3.0),
+                AllowsExpired = true
+            },
+            async () =>
+            {
+                // The database read runs on the thread pool.
+                var data = await Task.Run(async delegate
+                {
+                    using (var connection = await _signedInUser.OpenSQLiteConnectionAsync())
+                    {
+                        // Active categories only.
+                        var localCourseCategories = connection.Table<LocalCourseCategory>()
+                            .Where(category => category.IsArchive == false)
+                            .ToDictionary(category => category.RemoteCourseCategoryId);
+
+                        // Full tables, matched by id below.
+                        var localSubjects = connection.Table<LocalSubject>().ToDictionary(subject => subject.Id);
+                        var localGroups = connection.Table<LocalUserGroup>().ToDictionary(group => group.Id);
+
+                        // All three tables must be non-empty for a cached list to count.
+                        bool dataPresent = localCourseCategories.Any()
+                        && localSubjects.Any()
+                        && localGroups.Any();
+
+                        return new
+                        {
+                            LocalCourseCategories = localCourseCategories,
+                            LocalSubjects = localSubjects,
+                            LocalGroups = localGroups,
+                            IsDataPresent = dataPresent
+                        };
+                    }
+                }).ConfigureAwait(false);
+
+                // Without local data the factory returns null.
+                if (data.IsDataPresent)
+                {
+                    // Cancellation is checked after the read.
+                    cancellationToken.ThrowIfCancellationRequested();
+
+                    // コースを取得する
+                    var courseGroupViews = data.LocalCourseCategories
+                        .Select(p => p.Value)
+                        .Select(category =>
+                        {
+                            // コースに属する教科
+                            List<LocalSubjectView> courseSubjects;
+                            {
+                                // Subject ids stored on the category.
+                                var localSubjects = category.CourseSubjectList;
+                                if (localSubjects != null)
+                                {
+                                    // Enabled subjects, by name, then by URI.
+                                    courseSubjects = (
+                                        from localSubjectId in localSubjects
+                                        let localSubject = data.LocalSubjects.GetOrNull(localSubjectId)
+                                        where localSubject != null
+                                        where localSubject.IsCourseEnabled
+                                        orderby
+                                            localSubject.SubjectName,
+                                            localSubject.WebsiteUri
+                                        select new LocalSubjectView(localSubject)
+                                    ).ToList();
+                                }
+                                else
+                                {
+                                    courseSubjects = new List<LocalSubjectView>();
+                                }
+                            }
+
+                            // コースに属するクラス
+                            List<LocalUserGroupView> courseGroups;
+                            {
+                                // Class ids stored on the category.
+                                var localGroups = category.CourseUserGroupList;
+                                if (localGroups != null)
+                                {
+                                    // Students see every enabled class; no teacher filter applies.
+                                    courseGroups = (
+                                        from localGroupId in localGroups
+                                        let localGroup = data.LocalGroups.GetOrNull(localGroupId)
+                                        where localGroup != null
+                                        where localGroup.IsCourseEnabled
+                                        orderby
+                                            localGroup.CourseCategoryName,
+                                            localGroup.GroupName
+                                        select new LocalUserGroupView(localGroup)
+                                    ).ToList();
+                                }
+                                else
+                                {
+                                    courseGroups = new List<LocalUserGroupView>();
+                                }
+                            }
+
+                            // Categories without classes are dropped by the filter that follows.
+                            return new LocalCourseGroupView(category, courseGroups, courseSubjects);
+                        })
+                        .Where(courseGroup => courseGroup.HasClasses)
+                        .OrderBy(courseGroup => courseGroup.CourseCategoryName)
+                        .ToList();
+
+                    // 確認して終わる
+                    return new TimeBoundData<LocalCourseGroupView[]>(courseGroupViews.ToArray());
+                }
+                else
+                {
+                    // Null marks "no local data".
+                    return null;
+                }
+            }).ConfigureAwait(false))
+            .DataOrNull;
+
+            // Throttles the student refresh under its own key.
+            string fetchCacheKey = (cacheKey + "OwnFetch");
+            // This factory returns null, so fetchCourses stays null from this path.
+            var fetchCourses = (await Cacheable.TryGetAsync<LocalCourseGroupView[]>(new CacheParameters
+            {
+                CacheKey = fetchCacheKey,
+                CacheTime = TimeSpan.FromSeconds(1 / 3.0),
+                AllowsExpired = true
+            },
+            async () =>
+            {
+                // The result is ignored. A failed refresh only shows as missing local data on the
+                // next call.
+                await TryUpdateCoursesForStudentAsync(false, cancellationToken);
+                // The refreshed rows are read through the active key on a later call.
+                return null;
+            }).ConfigureAwait(false))
+            .DataOrNull;
+
+            // キャッシュしていない分については強制的に取り直す
+            if (activeCourses == null && fetchCourses == null)
+            {
+                // Both keys are cleared so the forced load runs now.
+                Cacheable.Clear(activeCacheKey);
+                Cacheable.Clear(fetchCacheKey);
+
+                // Stored under the active key with no CacheTime set.
+                var coursesFromRemote = (await Cacheable.TryGetAsync<LocalCourseGroupView[]>(new CacheParameters
+                {
+                    CacheKey = activeCacheKey,
+                    AllowsExpired = true
+                },
+                async () =>
+                {
+                    // この人がアクセスできるコースを取得する
+                    var courses = await _remoteClientService.TryListActiveCoursesForStudentAsync(
+                        _signedInUser,
+                        ListActiveCoursesRequestType.NoCache,
+                        cancellationToken
+                    ).ConfigureAwait(false);
+
+                    // One transaction for the whole result.
+                    using (var connection = await _signedInUser.OpenSQLiteConnectionAsync())
+                    {
+                        // Subjects by remote id, merged across categories.
+                        var subjects = new Dictionary<long, LocalSubject>(); // 更新したものをマージ
+                        // Classes by remote id, merged across categories.
+                        var groups = new Dictionary<long, LocalUserGroup>(); // 更新したものをマージ
+                        // Only categories new to the database.
+                        var categories = new Dictionary<long, LocalCourseCategory>(); // ここから記録を拾う
+
+                        // データを列挙
+                        int addedSubjectCount = 0;
+                        int addedGroupCount = 0;
+                        {
+                            // Sorted by name, descending.
+                            var remoteCategories = (
+                                from category in courses
+                                orderby category.Name descending
+                                select category
+                            );
+
+                            // コース項目を作成
+                            foreach (var remoteCategory in remoteCategories)
+                            {
+                                // Remote id equals local key.
+                                var remoteCategoryId = remoteCategory.Id;
+                                // Existing categories are updated in memory only.
+                                var localCategory = connection.Find<LocalCourseCategory>(remoteCategoryId);
+                                if (localCategory == null)
+                                {
+                                    // New categories start with empty sets. Unlike the teacher
+                                    // path, no classes or subjects are linked to them afterwards.
+                                    localCategory = new LocalCourseCategory();
+                                    localCategory.RemoteCourseCategoryId = remoteCategoryId;
+                                    localCategory.GroupSet = new LongSet();
+                                    localCategory.SubjectSet = new LongSet();
+                                    // Marked as cached at creation.
+                                    localCategory.LocalCachedAt = DateTimeOffset.Now;
+                                    categories[remoteCategoryId] = localCategory;
+                                }
+                                localCategory.CourseCategoryName = remoteCategory.Name;
+                                // Applied to new and existing categories.
+                                UpdateCourseInfo(localCategory, remoteCategory);
+                            }
+
+                            // コースに属する教科
+                            foreach (var remoteSubject in courses.SelectMany(category => category.Subjects))
+                            {
+                                // キャッシュを取得
+                                var remoteSubjectId = remoteSubject.Id;
+                                // Map first, so repeats merge into one object.
+                                var localSubject = subjects.GetOrNull(remoteSubjectId);
+                                // Database row on a miss.
+                                if (localSubject == null)
+                                {
+                                    // データベースから取得
+                                    localSubject = connection.Find<LocalSubject>(remoteSubjectId);
+                                }
+                                // Merge remote values.
+                                if (localSubject != null)
+                                {
+                                    // 情報をマージ
+                                    UpdateSubjectInfo(localSubject, remoteSubject);
+                                }
+                                else
+                                {
+                                    // 新しい情報を区別
+                                    localSubject = new LocalSubject();
+                                    // Initialize a new subject.
+                                    localSubject.InitializeBase();
+                                    UpdateSubjectInfo(localSubject, remoteSubject);
+                                }
+                                // The last occurrence wins.
+                                subjects[remoteSubjectId] = localSubject;
+                                // Counts occurrences.
+                                ++addedSubjectCount;
+                            }
+
+                            // コースに属するクラス
+                            foreach (var remoteGroup in courses.SelectMany(category => category.Groups))
+                            {
+                                // クラスなしはクラスのリストに含めない
+                                var remoteGroupId = remoteGroup.Id;
+                                // Ids of zero or less are skipped.
+                                if (remoteGroupId <= 0)
+                                    continue;
+
+                                // キャッシュを取得
+                                var localGroup = groups.GetOrNull(remoteGroupId);
+                                // Database row on a miss.
+                                if (localGroup == null)
+                                {
+                                    // データベースから取得
+                                    localGroup = connection.Find<LocalUserGroup>(remoteGroupId);
+                                }
+                                // Merge remote values.
+                                if (localGroup != null)
+                                {
+                                    // 情報をマージ
+                                    UpdateClassInfo(localGroup, remoteGroup);
+                                }
+                                else
+                                {
+                                    // 新しい情報を区別
+                                    localGroup = new LocalUserGroup();
+                                    // Initialize a new class.
+                                    localGroup.InitializeBase();
+                                    UpdateClassInfo(localGroup, remoteGroup);
+                                }
+                                // The last occurrence wins.
+                                groups[remoteGroupId] = localGroup;
+                                // Counts occurrences.
+                                ++addedGroupCount;
+                            }
+                        }
+                        // Trace counts, the same format as the teacher path.
+                        Trace.WriteLine(
+                            ("Added {0} classes on {1} subjects {2} courses").FormatInvariant(addedGroupCount, addedSubjectCount, categories.Count)
+                        );
+
+                        // データを反映
+                        var wroteSQLite = false;
+                        {
+                            // Opened always; committed only if something was written.
+                            connection.StartTransaction();
+                            foreach (var category in categories.Values)
+                            {
+                                // Categories are written first, then classes, then subjects.
+                                ForceUpdate(connection, category);
+                                wroteSQLite = true;
+                            }
+                            foreach (var group in groups.Values)
+                            {
+                                ForceUpdate(connection, group);
+                                wroteSQLite = true;
+                            }
+                            foreach (var subject in subjects.Values)
+                            {
+                                ForceUpdate(connection, subject);
+                                wroteSQLite = true;
+                            }
+                            // An empty result leaves the transaction uncommitted.
+                            if (wroteSQLite)
+                            {
+                                // A cancel here discards the whole pass.
+                                cancellationToken.ThrowIfCancellationRequested();
+                                connection.Commit();
+                            }
+                        }
+
+                        // クラス一覧のデータ確認 : データベースを利用
+                        {
+                            // Built from memory, not from the database.
+                            var localCourses = new List<LocalCourseGroupView>();
+                            foreach (var category in categories.Values)
+                            {
+                                List<LocalSubjectView> courseSubjects;
+                                {
+                                    // Subject ids on the category.
+                                    var localSubjects = category.CourseSubjectList;
+                                    if (localSubjects != null)
+                                    {
+                                        // Enabled subjects, by name, then by URI.
+                                        courseSubjects = (
+                                            from localSubjectId in localSubjects
+                                            let localSubject = subjects.GetOrNull(localSubjectId)
+                                            where localSubject != null
+                                            where localSubject.IsCourseEnabled
+                                            orderby
+                                                localSubject.SubjectName,
+                                                localSubject.WebsiteUri
+                                            select new LocalSubjectView(localSubject)
+                                        ).ToList();
+                                    }
+                                    else
+                                    {
+                                        courseSubjects = new List<LocalSubjectView>();
+                                    }
+                                }
+
+                                List<LocalUserGroupView> courseGroups;
+                                {
+                                    // Class ids on the category.
+                                    var localGroups = category.CourseUserGroupList;
+                                    if (localGroups != null)
+                                    {
+                                        // Every enabled class, no teacher filter.
+                                        courseGroups = (
+                                            from localGroupId in localGroups
+                                            let localGroup = groups.GetOrNull(localGroupId)
+                                            where localGroup != null
+                                            where localGroup.IsCourseEnabled
+                                            orderby
+                                                localGroup.CourseCategoryName,
+                                                localGroup.GroupName
+                                            select new LocalUserGroupView(localGroup)
+                                        ).ToList();
+                                    }
+                                    else
+                                    {
+                                        courseGroups = new List<LocalUserGroupView>();
+                                    }
+                                }
+
+                                // Not filtered by HasClasses, and not sorted.
+                                localCourses.Add(new LocalCourseGroupView(category, courseGroups, courseSubjects));
+                            }
+                            // Stored under the active key.
+                            return new TimeBoundData<LocalCourseGroupView[]>(localCourses.ToArray());
+                        }
+                    }
+                }).ConfigureAwait(false))
+                .DataOrNull;
+
+                // The forced load result is returned directly.
+                if (coursesFromRemote != null)
+                    return coursesFromRemote;
+
+                // Thrown when the forced load produced nothing.
+                throw new KeyNotFoundException("No local cache found.");
+            }
+
+            // 古い方を返す
+            if (activeCourses == null)
+            {
+                // Fetch data only exists if stored by another path.
+                if (fetchCourses != null)
+                    return fetchCourses;
+                // No list from any source.
+                throw new KeyNotFoundException("No local cache found.");
+            }
+            return activeCourses;
+        }
+
+        /// <summary>
+        /// Refreshes the student's active courses. It returns null whether the refresh succeeded or
+        /// not.
+        /// </summary>
+        private async Task<IReadOnlyCollection<LocalCourseGroupView>> TryUpdateAndListOwnCoursesForStudentAsync(CancellationToken cancellationToken)
+        {
+            // The result only decides which null is returned.
+            if (!await TryUpdateCoursesForStudentAsync(false, cancellationToken).ConfigureAwait(false))
+                return null;
+
+            // キャッシュして返す
+            return null;
+        }
+
+        /// <summary>
+        /// Archive list for one year, for teachers. isOwn works the same as for active lists. It
+        /// reads the local database only and throws KeyNotFoundException when nothing is there.
+        /// </summary>
+        private async Task<IReadOnlyCollection<LocalCourseGroupView>> ListArchiveCoursesForTeacherAsync(string year, bool isOwn, CancellationToken cancellationToken)
+        {
+            // Throws when no one is signed in.
+            var user = _signedInUser.PersonalUser;
+            if (user == null)
+                throw new UnauthorizedAccessException();
+
+            // 結果を出力 : 連続して呼び出されないようにする
+            const string cacheKey = "Services.UserContext.ListCoursesAsync/";
+            // Own and other archive lists use separate keys. The year is not part of the key, so
+            // within 1/3 second a second year can get the first year's result.
+            string archiveCacheKey = cacheKey + ((isOwn == true) ? "OwnArchive" : "OtherArchive");
+            // 1/3 second throttle, with expired results allowed.
+            var archiveCourses = (await Cacheable.TryGetAsync<LocalCourseGroupView[]>(new CacheParameters
+            {
+                CacheKey = archiveCacheKey,
+                CacheTime = TimeSpan.FromSeconds(1 / 3.0),
+                AllowsExpired = true
+            },
+            async () =>
+            {
+                // Read on the thread pool.
+                var data = await Task.Run(async delegate
+                {
+                    using (var connection = await _signedInUser.OpenSQLiteConnectionAsync())
+                    {
+                        // Archived categories only.
+                        var localCourseCategories = connection.Table<LocalCourseCategory>()
+                            .Where(category => category.IsArchive == true)
+                            .ToDictionary(category => category.RemoteCourseCategoryId);
+
+                        // Full tables, matched by id.
+                        var localSubjects = connection.Table<LocalSubject>().ToDictionary(subject => subject.Id);
+                        var localGroups = connection.Table<LocalUserGroup>().ToDictionary(group => group.Id);
+
+                        // All three tables must hold rows.
+                        bool dataPresent = localCourseCategories.Any()
+                        && localSubjects.Any()
+                        && localGroups.Any();
+
+                        return new
+                        {
+                            LocalCourseCategories = localCourseCategories,
+                            LocalSubjects = localSubjects,
+                            LocalGroups = localGroups,
+                            IsDataPresent = dataPresent
+                        };
+                    }
+                }).ConfigureAwait(false);
+
+                // No local data gives null and then an exception.
+                if (data.IsDataPresent)
+                {
+                    // Cancellation is checked after the read.
+                    cancellationToken.ThrowIfCancellationRequested();
+
+                    // コースを取得する
+                    var courseGroupViews = (from category in data.LocalCourseCategories.Select(p => p.Value)
+                        where category.ArchiveYear == year
+                        select category
+                    ).Select(category =>
+                    {
+                        // コースに属する教科
+                        List<LocalSubjectView> courseSubjects;
+                        {
+                            // Subject ids on the category.
+                            var localSubjects = category.CourseSubjectList;
+                            if (localSubjects != null)
+                            {
+                                // Enabled subjects, by name, then by URI.
+                                courseSubjects = (
+                                    from localSubjectId in localSubjects
+                                    let localSubject = data.LocalSubjects.GetOrNull(localSubjectId)
+                                    where localSubject != null
+                                    where localSubject.IsCourseEnabled
+                                        orderby
+                                            localSubject.SubjectName,
+                                            localSubject.WebsiteUri
+                                    select new LocalSubjectView(localSubject)
+                                ).ToList();
+                            }
+                            else
+                            {
+                                courseSubjects = new List<LocalSubjectView>();
+                            }
+                        }
+
+                        // コースに属するクラス
+                        List<LocalUserGroupView> courseGroups;
+                        {
+                            // Class ids on the category.
+                            var localGroups = category.CourseUserGroupList;
+                            if (localGroups != null)
+                            {
+                                // Own: all enabled classes.
+                                if (isOwn)
+                                {
+                                    courseGroups = (
+                                        from localGroupId in localGroups
+                                        let localGroup = data.LocalGroups.GetOrNull(localGroupId)
+                                        where localGroup != null
+                                        where localGroup.IsCourseEnabled
+                                        orderby
+                                            localGroup.CourseCategoryName,
+                                            localGroup.GroupName
+                                        select new LocalUserGroupView(localGroup)
+                                    ).ToList();
+                                }
+                                else
+                                {
+                                    // Other: enabled classes not taught by the signed-in user.
+                                    courseGroups = (
+                                        from localGroupId in localGroups
+                                        let localGroup = data.LocalGroups.GetOrNull(localGroupId)
+                                        where localGroup != null
+                                        where localGroup.IsCourseEnabled
+                                        where localGroup.TeacherUserId != user.Id
+                                        orderby
+                                            localGroup.CourseCategoryName,
+                                            localGroup.GroupName
+                                        select new LocalUserGroupView(localGroup)
+                                    ).ToList();
+                                }
+                            }
+                            else
+                            {
+                                courseGroups = new List<LocalUserGroupView>();
+                            }
+                        }
+
+                        // Empty categories are removed by the filter that follows.
+                        return new LocalCourseGroupView(category, courseGroups, courseSubjects);
+                    })
+                    .Where(courseGroup => courseGroup.HasClasses)
+                    .OrderBy(courseGroup => courseGroup.CourseCategoryName)
+                    .ToList();
+
+                    // 確認して終わる
+                    return new TimeBoundData<LocalCourseGroupView[]>(courseGroupViews.ToArray());
+                }
+
+                // Null leads to the KeyNotFoundException below.
+                return null;
+            }).ConfigureAwait(false))
+            .DataOrNull;
+
+            // There is no server fallback here; callers refresh first through the TryUpdate
+            // method.
+            if (archiveCourses == null)
+                throw new KeyNotFoundException("No local cache found.");
+
+            return archiveCourses;
+        }
+
+        /// <summary>
+        /// Refreshes the teacher's own archived courses for a year. It always returns null.
+        /// </summary>
+        private async Task<IReadOnlyCollection<LocalCourseGroupView>> TryUpdateAndListArchiveOwnCoursesForTeacherAsync(string year, CancellationToken cancellationToken)
+        {
+            // Null when no one is signed in.
+            var user = _signedInUser.PersonalUser;
+            if (user == null)
+                return null;
+
+            // キャッシュして返す
+            List<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>> userCourses;
+            // Only WebException is caught.
+            try
+            {
+                // この人がアクセスできるコースを取得する
+                var courses = await _remoteClientService.TryListArchiveCoursesForTeacherAsync(
+                    _signedInUser,
+                    ListArchiveCoursesRequestType.CacheOrNoCache,
+                    cancellationToken
+                ).ConfigureAwait(false);
+
+                // この人が受講者として受講できるコース一覧（公開されている一般のコース）
+                userCourses = courses.GetTeacherSchoolCourses(year, user).ToList();
+
+                Trace.WriteLine(
+                    ("Archive teacher own {0} courses").FormatInvariant(userCourses.Count)
+                );
+            }
+            catch (WebException ex)
+            {
+                // Errors without a response are plain failures.
+                var response = ex.Response as HttpWebResponse;
+                if (response != null)
+                {
+                    // 403 means the token has expired.
+                    if (response.StatusCode == HttpStatusCode.Forbidden)
+                        throw new SignedInTokenExpiredException(ex.Message, ex);
+                }
+
+                // Other web errors return null.
+                return null;
+            }
+
+            // わずかな待機時間を入れて心証をよくする
+            await Task.Delay(300);
+        
+            // リストをデータベースに格納
+            await CacheOwnCoursesAsync(true, userCourses, cancellationToken);
+            // The data is read through ListArchiveOwnCoursesAsync.
+            return null;
+        }
+
+        /// <summary>
+        /// Refreshes archived courses that include colleagues' classes. It always returns null.
+        /// </summary>
+        private async Task<IReadOnlyCollection<LocalCourseGroupView>> TryUpdateAndListArchiveOtherCoursesForTeacherAsync(string year, CancellationToken cancellationToken)
+        {
+            // Null when no one is signed in.
+            var user = _signedInUser.PersonalUser;
+            if (user == null)
+                return null;
+
+            // キャッシュして返す
+            List<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>> userCourses;
+            // Only WebException is caught.
+            try
+            {
+                // この人がアクセスできるコースを取得する
+                var courses = await _remoteClientService.TryListArchiveCoursesForTeacherAsync(
+                    _signedInUser,
+                    ListArchiveCoursesRequestType.CacheOrNoCache,
+                    cancellationToken
+                ).ConfigureAwait(false);
+
+                // この人が受講者として受講できるコース一覧（公開されている一般のコース）
+                userCourses = courses.GetTeacherSchoolCourses(year, user).Where(course =>
+                        {
+                            // Kept when at least one class is someone else's, has a real id and is
+                            // enabled.
+                            return course.Groups.Any(group =>
+                                {
+                                    return !group.IsTeacherUser && group.Id > 0 && group.IsEnabled;
+                                }
+                            );
+                        }
+                ).ToList();
+
+                Trace.WriteLine(
+                    ("Archive teacher others {0} courses").FormatInvariant(userCourses.Count)
+                );
+            }
+            catch (WebException ex)
+            {
+                // Errors without a response are plain failures.
+                var response = ex.Response as HttpWebResponse;
+                if (response != null)
+                {
+                    // 403 means the token has expired.
+                    if (response.StatusCode == HttpStatusCode.Forbidden)
+                        throw new SignedInTokenExpiredException(ex.Message, ex);
+                }
+
+                // Other web errors return null.
+                return null;
+            }
+
+            // わずかな待機時間を入れて心証をよくする
+            await Task.Delay(300);
+        
+            // リストをデータベースに格納
+            await CacheOwnCoursesAsync(true, userCourses, cancellationToken);
+            // Always null.
+            return null;
+        }
+
+        /// <summary>
+        /// Archive list for one year, for students. It shares the "OwnArchive" key with the teacher
+        /// own archive list.
+        /// </summary>
+        private async Task<IReadOnlyCollection<LocalCourseGroupView>> ListArchiveCoursesForStudentAsync(string year, CancellationToken cancellationToken)
+        {
+            // Throws when no one is signed in.
+            var user = _signedInUser.PersonalUser;
+            if (user == null)
+                throw new UnauthorizedAccessException();
+
+            // 結果を出力 : 連続して呼び出されないようにする
+            const string cacheKey = "Services.UserContext.ListCoursesAsync/";
+
+            // The year is not part of the key.
+            string archiveCacheKey = (cacheKey + "OwnArchive");
+            // 1/3 second throttle.
+            var archiveCourses = (await Cacheable.TryGetAsync<LocalCourseGroupView[]>(new CacheParameters
+            {
+                CacheKey = archiveCacheKey,
+                CacheTime = TimeSpan.FromSeconds(1 / 3.0),
+                AllowsExpired = true
+            },
+            async () =>
+            {
+                // Read on the thread pool.
+                var data = await Task.Run(async delegate
+                {
+                    using (var connection = await _signedInUser.OpenSQLiteConnectionAsync())
+                    {
+                        // Archived categories only.
+                        var localCourseCategories = connection.Table<LocalCourseCategory>()
+                            .Where(category => category.IsArchive == true)
+                            .ToDictionary(category => category.RemoteCourseCategoryId);
+
+                        // Full tables.
+                        var localSubjects = connection.Table<LocalSubject>().ToDictionary(subject => subject.Id);
+                        var localGroups = connection.Table<LocalUserGroup>().ToDictionary(group => group.Id);
+
+                        // All three tables must hold rows.
+                        bool dataPresent = localCourseCategories.Any()
+                        && localSubjects.Any()
+                        && localGroups.Any();
+
+                        return new
+                        {
+                            LocalCourseCategories = localCourseCategories,
+                            LocalSubjects = localSubjects,
+                            LocalGroups = localGroups,
+                            IsDataPresent = dataPresent
+                        };
+                    }
+                }).ConfigureAwait(false);
+
+                // No local data gives null.
+                if (data.IsDataPresent)
+                {
+                    // Cancellation is checked after the read.
+                    cancellationToken.ThrowIfCancellationRequested();
+
+                    // コースを取得する
+                    var courseGroupViews = (from category in data.LocalCourseCategories.Select(p => p.Value)
+                        where category.ArchiveYear == year
+                        select category
+                    ).Select(category =>
+                    {
+                        // コースに属する教科
+                        List<LocalSubjectView> courseSubjects;
+                        {
+                            // Subject ids on the category.
+                            var localSubjects = category.CourseSubjectList;
+                            if (localSubjects != null)
+                            {
+                                // Enabled subjects, by name, then by URI.
+                                courseSubjects = (
+                                    from localSubjectId in localSubjects
+                                    let localSubject = data.LocalSubjects.GetOrNull(localSubjectId)
+                                    where localSubject != null
+                                    where localSubject.IsCourseEnabled
+                                        orderby
+                                            localSubject.SubjectName,
+                                            localSubject.WebsiteUri
+                                    select new LocalSubjectView(localSubject)
+                                ).ToList();
+                            }
+                            else
+                            {
+                                courseSubjects = new List<LocalSubjectView>();
+                            }
+                        }
+
+                        // コースに属するクラス
+                        List<LocalUserGroupView> courseGroups;
+                        {
+                            // Class ids on the category.
+                            var localGroups = category.CourseUserGroupList;
+                            if (localGroups != null)
+                            {
+                                // Every enabled class.
+                                courseGroups = (
+                                    from localGroupId in localGroups
+                                    let localGroup = data.LocalGroups.GetOrNull(localGroupId)
+                                    where localGroup != null
+                                    where localGroup.IsCourseEnabled
+                                    orderby
+                                        localGroup.CourseCategoryName,
+                                        localGroup.GroupName
+                                    select new LocalUserGroupView(localGroup)
+                                ).ToList();
+                            }
+                            else
+                            {
+                                courseGroups = new List<LocalUserGroupView>();
+                            }
+                        }
+
+                        // Empty categories are filtered out afterwards.
+                        return new LocalCourseGroupView(category, courseGroups, courseSubjects);
+                    })
+                    .Where(courseGroup => courseGroup.HasClasses)
+                    .OrderBy(courseGroup => courseGroup.CourseCategoryName)
+                    .ToList();
+
+                    // 確認して終わる
+                    return new TimeBoundData<LocalCourseGroupView[]>(courseGroupViews.ToArray());
+                }
+
+                // Null leads to the exception below.
+                return null;
+            }).ConfigureAwait(false))
+            .DataOrNull;
+
+            // Local data only; there is no server fallback.
+            if (archiveCourses == null)
+                throw new KeyNotFoundException("No local cache found.");
+
+            return archiveCourses;
+        }
+
+        /// <summary>
+        /// The year is not passed on; the student refresh loads every archived course. It always
+        /// returns null.
+        /// </summary>
+        private async Task<IReadOnlyCollection<LocalCourseGroupView>> TryUpdateAndListArchiveOwnCoursesForStudentAsync(string year, CancellationToken cancellationToken)
+        {
+            // The result only picks which null is returned.
+            if (!await TryUpdateCoursesForStudentAsync(true, cancellationToken).ConfigureAwait(false))
+                return null;
+
+            // キャッシュして返す
+            return null;
+        }
+
+        /// <summary>
+        /// Collects the archive years of all cached archived categories, without duplicates, in
+        /// first-seen order. It returns null when no archived category is stored.
+        /// </summary>
+        public async Task<IReadOnlyCollection<string>> ListArchiveYearsAsync(CancellationToken cancellationToken)
+        {
+            // Read on the thread pool.
+            var data = await Task.Run(async delegate
+            {
+                // キャッシュして返す
+                using (var connection = await _signedInUser.OpenSQLiteConnectionAsync())
+                {
+                    // Keyed by remote id. Only the values are used below.
+                    var localCourseCategories = connection.Table<LocalCourseCategory>().Where(category => category.IsArchive == true).ToDictionary(category => category.RemoteCourseCategoryId);
+                    bool dataPresent = localCourseCategories.Any();
+                    return new
+                    {
+                        LocalCourseCategories = localCourseCategories,
+                        IsDataPresent = dataPresent
+                    };
+                }
+            }).ConfigureAwait(false);
+
+            // Cancellation is checked after the read, before the list is built.
+            cancellationToken.ThrowIfCancellationRequested();
+
+            if (data.IsDataPresent)
+            {
+                var list = new List<string>();
+
+                var categories = data.LocalCourseCategories.Select(category => category.Value);
+                foreach (var category in categories)
+                {
+                    if (category == null)
+                        continue;
+
+                    var archiveYears = category.CourseArchiveYearList;
+                    // Categories without years add nothing.
+                    if (archiveYears == null || !archiveYears.Any())
+                        continue;
+
+                    foreach (var archiveYear in archiveYears)
+                    {
+                        // List.Contains keeps the first-seen order. The cost grows with the square
+                        // of the number of years, which is fine for short lists.
+                        if (list.Contains(archiveYear))
+                            continue;
+                        list.Add(archiveYear);
+                    }
+                }
+
+                return list;
+            }
+
+            // Null, not an empty list, when no archived category exists.
+            return null;
+        }
+
+        /// <summary>
+        /// Fetches the archive years from the server and deletes cached archived categories whose
+        /// year is no longer listed. Returns the years, or null on no user or on a web error other
+        /// than 403.
+        /// </summary>
+        public async Task<IReadOnlyCollection<string>> TryUpdateAndListArchiveYearsAsync(CancellationToken cancellationToken)
+        {
+            // Null when no one is signed in.
+            var user = _signedInUser.PersonalUser;
+            if (user == null)
+                return null;
+
+            // キャッシュして返す
+            try
+            {
+                // この人がアクセスできるアーカイブを取得する
+                var courses = await _remoteClientService.TryListArchiveYearsAsync(
+                    _signedInUser,
+                    ListArchiveYearsRequestType.Auto,
+                    cancellationToken
+                ).ConfigureAwait(false);
+
+                // この人が受講者として受講できるコース一覧（公開されている一般のコース）
+                var years = courses.ListStudentArchiveYears(user).ToList();
+
+                // リストをデータベースに格納
+                await Task.Run(async delegate
+                {
+                    // One transaction for all deletes.
+                    using (var connection = await _signedInUser.OpenSQLiteConnectionAsync())
+                    {
+                        connection.StartTransaction();
+                        {
+                            // 消えたアーカイブ年を削除する
+                            var query = connection.Table<LocalCourseCategory>().Where(category => category.IsArchive == true && years.Contains(category.ArchiveYear) == false);
+                            foreach (var category in query)
+                            {
+                                // Only the category rows are deleted; their subject and class rows
+                                // stay.
+                                connection.Delete(category);
+                            }
+                        }
+                        connection.Commit();
+                    }
+                }).ConfigureAwait(false);
+
+                // Checked after the deletes are committed, so a cancel here does not undo them.
+                cancellationToken.ThrowIfCancellationRequested();
+
+                return years;
+            }
+            catch (WebException ex)
+            {
+                // Errors without a response are plain failures.
+                var response = ex.Response as HttpWebResponse;
+                if (response != null)
+                {
+                    // 403 means the token has expired.
+                    if (response.StatusCode == HttpStatusCode.Forbidden)
+                        throw new SignedInTokenExpiredException(ex.Message, ex);
+                }
+
+                // Other web errors return null and delete nothing.
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Returns an asset's local file, downloading it when needed. Downloads run one at a time
+        /// under Cacheable.ExclusiveAccess. With downloadProgress the fetch reports progress and
+        /// can be cancelled; without it the file comes from GetStorageFileAsync.
+        /// </summary>
+        public async Task<StorageFile> GetAssetFileAsync(Asset asset, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress)
+        {
+            // 同期が完了しているなら返す
+            if (asset.IsLocal)
+            {
+                // Fast path without taking the lock.
+                var storageFile = asset.StorageFile;
+                Debug.Assert(storageFile != null, asset.DownloadUri != null ? asset.DownloadUri.AbsoluteUri : "");
+                return (StorageFile)storageFile;
+            }
+
+            // プロパティ名でキーを割り当て : ファイル名よりもキー
+            const string propertyName = "DocumentResolver.GetFileAsync";
+
+            // 同時に同一ファイルをダウンロードしないように逐次実行
+            await Cacheable.ExclusiveAccess.WaitAsync();
+            try
+            {
+                // 同期が完了していたなら中断
+                if (asset.IsLocal)
+                {
+                    var storageFile = asset.StorageFile;
+                    Debug.Assert(storageFile != null, asset.DownloadUri != null ? asset.DownloadUri.AbsoluteUri : "");
+                    return (StorageFile)storageFile;
+                }
+
+                // 再ダウンロードの期限切れ
+                if (asset.IsExpired)
+                {
+                    // データベースを更新した状態で編集
+                    using (var connection = _signedInUser.OpenConnection())
+                    {
+                        // Caching state is reset before the refresh, so EnsureLocalAssetAsync does
+                        // not return early.
+                        asset.InitializeCaching();
+                        await EnsureLocalAssetAsync(connection, asset, false);
+                    }
+                    // Calls itself to serve the refreshed file through the normal path.
+                    return await GetAssetFileAsync(asset, cancellationToken, downloadProgress);
+                }
+
+                // キャンセルを検査
+                cancellationToken.ThrowIfCancellationRequested();
+
+                // ダウンロードするように指示を受けているか
+                if (downloadProgress != null)
+                {
+                    try
+                    {
+                        Trace.WriteLine(string.Concat("BeginOperationAsync for Download : ", propertyName, " (", cancellationToken.IsCancellationRequested, ")"));
+                        // AsyncInfo.Run gives the fetch its own token, and the Register below
+                        // cancels the fetch operation when that token fires.
+                        return (StorageFile)await AsyncInfo.Run(async token =>
+                            {
+                                // Progress values are converted with
+                                // AmountOfDataTransferred.GetAccurate.
+                                var fetchOperation = asset.GetFetchOperation((c, i) => AmountOfDataTransferred.GetAccurate(c, i));
+                                // useSynchronizationContext false: the cancel callback runs on
+                                // whatever thread signals, not on the UI context.
+                                using (token.Register(() => fetchOperation.Cancel(), useSynchronizationContext: false))
+                                {
+                                    fetchOperation.Progress += delegate(IAsyncOperationWithProgress<IStorageFile, Loi.Lib.Net.FetchProgress> operation, Loi.Lib.Net.FetchProgress args)
+                                    {
+                                        // Progress is forwarded without switching threads.
+                                        downloadProgress.Report(args.AmountOfDataTransferred);
+                                    };
+
+                                    // キャンセルチェック
+                                    Debug.Assert(token.IsCancellationRequested == false);
+
+                                    // Awaiting the operation gives the file or throws when the
+                                    // fetch is cancelled.
+                                    var storageFile = await fetchOperation;
+
+                                    // キャンセルチェック
+                                    if (token.IsCancellationRequested)
+                                        await storageFile.DeleteAsync();
+
+                                    return storageFile;
+                                }
+                            }
+                        );
+                    }
+                    finally
+                    {
+                        Trace.WriteLine(string.Concat("FinishOperationAsync for Download : ", propertyName, " (", cancellationToken.IsCancellationRequested, ")"));
+                    }
+                }
+                else
+                {
+                    // Waits for deployment to finish before reading the file.
+                    await ApplicationCompat.AfterDeployment;
+                    return (StorageFile)await asset.GetStorageFileAsync();
+                }
+            }
+            finally
+            {
+                // Released in finally, so an exception never keeps the lock held.
+                Cacheable.ExclusiveAccess.Pulse();
+            }
+        }
+
+        /// <summary>
+        /// Loads a thumbnail of one frame in the given size, creating it when needed. A Big
+        /// thumbnail is made by copying the Small file; a Small one is downloaded from the server.
+        /// newExtension is not read.
+        /// </summary>
+        private async Task EnsureLocalAssetThumbnailAsync(SQLiteConnection connection, Asset asset, ThumbnailSize size, uint frameIndex, string newExtension)
+        {
+            try
+            {
+                // ロードして取り出すのはまだ
+                await asset.LoadLocalAssetThumbnailAsync(size, frameIndex);
+                // An already-loaded thumbnail ends the work here.
+                return;
+            }
+            catch (NullReferenceException)
+            {
+            }
+
+            // Big thumbnails are not downloaded; the Small file is copied in their place. This
+            // needs a local Small thumbnail for the same frame.
+            if (size == ThumbnailSize.Big)
+            {
+                var smallAsset = asset.GetLocalAssetThumbnail(ThumbnailSize.Small, frameIndex);
+                var bigAsset = asset.GetLocalAssetThumbnail(ThumbnailSize.Big, frameIndex);
+                {
+                    // Long-path support is enabled for source and target before the copy.
+                    await DravoNiaFile.EnableLongPath(smallAsset.StorageFile.Path);
+
+                    // The extension is removed from the target path. Example: "x/big.png" becomes
+                    // "x/big".
+                    var destinationPath = Path.ChangeExtension(bigAsset.StorageFile.Path, null);
+                    await DravoNiaFile.EnableLongPath(destinationPath);
+
+                    // ReplaceExisting overwrites any earlier copy.
+                    await FileIOCompat.TryCopyAsync(
+                        smallAsset.StorageFile.Path,
+                        _signedInUser.UserDirectory.Documents.Path,
+                        destinationPath,
+                        NameCollisionOption.ReplaceExisting
+                    );
+                    var storageFile = bigAsset.SetLocal(
+                        await FileIOCompat.GetFileFromPathAsync(destinationPath)
+                    );
+                    // The asset's download URI is recorded as the source of the copied file.
+                    bigAsset.SetLocal(storageFile, asset.DownloadUri);
+                }
+                // The row is written in its own transaction.
+                connection.RunInTransaction(delegate
+                {
+                    // assumed attached
+                    bigAsset.ForceUpdate(_signedInUser, connection);
+                });
+
+                // ロードして終了
+                await bigAsset.LoadLocalAssetThumbnailAsync(size, frameIndex);
+                return;
+            }
+
+            // generate remote
+            var source = size == ThumbnailSize.Big ? asset.GetRemoteThumbnailBigUri(_signedInUser.UserDirectory.Network, frameIndex) : asset.GetRemoteThumbnailSmallUri(_signedInUser.UserDirectory.Network, frameIndex);
+            // The target path is relative to the user's Documents folder.
+            var destinationPath = Path.Combine(_signedInUser.UserDirectory.Documents.Path, await asset.GenerateLocalAssetThumbnailPathAsync(size, frameIndex));
+            // Enables long-path support before writing.
+            await DravoNiaFile.EnableLongPath(destinationPath);
+            // Not cancellable once started; a 403 becomes token expiry.
+            await RunDownloadAsync(async delegate
+            {
+                var storageFile = await FileIOCompat.TryDownloadAsync(source, destinationPath);
+                // Debug-only null check.
+                Debug.Assert(storageFile != null);
+
+                // register
+                var thisAsset = asset.GetLocalAssetThumbnail(size, frameIndex);
+                // Base fields are reset before the new file is recorded.
+                thisAsset.InitializeBase();
+                thisAsset.SetLocal(storageFile, source);
+                // The row is written in its own transaction.
+                connection.RunInTransaction(delegate
+                {
+                    // assumed attached
+                    thisAsset.ForceUpdate(_signedInUser, connection);
+                });
+
+                // ロードして終了
+                await thisAsset.LoadLocalAssetThumbnailAsync(size, frameIndex);
+                return;
+            }, CancellationToken.None);
+        }
+
+        public async Task<LocalNoteView> ResolveNoteVersionConflictAsync(Guid noteId, CancellationToken cancellationToken)
+        {
+            // Cancellation is observed only up front; the server query below is not given the
+            // token.
+            cancellationToken.ThrowIfCancellationRequested();
+
+            GetHighestVersionNoteResponse response = null;
+
+            try
+            {
+                // A 404 leaves response null, meaning the server holds no competing version and
+                // the local note is kept as a renamed copy. Any other HTTP failure propagates
+                // before anything local is touched.
+                response = await GetApi<GenericApi>().GetHighestVersionNoteAsync(noteId, null);
+            }
+
+            catch (HttpRequestException e)
+            {
+                if (e.Status != HttpStatusCode.NotFound)
+                {
+                    throw;
+                }
+            }
+
+            ILocalTransaction transaction = null;
+            var graph             = await _offlineDataGraph.Lazy;
+            LocalNote localNote   = null;
+            LocalNote modifiedNote;
+            try
+            {
+                localNote = await graph.GetNoteAsync(noteId);
+
+                if (response != null)
+                {
+                    // A server version at or above the current API version cannot be resolved by
+                    // taking the server copy, so the conflict is reported to the caller with the
+                    // note's title.
+                    if (response.Version >= QuataTixApi.Current.Version)
+                    {
+                        throw new InvalidOperationException(Strings.Messages.ConflictOccurred(localNote.Title));
+                    }
+
+                    // The server copy wins: it is written locally and returned without opening a
+                    // transaction, so the catch below has nothing to roll back in this path.
+                    await graph.SynchronizeNoteAsync(response.Note);
+                    return LocalNoteView.From(response.Note);
+                }
+
+                // The transaction spans the note write, the card re-parenting and the body commit,
+                // so a failure in any of them rolls back together.
+                transaction = ((ILocalDataGraphEntry)graph).BeginTransaction();
+
+                // The clone is modified so that localNote still identifies the stored row for the
+                // recovery call in the catch block.
+                modifiedNote = localNote.Clone<LocalNote>();
+
+                modifiedNote.Title = Strings.Messages.ConflictOccurred(modifiedNote.Title);
+
+                modifiedNote.Version = QuataTixApi.Current.Version;
+
+                await graph.ApplyNoteAsync(modifiedNote, cancellationToken);
+
+                var pageDocuments = await ((LocalDocumentSet)graph.Documents).GetNoteDocumentsAsync(localNote.Id);
+
+                // Pairs each page of the body with the stored document whose PageId matches it.
+                // Pages without a stored document are dropped by the inner join.
+                var mapped = from page in new PageCollection(modifiedNote.Body)
+                            join pageDocument in pageDocuments
+                            on page.Id equals pageDocument.PageId
+                            select new { PageId = page.Id, Document = pageDocument };
+
+                foreach (var pair in mapped)
+                {
+                    // Selects the cards that sit on a document page whose tag points at this
+                    // pair's document. Those cards are re-parented to the document and re-tagged
+                    // with a null page number and their post author.
+                    var annotationCards = from card in modifiedNote.Cards
+                                          where (from certainOnePage in modifiedNote.Body
+                                                 where
+                                                   certainOnePage is DocumentPage &&
+                                                   ((DocumentPage)certainOnePage).Element.Value.Tag.DocumentPageTag != null &&
+                                                   ((DocumentPage)certainOnePage).Element.Value.Tag.DocumentPageTag.DocumentId == pair.Document.Id
+                                                   &&
+                                                   card.PageId == certainOnePage.Id
+                                                 select certainOnePage).Any()
+                                          select card;
+
+                    foreach (var annotationCard in annotationCards)
+                    {
+                        annotationCard.Parent = pair.Document;
+                        annotationCard.DocumentPageTag = new DocumentPageTag(pair.Document.Id, null, annotationCard.Post.User.ToAuthorId());
+                    }
+
+                    // The document now belongs to the modified note, and the note lists it among
+                    // its relatives, so both sides of the link are written together.
+                    pair.Document.Parent    = modifiedNote;
+                    modifiedNote.Relatives += pair.Document;
+                }
+
+                await modifiedNote.Body.EnsureTransactionIsCommittedAsync(
+                     transaction,
+                     graph,
+                     cancellationToken,
+                     DravoNia.Foundation.Unit.Instance
+                );
+
+                // The document cache is saved before Commit, so a failure here still rolls back
+                // the note changes.
+                var documentCache = ((LocalDocumentSet)graph.Documents).GetCacheSet(modifiedNote.Id).Documents;
+                await documentCache.SaveAsync(modifiedNote.Body);
+
+                transaction.Commit();
+
+                // EnsureNoteAsync runs only after Commit, so it sees the committed row.
+                await graph.EnsureNoteAsync(modifiedNote.Id);
+
+                return LocalNoteView.From(modifiedNote);
+            }
+            catch (Exception e)
+            {
+                // The note is re-ensured on every failure path whenever it was loaded, even when
+                // no transaction was begun.
+                if (localNote != null)
+                {
+                    await graph.EnsureNoteAsync(localNote.Id);
+                }
+                transaction?.Rollback();
+
+                // Only these exception kinds emit the ConflictOccurred event, which is
+                // fire-and-forget. Every exception is still rethrown.
+                if (e is MemberAccessException || e is ArgumentException || e is SQLiteException)
+                {
+                    Logger.Event("ConflictOccurred")
+                        .AddDescription(noteId.ToString())
+                        .EmitAsync(System.Threading.CancellationToken.None).Ignore();
+                }
+                throw;
+            }
+        }
+
+        async Task EnsureDocumentAsync(long documentId, CancellationToken cancellationToken,
+                                       IProgress<AmountOfDataTransferred> downloadProgress = null)
+        {
+            cancellationToken.ThrowIfCancellationRequested();
+
+            try
+            {
+                var invoker = GetApiInvoker().WithBackgroundScheduler().WithNetworkSession(true)
+                                             .WithLongTimeout()
+                                             .WithPriority(NetworkPriority.Interactive);
+                var sourceinfo = await invoker.GetDocumentSourceInfoAsync(documentId);
+
+                // A source name without an extension is stored as ".jpg".
+                var extension = Path.GetExtension(sourceinfo.Name);
+                if (String.IsNullOrEmpty(extension))
+                {
+                    extension = ".jpg";
+                }
+                // A missing Children list counts as a single frame.
+                var frameCount = sourceinfo.Children == null ? 1 : sourceinfo.Children.Count;
+
+                // The body is downloaded into a temporary file under its lock, then copied into
+                // the document folder, so a failed download never replaces the stored file.
+                using (var temporary = _temporaryFileFactory.CreateLocal(".data"))
+                {
+                    using (await temporary.Lock.LockAsync())
+                    {
+                        await invoker.DownloadDocumentBodyToFileAsync(
+                            documentId,
+                            temporary.StorageFile,
+                            cancellationToken,
+                            downloadProgress == null ? null : downloadProgress.Convert(d => new AmountOfDataTransferred((long)d.Received, (long)d.TotalToReceive))
+                        );
+                    }
+
+                    await StoreDocumentFileAsync(documentId, extension, frameCount, temporary.StorageFile, cancellationToken);
+                }
+            }
+            catch (ApiInvocationFailureException e)
+            {
+                // A 404 becomes the application's NotFound error for the document id; other
+                // failures are rethrown unchanged.
+                if (e.StatusCode == 404)
+                    throw ExceptionFactory.NotFound(typeof(Document).ToString(), DataColumns.Id, documentId.ToString());
+                throw;
+            }
+        }
+
+        async Task<CardClip> GetDocumentBodyAsync(Document document, CancellationToken cancellationToken,
+                                                  IProgress<AmountOfDataTransferred> downloadProgress = null)
+        {
+            var local = document as LocalDocument;
+
+            // A document that is not a LocalDocument is fetched from the server into a temporary
+            // file each time, never from the document folder.
+            if (local == null)
+            {
+                using (var webTempFile = _temporaryFileFactory.CreateLocal(".data"))
+                {
+                    using (await webTempFile.Lock.LockAsync())
+                    {
+                        await GetApiInvoker().WithBackgroundScheduler().WithNetworkSession(true).WithLongTimeout()
+                                             .WithPriority(NetworkPriority.Interactive)
+                                             .DownloadDocumentBodyToFileAsync(
+                                                 document.Id,
+                                                 webTempFile.StorageFile,
+                                                 cancellationToken,
+                                                 downloadProgress == null
+                                                     ? null
+                                                     : downloadProgress.Convert(
+                                                         d => new AmountOfDataTransferred(
+                                                             (long)d.Received,
+                                                             (long)d.TotalToReceive
+                                                         )
+                                                     )
+                                             );
+                    }
+
+                    return await DeserializeDocumentBodyAsync(webTempFile.StorageFile, cancellationToken);
+                }
+            }
+
+            var root = await GetDocumentFolder();
+            try
+            {
+                var dxfile = await root.GetFileAsync(GetDocumentFileName(document));
+                return await DeserializeDocumentBodyAsync(dxfile, cancellationToken);
+            }
+            catch (IOException)
+            {
+                throw ExceptionFactory.NotFound(
+                    document.GetType().ToString(),
+                    DataColumns.Id,
+                    document.Id.ToString()
+                );
+            }
+        }
+    }
+}
+
+namespace QuataTix.Services.Sessions
+{
+    partial class UserContext
+    {
+        // From UserContext.3.cs, another version (NoteLocalStore, SyncingUserContext, ApiRequests, NoteDataReader, ImageX, PictureAssetThumbnailUtil, BlackPageRenderer, StorageFile.UsePdf and the other types they use exist nowhere): StoreAssetThumbnailFileAsync, which nothing calls; SynchronizeNoteHeadersCacheAsync, UpdateNoteFileAsync, DeserializeDownloadedNoteAsync and ReadAndWriteNoteFileWithoutCheckCompatibilityAsync(Guid, Guid), whose callers now use the built twins SynchronizeHeadersAsync (.21), SaveUpdatedNoteAsync (.23), _DownloadCardClipAsync (.24) and LocalDataRepository.CopyNoteAsync; and the old bodies of the thumbnail creators, SynchronizeAssetInClipAsync, SaveNoteDataAsync, TriggerUploadNoteAsync, DelayNoteUploadingAsync, IsNewerNoteAvailableAsync, GetNoteDataAsync and CopyIncompatibleNoteFileAsync, which .3 now writes on the DX card renderer, ImageUtils, EnsureLocalAssetsAsync, UpdateSavedNoteAsync, EnsureNoteUploadingIfReservedAsync, DelayReservationNoteUploadingAsync, CanDownloadNoteAsync, DeserializeNoteAsync and CloneCourseNoteAsync.
+
+		private async Task StoreAssetThumbnailFileAsync(StorageFile thumbnailFile, Asset asset, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken)
+		{
+			// Strokes are not accepted here, unlike in GetAssetThumbnailFileAsync. Only picture,
+			// PDF and video thumbnails are stored through this path.
+			if (asset.FileType != AssetFileType.Picture && asset.FileType != AssetFileType.Pdf && asset.FileType != AssetFileType.Video)
+			{
+				Debug.Assert(false);
+				throw new ArgumentException();
+			}
+
+			// ローカル資源。
+			var localFile = await this.GetAssetFileAsync(asset, cancellationToken);
+
+			// サムネイル。
+			var ext = new StorageFileThumbnailCacheExtension(thumbnailFile, size, frameIndex, this);
+			// Original-size thumbnails are not saved to the cache. Only the derived sizes are
+			// written.
+			if (size != ThumbnailSize.Original)
+			{
+				await ext.SaveFileAsync(cancellationToken);
+			}
+		}
+
+		/// <exception cref="UnexpectedFileFormatException"/>
+		private async Task<TemporaryFile> CreatePictureAssetThumbnailFileAsync(StorageFile pictureFile, ThumbnailSize size, CancellationToken cancellationToken)
+		{
+			var bitmapSource = await ImageX.CreateBitmapSourceAsync(pictureFile, OptimalCanvasBitmapSize.ForThumbnailSize(size), cancellationToken);
+			// This throws when the decoded picture needs an online check, tagging the error with
+			// the note that owns the asset.
+			CheckOnlineEncryptedFileRequest.EnsureNoRequest(bitmapSource.IsCheckOnlineRequired(), new NoteId(this.GetAssetNoteBelonging(cancellationToken)));
+			var temporaryThumbnailFile = new TemporaryFile(PictureAssetThumbnailUtil.CreateTemporaryFileName());
+			using (var thumbnailStream = await temporaryThumbnailFile.AsFile().OpenAsync(FileAccessMode.ReadWriteUnsafe))
+			{
+				await ImageX.EncodePictureAssetThumbnailAsync(bitmapSource, thumbnailStream, cancellationToken, size);
+				// The temporary file is returned from inside the using block, so the stream is
+				// closed before the caller gets the file.
+				return temporaryThumbnailFile;
+			}
+		}
+
+		/// <exception cref="EncryptedFileException"/>
+		private async Task<TemporaryFile> CreatePdfAssetThumbnailFileAsync(StorageFile pdfFile, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken)
+		{
+			Debug.Assert(size != ThumbnailSize.Original);
+
+			AssetFile thumbnailFile;
+			
+			// CardClip 側で PDF にアス比指定しても即座に反映されない都合で、
+			// 標準規格の 1.414 にしておく。
+			var pdfAspectRatio = asInstance<IReadableWritable>(pdfFile).AspectRatio;
+			// When no ratio is stored, the PDF thumbnail falls back to 1.414, the standard paper
+			// ratio described above.
+			if (pdfAspectRatio == null) pdfAspectRatio = 1.414;
+			
+			thumbnailFile = await pdfFile.UsePdf(async (pdf) =>
+			{
+				using (await pdf.Mutex.LockAsync(cancellationToken))
+				{	
+					AssetFile pageThumbnailFile;
+					var pdfDocument = pdf.PdfDocument;
+					try
+					{
+						var pdfPage = pdfDocument.GetPage(frameIndex);
+						// The render width is the shorter edge length defined for the requested
+						// thumbnail size, and the height follows from the aspect ratio.
+						pageThumbnailFile = await pdfPage.RenderPageThumbnailFileAsync(PictureAssetThumbnailUtil.CreateTemporaryFileName(), (double)pdfAspectRatio, (prop) => prop.DestinationWidth = (uint)OptimalCanvasBitmapSize.PdfThumbnailSizeInfo.ForThumbnailSize(size).ShorterLength);
+					}
+					catch (UnexpectedPdfException ex)
+					{
+						throw new UnexpectedFileFormatException(ex.Interpretable, ex);
+					}
+					finally
+					{
+						((IDisposable)pdfDocument)?.Dispose();
+					}
+					return pageThumbnailFile;
+				}
+			});
+			// The rendered page file is disposed after it has been converted to a cached file,
+			// even if that conversion throws.
+			StorageFile resultFile;
+			try
+			{
+				resultFile = thumbnailFile.ToCachedFile(this);
+			}
+			finally
+			{
+				((IDisposable)thumbnailFile)?.Dispose();
+			}
+			return new TemporaryFile(resultFile);
+		}
+
+		private async Task<TemporaryFile> CreateVideoAssetThumbnailFileAsync(StorageFile videoFile, ThumbnailSize size, CancellationToken cancellationToken)
+		{
+			Debug.Assert(size != ThumbnailSize.Original);
+
+			// CardClip 側で Video にアス比指定しても即座に反映されない都合で、
+			// 標準規格の 16:9 にしておく・・・
+			// それもどうかと思うが今回は、
+			// 16:9 が標準規格だと勘違いしているであろう、あまたのユーザーのため・・・
+			var videoAspectRatio = asInstance<IReadableWritable>(videoFile).AspectRatio;
+			// When no ratio is stored, the video thumbnail falls back to 16/9, about 1.7778.
+			if (videoAspectRatio == null) videoAspectRatio = 1.777777777777778;
+
+			// Video から標準規格の 16:9 のサムネは精度良く生成できないので、
+			// 真っ黒なサムネを生成して返す（ぬるぽ
+			var optimalCanvasBitmapSize = OptimalCanvasBitmapSize.ForThumbnailSize(size).GetSizeByAspectRatio((double)videoAspectRatio);
+			var temporaryFile = new TemporaryFile(PictureAssetThumbnailUtil.CreateTemporaryFileName());
+			using (var stream = await temporaryFile.AsFile().OpenAsync(FileAccessMode.ReadWriteUnsafe))
+			using (var canvasRenderer = new CanvasRenderer(BlackPageRenderer.Current, optimalCanvasBitmapSize))
+			using (var canvasBitmap = canvasRenderer.CreateCanvasBitmap())
+			{
+				canvasBitmap.SaveAsPng(stream.AsStream());
+
+				await WriteStreamAsync(cancellationToken, stream);
+			}
+			return temporaryFile;
+		}
+
+		private async Task<TemporaryFile> CreateStrokeAssetThumbnailFileAsync(StorageFile strokeFile, ThumbnailSize size, CancellationToken cancellationToken)
+		{
+			IResourceResolver resourceResolver = this;
+			StorageFile bitmapFile = await resourceResolver.ResourceRepository.CardStrokeResolver.GetCardStrokeBitmapFileAsync(await resourceResolver.ReadAsStrokeBitmapReferenceAsync(strokeFile)).ResultTask;
+			// A stroke whose bitmap cannot be resolved has no thumbnail and fails here.
+			if (bitmapFile == null)
+			{
+				throw new InvalidOperationException();
+			}
+			return new TemporaryFile(bitmapFile);
+		}
+
+		/// <exception cref="UnexpectedFileFormatException"/>
+		private async Task SynchronizeAssetInClipAsync(SQLiteConnection connection, IEnumerable<ICard> cards, CancellationToken cancellationToken)
+		{
+			await this.SaveCardDataToDatabaseAsync(connection, cards, cancellationToken);
+		}
+
+		/// <exception cref="UnexpectedFileFormatException"/>
+		private async Task SynchronizeAssetInClipAsync(CardClip cardClip, CancellationToken cancellationToken)
+		{
+			await this.SynchronizeAssetInClipAsync(connection: null, cards: cardClip, cancellationToken: cancellationToken);
+		}
+
+		/// <exception cref="WhiteboardMigrationException"/>
+		/// <exception cref="NoteMigrationException"/>
+		/// <exception cref="UploadPermissionException"/>
+		/// <exception cref="HttpRequestAggregateException"/>
+		/// <exception cref="InvalidOperationException"/>
+		/// <exception cref="DatabaseAggregateException"/>
+		/// <exception cref="CourseNotFoundException"/>
+		/// <exception cref="DownloadCredentialException"/>
+		private async Task<bool> SynchronizeNoteHeadersCacheAsync(SQLiteConnection connection, Guid localCourseId, List<RemoteNoteHeader> remoteNoteHeaders)
+		{
+			// Both the connection and the header list are required. An empty header list is passed
+			// through as is.
+			if (connection == null) throw new ArgumentNullException(nameof(connection));
+			if (remoteNoteHeaders == null) throw new ArgumentNullException(nameof(remoteNoteHeaders));
+
+			try
+			{
+				using (var client = this.CreateLocalStoreClient())
+				{
+					return await client.SynchronizeNoteHeadersCacheAsync(connection, localCourseId, remoteNoteHeaders);
+				}
+			}
+			catch (AggregateException ex)
+			{
+				throw new HttpRequestAggregateException(ex);
+			}
+		}
+
+		/// <exception cref="DirectoryNotFoundException"/>
+		/// <exception cref="InvalidOperationException"/>
+		/// <exception cref="DatabaseAggregateException"/>
+		/// <exception cref="IOException"/>
+		/// <exception cref="OperationCanceledException"/>
+		/// <exception cref="NoteFormatException"/>
+		/// <exception cref="UnexpectedFileFormatException"/>
+		private async Task UpdateNoteFileAsync(Guid noteId, CardClip cardClip, bool immediateUpload, CancellationToken cancellationToken)
+		{
+			if (cardClip == null) throw new ArgumentNullException(nameof(cardClip));
+			// An empty clip is refused, so a note file is never written without cards.
+			if (cardClip.IsEmpty) throw new ArgumentException();
+
+			SQLiteConnection connection = null;
+			try
+			{
+				connection = await this.CreateUserDatabaseConnectionAsync(cancellationToken);
+
+				// Saving goes through a separate SyncingUserContext that shares this context's
+				// connection, request, resource and thumbnail objects. The upload task registered
+				// below is bound to that same instance.
+				var syncingUserContext = new SyncingUserContext(this.ConnectionContext, this.RequestContext, this.ResourceRepository, this.ThumbnailRepository);
+				var updatingNoteFile = await syncingUserContext.SaveNoteFileAsync(connection, noteId, cardClip, cancellationToken);
+				var addingSrcFile = updatingNoteFile;
+				var addedFile = await this.GetUserNoteDataFolder(cancellationToken).CreateNoteDataFileAsync(connection, noteId, addingSrcFile, cancellationToken);
+
+				// Old data is cleared only for an immediate upload, and an upload task is
+				// registered only in that case. Otherwise the note is saved locally and its upload
+				// is left to later scheduling.
+				var clearOldData = immediateUpload;
+				connection.UpdateNoteTime(noteId, clearOldData);
+				if (immediateUpload)
+				{
+					await this.Services.Retrieve<IUserContextTasker>().RegisterAsync(this, syncingUserContext, x => x.CreateUploadNoteTask(noteId));
+				}
+			}
+			finally
+			{
+				((IDisposable)connection)?.Dispose();
+			}
+		}
+
+		/// <exception cref="DatabaseAggregateException"/>
+		/// <exception cref="UnexpectedFileFormatException"/>
+		public async Task SaveNoteDataAsync(Guid noteId, CardClip cardClip, bool immediateUpload, CancellationToken cancellationToken)
+		{
+			if (cardClip == null) throw new ArgumentNullException(nameof(cardClip));
+			if (cardClip.IsEmpty) throw new ArgumentException();
+
+			// 部品情報を DB に反映するフェーズ (同期的エラーあり)、
+			// 監物の実ファイルを保存するフェーズ (非同期的エラーあり)、
+			// UI に反映するフェーズ (同期的エラーのみ) があることに注意が必要だ！
+
+			try
+			{
+				using (var connection = await this.CreateUserDatabaseConnectionAsync(cancellationToken))
+				{
+					await this.SynchronizeAssetInClipAsync(connection, cardClip, cancellationToken);
+				}
+			}
+			catch (AggregateException ex)
+			{
+				throw new DatabaseAggregateException(ex);
+			}
+
+			await this.UpdateNoteFileAsync(noteId, cardClip, immediateUpload, cancellationToken);
+		}
+
+		public async Task TriggerUploadNoteAsync(Guid localNoteId, CancellationToken cancellationToken)
+		{
+			using (var connection = await this.CreateUserDatabaseConnectionAsync(cancellationToken))
+			{
+				connection.UpdateNoteTime(localNoteId, clearOldData: true);
+			}
+		}
+
+		public async Task DelayNoteUploadingAsync(Guid localNoteId, CancellationToken cancellationToken)
+		{
+			using (var connection = await this.CreateUserDatabaseConnectionAsync(cancellationToken))
+			{
+				connection.DelayNoteUploading(localNoteId);
+			}
+		}
+
+		/// <exception cref="UnexpectedFileFormatException"/>
+		private async Task<Tuple<long, CardClip>> DeserializeDownloadedNoteAsync(IStorageFile downloadedFile, long headVersion, bool checkCompatibility, CancellationToken cancellationToken)
+		{
+			using (var encryptedMemento = new EncryptedMemento(this.RandomProvider.GetBytes))
+			{
+				using (var fileStreamSource = new FileContentStreamSource(downloadedFile))
+				using (var source = await fileStreamSource.OpenSourceAsync())
+				{
+					var cardClip = new NoteDataReader().Read(new NoteDataStreamSource(), source, encryptedMemento, cancellationToken);
+					var noteVersion = source.Properties.UpdateVersion;
+
+					// ダウンロードしたデータを暗号化された状態で保存したい場合にも、
+					// フォーマット互換性エラーを知っておく必要がある。
+					if (checkCompatibility && noteVersion > headVersion)
+					{
+						// The flag is cleared before ensureCompatible(false) runs, so the
+						// incompatibility is reported once per read, and only when the stored note
+						// version is newer than headVersion. For example, a file at version 5 read
+						// with a headVersion of 4 is reported, while one at version 4 is not.
+						checkCompatibility = false;
+						ensureCompatible(false);
+					}
+
+					return Tuple.Create(noteVersion, cardClip);
+				}
+			}
+		}
+
+		/// <exception cref="DatabaseAggregateException"/>
+		/// <exception cref="PartException"/>
+		public async Task<bool> IsNewerNoteAvailableAsync(Guid noteId, CancellationToken cancellationToken)
+		{
+			NoteLocalStore localStore;
+			using (var connection = await this.CreateUserDatabaseConnectionAsync(cancellationToken))
+			{
+				localStore = connection.GetNoteLocalStore(new NoteId(noteId));
+			}
+			if (localStore == null) return false;
+
+			var noteState = localStore.TryGetNoteState();
+			if (noteState == null) return false;
+
+			// UpdateCount が大きい側が、データ転送における最新版。
+			return noteState.UploadUpdateCount < noteState.DownloadUpdateCount;
+		}
+
+		// NoteDataReader の利用者向けの薄いラッパーメソッド。
+		//
+		// とりあえず監物用に開発しているファイルフォーマットを、
+		// フォーマットが異なる系統のサーバーと、
+		// フォーマットには依存しないクライアント側のコードが介することから、
+		// 「フォーマットをほとんど知っていないアクセスは全て NoteDataReader 系のメソッドが行う」
+		// という事実が予想できたのでこういうメソッドを作ってみた。
+
+		/// <exception cref="PartException"/>
+		/// <exception cref="DatabaseAggregateException"/>
+		/// <exception cref="WhiteboardMigrationException"/>
+		/// <exception cref="NoteMigrationException"/>
+		/// <exception cref="EncryptedFileException"/>
+		/// <exception cref="UnexpectedFileFormatException"/>
+		/// <exception cref="HttpRequestAggregateException"/>
+		/// <exception cref="ApiResponseAggregateException"/>
+		public async Task<CardClip> GetNoteDataAsync(Guid noteId, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress)
+		{
+			var userDataFile = await this.GetNoteFileAsync(noteId, cancellationToken, downloadProgress);
+			try
+			{
+				using (var stream = await userDataFile.OpenForReadAsync())
+				using (var source = new NoteDataStreamSource())
+				using (var bufferedStream = new WritableBufferedStreamSource(stream, source))
+				using (var encryptedMemento = new EncryptedMemento(this.RandomProvider.GetBytes))
+				{
+					return new NoteDataReader().Read(source, bufferedStream, encryptedMemento, cancellationToken);
+				}
+			}
+			catch (FileFormatException ex)
+			{
+				throw new UnexpectedFileFormatException(ex.Interpretable, ex);
+			}
+		}
+
+		/// <exception cref="OperationCanceledException"/>
+		/// <exception cref="HttpRequestAggregateException"/>
+		/// <exception cref="ApiResponseAggregateException"/>
+		/// <exception cref="ApiInvalidResponseException"/>
+		/// <exception cref="ApiDecodeException"/>
+		/// <exception cref="UnexpectedFileFormatException"/>
+		private async Task ReadAndWriteNoteFileWithoutCheckCompatibilityAsync(Guid srcNoteId, Guid dstNoteId, CancellationToken cancellationToken)
+		{
+			var selfNoteFileDownloadHandler = new DefaultNoteFileDownloadHandler();
+			selfNoteFileDownloadHandler.CancellationToken = cancellationToken;
+
+			using (var client = this.CreateLocalStoreClient())
+			using (CancellationTokenSources.LinkAndAssign(ref client.NoteFileDownloadHandler, selfNoteFileDownloadHandler))
+			using (var connection = await this.CreateUserDatabaseConnectionAsync(cancellationToken))
+			{
+				var remoteNote = await client.ListNoteHeaderAsync(dstNoteId);
+				// The destination must already exist as an empty note that can be reached with the
+				// remote download credential, and this is checked before any download starts.
+				var note = await dstNoteId.FindEmptyNoteAsync(connection, remoteNote.DownloadCredential, cancellationToken);
+
+				// 空のノートへの作成途中処理なので、本質的にキャンセル不可なはずだが、ひとまずキャンセルしておいて、
+				// 中途アプリは DB にダミーノート作っておくが、上書きできるところからやり直す・・・のを GUI でやりたいかな。
+				//
+				// そのために最低限、事前チェックをして、空のノートがあるかを調べれるようにある。
+			}
+
+			var dstFileName = dstNoteId.ToString() + LocalFileExtensions.Note;
+			var dstFolder = this.GetUserNoteDataFolder(cancellationToken);
+			using (var srcDownloadStream = new NoteFileDownloadStream(srcNoteId, this, cancellationToken))
+			using (var srcBufferedStream = new BufferedStream(srcDownloadStream, LocalIOUtil.QuataTixDefaultBufferSize * 2)) // HACK: 変換処理率からくる限界かは不明。
+			using (var dstBufferedStream = new StorageFileCachingLoader(dstFileName).ConnectToWriter(dstFolder))
+			using (var encryptedMemento = new EncryptedMemento(this.RandomProvider.GetBytes))
+			using (var buffered2StreamHub = new Buffered2StreamHub(srcBufferedStream, dstBufferedStream))
+			{
+				try
+				{
+					// The resource resolver here moves resources through the database connection
+					// source instead of using this context directly.
+					var resourceResolver = new ResourceMovingResolver(this, this.DBConnectionSource);
+
+					// 一元化しない理由については Models/Local/NoteDataReader.cs 参照。
+					// 一元化できると処理系統がキレイになるが、うまいこと遅延を小さくできない。
+					using (var stream = await buffered2StreamHub.ReaderSource.OpenReadableStreamAsync()) // .Stream を使わず、ReadAsync の例外を統一して、ダウンロード読み取りの進捗を得る効率的な手段を使っている。
+					{
+						while (true)
+						{
+							// 構造ヘッダを得る。
+							await LocalIOUtil.ReadAsync(stream, cancellationToken);
+
+							var chunk = await ChunkConsumers.Of((RawChunk x) => x).ConsumeAsync(stream, cancellationToken);
+							Debug.Assert(chunk != null);
+							// The footer chunk is written before the loop breaks, so the copy
+							// always ends with the end-of-file marker. Any other chunk has its
+							// header written first and then its body, in stream order.
+							if (chunk == EndOfFileChunk.Instance)
+							{
+								// フッタを書き込む。
+								await buffered2StreamHub.WriterSource.WriteChunkAsync(chunk);
+								break;
+							}
+							else
+							{
+								// ヘッダを書き込む。
+								await buffered2StreamHub.WriterSource.WriteChunkAsync(chunk);
+
+								// 構造の書き込み。
+								await resourceResolver.UploadCardsAsync(stream, buffered2StreamHub, encryptedMemento, chunk);
+							}
+						}
+					}
+
+					// The destination file is looked up only after the EndOfFileChunk footer is
+					// written, so the file being checked is complete.
+					var dstStorageFile = await dstFolder.GetFileAsync(dstFileName);
+					bool checkOnlineRequired = dstStorageFile.IsCheckOnlineRequired();
+					// The flag passed to SaveAllAsync comes from the written destination file, so
+					// it is read only after the chunk loop has finished writing it.
+					ensureCompatible(await buffered2StreamHub.WriterSource.SaveAllAsync(dstNoteId, checkOnlineRequired));
+				}
+				catch (DownloadException ex)
+				{
+					var httpException = ex.InnerException as HttpException;
+					if (httpException != null)
+					{
+						if (httpException.HttpErrorStatus == HttpStatus.Unauthorized) throw new DownloadCredentialException(httpException);
+						if (httpException.HttpErrorStatus == HttpStatus.Forbidden) throw new NoteCollectionUploadPermittedException(httpException);
+						if (httpException.HttpErrorStatus.IsFileNotFound()) throw new NoteFileNotFoundException(httpException);
+						throw new HttpRequestAggregateException(httpException);
+					}
+
+					var apiException = ex.InnerException as ApiException;
+					// A DownloadException that wraps neither an HttpException nor an ApiException
+					// is treated as a credential failure.
+					if (apiException == null) throw new DownloadCredentialException(ex);
+					if (apiException is ForbiddenResponseException) throw new NoteCollectionUploadPermittedException((ForbiddenResponseException)apiException);
+					if (apiException is LoginRequestCancellationException) throw new AccountUnavailableException((LoginRequestCancellationException)apiException);
+					var remoteErrorMessage = apiException as ApiRemoteErrorMessageException;
+					if (remoteErrorMessage == null) throw new ApiResponseAggregateException(apiException);
+					// Of the remote API error codes, only "file_not_found" maps to a missing note
+					// file. Every other remote error is wrapped unchanged.
+					if (remoteErrorMessage.ErrorCode == "file_not_found") throw new NoteFileNotFoundException(remoteErrorMessage); // GET /api/v3/notes/show
+					throw new ApiResponseAggregateException(apiException);
+				}
+			}
+		}
+
+		/// <exception cref="DatabaseAggregateException"/>
+		/// <exception cref="CourseNotFoundException"/>
+		/// <exception cref="DownloadCredentialException"/>
+		/// <exception cref="OperationCanceledException"/>
+		/// <exception cref="HttpRequestAggregateException"/>
+		/// <exception cref="ApiResponseAggregateException"/>
+		/// <exception cref="ApiInvalidResponseException"/>
+		/// <exception cref="ApiDecodeException"/>
+		/// <exception cref="UnexpectedFileFormatException"/>
+		/// <exception cref="NoteCollectionUploadPermittedException"/>
+		public async Task<LocalCourseNoteView> CopyIncompatibleNoteFileAsync(Guid noteId, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress)
+		{
+			// An empty note id cannot name a source note, so it is refused up front.
+			if (noteId.IsEmpty()) throw new ArgumentException();
+
+			// オンラインは，NewIncompatibleNoteUploadRequest の削除関係で，
+			// 簡単に「実行途中の状況から，実行する前の状況」への操作が困難なので、
+			// 非互換ノートを，最新version部品になるまでリロード(アンドゥ作業)するのは，
+			// オンランの場合には「コピー先コースの指定」を含むので，ローカル上では行わない方針とする．
+			//
+			// UIからも ダウンロードのプロパティーパネル上から
+			// 「ローカル上での最新版への更新」の操作は行えない仕様にする．
+
+			// 非互換ノートのダウンロード状態を調べるのは，単なるキャッシュなのでトランザクションは不要。
+			if (!await this.IsThereNoteContentUploadRequestAsync(noteId, cancellationToken))
+			{
+				throw new NoteConflictStateException();
+			}
+
+			int revision;
+			var selfNoteFileDownloadHandler = new DefaultNoteFileDownloadHandler();
+			selfNoteFileDownloadHandler.CancellationToken = cancellationToken;
+			using (var client = this.CreateLocalStoreClient())
+			using (selfNoteFileDownloadHandler.ForwardTo(downloadProgress))
+			using (CancellationTokenSources.LinkAndAssign(ref client.NoteFileDownloadHandler, selfNoteFileDownloadHandler))
+			using (var connection = await this.CreateUserDatabaseConnectionAsync(cancellationToken))
+			{
+				var remoteNote = await client.ListNoteHeaderAsync(noteId);
+				await (await noteId.FindSelfNoteAsync(connection, remoteNote.DownloadCredential, cancellationToken)).CopyNoteToAsync(remoteNote.ConflictState, cancellationToken);
+
+				// The revision is read while the client is still open, because it is compared
+				// later against the cached partial data of the source file.
+				revision = remoteNote.AsyncActualHead();
+			}
+
+			// ひとまず非互換ノートをダウンロードしてコピーし、
+			// コースページで２度切りの「Note 作成」操作を利用可能にしておく、雑な実装。
+			var dstNoteId = new NoteId(
+				(await this.CreateNoteAsync(courseId: noteId.SelectCourseIdOrDefault(), title: ResourceLoaders.AppResources.GetString("Text.ImportedNoteNew"), cancellationToken: cancellationToken))
+				.ToGuidOrDefault());
+
+			var srcStorageFile = await this.GetUserNoteDataFolder(CancellationToken.None).GetFileAsync(noteId + LocalFileExtensions.Note);
+			var destination = new StorageFileNoteFileSource(srcStorageFile, downloadIfNeeded: true);
+			(await noteId.EnsureBinderAsync(destination, CancellationToken.None, null)).ThrowIfFaulted(); // 非互換ノートなので，リビジョン不整合は起こりえない．
+			// The cached partial fragments are cleared only when their valid revision matches the
+			// head revision read from the server above. Fragments from another revision are left
+			// in place.
+			if (srcStorageFile.GetResolver().ResourceLoader.FilePartialData.ValidRevision == revision) srcStorageFile.GetResolver().ResourceLoader.FilePartialData.ClearFragments();
+			var sourceReference = new ReadableStorageFileNoteFileSource(srcStorageFile);
+			// The copy and the steps after it pass CancellationToken.None. Once the new note
+			// exists, these steps run to the end regardless of the caller's cancellation.
+			await this.ReadAndWriteNoteFileWithoutCheckCompatibilityAsync(await sourceReference.GetRepositoryReferenceAsync(CancellationToken.None), dstNoteId, CancellationToken.None);
+
+			// 部品更新。
+			await dstNoteId.DownloadNoteByJrAsync(this.Services, this.DBConnectionSource, CancellationToken.None);
+
+			// Compatibility is reset only after the copied file and its parts are in place, so the
+			// new note is never flagged compatible while it is incomplete.
+			await this.ResetNoteCompatibilityAsync(dstNoteId, cancellationToken);
+
+			// 他の target.GetDownloadNoteByJrTask() と独立させて実行するのでインスタンスはここ限定。
+			{
+				var remoteMessageSource = new RemoteMessageSource(this.ConnectionContext);
+				var courseDownloadDelegate = new UserContextCourseDownloadDelegate(this, remoteMessageSource, this.DBConnectionSource);
+				await this.Services.Retrieve<IUserContextTasker>().RegisterAsync(null, remoteMessageSource, x => new EnsureNoteTask(courseDownloadDelegate, dstNoteId, x.JrRoomName));
+			}
+
+			// The returned view is the first listed note flagged as a new incompatible-note copy.
+			// It is null when no note carries that flag.
+			var dstLocalNoteView = (await this.ListNoteAsync(cancellationToken)).FirstOrDefault(x => x.IsNewIncompatibleNoteForCopy);
+
+			// コマンドハブとして使われているので、監物を開き直して
+			// コマンドによる resolveRemote 成功時の形式で ResolveEventArgs を省略して発行。
+			Services.Retrieve<IPartsManageService>().PartsChangedProcess(gatherConflictParts: conflictParts => conflictParts.Count);
+
+			return dstLocalNoteView;
+		}
     }
 }

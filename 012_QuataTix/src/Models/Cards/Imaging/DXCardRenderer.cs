@@ -23,7 +23,7 @@ namespace QuataTix.Models.Cards.Imaging
 
             // Disposing the scoped renderer at the end of this block releases what Prepare set up,
             // including on cancellation or failure.
-            using (DXScopedImageRenderer renderer = imageRendererHost.Prepare((int)renderSize.Width, (int)renderSize.Height))
+            using (DXScopedImageRenderer renderer = imageRendererHost.Prepare(renderSize.Width, renderSize.Height))
             {
                 // Every factory gets this one resource transit, so all layers are built from the
                 // same renderer's resources.
