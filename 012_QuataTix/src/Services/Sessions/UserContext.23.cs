@@ -52,7 +52,7 @@ namespace QuataTix.Services.Sessions
 
         private async Task UpdateSavedNoteAsync(Guid noteId, CardClip cardClip, bool immediateUpload, CancellationToken cancellationToken)
         {
-            await UpdateNoteFileAsync(noteId, cardClip, immediateUpload, cancellationToken);
+            await SaveUpdatedNoteAsync(noteId, cardClip, immediateUpload, cancellationToken);
             // Wakes the background upload loop after the file update has finished, not before.
             _awakeEvent.Set();
         }

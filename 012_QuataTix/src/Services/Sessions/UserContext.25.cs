@@ -58,7 +58,7 @@ namespace QuataTix.Services.Sessions
 							using (var res = await _remoteClientService.DownloadNoteAsync(
 								_signedInUser, localNote.RemoteId, tempFile.Ref, cancellationToken, downloadProgress))
 							{
-								var deserializeResult = await DeserializeDownloadedNoteAsync(tempFile.Ref, version, true, cancellationToken);
+								var deserializeResult = await _DownloadCardClipAsync(tempFile.Ref, version, true, cancellationToken);
 								var downloadedVersion = deserializeResult.Item1;
 								var clip = deserializeResult.Item2;
 

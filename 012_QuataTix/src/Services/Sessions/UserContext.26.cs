@@ -68,7 +68,7 @@ namespace QuataTix.Services.Sessions
                     // copied from local storage without asking the server.
                     if (noteCourseView.RemoteNoteId == 0)
                     {
-                        await this.ReadAndWriteNoteFileWithoutCheckCompatibilityAsync(noteCourseView.LocalNoteId, copy.LocalId, cancellationToken);
+                        await this._localDataRepository.CopyNoteAsync(noteCourseView.LocalNoteId, copy.LocalId, cancellationToken);
                     }
                     else
                     {

@@ -21,9 +21,8 @@ namespace QuataTix.Services.Sessions
     {
         private async Task UploadUnusableMaterialItemAsync(PostUnusableMaterialTicket ticket, CancellationToken cancellationToken, IProgress<UploadProgressInfo> progress)
         {
-            using (var request = await this.PostAssetUploadTicketAsync(ticket.AssetId, ticket.CourseId, ticket.MaterialAssetId, cancellationToken).ConfigureAwait(false))
-            {
-            }
+            // The file is the ticket's only upload item, so its transfer is reported as item 0 of 1.
+            await _remoteClientService.UploadUnusableFileToMaterialBoxAsync(_signedInUser, ticket.Destination, ticket.File, cancellationToken, new Progress<AmountOfDataTransferred>(transferred => progress.Report(new UploadProgressInfo(1, 0, transferred.Percentage))));
         }
 
         /// <summary>
@@ -89,25 +88,7 @@ namespace QuataTix.Services.Sessions
         /// Returns the first modified note that can be locked for this screen, or null when none
         /// can. After each failed lock it pauses 100 ms before trying the next note.
         /// </summary>
-        private async Task<LocalNote> TryPeekModifiedNoteAsync(CancellationToken cancellationToken)
-        {
-            var localNotes = await this.UserContextNoteManager.ListModifiedAsync();
-
-            foreach (var note in localNotes.ToArray())
-            {
-                cancellationToken.ThrowIfCancellationRequested();
-
-                if (!await this.UserContextNoteManager.TryLockAsync(note.Id, this.UserSource.ScreenIdentifier))
-                {
-                    await Task.Delay(100).ConfigureAwait(false);
-                    continue;
-                }
-
-                return note;
-            }
-
-            return null;
-        }
+        private Task<LocalNote> TryPeekModifiedNoteAsync(CancellationToken cancellationToken) => PeekUploadTargetNoteAsync(cancellationToken);
 
         /// <summary>
         /// Get uplodable target
@@ -132,51 +113,12 @@ namespace QuataTix.Services.Sessions
         /// Deletes the temporary files found for unreferenced assets. Each file is looked up again,
         /// and files that are already gone are skipped.
         /// </summary>
-        private async Task DeleteUnreferencedAssetsAsync(LocalNote localNote, CancellationToken cancellationToken)
-        {
-            var references = await this.ListUnreferencedAssetsAsync(localNote, cancellationToken);
-            if (references.Count < 1)
-            {
-                return;
-            }
-
-            var assetFolder = await this.NoteClipContentManager.GetTemporaryStorageFolderAsync(nameof(Asset));
-
-            foreach (var reference in references)
-            {
-                var file = await assetFolder.GetFolderAsync(reference.AssetId.ToString())
-                    .Then(folder => folder.GetFileAsync(reference.FileName));
-                if (file == null)
-                {
-                    continue;
-                }
-
-                await file.DeleteAsync();
-            }
-        }
+        private Task DeleteUnreferencedAssetsAsync(LocalNote localNote, CancellationToken cancellationToken) => RemoveUnreferencedTemporaryAssetsAsync(localNote, cancellationToken);
 
         /// <summary>
         /// Same locking rule as for modified notes, but applied to notes marked deleted.
         /// </summary>
-        private async Task<LocalNote> PeekNoteDeletingTargetAsync(CancellationToken cancellationToken)
-        {
-            var notes = await this.UserContextNoteManager.ListDeletedAsync();
-
-            foreach (var note in notes.ToArray())
-            {
-                cancellationToken.ThrowIfCancellationRequested();
-
-                if (!await this.UserContextNoteManager.TryLockAsync(note.Id, this.UserSource.ScreenIdentifier))
-                {
-                    await Task.Delay(100).ConfigureAwait(false);
-                    continue;
-                }
-
-                return note;
-            }
-
-            return null;
-        }
+        private Task<LocalNote> PeekNoteDeletingTargetAsync(CancellationToken cancellationToken) => PeekDeleteTargetAsync(cancellationToken);
 
         /// <summary>
         /// Bumps Version by one on each returned note object, then orders the notes by the bumped
@@ -184,16 +126,8 @@ namespace QuataTix.Services.Sessions
         /// </summary>
         private async Task<List<LocalNote>> ListModifiedNotesAsync(CancellationToken cancellationToken)
         {
-            var modifiedNotes = (await this.UserContextNoteManager.ListModifiedAsync())
-                .Select(note =>
-                {
-                    note.Version += 1;
-                    return note;
-                })
-                .OrderBy(note => note.Version)
-                .ToList();
-
-            return modifiedNotes.ToList();
+            using (var handle = await _localDatabaseService.LockConnectionAsync(cancellationToken))
+                return await handle.Connection.GetUploadRequestedNotesAsync(_signedInUser);
         }
 
         public async Task<List<LocalNote>> ListVersionConflictNotesAsync(CancellationToken cancellationToken)
@@ -206,22 +140,7 @@ namespace QuataTix.Services.Sessions
         /// retry-after moment plus a 3000 ms skew. For example, a retry-after 2000 ms from now
         /// gives 5000. A missing or already passed retry-after gives just 3000.
         /// </summary>
-        private async Task<Int32> EstimateWatingMillisecondsUntilNextNoteUploadAsync(CancellationToken cancellationToken)
-        {
-            const int SkewMilliesecond = 3000;
-
-            var nextRetryAfter = await this.RestoreNextRetryAfterAsync(cancellationToken);
-            if (nextRetryAfter == null)
-            {
-                return SkewMilliesecond;
-            }
-
-            var remainingMiliseconds = (nextRetryAfter.Value - DateTimeOffset.Now).TotalMilliseconds;
-
-            return remainingMiliseconds < 0
-                ? SkewMilliesecond
-                : ((int)remainingMiliseconds + SkewMilliesecond);
-        }
+        private Task<Int32> EstimateWatingMillisecondsUntilNextNoteUploadAsync(CancellationToken cancellationToken) => GetNoteUploadWaitMillisecondsAsync(cancellationToken);
 
         /// <summary>
         /// Seconds to wait before sync attempt n: 0 gives 3, 1 gives 4, and from 5 onward the value
@@ -235,74 +154,20 @@ namespace QuataTix.Services.Sessions
         /// <summary>
         /// Clears any existing sharing for the selected course before posting the new one.
         /// </summary>
-        public async Task EnsureNewScreenSharingAsync(Int64 courseId, String data, CancellationToken cancellationToken)
-        {
-            await this.ResetScreenSharingAsync(cancellationToken);
-            await this.PostNewScreenSharingAsync(this.SignedInUser, courseId, data, cancellationToken);
-        }
+        public Task EnsureNewScreenSharingAsync(Int64 courseId, String data, CancellationToken cancellationToken) => StartScreenSharingAsync(courseId, data, cancellationToken);
 
-        public async Task UpdateSharedScreenAsync(Int64 courseId, String screenSharingId, String data, CancellationToken cancellationToken)
-        {
-            await this.PutScreenSharingAsync(this.SignedInUser, courseId, screenSharingId, data, cancellationToken);
-        }
+        public Task UpdateSharedScreenAsync(Int64 courseId, String screenSharingId, String data, CancellationToken cancellationToken) => UpdateScreenSharingAsync(courseId, screenSharingId, data, cancellationToken);
 
-        public async Task ShareScreenAsync(Int64 courseId, String data, CancellationToken cancellationToken)
-        {
-            await this.UpdateSharedScreenAsync(
-                this.SignedInUser,
-                courseId,
-                this.SharedScreen.Id,
-                data,
-                cancellationToken);
-            await this.UpdateSharedScreenAsync(
-                this.StudentScreenSharingCandidate.SignedInUser,
-                courseId,
-                this.StudentScreenSharingCandidate.SharedScreen.Id,
-                data,
-                cancellationToken);
-        }
+        public Task ShareScreenAsync(Int64 courseId, String data, CancellationToken cancellationToken) => UpdateScreenSharingAsync(courseId, data, cancellationToken);
 
         /// <summary>
         /// Order matters here. Assets are uploaded first, then the current note is published as a
         /// temporary document. Assets the server still reports as missing are re-sent last. Returns
         /// the temporary document id.
         /// </summary>
-        public async Task<long> UploadScreenSharingTemporaryDocumentAsync(long courseId, IEnumerable<ICard> cards, CancellationToken cancellationToken, IProgress<UploadProgressInfo> progress)
-        {
-            var noteId = this._currentNoteIdHolder.Value;
+        public Task<long> UploadScreenSharingTemporaryDocumentAsync(long courseId, IEnumerable<ICard> cards, CancellationToken cancellationToken, IProgress<UploadProgressInfo> progress) => ShareScreenAsync(progress, cancellationToken, courseId, cards);
 
-            var uploadingAssetGroup = await this.GroupUploadingAssetsAsync(
-                cards.Where(_ => _.CardType == CardTypes.Material),
-                cancellationToken);
-
-            // Limit upload file size
-            var totalAssetSize = uploadingAssetGroup.Sum(group => group.Sum(asset => asset.FileSize));
-            // The total size of all pending asset files must stay below the maximum. Reaching the
-            // limit exactly is already rejected.
-            if (totalAssetSize >= Constants.UploadedDocumentMaxBytes)
-            {
-                throw new Exception("UploadedDocumentSizeMax");
-            }
-
-            await this.UploadAssetsAsync(uploadingAssetGroup, progress, cancellationToken);
-
-            var localNote = await this.UserContextNoteManager.FindAsync(noteId);
-            var temporarilyDocumentResult = await this.PublishAsTemporarilyDocumentAsync(localNote, cancellationToken);
-
-            // Each missing id arrives as JSON and is converted back to a Guid.
-            var missingAssets = temporarilyDocumentResult.MissingAssetsIds
-                .Select(m => m.Identity.FromJson<Guid>())
-                .ToList();
-
-            await this.UploadMissingAssetsAsync(missingAssets, cancellationToken);
-
-            return temporarilyDocumentResult.TemporarilyDocumentId;
-        }
-
-        public async Task NotifyScreenSharingReadiedAsync(long courseId, string screenId, CancellationToken cancellationToken)
-        {
-            await this.PostScreenSharingStatusReadiedAsync(this.SignedInUser, courseId, screenId, cancellationToken);
-        }
+        public Task NotifyScreenSharingReadiedAsync(long courseId, string screenId, CancellationToken cancellationToken) => NotifyScreenSharingAvailableAsync(courseId, screenId, cancellationToken);
 
         public void SaveLastCheckSubmittedFilesAt(long courseId, DateTimeOffset timestamp)
         {
@@ -328,46 +193,12 @@ namespace QuataTix.Services.Sessions
         /// Groups enrolled courses into one entry per term code and term name, ordered newest end
         /// date first.
         /// </summary>
-        public async Task<List<RemoteUserGroup>> ListUserGroupAsync(CancellationToken cancellationToken)
-        {
-            var enrolledCourses = await this.GetAllEnrolledCoursesAsync(this.SignedInUser, cancellationToken).ConfigureAwait(false);
-            var userGroups = enrolledCourses.Content.Courses
-                .GroupBy(course => new { course.TermCode, course.TermName, })
-                .Select(group => new RemoteUserGroup(
-                    group.Key.TermCode,
-                    group.Key.TermName,
-                    group))
-                .OrderByDescending(_ => _.EndOn)
-                .ToList();
-
-            return userGroups;
-        }
+        public Task<List<RemoteUserGroup>> ListUserGroupAsync(CancellationToken cancellationToken) => ListRemoteUserGroupsAsync(cancellationToken);
 
         /// <summary>
         /// Makes one course request per public subject. The signed-in user owns a subject when the
         /// course's meta account equals the user's identity.
         /// </summary>
-        public async Task<List<LocalSubject>> ListNotOwnSubjectsByUserGroupAsync(RemoteUserGroup userGroup, CancellationToken cancellationToken) 
-        {
-            var publicSubjects = await this.ListPublicSubjectsAsync(this.SignedInUser, userGroup.TermCode, cancellationToken).ConfigureAwait(false);
-
-            var localSubjects = new List<LocalSubject>();
-
-            foreach (var item in publicSubjects)
-            {
-                var course = await this.GetCourseAsync(this.SignedInUser, item.CourseId, cancellationToken).ConfigureAwait(false);
-                // The full local note list is loaded again for every subject, so each subject sees
-                // the current local notes.
-                var noteEntities = await this.UserContextNoteManager.ListAllAsync().ConfigureAwait(false);
-
-                var localSubject = new LocalSubject(item.CourseId);
-                await localSubject.WriteOwnershipAsync(course.Content.Meta.Account == this.SignedInUser.Identity, noteEntities, cancellationToken).ConfigureAwait(false);
-                await localSubject.WriteAsync(item, cancellationToken).ConfigureAwait(false);
-
-                localSubjects.Add(localSubject);
-            }
-
-            return localSubjects;
-        }
+        public Task<List<LocalSubject>> ListNotOwnSubjectsByUserGroupAsync(RemoteUserGroup userGroup, CancellationToken cancellationToken) => ListNotOwnSubjectsAsync(userGroup, cancellationToken);
     }
 }

@@ -27,7 +27,7 @@ namespace QuataTix.Services.Sessions
 			// held until the transaction is done.
 			using (var response = await _remoteClientService.DownloadNoteAsync(_signedInUser, noteEntity.RemoteId, tempFile.Ref, cancellationToken, new Progress<AmountOfDataTransferred>()))
 			{
-				var clip = (await DeserializeDownloadedNoteAsync(tempFile.Ref, version, false, cancellationToken)).Item2;
+				var clip = (await _DownloadCardClipAsync(tempFile.Ref, version, false, cancellationToken)).Item2;
 				using (var connectionLock = await _localDatabaseService.LockConnectionAsync(cancellationToken))
 				using (var transaction = await connectionLock.BeginTransactionAsync())
 				{

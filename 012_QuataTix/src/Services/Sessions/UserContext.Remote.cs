@@ -53,7 +53,7 @@ namespace QuataTix.Services.Sessions
                     // replaced as a whole.
                     using (var transaction = await connection.BeginTransactionAsync())
                     {
-                        var updated = await this.SynchronizeNoteHeadersCacheAsync(
+                        var updated = await this.SynchronizeHeadersAsync(
                             connection.Connection,
                             courseId,
                             headers);

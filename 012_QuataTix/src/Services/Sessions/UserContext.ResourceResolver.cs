@@ -111,7 +111,7 @@ namespace QuataTix.Services.Sessions
 						using (var response = await this._remoteClientService.DownloadNoteAsync(
 							this._signedInUser, noteCourseView.RemoteNoteId, temporaryNoteFile.Ref, cancellationToken, downloadProgress))
 						{
-							var tuple = await this.DeserializeDownloadedNoteAsync(
+							var tuple = await this._DownloadCardClipAsync(
 								temporaryNoteFile.Ref, serverHeadVersion: null, checkIsModified: false, cancellationToken: cancellationToken);
 							var serverNote = tuple.Item2;
 							// The downloaded server copy replaces the local note file while the
