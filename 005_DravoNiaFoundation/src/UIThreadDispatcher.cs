@@ -98,5 +98,35 @@ namespace DravoNia.Foundation
             }
             await Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () => action());
         }
+
+        /// <summary>
+        /// Queues the action on the UI thread; disposing the result before it runs cancels it.
+        /// </summary>
+        public static IDisposable Schedule(Action action)
+        {
+            var scheduled = new ScheduledAction(action);
+            Post(scheduled.Run);
+            return scheduled;
+        }
+
+        private sealed class ScheduledAction : IDisposable
+        {
+            private Action _action;
+
+            public ScheduledAction(Action action)
+            {
+                _action = action;
+            }
+
+            public void Run()
+            {
+                System.Threading.Interlocked.Exchange(ref _action, null)?.Invoke();
+            }
+
+            public void Dispose()
+            {
+                _action = null;
+            }
+        }
     }
 }

@@ -5,7 +5,7 @@ namespace DravoNia.UI.Desktop
     /// <summary>
     /// Finds where an item sits in a grouped collection view.
     /// </summary>
-    internal static class CollectionViewHelper
+    public static class CollectionViewHelper
     {
         /// <summary>
         /// The group index and index within the group of the first group holding item, with that

@@ -122,14 +122,14 @@ namespace QuataTix.ViewModels
 
                                 // Runs only after a picture or video card was added. Captures of
                                 // other file types are dropped without saving.
-                                await this.SaveDirtyAsync(removeDuplicate: true);
+                                await this.SaveDirtyAsync(false);
                             }
                             else if (FileExtensions.VideoFileExtensions.Contains(ext.ToLowerInvariant()))
                             {
                                 await this.NoteSessionViewModel.AddVideoCardAsync(file2.Ref, true, "Capture");
                                 file2.Detach();
 
-                                await this.SaveDirtyAsync(removeDuplicate: true);
+                                await this.SaveDirtyAsync(false);
                             }
                         });
                     }

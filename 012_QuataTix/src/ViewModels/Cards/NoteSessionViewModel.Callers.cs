@@ -72,6 +72,41 @@ namespace QuataTix.ViewModels.Cards
             progress?.Report(100.0);
         }
 
+        /// <summary>
+        /// Adds a copy of the card (a new id, the current author) to the note; the caller places it
+        /// in its series. <paramref name="flushDrawing" /> first saves the ink still being drawn on
+        /// the card, for callers that copy without saving.
+        /// </summary>
+        public async Task<CardViewModel> CopyCardAsync(CardViewModel card, bool flushDrawing)
+        {
+            if (flushDrawing)
+                await FlushContentAsync(card, CancellationToken.None);
+            using (var token = _semaphoreContext.GetToken())
+            using (await ConcurrentRestrictor.WaitAsync(token.Semaphore))
+            {
+                if (!IsSessionLoaded) return null;
+                var copy = card.ReId();
+                copy.ResetAuthor();
+                Data.Add(copy);
+                return copy;
+            }
+        }
+
+        /// <summary>
+        /// A blank drawing card of <paramref name="size" />, or of the window's size when null.
+        /// </summary>
+        public async Task<CardViewModel> AddDrawnCardAsync(Windows.Foundation.Size? size, string entranceSpot = null)
+        {
+            if (size == null) return await AddDrawnCardAsync(entranceSpot);
+            using (var token = _semaphoreContext.GetToken())
+            using (await ConcurrentRestrictor.WaitAsync(token.Semaphore))
+            {
+                if (!IsSessionLoaded) return null;
+                using (var dispenser = await Session.PrepareDrawnCardAsync())
+                    return AddCard(await dispenser.PayoutAsync(CardBrushes.GetBrush(Windows.UI.Colors.White), size.Value), entranceSpot, entranceSpot == null);
+            }
+        }
+
         public Task ResolveNoteVersionConflictAsync(CancellationToken cancellationToken)
         {
             return Session.ResolveNoteVersionConflictAsync(cancellationToken);

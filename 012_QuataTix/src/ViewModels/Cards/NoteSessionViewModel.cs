@@ -371,13 +371,12 @@ namespace QuataTix.ViewModels.Cards
 
         public async Task<CardViewModel> AddMapCardAsync(string entranceSpot = null)
         {
-            await Task.FromResult(0);
-            return null;
+            return await CaptureMapAsync(null, entranceSpot);
         }
 
         public async Task UpdateMapContentAsync(IMapView mapView, MapCardViewModel cardViewModel, CancellationToken cancellationToken)
         {
-            await Task.FromResult(0);
+            await UpdateMapAsync(cardViewModel, mapView, cancellationToken);
         }
     }
 }

@@ -108,7 +108,7 @@ namespace QuataTix.ViewModels.Edit
                 {
                     // The connection that used to follow the card must be captured before the card
                     // is connected to the new cards.
-                    var endpoint = card.GetNextConnection();
+                    var endpoint = card.GetOwnedConnection();
                     if (endpoint != null)
                     {
                         // The chain rejoins the old successor by intruding when that successor
@@ -148,7 +148,7 @@ namespace QuataTix.ViewModels.Edit
                     // enumeration would return.
                     var toRemove = card.EnumerateUntilEndOfGroup().Skip(1).ToList();
 
-                    var connection = card.GetNextConnection();
+                    var connection = card.GetOwnedConnection();
                     if (connection != null)
                     {
                         CardFrameAutoLayout.SetDesktopPositionOnRight(card, adding[0]);
@@ -156,7 +156,7 @@ namespace QuataTix.ViewModels.Edit
                         // When a next connection exists, the first new card is placed to the right
                         // of the selected card and interrupts that connection, keeping the rest of
                         // the chain attached after it.
-                        adding[0].TryInterruptAsBelongToSourceInto(connection, true, true);
+                        adding[0].TryInterruptInto(connection, true);
                     }
                     else
                     {

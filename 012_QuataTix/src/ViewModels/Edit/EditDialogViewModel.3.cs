@@ -68,7 +68,7 @@ namespace QuataTix.ViewModels.Edit
 			this._transitionScaleX = arg.ScaleX;
 			this._transitionScaleY = arg.ScaleY;
 			this._transitionPivot = arg.Pivot;
-			await this.GoBackAsync();
+			await this.SubmitEditAsync();
 		}
 
 		private async Task BeginScreenSharingAsync()

@@ -93,7 +93,7 @@ namespace QuataTix.ViewModels.Edit
 		}
 
 		async void OnGoBack() {
-			await GoBackAsync();
+			await SubmitEditAsync();
 		}
 
 		async Task ShowMapCardBrowserAsync() {
@@ -103,7 +103,7 @@ namespace QuataTix.ViewModels.Edit
 			// Saves before opening the map dialog, and again only if the dialog reports a commit.
 			await SaveDirtyAsync(immediate: true);
 
-			var committed = await _mapCardBrowserDialogViewModel.ShowDialogAsync(_noteSessionViewModel, card, PrepareMapViewAsync);
+			var committed = await _mapCardBrowserDialogViewModel.ShowDialogAsync(_noteSessionViewModel, card, AddMapCardAsync);
 			if (committed) {
 				await SaveDirtyAsync(immediate: true);
 			}

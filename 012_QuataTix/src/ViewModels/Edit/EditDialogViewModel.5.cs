@@ -126,7 +126,7 @@ namespace QuataTix.ViewModels.Edit
 
                     // Changes made before the browser opens have already been saved, so a second
                     // save is needed only when the dialog reports that the card was manipulated.
-                    var manipulated = await this._webCardBrowserDialogViewModel.ShowDialogAsync(this._noteSessionViewModel, webViewCard, PipeCardUpdatingAsync);
+                    var manipulated = await this._webCardBrowserDialogViewModel.ShowDialogAsync(this._noteSessionViewModel, webViewCard, AddWebPageCardAsync);
                     if (manipulated)
                     {
                         await this.SaveDirtyAsync(true);
@@ -216,7 +216,7 @@ namespace QuataTix.ViewModels.Edit
             this._drawnDitryHandler.ClearDirty();
             if (cardViewModel != null)
             {
-                await this._noteSessionViewModel.UpdateDrawnGadgetAsync(cardViewModel, cancellationToken);
+                await this._noteSessionViewModel.FlushContentAsync(cardViewModel, cancellationToken);
                 cancellationToken.ThrowIfCancellationRequested();
             }
 

@@ -214,7 +214,7 @@ namespace QuataTix.ViewModels.Edit
                     }
                 }
                 catch (OperationCanceledException) { }
-                catch (Exception ex) { if (_exceptionHandlingService.HandleException(ex)) GoBack(); }
+                catch (Exception ex) { if (_exceptionHandlingService.HandleException(ex)) OnGoBack(); }
             }
         }
         private async Task SubmitSelectedCardAsync()

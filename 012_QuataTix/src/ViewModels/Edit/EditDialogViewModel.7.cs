@@ -117,7 +117,7 @@ namespace QuataTix.ViewModels.Edit
             if (materialFileList.Any(DravoNia.Foundation.FileExtensions.IsUnusable))
             {
                 // アップロードできないファイル形式があった場合は、それがいくつあっても置いておけないので、その旨を通知して終わる。
-                await this.UploadUnusableMaterialToDestinationAsync(materialFileList);
+                await this.AddMaterialBoxAsync(materialFileList);
                 return;
             }
 
@@ -218,7 +218,7 @@ namespace QuataTix.ViewModels.Edit
 
                 // Moves focus to the card following the one that was selected before the import.
                 // This is skipped when the import throws.
-                var nextCard = focusCard.GetNextOutlet();
+                var nextCard = focusCard.GetConnectorDestination();
                 CardSeriesView.MoveCurrentTo(nextCard);
             }
         }

@@ -180,7 +180,7 @@ namespace QuataTix.ViewModels.Edit
                     if (CardSeriesView.Count <= 0)
                     {
                         // すべてのカードを削除した場合は、強制的に一覧画面に戻る
-                        await GoBackAsync();
+                        await SubmitEditAsync();
                     }
                     else
                     {
@@ -196,17 +196,5 @@ namespace QuataTix.ViewModels.Edit
 
         }
 
-        async Task AddImageCardFromFilesAsync(IEnumerable<StorageFile> files)
-        {
-            if (CardSeriesView == null) { return; }
-
-            // カードセッションの中にあるフォルダーを一覧化します。
-            var dialogResult = await _materialBoxFolderSelectDialogViewModel.ShowDialogAsync(_noteSessionViewModel.Session.Materials);
-            // Cancelling the folder selection imports nothing.
-            if (dialogResult.IsCancelled) { return; }
-
-            var folder = dialogResult.Data as MaterialBoxFolder;
-            await AddImageCardFromFilesAsync(files, folder);
-        }
     }
 }

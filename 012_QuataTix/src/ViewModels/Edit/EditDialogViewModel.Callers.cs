@@ -28,5 +28,20 @@ namespace QuataTix.ViewModels.Edit
             Submit(result);
             return Task.CompletedTask;
         }
+
+        /// <summary>A photo or video from the app's camera dialog, as the desktop takes one; null when cancelled.</summary>
+        private async Task<Windows.Storage.StorageFile> DravoNiaCameraCaptureAsync()
+        {
+            var result = await _cameraDialogViewModel.ShowDialogAsync(_noteSessionViewModel.Session);
+            if (result.IsCancelled)
+                return null;
+            if (result.Data.Error != null)
+                throw new System.Exception(result.Data.Error.HResult == DravoNia.Foundation.HResults.MF_E_HW_MFT_FAILED_START_STREAMING
+                    ? _resourceLoader.GetString("Code_ErrorCameraAlreadyInUse") : result.Data.Error.Message, result.Data.Error);
+            return result.Data.File;
+        }
+
+        /// <summary>A temporary file of the session for a shrunk photo (the shrink writes JPEG).</summary>
+        private Task<DravoNia.Foundation.TemporaryFile> CreateTemporaryFileAsync() => _noteSessionViewModel.CreateUserTemporaryFileAsync(".jpg");
     }
 }

@@ -26,13 +26,13 @@ namespace QuataTix.ViewModels.Edit
         /// confirmation. A cancelled token stops the work before the insert.
         /// </summary>
         public async Task AddMapCardAsync(IMapView view, CancellationToken token) {
-            var card = await this._noteSessionViewModel.AddMapCardAsync(resourceId: null, view: view, cancellationToken: token);
+            var card = await this._noteSessionViewModel.AddMapAsync(view, null, token);
             this.InsertToCurrentSeries(card);
             await this.SaveDirtyAsync(isConfirmed: false).ConfigureAwait(true);
         }
 
         public async Task AddWebPageCardAsync(IWebViewCapture capture, CancellationToken token) {
-            var card = await this._noteSessionViewModel.AddWebPageCardAsync(resourceId: null, capture: capture, cancellationToken: token);
+            var card = await this._noteSessionViewModel.CaptureWebPageAsync(capture, null, token);
             this.InsertToCurrentSeries(card);
             await this.SaveDirtyAsync(isConfirmed: false).ConfigureAwait(true);
         }

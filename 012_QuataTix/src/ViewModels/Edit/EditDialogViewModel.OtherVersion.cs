@@ -2,6 +2,10 @@
 // out of the build (see README): the built class does the same jobs with AddMapCard/AddWebPageCard/AddDrawnCard/AddTitleCard (.7),
 // CreatePreviewPageAsync/CreateAutoModePageAsync (.9), UpdateVisibleStateAsync (.MVVM), UpdateNoteSessionAsync/SaveSelectedCardAsync
 // and the screen-sharing monitor's StartSharingAsync (.3).
+// From .12, .9 and .8: handlers written against session, card and movie members that exist nowhere, whose jobs the built
+// pieces hold: SaveSelectedCardAsync/UpdateNoteSessionAsync (autosave), PinchOutAsync, RootScreenSharingAsync,
+// OnScreenSharingOffline, SubmitEditAsync (go back), TouchRenderWebOnCardAsync/ShowMapCardBrowserAsync (browse, map),
+// SaveVideoButton_ExecuteAsync (.10, movie) and AddMaterialBoxAsync (.9, unusable files to a material folder).
 using DravoNia.Compat;
 using DravoNia.Foundation;
 using DravoNia.Logging;
@@ -297,5 +301,248 @@ namespace QuataTix.ViewModels.Edit
 			}
 		}
 
+
+        // From .12.
+        private async Task OnDrawnDirtyAsync()
+        {
+            _drawnDitryHandler.SetDirty();
+        }
+
+        private async Task AutoSaveDrawnAsync()
+        {
+            // Cards that report CanSave false are skipped, so an autosave tick on such a card does
+            // nothing.
+            if (SelectedCard?.CanSave == true)
+            {
+                await SelectedCard?.SaveAsync();
+            }
+        }
+        private async Task GoBackForPinchOutAsync(DXPinchOutCommandArgs arg)
+        {
+            try
+            {
+                await GoBackAsync();
+            }
+            catch(Exception e)
+            {
+                _exceptionHandlingService.HandleException(e);
+            }
+            finally
+            {
+                // Runs on success and failure alike, so the pinch-out sender always gets its
+                // acknowledgement.
+                arg.NotifyReceived();
+            }
+        }
+        private async Task ToggleScreenSharingAsync()
+        {
+            Func<Task> nextAction;
+
+            // Both guards return before the semaphore is taken, so nothing is paused or released
+            // for them.
+            if (_noteSessionViewModel == null)
+            {
+                Debug.Fail("_noteSessionViewModel is null");
+                return;
+            }
+
+            var updateWorker = _noteSessionViewModel.UpdateWorker;
+            if (updateWorker == null)
+            {
+                Debug.Fail("UpdateWorker is null");
+                return;
+            }
+
+            // The sharing flag is read under the semaphore, so a concurrent abort cannot change it
+            // between the check and the chosen action.
+            await _semaphoreContext.EnterAsync();
+            try
+            {
+                if (_isScreenSharing.Value)
+                {
+                    nextAction = _noteSessionViewModel.RequestEndScreenSharingAsync;
+                }
+                else
+                {
+                    // A start refused by the session returns here. The finally block still runs.
+                    if (!await _noteSessionViewModel.CanStartScreenSharingAsync(_resourceLoader)) return;
+
+                    nextAction = BeginScreenSharingAsync;
+                }
+
+                // Background note updates are held while sharing starts or ends. RestartWork in
+                // the finally block resumes them even when the action throws.
+                updateWorker.PauseWork();
+
+                await nextAction();
+            }
+            catch (Exception e)
+            {
+                _exceptionHandlingService.HandleException(e);
+            }
+            finally
+            {
+                updateWorker.RestartWork();
+                _semaphoreContext.Exit();
+            }
+        }
+        private async void OnOffline()
+        {
+            try
+            {
+                await this.OnFinishPlayingAsync();
+            }
+            catch (Exception exception)
+            {
+                _exceptionHandlingService.HandleException(exception);
+            }
+        }
+        private async Task GoBackAsync()
+        {
+            IDisposable showProgressPeriod = null;
+
+            // The progress indicator is shown only while sharing. The finally block disposes it on
+            // every path.
+            if (_noteSessionViewModel.ScreenSharingStatusReporter.IsSharing)
+            {
+                showProgressPeriod = _showProgressState.Enter();
+            }
+
+            try
+            {
+                // Limited users stay on this screen: neither the submit nor the save runs.
+                bool isLimited = await this._noteSessionViewModel.IsLimitedUser(this._resourceLoader);
+                if (isLimited)
+                {
+                    return;
+                }
+
+                // Tools and edits are settled and the card saved before the dialog returns Back.
+                await PrepareSubmitAsync(CancellationToken.None);
+                await this.SubmitAsync(EditDialogResult.Default);
+            }
+            finally
+            {
+                if (showProgressPeriod != null)
+                {
+                    showProgressPeriod.Dispose();
+                }
+            }
+        }
+        private async Task BrowseAsync()
+        {
+            object result;
+            try
+            {
+                result = await _webCardBrowserDialogViewModel.ShowDialogAsync();
+            }
+            catch (OperationCanceledException)
+            {
+                return;
+            }
+
+            // The browser dialog's result is used as a Uri.
+            var url = (Uri)result;
+
+            var card = WebCard.Create(url, _noteSessionViewModel.CurrentNote);
+
+            await this.AppendCardAsync(card);
+
+            // Runs only after the new card has been appended.
+            await UnloadElementFromInternetBrowser();
+        }
+
+        private async Task MapAsync()
+        {
+            object result;
+            try
+            {
+                result = await _mapCardBrowserDialogViewModel.ShowDialogAsync();
+            }
+            catch (OperationCanceledException)
+            {
+                return;
+            }
+
+            var url = (Uri)result;
+
+            // Map results are also stored as web cards built from the returned Uri.
+            var card = WebCard.Create(url, _noteSessionViewModel.CurrentNote);
+
+            await this.AppendCardAsync(card);
+        }
+        // From .9.
+		#region Play Movie
+
+		async Task SaveAsMovieAsync() {
+		    var name = StringHelper.Clip(RemoteDataHelper.EscapeInvalidFileNameChars(_noteSessionViewModel.Header.NoteName), 100);
+		    var producer = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1}", _appPackageInformationService.GetAppName(), _appPackageInformationService.GetVersionString());
+			// Unlike the PDF path, nothing is detached here, so the temporary file is always
+			// disposed when this block ends.
+			using (var candidates = new AsyncDetachable<TemporaryFile>()) {
+				var waitingDialog = new WaitingDialogViewModel(_safeCommandFactory, canCancel: true, hasProgressPercentage: true);
+				waitingDialog.Message = _resourceLoader.GetString("Code_ExportingToVideoFile");
+				ExportProgressDialog = waitingDialog;
+				try {
+					var videoProgressPercentage = 0.0;
+					var hasAudio = false;
+					var audioProgressPercentage = 0.0;
+					candidates.Attach(await _cardSeries.CreateVideoFileAsync(name, producer, _noteSessionViewModel.CreateUserTemporaryFileAsync, waitingDialog.CancellationToken, new Progress<DXMovieProgress>(entry => {
+						if (entry.ProgressType == DXMovieProgressType.VideoEncoding) {
+							// Percentages are kept per phase. With audio, each phase counts for
+							// half, so 40% video and 60% audio shows (40 + 60) * 0.5 = 50%. A
+							// Total of zero yields NaN or infinity before the clamp.
+							videoProgressPercentage = entry.Proceeded / (double)entry.Total * 100;
+						}
+						// The audio phase is only reported when the movie has audio. Until that
+						// happens, video progress alone drives the bar, so the bar does not stall
+						// at half.
+						if (entry.ProgressType == DXMovieProgressType.AudioUcmCopying) {
+							hasAudio = true;
+							audioProgressPercentage = entry.Proceeded / (double)entry.Total * 100;
+						}
+						waitingDialog.ProgressPercentage = hasAudio
+							? ProgressUtils.ClampProgressPercentage((videoProgressPercentage + audioProgressPercentage) * 0.5)
+							: ProgressUtils.ClampProgressPercentage(videoProgressPercentage);
+					})));
+				} finally {
+					ExportProgressDialog = null;
+					IsVisibleControl.Value = true;
+				}
+
+				var savePicker = new FileSavePicker();
+				savePicker.SuggestedFileName = name;
+				savePicker.SuggestedStartLocation = PickerLocationId.VideosLibrary;
+				savePicker.SettingsIdentifier = nameof(PickerLocationId.VideosLibrary);
+				savePicker.FileTypeChoices.Add("Movie", FileExtensions.MovieFileExtensions.ToList());
+				var file = await savePicker.PickSaveFileAsync();
+				if (file == null) {
+					return;
+				}
+
+				using (_showProgressState.BeginProcessing()) {
+				    await candidates.Ref.Ref.MoveAndReplaceAsync(file);
+				}
+			}
+			// This message shows the note name, not the saved path, and it is reached only when
+			// the user picked a file.
+			await _messageDialogService.ShowResourceAsync(new ResourceStringResolver("Code_SavedInTheFollowingFile", _noteSessionViewModel.Header.NoteName), new ResourceIdCommand("Code_Ok", isDefault: true, isCancel: true));
+		}
+
+		#endregion
+
+        // From .8.
+        async Task AddImageCardFromFilesAsync(IEnumerable<StorageFile> files)
+        {
+            if (CardSeriesView == null) { return; }
+
+            // カードセッションの中にあるフォルダーを一覧化します。
+            var dialogResult = await _materialBoxFolderSelectDialogViewModel.ShowDialogAsync(_noteSessionViewModel.Session.Materials);
+            // Cancelling the folder selection imports nothing.
+            if (dialogResult.IsCancelled) { return; }
+
+            var folder = dialogResult.Data as MaterialBoxFolder;
+            await AddImageCardFromFilesAsync(files, folder);
+        }
     }
 }

@@ -515,7 +515,7 @@ namespace QuataTix.ViewModels.Edit
 
             GoBackCommand = safeCommandFactory.FromAsyncHandler(
                 compound,
-                GoBackAsync);
+                SubmitEditAsync);
 
             BeginEditDrawnCommand = safeCommandFactory.FromAsyncHandler(
                 compound,
@@ -530,11 +530,11 @@ namespace QuataTix.ViewModels.Edit
 
             BrowseCommand = safeCommandFactory.FromAsyncHandler(
                 SubDialogState,
-                BrowseAsync);
+                TouchRenderWebOnCardAsync);
 
             MapCommand = safeCommandFactory.FromAsyncHandler(
                 SubDialogState,
-                MapAsync);
+                ShowMapCardBrowserAsync);
 
             BeginAudioCaptureCommand = safeCommandFactory.FromAsyncHandler(
                 compound,
@@ -632,7 +632,7 @@ namespace QuataTix.ViewModels.Edit
 
             ToggleScreenSharingCommand = safeCommandFactory.FromAsyncHandler(
                 compound,
-                ToggleScreenSharingAsync);
+                RootScreenSharingAsync);
 
             // Print, export and move commands use the ProcessState property rather than a field or
             // the combined state.
@@ -646,7 +646,7 @@ namespace QuataTix.ViewModels.Edit
 
             SaveAsMovieCommand = safeCommandFactory.FromAsyncHandler(
                 ProcessState,
-                SaveAsMovieAsync);
+                SaveVideoButton_ExecuteAsync);
 
             MovePrevCommand = safeCommandFactory.FromSyncHandler(
                 ProcessState,
@@ -660,7 +660,7 @@ namespace QuataTix.ViewModels.Edit
             // absent or not in an edit mode, so a pinch during sharing or editing is ignored.
             GoBackForPinchOutCommad = safeCommandFactory.FromAsyncHandler<DXPinchOutCommandArgs>(
                 compound,
-                GoBackForPinchOutAsync,
+                PinchOutAsync,
                 (DXPinchOutCommandArgs args) =>
                 {
                     return IsScreenSharing.Value == false
@@ -672,8 +672,8 @@ namespace QuataTix.ViewModels.Edit
             // save.
             _drawnDitryHandler = DirtyHandler.WithAsyncCallback(
                 TimeSpan.FromSeconds(2),
-                AutoSaveDrawnAsync,
-                OnDrawnDirtyAsync);
+                SaveSelectedCardAsync,
+                UpdateNoteSessionAsync);
         }
 
         /// <summary>
@@ -683,7 +683,7 @@ namespace QuataTix.ViewModels.Edit
         {
             // Only changes to the drawing itself mark it dirty; other change targets do not start
             // an auto save.
-            if (e.Target != DrawnChangedTargetType.Drawn) return;
+            if (e.Target != DravoNia.UI.DX.DXDrawTarget.Content) return;
 
             _drawnDitryHandler.SetDirty();
         }
@@ -846,7 +846,7 @@ namespace QuataTix.ViewModels.Edit
             {
                 if (_networkStatusMonitor.IsAvailable == false)
                 {
-                    OnOffline();
+                    OnScreenSharingOffline();
                     return;
                 }
             }
@@ -862,7 +862,7 @@ namespace QuataTix.ViewModels.Edit
                 return;
             }
 
-            OnOffline();
+            OnScreenSharingOffline();
         }
 
         /// <summary>

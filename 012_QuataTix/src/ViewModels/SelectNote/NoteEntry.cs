@@ -1,6 +1,6 @@
 using System;
 
-namespace QuataTix.Logic.ViewModels.SelectNote
+namespace QuataTix.ViewModels.SelectNote
 {
 	/// <summary>
 	/// Immutable pair identifying a note and whether it belongs to one of the user's own courses.

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace QuataTix.Logic.ViewModels.SelectNote.Course
+namespace QuataTix.ViewModels.SelectNote.Course
 {
     /// <summary>
     /// 授業のグループ

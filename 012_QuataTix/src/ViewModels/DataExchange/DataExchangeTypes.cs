@@ -1,4 +1,4 @@
-namespace QuataTix.Logic.ViewModels.DataExchange
+namespace QuataTix.ViewModels.DataExchange
 {
     /// <summary>
     /// Explicit values keep each member's number fixed if members are reordered or added.
