@@ -33,7 +33,7 @@ namespace QuataTix.Services.Remote
 		}
 
 		public static async Task<HttpResponseMessage> RunWithAutoRetryAsync(
-			INetworkStatusMonitor networkStatusMonitor,
+			this INetworkStatusMonitor networkStatusMonitor,
 			Func<Task<HttpResponseMessage>> func,
 			CancellationToken cancellationToken, int maxRetries = 3)
 		{
@@ -94,7 +94,7 @@ namespace QuataTix.Services.Remote
 		/// is returned or thrown at once instead of retried.
 		/// </summary>
 		public static async Task<HttpResponseMessage> RunWithAutoRetryExclude500Async(
-			INetworkStatusMonitor networkStatusMonitor,
+			this INetworkStatusMonitor networkStatusMonitor,
 			Func<Task<HttpResponseMessage>> func,
 			CancellationToken cancellationToken, int maxRetries = 3)
 		{
@@ -163,7 +163,7 @@ namespace QuataTix.Services.Remote
 			return DownloadResponseCode.Unknown;
 		}
 
-		public static void EnsureSuccessStatusCode(HttpStatusCode statusCode,
+		public static void EnsureSuccessStatusCode(this HttpStatusCode statusCode,
 			params HttpStatusCode[] expectedErrorCodes)
 		{
 			if (IsSuccessStatusCode(statusCode)) return;
@@ -196,7 +196,7 @@ namespace QuataTix.Services.Remote
 			EnsureSuccessStatusCode((HttpStatusCode)statusCode, expectedErrorCodes);
 		}
 
-		public static DownloadResponseCode EnsureSuccessDownloadResponseCode(HttpStatusCode statusCode)
+		public static DownloadResponseCode EnsureSuccessDownloadResponseCode(this HttpStatusCode statusCode)
 		{
 			EnsureSuccessStatusCode(statusCode);
 
@@ -208,7 +208,7 @@ namespace QuataTix.Services.Remote
 			return EnsureSuccessDownloadResponseCode((HttpStatusCode)statusCode);
 		}
 
-		public static void WrapEnsureSuccessStatusCode(HttpResponseMessage response)
+		public static void WrapEnsureSuccessStatusCode(this HttpResponseMessage response)
 		{
 			try
 			{
@@ -346,7 +346,7 @@ namespace QuataTix.Services.Remote
 		/// HTTPエラーの場合はエラーログを出力する
 		/// 例外は投げない。
 		/// </summary>
-		public static void DumpResponseError(HttpResponseMessage response,
+		public static void DumpResponseError(this HttpResponseMessage response,
 			string file, int line, string member)
 		{
 			// Only failed responses are logged; logging problems are written as warnings so this

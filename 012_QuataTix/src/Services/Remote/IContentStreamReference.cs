@@ -2,7 +2,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Windows.Storage.Streams;
 
-namespace QuataTix.Logic.Services.Remote
+namespace QuataTix.Services.Remote
 {
     /// <summary>
     /// コンテンツへのストリーム参照のインターフェースです。

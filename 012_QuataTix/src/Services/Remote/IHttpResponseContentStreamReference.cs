@@ -1,7 +1,7 @@
 using System;
 using Windows.Web.Http.Headers;
 
-namespace QuataTix.Logic.Services.Remote
+namespace QuataTix.Services.Remote
 {
     /// <summary>
     /// Owns the underlying HTTP response, so callers dispose it after writing the content.

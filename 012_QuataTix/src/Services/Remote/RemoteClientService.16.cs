@@ -99,7 +99,7 @@ namespace QuataTix.Services.Remote
                     await ExponentialBackoff.DelayAsync(renewal - 1, cancellationToken);
                 }
                 renewal += 1;
-                Log.InfoFormat("Retry {0}", renewal);
+                Log.InfoFormat(Log.Current(), "Retry {0}", renewal);
             }
         }
 

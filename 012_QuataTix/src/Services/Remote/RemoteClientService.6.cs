@@ -97,7 +97,7 @@ namespace QuataTix.Services.Remote
                 var sortKey = jsonObject.SafeGetNamedString("sort_key");
                 // The sign-in domain is taken from the local signed-in user, not the server reply;
                 // is_teacher selects between only the two roles Teachers and Students.
-                return new RemoteUser(new SignInId(username, user.PersonalUser.SignInId.Domain), userId, firstName, lastName, locale, isTeacher ? Role.Teachers : Role.Students, sortKey);
+                return new RemoteUser(new SignInId(username, user.PersonalUser.SignInId.Domain), userId, firstName, lastName, locale, isTeacher ? Role.Teacher : Role.Student, sortKey);
             }
         }
     }

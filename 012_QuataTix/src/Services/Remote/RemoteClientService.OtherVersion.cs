@@ -2694,5 +2694,436 @@ namespace QuataTix.Services.Remote
 				}
 			}
 		}
+
+		// from RemoteClientService.3.cs
+		/// <summary>
+		/// Returns null when the server answers with a non-success status, so callers must handle
+		/// null separately from an empty list. Transport failures and cancellation still throw. The
+		/// request is built before the token is loaded, and both are disposed together.
+		/// </summary>
+		public async Task<List<RemoteCourseCategory<RemoteUserGroup, RemoteSubject>>> ListCoursesForStudentAsync(ISignedInUserCore user, bool archive, CancellationToken cancellationToken)
+		{
+			// The archive flag goes into the query as the .NET bool text, "True" or "False", not
+			// as 1/0.
+			using( var request = new HttpRequestMessage(HttpMethod.Get, new Uri("/courses/course_list_for_student.txt" + QueryString(new Dictionary<string, string> { { "archive", archive.ToString() } }), UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) )
+					return response.IsSuccessStatusCode ? await ParseCoursesGetAsync(response, cancellationToken) : null;
+			}
+		}
+
+		// from RemoteClientService.3.cs
+		/// <summary>
+		/// Posts an empty body to the same status endpoint, so what separates this call from the
+		/// attend calls is only that both keys are missing.
+		/// </summary>
+		public async Task EnterBackgroundAsync(ISignedInUserCore user, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri("/users/status.txt", UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				var message = new StringBuilder();
+
+				request.Content = new HttpStringContent(message.ToString(), Windows.Storage.Streams.UnicodeEncoding.Utf8, KnownHttpMediaTypes.TextPlainUtf8);
+
+				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) )
+					response.EnsureSuccessStatusCode();
+			}
+		}
+
+		// from RemoteClientService.3.cs
+		/// <summary>
+		/// Each ping sends the full device report. Every value is formatted with string.Format, so
+		/// bools arrive as "True"/"False".
+		/// </summary>
+		public async Task PingAsync(ISignedInUserCore user, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri("/ping.txt", UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				var message = new StringBuilder();
+
+				message.AppendLine(string.Format("connecting_status:{0}", user.IsConnect));
+				message.AppendLine(string.Format("plugged_status:{0}", Lollipop.Information.IsChargingOrFull));
+				// The percentage is multiplied by 100 and truncated, not rounded. For example,
+				// 0.857 is sent as 85 and 0.999 as 99.
+				message.AppendLine(string.Format("battery_remain:{0}", (int)(Lollipop.Information.RemainBatteryPercent * 100)));
+				message.AppendLine(string.Format("apk_version:{0}", Lollipop.System.ApplicationVersion.ToString()));
+				// The platform enum is sent as its numeric value, so reordering that enum changes
+				// what the server receives.
+				message.AppendLine(string.Format("os_type:{0}", (int)SwitchableApplication.Platform));
+				message.AppendLine(string.Format("os_version:{0}", Lollipop.Information.SystemVersion.ToString()));
+				message.AppendLine(string.Format("device_name:{0}", Lollipop.Information.DeviceFamily));
+				message.AppendLine(string.Format("bluetooth_status:{0}", false));
+				message.AppendLine(string.Format("free_space_root:{0}", Lollipop.Information.RootFreeDiskSpace));
+				message.AppendLine(string.Format("free_space_data:{0}", Lollipop.Information.LocalFreeDiskSpace));
+				// Sends 0 as the lesson id whenever the user is not connected, even if
+				// AttendCourseId still holds an older course.
+				message.AppendLine(string.Format("connecting_lesson_id:{0}", user.IsConnect ? user.AttendCourseId : 0));
+				// Prefers IPv4 and falls back to IPv6 only when the IPv4 text is null or empty. If
+				// both are missing the line ends right after the colon.
+				message.AppendLine(string.Format("ip_address:{0}", !string.IsNullOrEmpty(user.Ipv4Address) ? user.Ipv4Address : user.Ipv6Address));
+
+				request.Content = new HttpStringContent(message.ToString(), Windows.Storage.Streams.UnicodeEncoding.Utf8, KnownHttpMediaTypes.TextPlainUtf8);
+
+				using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) )
+					response.EnsureSuccessStatusCode();
+			}
+		}
+
+		// from RemoteClientService.3.cs
+		/// <summary>
+		/// The caller owns the returned response and must dispose it. Only the request is disposed
+		/// here.
+		/// </summary>
+		private async Task<HttpResponseMessage> UncheckGetMaterialBoxContentsAsync(SignedInToken token, string documentGroupToken, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Get, new Uri(string.Format("/users/{0}/document_group/{1}", token.UserId, documentGroupToken), UriKind.Relative)) ) {
+				AddHeaders(request, token);
+
+				// 通常のListは200 OKがかえってくるが、Libraryでは302 StateChangedになるため、StatusCodeを評価せずに返している。
+				return await sender_.SendAsync(request).AsTask(cancellationToken);
+			}
+		}
+
+		// from RemoteClientService.3.cs
+		public async Task<long> AddMaterialBoxFolderAsync(ISignedInUserCore user, string toDocumentGroupToken, string name, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("/document_groups/{0}/download.txt", toDocumentGroupToken), UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var stream = new InMemoryRandomAccessStream() )
+				using( var writer = new DataWriter(stream) ) {
+					// A null name leaves the field out and sends an empty body. An empty string is
+					// still sent as a field.
+					if( null != name ) {
+						await MultipartFormDataRequestHelper.WriteStringAsync(writer, MultipartFormDataRequestHelper.NameFieldKey, name);
+					}
+
+					await writer.StoreAsync().AsTask(cancellationToken);
+					await writer.FlushAsync().AsTask(cancellationToken);
+
+					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
+
+					request.Content = new HttpStreamContent(stream);
+
+					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
+						response.EnsureSuccessStatusCode();
+
+						var json = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+
+						// Read dynamically. If document_group or its id is missing, or the id
+						// cannot be converted to long, this throws at runtime after the folder may
+						// already exist on the server.
+						dynamic root = JsonConvert.DeserializeObject(json);
+						var id = (long)root.document_group.id;
+
+						return id;
+					}
+				}
+			}
+		}
+
+		// from RemoteClientService.3.cs
+		/// <summary>
+		/// The folder is addressed by its numeric id here, while the create, move and copy calls
+		/// address the target group by its token.
+		/// </summary>
+		public async Task RenameMaterialBoxFolderAsync(ISignedInUserCore user, long documentGroupId, string name, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("document_groups/{0}/rename.txt", documentGroupId), UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var stream = new InMemoryRandomAccessStream() )
+				using( var writer = new DataWriter(stream) ) {
+					// As with creation, a null name sends no name field at all.
+					if( null != name ) {
+						await MultipartFormDataRequestHelper.WriteStringAsync(writer, MultipartFormDataRequestHelper.NameFieldKey, name);
+					}
+
+					await writer.StoreAsync().AsTask(cancellationToken);
+					await writer.FlushAsync().AsTask(cancellationToken);
+
+					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
+
+					request.Content = new HttpStreamContent(stream);
+
+					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
+						response.EnsureSuccessStatusCode();
+					}
+				}
+			}
+		}
+
+		// from RemoteClientService.3.cs
+		/// <summary>
+		/// Files are renamed by document id. A null name omits the field, as in the folder rename.
+		/// </summary>
+		public async Task RenameMaterialBoxFileAsync(ISignedInUserCore user, long documentId, string name, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("documents/{0}/rename.txt", documentId), UriKind.Relative)) ) {
+				var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+				AddHeaders(request, token);
+
+				using( var stream = new InMemoryRandomAccessStream() )
+				using( var writer = new DataWriter(stream) ) {
+					if( null != name ) {
+						await MultipartFormDataRequestHelper.WriteStringAsync(writer, MultipartFormDataRequestHelper.NameFieldKey, name);
+					}
+
+					await writer.StoreAsync().AsTask(cancellationToken);
+					await writer.FlushAsync().AsTask(cancellationToken);
+
+					stream.Size = stream.Position; // Windows.Web.Http.Headers.HttpMediaTypeHeaderValue.TryParse で怒られるため、切り詰める。
+
+					request.Content = new HttpStreamContent(stream);
+
+					using( var response = await sender_.SendAsync(request).AsTask(cancellationToken) ) {
+						response.EnsureSuccessStatusCode();
+					}
+				}
+			}
+		}
+
+		// from RemoteClientService.3.cs
+		/// <summary>
+		/// The caller owns and must dispose the returned response.
+		/// </summary>
+		private async Task<HttpResponseMessage> UncheckListNoteHeadersAsync(SignedInToken token, long courseId, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Get, new Uri(string.Format("/communication/{0}/note/", courseId), UriKind.Relative)) ) {
+				AddHeaders(request, token);
+
+				// 通常のListは200 OKがかえってくるが、Libraryでは302 StateChangedになるため、StatusCodeを評価せずに返している。
+				return await sender_.SendAsync(request).AsTask(cancellationToken);
+			}
+		}
+
+		// from RemoteClientService.3.cs
+		/// <summary>
+		/// Free notes are not tied to a course, so the path has no course id. The response still
+		/// goes through the same note-header parser.
+		/// </summary>
+		private async Task<HttpResponseMessage> UncheckListFreeNoteHeadersAsync(SignedInToken token, CancellationToken cancellationToken)
+		{
+			using( var request = new HttpRequestMessage(HttpMethod.Get, new Uri("/communication/free/note/", UriKind.Relative)) ) {
+				AddHeaders(request, token);
+
+				// 通常のListは200 OKがかえってくるが、Libraryでは302 StateChangedになるため、StatusCodeを評価せずに返している。
+				return await sender_.SendAsync(request).AsTask(cancellationToken);
+			}
+		}
+
+		// from RemoteClientService.3.cs
+		/// <summary>
+		/// Returns null on a non-success status. There is no tryable variant for free notes here.
+		/// </summary>
+		public async Task<List<RemoteNoteHeader>> ListFreeNoteHeadersAsync(ISignedInUserCore user, CancellationToken cancellationToken)
+		{
+			var token = await LoadValidSignInTokenAsync(user, cancellationToken);
+
+			using( var response = await UncheckListFreeNoteHeadersAsync(token, cancellationToken) )
+				return response.IsSuccessStatusCode ? await PerseNoteHeadersAsync(response, cancellationToken) : null;
+		}
+
+		// from RemoteClientService.cs
+		/// <summary>
+		/// Streams a file from a direct URL into storageFile. Progress is reported through a
+		/// DownloadOperation, which is also cancelled when the token fires.
+		/// </summary>
+		public async Task<IResponseInformation> DirectDownloadAsync(string directUrl, IStorageFile storageFile, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
+		{
+			using (var downloadOperation = DownloadOperation.Create())
+			{
+				// Cancelling the token cancels the DownloadOperation as well as the awaited
+				// request.
+				using (cancellationToken.Register(() => downloadOperation.Cancel()))
+				using (var httpResponseMessage = await _httpClient.GetAsync(new Uri(directUrl)).AsTask(cancellationToken, downloadOperation.CreateProgress(progress)))
+				{
+					// On a non-success status, the destination file is deleted first so no partial
+					// or empty file is left. Then an OperationCanceledException carrying the
+					// response information is thrown instead of an HTTP exception.
+					if (!IsSuccessStatusCode(httpResponseMessage))
+					{
+						await storageFile.TryDeleteAsync();
+						var exception = new OperationCanceledException();
+						exception.SetResponseInformation(httpResponseMessage);
+						throw exception;
+					}
+					// The body is copied only after the status check, so a failure body never ends
+					// up in the file.
+					using (var stream = await httpResponseMessage.Content.ReadAsInputStreamAsync().AsTask(cancellationToken))
+					{
+						await stream.AsTask(cancellationToken).CopyAsync(storageFile, cancellationToken);
+					}
+					return httpResponseMessage.GetResponseInformation();
+				}
+			}
+		}
+
+		// from RemoteClientService.cs
+		/// <summary>
+		/// Two-step form sign-in: a "secured" request first, then the login post. The caller owns
+		/// and must dispose the returned response.
+		/// </summary>
+		private async Task<HttpResponseMessage> UncheckSignInAsync(ServerInformation serverInformation, Credential credential, CancellationToken cancellationToken)
+		{
+			HttpResponseMessage securedResponse, loginResultResponse;
+
+			using (var requestSecured = new HttpRequestMessage(HttpMethod.Post, await serverInformation.GenerateSignInUriAsync(Models.Remote.Action.Secured)))
+			using (cancellationToken.Register(requestSecured.Abort))
+			{
+				securedResponse = await _httpClient.SendAsync(requestSecured).AsTask(cancellationToken);
+			}
+
+			using (securedResponse)
+			{
+				using (var request = new HttpRequestMessage(HttpMethod.Post, await serverInformation.GenerateSignInUriAsync(Models.Remote.Action.Login)))
+				{
+					// Get all(secured=on) cookies: http://stackoverflow.com/questions/5228302/how-to-obtain-all-existing-cookies
+					IEnumerable<HttpCookie> cookies;
+					// Cookies for the redirect target of the secured step are set again so the
+					// login post carries them. A failure here is logged and the login is still
+					// attempted.
+					if (securedResponse.Headers.Location != null &&
+						(cookies = _baseFilter.CookieManager.GetCookies(securedResponse.Headers.Location)) != null)
+					{
+						Exception ex = null;
+						try
+						{
+							foreach (var kvp in cookies)
+							{
+								_baseFilter.CookieManager.SetCookie(kvp, true);
+							}
+						}
+						catch (Exception e)
+						{
+							ex = e;
+						}
+						if (ex != null)
+							Log.Debug(ex);
+					}
+
+					request.Content = new HttpFormUrlEncodedContent(new KeyValuePair<string, string>[] {
+						KeyValuePair.Create("username", "" + serverInformation.SchoolData.Id + "/" + credential.UserName),
+						KeyValuePair.Create("password", credential.Password),
+						KeyValuePair.Create("keeplogin", "1"),
+						KeyValuePair.Create("invalidator", HttpAccessExtension.GetInvalidator()),
+					});
+					using (cancellationToken.Register(request.Abort))
+					{
+						loginResultResponse = await _httpClient.SendAsync(request).AsTask(cancellationToken);
+					}
+				}
+			}
+
+			return loginResultResponse;
+		}
+
+		// from RemoteClientService.cs
+		public async Task<ISignedInUserCore> SignInAsync(Credential credential, CancellationToken cancellationToken)
+		{
+			// Only the last four characters of the user name go into the timing log. For example,
+			// "student01" is logged as "...nt01", and names of four or fewer characters are logged
+			// whole.
+			var nameTail = credential.UserName.Length > 4 ? credential.UserName.Substring(credential.UserName.Length - 4) : credential.UserName;
+
+			using (new TimeTracker(string.Format("signin ...{0}", nameTail), true))
+			{
+				var serverInformation = await _serverInformationProvider.GetServerInformationAsync();
+
+				HttpResponseMessage loginResultResponse;
+
+				{
+					// Stored cookies are cleared before signing in when the session is different
+					// or session-based, so an earlier session is not reused.
+					var remoteAccessClearSession =
+						RemoteAccessAuthenticityHelper.DifferentRemoteAccessSession(serverInformation) ||
+						(
+							RemoteAccessAuthenticityHelper.IsSession(serverInformation)
+						);
+
+					if (remoteAccessClearSession)
+						ClearCookie(serverInformation);
+				}
+
+				// Sign-ins are serialized. The semaphore is created with a count of 1, so only one
+				// token request runs at a time.
+				using (await _tokenSemaphore.LockAsync(cancellationToken))
+				{
+					// 署名付き /api/%s/client/v1/token?action=check s=[user-id][pass]
+					// Retrieve remote access token.
+					var isRemoteAccessSecure = RemoteAccessAuthenticityHelper.IsSecure(serverInformation);
+					// The form login runs only for secure remote access. Its result must pass the
+					// status and app-update checks before the token request.
+					if (isRemoteAccessSecure)
+					{
+						// /api/[lang]/[client_type]/v1/auth/login
+						loginResultResponse = await UncheckSignInAsync(serverInformation, credential, cancellationToken);
+						await EnsureSignInSuccessStatusCodeAsync(loginResultResponse, cancellationToken);
+					}
+					else
+						loginResultResponse = null;
+
+					// Retrieve remote access token.
+					var useSignInHttpRequestMessage = NuanceSignInDevice.UseSignInHttpRequestMessage(serverInformation);
+					if (useSignInHttpRequestMessage)
+					{
+						using (var request = new HttpRequestMessage(HttpMethod.Post, await serverInformation.GenerateSignInUriAsync(Models.Remote.Action.Token)))
+						{
+							AddDefaultHeaders(request);
+							if (isRemoteAccessSecure)
+							{
+								var token = RemoteAccessAuthenticityHelper.SecureToken;
+								// The secure token is passed as a sesstoken cookie on the token
+								// request itself.
+								request.Headers.SetCookie("sesstoken=" + token);	// sessid は event.js ほか jQuery cookie plugin で document.cookie 経由で値を得ているので httponly フラグ要注意。
+							}
+							request.Content = new HttpFormUrlEncodedContent(new KeyValuePair<string, string>[] {
+								KeyValuePair.Create("username", "" + serverInformation.SchoolData.Id + "/" + credential.UserName),
+								KeyValuePair.Create("password", credential.Password),
+								KeyValuePair.Create("clientId", NuanceSignInDevice.Value),
+							});
+							using (cancellationToken.Register(request.Abort))
+							{
+								using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+								{
+									// The body is read here for the app-update check and again
+									// just below for the token JSON.
+									await EnsureSignInSuccessStatusCodeAsync(response, cancellationToken);
+									var root = JsonObject.Parse(await response.Content.ReadAsStringAsync().AsTask(cancellationToken));
+
+									var isTeacher = root.SafeGetNamedBoolean("is_teacher");
+
+									var currentSignInToken = CreateSignedInTokenFromTokenJson(serverInformation, root);
+									var currentUser = CreateUserFromTokenJson(serverInformation.SchoolData.Id, root);
+
+									// The user type follows "is_teacher" from the same response
+									// that produced the token.
+									var user = isTeacher ? new RemoteTeacher(currentUser) : (IRemoteUser)new RemoteStudent(currentUser);
+									return new SignedInUserCore(user, "Basic", currentSignInToken);
+								}
+							}
+						}
+					}
+
+					// Reached only when the device does not use the sign-in request, so sign-in
+					// has no token to return.
+					throw new UnexpectedException();
+				}
+			}
+		}
     }
 }

@@ -105,36 +105,15 @@ namespace QuataTix.Services.Remote
 		}
 
 		/// <summary>
-		/// Streams a file from a direct URL into storageFile. Progress is reported through a
-		/// DownloadOperation, which is also cancelled when the token fires.
+		/// Streams a file from a direct URL into storageFile through the download hook, with retries.
+		/// The returned information owns the response and must be disposed.
 		/// </summary>
 		public async Task<IResponseInformation> DirectDownloadAsync(string directUrl, IStorageFile storageFile, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
 		{
-			using (var downloadOperation = DownloadOperation.Create())
+			using (var response = Detachable.Attach(await _networkStatusMonitor.RunWithAutoRetryAsync(() => _httpClient.HookClientDownloadAsync(new Uri(directUrl), storageFile, false, cancellationToken, progress), cancellationToken, 3)))
 			{
-				// Cancelling the token cancels the DownloadOperation as well as the awaited
-				// request.
-				using (cancellationToken.Register(() => downloadOperation.Cancel()))
-				using (var httpResponseMessage = await _httpClient.GetAsync(new Uri(directUrl)).AsTask(cancellationToken, downloadOperation.CreateProgress(progress)))
-				{
-					// On a non-success status, the destination file is deleted first so no partial
-					// or empty file is left. Then an OperationCanceledException carrying the
-					// response information is thrown instead of an HTTP exception.
-					if (!IsSuccessStatusCode(httpResponseMessage))
-					{
-						await storageFile.TryDeleteAsync();
-						var exception = new OperationCanceledException();
-						exception.SetResponseInformation(httpResponseMessage);
-						throw exception;
-					}
-					// The body is copied only after the status check, so a failure body never ends
-					// up in the file.
-					using (var stream = await httpResponseMessage.Content.ReadAsInputStreamAsync().AsTask(cancellationToken))
-					{
-						await stream.AsTask(cancellationToken).CopyAsync(storageFile, cancellationToken);
-					}
-					return httpResponseMessage.GetResponseInformation();
-				}
+				EnsureSuccessStatusCode(response.Ref);
+				return new HttpClinetResponseInformation(response.Detach());
 			}
 		}
 
@@ -146,7 +125,6 @@ namespace QuataTix.Services.Remote
 		{
 			using (var request = new HttpRequestMessage(HttpMethod.Head, new Uri(_resourceLoader.GetString("Code_ServiceStatusPageUri"))))
 			{
-				using (cancellationToken.Register(request.Abort))
 				using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
 				{
 					// The status is reported before the success check, so failures are also seen
@@ -331,61 +309,19 @@ namespace QuataTix.Services.Remote
 		}
 
 		/// <summary>
-		/// Two-step form sign-in: a "secured" request first, then the login post. The caller owns
-		/// and must dispose the returned response.
+		/// Posts the credential to the token endpoint. The caller owns and must dispose the returned
+		/// response.
 		/// </summary>
 		private async Task<HttpResponseMessage> UncheckSignInAsync(ServerInformation serverInformation, Credential credential, CancellationToken cancellationToken)
 		{
-			HttpResponseMessage securedResponse, loginResultResponse;
-
-			using (var requestSecured = new HttpRequestMessage(HttpMethod.Post, await serverInformation.GenerateSignInUriAsync(Models.Remote.Action.Secured)))
-			using (cancellationToken.Register(requestSecured.Abort))
+			var password = await credential.Password.GetAsync();
+			var formData = new HttpMultipartFormDataContent
 			{
-				securedResponse = await _httpClient.SendAsync(requestSecured).AsTask(cancellationToken);
-			}
-
-			using (securedResponse)
-			{
-				using (var request = new HttpRequestMessage(HttpMethod.Post, await serverInformation.GenerateSignInUriAsync(Models.Remote.Action.Login)))
-				{
-					// Get all(secured=on) cookies: http://stackoverflow.com/questions/5228302/how-to-obtain-all-existing-cookies
-					IEnumerable<HttpCookie> cookies;
-					// Cookies for the redirect target of the secured step are set again so the
-					// login post carries them. A failure here is logged and the login is still
-					// attempted.
-					if (securedResponse.Headers.Location != null &&
-						(cookies = _baseFilter.CookieManager.GetCookies(securedResponse.Headers.Location)) != null)
-					{
-						Exception ex = null;
-						try
-						{
-							foreach (var kvp in cookies)
-							{
-								_baseFilter.CookieManager.SetCookie(kvp, true);
-							}
-						}
-						catch (Exception e)
-						{
-							ex = e;
-						}
-						if (ex != null)
-							Log.Debug(ex);
-					}
-
-					request.Content = new HttpFormUrlEncodedContent(new KeyValuePair<string, string>[] {
-						KeyValuePair.Create("username", "" + serverInformation.SchoolData.Id + "/" + credential.UserName),
-						KeyValuePair.Create("password", credential.Password),
-						KeyValuePair.Create("keeplogin", "1"),
-						KeyValuePair.Create("invalidator", HttpAccessExtension.GetInvalidator()),
-					});
-					using (cancellationToken.Register(request.Abort))
-					{
-						loginResultResponse = await _httpClient.SendAsync(request).AsTask(cancellationToken);
-					}
-				}
-			}
-
-			return loginResultResponse;
+				{ new HttpStringContent(credential.Id.LocalPart, UnicodeEncoding.Utf8), "user" },
+				{ new HttpStringContent(credential.Id.Domain, UnicodeEncoding.Utf8), "school_code" },
+				{ new HttpStringContent(password, UnicodeEncoding.Utf8), "password" },
+			};
+			return await _httpClient.HookPostAsync(new Uri(serverInformation.FrontendUri, "/api/tokens"), formData, cancellationToken);
 		}
 
 		private static SignedInToken CreateSignedInTokenFromTokenJson(ServerInformation serverInformation, JsonObject tokenJson)
@@ -411,95 +347,24 @@ namespace QuataTix.Services.Remote
 			return new RemoteUser(new SignInId(userId, schoolId), remoteUserId, firstName, lastName, lang, role, null);
 		}
 
+		/// <summary>
+		/// Sign-ins are serialized on _tokenSemaphore. The signed-in user is saved before it is
+		/// returned.
+		/// </summary>
 		public async Task<ISignedInUserCore> SignInAsync(Credential credential, CancellationToken cancellationToken)
 		{
-			// Only the last four characters of the user name go into the timing log. For example,
-			// "student01" is logged as "...nt01", and names of four or fewer characters are logged
-			// whole.
-			var nameTail = credential.UserName.Length > 4 ? credential.UserName.Substring(credential.UserName.Length - 4) : credential.UserName;
-
-			using (new TimeTracker(string.Format("signin ...{0}", nameTail), true))
+			using (await ConcurrentRestrictor.WaitAsync(_tokenSemaphore, cancellationToken))
 			{
-				var serverInformation = await _serverInformationProvider.GetServerInformationAsync();
-
-				HttpResponseMessage loginResultResponse;
-
+				var serverInformation = _serverInformationProvider.GetServerInformation();
+				ClearCookie(serverInformation);
+				using (var response = await _networkStatusMonitor.RunWithAutoRetryAsync(() => UncheckSignInAsync(serverInformation, credential, cancellationToken), cancellationToken, 1))
 				{
-					// Stored cookies are cleared before signing in when the session is different
-					// or session-based, so an earlier session is not reused.
-					var remoteAccessClearSession =
-						RemoteAccessAuthenticityHelper.DifferentRemoteAccessSession(serverInformation) ||
-						(
-							RemoteAccessAuthenticityHelper.IsSession(serverInformation)
-						);
-
-					if (remoteAccessClearSession)
-						ClearCookie(serverInformation);
-				}
-
-				// Sign-ins are serialized. The semaphore is created with a count of 1, so only one
-				// token request runs at a time.
-				using (await _tokenSemaphore.LockAsync(cancellationToken))
-				{
-					// 署名付き /api/%s/client/v1/token?action=check s=[user-id][pass]
-					// Retrieve remote access token.
-					var isRemoteAccessSecure = RemoteAccessAuthenticityHelper.IsSecure(serverInformation);
-					// The form login runs only for secure remote access. Its result must pass the
-					// status and app-update checks before the token request.
-					if (isRemoteAccessSecure)
-					{
-						// /api/[lang]/[client_type]/v1/auth/login
-						loginResultResponse = await UncheckSignInAsync(serverInformation, credential, cancellationToken);
-						await EnsureSignInSuccessStatusCodeAsync(loginResultResponse, cancellationToken);
-					}
-					else
-						loginResultResponse = null;
-
-					// Retrieve remote access token.
-					var useSignInHttpRequestMessage = NuanceSignInDevice.UseSignInHttpRequestMessage(serverInformation);
-					if (useSignInHttpRequestMessage)
-					{
-						using (var request = new HttpRequestMessage(HttpMethod.Post, await serverInformation.GenerateSignInUriAsync(Models.Remote.Action.Token)))
-						{
-							AddDefaultHeaders(request);
-							if (isRemoteAccessSecure)
-							{
-								var token = RemoteAccessAuthenticityHelper.SecureToken;
-								// The secure token is passed as a sesstoken cookie on the token
-								// request itself.
-								request.Headers.SetCookie("sesstoken=" + token);	// sessid は event.js ほか jQuery cookie plugin で document.cookie 経由で値を得ているので httponly フラグ要注意。
-							}
-							request.Content = new HttpFormUrlEncodedContent(new KeyValuePair<string, string>[] {
-								KeyValuePair.Create("username", "" + serverInformation.SchoolData.Id + "/" + credential.UserName),
-								KeyValuePair.Create("password", credential.Password),
-								KeyValuePair.Create("clientId", NuanceSignInDevice.Value),
-							});
-							using (cancellationToken.Register(request.Abort))
-							{
-								using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
-								{
-									// The body is read here for the app-update check and again
-									// just below for the token JSON.
-									await EnsureSignInSuccessStatusCodeAsync(response, cancellationToken);
-									var root = JsonObject.Parse(await response.Content.ReadAsStringAsync().AsTask(cancellationToken));
-
-									var isTeacher = root.SafeGetNamedBoolean("is_teacher");
-
-									var currentSignInToken = CreateSignedInTokenFromTokenJson(serverInformation, root);
-									var currentUser = CreateUserFromTokenJson(serverInformation.SchoolData.Id, root);
-
-									// The user type follows "is_teacher" from the same response
-									// that produced the token.
-									var user = isTeacher ? new RemoteTeacher(currentUser) : (IRemoteUser)new RemoteStudent(currentUser);
-									return new SignedInUserCore(user, "Basic", currentSignInToken);
-								}
-							}
-						}
-					}
-
-					// Reached only when the device does not use the sign-in request, so sign-in
-					// has no token to return.
-					throw new UnexpectedException();
+					await EnsureSignInSuccessStatusCodeAsync(response, cancellationToken);
+					var json = JsonObject.Parse(await response.Content.ReadAsStringAsync().AsTask(cancellationToken));
+					var user = SignedInUser.Create(CreateSignedInTokenFromTokenJson(serverInformation, json), json.SafeGetNamedString("school_name"), CreateUserFromTokenJson(credential.Id.Domain, json),
+						credential.Password, json.SafeGetNamedBoolean("is_master"), json.SafeGetNamedInt64("school_document_group_id"), json.SafeGetNamedInt64("teacher_document_group_id"));
+					await _serverInformationProvider.SaveSignedInUserAsync(user);
+					return user;
 				}
 			}
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using DravoNia.Foundation;
@@ -119,6 +120,16 @@ namespace QuataTix.Services.Remote
     }
 
     /// <summary>
+    /// Sends the same-name subject query; the subject name is escaped into the query string. The
+    /// caller owns and must dispose the returned response.
+    /// </summary>
+    private Task<HttpResponseMessage> RequestSameNameSubjectsAsync(SignedInToken userToken, long targetUserGroupId, string subjectName, CancellationToken cancellationToken)
+    {
+      Uri uri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, "/api/users/{1}/find_subjects?name={2}&auth_token={0}", userToken.AuthToken, targetUserGroupId, Uri.EscapeDataString(subjectName));
+      return _httpClient.HookGetAsync(uri, cancellationToken);
+    }
+
+    /// <summary>
     /// Lists the teachers of one subject; the reply must be a top-level JSON array, otherwise Parse
     /// throws.
     /// </summary>
@@ -158,7 +169,7 @@ namespace QuataTix.Services.Remote
     /// text; any other 403 or failure falls through to the generic wrap below, so only this exact
     /// message string triggers the IP-block report.
     /// </summary>
-    private async Task EnsureSignInSuccessStatusCodeAsync(HttpResponseMessage response, CancellationToken cancellationToken, string file, int line, string member)
+    private async Task EnsureSignInSuccessStatusCodeAsync(HttpResponseMessage response, CancellationToken cancellationToken, [CallerFilePath] string file = "", [CallerLineNumber] int line = 0, [CallerMemberName] string member = "")
     {
       if (response.StatusCode == HttpStatusCode.Forbidden)
       {
@@ -181,7 +192,7 @@ namespace QuataTix.Services.Remote
       HttpAccessExtension.WrapEnsureSuccessStatusCode(response);
     }
 
-    private async Task<NoteUploadResult> EnsureSuccessStatusCodeAndParseNoteUploadResult(HttpResponseMessage response, CancellationToken cancellationToken, string file, int line, string member)
+    private async Task<NoteUploadResult> EnsureSuccessStatusCodeAndParseNoteUploadResult(HttpResponseMessage response, CancellationToken cancellationToken, [CallerFilePath] string file = "", [CallerLineNumber] int line = 0, [CallerMemberName] string member = "")
     {
       HttpAccessExtension.DumpResponseError(response, file, line, member);
       _serverStatus.NotifyStatusCode(response.StatusCode);

@@ -175,7 +175,7 @@ namespace QuataTix.Services.Remote
                     changed = true;
                     _status = status;
 
-                    Log.InfoFormat("{0}", status);
+                    Log.InfoFormat(Log.Current(), "{0}", status);
                 }
             }
 
@@ -412,7 +412,7 @@ namespace QuataTix.Services.Remote
                         await ExponentialBackoff.DelayAsync(waitSeconds, cancellationToken);
                         waitSeconds = Math.Min(waitSeconds + 1, 3);
 
-                        Log.WarnFormat("Retry {0}", waitSeconds);
+                        Log.WarnFormat(Log.Current(), "Retry {0}", waitSeconds);
                     }
                     else
                     {

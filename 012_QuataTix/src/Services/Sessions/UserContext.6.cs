@@ -16,6 +16,7 @@ namespace QuataTix.Services.Sessions
     using QuataTix.Models.Publishes;
     using QuataTix.Models.Remote;
     using QuataTix.Repositories;
+    using QuataTix.Services.Local;
 
     public sealed partial class UserContext : DravoNia.Foundation.IAsyncDisposable, IUserContext, IUserTemporaryFileFactory, ISignedInToken, IResourceResolver, IAssetResolver, IDocumentResolver, IDocumentPublisher
     {
@@ -26,62 +27,37 @@ namespace QuataTix.Services.Sessions
         }
 
         /// <summary>
-        /// Looks in a folder named after the asset id, next to the given file, and creates that
-        /// folder if it is missing. Keeps only files whose names parse as a thumbnail resize code.
+        /// Returns the asset's stored thumbnail files, one per recorded size and frame; thumbnails
+        /// whose file is gone are left out.
         /// </summary>
         private async Task<IEnumerable<StorageFile>> GetAssetThumbnailsAsync(Asset asset, IStorageFile file, CancellationToken cancellationToken)
         {
-            var storageFolder = await file.GetParentAsync();
-            var assetFolder = await storageFolder.GetFolderAsync(asset.AssetId.ToString(), CreationCollisionOption.OpenIfExists);
-
-            return
-                from tempFile in await assetFolder.GetFilesAsync()
-                where AssetThumbnailResizeCode.TryParse(tempFile.Name) != null
-                select tempFile;
-        }
-
-        /// <summary>
-        /// Same as the single-asset lookup, but a file also needs a display name that matches one
-        /// of the grouped asset file names.
-        /// </summary>
-        private async Task<IEnumerable<StorageFile>> GetAssetThumbnailsAsync(IGrouping<Guid, AssetFile> groupingAssets, IStorageFile file, CancellationToken cancellationToken)
-        {
-            var storageFolder = await file.GetParentAsync();
-            var assetFolder = await storageFolder.GetFolderAsync(groupingAssets.Key.ToString(), CreationCollisionOption.OpenIfExists);
-
-            return
-                from tempFile in await assetFolder.GetFilesAsync()
-                where AssetThumbnailResizeCode.TryParse(tempFile.Name) != null &&
-                      groupingAssets.Any(e => e.FileName == tempFile.DisplayName)
-                select tempFile;
-        }
-
-        /// <summary>
-        /// Collects, per material card, the asset files still waiting to be uploaded. Non-material
-        /// cards are skipped. Assets with no pending files produce no group.
-        /// </summary>
-        private async Task<List<IGrouping<Guid, AssetFile>>> GroupUploadingAssetsAsync(IEnumerable<ICard> cards, CancellationToken cancellationToken)
-        {
-            var uploadingAssetGroup = new List<IGrouping<Guid, AssetFile>>();
-            foreach (var card in cards.ToList())
+            List<LocalAssetThumbnail> entries;
+            using (var handle = await _localDatabaseService.LockConnectionAsync(cancellationToken))
+                entries = await handle.Connection.QueryAsync<LocalAssetThumbnail>("select * from AssetThumbnails where LocalAssetId = ?", asset.LocalId);
+        
+            var thumbnails = new List<StorageFile>();
+            foreach (var entry in entries)
             {
-                if (card.CardType != CardTypes.Material)
-                {
-                    continue;
-                }
-
-                // The nullable AssetId is cast directly, so a material card without an AssetId
-                // throws here.
-                var assetId = (Guid)card.AssetId;
-
-                var uploadingAssets = await this.ListUploadingAssetsAsync(assetId, cancellationToken);
-                if (uploadingAssets.Any())
-                {
-                    uploadingAssetGroup.Add(new Grouping<Guid, AssetFile>(assetId, uploadingAssets));
-                }
+                var thumbnail = await _localDataRepository.TryGetAssetThumbnailFileAsync(asset, entry.Extension, entry.ThumbnailSize, (uint)entry.FrameIndex, cancellationToken);
+                if (thumbnail != null)
+                    thumbnails.Add(thumbnail);
             }
+            return thumbnails;
+        }
 
-            return uploadingAssetGroup;
+        /// <summary>
+        /// The files of a group share one local asset, so the group's thumbnails are that asset's.
+        /// </summary>
+        private Task<IEnumerable<StorageFile>> GetAssetThumbnailsAsync(IGrouping<Guid, AssetFile> groupingAssets, IStorageFile file, CancellationToken cancellationToken) => GetAssetThumbnailsAsync(groupingAssets.First().Asset, file, cancellationToken);
+
+        /// <summary>
+        /// Collects the asset files of the cards that are not on the server yet (no remote id),
+        /// grouped by local asset id. Assets already uploaded produce no group.
+        /// </summary>
+        private Task<List<IGrouping<Guid, AssetFile>>> GroupUploadingAssetsAsync(IEnumerable<ICard> cards, CancellationToken cancellationToken)
+        {
+            return Task.FromResult(cards.OfType<IAssetHolder>().SelectMany(holder => holder.Assets).Where(file => file.Asset.RemoteId == Guid.Empty).GroupBy(file => file.Asset.LocalId).ToList());
         }
 
         /// <summary>

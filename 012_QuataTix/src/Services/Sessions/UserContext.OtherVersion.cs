@@ -6276,5 +6276,889 @@ namespace QuataTix.Services.Sessions
 
             return localSubjects;
         }
+
+        private static async Task<List<KeyValuePair<LocalSubject, string>>> GetUserGroupsGroupBySubjectAsync(IEnumerable<LocalSubject> subjects,SQLiteConnectionHandle handle)
+        {
+            // This query is deferred and is enumerated twice, once for the ids and once in the
+            // loop. The subjects sequence must therefore give the same items each time it is
+            // enumerated. Disabled subjects are left out of both the lookup and the result.
+            var enabledSubjects = subjects.Where(e => e.Enabled);
+            var userGroupIds = enabledSubjects.Select(s => s.UserGroupId).Distinct();
+            // Distinct ids let one query fetch the actors of every group, rather than one query
+            // per subject.
+            var actors = await handle.GetUserGroupActorsAsync(userGroupIds);
+
+            var result = new List<KeyValuePair<LocalSubject, string>>();
+            foreach (var subject in enabledSubjects)
+            {
+                // The nickname is that of the first actor in the subject's group. It is null when
+                // no actor matches, but the subject is still added. Result order follows the
+                // enabled subjects.
+                result.Add(
+                    new KeyValuePair<LocalSubject, string>(
+                        subject,
+                        actors.Where(r => r.UserGroupId == subject.UserGroupId).Select(r => r.Nickname).FirstOrDefault()));
+            }
+            return result;
+        }
+
+        private async Task<List<KeyValuePair<LocalSubject, string>>> GetTeachersOfSubjectAsync(IEnumerable<LocalSubject> subjects, CancellationToken cancellationToken)
+        {
+
+            var response = await _remoteConnection.Call(
+                    IsSignedIn,
+                async remote => await remote.ListSubjectExistenceUserGroupsAsync((long)_signedInUser.Id, cancellationToken),
+                cancellationToken);
+            if (response == null)
+                return new List<KeyValuePair<LocalSubject, string>>();
+
+            InvalidateHandled(response.Warning);
+            // 先生(ユーザーグループ)のニックネームを携帯にして取得します。
+            using (var handle = _localDatabaseService.GetConnectionHandle())
+            {
+                List<KeyValuePair<LocalSubject, string>> ret = new List<KeyValuePair<LocalSubject, string>>();
+
+                // The pairs are built from the subjects passed in. The response above only decides
+                // whether an empty list comes back first.
+                ret = await GetUserGroupsGroupBySubjectAsync(subjects, handle);
+
+                return ret;
+            }
+        }
+
+        public async Task ThrowIfExistSameNameOwnSubjectAsync(RemoteUserGroup userGroup, string subjectName, CancellationToken cancellationToken)
+        {
+
+            // Only student-category groups are checked. Any other group type returns with no
+            // remote call at all.
+            if (userGroup.GroupType == RemoteUserGroup.CategoryForStudents)
+            {
+                // Equals(object, object) on strings compares exactly, so the match is
+                // case-sensitive and a null name matches only a null subjectName.
+                var subjects = (await ListSubjectsAsync(cancellationToken, null))
+                    .Where(s => Equals(s.Subject.Name, subjectName))
+                    .ToList();
+                if (subjects.Count > 0)
+                {
+
+                    // 同じ科目の先生一覧にも登録されている場合は先生桁を先に出す
+                    var teachers = await GetTeachersOfSubjectAsync(subjects.Select(s => s.Subject), cancellationToken);
+                    // Only Name and UserGroupId are carried over, because those two values form
+                    // the join key below.
+                    var exteachers = teachers.Select(e => new LocalSubject() { Name = e.Key.Name, UserGroupId = e.Key.UserGroupId }).ToList();
+                    // Anonymous types compare by value, so a subject joins only when both its name
+                    // and its group id match. Duplicate pairs on either side multiply the joined
+                    // rows.
+                    var candidates = exteachers.Join(
+                        subjects,
+                        o => new { Name = o.Name, UserGroupId = o.UserGroupId },
+                        i => new { Name = i.Subject.Name, UserGroupId = i.Subject.UserGroupId },
+                        (o, i) => new KeyValueView<string, long>(o.Name, o.UserGroupId));
+
+                    //競合科目がまったくないか、存在していても管理者権限を持っていない場合はスルーする
+                    if (candidates.Count() > 1)
+                        throw new SameNameSubjectException(subjects.FirstOrDefault().Subject.Name);
+                }
+            }
+        }
+
+
+        /// <summary>
+        /// 受講科目の競合科目の一覧を取得します。先生桁で受講科目を作ったあとは Enabled のものは入っていない
+        /// 状態になるので Enabled 扱いは抑止しています。
+        /// 受講科目の登録を買うんするタイミングで present　がなく、ダイアログは裏で表示されるので早めにこの 
+        /// メソッドをよんでおきます。
+        /// </summary>
+        /// <param name="userGroup"></param>
+        /// <param name="subjectName"></param>
+        /// <param name="cancellationToken"></param>
+        /// <returns>科目の一覧とその科目をかけているかのflag</returns>
+        public async Task<Tuple<List<KeyValuePair<LocalSubject, string>>, bool>> ListConflictSubjectsAsync(RemoteUserGroup userGroup, string subjectName, CancellationToken cancellationToken)
+        {
+            //先生桁の2行目をもってきて、有効でないか
+            var info = await _remoteConnection.Call(
+                IsSignedIn,
+                async remote => await remote.GetUserGroupInfoAsync((long)_signedInUser.Id, (long)userGroup.Id, cancellationToken),
+                cancellationToken);
+            //先生桁の登録で不具合が起こっている場合
+            if (info == null || info.Second == null)
+                return new Tuple<List<KeyValuePair<LocalSubject, string>>, bool>(new List<KeyValuePair<LocalSubject, string>>(), false);
+            //無効なら return
+            if (!info.Second.Enabled)
+                return new Tuple<List<KeyValuePair<LocalSubject, string>>, bool>(new List<KeyValuePair<LocalSubject, string>>(), false);
+
+            // 先生桁だった場合はここまでで十分。
+            if (userGroup.GroupType == RemoteUserGroup.CategoryForTeachers)
+                return new Tuple<List<KeyValuePair<LocalSubject, string>>, bool>(new List<KeyValuePair<LocalSubject, string>>(), false);
+
+            // 受講科目を登録してくれていれば少なくともこの時点では enabled = false になっているはずだが
+            // ユーザーが手動で解除してしまうことも考えられる。redis キャッシュを無視して調べるかの
+            // フラグを渡しておく
+            var args = new WrappedArgument<bool>();
+            // IsForce is set because the server-side cache may still show a subject as enabled
+            // when the user has manually reversed it.
+            args.IsForce = true;
+
+            var response = await _remoteConnection.Call(
+                IsSignedIn,
+                async remote => await remote.ListSubjectExistenceUserGroupsWithArgAsync((long)_signedInUser.Id, args, cancellationToken),
+                cancellationToken);
+            if (response == null)
+                return null;
+
+            InvalidateHandled(response.Warning);
+
+            using (var handle = _localDatabaseService.GetConnectionHandle())
+            {
+                var ret = await GetUserGroupsGroupBySubjectAsync(response, handle);
+                // Exact name match, the same as in ThrowIfExistSameNameOwnSubjectAsync. Note that
+                // this is a deferred query over ret.
+                var rret = ret.Where(e => Equals(e.Key.Name, subjectName));
+
+                // True when at least one same-named subject already belongs to the group that was
+                // passed in.
+                bool selfCording = rret.Where(e => e.Key.UserGroupId == (long)userGroup.Id).Count() > 0;
+
+                // Only Name and UserGroupId are copied into the new LocalSubject. All other fields
+                // keep their defaults, while the nickname value is kept.
+                var retList = rret.Select(item1 => new KeyValuePair<LocalSubject, string>(
+                    new LocalSubject()
+                    {
+                        Name = item1.Key.Name,
+                        UserGroupId = item1.Key.UserGroupId,
+                    }, item1.Value)).ToList();
+                return new Tuple<List<KeyValuePair<LocalSubject, string>>, bool>(retList, selfCording);
+            }
+
+        }
+
+        public async Task<LocalCourseView> CreateCourseAsync(RemoteSubject subject, RemoteUserGroup userGroup, CancellationToken cancellationToken)
+        {
+            var courses = await _remoteConnection.Call(
+                IsSignedIn,
+                async remote => await remote.CreateCourseFromSubjectAsync((long)subject.Id, (long)userGroup.Id, cancellationToken),
+                cancellationToken);
+            if (courses == null)
+                return null;
+
+            // The stored value is the server's UpdatedAt. A later identical key overwrites the
+            // earlier one, so the last write wins.
+            _receivedCourses["" + courses.Id] = (long)subject.UpdatedAt;
+            _receivedCategories["" + subject.Id] = (long)subject.UpdatedAt;
+            _receivedCategories["" + userGroup.Id] = (long)userGroup.UpdatedAt;
+            return await CacheCoursesAndGetView(courses, userGroup, cancellationToken);
+        }
+
+        public async Task<List<string>> ListSubjectSuggestionNamesAsycn(long userGroupId, CancellationToken cancellationToken)
+        {
+            var response = await _remoteConnection.CallSingle(
+                IsSignedIn,
+                async remote => await remote.ListSubjectSuggestionNamesAsycn((long)_signedInUser.Id, userGroupId, cancellationToken),
+                cancellationToken);
+
+            return response;
+        }
+
+        public async Task ReplyDocumentAsync(long documentId, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
+        {
+            // This is a fixed 500 ms pause. Cancelling during the pause throws before the database
+            // or the server is touched.
+            await Task.Delay(500, cancellationToken);
+            using (var handle = _localDatabaseService.GetConnectionHandle())
+            {
+                var results = await handle.GetDocumentResultStudentUploadWithAttributeAsync(documentId, (long)_signedInUser.Id);
+                var task = await _remoteConnection
+                    .CallSingle(
+                    IsSignedIn,
+                    async remote => await remote.GetTaskInformationAsync((long)_signedInUser.Id, documentId, cancellationToken),
+                    cancellationToken);
+
+                var mode = TaskSubmissionMode.None;
+                // When the task lookup fails, or TaskAttribute is null, the mode stays None. Any
+                // other integer is cast to the enum as it is.
+                if (task != null)
+                    mode = (TaskSubmissionMode)(task.TaskAttribute??(int)mode);
+
+
+                // Select is lazy, so each FileReference is created when the upload call enumerates
+                // files. That happens while the handle is still open, and enumerating again
+                // creates new objects.
+                var files = results.Select(e =>
+                {
+                    return new FileReference()
+                    {
+                        FileId = e.BlobId,
+                        Source = new RemoteFileAccessor(e, this.ArchiveService),
+                        Name = e.Name,
+                        Size = (uint)e.BlobSize,
+                        DocumentResultId =e.Id,
+                        ScoreAbility = e.ScoreAbility ??Score.None,
+                        ScoreCreativity = e.ScoreCreativity ?? Score.None,
+                        ScoreExpressivity = e.ScoreExpressivity ?? Score.None,
+                        ScoreWithoutAssessment = e.ScoreWithoutAssessment??false,
+                    };
+                });
+
+                // The upload runs inside the using block, so the connection handle stays open
+                // until it has finished.
+                await _remoteConnection.Call(IsSignedIn, async remote =>
+                    await remote.PutTaskResorcesFilesAsync((long)_signedInUser.Id, (long)documentId, files, mode, cancellationToken, progress), cancellationToken);
+            }
+        }
+
+        /// <summary>
+        /// Looks in a folder named after the asset id, next to the given file, and creates that
+        /// folder if it is missing. Keeps only files whose names parse as a thumbnail resize code.
+        /// </summary>
+        private async Task<IEnumerable<StorageFile>> GetAssetThumbnailsAsync(Asset asset, IStorageFile file, CancellationToken cancellationToken)
+        {
+            var storageFolder = await file.GetParentAsync();
+            var assetFolder = await storageFolder.GetFolderAsync(asset.AssetId.ToString(), CreationCollisionOption.OpenIfExists);
+
+            return
+                from tempFile in await assetFolder.GetFilesAsync()
+                where AssetThumbnailResizeCode.TryParse(tempFile.Name) != null
+                select tempFile;
+        }
+
+        /// <summary>
+        /// Same as the single-asset lookup, but a file also needs a display name that matches one
+        /// of the grouped asset file names.
+        /// </summary>
+        private async Task<IEnumerable<StorageFile>> GetAssetThumbnailsAsync(IGrouping<Guid, AssetFile> groupingAssets, IStorageFile file, CancellationToken cancellationToken)
+        {
+            var storageFolder = await file.GetParentAsync();
+            var assetFolder = await storageFolder.GetFolderAsync(groupingAssets.Key.ToString(), CreationCollisionOption.OpenIfExists);
+
+            return
+                from tempFile in await assetFolder.GetFilesAsync()
+                where AssetThumbnailResizeCode.TryParse(tempFile.Name) != null &&
+                      groupingAssets.Any(e => e.FileName == tempFile.DisplayName)
+                select tempFile;
+        }
+
+        /// <summary>
+        /// Collects, per material card, the asset files still waiting to be uploaded. Non-material
+        /// cards are skipped. Assets with no pending files produce no group.
+        /// </summary>
+        private async Task<List<IGrouping<Guid, AssetFile>>> GroupUploadingAssetsAsync(IEnumerable<ICard> cards, CancellationToken cancellationToken)
+        {
+            var uploadingAssetGroup = new List<IGrouping<Guid, AssetFile>>();
+            foreach (var card in cards.ToList())
+            {
+                if (card.CardType != CardTypes.Material)
+                {
+                    continue;
+                }
+
+                // The nullable AssetId is cast directly, so a material card without an AssetId
+                // throws here.
+                var assetId = (Guid)card.AssetId;
+
+                var uploadingAssets = await this.ListUploadingAssetsAsync(assetId, cancellationToken);
+                if (uploadingAssets.Any())
+                {
+                    uploadingAssetGroup.Add(new Grouping<Guid, AssetFile>(assetId, uploadingAssets));
+                }
+            }
+
+            return uploadingAssetGroup;
+        }
+
+		public async Task DisposeAsync() {
+			// Once disposal has completed, a second call returns at once.
+			if (_isDisposed) return;
+			// Taking and releasing the share-screen semaphore here disposes it before the
+			// keep-alive job is stopped, so no new screen-sharing call can enter once disposal has
+			// begun.
+			using (_shareScreenSemaphore) { }
+			if (_screenSharingKeepAliveService != null) {
+				await _screenSharingKeepAliveService.DisposeAsync();
+				_screenSharingKeepAliveService = null;
+			}
+			// The IDs are copied into an array before cancelling because cancelling an upload can
+			// unregister it from the context while it is still being walked.
+			var registeredPublishIds = new Guid[_assetUploadSyncContext.RegisteredCount];
+			await _assetUploadSyncContext.TryForEachAsync(i => registeredPublishIds[i] = _assetUploadSyncContext.TryGetLocalResourceId(i));
+			foreach (var id in registeredPublishIds)
+				await CancelUploadAssetFileAsync(id);
+			var assetTasks = new List<Task>();
+			assetTasks.Add(_assetDownloadSyncContext.DisposeAsync());
+			assetTasks.Add(_assetThumbnailDownloadSyncContext.DisposeAsync());
+			assetTasks.Add(_documentDownloadSyncContext.DisposeAsync());
+			assetTasks.Add(_documentThumbnailDownloadSyncContext.DisposeAsync());
+			assetTasks.Add(_documentSnapshotThumbnailDownloadSyncContext.DisposeAsync());
+			assetTasks.Add(_documentAnnotationThumbnailDownloadSyncContext.DisposeAsync());
+			assetTasks.Add(_documentSnapshotAnnotationThumbnailDownloadSyncContext.DisposeAsync());
+			assetTasks.Add(_documentAttachmentDownloadSyncContext.DisposeAsync());
+			assetTasks.Add(_snapshotDocumentAttachmentDownloadSyncContext.DisposeAsync());
+			assetTasks.Add(_assetUploadSyncContext.DisposeAsync());
+			// All ten transfer contexts are independent of each other, so they are disposed
+			// concurrently and awaited together.
+			await Task.WhenAll(assetTasks);
+			// 停止してから Remote* のリソースを解放する
+			_workerCancellationTokenSource.Cancel();
+			// The notification session and the local repository are disposed before the worker
+			// tasks are awaited, which lets workers blocked on them wake up and finish.
+			await _remoteNotificationSession.DisposeAsync();
+			await _localDataRepository.DisposeAsync();
+			// Both worker tasks must end before their queues, the token source and the awake event
+			// are disposed, because the loops still use those objects until they return.
+			await _publishTask;
+			await _resetScreenSharingTask;
+			_documentThumbnailUpdateKeyedQueue.Dispose();
+			_publishQueue.Dispose();
+			_workerCancellationTokenSource.Dispose();
+			_awakeEvent.Dispose();
+			// The flag is set only at the very end, so a second call made while disposal is still
+			// running is not turned away and will run the same steps again.
+			_isDisposed = true;
+		}
+
+		public async Task<IUserTransaction> BeginTransactionAsync(Guid localNoteId, CancellationToken cancellationToken) {
+			if (_isDisposed) throw Errors.CreateObjectAlreadyDisposed();
+			var transaction = await _localDataRepository.BeginTransactionAsync(localNoteId.ToLocalStorageKey(), cancellationToken);
+			try {
+				// Disposal may have started while the repository transaction was opening, so the
+				// flag is checked a second time before the transaction is handed out.
+				if (_isDisposed) throw Errors.CreateObjectAlreadyDisposed();
+				var userTransaction = UserTransaction.CreateFromTransaction(transaction);
+				// The returned task is not awaited, so activation runs after the transaction is
+				// returned and any failure in it is not caught by the catch below.
+				userTransaction.Notes[0].ActivateForStudentAsync(_signedInUser, cancellationToken);
+				return userTransaction;
+			}
+			catch {
+				await transaction.DisposeAsync();
+				throw;
+			}
+		}
+
+		private async Task<string> MoveToUserAssetThumbnailFolderAsync(Asset asset, IStorageFile file, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken) {
+			var mimeType = asset.MimeType;
+			GraphicsImageFileExtension extension;
+			// A null MIME type or one that does not map to an image extension is rejected before
+			// any folder or file is created.
+			if (mimeType == null || !mimeType.TryParseAsImageExtension(out extension)) {
+				var ex = Errors.CreateInvalidThumbnail();
+				ex.Source = this;
+				throw ex;
+			}
+			var filename = Thumbnail.CreateName(size.Names, AssetThumbnail.CreateNamePrefix(frameIndex), extension);
+			var userAssetStorageFolder = _localDataRepository.GetUserAssetStorageFolder(asset);
+			var folder = await userAssetStorageFolder.CreateFolderAsync(ThumbnailFolder.Name, CreationCollisionOption.OpenIfExists);
+			using (var releasePool = new ReleasePool()) {
+				// OpenIfExists combined with CopyAndReplaceAsync overwrites a thumbnail that
+				// already exists for the same size and frame instead of failing.
+				var destFile = await folder.CreateFileAsync(filename, CreationCollisionOption.OpenIfExists);
+				releasePool.Add(destFile);
+				await file.CopyAndReplaceAsync(destFile);
+				// The content is read while the release pool still holds the destination file,
+				// before the using block releases it.
+				return destFile.GetContent();
+			}
+		}
+
+
+		public async Task SetSubmissionSuppressNameStateAsync(long courseId, long submissionNumber, bool hideAuthor, CancellationToken cancellationToken) {
+			try {
+				await _remoteClientService.SetSubmissionSuppressNameStateAsync(_signedInUser, courseId, submissionNumber, hideAuthor, cancellationToken);
+			}
+			catch (DravoNiaRemoteForbiddenException ex) {
+				// A forbidden reply from the server is reported as a share-board permission error.
+				throw Errors.CreateForbiddenShareBoard(ex);
+			}
+			catch (DravoNiaRemoteNotFoundException ex) {
+				// 解答受付履歴またはコースに対する権限がない場合
+				throw Errors.CreateForbiddenSubmission(ex);
+			}
+		}
+
+		public async Task UpdateRevealAnswerInSubmissionAsync(long courseId, long submissionNumber, RevealAnswer revealAnswer, CancellationToken cancellationToken) {
+			try {
+				await _remoteClientService.UpdateRevealAnswerInSubmissionAsync(_signedInUser, courseId, submissionNumber, revealAnswer, cancellationToken);
+			}
+			catch (DravoNiaRemoteForbiddenException ex) {
+				throw Errors.CreateForbiddenShareBoard(ex);
+			}
+			catch (DravoNiaRemoteNotFoundException ex) {
+				// 解答受付履歴またはコースに対する権限がない場合
+				throw Errors.CreateForbiddenSubmission(ex);
+			}
+		}
+
+		public async Task UpdateExpiryDateInSubmissionAsync(long courseId, long submissionNumber, DateTimeOffset expiryDate, CancellationToken cancellationToken) {
+			try {
+				await _remoteClientService.UpdateExpiryDateInSubmissionAsync(_signedInUser, courseId, submissionNumber, expiryDate, cancellationToken);
+			}
+			catch (DravoNiaRemoteForbiddenException ex) {
+				throw Errors.CreateForbiddenShareBoard(ex);
+			}
+			catch (DravoNiaRemoteNotFoundException ex) {
+				// 解答受付履歴またはコースに対する権限がない場合
+				throw Errors.CreateForbiddenSubmission(ex);
+			}
+			catch (DravoNiaRemoteInvalidDateTimeFormatException ex) {
+				// The server's date and time format errors are mapped to the app's own separate
+				// error types so that callers can tell them apart.
+				throw Errors.CreateInvalidDateFormat(ex);
+			}
+			catch (DravoNiaRemoteInvalidTimeFormatException ex) {
+				throw Errors.CreateInvalidTimeFormat(ex);
+			}
+		}
+
+		private async Task<KeyValuePair<LocalSubject, bool>> EnsureLocalSubjectAsync(SQLiteConnection connection, RemoteSubject remoteSubject) {
+			// The load context is set first because the subject resource lookup below depends on
+			// it.
+			LoadContext.Set(QuataTixSetting.LoadContext);
+			// 教科キャッシュの保存
+			var localSubject = await LocalSubject.GetByIdAsync(connection, remoteSubject.Id);
+			var modified = false;
+			if (localSubject == null) {
+				var subjectResource = await ResourcesContext.GetSubjectResourceAsync(remoteSubject.Group, _resourceLoader);
+				localSubject = new LocalSubject {
+					Id = remoteSubject.Id,
+					Group = remoteSubject.Group,
+					Name = remoteSubject.Name,
+					Fullname = subjectResource?.Fullname ?? remoteSubject.Name, // fullName はアプリで定義済みのリソースなので、見つからなかったら name を使う。
+					Color = subjectResource?.Color ?? 0 // color もアプリで定義済みのリソースなので、見つからなかったら 0 を使う。
+				};
+				await LocalSubject.CreateAsync(connection, localSubject);
+				modified = true;
+			}
+			else {
+				// For a subject that is already cached, only the name is refreshed; the full name
+				// and colour kept from when it was first created stay as they are.
+				if (localSubject.Name != remoteSubject.Name) {
+					localSubject.Name = remoteSubject.Name;
+					await localSubject.UpdateAsync(connection);
+					modified = true;
+				}
+			}
+			return new KeyValuePair<LocalSubject, bool>(localSubject, modified);
+		}
+
+		private async Task<bool> SynchronizeCourseCacheAsync(SQLiteConnection connection, IEnumerable<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>> remoteCourseCategories, CourseQueryTypes queryTypes) {
+			var modified = false;
+			foreach (var remoteCourseCategory in remoteCourseCategories) {
+				var subject = await EnsureLocalSubjectAsync(connection, remoteCourseCategory.Subject);
+				// Once modified is true it is never reset, so a later unchanged item cannot clear
+				// an earlier change.
+				if (!modified) modified = subject.Value;
+				var userGroup = await EnsureLocalUserGroupAsync(connection, remoteCourseCategory.UserGroup);
+				if (!modified) modified = userGroup.Value;
+				foreach (var remoteCourse in remoteCourseCategory.Courses) {
+					// コースキャッシュの保存
+					var value = await EnsureLocalCourseAsync(connection, remoteCourse, subject.Key, userGroup.Key, queryTypes);
+					if (!modified) modified = value;
+				}
+			}
+			return modified;
+		}
+
+		/// <summary>
+		/// Failures are logged and reported as no change, so a failure here does not stop the
+		/// caller from going on to other updates.
+		/// </summary>
+		private async Task<bool> TryUpdateCoursesInSchoolAsync(bool archive, CancellationToken cancellationToken) {
+			try {
+				return await UpdateCoursesInSchoolAsync(archive, cancellationToken);
+			}
+			catch (Exception ex) {
+				// 常設コース以外で先に何らかの例外が発生すると、常設コースが更新されないので、
+				// 常設コースのみ例外が発生した場合は無視する。
+				_exceptionHandlingService.HandleException(this, ErrorId.CannotUpdateCurriculumCourses, ex, new object[] { archive });
+				return false;
+			}
+		}
+
+		private async Task<bool> UpdateCoursesInSchoolAsync(bool archive, CancellationToken cancellationToken) {
+			var remoteCourseCategories = await _remoteClientService.GetCoursesInSchoolAsync(_signedInUser, new[] { QueryCourseType.Multi, QueryCourseType.Single, QueryCourseType.Special }, archive, cancellationToken);
+			return await CacheShoolCoursesAsync(archive, cancellationToken, remoteCourseCategories);
+		}
+
+		private async Task<bool> TryUpdateCoursesForTeacherAsync(bool archive, CancellationToken cancellationToken) {
+			try {
+				return await UpdateCoursesForTeacherAsync(archive, cancellationToken);
+			}
+			catch (Exception ex) {
+				// 常設コース以外で先に何らかの例外が発生すると、常設コースが更新されないので、
+				// 常設コースのみ例外が発生した場合は無視する。
+				_exceptionHandlingService.HandleException(this, ErrorId.CannotUpdateCurriculumCourses, ex, new object[] { archive });
+				return false;
+			}
+		}
+
+		private async Task<bool> UpdateCoursesForTeacherAsync(bool archive, CancellationToken cancellationToken) {
+			List<RemoteCourseCategory<RemoteUserGroup, RemoteSubject>> remoteCourseCategories = null;
+			// This branch always runs, because the list was set to null on the line just above.
+			if (remoteCourseCategories == null) {
+				remoteCourseCategories = await _remoteClientService.GetCoursesForTeacherAsync(_signedInUser, new[] { QueryCourseType.Multi, QueryCourseType.Single, QueryCourseType.Special }, archive, grade: null, cancellationToken: cancellationToken);
+			}
+			// cahce multi/single/special courses
+			using (var operation = await _localDatabaseService.OpenAsync(cancellationToken)) {
+				LocalItemBase.Set(operation.Value, operation.ConnectionPool);
+				using (var atomic = await operation.Value.Connection.LockAsync(cancellationToken)) {
+					try {
+						// This follows the same delete, sync and recreate order as the school
+						// cache, but courses are tagged ForTeacher, which is the value the status
+						// comparison uses.
+						var modified = (archive ? false : CurriculumCourses.DeleteAll(atomic.Value.Connection));
+						modified = (await SynchronizeCourseCacheAsync(atomic.Value.Connection, remoteCourseCategories, CourseQueryTypes.ForTeacher)) || modified;
+						if (!archive)
+							modified = LocalCourse.CreateCurriculumCourses(atomic.Value.Connection) || modified;
+						await atomic.CommitAsync();
+						// The result is true only if the database actually changed and the
+						// transaction committed.
+						return modified;
+					}
+					catch (SQLiteException ex) {
+						await atomic.RollbackAsync(cancellationToken);
+						var ex2 = Errors.CreateCacheError(ex);
+						ex2.Source = this;
+						throw ex2;
+					}
+				}
+			}
+		}
+
+
+		private async Task<LocalCourseNoteView> MaybePullBackupAndAddNoteAsync(
+			Guid noteId, IProgress<AmountOfDataTransferred> downloadProgress, CancellationToken cancellationToken)
+		{
+			using (var handle = await this._localDatabaseManager.RentConnectionHandleAsync(cancellationToken))
+			using (var transaction = handle.Connection.BeginTransaction())
+			{
+				var note = await this._localDataRepository.GetNoteAsync(transaction, noteId, cancellationToken);
+				var noteCourseInfo = await this._localDataRepository.GetNoteCourseInfoAsync(
+					transaction, note.Domain.Id, cancellationToken);
+				var noteInfo = await this._localDataRepository.GetNoteInfoAsync(transaction, noteId, cancellationToken);
+
+				// A backup is pulled either when configured for every migration or when the note
+				// has not changed since it was last opened.
+				if (this._applicationLocalConfig.DoesPullBackupForEveryMigration || noteInfo.LastModDateTime <= noteInfo.LastOpenDateTime)
+				{
+					if (note.RemoteNoteId == null)
+					{
+						// With no remote id, the alert depends on whether every course has sailed,
+						// meaning no new course could be added.
+						if (this._remoteFaye.CoursesView.Courses.All(course => course.HasSailed == true))
+						{
+							await this._noteEditor.ShowAlertAsync(note.Name + "\n" + this._localizedResourcesAccessor.NoteManagementResources.AlertResources.CannotBackUpNoPermissionToAddNewCourse);
+						}
+						else
+						{
+							await this._noteEditor.ShowAlertAsync(note.Name + "\n" + this._localizedResourcesAccessor.NoteManagementResources.AlertResources.CannotBackUpBecauseInconsistentNoteData);
+						}
+						return null;
+					}
+
+					LocalCourseNoteView noteCourseView;
+					// If the remote note has no local course view yet, one is created from the
+					// remote head; if that fails, nothing is written.
+					if (!this._remoteFaye.CoursesView.TryCreateLocalNoteView(note.RemoteNoteId.Value, out noteCourseView))
+					{
+						var remoteNoteHead = await this._remoteClientService.GetNoteHeadAsync(this._signedInUser, note.RemoteNoteId.Value, cancellationToken);
+						bool isCreated = await this.TryAddNoteCourseFromRemoteNoteHeadAndUpdateCoursesViewAsync(remoteNoteHead, cancellationToken);
+						if (!isCreated)
+						{
+							if (remoteNoteHead.HasSailed == true)
+							{
+								await this._noteEditor.ShowAlertAsync(note.Name + "\n" + this._localizedResourcesAccessor.NoteManagementResources.AlertResources.CannotBackUpProhibitToChangeSailingCourse);
+							}
+							else
+							{
+								await this._noteEditor.ShowAlertAsync(note.Name + "\n" + this._localizedResourcesAccessor.NoteManagementResources.AlertResources.CannotBackUpBecauseInconsistentNoteData);
+							}
+							return null;
+						}
+
+						this._applicationHistory.TrailUserAction(UserActions.NoteCoursesCreated);
+					}
+
+					// A sailed local course may only be matched to a remote course that has also
+					// sailed.
+					if(noteCourseInfo.HasSailed == true && noteCourseView.HasSailed != true)
+					{
+						await this._noteEditor.ShowAlertAsync(note.Name + "\n" + this._localizedResourcesAccessor.NoteManagementResources.AlertResources.CannotBackUpProhibitToChangeSailingCourse);
+						return null;
+					}
+
+					TemporaryFile temporaryNoteFile = await this._localDataRepository.CreateUserTemporaryFileAsync(".zip", cancellationToken);
+					try
+					{
+						using (var response = await this._remoteClientService.DownloadNoteAsync(
+							this._signedInUser, noteCourseView.RemoteNoteId, temporaryNoteFile.Ref, cancellationToken, downloadProgress))
+						{
+							var tuple = await this._DownloadCardClipAsync(
+								temporaryNoteFile.Ref, serverHeadVersion: null, checkIsModified: false, cancellationToken: cancellationToken);
+							var serverNote = tuple.Item2;
+							// The downloaded server copy replaces the local note file while the
+							// transaction is still open, so the record updates below commit
+							// together.
+							await this.SaveNoteFileAsync(handle.Connection, note.LocalId, serverNote, cancellationToken);
+						}
+					}
+					finally
+					{
+						await temporaryNoteFile.DisposeAsync();
+					}
+
+					// The note record is rebuilt from only its source and domain, so any other
+					// fields take their defaults.
+					note = new LocalNote
+					{
+						Source = note.Source,
+						Domain = note.Domain,
+					};
+					note.Domain.Id = noteCourseInfo.Id;
+					note.RemoteNoteId = noteId;
+					await this._localDataRepository.UpdateNoteAsync(transaction, note, cancellationToken);
+
+					noteInfo = new LocalNoteInfo
+					{
+						LocalNoteId = noteId,
+						LastOpenDateTime = noteInfo.LastOpenDateTime,
+						LastModDateTime = DateTimeOffset.Now,
+					};
+					await this._localDataRepository.UpdateNoteInfoAsync(transaction, noteInfo, cancellationToken);
+
+					// Every earlier return leaves without a commit, so nothing in the transaction
+					// is kept unless this point is reached.
+					transaction.Commit();
+
+					this._applicationHistory.TrailUserAction(UserActions.NoteDataBackedUp);
+					return noteCourseView;
+				}
+				else
+				{
+					// When no backup is pulled, a sailed course must have a remote id and an
+					// unsailed one must not; any other pairing is reported as possibly
+					// inconsistent data.
+					if((noteCourseInfo.HasSailed == true) != (note.RemoteNoteId != null))
+					{
+						await this._noteEditor.ShowAlertAsync(note.Name + "\n" + this._localizedResourcesAccessor.NoteManagementResources.AlertResources.CannotReadBecauseNoteDataMaybeInconsistent);
+						return null;
+					}
+				}
+
+				return null;
+			}
+		}
+
+        public async Task DownloadDocumentAsync(long documentId,
+            IProgress<AmountOfDataTransferred> downloadProgress,
+            CancellationToken cancellationToken)
+        {
+            // Lock per download, not every local document opening.
+            var syncToken = _documentDownloadSyncContext.GetToken(documentId, downloadProgress);
+            // Disposing the sync token releases this document's download slot, so it must outlive
+            // the semaphore wait nested inside it.
+            using (syncToken)
+            using (await ConcurrentRestrictor.WaitAsync(((ISemaphoreToken)syncToken).Semaphore, cancellationToken))
+            {
+                // The connection lock is released before the download starts, so a long transfer
+                // never holds up other database work.
+                using (var connectionHandle = await _localDatabaseService.LockConnectionAsync(cancellationToken))
+                {
+                    var document = await connectionHandle.Connection.FindDocumentByRemoteIdAsync(this._signedInUser.ServerInformation, documentId);
+                    // A local copy already exists, so only its last-opened time is updated and
+                    // nothing is fetched from the server.
+                    if (document != null)
+                    {
+                        using (var transaction = await connectionHandle.BeginTransactionAsync())
+                        {
+                            // Stored in UTC so the value compares consistently across time zones.
+                            document.LastAccessedAt = DateTime.UtcNow;
+                            await connectionHandle.Connection.UpdateAsync(document);
+                            await transaction.CommitAsync();
+                            return;
+                        }
+                    }
+                }
+
+                // Download document from remote.
+                var documlExtension = ".lnfragment";
+                // The temporary file is created through Awaitables.Using, so it is disposed when
+                // ProcessAsync finishes, including on failure or cancellation.
+                await Awaitables.Using(async () => await _localDataRepository.CreateUserTemporaryFileAsync(documlExtension, cancellationToken))
+                    .ProcessAsync(async tempFile =>
+                    {
+                        using (var proxy = new DocumentApiProxy(this.SessionAccessor))
+                        using (var downloadStream = await proxy.GetDocumentAsync(documentId, cancellationToken))
+                        using (var workStream = await tempFile.Ref.Ref.OpenAsync(FileAccessMode.ReadWrite).AsTask(cancellationToken))
+                        {
+                            var findMapConversionMethod = new FindConversionMethodFromOwner<CardClip>(typeof(BingMapFiller).GetInstancePropertyConversionMethods());
+                            // The whole download is copied into the temporary file before any of
+                            // it is read, and progress is reported per 81920-byte buffer.
+                            await downloadStream.CopyToAsync(workStream, 81920, downloadProgress, cancellationToken);
+                            // Each preprocess result that has an association moves the work stream
+                            // to that result's offset, so the archive below is opened from the
+                            // last such position.
+                            await this._localDocumentNotifier.PreprocessAsync(this._signedInUser.ServerInformation, documentId, tempFile).Where(x => x.Association != null).ForEachAsync(x => workStream.Seek(x.WorkStreamOffset));
+                            // Update mode is used because the archive is read in place from the
+                            // downloaded file.
+                            using (var metadataArchive = new ZipArchive(workStream.AsStreamForRead(), ZipArchiveMode.Update))
+                            {
+                                // The file size is read as an unsigned value and cast to long for
+                                // the slice reader.
+                                var clip = await this.ReadClipSliceAsync(metadataArchive, (long)workStream.Size, findMapConversionMethod, cancellationToken);
+                                // The temporary file gets a fresh GUID name before its path is
+                                // stored, and ReplaceExisting turns a name collision into an
+                                // overwrite instead of an error.
+                                await tempFile.Ref.Ref.RenameAsync(Guid.NewGuid().ToString(), NameCollisionOption.ReplaceExisting);
+                                // Reopening the connection lock after the download keeps the write
+                                // phase in a transaction of its own.
+                                using (var writeSemaphoreLock = await _localDatabaseService.LockConnectionAsync(cancellationToken))
+                                using (var connection = (await writeSemaphoreLock.BeginTransactionAsync()))
+                                {
+                                    // ConfigureAwait(false) means the rest of this block may
+                                    // continue off the calling context.
+                                    var document = await this._localDocumentNotifier.RecreateDocumentAsync(connection.Connection, this.SessionAccessor.ServerInformation, clip, tempFile.Ref.Ref.Path).ConfigureAwait(false);
+                                    var findResourceConversionMethod =
+                                        new CancelableFindConversionMethodFromOwner<DocumentResource, string>(
+                                            typeFilter: _ =>
+                                                _ == typeof(ResourcePrimaryKey) ||
+                                                _ == typeof(ResourceDescriptor) ||
+                                                _ == typeof(ResourceFallbackCommand) ||
+                                                _ == typeof(ResourceFallbackDestination));
+                                    // These key names line up with the four conversion types
+                                    // allowed just above.
+                                    var resourceKeys = new[]
+                                    {
+                                        nameof(DocumentResource.RemoteResourceId), nameof(DocumentResource.ResourcePath),
+                                        nameof(DocumentResource.Descriptor),
+                                        nameof(DocumentResource.FallbackCommand), nameof(DocumentResource.FallbackDestination)
+                                    };
+                                    var resourceConverter =
+                                        document.DocumentResources.GetFromDictionaryConverter(resourceKeys)
+                                            .Filter(findResourceConversionMethod);
+                                    // Each resource is linked to the recreated document before its
+                                    // stored values are applied.
+                                    foreach (var resource in clip.Resources)
+                                    {
+                                        resource.Document = document;
+                                        resource.ApplyJsonDictionary(resourceConverter.ToReadonlyDictionary());
+                                    }
+                                    var findAssetConversionMethod = new CancelableFindConversionMethodFromOwner<DocumentAsset, string>(
+                                        typeFilter: _ => _ == typeof(AssetPrimaryKey) || _ == typeof(AssetDescriptor));
+                                    var assetKeys = new[] { nameof(DocumentAsset.RemoteAssetId), nameof(DocumentAsset.Descriptor) };
+                                    var assetConverter = document.DocumentAssets.GetFromDictionaryConverter(assetKeys)
+                                        .Filter(findAssetConversionMethod);
+                                    // Assets are handled the same way as resources, with only the
+                                    // id and descriptor keys.
+                                    foreach (var asset in clip.Assets)
+                                    {
+                                        asset.Document = document;
+                                        asset.ApplyJsonDictionary(assetConverter.ToReadonlyDictionary());
+                                    }
+
+                                    await this._localDatabaseService.UpdateDocumentAsync(document, connection, cancellationToken);
+                                    // Waiting downloads for this document are notified before the
+                                    // commit, so a failure in postprocessing or the commit can
+                                    // still follow this notification.
+                                    await _documentDownloadSyncContext.PublishAsync(documentId, null, cancellationToken);
+
+                                    await this._localDocumentNotifier.PostprocessAsync(this._signedInUser.ServerInformation, document.RemoteId, tempFile);
+                                    // Nothing from the download becomes visible in the database
+                                    // unless every step above succeeds.
+                                    await connection.CommitAsync();
+                                }
+                            }
+                        }
+                    });
+            }
+        }
+
+
+
+        public async Task<CardClip> DownloadDocumentAsync(SubmittedDocumentInfo document, IProgress<AmountOfDataTransferred> downloadProgress, CancellationToken cancellationToken)
+        {
+            return await RunDownloadAsync<CardClip>(
+                async () =>
+                {
+                    var syncToken = this.CreateDownloadSyncToken(downloadProgress);
+
+                    // Unlike the overload above, the file is never detached here, so the temporary
+                    // file is deleted on dispose once its stamps are in the database.
+                    using (var target = await this._localDataRepository.CreateUserTemporaryFileAsync(document.Document.Extension, cancellationToken))
+                    {
+                        //Load
+                        using (var response = await this._remoteClientService.DownloadDocumentAsync(_signedInUser, document.Id, target.Ref, cancellationToken, syncToken.Progress))
+                        {
+                        }
+
+                        // Parsing starts after the response is disposed, because the downloaded
+                        // body is read from the temporary file.
+                        var stamps = await this.DecompressAndDeserializeStampListAsync(target.Ref, cancellationToken);
+
+                        //Save
+                        using (var dbHandle = await this._localDataRepository.OpenUserDatabaseAsync(cancellationToken))
+                        using (var ldbTransaction = await dbHandle.BeginTransactionAsync(cancellationToken))
+                        {
+                            // Both saves share one transaction, so the stamp list and its question
+                            // link are committed together or not at all.
+                            await this._localDataRepository.SaveStampListAsync(dbHandle, stamps, cancellationToken);
+                            await this._localDataRepository.SaveQuestionStampsAsync(dbHandle, document.Id, document.RelatedQuestion, cancellationToken);
+
+                            ldbTransaction.Commit();
+                        }
+
+                        return stamps;
+                    }
+                }, 
+                cancellationToken);
+        }
+
+                var headers = await this.TryListNoteHeadersAsync(connection.Connection, courseId, cancellationToken);
+
+
+        /// <summary>
+        /// Returns null on any failure instead of throwing; each failure is reported to the event
+        /// broker with its reason.
+        /// </summary>
+        public async Task<List<RemoteNoteHeader>> TryListNoteHeadersAsync(
+            SQLiteConnection connection,
+            Guid? courseId,
+            CancellationToken cancellationToken = default(CancellationToken)
+            )
+        {
+            // The attempt event is created before the call so success and every failure path
+            // report against the same event.
+            var event_ = EventBroker.RetrieveNoteHeadersAttempting(this.IsPersonalSpace, courseId, this.UserName);
+
+            try
+            {
+                // Personal space and shared space use different server lists for the same session
+                // token and course.
+                var headers =
+                    this.IsPersonalSpace
+                        ? await this._namazuApiService.ListPersonalNotesAsync(this.SessionToken, courseId, cancellationToken)
+                        : await this._namazuApiService.ListSharedNotesAsync(this.SessionToken, courseId, cancellationToken);
+
+                EventBroker.RetrieveNoteHeadersAttemptSucceed(event_);
+
+                return headers;
+            }
+            catch (TaskCanceledException)
+            {
+                EventBroker.RetrieveNoteHeadersAttemptFailed(event_, FailureReason.Cancelled);
+            }
+            catch (HttpRequestException)
+            {
+                EventBroker.RetrieveNoteHeadersAttemptFailed(event_, FailureReason.ConnectionFailure);
+            }
+            catch (ResponseException responseException)
+            {
+                EventBroker.RetrieveNoteHeadersAttemptFailed(event_, responseException);
+            }
+            catch (Exception)
+            {
+                EventBroker.RetrieveNoteHeadersAttemptFailed(event_, FailureReason.Unknown);
+            }
+
+            return null;
+        }
     }
 }

@@ -43,7 +43,7 @@ namespace QuataTix.Services.Sessions
             // the server answers or fails.
             using (var connection = await this._localDatabaseService.LockConnectionAsync(cancellationToken))
             {
-                var headers = await this.TryListNoteHeadersAsync(connection.Connection, courseId, cancellationToken);
+                var headers = await this.TryListNoteHeadersAsync(courseId, connection.Connection, cancellationToken);
 
                 // A null list means the fetch failed; the cache is left untouched and false is
                 // returned.
@@ -73,53 +73,6 @@ namespace QuataTix.Services.Sessions
             }
 
             return false;
-        }
-
-        /// <summary>
-        /// Returns null on any failure instead of throwing; each failure is reported to the event
-        /// broker with its reason.
-        /// </summary>
-        public async Task<List<RemoteNoteHeader>> TryListNoteHeadersAsync(
-            SQLiteConnection connection,
-            Guid? courseId,
-            CancellationToken cancellationToken = default(CancellationToken)
-            )
-        {
-            // The attempt event is created before the call so success and every failure path
-            // report against the same event.
-            var event_ = EventBroker.RetrieveNoteHeadersAttempting(this.IsPersonalSpace, courseId, this.UserName);
-
-            try
-            {
-                // Personal space and shared space use different server lists for the same session
-                // token and course.
-                var headers =
-                    this.IsPersonalSpace
-                        ? await this._namazuApiService.ListPersonalNotesAsync(this.SessionToken, courseId, cancellationToken)
-                        : await this._namazuApiService.ListSharedNotesAsync(this.SessionToken, courseId, cancellationToken);
-
-                EventBroker.RetrieveNoteHeadersAttemptSucceed(event_);
-
-                return headers;
-            }
-            catch (TaskCanceledException)
-            {
-                EventBroker.RetrieveNoteHeadersAttemptFailed(event_, FailureReason.Cancelled);
-            }
-            catch (HttpRequestException)
-            {
-                EventBroker.RetrieveNoteHeadersAttemptFailed(event_, FailureReason.ConnectionFailure);
-            }
-            catch (ResponseException responseException)
-            {
-                EventBroker.RetrieveNoteHeadersAttemptFailed(event_, responseException);
-            }
-            catch (Exception)
-            {
-                EventBroker.RetrieveNoteHeadersAttemptFailed(event_, FailureReason.Unknown);
-            }
-
-            return null;
         }
 
         #endregion

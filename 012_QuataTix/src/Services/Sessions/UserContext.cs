@@ -108,96 +108,30 @@ namespace QuataTix.Services.Sessions {
 			// begun.
 			using (_shareScreenSemaphore) { }
 			if (_screenSharingKeepAliveService != null) {
-				await _screenSharingKeepAliveService.DisposeAsync();
+				await _screenSharingKeepAliveService.StopAsync();
 				_screenSharingKeepAliveService = null;
 			}
-			// The IDs are copied into an array before cancelling because cancelling an upload can
-			// unregister it from the context while it is still being walked.
-			var registeredPublishIds = new Guid[_assetUploadSyncContext.RegisteredCount];
-			await _assetUploadSyncContext.TryForEachAsync(i => registeredPublishIds[i] = _assetUploadSyncContext.TryGetLocalResourceId(i));
-			foreach (var id in registeredPublishIds)
-				await CancelUploadAssetFileAsync(id);
-			var assetTasks = new List<Task>();
-			assetTasks.Add(_assetDownloadSyncContext.DisposeAsync());
-			assetTasks.Add(_assetThumbnailDownloadSyncContext.DisposeAsync());
-			assetTasks.Add(_documentDownloadSyncContext.DisposeAsync());
-			assetTasks.Add(_documentThumbnailDownloadSyncContext.DisposeAsync());
-			assetTasks.Add(_documentSnapshotThumbnailDownloadSyncContext.DisposeAsync());
-			assetTasks.Add(_documentAnnotationThumbnailDownloadSyncContext.DisposeAsync());
-			assetTasks.Add(_documentSnapshotAnnotationThumbnailDownloadSyncContext.DisposeAsync());
-			assetTasks.Add(_documentAttachmentDownloadSyncContext.DisposeAsync());
-			assetTasks.Add(_snapshotDocumentAttachmentDownloadSyncContext.DisposeAsync());
-			assetTasks.Add(_assetUploadSyncContext.DisposeAsync());
-			// All ten transfer contexts are independent of each other, so they are disposed
-			// concurrently and awaited together.
-			await Task.WhenAll(assetTasks);
 			// 停止してから Remote* のリソースを解放する
 			_workerCancellationTokenSource.Cancel();
-			// The notification session and the local repository are disposed before the worker
-			// tasks are awaited, which lets workers blocked on them wake up and finish.
 			await _remoteNotificationSession.DisposeAsync();
-			await _localDataRepository.DisposeAsync();
-			// Both worker tasks must end before their queues, the token source and the awake event
-			// are disposed, because the loops still use those objects until they return.
+			// Both worker tasks must end before their queue and the token source are disposed,
+			// because the loops still use those objects until they return.
 			await _publishTask;
 			await _resetScreenSharingTask;
-			_documentThumbnailUpdateKeyedQueue.Dispose();
 			_publishQueue.Dispose();
 			_workerCancellationTokenSource.Dispose();
-			_awakeEvent.Dispose();
-			// The flag is set only at the very end, so a second call made while disposal is still
-			// running is not turned away and will run the same steps again.
 			_isDisposed = true;
 		}
 
 		public async Task<IUserTransaction> BeginTransactionAsync(Guid localNoteId, CancellationToken cancellationToken) {
-			if (_isDisposed) throw Errors.CreateObjectAlreadyDisposed();
-			var transaction = await _localDataRepository.BeginTransactionAsync(localNoteId.ToLocalStorageKey(), cancellationToken);
-			try {
-				// Disposal may have started while the repository transaction was opening, so the
-				// flag is checked a second time before the transaction is handed out.
-				if (_isDisposed) throw Errors.CreateObjectAlreadyDisposed();
-				var userTransaction = UserTransaction.CreateFromTransaction(transaction);
-				// The returned task is not awaited, so activation runs after the transaction is
-				// returned and any failure in it is not caught by the catch below.
-				userTransaction.Notes[0].ActivateForStudentAsync(_signedInUser, cancellationToken);
-				return userTransaction;
-			}
-			catch {
-				await transaction.DisposeAsync();
-				throw;
-			}
+			if (_isDisposed) throw new ObjectDisposedException(nameof(UserContext));
+			return await UserTransaction.BeginAsync(_localDatabaseService, _localDataRepository, _signedInUser, localNoteId, cancellationToken);
 		}
 
 		public ISignedInUser SignedInUser => _signedInUser;
 
 		public Task<TemporaryFile> CreateUserTemporaryFileAsync(string extension, CancellationToken cancellationToken) {
 			return _localDataRepository.CreateUserTemporaryFileAsync(extension, cancellationToken);
-		}
-
-		private async Task<string> MoveToUserAssetThumbnailFolderAsync(Asset asset, IStorageFile file, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken) {
-			var mimeType = asset.MimeType;
-			GraphicsImageFileExtension extension;
-			// A null MIME type or one that does not map to an image extension is rejected before
-			// any folder or file is created.
-			if (mimeType == null || !mimeType.TryParseAsImageExtension(out extension)) {
-				var ex = Errors.CreateInvalidThumbnail();
-				ex.Source = this;
-				throw ex;
-			}
-			var filename = Thumbnail.CreateName(size.Names, AssetThumbnail.CreateNamePrefix(frameIndex), extension);
-			var userAssetStorageFolder = _localDataRepository.GetUserAssetStorageFolder(asset);
-			var folder = await userAssetStorageFolder.CreateFolderAsync(ThumbnailFolder.Name, CreationCollisionOption.OpenIfExists);
-			using (var releasePool = new ReleasePool()) {
-				// OpenIfExists combined with CopyAndReplaceAsync overwrites a thumbnail that
-				// already exists for the same size and frame instead of failing.
-				var destFile = await folder.CreateFileAsync(filename, CreationCollisionOption.OpenIfExists);
-				releasePool.Add(destFile);
-				await file.CopyAndReplaceAsync(destFile);
-				// The content is read while the release pool still holds the destination file,
-				// before the using block releases it.
-				return destFile.GetContent();
-			}
 		}
 
 		public Task<RemoteCourseDetails> GetCourseDetailsAsync(long courseId, CancellationToken cancellationToken) {
@@ -220,52 +154,16 @@ namespace QuataTix.Services.Sessions {
 			return _remoteClientService.ListOpenSubmissionsAsync(_signedInUser, courseId, cancellationToken);
 		}
 
-		public async Task SetSubmissionSuppressNameStateAsync(long courseId, long submissionNumber, bool hideAuthor, CancellationToken cancellationToken) {
-			try {
-				await _remoteClientService.SetSubmissionSuppressNameStateAsync(_signedInUser, courseId, submissionNumber, hideAuthor, cancellationToken);
-			}
-			catch (DravoNiaRemoteForbiddenException ex) {
-				// A forbidden reply from the server is reported as a share-board permission error.
-				throw Errors.CreateForbiddenShareBoard(ex);
-			}
-			catch (DravoNiaRemoteNotFoundException ex) {
-				// 解答受付履歴またはコースに対する権限がない場合
-				throw Errors.CreateForbiddenSubmission(ex);
-			}
+		public Task SetSubmissionSuppressNameStateAsync(long courseId, long submissionNumber, bool hideAuthor, CancellationToken cancellationToken) {
+			return _remoteClientService.SetSubmissionSuppressNameStateAsync(_signedInUser, courseId, submissionNumber, hideAuthor, cancellationToken);
 		}
 
-		public async Task UpdateRevealAnswerInSubmissionAsync(long courseId, long submissionNumber, RevealAnswer revealAnswer, CancellationToken cancellationToken) {
-			try {
-				await _remoteClientService.UpdateRevealAnswerInSubmissionAsync(_signedInUser, courseId, submissionNumber, revealAnswer, cancellationToken);
-			}
-			catch (DravoNiaRemoteForbiddenException ex) {
-				throw Errors.CreateForbiddenShareBoard(ex);
-			}
-			catch (DravoNiaRemoteNotFoundException ex) {
-				// 解答受付履歴またはコースに対する権限がない場合
-				throw Errors.CreateForbiddenSubmission(ex);
-			}
+		public Task UpdateRevealAnswerInSubmissionAsync(long courseId, long submissionNumber, RevealAnswer revealAnswer, CancellationToken cancellationToken) {
+			return _remoteClientService.UpdateRevealAnswerInSubmissionAsync(_signedInUser, courseId, submissionNumber, revealAnswer, cancellationToken);
 		}
 
-		public async Task UpdateExpiryDateInSubmissionAsync(long courseId, long submissionNumber, DateTimeOffset expiryDate, CancellationToken cancellationToken) {
-			try {
-				await _remoteClientService.UpdateExpiryDateInSubmissionAsync(_signedInUser, courseId, submissionNumber, expiryDate, cancellationToken);
-			}
-			catch (DravoNiaRemoteForbiddenException ex) {
-				throw Errors.CreateForbiddenShareBoard(ex);
-			}
-			catch (DravoNiaRemoteNotFoundException ex) {
-				// 解答受付履歴またはコースに対する権限がない場合
-				throw Errors.CreateForbiddenSubmission(ex);
-			}
-			catch (DravoNiaRemoteInvalidDateTimeFormatException ex) {
-				// The server's date and time format errors are mapped to the app's own separate
-				// error types so that callers can tell them apart.
-				throw Errors.CreateInvalidDateFormat(ex);
-			}
-			catch (DravoNiaRemoteInvalidTimeFormatException ex) {
-				throw Errors.CreateInvalidTimeFormat(ex);
-			}
+		public Task UpdateExpiryDateInSubmissionAsync(long courseId, long submissionNumber, DateTimeOffset expiryDate, CancellationToken cancellationToken) {
+			return _remoteClientService.UpdateExpiryDateInSubmissionAsync(_signedInUser, courseId, submissionNumber, expiryDate, cancellationToken);
 		}
 
 		public Task DeleteSubmissionAsync(long courseId, long submissionNumber, CancellationToken cancellationToken) {
@@ -335,129 +233,60 @@ namespace QuataTix.Services.Sessions {
 		#region CourceCache
 
 		private async Task<KeyValuePair<LocalSubject, bool>> EnsureLocalSubjectAsync(SQLiteConnection connection, RemoteSubject remoteSubject) {
-			// The load context is set first because the subject resource lookup below depends on
-			// it.
-			LoadContext.Set(QuataTixSetting.LoadContext);
-			// 教科キャッシュの保存
-			var localSubject = await LocalSubject.GetByIdAsync(connection, remoteSubject.Id);
-			var modified = false;
+			// 教科キャッシュの保存: keyed like the user groups, by remote id, server URI and user serial.
+			var localSubject = await connection.FindAsync<LocalSubject>(entry =>
+				entry.RemoteId == remoteSubject.SubjectId &&
+				entry.ServerUri == _signedInUser.ServerInformation.UriString &&
+				entry.UserSerial == _signedInUser.PersonalUser.Id);
 			if (localSubject == null) {
-				var subjectResource = await ResourcesContext.GetSubjectResourceAsync(remoteSubject.Group, _resourceLoader);
 				localSubject = new LocalSubject {
-					Id = remoteSubject.Id,
-					Group = remoteSubject.Group,
-					Name = remoteSubject.Name,
-					Fullname = subjectResource?.Fullname ?? remoteSubject.Name, // fullName はアプリで定義済みのリソースなので、見つからなかったら name を使う。
-					Color = subjectResource?.Color ?? 0 // color もアプリで定義済みのリソースなので、見つからなかったら 0 を使う。
+					LocalId = Guid.NewGuid(),
+					RemoteId = remoteSubject.SubjectId,
+					Name = remoteSubject.SubjectName,
+					ServerUri = _signedInUser.ServerInformation.UriString,
+					UserSerial = _signedInUser.PersonalUser.Id
 				};
-				await LocalSubject.CreateAsync(connection, localSubject);
-				modified = true;
+				await connection.InsertAsync(localSubject);
+				return new KeyValuePair<LocalSubject, bool>(localSubject, true);
 			}
-			else {
-				// For a subject that is already cached, only the name is refreshed; the full name
-				// and colour kept from when it was first created stay as they are.
-				if (localSubject.Name != remoteSubject.Name) {
-					localSubject.Name = remoteSubject.Name;
-					await localSubject.UpdateAsync(connection);
-					modified = true;
-				}
+			// For a subject that is already cached, only the name is refreshed.
+			if (localSubject.Name != remoteSubject.SubjectName) {
+				localSubject.Name = remoteSubject.SubjectName;
+				await connection.UpdateAsync(localSubject);
+				return new KeyValuePair<LocalSubject, bool>(localSubject, true);
 			}
-			return new KeyValuePair<LocalSubject, bool>(localSubject, modified);
+			return new KeyValuePair<LocalSubject, bool>(localSubject, false);
 		}
 
 		/// <summary>
 		/// Returns true if any subject, user group or course was created or updated; the earlier
 		/// assignments show that one change keeps the result true.
 		/// </summary>
-		private async Task<bool> SynchronizeCourseCacheAsync(SQLiteConnection connection, IEnumerable<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>> remoteCourseCategories, CourseQueryTypes queryTypes) {
-			var modified = false;
-			foreach (var remoteCourseCategory in remoteCourseCategories) {
-				var subject = await EnsureLocalSubjectAsync(connection, remoteCourseCategory.Subject);
-				// Once modified is true it is never reset, so a later unchanged item cannot clear
-				// an earlier change.
-				if (!modified) modified = subject.Value;
-				var userGroup = await EnsureLocalUserGroupAsync(connection, remoteCourseCategory.UserGroup);
-				if (!modified) modified = userGroup.Value;
-				foreach (var remoteCourse in remoteCourseCategory.Courses) {
-					// コースキャッシュの保存
-					var value = await EnsureLocalCourseAsync(connection, remoteCourse, subject.Key, userGroup.Key, queryTypes);
-					if (!modified) modified = value;
-				}
-			}
-			return modified;
+		private Task<bool> SynchronizeCourseCacheAsync(SQLiteConnection connection, IEnumerable<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>> remoteCourseCategories, CourseQueryTypes queryTypes) {
+			return EnsureLocalCourseCategoriesAsync(connection, remoteCourseCategories, queryTypes);
 		}
 
 		#endregion
 		#region 所属校のコース
 
-		/// <summary>
-		/// Failures are logged and reported as no change, so a failure here does not stop the
-		/// caller from going on to other updates.
-		/// </summary>
-		private async Task<bool> TryUpdateCoursesInSchoolAsync(bool archive, CancellationToken cancellationToken) {
-			try {
-				return await UpdateCoursesInSchoolAsync(archive, cancellationToken);
-			}
-			catch (Exception ex) {
-				// 常設コース以外で先に何らかの例外が発生すると、常設コースが更新されないので、
-				// 常設コースのみ例外が発生した場合は無視する。
-				_exceptionHandlingService.HandleException(this, ErrorId.CannotUpdateCurriculumCourses, ex, new object[] { archive });
-				return false;
-			}
+		private Task<bool> TryUpdateCoursesInSchoolAsync(bool archive, CancellationToken cancellationToken) {
+			return TryCacheShoolCoursesAsync(archive, cancellationToken);
 		}
 
-		private async Task<bool> UpdateCoursesInSchoolAsync(bool archive, CancellationToken cancellationToken) {
-			var remoteCourseCategories = await _remoteClientService.GetCoursesInSchoolAsync(_signedInUser, new[] { QueryCourseType.Multi, QueryCourseType.Single, QueryCourseType.Special }, archive, cancellationToken);
-			return await CacheShoolCoursesAsync(archive, cancellationToken, remoteCourseCategories);
+		private Task<bool> UpdateCoursesInSchoolAsync(bool archive, CancellationToken cancellationToken) {
+			return CacheShoolCoursesAsync(archive, cancellationToken);
 		}
 
 		#endregion
 
 		#region 担当中のコース
 
-		private async Task<bool> TryUpdateCoursesForTeacherAsync(bool archive, CancellationToken cancellationToken) {
-			try {
-				return await UpdateCoursesForTeacherAsync(archive, cancellationToken);
-			}
-			catch (Exception ex) {
-				// 常設コース以外で先に何らかの例外が発生すると、常設コースが更新されないので、
-				// 常設コースのみ例外が発生した場合は無視する。
-				_exceptionHandlingService.HandleException(this, ErrorId.CannotUpdateCurriculumCourses, ex, new object[] { archive });
-				return false;
-			}
+		private Task<bool> TryUpdateCoursesForTeacherAsync(bool archive, CancellationToken cancellationToken) {
+			return TryCacheOwnCoursesAsync(archive, cancellationToken);
 		}
 
-		private async Task<bool> UpdateCoursesForTeacherAsync(bool archive, CancellationToken cancellationToken) {
-			List<RemoteCourseCategory<RemoteUserGroup, RemoteSubject>> remoteCourseCategories = null;
-			// This branch always runs, because the list was set to null on the line just above.
-			if (remoteCourseCategories == null) {
-				remoteCourseCategories = await _remoteClientService.GetCoursesForTeacherAsync(_signedInUser, new[] { QueryCourseType.Multi, QueryCourseType.Single, QueryCourseType.Special }, archive, grade: null, cancellationToken: cancellationToken);
-			}
-			// cahce multi/single/special courses
-			using (var operation = await _localDatabaseService.OpenAsync(cancellationToken)) {
-				LocalItemBase.Set(operation.Value, operation.ConnectionPool);
-				using (var atomic = await operation.Value.Connection.LockAsync(cancellationToken)) {
-					try {
-						// This follows the same delete, sync and recreate order as the school
-						// cache, but courses are tagged ForTeacher, which is the value the status
-						// comparison uses.
-						var modified = (archive ? false : CurriculumCourses.DeleteAll(atomic.Value.Connection));
-						modified = (await SynchronizeCourseCacheAsync(atomic.Value.Connection, remoteCourseCategories, CourseQueryTypes.ForTeacher)) || modified;
-						if (!archive)
-							modified = LocalCourse.CreateCurriculumCourses(atomic.Value.Connection) || modified;
-						await atomic.CommitAsync();
-						// The result is true only if the database actually changed and the
-						// transaction committed.
-						return modified;
-					}
-					catch (SQLiteException ex) {
-						await atomic.RollbackAsync(cancellationToken);
-						var ex2 = Errors.CreateCacheError(ex);
-						ex2.Source = this;
-						throw ex2;
-					}
-				}
-			}
+		private Task<bool> UpdateCoursesForTeacherAsync(bool archive, CancellationToken cancellationToken) {
+			return SynchronizeCourseCacheForTeacherAsync(archive, cancellationToken);
 		}
 
 		#endregion
