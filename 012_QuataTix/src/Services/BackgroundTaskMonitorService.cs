@@ -71,7 +71,7 @@ namespace QuataTix.Services
                     break;
                 case BackgroundTaskType.Network:
                     var networkTaskEventData = (NetworkTaskEventData)eventData;
-                    Log.DebugFormat("IsNetworkAvailable={0}", networkTaskEventData.IsAvailable);
+                    Log.DebugFormat(Log.Current(), "IsNetworkAvailable={0}", networkTaskEventData.IsAvailable);
                     // The property is set before the event is raised, so handlers read the new
                     // value.
                     IsNetworkAvailable = networkTaskEventData.IsAvailable;
@@ -82,7 +82,7 @@ namespace QuataTix.Services
                     break;
                 case BackgroundTaskType.Communication:
                     var communicationTaskEventData = (CommunicationTaskEventData)eventData;
-                    Log.DebugFormat("IsServerAvailable={0}", communicationTaskEventData.IsAvailable);
+                    Log.DebugFormat(Log.Current(), "IsServerAvailable={0}", communicationTaskEventData.IsAvailable);
                     IsServerAvailable = communicationTaskEventData.IsAvailable;
                     if (ServerStatusChanged != null)
                     {
@@ -91,7 +91,7 @@ namespace QuataTix.Services
                     break;
                 case BackgroundTaskType.Notification:
                     var notificationTaskEventData = (NotificationTaskEventData)eventData;
-                    Log.DebugFormat("NotificationStatus={0}", notificationTaskEventData.Status);
+                    Log.DebugFormat(Log.Current(), "NotificationStatus={0}", notificationTaskEventData.Status);
                     NotificationTaskStatus = notificationTaskEventData.Status;
                     if (NotificationTaskStatusChanged != null)
                     {

@@ -1,4 +1,4 @@
-namespace QuataTix.Logic.Models.Cards
+namespace QuataTix.Models.Cards
 {
     using System;
     using System.Threading.Tasks;

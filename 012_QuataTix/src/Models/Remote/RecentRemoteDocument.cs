@@ -1,7 +1,7 @@
 using Windows.Storage.Streams;
 
 
-namespace QuataTix.Logic.Models.Remote
+namespace QuataTix.Models.Remote
 {
     /// <summary>
     /// Immutable pair of identifiers; both are stored as given with no range or duplicate check, so

@@ -1,4 +1,4 @@
-namespace QuataTix.Logic.Models.Remote
+namespace QuataTix.Models.Remote
 {
 	/// <summary>
 	/// Immutable id and name pair for a remote class group.

@@ -90,11 +90,11 @@ namespace QuataTix.Services.Local
 
             // Thumbnails and temporary references keyed by the same asset id are removed too, and
             // each deleted count is logged.
-            Log.DebugFormat("Delete Assets count={0}", await connection.DeleteAsync<LocalAsset>(assetId));
+            Log.DebugFormat(Log.Current(), "Delete Assets count={0}", await connection.DeleteAsync<LocalAsset>(assetId));
  
-            Log.DebugFormat("Delete AssetThumbnails count={0}", await connection.ExecuteAsync(@"delete from AssetThumbnails where LocalAssetId = ?", assetId));
+            Log.DebugFormat(Log.Current(), "Delete AssetThumbnails count={0}", await connection.ExecuteAsync(@"delete from AssetThumbnails where LocalAssetId = ?", assetId));
 
-            Log.DebugFormat("Delete TemporaryAssetReferences count={0}", await connection.ExecuteAsync(@"delete from TemporaryAssetReferences where LocalAssetId = ?", assetId));
+            Log.DebugFormat(Log.Current(), "Delete TemporaryAssetReferences count={0}", await connection.ExecuteAsync(@"delete from TemporaryAssetReferences where LocalAssetId = ?", assetId));
         }
 
         public async static Task<LocalDocument> FetchOldestCachedDocumentAsync(this SQLiteConnection connection)

@@ -56,6 +56,16 @@ namespace QuataTix.Services.Print
             _manager.PrintTaskRequested += _manager_PrintTaskRequested;
         }
 
+        private void UnregisterPrintRequestHandler()
+        {
+            if (_manager == null)
+            {
+                return;
+            }
+            _manager.PrintTaskRequested -= _manager_PrintTaskRequested;
+            _manager = null;
+        }
+
         public bool IsEnabled
         {
             get { return !_callbackStack.IsEmptry; }
@@ -110,7 +120,7 @@ namespace QuataTix.Services.Print
                                     var isContentLayoutAdjusting = PrintCustomOptionDefine.ContentLayoutAdjusting.Parse(value);
                                     // Scene changes are marshalled to the UI thread, because this
                                     // handler is raised by the print system.
-                                    await UIThreadDispatcher.DispatchAsync(() =>
+                                    await UIThreadDispatcher.RunAsync(() =>
                                     {
                                         sceneHost.SetContentLayoutAdjusting(isContentLayoutAdjusting);
                                     });
@@ -132,7 +142,7 @@ namespace QuataTix.Services.Print
                                             break;
                                     }
 
-                                    await UIThreadDispatcher.DispatchAsync(() =>
+                                    await UIThreadDispatcher.RunAsync(() =>
                                     {
                                         sceneHost.SetPrintRange(range);
                                     });
@@ -159,7 +169,7 @@ namespace QuataTix.Services.Print
                                     try
                                     {
                                         var selection = PrintCustomOptionDefine.PageSelection.Parse(value, totalPageCount, _resourceLoader);
-                                        await UIThreadDispatcher.DispatchAsync(() =>
+                                        await UIThreadDispatcher.RunAsync(() =>
                                         {
                                             sceneHost.SetPageSelection(selection);
                                         });
@@ -218,7 +228,7 @@ namespace QuataTix.Services.Print
                             printTask.Submitting -= submittingHandler;
                             printTask.Completed -= completedHandler;
 
-                            await UIThreadDispatcher.DispatchAsync(() =>
+                            await UIThreadDispatcher.RunAsync(() =>
                             {
                                 // Deactive is published for every completion kind before the scene
                                 // is touched.
@@ -239,7 +249,7 @@ namespace QuataTix.Services.Print
                         // The outer lambda must not complete the deferral until the UI-thread
                         // setup has run. This event bridges the two threads.
                         var readyEvent = new DravoNia.Foundation.AsyncManualResetEvent();
-                        await UIThreadDispatcher.DispatchAsync(() =>
+                        await UIThreadDispatcher.RunAsync(() =>
                         {
                             try
                             {
@@ -331,7 +341,7 @@ namespace QuataTix.Services.Print
         /// </summary>
         private async void HandleException(Exception ex)
         {
-            await UIThreadDispatcher.DispatchAsync(() =>
+            await UIThreadDispatcher.RunAsync(() =>
             {
                 _exceptionHandlingService.HandleException(ex);
             });

@@ -19,6 +19,7 @@ using Windows.Storage;
 using Windows.Storage.Streams;
 using Windows.Web.Http.Headers;
 using Faye;
+using WebException = System.Net.WebException;
 
 namespace QuataTix.Services.Remote
 {
@@ -29,106 +30,33 @@ namespace QuataTix.Services.Remote
 
         public async Task<long> GetNoteVersionAsync(ISignedInUserCore user, long noteId, CancellationToken cancellationToken)
         {
-            if (user == null)
+            using (var response = await this.RunPersonalUserFunctionAsync((userToken, cancelToken) => this.UncheckGetNoteVersionAsync(userToken, noteId, cancelToken), user, cancellationToken))
             {
-                throw new ArgumentNullException("user");
-            }
-
-            // トークンの取得
-            // ※ 取得には時間がかかるため、CancellationTokenが設定されます
-            var token = await SignInHelpers.RequireTokenAsync(user.Yid, user.AccessKey, cancellationToken);
-            var response = await this.UncheckGetNoteVersionAsync(token, noteId, cancellationToken);
-
-            // レスポンスが大量のJSONかもしれないので、きちんとレスポンスしておく
-            server.ResponseOnTaskCompleted(response);
-
-            // A null response means the request could not be made at all. The non-Try variant
-            // reports that as WebException.
-            if (response == null)
-            {
-                throw new WebException();
-            }
-
-            try
-            {
-                switch (response.StatusCode)
-                {
-                    case HttpStatusCode.Ok:
-                        {
-                            var json = await response.Content.ReadAsStringAsync();
-                            var jsonObject = JsonObject.Parse(json);
-                            // The "data" value is a JSON number, which is a double. It is cast to
-                            // long, so values above 2^53 lose precision.
-                            return (long)jsonObject["data"].GetNumber();
-                        }
-
-                    case HttpStatusCode.NotFound:
-                        throw new FileNotFoundException();
-
-                    case HttpStatusCode.Forbidden:
-                        throw new UnauthorizedAccessException();
-
-                    // 412 is used by the server for the "too many versions" condition and is
-                    // surfaced as InvalidOperationException so callers can handle it separately.
-                    case HttpStatusCode.PreconditionFailed: // Too Many Versions
-                        throw new InvalidOperationException();
-
-                    default:
-                        throw new WebException();
-                }
-            }
-            finally
-            {
-                response.Dispose();
+                this.EnsureSuccessStatusCode(response);
+                long version;
+                // A successful response without a readable version header is unexpected, not version zero.
+                if (!RemoteNoteApiExtension.TryGetNoteVersion(response.Headers, out version))
+                    throw new UnexpectedException();
+                return version;
             }
         }
 
         /// <summary>
-        /// This is the required-sign-in variant. Every status except 200 becomes an exception.
+        /// This is the required-sign-in variant. A note still being prepared throws
+        /// DownloadWaitingForReadiedException.
         /// </summary>
         public async Task<IResponseInformation> DownloadNoteAsync(ISignedInUserCore user, long noteId, IStorageFile storageFile, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
         {
-            if (user == null)
+            using (var dr = Detachable.Attach(await this.RunPersonalUserFunctionAsync((userToken, cancelToken) => this.UncheckDownloadNoteAsync(userToken, noteId, storageFile, cancelToken, progress), user, cancellationToken)))
             {
-                throw new ArgumentNullException("user");
-            }
-
-            // トークンの取得
-            // ※ 取得には時間がかかるため、CancellationTokenが設定されます
-            var token = await SignInHelpers.RequireTokenAsync(user.Yid, user.AccessKey, cancellationToken);
-
-            var response = await this.UncheckDownloadNoteAsync(token, noteId, storageFile, cancellationToken, progress);
-
-            // 返却を待たないように
-            server.ResponseOnTaskCompleted(response);
-
-            if (response == null)
-            {
-                throw new WebException();
-            }
-
-            using (response)
-            {
-                switch (response.StatusCode)
+                switch (this.EnsureSuccessDownloadResponseCode(dr.Ref))
                 {
-                    case HttpStatusCode.Ok:
-                        // The response information is built before the using block disposes the
-                        // response.
-                        return ResponseInformation.CreateResponseInformation(response);
-
-                    case HttpStatusCode.NotFound:
-                        // not found.
-                        throw new FileNotFoundException();
-
-                    case HttpStatusCode.Forbidden:
-                        // access denied.
-                        throw new UnauthorizedAccessException();
-
-                    case HttpStatusCode.PreconditionFailed: // Too Many Versions
-                        throw new InvalidOperationException();
-
+                    case DownloadResponseCode.Ok:
+                        return new HttpClinetResponseInformation(dr.Detach());
+                    case DownloadResponseCode.Processing:
+                        throw new DownloadWaitingForReadiedException();
                     default:
-                        throw new WebException();
+                        throw new UnexpectedException();
                 }
             }
         }

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Windows.Storage;
 using Windows.Storage.Streams;
 using DravoNia.Foundation;
+using DravoNia.UI;
 using QuataTix.Models;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Imaging;
@@ -22,7 +23,7 @@ namespace QuataTix.Services.Sessions
     public sealed partial class UserContext : IUserContext
     {
         /// <summary>
-        /// Renders the page at ThumbnailSize.Large as a JPEG with its latest extension ink layer
+        /// Renders the page at ThumbnailSize.Medium as a JPEG with its latest extension ink layer
         /// and uploads it. Does nothing when the signed-in user's capabilities lack document
         /// attachment support.
         /// </summary>
@@ -53,7 +54,7 @@ namespace QuataTix.Services.Sessions
                 var inkLayerFactory = new DXInkLayerFactory(thumbnailDataSet);
                 var layerFactories =
                     await card.GetThumbnailLayerFactoriesReplaceDrawnWithoutAnnotationAsync(
-                        _resourceLoader, this, ThumbnailSize.Large, inkLayerFactory, cancellationToken, transferProgress);
+                        _resourceLoader, this, ThumbnailSize.Medium, inkLayerFactory, cancellationToken, transferProgress);
 
                 await
                     Awaitables
@@ -71,7 +72,7 @@ namespace QuataTix.Services.Sessions
                                             new DXImageRendererHost(),
                                             layerFactories,
                                             card.Content.Size,
-                                            ThumbnailSize.Large,
+                                            ThumbnailSize.Medium,
                                             DravoNiaDX.DXImageContainerFormats.Jpeg,
                                             stream,
                                             cancellationToken);

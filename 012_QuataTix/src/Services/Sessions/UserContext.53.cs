@@ -83,7 +83,7 @@ namespace QuataTix.Services.Sessions
 				// 画像のサイズが大きい場合があるため、とりあえずサムネイルを使って送る
 				var drawnFile = await GetAssetThumbnailFileAsync(
 					drawnGadget.DrawnFile.Asset,
-					ThumbnailSize.Extensive,
+					ThumbnailSize.Medium,
 					drawnGadget.DrawnFile.FrameIndex,
 					cancellationToken,
 					new Progress<AmountOfDataTransferred>()
@@ -108,7 +108,7 @@ namespace QuataTix.Services.Sessions
 			Contract.Requires(_publishQueue != null);
 			Contract.Requires(uploadFunc != null);
 
-			Log.InfoFormat("[Start]Publisher for {0}", ticketType);
+			Log.InfoFormat(Log.Current(), "[Start]Publisher for {0}", ticketType);
 
 			try
 			{
@@ -227,7 +227,7 @@ namespace QuataTix.Services.Sessions
 			}
 			finally
 			{
-				Log.InfoFormat("[Stop]Publisher for {0}", ticketType);
+				Log.InfoFormat(Log.Current(), "[Stop]Publisher for {0}", ticketType);
 			}
 		}
 

@@ -43,7 +43,7 @@ namespace QuataTix.Services.Sessions
         /// <exception cref="OperationCanceledException">
         ///     非同期操作が取り消された場合。
         /// </exception>
-        public async Task UploadAssetsAsync(List<IGrouping<Guid, AssetFile>> uploadingAssetGroup, IProgress<UploadProgressInfo> progress, CancellationToken cancellationToken)
+        public async Task UploadAssetsAsync(List<IGrouping<Guid, AssetFile>> uploadingAssetGroup, CancellationToken cancellationToken, IProgress<UploadProgressInfo> progress)
         {
             // Groups are handled one at a time, in list order.
             for (int groupIndex = 0; groupIndex < uploadingAssetGroup.Count; groupIndex++)

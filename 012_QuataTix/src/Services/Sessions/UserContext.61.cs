@@ -66,7 +66,7 @@ namespace QuataTix.Services.Sessions
                 if (version > noteEntity.Version) //B-4.1
                 {
                     // リモートのバージョンが、このノートよりも新しいことが確定した
-                    Log.InfoFormat("Note version conflicted.　{0}({1} / {2}) Remote={3}, Local={4}",
+                    Log.InfoFormat(Log.Current(), "Note version conflicted.　{0}({1} / {2}) Remote={3}, Local={4}",
                         noteEntity.Name, noteEntity.LocalId, noteEntity.RemoteId, version, noteEntity.Version);
 
                     // The lock is taken again here rather than held across the server call.

@@ -80,7 +80,7 @@ namespace QuataTix.Services.Sessions
                         var localCourse = await sqliteConnection.Connection.GetAsync<LocalCourse>(localNote.LocalCourseId);
                         if (localCourse.IsMissing)
                         {
-                            Log.WarnFormat("Course Missing {0}({1} / {2})", localNote.Name, localNote.LocalId, localNote.RemoteId);
+                            Log.WarnFormat(Log.Current(), "Course Missing {0}({1} / {2})", localNote.Name, localNote.LocalId, localNote.RemoteId);
 
                             // The cancellation is recorded with the note's ModifiedAt, and the
                             // method returns without contacting the server.
@@ -115,7 +115,7 @@ namespace QuataTix.Services.Sessions
                 // On a conflict the remote id is not updated and missing assets are not uploaded.
                 if (result.IsConfricted)
                 {
-                    Log.InfoFormat("Note version conflicted.　{0}({1} / {2})", localNote.Name, localNote.LocalId, localNote.RemoteId);
+                    Log.InfoFormat(Log.Current(), "Note version conflicted.　{0}({1} / {2})", localNote.Name, localNote.LocalId, localNote.RemoteId);
 
                     using (var sqliteConnection = await this._localDatabaseService.LockConnectionAsync(cancellationToken))
                     using (var transaction = await sqliteConnection.BeginTransactionAsync())

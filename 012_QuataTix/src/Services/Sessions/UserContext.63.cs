@@ -27,7 +27,7 @@ namespace QuataTix.Services.Sessions
         public async Task UploadNoteBodyAsync(LocalNote localNote, CardClip cardClip, IProgress<AmountOfDataTransferred> progress, CancellationToken cancellationToken)
         {
             // Logs the version transition before the increment, so it reads as old → new.
-            Log.DebugFormat("Uploading Note Body {0}({1} / {2}) Version {3} → {4}", localNote.Name, localNote.LocalId, localNote.RemoteId, localNote.Version, localNote.Version + 1);
+            Log.DebugFormat(Log.Current(), "Uploading Note Body {0}({1} / {2}) Version {3} → {4}", localNote.Name, localNote.LocalId, localNote.RemoteId, localNote.Version, localNote.Version + 1);
 
             // 更新後のバージョンをノートファイルに記載（このメソッド終了時点で通信が終わっている可能性があるため）
             localNote.Version++;
@@ -45,7 +45,7 @@ namespace QuataTix.Services.Sessions
                 await _notePublishConduit.PublishNoteFileAsync(file.Path, localNote.RemoteVisibility, localNote.Version, progress, cancellationToken);
             });
 
-            Log.DebugFormat("Uploaded Note Body {0}({1} / {2})", localNote.Name, localNote.LocalId, localNote.RemoteId);
+            Log.DebugFormat(Log.Current(), "Uploaded Note Body {0}({1} / {2})", localNote.Name, localNote.LocalId, localNote.RemoteId);
         }
 
         /// <summary>

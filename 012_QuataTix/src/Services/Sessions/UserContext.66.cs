@@ -45,7 +45,7 @@ namespace QuataTix.Services.Sessions
                 // uploads.
                 if (uploadingTarget == null) continue;
 
-                Log.DebugFormat("[Begin]Uploading Note {0}({1} / {2})", uploadingTarget.Header.Name, uploadingTarget.Header.LocalId, uploadingTarget.Header.RemoteId);
+                Log.DebugFormat(Log.Current(), "[Begin]Uploading Note {0}({1} / {2})", uploadingTarget.Header.Name, uploadingTarget.Header.LocalId, uploadingTarget.Header.RemoteId);
 
                 // Attachments go up before the body so the uploaded body never points at assets
                 // the server does not yet have.
@@ -60,7 +60,7 @@ namespace QuataTix.Services.Sessions
                     // NO-OP
                 }));
 
-                Log.DebugFormat("[End]Uploaded Note {0}({1} / {2})", uploadingTarget.Header.Name, uploadingTarget.Header.LocalId, uploadingTarget.Header.RemoteId);
+                Log.DebugFormat(Log.Current(), "[End]Uploaded Note {0}({1} / {2})", uploadingTarget.Header.Name, uploadingTarget.Header.LocalId, uploadingTarget.Header.RemoteId);
                 // Local assets are pruned only after the body upload finished, so a failed upload
                 // keeps every asset it may still need.
                 await DeleteUnreferencedAssetsAsync(uploadingTarget.Header, cancellationToken);

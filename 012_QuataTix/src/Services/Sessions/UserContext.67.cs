@@ -169,7 +169,7 @@ namespace QuataTix.Services.Sessions
 
                     // アップロードが予約されていればそのタイミングまで、なければ 30 秒待つ
                     var isNextNoteUploadReserved = after != -1;
-                    Log.DebugFormat("isNextNoteUploadReserved={0}, after={1}", isNextNoteUploadReserved, after);
+                    Log.DebugFormat(Log.Current(), "isNextNoteUploadReserved={0}, after={1}", isNextNoteUploadReserved, after);
                     // after is -1 when no upload is reserved; any other value is taken as the wait
                     // in milliseconds until the reserved upload.
                     var count = isNextNoteUploadReserved ? after : 30000;
@@ -304,7 +304,7 @@ namespace QuataTix.Services.Sessions
                 using (var connection = await _localDatabaseService.LockConnectionAsync(cancellationToken))
                 using (var transaction = await connection.BeginTransactionAsync())
                 {
-                    Log.InfoFormat("Note version conflicted.　{0}({1} / {2}) Remote={3}, Local={4}", currentNote.Name, currentNote.LocalId, currentNote.RemoteId, latestVersionOrNull.Value, currentNote.Version);
+                    Log.InfoFormat(Log.Current(), "Note version conflicted.　{0}({1} / {2}) Remote={3}, Local={4}", currentNote.Name, currentNote.LocalId, currentNote.RemoteId, latestVersionOrNull.Value, currentNote.Version);
                     // The conflict is stored before the event is published, so later calls to
                     // CheckConflictNotesAsync report this note again and this method skips it
                     // while it stays marked.

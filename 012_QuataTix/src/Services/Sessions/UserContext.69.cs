@@ -167,23 +167,5 @@ namespace QuataTix.Services.Sessions
         {
             return await _remoteClientService.ListUserGroupsAsync(_signedInUser, cancellationToken);
         }
-
-        public async Task<List<LocalSubject>> SearchCoursesAsync(CancellationToken cancellationToken, RemoteUserGroup userGroup)
-        {
-            // A group id of 0 searches without a group filter. Courses whose id is 0 are dropped
-            // in both branches, and the remote search runs while the restrictor is held.
-            if (userGroup.UserGroupId == 0)
-                using (var handle = await ConcurrentRestrictor.WaitAsync(_restrictor, cancellationToken))
-                return _remoteClientService.SearchCourses(_signedInUser, handle.Instance)
-                    .Where(_ => _.CourseId != 0)
-                    .Select(_ => _.ToLocalSubject(_signedInUser, _activityRepository.ListLocalCourses(_signedInUser.PersonalUser.Id, _)))
-                    .ToList();
-            else
-                using (var handle = await ConcurrentRestrictor.WaitAsync(_restrictor, cancellationToken))
-                return _remoteClientService.SearchCourses(_signedInUser, handle.Instance, userGroup.UserGroupId)
-                    .Where(_ => _.CourseId != 0)
-                    .Select(_ => _.ToLocalSubject(_signedInUser, _activityRepository.ListLocalCourses(_signedInUser.PersonalUser.Id, _), userGroup))
-                    .ToList();
-        }
     }
 }

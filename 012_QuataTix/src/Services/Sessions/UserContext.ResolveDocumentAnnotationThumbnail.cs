@@ -131,7 +131,7 @@ namespace QuataTix.Services.Sessions
                         {
                             // Always renders at the regular size, whatever size callers later ask
                             // for when downloading.
-                            await DXCardRenderer.RenderThumbnailToStreamAsync(new DXImageRendererHost(), Enumerable.Repeat(inkLayerFactory, 1), card.Content.Size, ThumbnailSize.Regular, DXImageContainerFormats.Png, stream, cancellationToken);
+                            await DXCardRenderer.RenderThumbnailToStreamAsync(new DXImageRendererHost(), Enumerable.Repeat(inkLayerFactory, 1), card.Content.Size, ThumbnailSize.Medium, DXImageContainerFormats.Png, stream, cancellationToken);
                             await stream.FlushAsync().AsTask(cancellationToken);
                         }
 

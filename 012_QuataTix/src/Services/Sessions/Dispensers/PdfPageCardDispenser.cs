@@ -164,11 +164,11 @@ namespace QuataTix.Services.Sessions.Dispensers
                 bmpStream.Seek(0);
 
                 // フル　サイズ BMP ファイルを基準に、JPEG ファイル名を作成しながら、一時ファイルのストリームにサムネイルの指定状態で書き込みます
-                assetFile.Add(ThumbnailSize.Thumbnail, await this.PrepareThumbnailFileAsync(bmpStream, ThumbnailSize.Thumbnail, pageIndex, cancellationToken));
+                assetFile.Add(ThumbnailSize.Medium, await this.PrepareThumbnailFileAsync(bmpStream, ThumbnailSize.Medium, pageIndex, cancellationToken));
                 // The thumbnail pass leaves the position at the end of the stream, so rewind again
                 // before the icon pass. Without this the icon would be made from an empty read.
                 bmpStream.Seek(0);
-                assetFile.Add(ThumbnailSize.Icon, await this.PrepareThumbnailFileAsync(bmpStream, ThumbnailSize.Icon, pageIndex, cancellationToken));
+                assetFile.Add(ThumbnailSize.Small, await this.PrepareThumbnailFileAsync(bmpStream, ThumbnailSize.Small, pageIndex, cancellationToken));
             }
 
             // PdfPageContent オブジェクトを作成

@@ -159,10 +159,10 @@ namespace QuataTix.Services.Sessions.Dispensers
             }
 
             var largeFileName = await _userTransaction.TryGetAssetThumbnailExtension(
-                asset, ThumbnailSize.Large, 0);
+                asset, ThumbnailSize.Medium, 0);
             if (largeFileName != null)
             {
-                assetFile.Add(ThumbnailSize.Large, largeFileName);
+                assetFile.Add(ThumbnailSize.Medium, largeFileName);
             }
 
             var content = new PictureContent(canvasSize, assetFile);
@@ -215,9 +215,9 @@ namespace QuataTix.Services.Sessions.Dispensers
                     file, asset, ThumbnailSize.Small, cancellationToken));
 
             assetFile.Add(
-                ThumbnailSize.Large,
+                ThumbnailSize.Medium,
                 await PrepareThumbnailFileAsync(
-                    file, asset, ThumbnailSize.Large, cancellationToken));
+                    file, asset, ThumbnailSize.Medium, cancellationToken));
 
             var content = new PictureContent(canvasSize, assetFile);
             var drawABit = new DrawnGadget(

@@ -62,10 +62,10 @@ namespace QuataTix.Services.Sessions.Dispensers
             var assetFile = new AssetFile(_asset, pageIndex, true);
             // Each thumbnail size is added only when an extension is found; a page without
             // thumbnails still yields a card.
-            var thumbnail0Extension = await _userTransaction.TryGetAssetThumbnailExtension(_asset, ThumbnailSize.Size110x110, pageIndex);
-            if (thumbnail0Extension != null) assetFile.Add(ThumbnailSize.Size110x110, thumbnail0Extension);
-            var thumbnail1Extension = await _userTransaction.TryGetAssetThumbnailExtension(_asset, ThumbnailSize.Size210x210, pageIndex);
-            if (thumbnail1Extension != null) assetFile.Add(ThumbnailSize.Size210x210, thumbnail1Extension);
+            var thumbnail0Extension = await _userTransaction.TryGetAssetThumbnailExtension(_asset, ThumbnailSize.Small, pageIndex);
+            if (thumbnail0Extension != null) assetFile.Add(ThumbnailSize.Small, thumbnail0Extension);
+            var thumbnail1Extension = await _userTransaction.TryGetAssetThumbnailExtension(_asset, ThumbnailSize.Medium, pageIndex);
+            if (thumbnail1Extension != null) assetFile.Add(ThumbnailSize.Medium, thumbnail1Extension);
             var content = new PdfPageContent(size, pageIndex, assetFile);
             // The drawing canvas is sized from the page size, so ink follows the page's
             // proportions.

@@ -93,10 +93,10 @@ namespace QuataTix.Services.Sessions.Dispensers
 						assetFile.Add(ThumbnailSize.Small, small);
 					}
 
-					var large = await this._userTransaction.TryGetAssetThumbnailExtension(asset, ThumbnailSize.Large, 0x00);
+					var large = await this._userTransaction.TryGetAssetThumbnailExtension(asset, ThumbnailSize.Medium, 0x00);
 					if (large != null)
 					{
-						assetFile.Add(ThumbnailSize.Large, large);
+						assetFile.Add(ThumbnailSize.Medium, large);
 					}
 
 					// This must match the content built in PayoutAsync so a reused card looks the
@@ -161,8 +161,8 @@ namespace QuataTix.Services.Sessions.Dispensers
 					// rendering or the move throws, the asset file never lists that thumbnail.
 					assetFile.Add(ThumbnailSize.Small, VideoCardDispenser.ThumbnailExtension);
 
-					await this.PrepareThumbnailFileAsync(frame, asset, ThumbnailSize.Large, cancellationToken);
-					assetFile.Add(ThumbnailSize.Large, VideoCardDispenser.ThumbnailExtension);
+					await this.PrepareThumbnailFileAsync(frame, asset, ThumbnailSize.Medium, cancellationToken);
+					assetFile.Add(ThumbnailSize.Medium, VideoCardDispenser.ThumbnailExtension);
 				}
 
 				var content = new VideoContent(windowSize, 0, durationSeconds, 1, false, assetFile);

@@ -1,6 +1,6 @@
 using System;
 
-namespace QuataTix.Logic.Annotations
+namespace DravoNia.Annotations
 {
   /// <summary>
   /// Specify the details of implicitly used symbol when it is marked

@@ -1,6 +1,6 @@
 using System;
 
-namespace QuataTix.Logic.Annotations
+namespace DravoNia.Annotations
 {
   /// <summary>
   /// Specify what exactly is marked with <see cref="ImplicitUseKindFlags"/> when it is marked
