@@ -24,7 +24,7 @@ namespace QuataTix.Services.Remote
         /// </summary>
         public async Task SignOutAsync(ISignedInUserCore user, CancellationToken cancellationToken)
         {
-            using (var token_ = await this._tokenSemaphore.WaitAsync(cancellationToken))
+            using (var token_ = await ConcurrentRestrictor.WaitAsync(this._tokenSemaphore, cancellationToken))
             {
                 if (user.IsPersonalized)
                 {
@@ -35,7 +35,7 @@ namespace QuataTix.Services.Remote
                         if (!token.IsExpired)
                         {
                             var signOutUri = ServerApiUriBuilder.GetSignedInServerApiUri(token.ServerInformation, "/api/tokens?auth_token={0}", token.AuthToken);
-                            using (var responseMessage = await this._networkStatusMonitor.RunWithAutoRetryAsync(() => this._httpClient.HookDeleteAsync(signOutUri, cancellationToken), cancelToken: cancellationToken))
+                            using (var responseMessage = await this._networkStatusMonitor.RunWithAutoRetryAsync(() => this._httpClient.HookDeleteAsync(signOutUri, cancellationToken), cancellationToken: cancellationToken))
                             {
                                 // A rejected revoke is only logged, and sign-out carries on.
                                 if (!this.IsSuccessStatusCode(responseMessage))
@@ -84,7 +84,7 @@ namespace QuataTix.Services.Remote
         /// </summary>
         public async Task GenericSignOutAsync(ISignedInUserCore user, CancellationToken cancellationToken)
         {
-            using (var token_ = await this._tokenSemaphore.WaitAsync(cancellationToken))
+            using (var token_ = await ConcurrentRestrictor.WaitAsync(this._tokenSemaphore, cancellationToken))
             {
                 if (user.IsGenericUser)
                 {
@@ -94,7 +94,7 @@ namespace QuataTix.Services.Remote
                         if (!token.IsExpired)
                         {
                             var signOutUri = ServerApiUriBuilder.GetSignedInServerApiUri(token.ServerInformation, "/api/tokens?auth_token={0}", token.AuthToken);
-                            using (var responseMessage = await this._networkStatusMonitor.RunWithAutoRetryAsync(() => this._httpClient.HookDeleteAsync(signOutUri, cancellationToken), cancelToken: cancellationToken))
+                            using (var responseMessage = await this._networkStatusMonitor.RunWithAutoRetryAsync(() => this._httpClient.HookDeleteAsync(signOutUri, cancellationToken), cancellationToken: cancellationToken))
                             {
                                 if (!this.IsSuccessStatusCode(responseMessage))
                                 {

@@ -69,7 +69,7 @@ namespace QuataTix.Services.Remote
             }
             catch (Exception ex)
             {
-                ex.Warn();
+                Log.Warn(ex);
                 return null;
             }
         }
@@ -114,7 +114,7 @@ namespace QuataTix.Services.Remote
         private static async Task<List<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>>> PerseCoursesGroupBySubjectAsync(HttpResponseMessage response, CancellationToken cancellationToken)
         {
             var responseBodyText = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
-            responseBodyText.Debug();
+            Log.Debug(responseBodyText);
             
             var jsonArray = JsonArray.Parse(responseBodyText);
             var courses = new List<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>>();

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Windows.Data.Json;
 using Windows.Storage.Streams;
+using UnicodeEncoding = Windows.Storage.Streams.UnicodeEncoding;
 using Windows.Web.Http;
 using Windows.Web.Http.Headers;
 using Windows.Web.Http.Filters;

@@ -98,7 +98,7 @@ namespace QuataTix.Services.Remote {
                             documentId,
                             index,
                             RemoteClientService.ThumbnailSizeToUriString(thumbnailSize));
-                        return await this._httpClient.HookClientDownloadAsync(uri, storageFile, false, cancelToken: cancelToken, progress: progress);
+                        return await this._httpClient.HookClientDownloadAsync(uri, storageFile, false, cancellationToken: cancelToken, progress: progress);
                     },
                     user,
                     cancellationToken))) {
@@ -222,7 +222,7 @@ namespace QuataTix.Services.Remote {
                             page);
                         // Unlike the thumbnail download, this passes true as the third argument,
                         // and the response is disposed here because only a bool is returned.
-                        return await this._httpClient.HookClientDownloadAsync(uri, storageFile, true, cancelToken: cancelToken, progress: progress);
+                        return await this._httpClient.HookClientDownloadAsync(uri, storageFile, true, cancellationToken: cancelToken, progress: progress);
                     },
                     user,
                     cancellationToken)) {

@@ -19,50 +19,6 @@ namespace QuataTix.Services.Remote
 		: IRemoteClientService, IDisposable
 	{
 		
-		/// <summary>
-		/// Loads one page of a course's submission timeline. A null beforeTimestamp requests the
-		/// newest page; otherwise only entries earlier than that time are requested, so paging
-		/// passes the oldest time already loaded.
-		/// </summary>
-		public async Task<RemoteTimeline> ListSubmissionTimelineAsync(
-			ISignedInUserCore user,
-			DateTimeOffset? beforeTimestamp,
-			long courseId,
-			long currentSubmissionNumber,
-			CancellationToken cancellationToken)
-		{
-			using (var response = await this.RunPersonalUserFunctionAsync(
-				(userToken, cancelToken) =>
-				{
-					// The server takes "before" as whole Unix seconds, so sub-second precision is
-					// dropped; 12:00:00.900 UTC and 12:00:00.000 UTC give the same query.
-					var uri = beforeTimestamp == null
-						? ServerApiUriBuilder.GetSignedInServerApiUri(
-							userToken.ServerInformation,
-							"/api/courses/{0}/submissions",
-							courseId)
-						: ServerApiUriBuilder.GetSignedInServerApiUri(
-							userToken.ServerInformation,
-							"/api/courses/{0}/submissions?before={1}",
-							courseId,
-							beforeTimestamp.Value.ToUnixTimeSeconds());
-
-					var request = new HttpRequestMessage(HttpMethod.Get, uri);
-					request.Headers.Authorization = new HttpCredentialsHeaderValue("Token", userToken.AuthToken);
-
-					// ResponseHeadersRead returns once headers arrive, so the body is still unread
-					// while the timeline is parsed inside the using block.
-					return this._httpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead).AsTask(cancelToken);
-				},
-				user,
-				cancellationToken))
-			{
-				// Status is checked before parsing so an error body is never read as a timeline.
-				this.EnsureSuccessStatusCode(response);
-				return await PerseSubmissionTimelineAsync(user, response, currentSubmissionNumber, cancellationToken);
-			}
-		}
-		
 		public async Task SetSubmissionSuppressNameStateAsync(ISignedInUserCore user,
 			long courseId,
 			long submissionNumber,

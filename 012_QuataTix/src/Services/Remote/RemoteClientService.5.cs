@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
+using Windows.Data.Json;
 using Windows.Foundation;
 using Windows.Storage;
 using Windows.Web.Http;
@@ -24,76 +25,19 @@ namespace QuataTix.Services.Remote
     {
 
         /// <summary>
-        /// 提出室を情報をパースする。（以下の仕様適用済み）
-        /// ＊　Web 側のタイム・スタンプをローカルのものと同期しているため、リクエスト時（リゾース URL に）時刻を渡すことで無駄なファイルを取得しないようにする。
+        /// Parses the recent files of all submissions of a course; each entry keeps its own submission
+        /// number.
         /// </summary>
-        /// <param name="response">通信結果。</param>
-        /// <param name="courseId">コース ID。</param>
-        /// <param name="cancellationToken">キャンセルトークン。</param>
-        /// <returns>ドキュメント URL コレクション。</returns>
         private static async Task<List<RecentSubmittedDocument>> PerseAllRecentlySubmittedFilesAsync(HttpResponseMessage response, long courseId, CancellationToken cancellationToken)
         {
-            // Unlike the other parsers, this one lets every failure propagate;
-            // TryGetAllRecentlySubmittedFilesAsync is what turns it into a null result.
-            response.EnsureSuccessStatusCode();
+            var stringResponse = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+            Log.Debug(stringResponse);
 
-            string text = await response.ReadAsUtf8StringAsync(cancellationToken);
-            var rows = from kvp in PerseKvPairs(text)
-                       where kvp.Value.StartsWith("<a href")
-                       select kvp;
-            List<RecentSubmittedDocument> list = rows.Select(kvp =>
+            return JsonArray.Parse(stringResponse).Select(entry =>
             {
-                // The lookbehind skips "<a", whitespace, "href=" and an optional quote, and the
-                // lazy group stops at the next quote, so only the quoted href value is captured;
-                // an unquoted href with no quote after it fails the match and throws.
-                var match = Regex.Match(kvp.Value, "(?<=<a\\s+href=['\"]?)(.*?)(?=['\"])");
-                if (!match.Success)
-                    throw new InvalidOperationException("提出ｹｸﾄﾑｼｯｽｰに記存しているドキュメント URL が不正です。");
-                // The captured value is HTML-encoded inside the page, so entities such as "&amp;"
-                // must be decoded before the query string can be read.
-                var rawurlstring = HttpUtility.HtmlDecode(match.Value);
-                var uri = new Uri(BaseUriHelper.MakeRemoteBaseUriString(rawurlstring));
-                // The submission number comes from the "sid" query parameter of each link; if it
-                // is absent, long.Parse receives null and throws, and because this parser has no
-                // catch the exception reaches the caller's catch, which returns null for the whole
-                // list.
-                var submissionNumber = HttpUtility.ParseQueryString(uri.Query)?["sid"];
-                return new RecentSubmittedDocument(courseId, long.Parse(submissionNumber), uri);
+                var jsonObject = entry.SafeGetObject();
+                return new RecentSubmittedDocument(courseId, jsonObject.SafeGetNamedInt64("submission_number"), jsonObject.SafeGetNamedInt64("id"), jsonObject.SafeGetNamedInt64("author_id"));
             }).ToList();
-            return list;
-        }
-
-        /// <summary>
-        /// 汎用通信処理です。
-        /// </summary>
-        /// <param name="userToken">ユーザー認可トークン。</param>
-        /// <param name="cancelToken">キャンセル通知。</param>
-        /// <returns>通信結果。</returns>
-        private async Task<HttpResponseMessage> PrepareSessionAsync(SignedInToken userToken, CancellationToken cancelToken)
-        {
-            return await this.SignInAsync(userToken, cancelToken);
-        }
-
-        /// <summary>
-        /// 汎用通信処理です。
-        /// </summary>
-        /// <param name="userToken">ユーザー認可トークン。</param>
-        /// <param name="cancelToken">キャンセル通知。</param>
-        /// <returns>通信結果。</returns>
-        private async Task<HttpResponseMessage> SignInAsync(SignedInToken userToken, CancellationToken cancelToken)
-        {
-            if (_httpClient == null)
-            {
-                var filter = new HttpBaseProtocolFilter();
-
-                _httpClient = new LoggingHttpClient(filter);
-                _httpClient.DefaultRequestHeaders.UserAgent.Add(new HttpProductInfoHeaderValue("quatatix"));
-                _httpClient.DefaultRequestHeaders.Authorization = new HttpCredentialsHeaderValue("Basic", WebAccessHelper.MakeBasicAuthenticationHeaderToken(userToken.UserId, userToken.SessionKey));
-                await ApplyBasicAuthenticationToHttpClientAsync(_httpClient, userToken, cancelToken);
-            }
-            // Every call sends a GET to the base URI as a session warm-up; callers dispose the
-            // returned response unread, so only the side effect on the shared client matters.
-            return await _httpClient.ClientGetAsync(new Uri(_baseUri), cancelToken);
         }
     }
 }

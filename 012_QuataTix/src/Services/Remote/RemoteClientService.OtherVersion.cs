@@ -3349,5 +3349,201 @@ namespace QuataTix.Services.Remote
                 }
             }
         }
+
+		// from RemoteClientService.5.cs
+        /// <summary>
+        /// 提出室を情報をパースする。（以下の仕様適用済み）
+        /// ＊　Web 側のタイム・スタンプをローカルのものと同期しているため、リクエスト時（リゾース URL に）時刻を渡すことで無駄なファイルを取得しないようにする。
+        /// </summary>
+        /// <param name="response">通信結果。</param>
+        /// <param name="courseId">コース ID。</param>
+        /// <param name="cancellationToken">キャンセルトークン。</param>
+        /// <returns>ドキュメント URL コレクション。</returns>
+        private static async Task<List<RecentSubmittedDocument>> PerseAllRecentlySubmittedFilesAsync(HttpResponseMessage response, long courseId, CancellationToken cancellationToken)
+        {
+            // Unlike the other parsers, this one lets every failure propagate;
+            // TryGetAllRecentlySubmittedFilesAsync is what turns it into a null result.
+            response.EnsureSuccessStatusCode();
+
+            string text = await response.ReadAsUtf8StringAsync(cancellationToken);
+            var rows = from kvp in PerseKvPairs(text)
+                       where kvp.Value.StartsWith("<a href")
+                       select kvp;
+            List<RecentSubmittedDocument> list = rows.Select(kvp =>
+            {
+                // The lookbehind skips "<a", whitespace, "href=" and an optional quote, and the
+                // lazy group stops at the next quote, so only the quoted href value is captured;
+                // an unquoted href with no quote after it fails the match and throws.
+                var match = Regex.Match(kvp.Value, "(?<=<a\\s+href=['\"]?)(.*?)(?=['\"])");
+                if (!match.Success)
+                    throw new InvalidOperationException("提出ｹｸﾄﾑｼｯｽｰに記存しているドキュメント URL が不正です。");
+                // The captured value is HTML-encoded inside the page, so entities such as "&amp;"
+                // must be decoded before the query string can be read.
+                var rawurlstring = HttpUtility.HtmlDecode(match.Value);
+                var uri = new Uri(BaseUriHelper.MakeRemoteBaseUriString(rawurlstring));
+                // The submission number comes from the "sid" query parameter of each link; if it
+                // is absent, long.Parse receives null and throws, and because this parser has no
+                // catch the exception reaches the caller's catch, which returns null for the whole
+                // list.
+                var submissionNumber = HttpUtility.ParseQueryString(uri.Query)?["sid"];
+                return new RecentSubmittedDocument(courseId, long.Parse(submissionNumber), uri);
+            }).ToList();
+            return list;
+        }
+
+		// from RemoteClientService.5.cs
+        /// <summary>
+        /// 汎用通信処理です。
+        /// </summary>
+        /// <param name="userToken">ユーザー認可トークン。</param>
+        /// <param name="cancelToken">キャンセル通知。</param>
+        /// <returns>通信結果。</returns>
+        private async Task<HttpResponseMessage> PrepareSessionAsync(SignedInToken userToken, CancellationToken cancelToken)
+        {
+            return await this.SignInAsync(userToken, cancelToken);
+        }
+
+		// from RemoteClientService.5.cs
+        /// <summary>
+        /// 汎用通信処理です。
+        /// </summary>
+        /// <param name="userToken">ユーザー認可トークン。</param>
+        /// <param name="cancelToken">キャンセル通知。</param>
+        /// <returns>通信結果。</returns>
+        private async Task<HttpResponseMessage> SignInAsync(SignedInToken userToken, CancellationToken cancelToken)
+        {
+            if (_httpClient == null)
+            {
+                var filter = new HttpBaseProtocolFilter();
+
+                _httpClient = new LoggingHttpClient(filter);
+                _httpClient.DefaultRequestHeaders.UserAgent.Add(new HttpProductInfoHeaderValue("quatatix"));
+                _httpClient.DefaultRequestHeaders.Authorization = new HttpCredentialsHeaderValue("Basic", WebAccessHelper.MakeBasicAuthenticationHeaderToken(userToken.UserId, userToken.SessionKey));
+                await ApplyBasicAuthenticationToHttpClientAsync(_httpClient, userToken, cancelToken);
+            }
+            // Every call sends a GET to the base URI as a session warm-up; callers dispose the
+            // returned response unread, so only the side effect on the shared client matters.
+            return await _httpClient.ClientGetAsync(new Uri(_baseUri), cancelToken);
+        }
+
+		// from RemoteClientService.41.cs
+		/// <summary>
+		/// Loads one page of a course's submission timeline. A null beforeTimestamp requests the
+		/// newest page; otherwise only entries earlier than that time are requested, so paging
+		/// passes the oldest time already loaded.
+		/// </summary>
+		public async Task<RemoteTimeline> ListSubmissionTimelineAsync(
+			ISignedInUserCore user,
+			DateTimeOffset? beforeTimestamp,
+			long courseId,
+			long currentSubmissionNumber,
+			CancellationToken cancellationToken)
+		{
+			using (var response = await this.RunPersonalUserFunctionAsync(
+				(userToken, cancelToken) =>
+				{
+					// The server takes "before" as whole Unix seconds, so sub-second precision is
+					// dropped; 12:00:00.900 UTC and 12:00:00.000 UTC give the same query.
+					var uri = beforeTimestamp == null
+						? ServerApiUriBuilder.GetSignedInServerApiUri(
+							userToken.ServerInformation,
+							"/api/courses/{0}/submissions",
+							courseId)
+						: ServerApiUriBuilder.GetSignedInServerApiUri(
+							userToken.ServerInformation,
+							"/api/courses/{0}/submissions?before={1}",
+							courseId,
+							beforeTimestamp.Value.ToUnixTimeSeconds());
+
+					var request = new HttpRequestMessage(HttpMethod.Get, uri);
+					request.Headers.Authorization = new HttpCredentialsHeaderValue("Token", userToken.AuthToken);
+
+					// ResponseHeadersRead returns once headers arrive, so the body is still unread
+					// while the timeline is parsed inside the using block.
+					return this._httpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead).AsTask(cancelToken);
+				},
+				user,
+				cancellationToken))
+			{
+				// Status is checked before parsing so an error body is never read as a timeline.
+				this.EnsureSuccessStatusCode(response);
+				return await PerseSubmissionTimelineAsync(user, response, currentSubmissionNumber, cancellationToken);
+			}
+		}
+
+		// from RemoteClientService.16.cs
+        /// <summary>
+        /// Builds categories, each with its subjects and each subject with its user groups; a
+        /// missing "subjects" or "user_groups" key leaves that level built with the shorter
+        /// constructor.
+        /// </summary>
+        private static async Task<List<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>>> CreateCoursesAsync(HttpResponseMessage response, CancellationToken cancellationToken)
+        {
+            string responseText = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+            JsonArray categoryArray = JsonArray.Parse(responseText);
+
+            var list = new List<RemoteCourseCategory<RemoteSubject, RemoteUserGroup>>();
+            foreach (var item in categoryArray)
+            {
+                var jsonObject = item.GetObject();
+
+                // A missing id becomes 0 and the category is still kept, unlike user groups.
+                long id = jsonObject.SafeGetNamedInt64("id", 0);
+
+                string name = jsonObject.SafeGetNamedString("name", null);
+                var courseCategory = new RemoteCourseCategory<RemoteSubject, RemoteUserGroup>(
+                    new RemoteId(id), name);
+
+                if (jsonObject.ContainsKey("subjects"))
+                {
+                    var subjectArray = jsonObject.GetNamedArray("subjects", null);
+                    var subjects = new List<RemoteSubject>();
+
+                    foreach (var subjectValue in subjectArray)
+                    {
+                        var subjectObject = subjectValue.GetObject();
+
+                        long subjectId = subjectObject.SafeGetNamedInt64("id", 0);
+                        
+                        string subjectName = subjectObject.SafeGetNamedString("name", null);
+                        var subject = new RemoteSubject(new RemoteId(subjectId), subjectName);
+
+                        if (subjectObject.ContainsKey("user_groups"))
+                        {
+                            var groupArray = subjectObject.GetNamedArray("user_groups", null);
+                            var groups = new List<RemoteUserGroup>();
+
+                            foreach (var groupValue in groupArray)
+                            {
+                                var groupObject = groupValue.GetObject();
+
+                                // Group ids are read as a JSON number and cast to long, so a
+                                // fractional id is truncated; an id of 0 or a missing id drops the
+                                // group.
+                                var groupIdNumber = groupObject.SafeGetNamedNumber("id", 0);
+                                if (groupIdNumber == 0) continue;
+                                var groupId = new RemoteId((long)groupIdNumber);
+
+                                var groupName = groupObject.SafeGetNamedString("name", null);
+                                groups.Add(new RemoteUserGroup(groupId, groupName));
+                            }
+
+                            // The subject is rebuilt with its groups because the group list is
+                            // only known after the inner loop.
+                            subject = new RemoteSubject(subject.Id, subject.Name, groups);
+                        }
+
+                        subjects.Add(subject);
+                    }
+
+                    courseCategory = new RemoteCourseCategory<RemoteSubject, RemoteUserGroup>(
+                        courseCategory.Id, courseCategory.Name, subjects);
+                }
+
+                list.Add(courseCategory);
+            }
+
+            return list;
+        }
     }
 }

@@ -1,7 +1,10 @@
 using System;
+using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
+using DravoNia.Foundation;
 using DravoNia.Logging;
+using QuataTix.Exceptions;
 using QuataTix.Models.Remote;
 using Windows.Data.Json;
 using Windows.Web.Http;
@@ -83,6 +86,19 @@ namespace QuataTix.Services.Remote
         private static RevealAnswer? SafeGetNamedNullableRevealAnswer(JsonObject jsonObject, string name)
         {
             return RemoteNotificationSession.SafeGetNamedNullableRevealAnswer(jsonObject, name);
+        }
+
+        // The inverse of SafeGetNamedNullableRevealAnswer: Yes is 1, YesIfClosed is 2, No is 0.
+        private static string RevealAnswerToCode(RevealAnswer revealAnswer)
+        {
+            return revealAnswer == RevealAnswer.Yes ? "1" : revealAnswer == RevealAnswer.YesIfClosed ? "2" : "0";
+        }
+
+        // A date sent to the server, in a query string or a form field: ISO 8601 in UTC, e.g.
+        // "2024-01-16T08:48:43Z", which needs no escaping.
+        private static string DateTimeToQueryString(DateTimeOffset dateTime)
+        {
+            return dateTime.UtcDateTime.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture);
         }
 
         // One entry of the submissions list; null when the entry is not an object or has no number.

@@ -94,7 +94,7 @@ namespace QuataTix.Services.Sessions
             {
                 // The years are scoped to the signed-in user. The list is returned as read, with
                 // no refresh beforehand.
-                var list = await connectionHandle.Connection.ListArchiveCourseCreationYearsAsync(_signedInUser);
+                var list = await connectionHandle.Connection.SelectYearsAsync(_signedInUser);
 
                 return list;
             }

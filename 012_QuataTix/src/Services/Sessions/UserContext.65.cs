@@ -119,19 +119,6 @@ namespace QuataTix.Services.Sessions
         }
 
         /// <summary>
-        /// Lists the local notes of the signed-in user that are waiting for upload.
-        /// </summary>
-        public async Task<List<LocalNote>> ListUploadTargetNotesAsync(CancellationToken cancellationToken)
-        {
-            // The connection lock is held only for the read and released when the list is
-            // returned.
-            using (SQLiteConnectionHandle connectionHandle = await _localDatabaseService.LockConnectionAsync(cancellationToken))
-            {
-                return await connectionHandle.Connection.ListUploadTargetNotesAsync(_signedInUser);
-            }
-        }
-
-        /// <summary>
         /// Lists the local notes of the signed-in user that conflict with the server.
         /// </summary>
         public async Task<List<LocalNote>> ListConflictNotesAsync(bool shouldModified, CancellationToken cancellationToken)

@@ -54,21 +54,21 @@ namespace QuataTix.Services.Sessions
                 // Order matters. Courses in this scope are marked missing first, the sync then
                 // handles each course the server still lists, and the clear step after it acts on
                 // the same scope.
-                await connection.Connection.SetMissingToCoursesAsync(_signedInUser, queryTypes);
+                await LocalDatabaseQueryExtension.SetCourseMissingAsync(connection.Connection, _signedInUser, queryTypes);
 
                 if (await SynchronizeCourseCacheAsync(connection.Connection, allCourses, queryTypes))
                     isUpdated = true;
 
                 // Any course cleared here counts as a change, as does any unknown course deleted
                 // below.
-                if (await connection.Connection.ClearCoursesAsync(_signedInUser, queryTypes) > 0)
+                if (await LocalDatabaseQueryExtension.ClearCourseMissingAsync(connection.Connection, _signedInUser, queryTypes) > 0)
                     isUpdated = true;
 
                 if (await connection.Connection.DeleteUnknownCoursesAsync(_signedInUser))
                     isUpdated = true;
 
                 // The missing marks are reset before commit so they never outlive this pass.
-                await connection.Connection.ClearCourseMissingAsync(_signedInUser);
+                await LocalDatabaseQueryExtension.SetCoursesNoMissingAsync(connection.Connection, _signedInUser);
 
                 // Commit is reached only if every step above finished without throwing.
                 await transaction.CommitAsync();

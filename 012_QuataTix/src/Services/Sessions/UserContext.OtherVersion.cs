@@ -7288,5 +7288,19 @@ namespace QuataTix.Services.Sessions
                     .Select(_ => _.ToLocalSubject(_signedInUser, _activityRepository.ListLocalCourses(_signedInUser.PersonalUser.Id, _), userGroup))
                     .ToList();
         }
+
+        /// <summary>
+        /// Lists the local notes of the signed-in user that are waiting for upload.
+        /// </summary>
+        public async Task<List<LocalNote>> ListUploadTargetNotesAsync(CancellationToken cancellationToken)
+        {
+            // The connection lock is held only for the read and released when the list is
+            // returned.
+            using (SQLiteConnectionHandle connectionHandle = await _localDatabaseService.LockConnectionAsync(cancellationToken))
+            {
+                return await connectionHandle.Connection.ListUploadTargetNotesAsync(_signedInUser);
+            }
+        }
+
     }
 }
