@@ -14,8 +14,14 @@ namespace QuataTix.Services.Remote
         readonly HttpStringContent _content;
 
         public ImmutableHttpJsonContent(JsonObject jsonObject)
+            : this(jsonObject.Stringify())
         {
-            _content = new HttpStringContent(jsonObject.Stringify(), UnicodeEncoding.Utf8, "application/json");
+        }
+
+        // JSON text that the caller has already built goes out unchanged.
+        public ImmutableHttpJsonContent(string json)
+        {
+            _content = new HttpStringContent(json, UnicodeEncoding.Utf8, "application/json");
         }
 
         public HttpContentHeaderCollection Headers => _content.Headers;

@@ -71,14 +71,6 @@ namespace QuataTix.Services.Remote
             }
         }
 
-        /// <summary>
-        /// The public entry delegates to the Try variant and returns its id.
-        /// </summary>
-        public Task<long> SendBackDocumentAsync(ISendBackUploadPackage uploadPackage, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress, ISignedInUserCore user)
-        {
-            return TrySendBackDocumentAsync(uploadPackage, cancellationToken, progress, user);
-        }
-
         private async Task<Windows.Web.Http.HttpResponseMessage> SendBackDocumentAsync(ISendBackUploadPackage uploadPackage, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress, Func<SignedInToken, CancellationToken, System.Threading.Tasks.Task<Windows.Web.Http.HttpResponseMessage>> pq, ISignedInUserCore user)
         {
             return await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>

@@ -3545,5 +3545,55 @@ namespace QuataTix.Services.Remote
 
             return list;
         }
+
+		// from RemoteClientService.38.cs
+		private static async Task<RemoteTimeline> ReadTimelineAsync(ISignedInUserCore user, HttpResponseMessage response,
+			CancellationToken cancellationToken)
+		{
+			var responseBody = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+			Log.Debug(responseBody);
+
+			JsonObject root;
+			// An unparseable body gives the default timeline value rather than an exception.
+			if (!JsonObject.TryParse(responseBody, out root)) return default(RemoteTimeline);
+			var array = root.SafeGetNamedArray("feeds");
+
+			Func<IJsonValue, RemoteDocumentActivity> entityActivityFromJsonValue = entry =>
+			{
+				JsonObject map = entry.SafeGetObject(default(JsonObject));
+				long id = map.SafeGetNamedInt64("id");
+				string extension = map.SafeGetNamedFileExtension("extension");
+				long authorId = map.SafeGetNamedInt64("author_id");
+				DateTimeOffset timestamp = map.SafeGetNamedDateTimeOffset("timestamp");
+				JsonArray sharedWith = map.SafeGetNamedArray("shared_with", default(JsonArray));
+				bool isRead = map.SafeGetNamedBoolean("is_read");
+				int pageCount = map.SafeGetNamedInt32("page_count");
+				long signedInSerial = user.PersonalUser.Id;
+
+				// Sorting on a bool key puts true first, so the signed-in user's id, if present,
+				// leads the list and the other ids keep their relative order, as OrderByDescending
+				// is stable. For example [7, 3, 9] with signed-in id 3 becomes [3, 7, 9].
+				var sortedPrivateAttendants = sharedWith
+					.Select(value => value.SafeGetInt64())
+					.OrderByDescending(value => value == signedInSerial);
+				return new RemoteDocumentActivity(
+					timestamp,
+					id, extension, pageCount,
+					authorId, sortedPrivateAttendants,
+					DocumentAttachment.Static, isRead);
+			};
+
+			// Select is lazy, so entries are converted when the timeline is enumerated, not here.
+			return new RemoteTimeline(array.Select(entityActivityFromJsonValue));
+		}
+
+		// from RemoteClientService.34.cs
+        /// <summary>
+        /// The public entry delegates to the Try variant and returns its id.
+        /// </summary>
+        public Task<long> SendBackDocumentAsync(ISendBackUploadPackage uploadPackage, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress, ISignedInUserCore user)
+        {
+            return TrySendBackDocumentAsync(uploadPackage, cancellationToken, progress, user);
+        }
     }
 }
