@@ -75,7 +75,7 @@ namespace QuataTix.Services.Remote
         {
             // The body already exists in memory as a string, so buffering only computes its byte
             // length.
-            return System.Runtime.InteropServices.WindowsRuntime.AsyncInfo.Run((cancellationToken, progress) => Task.Run(() =>
+            return System.Runtime.InteropServices.WindowsRuntime.AsyncInfo.Run<ulong, ulong>((cancellationToken, progress) => Task.Run(() =>
             {
                 var length = GetLength();
                 progress.Report(length);
@@ -90,7 +90,7 @@ namespace QuataTix.Services.Remote
         /// <remarks>読み取り操作を進める過程では、HTTP サーバーが指定したコンテンツ長を HTTP 応答で返す必要があります。どちらかのメソッドを使用する際、要求コンストラクターを呼び出してコンテンツ ストリームを取得する HTTP サーバーは、HTTP 応答でチャンクされた転送エンコーディングを使用します。</remarks>
         public Windows.Foundation.IAsyncOperationWithProgress<Windows.Storage.Streams.IBuffer, ulong> ReadAsBufferAsync()
         {
-            return System.Runtime.InteropServices.WindowsRuntime.AsyncInfo.Run((cancellationToken, progress) => Task.Run(() =>
+            return System.Runtime.InteropServices.WindowsRuntime.AsyncInfo.Run<Windows.Storage.Streams.IBuffer, ulong>((cancellationToken, progress) => Task.Run(() =>
             {
                 // A DataWriter with no stream collects bytes in memory, and DetachBuffer returns
                 // them without needing StoreAsync.
@@ -133,7 +133,7 @@ namespace QuataTix.Services.Remote
         /// <returns>戻り値は、非同期の操作を表す IAsyncOperationWithProgress&lt;TResult,TProgress&gt; です。Result プロパティから返される TResult パラメーターには、Json オブジェクトを String 表現したものが格納されます。Progress プロパティから返される TProgress パラメーターは、UInt64 オブジェクトです。</returns>
         public Windows.Foundation.IAsyncOperationWithProgress<string, ulong> ReadAsStringAsync()
         {
-            return System.Runtime.InteropServices.WindowsRuntime.AsyncInfo.Run((cancellationToken, progress) => Task.Run(() =>
+            return System.Runtime.InteropServices.WindowsRuntime.AsyncInfo.Run<string, ulong>((cancellationToken, progress) => Task.Run(() =>
             {
                 // This reports the string's character count, which differs from the byte count
                 // when the JSON has non-ASCII text.

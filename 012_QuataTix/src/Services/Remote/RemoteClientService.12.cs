@@ -47,11 +47,9 @@ namespace QuataTix.Services.Remote
                             (
                                 (SignedInToken userToken, CancellationToken canceltoken) =>
                                 {
-                                    Uri apiUri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, Constants.Resource.Api.UserGroupsByTokenFormat, userToken.AuthToken);
-
                                     // The outer cancellation token is passed here, not the one
                                     // given to the delegate.
-                                    return this._httpClient.HookGetAsync(apiUri, cancellationToken);
+                                    return this.UncheckSignInAsync(userToken.ServerInformation, user.SignInCredential, cancellationToken);
                                 },
                                 user,
                                 cancellationToken
@@ -114,23 +112,14 @@ namespace QuataTix.Services.Remote
                         // The server address is taken from the stored personal token so the
                         // password grant goes to the same server.
                         SignedInToken token = user.GetPersonalToken();
-                        string serverInformation = token.ServerInformation;
-                        SignedInUserCredential credential = user.SignInCredential;
+                        ServerInformation serverInformation = token.ServerInformation;
+                        Credential credential = user.SignInCredential;
 
-                        // Unlike the shared branch, this is a password grant with stored
-                        // credentials, retried by the network monitor on connectivity failures.
+                        // Unlike the shared branch, this sign-in with the stored credentials is
+                        // retried by the network monitor on connectivity failures.
                         response = await this._networkStatusMonitor.RunWithAutoRetryAsync
                         (
-                            () => this._httpClient.HookPostAsync
-                            (
-                                ServerApiUriBuilder.GetServerApiUri(serverInformation, Constants.Resource.Api.TokenFormat),
-                                OAuthTokenRequestOperator.CreatePasswordOperator
-                                (
-                                    credential.Id.NormalizedIdName,
-                                    credential.Password
-                                ),
-                                cancellationToken
-                            ),
+                            () => this.UncheckSignInAsync(serverInformation, credential, cancellationToken),
                             cancellationToken
                         );
                         if (!this.IsSuccessStatusCode(response))
@@ -261,7 +250,7 @@ namespace QuataTix.Services.Remote
 
                     // Grade may arrive as a number or a string; numbers are converted so 3 and "3"
                     // fall into the same key.
-                    string grade = jsonObject.SafeGetNamedPrimitiveString("grade", JsonNumberAs.ConvertToString);
+                    string grade = jsonObject.SafeGetNamedPrimitiveString("grade", JsonNumberAs.Int64);
                     // Groups with no grade or grade "0" are not tied to a school grade and are
                     // left out.
                     if (string.IsNullOrEmpty(grade) || grade == "0")

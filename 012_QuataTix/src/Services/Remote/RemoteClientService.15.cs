@@ -26,8 +26,8 @@ namespace QuataTix.Services.Remote
 
         private async Task<SignedInToken> RenewalPersonalTokenAsync(ISignedInUserCore user, CancellationToken cancellationToken)
         {
-            // Shared-account users get a new personal token by posting the shared token to the
-            // login endpoint. The exchange itself runs under shared-token renewal and retry.
+            // Shared-account users get a new personal token by signing in again with the account's
+            // credential. The sign-in itself runs under shared-token renewal and retry.
             if (user.IsGenericUser)
             {
                 // Renewal runs under _tokenSemaphore so concurrent callers do not each sign in.
@@ -45,34 +45,7 @@ namespace QuataTix.Services.Remote
                     // The Unsafe variant is used because _tokenSemaphore is already held here; the
                     // locking variant would try to take it again.
                     using (HttpResponseMessage response = await UnsafeRunWithAutoRenewalGenericTokenAsync(
-                        async (token, ct) =>
-                        {
-                            Log.InfoFormat("UnsafeRunWithAutoRenewalGenericTokenAsync().func: requestUri={0}", token.ServerInformation.Login);
-
-                            // Caching is disabled for both reads and writes so that a login
-                            // response carrying a token is neither served from nor kept in the
-                            // HTTP cache.
-                            HttpClient httpClient = _httpClientFactory.Create(new HttpBaseProtocolFilter()
-                            {
-                                CacheControl =
-                                {
-                                    ReadBehavior = HttpCacheReadBehavior.NoCache,
-                                    WriteBehavior = HttpCacheWriteBehavior.NoCache,
-                                },
-                            });
-                            var requestMessage = new HttpRequestMessage()
-                            {
-                                RequestUri = token.ServerInformation.Login,
-                                Method = HttpMethod.Post,
-                                Content = new HttpFormUrlEncodedContent(new Dictionary<string, string>()
-                                {
-                                    { "lang", CultureInfo.CurrentCulture.Name },
-                                    { "token", token.AuthToken },
-                                }),
-                            };
-
-                            return await httpClient.UncheckedSendRequestAsync(requestMessage, HttpCompletionOption.ResponseHeadersRead, ct).ConfigureAwait(false);
-                        },
+                        (token, ct) => UncheckSignInAsync(token.ServerInformation, user.SignInCredential, ct),
                         user,
                         cancellationToken))
                     {
@@ -147,7 +120,7 @@ namespace QuataTix.Services.Remote
                     }
                     catch (Exception ex) when (ex.HResult == HResults.HTTP_E_STATUS_DENIED)
                     {
-                        throw new SignedOutException(persistence: false, message: "Failed to renewal token.", innerException: ex);
+                        throw new SignedOutException(false, "Failed to renewal token.", ex);
                     }
                 }
                 else

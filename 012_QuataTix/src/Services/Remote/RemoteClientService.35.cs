@@ -21,47 +21,13 @@ namespace QuataTix.Services.Remote
     public sealed partial class RemoteClientService : IRemoteClientService, IDisposable
     {
         /// <summary>
-        /// Uploads the page count and per-page annotation flags for a sent-back document and
-        /// returns the new document id, or 0 when the reply is not a JSON object or has no
-        /// "document_id".
+        /// Uploads the document sent back, with its assets, thumbnails and annotations, and returns
+        /// the new document id, or 0 when the reply is not a JSON object or has no "document_id".
         /// </summary>
         public async Task<long> SendBackDocumentAsync(ISignedInUserCore user, ISendBackUploadPackage uploadPackage,
             CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
         {
-            using (var response = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
-                {
-                    // Fails before any upload when the server lacks the sendback upload path, so
-                    // an older server never receives a request it cannot handle.
-                    var compatibilityResult = userToken.EnsureCapability(
-                        ServerCompatibilityRequirement.DocumentSendbackMinimUploadPath);
-                    compatibilityResult.EnsureOk();
-
-                    var uri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation,
-                        "/api/courses/{0}/copy_document", uploadPackage.CourseId);
-                    var multipart = new HttpMultipartFormDataContent
-                    {
-                        { new HttpStringContent(userToken.AuthToken), "auth_token" },
-                        { new HttpStringContent(uploadPackage.FrameCount.ToString(CultureInfo.InvariantCulture)), "page_count" }
-                    };
-
-                    // The annotation metadata part is sent only when there is at least one flag;
-                    // an empty sequence leaves the form with just the token and page count.
-                    if (uploadPackage.PageHasAnnotations.IsNotEmpty())
-                    {
-                        var obj = new JsonObject();
-                        var array = uploadPackage.PageHasAnnotations.ToList();
-                        for (var currentPage = 0; currentPage < array.Count; currentPage++)
-                        {
-                            // Keys are zero-based, so three flags become "Page0", "Page1" and
-                            // "Page2", one boolean per page in sequence order.
-                            obj["Page" + currentPage] = JsonValue.CreateBooleanValue(array[currentPage]);
-                        }
-                        multipart.Add(new HttpStringContent(obj.ToString()), "lecture_contents_meta");
-                    }
-
-                    return await _httpClient.HookPostAsync(uri, multipart, cancelToken, progress);
-                },
-                user, cancellationToken))
+            using (var response = await SendBackDocumentAsync(uploadPackage, cancellationToken, progress, null, user))
             {
                 // A failed status is handled before the body is read, so the 0 result below only
                 // covers a successful reply whose body cannot be parsed.

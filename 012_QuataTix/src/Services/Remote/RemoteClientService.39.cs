@@ -16,6 +16,8 @@ using DravoNiaDX;
 using QuataTix.Exceptions;
 using QuataTix.Models;
 using QuataTix.Models.Remote;
+using QuataTix.Models.Documents;
+using QuataTix.ViewModels.DataExchange;
 
 namespace QuataTix.Services.Remote
 {
@@ -75,7 +77,16 @@ namespace QuataTix.Services.Remote
             // when the timeline is enumerated, not here.
             IEnumerable<RemoteDocumentActivity> acts =
                 json.SafeGetNamedArray("documents", new JsonArray())
-                    .Select(v => RemoteDocumentActivity.Perse(v, user));
+                    .Select(v =>
+                    {
+                        var document = v.SafeGetObject();
+                        var self = user.PersonalUser.Id;
+                        // The signed-in user comes first in the recipients; the others keep the
+                        // server's order.
+                        var sharedWith = document.SafeGetNamedArray("shared_with").Select(value => value.SafeGetInt64()).OrderByDescending(value => value == self);
+                        return new RemoteDocumentActivity(document.SafeGetNamedDateTimeOffset("timestamp"), document.SafeGetNamedInt64("id"), document.SafeGetNamedFileExtension("extension"),
+                            document.SafeGetNamedInt32("page_count"), document.SafeGetNamedInt64("author_id"), sharedWith, DocumentAttachment.Static, document.SafeGetNamedBoolean("is_read"));
+                    });
 
             var result = new RemoteTimeline(oldest, acts);
             return result;
@@ -125,19 +136,71 @@ namespace QuataTix.Services.Remote
                 }, user, cancellationToken))
             {
                 this.EnsureSuccessStatusCode(response);
-                // The clock is read from the response headers before the body is consumed, so it
-                // reflects the moment this reply was produced.
-                var serverClock = ServerClock.CreateFromHttpResponceMessage(response);
+                // The clock pairs the local time with the response's Date header, both taken before
+                // the body is read.
+                var serverClock = new ServerClock(DateTimeOffset.Now, response.Headers.Date);
+                var self = user.PersonalUser.Id;
                 var s = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
                 Log.Debug(s);
                 var json = JsonObject.Parse(s);
-                var timelineResult = ApiV2TimelineEntriesResult2.Perse(json, user);
-                return new Timeline2
+                var entries = new List<Timeline2Entry>();
+                // Items that are not objects, and entry types other than these four, are skipped.
+                foreach (var item in json.SafeGetNamedArray("entries", new JsonArray()))
                 {
-                    HasNext = false,
-                    Source = timelineResult.TimelineEntries.Select(v => (ITimelinEntry2)new ApiV1TimelineEntry2(v)),
-                    ServerClock = serverClock,
-                };
+                    var entry = item.SafeGetObject();
+                    if (entry == null)
+                    {
+                        continue;
+                    }
+                    var type = entry.SafeGetNamedString("type");
+                    if (type != "share" && type != "assignment" && type != "submission" && type != "reply")
+                    {
+                        continue;
+                    }
+                    var value = entry.SafeGetNamedObject(type);
+                    var author = value.SafeGetNamedObject("author");
+                    var authorId = author.SafeGetNamedInt64("id", 0);
+                    var authorName = author.SafeGetNamedString("display_name");
+                    var document = value.SafeGetNamedObject("document");
+                    ITimeline2EntryValue entryValue;
+                    Timeline2EntryType entryType;
+                    switch (type)
+                    {
+                        case "share":
+                            entryType = Timeline2EntryType.Share;
+                            // The author is left out of the recipients, which keep the server's order.
+                            entryValue = new ShareTimeline2EntryValue(document.SafeGetNamedInt64("id", 0), document.SafeGetNamedString("extension"), document.SafeGetNamedInt32("page_count", 0),
+                                authorId, authorName, value.SafeGetNamedArray("shared_with", new JsonArray()).Select(v => v.SafeGetInt64(0)).Where(id => id != authorId).ToList());
+                            break;
+                        case "assignment":
+                            entryType = Timeline2EntryType.Assignment;
+                            entryValue = new AssignmentTimeline2EntryValue(value.SafeGetNamedInt64("submission_number", 0), value.SafeGetNamedString("message"),
+                                value.SafeGetNamedNullableDateTimeOffset("expiry"), authorId, authorName);
+                            break;
+                        case "submission":
+                            entryType = Timeline2EntryType.Submission;
+                            entryValue = new SubmissionTimeline2EntryValue(document.SafeGetNamedInt64("id", 0), document.SafeGetNamedString("extension"), document.SafeGetNamedInt32("page_count", 0),
+                                value.SafeGetNamedNullableInt64("comment_snapshot_id"), authorId, authorName, value.SafeGetNamedInt64("submission_number", 0),
+                                value.SafeGetNamedString("submission_message"), value.SafeGetNamedBoolean("hide_author", false));
+                            break;
+                        case "reply":
+                            entryType = Timeline2EntryType.Reply;
+                            var replied = value.SafeGetNamedObject("replied_document");
+                            var repliedDocument = replied.SafeGetNamedObject("document");
+                            var repliedAuthor = replied.SafeGetNamedObject("author");
+                            entryValue = new ReplyTimeline2EntryValue(authorId, authorName, repliedDocument.SafeGetNamedInt64("id", 0), repliedDocument.SafeGetNamedString("extension"),
+                                repliedDocument.SafeGetNamedInt32("page_count", 0), value.SafeGetNamedInt64("comment_snapshot_id", 0), repliedAuthor.SafeGetNamedInt64("id", 0),
+                                repliedAuthor.SafeGetNamedString("display_name"), value.SafeGetNamedInt64("submission_number", 0), value.SafeGetNamedString("submission_message"),
+                                value.SafeGetNamedBoolean("hide_author", false));
+                            break;
+                        default:
+                            continue;
+                    }
+                    // The direction is Sent when the signed-in user wrote the entry.
+                    entries.Add(new Timeline2Entry(entry.SafeGetNamedInt64("id", 0), entry.SafeGetNamedDateTimeOffset("timestamp"),
+                        self == authorId ? ActivityType.Sent : ActivityType.Received, entryType, entryValue));
+                }
+                return new Timeline2(serverClock, entries, json.SafeGetNamedInt64("read_position", 0));
             }
         }
     }

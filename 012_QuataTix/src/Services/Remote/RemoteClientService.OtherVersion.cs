@@ -3595,5 +3595,456 @@ namespace QuataTix.Services.Remote
         {
             return TrySendBackDocumentAsync(uploadPackage, cancellationToken, progress, user);
         }
+
+        /// <summary>
+        /// Returns a new account only when the account type changed during renewal; otherwise
+        /// returns null, including on failure, after renewing and saving the given account where
+        /// possible.
+        /// </summary>
+        public async Task<ISignedInUserCore> RefreshSignedInUserIfPossibleAsync(ISignedInUserCore user, CancellationToken cancellationToken)
+        {
+            if (user.IsGenericUser)
+            {
+                // A shared account without a personal identity has nothing to renew here.
+                if (!user.IsPersonalized)
+                {
+                    return null;
+                }
+
+                // Token renewals are serialized through one semaphore so concurrent refreshes
+                // cannot overwrite each other's saved token.
+                using (await ConcurrentRestrictor.WaitAsync(this._tokenSemaphore, cancellationToken))
+                {
+                    Log.Info("Start");
+
+                    HttpResponseMessage response = null;
+                    try
+                    {
+                        response = await this.UnsafeRunWithAutoRenewalGenericTokenAsync
+                            (
+                                (SignedInToken userToken, CancellationToken canceltoken) =>
+                                {
+                                    Uri apiUri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, Constants.Resource.Api.UserGroupsByTokenFormat, userToken.AuthToken);
+
+                                    // The outer cancellation token is passed here, not the one
+                                    // given to the delegate.
+                                    return this._httpClient.HookGetAsync(apiUri, cancellationToken);
+                                },
+                                user,
+                                cancellationToken
+                            );
+               
+                        if (!this.IsSuccessStatusCode(response))
+                        {
+                            return null;
+                        }
+
+                        Log.Info("Succeeded");
+
+                        string json = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+
+                        JsonObject tokenJsonObject = JsonObject.Parse(json);
+
+                        SignedInToken token = CreateSignedInTokenFromTokenJson(user.ServerInformation, tokenJsonObject);
+                    
+                        RemoteUser remoteUser = CreateUserFromTokenJson(user.GenericUser.SignInId.Domain, tokenJsonObject);
+
+                        string schoolName = tokenJsonObject.SafeGetNamedString("school_name");
+
+                        bool isMaster = tokenJsonObject.SafeGetNamedBoolean("is_master", false);
+                        // A shared-account request must come back as a personal identity; a master
+                        // response is rejected without saving.
+                        if (isMaster)
+                        {
+                            Log.Warn("Personal user expected.");
+
+                            return null;
+                        }
+
+                        long documentGroupId = tokenJsonObject.SafeGetNamedInt64("school_document_group_id");
+                        long favoriteDocumentGroupId = tokenJsonObject.SafeGetNamedInt64("teacher_document_group_id");
+
+                        // Only the personal part of the shared account is renewed; the account
+                        // object itself is kept.
+                        user.RenewalPersonalToken(schoolName, token, remoteUser, documentGroupId, favoriteDocumentGroupId);
+                        
+                        await this._serverInformationProvider.SaveSignedInUserAsync(user);
+
+                        return null;
+                    }
+                    finally
+                    {
+                        response?.Dispose();
+                    }
+                }
+            }
+            else
+            {
+                using (await ConcurrentRestrictor.WaitAsync(this._tokenSemaphore, cancellationToken))
+                {
+                    Log.Info("Start");
+
+                    HttpResponseMessage response = null;
+                    ISignedInUserCore renewedUser = null;
+                    try
+                    {
+                        // The server address is taken from the stored personal token so the
+                        // password grant goes to the same server.
+                        SignedInToken token = user.GetPersonalToken();
+                        string serverInformation = token.ServerInformation;
+                        SignedInUserCredential credential = user.SignInCredential;
+
+                        // Unlike the shared branch, this is a password grant with stored
+                        // credentials, retried by the network monitor on connectivity failures.
+                        response = await this._networkStatusMonitor.RunWithAutoRetryAsync
+                        (
+                            () => this._httpClient.HookPostAsync
+                            (
+                                ServerApiUriBuilder.GetServerApiUri(serverInformation, Constants.Resource.Api.TokenFormat),
+                                OAuthTokenRequestOperator.CreatePasswordOperator
+                                (
+                                    credential.Id.NormalizedIdName,
+                                    credential.Password
+                                ),
+                                cancellationToken
+                            ),
+                            cancellationToken
+                        );
+                        if (!this.IsSuccessStatusCode(response))
+                        {
+                            return null;
+                        }
+
+                        Log.Info("Succeeded");
+
+                        string json = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+
+                        JsonObject tokenJsonObject = JsonObject.Parse(json);
+
+                        token = CreateSignedInTokenFromTokenJson(serverInformation, tokenJsonObject);
+
+                        RemoteUser remoteUser = CreateUserFromTokenJson(credential.Id.Domain, tokenJsonObject);
+
+                        string schoolName = tokenJsonObject.SafeGetNamedString("school_name");
+
+                        bool isMaster = tokenJsonObject.SafeGetNamedBoolean("is_master", false);
+                        long documentGroupId = tokenJsonObject.SafeGetNamedInt64("school_document_group_id");
+                        long favoriteDocumentGroupId = tokenJsonObject.SafeGetNamedInt64("teacher_document_group_id");
+
+                        // The server's is_master flag disagrees with the kind of account held
+                        // locally, so a new account of the other kind is created, saved, and the
+                        // old one invalidated; callers must switch to the returned account.
+                        // Returning null everywhere else means the passed-in account was updated
+                        // in place or left unchanged.
+                        if (isMaster != user.IsGenericUser)
+                        {
+                            renewedUser = SignedInUser.Create(token, schoolName, remoteUser, credential.Password, isMaster, documentGroupId, favoriteDocumentGroupId);
+
+                            // The new account is saved before the old one is invalidated, so an
+                            // exception while saving leaves the old account usable.
+                            await this._serverInformationProvider.SaveSignedInUserAsync(renewedUser);
+
+                            user.Invalidate();
+
+                            return renewedUser;
+                        }
+                        else
+                        {
+                            if (isMaster)
+                            {
+                                user.RenewalGenericToken(schoolName, token, remoteUser, documentGroupId, favoriteDocumentGroupId);
+
+                                await this._serverInformationProvider.SaveSignedInUserAsync(user);
+
+                                return null;
+                            }
+                            else
+                            {
+                                user.RenewalPersonalToken(schoolName, token, remoteUser, documentGroupId, favoriteDocumentGroupId);
+
+                                await this._serverInformationProvider.SaveSignedInUserAsync(user);
+
+                                return null;
+                            }
+                        }
+                    }
+                    finally
+                    {
+                        response?.Dispose();
+                    }
+                }
+            }
+        }
+
+        private async Task<SignedInToken> RenewalPersonalTokenAsync(ISignedInUserCore user, CancellationToken cancellationToken)
+        {
+            // Shared-account users get a new personal token by posting the shared token to the
+            // login endpoint. The exchange itself runs under shared-token renewal and retry.
+            if (user.IsGenericUser)
+            {
+                // Renewal runs under _tokenSemaphore so concurrent callers do not each sign in.
+                // Callers that waited re-read the token below and reuse the one just stored.
+                using (await ConcurrentRestrictor.WaitAsync(_tokenSemaphore, cancellationToken))
+                {
+                    SignedInToken token0 = user.GetPersonalToken();
+                    if (!token0.IsExpired)
+                    {
+                        return token0;
+                    }
+
+                    Log.Info("Start");
+
+                    // The Unsafe variant is used because _tokenSemaphore is already held here; the
+                    // locking variant would try to take it again.
+                    using (HttpResponseMessage response = await UnsafeRunWithAutoRenewalGenericTokenAsync(
+                        async (token, ct) =>
+                        {
+                            Log.InfoFormat("UnsafeRunWithAutoRenewalGenericTokenAsync().func: requestUri={0}", token.ServerInformation.Login);
+
+                            // Caching is disabled for both reads and writes so that a login
+                            // response carrying a token is neither served from nor kept in the
+                            // HTTP cache.
+                            HttpClient httpClient = _httpClientFactory.Create(new HttpBaseProtocolFilter()
+                            {
+                                CacheControl =
+                                {
+                                    ReadBehavior = HttpCacheReadBehavior.NoCache,
+                                    WriteBehavior = HttpCacheWriteBehavior.NoCache,
+                                },
+                            });
+                            var requestMessage = new HttpRequestMessage()
+                            {
+                                RequestUri = token.ServerInformation.Login,
+                                Method = HttpMethod.Post,
+                                Content = new HttpFormUrlEncodedContent(new Dictionary<string, string>()
+                                {
+                                    { "lang", CultureInfo.CurrentCulture.Name },
+                                    { "token", token.AuthToken },
+                                }),
+                            };
+
+                            return await httpClient.UncheckedSendRequestAsync(requestMessage, HttpCompletionOption.ResponseHeadersRead, ct).ConfigureAwait(false);
+                        },
+                        user,
+                        cancellationToken))
+                    {
+                        this.EnsureSuccessStatusCode(response);
+
+                        Log.Info("Succeeded");
+                        string responseStrings = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+                        Log.Debug("(token response omitted)");
+
+                        var o = JsonObject.Parse(responseStrings);
+                        SignedInToken token = CreateSignedInTokenFromTokenJson(user.ServerInformation, o);
+                        RemoteUser remoteUser = CreateUserFromTokenJson(user.GenericUser.SignInId.Domain, o);
+
+                        string schoolName = o.SafeGetNamedString("school_name", null);
+                        // A master account cannot stand in as a personal user. Rejecting it before
+                        // RenewalPersonalToken leaves the stored user unchanged.
+                        if (o.SafeGetNamedBoolean("is_master", false) == true)
+                        {
+                            throw new InvalidUserTypeException("Not personal user.");
+                        }
+
+                        // A missing group id reads as 0.
+                        long schoolDocumentGroupId = o.SafeGetNamedInt64("school_document_group_id", 0);
+                        long teacherDocumentGroupId = o.SafeGetNamedInt64("teacher_document_group_id", 0);
+                        user.RenewalPersonalToken(schoolName, token, remoteUser, schoolDocumentGroupId, teacherDocumentGroupId);
+                        // The whole signed-in user is saved, not just the token, so that sign-up
+                        // state held alongside it is kept.
+                        await _serverInformationProvider.SaveSignedInUserAsync(user); // 他にサインアップ中の情報を保存するのでS(R)IUが保存する
+                        return user.GetPersonalToken();
+                    }
+                }
+            }
+
+            // パーソナルなら、ログインを行うことで情報を復帰させる
+            using (await ConcurrentRestrictor.WaitAsync(_tokenSemaphore, cancellationToken))
+            {
+                SignedInToken token0 = user.GetPersonalToken();
+                if (token0.IsExpired)
+                {
+                    Log.Info("Start");
+
+                    // The server comes from the expired token itself, so the new sign-in goes to
+                    // the same server that issued it.
+                    ServerInformation serverInformation = token0.ServerInformation;
+                    Credential credential = user.SignInCredential;
+
+                    try
+                    {
+                        using (HttpResponseMessage response = await UncheckSignInAsync(serverInformation, credential, cancellationToken))
+                        {
+                            this.EnsureSuccessStatusCode(response);
+
+                            Log.Info("Succeeded");
+                            string responseStrings = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+                            Log.Debug("(token response omitted)");
+                            var o = JsonObject.Parse(responseStrings);
+                            SignedInToken token = CreateSignedInTokenFromTokenJson(serverInformation, o);
+                            RemoteUser user0 = CreateUserFromTokenJson(credential.Id.Domain, o);
+
+                            string schoolName = o.SafeGetNamedString("school_name", null);
+                            if (o.SafeGetNamedBoolean("is_master", false) == true)
+                            {
+                                throw new InvalidUserTypeException("Not personal user.");
+                            }
+
+                            long schoolDocumentGroupId = o.SafeGetNamedInt64("school_document_group_id", 0);
+                            long teacherDocumentGroupId = o.SafeGetNamedInt64("teacher_document_group_id", 0);
+                            user.RenewalPersonalToken(schoolName, token, user0, schoolDocumentGroupId, teacherDocumentGroupId);
+                            await _serverInformationProvider.SaveSignedInUserAsync(user); // 他にサインアップ中の情報を保存するのでS(R)IUが保存する
+                            return user.GetPersonalToken();
+                        }
+                    }
+                    catch (Exception ex) when (ex.HResult == HResults.HTTP_E_STATUS_DENIED)
+                    {
+                        throw new SignedOutException(persistence: false, message: "Failed to renewal token.", innerException: ex);
+                    }
+                }
+                else
+                {
+                    return token0;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Uploads the page count and per-page annotation flags for a sent-back document and
+        /// returns the new document id, or 0 when the reply is not a JSON object or has no
+        /// "document_id".
+        /// </summary>
+        public async Task<long> SendBackDocumentAsync(ISignedInUserCore user, ISendBackUploadPackage uploadPackage,
+            CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
+        {
+            using (var response = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
+                {
+                    // Fails before any upload when the server lacks the sendback upload path, so
+                    // an older server never receives a request it cannot handle.
+                    var compatibilityResult = userToken.EnsureCapability(
+                        ServerCompatibilityRequirement.DocumentSendbackMinimUploadPath);
+                    compatibilityResult.EnsureOk();
+
+                    var uri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation,
+                        "/api/courses/{0}/copy_document", uploadPackage.CourseId);
+                    var multipart = new HttpMultipartFormDataContent
+                    {
+                        { new HttpStringContent(userToken.AuthToken), "auth_token" },
+                        { new HttpStringContent(uploadPackage.FrameCount.ToString(CultureInfo.InvariantCulture)), "page_count" }
+                    };
+
+                    // The annotation metadata part is sent only when there is at least one flag;
+                    // an empty sequence leaves the form with just the token and page count.
+                    if (uploadPackage.PageHasAnnotations.IsNotEmpty())
+                    {
+                        var obj = new JsonObject();
+                        var array = uploadPackage.PageHasAnnotations.ToList();
+                        for (var currentPage = 0; currentPage < array.Count; currentPage++)
+                        {
+                            // Keys are zero-based, so three flags become "Page0", "Page1" and
+                            // "Page2", one boolean per page in sequence order.
+                            obj["Page" + currentPage] = JsonValue.CreateBooleanValue(array[currentPage]);
+                        }
+                        multipart.Add(new HttpStringContent(obj.ToString()), "lecture_contents_meta");
+                    }
+
+                    return await _httpClient.HookPostAsync(uri, multipart, cancelToken, progress);
+                },
+                user, cancellationToken))
+            {
+                // A failed status is handled before the body is read, so the 0 result below only
+                // covers a successful reply whose body cannot be parsed.
+                EnsureSuccessStatusCode(response);
+                var responseAsString = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+                Log.Debug(responseAsString);
+                JsonObject json;
+                if (!JsonObject.TryParse(responseAsString, out json))
+                {
+                    return 0;
+                }
+                var documentId = json.SafeGetNamedInt64("document_id", 0);
+                return documentId;
+            }
+        }
+
+        static async Task<RemoteTimeline> PerseShareTimelineAsync(ISignedInUserCore user, HttpResponseMessage response, CancellationToken cancellationToken)
+        {
+            var s = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+            // The raw reply is logged before parsing, so a malformed body still appears in the
+            // log.
+            Log.Debug(s);
+            var json = JsonObject.Parse(s);
+            // A reply without an oldest flag is read as not yet at the oldest page, so callers may
+            // keep paging.
+            var oldest = json.SafeGetNamedBoolean("oldest", false);
+            // The documents are parsed lazily by Select, so each RemoteDocumentActivity is built
+            // when the timeline is enumerated, not here.
+            IEnumerable<RemoteDocumentActivity> acts =
+                json.SafeGetNamedArray("documents", new JsonArray())
+                    .Select(v => RemoteDocumentActivity.Perse(v, user));
+
+            var result = new RemoteTimeline(oldest, acts);
+            return result;
+        }
+
+        /// <summary>
+        ///     <para>タイムラインエントリを指定したIDの前後で返します。</para>
+        ///     <para>Gets timeline entries before or after the entry with the given ID if it has.</para>
+        /// </summary>
+        /// <param name="courseId">リストを取得するコースのID。 Gets entries of the course with this ID.</param>
+        /// <param name="queryId">エントリのID。nullの場合は最新を取得。 The ID of the entry. if null, gets latest entries.</param>
+        /// <param name="queryAfter">trueの場合はIDより新しいエントリを取得。 If true, gets the entries newer than the ID.</param>
+        /// <param name="user">取得処理の実行者。 The user of this method.</param>
+        /// <param name="cancellationToken"></param>
+        /// <returns>タイムラインエントリの情報群。 Timeline information.</returns>
+        /// <exception cref="NotSupportedServerVersionApiException">サーバAPIバージョン12が必要です。Required server api version 12.</exception>
+        public async Task<Timeline2> ListTimelineEntriesAsync(ISignedInUserCore user, long courseId, long? queryId, bool? queryAfter, CancellationToken cancellationToken)
+        {
+            using (var response = await RunPersonalUserFunctionAsync(
+                async (userToken, cancelToken) =>
+                {
+                    var capabilities = userToken.GetCapabilities();
+                    // The capability check runs inside the delegate, before any request is built,
+                    // so an old server is refused without a network call.
+                    if (!capabilities.IsQuickSendbackSupported)
+                    {
+                        throw new NotSupportedServerVersionApiException("Required server api version 12.");
+                    }
+                    var path = new StringBuilder(string.Format("/api/courses/{0}/timeline_entries?auth_token={1}", courseId, userToken.AuthToken));
+                    // Without a queryId neither before nor after is added and the latest entries
+                    // are requested; queryAfter is then ignored.
+                    if (queryId.HasValue)
+                    {
+                        // A missing queryAfter is treated as false, so a given queryId with no
+                        // direction fetches older entries.
+                        if (queryAfter ?? false)
+                        {
+                            path.Append(string.Format("&after={0}", queryId.Value));
+                        }
+                        else
+                        {
+                            path.Append(string.Format("&before={0}", queryId.Value));
+                        }
+                    }
+                    var uri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, path.ToString());
+                    return await HttpAccessExtension.HookGetAsync(_httpClient, uri, cancelToken);
+                }, user, cancellationToken))
+            {
+                this.EnsureSuccessStatusCode(response);
+                // The clock is read from the response headers before the body is consumed, so it
+                // reflects the moment this reply was produced.
+                var serverClock = ServerClock.CreateFromHttpResponceMessage(response);
+                var s = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+                Log.Debug(s);
+                var json = JsonObject.Parse(s);
+                var timelineResult = ApiV2TimelineEntriesResult2.Perse(json, user);
+                return new Timeline2
+                {
+                    HasNext = false,
+                    Source = timelineResult.TimelineEntries.Select(v => (ITimelinEntry2)new ApiV1TimelineEntry2(v)),
+                    ServerClock = serverClock,
+                };
+            }
+        }
     }
 }
