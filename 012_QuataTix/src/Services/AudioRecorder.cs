@@ -176,6 +176,18 @@ namespace QuataTix.Services
 			}
 		}
 
+		private async Task ReleaseMediaCaptureAsync()
+		{
+			if (_mediaCapture != null)
+			{
+				// StopRecordAsync also runs on the error path of PrepareMediaCaptureAsync, before
+				// any recording has started.
+				await _mediaCapture.StopRecordAsync();
+				_mediaCapture.Dispose();
+				_mediaCapture = null;
+			}
+		}
+
 		private async Task PrepareTemporaryFileAsync()
 		{
 			_temporaryFile = await _noteSessionViewModel.CreateUserTemporaryFileAsync(".m4a");
@@ -371,7 +383,7 @@ namespace QuataTix.Services
 				return;
 			}
 
-			await _noteSessionViewModel.UpdateNarrationGadgetAsync(_cardViewModel, _temporaryFile.Ref, System.Threading.CancellationToken.None);
+			await _noteSessionViewModel.InjectNarrationAsync(_cardViewModel, _temporaryFile.Ref, System.Threading.CancellationToken.None);
 
 			// ファイルをカードに登録してしまったので、ストレージからの削除はさせないようにしている
 			// それに再生している可能性もあるので、ここでは削除できない

@@ -53,7 +53,7 @@ namespace QuataTix.Services
 			// Every create and dispose path takes this single-slot semaphore, so recorders are
 			// never built or torn down concurrently.
 			using (var regenerationSemaphoreToken = _regenerationSemaphoreContext.GetToken())
-			using (await regenerationSemaphoreToken.Semaphore.WaitAsync(cancellationToken))
+			using (await ConcurrentRestrictor.WaitAsync(regenerationSemaphoreToken.Semaphore, cancellationToken))
 			{
 				try
 				{
@@ -109,7 +109,7 @@ namespace QuataTix.Services
 		public async Task CreateImageRecorderForNextDeviceAsync(MediaStreamType mediaStreamType, CancellationToken cancellationToken)
 		{
 			using (var regenerationSemaphoreToken = _regenerationSemaphoreContext.GetToken())
-			using (await regenerationSemaphoreToken.Semaphore.WaitAsync(cancellationToken))
+			using (await ConcurrentRestrictor.WaitAsync(regenerationSemaphoreToken.Semaphore, cancellationToken))
 			{
 				try
 				{
@@ -157,7 +157,7 @@ namespace QuataTix.Services
 		public async Task CreateImageRecorderForCurrentDeviceAsync(MediaStreamType mediaStreamType, MediaStreamEncodingPropertyProfile encodingProfile, CancellationToken cancellationToken)
 		{
 			using (var regenerationSemaphoreToken = _regenerationSemaphoreContext.GetToken())
-			using (await regenerationSemaphoreToken.Semaphore.WaitAsync(cancellationToken))
+			using (await ConcurrentRestrictor.WaitAsync(regenerationSemaphoreToken.Semaphore, cancellationToken))
 			{
 				try
 				{
@@ -181,7 +181,7 @@ namespace QuataTix.Services
 		public async Task DisposeImageRecorderAsync(CancellationToken cancellationToken)
 		{
 			using (var regenerationSemaphoreToken = _regenerationSemaphoreContext.GetToken())
-			using (await regenerationSemaphoreToken.Semaphore.WaitAsync(cancellationToken))
+			using (await ConcurrentRestrictor.WaitAsync(regenerationSemaphoreToken.Semaphore, cancellationToken))
 			{
 				await UnsafeDisposeImageRecorderAsync();
 			}
@@ -324,7 +324,7 @@ namespace QuataTix.Services
 		private async Task<MediaStreamEncodingPropertyProfile> GetPreferenceAsync(DeviceInformation device, MediaStreamType mediaStreamType, CancellationToken cancellationToken)
 		{
 			using (var encodingPrefsSemaphoreToken = _encodingPrefsSemaphoreContext.GetToken())
-			using (await encodingPrefsSemaphoreToken.Semaphore.WaitAsync(cancellationToken))
+			using (await ConcurrentRestrictor.WaitAsync(encodingPrefsSemaphoreToken.Semaphore, cancellationToken))
 			{
 				EncodingPreferences encodingPreferences;
 				_encodingPrefsDictionary.TryGetValue(device.Id, out encodingPreferences);
@@ -335,7 +335,7 @@ namespace QuataTix.Services
 		private async Task SaveEncodingPreferencesAsync(DeviceInformation device, MediaStreamEncodingPropertyProfile encodingProfile, bool isPhoto, CancellationToken cancellationToken)
 		{
 			using (var encodingPrefsSemaphoreToken = _encodingPrefsSemaphoreContext.GetToken())
-			using (await encodingPrefsSemaphoreToken.Semaphore.WaitAsync(cancellationToken))
+			using (await ConcurrentRestrictor.WaitAsync(encodingPrefsSemaphoreToken.Semaphore, cancellationToken))
 			{
 				// An existing entry keeps the preference for the other mode and replaces only the
 				// one for this mode.

@@ -1,3 +1,4 @@
+using System;
 using Windows.Media.Capture;
 using System.Linq;
 using System.Threading;

@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using DravoNia.Foundation;
 using Windows.Graphics.Display;

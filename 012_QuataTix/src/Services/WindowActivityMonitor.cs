@@ -62,6 +62,23 @@ namespace QuataTix.Services
             }
         }
 
+        // 監視を停止します。
+        private void Stop()
+        {
+            if (!_isStarted)
+            {
+                return;
+            }
+
+            _isStarted = false;
+
+            if (_currentWindow != null)
+            {
+                _currentWindow.VisibilityChanged -= Current_VisibilityChanged;
+                _currentWindow = null;
+            }
+        }
+
         // ウィンドウの可視性が変更したとき
         private void Current_VisibilityChanged(object sender, VisibilityChangedEventArgs e)
         {

@@ -21,6 +21,9 @@ namespace QuataTix.ViewModels
     {
         #region private helper methods
 
+        /// <summary>The top popups, run one at a time in the order they are queued.</summary>
+        private readonly TaskQueue _topPopupQueue = new TaskQueue();
+
         /// <summary>
         /// Shows the note picker as a queued top popup. A storage cancellation, or an error the
         /// handler reports as handled, shows the dialog again, so the user stays in the picker
@@ -28,7 +31,7 @@ namespace QuataTix.ViewModels
         /// </summary>
         void OpenNoteWithDialog()
         {
-            _notificationService.EnqueueTopPopup(async (cancellationToken) =>
+            _topPopupQueue.Post(async (cancellationToken) =>
             {
                 try
                 {

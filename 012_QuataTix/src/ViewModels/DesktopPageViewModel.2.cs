@@ -117,45 +117,25 @@ namespace QuataTix.ViewModels
             return new PrintTargetInformaion(1, 0);
         }
 
-        public async Task<UIElement> GetPrintPreviewPageAsync(int page, PrintPageDescription desc, bool isContentLayoutAdjusting, CancellationToken cancellationToken)
-        {
-            var previewControl = new PrintPreviewControl();
-
-            // Layout adjustment uses the note's content size, so the canvas is sized before
-            // anything is drawn.
-            if (isContentLayoutAdjusting)
-            {
-                // 余白部分が文書コンテンツの端まで満たないケースを抑制する。
-                var contentSize = this.NoteSessionViewModel.GetContentSize();
-                previewControl.AdjustCanvasLayout(desc, contentSize, 108);
-            }
-
-            // 総合テスト環境では事前に塗り潰しておく。
-            if (this.NoteSessionViewModel.NoteViewControl.Is(EnvironmentType.DevelopmentTest))
-            {
-                // In the development-test environment the canvas is filled white in its own
-                // drawing session before the note is rendered.
-                using (var ds = new CanvasDrawingSession(previewControl.Canvas))
-                {
-                    ds.FillRectangle(new Rect(0, 0, previewControl.Canvas.Width, previewControl.Canvas.Height), Colors.White);
-                }
-            }
-
-            using (var ds = new CanvasDrawingSession(previewControl.Canvas))
-            {
-                await this.NoteSessionViewModel.RenderOnPrintAsync(page, ds, cancellationToken: cancellationToken);
-            }
-
-            return previewControl;
-        }
-
         /// <summary>
-        /// Printed pages use the same rendering as the preview.
+        /// The preview is the desktop captured at the page's imageable size, as the edit dialog
+        /// previews a card.
         /// </summary>
-        public async Task<UIElement> GetPrintPageAsync(int page, PrintPageDescription desc, bool isContentLayoutAdjusting, CancellationToken cancellationToken)
-        {
-            return await this.GetPrintPreviewPageAsync(page, desc, isContentLayoutAdjusting, cancellationToken);
-        }
+        public async Task<UIElement> GetPrintPreviewPageAsync(int page, PrintPageDescription desc, bool isContentLayoutAdjusting, CancellationToken cancellationToken)
+            => PrintElementFactory.CreatePrintContent(desc, isContentLayoutAdjusting, await CaptureDesktopAsync(Math2D.Size(desc.ImageableRect), isContentLayoutAdjusting, cancellationToken));
+
+        public Task<UIElement> GetPrintPageAsync(int page, PrintPageDescription desc, bool isContentLayoutAdjusting, CancellationToken cancellationToken)
+            => CreatePrintContentAsync(desc, isContentLayoutAdjusting, cancellationToken);
+
+		/// <summary>
+		/// 印刷用のコンテンツを作成します。
+		/// </summary>
+		public async Task<UIElement> CreatePrintContentAsync( PrintPageDescription desc, bool isContentLayoutAdjusting, CancellationToken cancellationToken )
+		{
+			var size = PrintSpecification.GetImageRenderSize( desc );
+			var image = await CaptureDesktopAsync( size, isContentLayoutAdjusting, cancellationToken );
+			return PrintElementFactory.CreatePrintContent( desc, isContentLayoutAdjusting, image );
+		}
 
         public void OnEndPrinting()
         {

@@ -26,71 +26,6 @@ namespace QuataTix.Services.Local
 		}
 
 		/// <summary>
-		/// Only courses with IsOwnSchool = 0 are included, and both the school and the class must
-		/// belong to the signed-in user's server and user id.
-		/// </summary>
-		private static Task<List<LocalSubject>> QueryArchiveSubjectsAsync(this SQLiteConnection connection, bool isOwn, ISignedInUser signedInUser, string year)
-		{
-			var serverUriString = signedInUser.ServerInformation.UriString;
-
-			var id = signedInUser.PersonalUser.Id;
-
-			// Archive rule: a calendar counts as past only when it has a RemoteId other than 0, a
-			// non-empty EndDate, and an EndDate before today. This is the complement of the
-			// current-year filter used by the non-archive queries.
-			var sql =
-				@"select s.* from Subjects s
-inner join Courses c on c.LocalSubjectId = s.LocalId
-inner join Schools o on o.LocalId = c.LocalSchoolId
-inner join UserGroups g on g.LocalId = c.LocalUserGroupId
-inner join (
-    select j.LocalId, j.year from Calendars j
-    where (j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ?)
-    and j.RemoteId <> 0
-    and j.EndDate <> ''
-    and j.EndDate < ?
-    ) l on l.LocalId = g.LocalCalendarId
-where c.IsOwn = ? and c.IsOwnSchool = 0
-and o.ServerUri = ? and o.UserSerial = ?
-and g.ServerUri = ? and g.UserSerial = ?
-order by s.Name";
-
-			// Archive views match calendars whose Year is within three years before to two years
-			// after the given year; for year "2015" the six placeholders get "2012" through
-			// "2017", in the order the SQL lists them.
-			var thisYear = year.ToInt();
-
-			var y8 = (thisYear - 3).ToString();
-			var y7 = (thisYear - 2).ToString();
-			var y6 = (thisYear - 1).ToString();
-			var y5 = (thisYear - 0).ToString();
-			var y4 = (thisYear + 1).ToString();
-			var y3 = (thisYear + 2).ToString();
-
-			// Calendar EndDate is compared as text, so "yyyyMMdd" keeps string order equal to date
-			// order; a calendar ending today is not yet archived, because the filter is EndDate <
-			// today.
-			var today = DateTime.Now.ToString("yyyyMMdd");
-
-			// query
-			return connection.QueryAsync<LocalSubject>(
-				sql,
-				y8,
-				y7,
-				y6,
-				y5,
-				y4,
-				y3,
-				today,
-				isOwn,
-				serverUriString,
-				id,
-				serverUriString,
-				id
-				);
-		}
-
-		/// <summary>
 		/// Returns the user's current classes that have at least one course with a subject,
 		/// filtered by ownership and by server and user.
 		/// </summary>
@@ -141,60 +76,6 @@ order by Name";
 			}
 
 			return await ListArchiveNotOwnUserGroupsAsync(connection, signedInUser, year);
-		}
-
-		private static Task<List<LocalUserGroup>> QueryArchiveUserGroupsAsync(this SQLiteConnection connection, ISignedInUser signedInUser, bool isOwn, string year)
-		{
-			var serverUriString = signedInUser.ServerInformation.UriString;
-
-			var id = signedInUser.PersonalUser.Id;
-
-			// Distinct is needed because one class joins to one row per course; without it, a
-			// class with several subjects would be listed several times.
-			var sql =
-				@"select distinct g.*
-from UserGroups g
-inner join Courses c on c.LocalUserGroupId = g.LocalId
-inner join Schools o on o.LocalId = c.LocalSchoolId
-inner join (
-    select j.LocalId, j.year from Calendars j
-    where (j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ?)
-    and j.RemoteId <> 0
-    and j.EndDate <> ''
-    and j.EndDate < ?
-    ) l on l.LocalId = g.LocalCalendarId
-where c.IsOwn = ? and c.IsOwnSchool = 0 and c.LocalSubjectId is not null
-and o.ServerUri = ? and o.UserSerial = ?
-and g.ServerUri = ? and g.UserSerial = ?
-order by g.Name";
-
-			var thisYear = year.ToInt();
-
-			var y8 = (thisYear - 3).ToString();
-			var y7 = (thisYear - 2).ToString();
-			var y6 = (thisYear - 1).ToString();
-			var y5 = (thisYear - 0).ToString();
-			var y4 = (thisYear + 1).ToString();
-			var y3 = (thisYear + 2).ToString();
-
-			var today = DateTime.Now.ToString("yyyyMMdd");
-
-			// query
-			return connection.QueryAsync<LocalUserGroup>(
-				sql,
-				y8,
-				y7,
-				y6,
-				y5,
-				y4,
-				y3,
-				today,
-				isOwn,
-				serverUriString,
-				id,
-				serverUriString,
-				id
-				);
 		}
 
 		/// <summary>
@@ -248,62 +129,6 @@ order by LocalSchoolName, LocalUserGroupName, LocalSubjectName, LocalUserName";
 		}
 
 		/// <summary>
-		/// This is the same projection as the current-course list, with only the calendar filter
-		/// switched to the archive year window.
-		/// </summary>
-		private static Task<List<LocalCourseView>> ListArchiveCoursesBySubjectAsync(this SQLiteConnection connection, string subjectId, bool isOwn, string year)
-		{
-			var today = DateTime.Now.ToString("yyyyMMdd");
-
-			var sql =
-@"select c.*,
-s.Name as LocalSubjectName, s.NameKana as LocalSubjectNameKana,
-o.Name as LocalSchoolName, o.NameKana as LocalSchoolNameKana,
-g.RemoteId as RemoteUserGroupId, g.Name as LocalUserGroupName, g.NameKana as LocalUserGroupNameKana,
-h.RemoteId as RemoteUserId, h.Name as LocalUserName, h.NameKana as LocalUserNameKana, h.Number as LocalUserNumber
-from Courses c
-inner join Subjects s on s.LocalId = c.LocalSubjectId
-inner join Schools o on o.LocalId = c.LocalSchoolId
-inner join UserGroups g on g.LocalId = c.LocalUserGroupId
-left join Users h on h.LocalId = g.LocalTeacherId
-inner join (
-    select j.LocalId, j.year from Calendars j
-    where (j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ?)
-    and j.RemoteId <> 0
-    and j.EndDate <> ''
-    and j.EndDate < ?
-    ) l on l.LocalId = g.LocalCalendarId
-where s.LocalId = ?
-and c.IsOwn = ?
-order by LocalSchoolName, LocalUserGroupName, LocalSubjectName, LocalUserName";
-
-			// The year window is the same as the one used for the archive subjects: year-3 through
-			// year+2.
-			var thisYear = year.ToInt();
-
-			var y8 = (thisYear - 3).ToString();
-			var y7 = (thisYear - 2).ToString();
-			var y6 = (thisYear - 1).ToString();
-			var y5 = (thisYear - 0).ToString();
-			var y4 = (thisYear + 1).ToString();
-			var y3 = (thisYear + 2).ToString();
-
-			// query
-			return connection.QueryAsync<LocalCourseView>(
-				sql,
-				y8,
-				y7,
-				y6,
-				y5,
-				y4,
-				y3,
-				today,
-				subjectId,
-				isOwn
-				);
-		}
-
-		/// <summary>
 		/// Lists the current courses of a single class, with each course's subject, school, class
 		/// and teacher names for display.
 		/// </summary>
@@ -342,74 +167,31 @@ order by LocalSchoolName, LocalUserGroupName, LocalSubjectName, LocalUserName";
 			return query;
 		}
 
-
-		public static async Task<List<LocalCourseView>> ListArchiveOwnCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId, string year)
+		public static Task<List<LocalCourseView>> ListArchiveOwnCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId, string year)
 		{
-			return await ListArchiveCoursesByUserGroupAsync(connection, groupId.ToString(), true, year);
+			return QueryArchiveCoursesByUserGroupAsync(connection, groupId, year, "c.IsOwn <> 0");
 		}
 
-		public static async Task<List<LocalCourseView>> ListArchiveNotOwnCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId, string year)
+		public static Task<List<LocalCourseView>> ListArchiveNotOwnCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId, string year)
 		{
-			return await ListArchiveCoursesByUserGroupAsync(connection, groupId.ToString(), false, year);
+			return QueryArchiveCoursesByUserGroupAsync(connection, groupId, year, "c.IsOwn = 0 and c.InSchool <> 0");
 		}
 
 		/// <summary>
-		/// Lists the courses of a single class whose calendar is archived within the year window
-		/// around the given year.
+		/// The archived courses of one class in the given year, with the same projection and year
+		/// rule as the archive-by-subject queries (no creation time counts as "2014").
 		/// </summary>
-		private static Task<List<LocalCourseView>> ListArchiveCoursesByUserGroupAsync(this SQLiteConnection connection, string groupId, bool isOwn, string year)
+		private static Task<List<LocalCourseView>> QueryArchiveCoursesByUserGroupAsync(SQLiteConnection connection, Guid groupId, string year, string ownership)
 		{
-			var today = DateTime.Now.ToString("yyyyMMdd");
-
-			var sql =
-@"select c.*,
-s.Name as LocalSubjectName, s.NameKana as LocalSubjectNameKana,
-o.Name as LocalSchoolName, o.NameKana as LocalSchoolNameKana,
-g.RemoteId as RemoteUserGroupId, g.Name as LocalUserGroupName, g.NameKana as LocalUserGroupNameKana,
-h.RemoteId as RemoteUserId, h.Name as LocalUserName, h.NameKana as LocalUserNameKana, h.Number as LocalUserNumber
-from Courses c
-inner join Subjects s on s.LocalId = c.LocalSubjectId
-inner join Schools o on o.LocalId = c.LocalSchoolId
-inner join UserGroups g on g.LocalId = c.LocalUserGroupId
-left join Users h on h.LocalId = g.LocalTeacherId
-inner join (
-    select j.LocalId, j.year from Calendars j
-    where (j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ?)
-    and j.RemoteId <> 0
-    and j.EndDate <> ''
-    and j.EndDate < ?
-    ) l on l.LocalId = g.LocalCalendarId
-where g.LocalId = ?
-and c.IsOwn = ?
-order by LocalSchoolName, LocalUserGroupName, LocalSubjectName, LocalUserName";
-
-			var thisYear = year.ToInt();
-
-			var y8 = (thisYear - 3).ToString();
-			var y7 = (thisYear - 2).ToString();
-			var y6 = (thisYear - 1).ToString();
-			var y5 = (thisYear - 0).ToString();
-			var y4 = (thisYear + 1).ToString();
-			var y3 = (thisYear + 2).ToString();
-
-			var query = connection.QueryAsync<LocalCourseView>(
-				sql,
-				y8,
-				y7,
-				y6,
-				y5,
-				y4,
-				y3,
-				today,
-				groupId,
-				isOwn
-				);
-
-			return query;
+			return connection.QueryAsync<LocalCourseView>(
+				"select s.LocalId as LocalSubjectId, s.RemoteId as RemoteSubjectId, s.Name as SubjectName, " +
+				"c.LocalId as LocalCourseId, c.RemoteId as RemoteCourseId, g.LocalId as LocalUserGroupId, g.RemoteId as RemoteUserGroupId, " +
+				"g.Name as UserGroupName, c.IsOwn as IsOwn, c.CreatedAt as CreatedAt, c.IsArchive as IsArchive " +
+				"from Courses c inner join Subjects s on s.LocalId = c.LocalSubjectId inner join UserGroups g on g.LocalId = c.LocalUserGroupId " +
+				"where c.LocalUserGroupId = ? and c.IsArchive <> 0 and " + ownership + " and " +
+				"(case when c.CreatedAt <> 0 then strftime('%Y', c.CreatedAt / 10000000 - 62135596800, 'unixepoch', 'localtime') else '2014' end) = ? " +
+				"order by s.Name", groupId, year);
 		}
-
-
-
 
 		/// <summary>
 		/// Lists the subjects of a remote class on the user's server that come from not-own courses
@@ -434,7 +216,6 @@ order by s.Name",
 					signedInUser.ServerInformation.UriString,
 					signedInUser.PersonalUser.Id);
 		}
-
 
 		/// <summary>
 		/// Returns true when one of the user's own, non-archived courses for this remote class
@@ -468,6 +249,5 @@ order by s.Name",
 			return count > 0;
 		}
 	}
-
 
 }

@@ -100,5 +100,250 @@ order by Courses.CreatedYear desc";
             return notes?.Where(x => !x.IsDeleted && !x.IsReserved && x.ForceUploadAt <= DateTime.UtcNow).ToList();
         }
 
+
+
+		/// <summary>
+		/// Only courses with IsOwnSchool = 0 are included, and both the school and the class must
+		/// belong to the signed-in user's server and user id.
+		/// </summary>
+		private static Task<List<LocalSubject>> QueryArchiveSubjectsAsync(this SQLiteConnection connection, bool isOwn, ISignedInUser signedInUser, string year)
+		{
+			var serverUriString = signedInUser.ServerInformation.UriString;
+
+			var id = signedInUser.PersonalUser.Id;
+
+			// Archive rule: a calendar counts as past only when it has a RemoteId other than 0, a
+			// non-empty EndDate, and an EndDate before today. This is the complement of the
+			// current-year filter used by the non-archive queries.
+			var sql =
+				@"select s.* from Subjects s
+inner join Courses c on c.LocalSubjectId = s.LocalId
+inner join Schools o on o.LocalId = c.LocalSchoolId
+inner join UserGroups g on g.LocalId = c.LocalUserGroupId
+inner join (
+    select j.LocalId, j.year from Calendars j
+    where (j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ?)
+    and j.RemoteId <> 0
+    and j.EndDate <> ''
+    and j.EndDate < ?
+    ) l on l.LocalId = g.LocalCalendarId
+where c.IsOwn = ? and c.IsOwnSchool = 0
+and o.ServerUri = ? and o.UserSerial = ?
+and g.ServerUri = ? and g.UserSerial = ?
+order by s.Name";
+
+			// Archive views match calendars whose Year is within three years before to two years
+			// after the given year; for year "2015" the six placeholders get "2012" through
+			// "2017", in the order the SQL lists them.
+			var thisYear = year.ToInt();
+
+			var y8 = (thisYear - 3).ToString();
+			var y7 = (thisYear - 2).ToString();
+			var y6 = (thisYear - 1).ToString();
+			var y5 = (thisYear - 0).ToString();
+			var y4 = (thisYear + 1).ToString();
+			var y3 = (thisYear + 2).ToString();
+
+			// Calendar EndDate is compared as text, so "yyyyMMdd" keeps string order equal to date
+			// order; a calendar ending today is not yet archived, because the filter is EndDate <
+			// today.
+			var today = DateTime.Now.ToString("yyyyMMdd");
+
+			// query
+			return connection.QueryAsync<LocalSubject>(
+				sql,
+				y8,
+				y7,
+				y6,
+				y5,
+				y4,
+				y3,
+				today,
+				isOwn,
+				serverUriString,
+				id,
+				serverUriString,
+				id
+				);
+		}
+
+
+		private static Task<List<LocalUserGroup>> QueryArchiveUserGroupsAsync(this SQLiteConnection connection, ISignedInUser signedInUser, bool isOwn, string year)
+		{
+			var serverUriString = signedInUser.ServerInformation.UriString;
+
+			var id = signedInUser.PersonalUser.Id;
+
+			// Distinct is needed because one class joins to one row per course; without it, a
+			// class with several subjects would be listed several times.
+			var sql =
+				@"select distinct g.*
+from UserGroups g
+inner join Courses c on c.LocalUserGroupId = g.LocalId
+inner join Schools o on o.LocalId = c.LocalSchoolId
+inner join (
+    select j.LocalId, j.year from Calendars j
+    where (j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ?)
+    and j.RemoteId <> 0
+    and j.EndDate <> ''
+    and j.EndDate < ?
+    ) l on l.LocalId = g.LocalCalendarId
+where c.IsOwn = ? and c.IsOwnSchool = 0 and c.LocalSubjectId is not null
+and o.ServerUri = ? and o.UserSerial = ?
+and g.ServerUri = ? and g.UserSerial = ?
+order by g.Name";
+
+			var thisYear = year.ToInt();
+
+			var y8 = (thisYear - 3).ToString();
+			var y7 = (thisYear - 2).ToString();
+			var y6 = (thisYear - 1).ToString();
+			var y5 = (thisYear - 0).ToString();
+			var y4 = (thisYear + 1).ToString();
+			var y3 = (thisYear + 2).ToString();
+
+			var today = DateTime.Now.ToString("yyyyMMdd");
+
+			// query
+			return connection.QueryAsync<LocalUserGroup>(
+				sql,
+				y8,
+				y7,
+				y6,
+				y5,
+				y4,
+				y3,
+				today,
+				isOwn,
+				serverUriString,
+				id,
+				serverUriString,
+				id
+				);
+		}
+
+
+		/// <summary>
+		/// This is the same projection as the current-course list, with only the calendar filter
+		/// switched to the archive year window.
+		/// </summary>
+		private static Task<List<LocalCourseView>> ListArchiveCoursesBySubjectAsync(this SQLiteConnection connection, string subjectId, bool isOwn, string year)
+		{
+			var today = DateTime.Now.ToString("yyyyMMdd");
+
+			var sql =
+@"select c.*,
+s.Name as LocalSubjectName, s.NameKana as LocalSubjectNameKana,
+o.Name as LocalSchoolName, o.NameKana as LocalSchoolNameKana,
+g.RemoteId as RemoteUserGroupId, g.Name as LocalUserGroupName, g.NameKana as LocalUserGroupNameKana,
+h.RemoteId as RemoteUserId, h.Name as LocalUserName, h.NameKana as LocalUserNameKana, h.Number as LocalUserNumber
+from Courses c
+inner join Subjects s on s.LocalId = c.LocalSubjectId
+inner join Schools o on o.LocalId = c.LocalSchoolId
+inner join UserGroups g on g.LocalId = c.LocalUserGroupId
+left join Users h on h.LocalId = g.LocalTeacherId
+inner join (
+    select j.LocalId, j.year from Calendars j
+    where (j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ?)
+    and j.RemoteId <> 0
+    and j.EndDate <> ''
+    and j.EndDate < ?
+    ) l on l.LocalId = g.LocalCalendarId
+where s.LocalId = ?
+and c.IsOwn = ?
+order by LocalSchoolName, LocalUserGroupName, LocalSubjectName, LocalUserName";
+
+			// The year window is the same as the one used for the archive subjects: year-3 through
+			// year+2.
+			var thisYear = year.ToInt();
+
+			var y8 = (thisYear - 3).ToString();
+			var y7 = (thisYear - 2).ToString();
+			var y6 = (thisYear - 1).ToString();
+			var y5 = (thisYear - 0).ToString();
+			var y4 = (thisYear + 1).ToString();
+			var y3 = (thisYear + 2).ToString();
+
+			// query
+			return connection.QueryAsync<LocalCourseView>(
+				sql,
+				y8,
+				y7,
+				y6,
+				y5,
+				y4,
+				y3,
+				today,
+				subjectId,
+				isOwn
+				);
+		}
+
+
+
+		public static async Task<List<LocalCourseView>> ListArchiveOwnCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId, string year)
+		{
+			return await ListArchiveCoursesByUserGroupAsync(connection, groupId.ToString(), true, year);
+		}
+
+		public static async Task<List<LocalCourseView>> ListArchiveNotOwnCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId, string year)
+		{
+			return await ListArchiveCoursesByUserGroupAsync(connection, groupId.ToString(), false, year);
+		}
+
+		/// <summary>
+		/// Lists the courses of a single class whose calendar is archived within the year window
+		/// around the given year.
+		/// </summary>
+		private static Task<List<LocalCourseView>> ListArchiveCoursesByUserGroupAsync(this SQLiteConnection connection, string groupId, bool isOwn, string year)
+		{
+			var today = DateTime.Now.ToString("yyyyMMdd");
+
+			var sql =
+@"select c.*,
+s.Name as LocalSubjectName, s.NameKana as LocalSubjectNameKana,
+o.Name as LocalSchoolName, o.NameKana as LocalSchoolNameKana,
+g.RemoteId as RemoteUserGroupId, g.Name as LocalUserGroupName, g.NameKana as LocalUserGroupNameKana,
+h.RemoteId as RemoteUserId, h.Name as LocalUserName, h.NameKana as LocalUserNameKana, h.Number as LocalUserNumber
+from Courses c
+inner join Subjects s on s.LocalId = c.LocalSubjectId
+inner join Schools o on o.LocalId = c.LocalSchoolId
+inner join UserGroups g on g.LocalId = c.LocalUserGroupId
+left join Users h on h.LocalId = g.LocalTeacherId
+inner join (
+    select j.LocalId, j.year from Calendars j
+    where (j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ? or j.Year = ?)
+    and j.RemoteId <> 0
+    and j.EndDate <> ''
+    and j.EndDate < ?
+    ) l on l.LocalId = g.LocalCalendarId
+where g.LocalId = ?
+and c.IsOwn = ?
+order by LocalSchoolName, LocalUserGroupName, LocalSubjectName, LocalUserName";
+
+			var thisYear = year.ToInt();
+
+			var y8 = (thisYear - 3).ToString();
+			var y7 = (thisYear - 2).ToString();
+			var y6 = (thisYear - 1).ToString();
+			var y5 = (thisYear - 0).ToString();
+			var y4 = (thisYear + 1).ToString();
+			var y3 = (thisYear + 2).ToString();
+
+			var query = connection.QueryAsync<LocalCourseView>(
+				sql,
+				y8,
+				y7,
+				y6,
+				y5,
+				y4,
+				y3,
+				today,
+				groupId,
+				isOwn
+				);
+
+			return query;
+		}
     }
 }

@@ -101,9 +101,9 @@ namespace QuataTix.Services.Local
             string query,
             params object[] args)
         {
-            // NullableExecuteScalar is used so that an SQL NULL result comes back as null instead
+            // sqlite-net's ExecuteScalar gives default(T) for an SQL NULL result, so a nullable T comes back as null instead
             // of throwing.
-            return Task.Run(() => connection.NullableExecuteScalar<T>(query, args));
+            return Task.Run(() => connection.ExecuteScalar<T>(query, args));
         }
         #endregion
 

@@ -367,11 +367,11 @@ namespace QuataTix.Services.Sessions
                     {
                         return new OpenSubmissionInfo(
                             openCount: 1,
-                            closedCount: 0,
+                            unsubmittedCount: 0,
                             submissionMessage: single.SubmissionMessage,
                             timeLeft: default(TimeSpan?),
-                            hasSubmitted: false,
-                            current: single,
+                            hasCompletionCheckMark: false,
+                            directPreviewSubmissionTag: single,
                             serverClock: headlines.ServerClock,
                             isMultiSubmissionSupported: headlines.IsMultiSubmissionSupported);
                     }
@@ -400,11 +400,11 @@ namespace QuataTix.Services.Sessions
                     {
                         return new OpenSubmissionInfo(
                             openCount: openCount,
-                            closedCount: closedCount,
+                            unsubmittedCount: closedCount,
                             submissionMessage: message,
                             timeLeft: last.TimeLeft,
-                            hasSubmitted: hasSubmitted,
-                            current: last,
+                            hasCompletionCheckMark: hasSubmitted,
+                            directPreviewSubmissionTag: last,
                             serverClock: headlines.ServerClock,
                             isMultiSubmissionSupported: headlines.IsMultiSubmissionSupported);
                     }
@@ -421,11 +421,11 @@ namespace QuataTix.Services.Sessions
                     {
                         return new OpenSubmissionInfo(
                             openCount: openCount,
-                            closedCount: closedCount,
+                            unsubmittedCount: closedCount,
                             submissionMessage: String.Format(_resourceLoader.GetString("Code_AppendOpenSubmissionWithOneOther"), message, otherCount),
                             timeLeft: last.TimeLeft,
-                            hasSubmitted: hasSubmitted,
-                            current: tag,
+                            hasCompletionCheckMark: hasSubmitted,
+                            directPreviewSubmissionTag: tag,
                             serverClock: headlines.ServerClock,
                             isMultiSubmissionSupported: headlines.IsMultiSubmissionSupported);
                     }
@@ -436,21 +436,21 @@ namespace QuataTix.Services.Sessions
                     {
                         return new OpenSubmissionInfo(
                             openCount: openCount,
-                            closedCount: closedCount,
+                            unsubmittedCount: closedCount,
                             submissionMessage: String.Format(_resourceLoader.GetString("Code_AppendOpenSubmissionWithOthers"), message, otherCount),
                             timeLeft: last.TimeLeft,
-                            hasSubmitted: hasSubmitted,
-                            current: tag,
+                            hasCompletionCheckMark: hasSubmitted,
+                            directPreviewSubmissionTag: tag,
                             serverClock: headlines.ServerClock,
                             isMultiSubmissionSupported: headlines.IsMultiSubmissionSupported);
                     }
                     return new OpenSubmissionInfo(
                         openCount: openCount,
-                        closedCount: closedCount,
+                        unsubmittedCount: closedCount,
                         submissionMessage: String.Format(_resourceLoader.GetString("Code_AppendOpenSubmissionWithOthersMoreThan9"), message, otherCount),
                         timeLeft: last.TimeLeft,
-                        hasSubmitted: hasSubmitted,
-                        current: tag,
+                        hasCompletionCheckMark: hasSubmitted,
+                        directPreviewSubmissionTag: tag,
                         serverClock: headlines.ServerClock,
                         isMultiSubmissionSupported: headlines.IsMultiSubmissionSupported);
                 }
@@ -471,11 +471,11 @@ namespace QuataTix.Services.Sessions
                     {
                         return new OpenSubmissionInfo(
                             openCount: openCount,
-                            closedCount: closedCount,
+                            unsubmittedCount: closedCount,
                             submissionMessage: message,
                             timeLeft: tag.TimeLeft,
-                            hasSubmitted: hasSubmitted,
-                            current: tag,
+                            hasCompletionCheckMark: hasSubmitted,
+                            directPreviewSubmissionTag: tag,
                             serverClock: headlines.ServerClock,
                             isMultiSubmissionSupported: headlines.IsMultiSubmissionSupported);
                     }
@@ -489,11 +489,11 @@ namespace QuataTix.Services.Sessions
                     {
                         return new OpenSubmissionInfo(
                             openCount: openCount,
-                            closedCount: closedCount,
+                            unsubmittedCount: closedCount,
                             submissionMessage: String.Format(_resourceLoader.GetString("Code_AppendOpenSubmissionWithOneOther"), message, otherCount),
                             timeLeft: tag.TimeLeft,
-                            hasSubmitted: hasSubmitted,
-                            current: tag,
+                            hasCompletionCheckMark: hasSubmitted,
+                            directPreviewSubmissionTag: tag,
                             serverClock: headlines.ServerClock,
                             isMultiSubmissionSupported: headlines.IsMultiSubmissionSupported);
                     }
@@ -501,21 +501,21 @@ namespace QuataTix.Services.Sessions
                     {
                         return new OpenSubmissionInfo(
                             openCount: openCount,
-                            closedCount: closedCount,
+                            unsubmittedCount: closedCount,
                             submissionMessage: String.Format(_resourceLoader.GetString("Code_AppendOpenSubmissionWithOthers"), message, otherCount),
                             timeLeft: tag.TimeLeft,
-                            hasSubmitted: hasSubmitted,
-                            current: tag,
+                            hasCompletionCheckMark: hasSubmitted,
+                            directPreviewSubmissionTag: tag,
                             serverClock: headlines.ServerClock,
                             isMultiSubmissionSupported: headlines.IsMultiSubmissionSupported);
                     }
                     return new OpenSubmissionInfo(
                         openCount: openCount,
-                        closedCount: closedCount,
+                        unsubmittedCount: closedCount,
                         submissionMessage: String.Format(_resourceLoader.GetString("Code_AppendOpenSubmissionWithOthersMoreThan9"), message, otherCount),
                         timeLeft: tag.TimeLeft,
-                        hasSubmitted: hasSubmitted,
-                        current: tag,
+                        hasCompletionCheckMark: hasSubmitted,
+                        directPreviewSubmissionTag: tag,
                         serverClock: headlines.ServerClock,
                         isMultiSubmissionSupported: headlines.IsMultiSubmissionSupported);
                 }

@@ -62,33 +62,6 @@ namespace QuataTix.Services.Sessions
             }
         }
 
-        public async Task<StorageFile> DownloadAssetThumbnailAsync(Asset asset,
-                ThumbnailSize size, uint frameIndex,
-                IProgress<AmountOfDataTransferred> downloadProgress,
-                CancellationToken cancellationToken)
-        {
-            return await RunDownloadAsync(async () =>
-            {
-                // Holding the download semaphore for the whole body limits concurrent downloads;
-                // its Progress reports this download's transfer.
-                using (var syncToken = await _downloadSemaphore.WaitAsync(downloadProgress, cancellationToken))
-                {
-                    // Created inside the semaphore so no temporary file exists while waiting for a
-                    // slot.
-                    var tempFile = await CreateUserTemporaryFileAsync(null, cancellationToken);
-                    try
-                    {
-                        return await RunDownloadAssetThumbnailAsync(
-                                asset, size, frameIndex, syncToken, tempFile, cancellationToken);
-                    }
-                    finally
-                    {
-                        await tempFile.FinalizeAsync();
-                    }
-                }
-            }, cancellationToken);
-        }
-
         /// <summary>
         /// Same registration steps as a download, but for a file already on hand, taking its
         /// extension from the file itself.

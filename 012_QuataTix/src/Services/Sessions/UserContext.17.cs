@@ -75,20 +75,5 @@ namespace QuataTix.Services.Sessions
 				} );
 			}
 		}
-
-		/// <summary>
-		/// The frame is saved as JPEG without scaling to the thumbnail area.
-		/// </summary>
-		public async Task<TemporaryFile> ComposeSmallThumbnailAsync( VideoFrame frame, ThumbnailSize size, CancellationToken cancellationToken )
-		{
-			return await Awaitables.Using( async () => await this.CreateUserTemporaryFileAsync( ".jpg", cancellationToken ) ).ProcessWithDetachableAsync( async thumbnailFile =>
-			{
-				using ( var fileStream = await thumbnailFile.Ref.Ref.OpenAsync( FileAccessMode.ReadWrite ).AsTask( cancellationToken ) )
-				{
-					await frame.composeSoftwareBitmap().SaveAsync( fileStream, BitmapEncoder.JpegEncoderId, cancellationToken );
-				}
-				return thumbnailFile.Detach();
-			} );
-		}
 	}
 }

@@ -25,7 +25,7 @@ namespace QuataTix.Services.Sessions {
 				VideoStreamReader stream = new MediaReader(videoStream, MediaStreamTypes.Video).OpenFirstVideoStream();
 				VideoFrame frame = await stream.NextFrameAsync();
 
-				return await Awaitables.Using(() => this.CreateUserTemporaryFileAsync(cancellationToken)).ProcessWithDetachableAsync(async thumbnailFile => {
+				return await Awaitables.Using(() => this.CreateUserTemporaryFileAsync(".jpg", cancellationToken)).ProcessWithDetachableAsync(async thumbnailFile => {
 					using(IRandomAccessStream thumbnailStream = await thumbnailFile.Ref.Ref.OpenAsync(FileAccessMode.ReadWrite).AsTask(cancellationToken)) {
 						// The output size is derived from the requested thumbnail size and the
 						// frame's own width and height.

@@ -67,7 +67,7 @@ namespace QuataTix.Services.Sessions
 
 					// try to recovery
 					return await Awaitables.Using(() => this.CopyToTemporaryFileAsync(mediumThumbnail, cancellationToken))
-						.ProcessAsync(x => this.GenerateAssetThumbnailFileAsync(x, size, frameIndex, cancellationToken));
+						.ProcessAsync(x => this.GenerateAssetThumbnailFileAsync(asset, x, size, frameIndex, cancellationToken));
 				}
 			}
 			catch (ServerResourceMissingException)
@@ -96,8 +96,50 @@ namespace QuataTix.Services.Sessions
 				// Generation reads a temporary copy of the source, and the copy is disposed once
 				// the thumbnail is written.
 				return await Awaitables.Using(() => this.CopyToTemporaryFileAsync(assetFile, cancellationToken))
-					.ProcessAsync(x => this.GenerateAssetThumbnailFileAsync(x, size, frameIndex, cancellationToken));
+					.ProcessAsync(x => this.GenerateAssetThumbnailFileAsync(asset, x, size, frameIndex, cancellationToken));
 			}
+		}
+
+		/// <summary>
+		/// Returns the cached thumbnail, or downloads and registers it under the per-thumbnail lock.
+		/// An asset the server does not hold has no thumbnail there either.
+		/// </summary>
+		private async Task<StorageFile> ResolveAssetThumbnailFileAsync(Asset asset, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress)
+		{
+			using (var syncToken = this._assetThumbnailDownloadSyncContext.GetToken(new ThumbnailKey(asset.LocalId, size, frameIndex), downloadProgress))
+			using (await ConcurrentRestrictor.WaitAsync(syncToken.Semaphore, cancellationToken))
+			{
+				var cachedThumbnail = await this.TryGetLocalAssetThumbnailFileCacheAsync(asset, size, frameIndex, cancellationToken);
+				if (cachedThumbnail != null)
+					return cachedThumbnail;
+				if (asset.RemoteId == Guid.Empty)
+					throw new ServerResourceMissingException();
+
+				return await this.RunDownloadAsync(() => Awaitables.Using(() => this.CreateUserTemporaryFileAsync(null, cancellationToken))
+					.ProcessAsync(x => this.RunDownloadAssetThumbnailAsync(asset, size, frameIndex, syncToken, x, cancellationToken)), cancellationToken);
+			}
+		}
+
+		private async Task<TemporaryFile> CopyToTemporaryFileAsync(StorageFile file, CancellationToken cancellationToken)
+		{
+			return await Awaitables.Using(() => this.CreateUserTemporaryFileAsync(file.FileType, cancellationToken)).ProcessAsync(async x =>
+			{
+				await file.CopyAndReplaceAsync(x.Ref).AsTask(cancellationToken);
+				return new TemporaryFile(x.Detach());
+			});
+		}
+
+		/// <summary>
+		/// Builds the thumbnail from a copy of its source and registers it as the asset's cached
+		/// thumbnail.
+		/// </summary>
+		private async Task<StorageFile> GenerateAssetThumbnailFileAsync(Asset asset, TemporaryFile sourceFile, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken)
+		{
+			return await Awaitables.Using(() => this.CreateAssetThumbnailFileAsync(sourceFile.Ref, size, frameIndex, cancellationToken)).ProcessAsync(async thumbnail =>
+			{
+				await this.RegisterAssetThumbnailAsync(asset, size, frameIndex, thumbnail.Ref, cancellationToken);
+				return thumbnail.Detach();
+			});
 		}
 
 		private async Task EnsureLocalAssetsAsync(IEnumerable<ICard> cards, SQLiteConnection connection, CancellationToken cancellationToken)

@@ -78,42 +78,5 @@ namespace QuataTix.Services.Sessions
 					return tempFile.Detach();
 				});
 		}
-
-		// Note を即時にアップロード再スケジューリング
-		public async Task RescheduleDataUploadingAsync(Guid noteId, CardClip cardClip, bool immediateUpload, CancellationToken cancellationToken)
-		{
-			if (immediateUpload)
-			{
-				using (var connHandle = await this._localDatabaseService.LockConnectionAsync(cancellationToken))
-				using (var tran = await connHandle.BeginTransactionAsync())
-				{
-					var conn = connHandle.Connection;
-
-					// 依存アセットのアップロードを先に要求
-					var assetIds = conn.SelectNoteAssets(noteId).Select(link => link.AssetId).ToList();
-					// Assets are rescheduled before the note so the note is never queued for
-					// upload ahead of the images it refers to.
-					foreach (var assetId in assetIds)
-					{
-						await conn.RescheduleAssetDataUploadingAsync(assetId);
-					}
-
-					// Note のアップロードを要求
-					await conn.RescheduleNoteDataUploadingAsync(noteId);
-
-					// 再スケジュールの場合、状態フラグは 0 に戻す
-					await conn.UpdateNoteRemoteUploadUnstickedAsync(noteId);
-
-					// 再スケジュールの場合、パージ完了フラグを解除する
-					await conn.UpdateNoteRemoteDataPurgedAsync(noteId, null);
-
-					await tran.CommitAsync();
-				}
-			}
-
-			// The sync is woken even when immediateUpload is false, so pending work is still
-			// picked up.
-			this._awakeEvent.Set();
-		}
 	}
 }

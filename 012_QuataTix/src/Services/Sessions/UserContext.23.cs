@@ -113,41 +113,5 @@ namespace QuataTix.Services.Sessions
                 }
             }
         }
-
-        /// <summary>
-        /// Reads the first eight bytes as a version and compares them with headVersion before
-        /// opening the same file as a zip archive; on a mismatch VersionMismatchException is thrown
-        /// and the archive is never read. Returns the version that was read together with the
-        /// parsed note.
-        /// </summary>
-        private async Task<Tuple<long, CardClip>> ExtractRemoteNoteFileAndVersionAsync(IStorageFile downloadedFile, long headVersion, bool checkCompatibility, CancellationToken cancellationToken)
-        {
-            long currentVersion;
-
-            using (var dataReader = new DataReader((await downloadedFile.OpenStreamForReadAsync()).AsInputStream()))
-            {
-                await dataReader.LoadAsync(sizeof(long));
-                currentVersion = dataReader.ReadInt64();
-            }
-
-            if (headVersion != currentVersion)
-            {
-                throw new VersionMismatchException();
-            }
-
-            using (var downloadedStream = await downloadedFile.OpenStreamForReadAsync())
-            using (var zipStream = new ZipArchive(downloadedStream, ZipArchiveMode.Read))
-            {
-                // GetEntry returns null when the archive has no "NB10" entry, so Open then throws
-                // instead of returning a note.
-                var fileStream = await zipStream.GetEntry("NB10").Open().AsRandomAccessStreamAsync();
-
-                // The progress callback always returns true, so reading is never stopped from
-                // here.
-                var cardClip = await noteFormatter.ReadNoteAsync(fileStream, checkCompatibility, (bytesRead, bytesTotal) => true);
-
-                return new Tuple<long, CardClip>(currentVersion, cardClip);
-            }
-        }
     }
 }

@@ -118,28 +118,5 @@ namespace QuataTix.Services.Sessions
 				return (clip);
 			}
 		}
-
-		public async Task RegisterNoteAsync(
-			StorageFile srcFile,
-			Guid dstNoteId,
-			CancellationToken cancellationToken)
-		{
-			// Registration reads from this temporary copy rather than from the source file. The
-			// copy is released in the finally block.
-			var tempFile = await _localDataRepository.CreateUserTemporaryFileAsync(".zip", cancellationToken);
-			try
-			{
-				using (var srcStream = await srcFile.OpenReadAsync())
-				using (var dstStream = await tempFile.Ref.OpenAsync(FileAccessMode.ReadWrite))
-				{
-					await srcStream.AsStream().CopyToAsync(dstStream.AsStreamForWrite());
-					await RegisterNoteAsync(dstNoteId, tempFile.Ref, cancellationToken);
-				}
-			}
-			finally
-			{
-				await tempFile.DisposeAsync();
-			}
-		}
 	}
 }

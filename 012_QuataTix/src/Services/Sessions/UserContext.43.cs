@@ -40,7 +40,7 @@ namespace QuataTix.Services.Sessions
                 // factories and the upload, so progress is reported across all of them.
                 var transferProgress = new TransferProgress(progress);
 
-                var card = await GetDocumentPageAsync(documentId, page, cancellationToken, transferProgress);
+                var card = await GetDocumentPageAsync(documentId, cancellationToken, transferProgress, page);
 
                 var thumbnailDataSet =
                     await TryGetLatestDocumentDrawnLayerDataSetForThumbnailAsync(

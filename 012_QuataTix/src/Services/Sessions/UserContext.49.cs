@@ -110,7 +110,7 @@ namespace QuataTix.Services.Sessions
             // positive generation uses the fast get for that generation.
             if (generation <= 0)
             {
-                return await TryGetFullsetDocumentAttachmentLayerAsync(documentId, page, layerType, downloadSignatures: false, cancellationToken: cancellationToken, downloadProgress: downloadProgress);
+                return await TryGetFullsetDocumentAttachmentLayerAsync(documentId, page, layerType, isImmutable: false, cancellationToken: cancellationToken, downloadProgress: downloadProgress);
             }
             return await _remoteClientService.TryFastGetDocumentAttachmentLayerAsync(_signedInUser, documentId, page, layerType, generation, cancellationToken, downloadProgress);
         }

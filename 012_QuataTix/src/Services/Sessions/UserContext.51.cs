@@ -116,7 +116,7 @@ namespace QuataTix.Services.Sessions
                     // run one at a time.
                     using (var downloadSync = this._documentAttachmentDownloadSyncContext.GetToken(new DocumentAttachmentLayerKey(documentId, page, layerType), compositeProgress, null))
                     {
-                        using (await downloadSync.Semaphore.WaitAsync(cancellationToken))
+                        using (await ConcurrentRestrictor.WaitAsync(downloadSync.Semaphore, cancellationToken))
                         {
                             // キャッシュの世代
                             var cachedGeneration = await this.TryGetDocumentAttachmentLayerGenerationAsync(documentId, page, layerType, cancellationToken);

@@ -143,9 +143,9 @@ namespace QuataTix.Services.Sessions
                         {
                             case DocumentAttachmentLayerType.ExtensionLayer:
                                 await UpdateDocumentThumbnailAsync(
+                                cancellationToken,
                                 ticket.Key.Document,
                                 ticket.Key.Page,
-                                cancellationToken,
                                 new Progress<AmountOfDataTransferred>());
                                 break;
 

@@ -1,3 +1,4 @@
+using System.Diagnostics.Contracts;
 using System;
 using System.Linq;
 using System.Runtime.ExceptionServices;

@@ -54,7 +54,7 @@ namespace QuataTix.Services.Sessions
                     // Waiting on the per-asset semaphore keeps two uploads of the same local ID
                     // from running at once, so the second one finds the RemoteId stored by the
                     // first and skips.
-                    using (await syncToken.Semaphore.WaitAsync(cancellationToken))
+                    using (await ConcurrentRestrictor.WaitAsync(syncToken.Semaphore, cancellationToken))
                     {
                         // The connection lock is released before the upload starts, so the
                         // database is not held for the length of a network transfer.
@@ -98,14 +98,10 @@ namespace QuataTix.Services.Sessions
                         int assetIndex = groupIndex;
                         // The upload callback reports the group's position in uploadingAssetGroup,
                         // captured as a local so every report for this group carries the same
-                        // index. PartialProgress is a fraction, e.g. 3 MB of 12 MB gives 0.25.
+                        // index, with the group count and the transfer percentage, e.g. 3 MB of 12 MB gives 25.
                         Guid remoteId = await _remoteClientService.UploadAssetPackageAsync(_signedInUser, package, cancellationToken, new Progress<AmountOfDataTransferred>(delegate(AmountOfDataTransferred a)
                         {
-                            syncToken.Report(new UploadProgressInfo
-                            {
-                                AssetIndex = assetIndex,
-                                PartialProgress = a.CurrentAmount / (double)a.TotalAmount
-                            });
+                            syncToken.Progress.Report(new UploadProgressInfo(uploadingAssetGroup.Count, assetIndex, a.Percentage));
                         }));
                         Log.DebugFormat(Log.Current(), "Uploaded Asset {0}({1} / {2})", item2.Description, item2.LocalId, remoteId);
                         using (SQLiteConnectionHandle handle = await _localDatabaseService.LockConnectionAsync(cancellationToken))

@@ -24,29 +24,6 @@ namespace QuataTix.Services.Sessions
     /// </summary>
     public sealed partial class UserContext : DravoNia.Foundation.IAsyncDisposable, IUserContext, IUserTemporaryFileFactory, ISignedInToken, IResourceResolver, IAssetResolver, IDocumentResolver, IDocumentPublisher
     {
-        public async Task UploadNoteBodyAsync(LocalNote localNote, CardClip cardClip, IProgress<AmountOfDataTransferred> progress, CancellationToken cancellationToken)
-        {
-            // Logs the version transition before the increment, so it reads as old → new.
-            Log.DebugFormat(Log.Current(), "Uploading Note Body {0}({1} / {2}) Version {3} → {4}", localNote.Name, localNote.LocalId, localNote.RemoteId, localNote.Version, localNote.Version + 1);
-
-            // 更新後のバージョンをノートファイルに記載（このメソッド終了時点で通信が終わっている可能性があるため）
-            localNote.Version++;
-
-            // The temporary note file is disposed after ProcessAsync finishes, so the upload must
-            // complete inside the callback while the path is still valid.
-            await Awaitables.Using(() =>
-            {
-                // 常に新規のファイルを最初から書き込む
-                return NoteFileSerializer.WriteNoteFileWithoutAssetAsync(localNote, cardClip.Cards.ToList(), SessionReservedFolderName.NoteUploadTemporary);
-            }).ProcessAsync(async file =>
-            {
-                // The version was bumped before the file was written, so the published version
-                // matches the one recorded inside the uploaded file.
-                await _notePublishConduit.PublishNoteFileAsync(file.Path, localNote.RemoteVisibility, localNote.Version, progress, cancellationToken);
-            });
-
-            Log.DebugFormat(Log.Current(), "Uploaded Note Body {0}({1} / {2})", localNote.Name, localNote.LocalId, localNote.RemoteId);
-        }
 
         /// <summary>
         /// ノート本体に含まれない添付ファイルを参照する LocalTemporaryAssetReference を列挙

@@ -79,68 +79,6 @@ namespace QuataTix.Services.Sessions
                 }
             }
         }
-
-        /// <summary>
-        /// ドキュメントのサムネイルをダウンロードして、ローカルのキャッシュに反映します。
-        /// </summary>
-        [
-            DebuggerStepThrough
-        ]
-        private async Task<StorageFile> DownloadDocumentThumbnailAsync(Document document, ThumbnailSize size, uint frameIndex, IProgress<AmountOfDataTransferred> downloadProgress, CancellationToken cancellationToken)
-        {
-            // The token is keyed by document, size and frame, so only one download for the same
-            // thumbnail runs at a time while downloads of other thumbnails proceed.
-            using (var syncToken = _documentThumbnailDownloadSyncContext.GetToken(key: new ThumbnailKey(document.LocalId, size, frameIndex), progress: downloadProgress, argumentFactory: null))
-            using (await ConcurrentRestrictor.WaitAsync(semaphore: syncToken.Semaphore, cancellationToken: cancellationToken))
-            {
-                // A caller that waited on the semaphore may find the thumbnail already saved by
-                // the previous holder and return it without downloading again.
-                var cache = await TryGetDocumentThumbnailFileCacheAsync(document, size, frameIndex, cancellationToken);
-                if (cache != null)
-                {
-                    return cache.Item1;
-                }
-
-                var thumbnailExtension = String.Empty;
-                // The downloaded image goes to a temporary file that is released when this block
-                // finishes.
-                return await Awaitables.Using(async () => await _localDataRepository.CreateUserTemporaryFileAsync(thumbnailExtension, cancellationToken))
-                    .ProcessAsync<StorageFile>(async (tempFile) =>
-                {
-                    using
-                    (
-                        var responseInfo = await _remoteDataRepository.DownloadFileAsync(path: $"/userdata/{document.Cover.Id}", destination: tempFile, downloadProgress: null, cancellationToken: cancellationToken)
-                    )
-                    using (var tempFileStream = await tempFile.OpenForReadAsync())
-                    {
-                        // With an empty extension the decoder falls back to the JPEG decoder id;
-                        // the PNG id is used only if that id is null.
-                        var source = await BitmapDecoder.CreateAsync(
-                            stream: tempFileStream,
-                            decoderId: Imaging.Pages.IsSupportedFileExtension(thumbnailExtension)
-                            ? Imaging.Pages.GetCanvasDecoderIds(thumbnailExtension)
-                            : (BitmapDecoder.JpegDecoderId as Guid?) ?? BitmapDecoder.PngDecoderId);
-                        using
-                        (
-                            var converted = await
-                                Imaging.Pages.ConvertToThumbnailAsync(bitmap: source, thumbnailSize: size.ToInt32())
-                        )
-                        using (var convertedStream = converted.AsStream().AsInputStream())
-                        {
-                            // サムネイルをローカルの一時ファイルキャッシュに保存します。
-                            await UpdateDocumentThumbnailCacheAsync(document, convertedStream.AsStreamForRead(), frameIndex, size, cancellationToken);
-                        }
-                    }
-
-                    // The result is read back through the cache lookup, so the caller gets the
-                    // file recorded in the database, or null if it could not be found.
-                    return
-                    (
-                        await TryGetDocumentThumbnailFileCacheAsync(document: document, size: size, frameIndex: frameIndex, cancellationToken: cancellationToken)
-                    )?.Item1;
-                });
-            }
-        }
         #endregion
     }
 }

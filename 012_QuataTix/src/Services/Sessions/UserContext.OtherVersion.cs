@@ -58,6 +58,22 @@ using Windows.Foundation;
 using Windows.Graphics.Display;
 using Windows.UI;
 using Windows.UI.Core;
+using System.Diagnostics;
+using Windows.Devices.Geolocation;
+using Windows.System;
+using Windows.UI.Xaml.Controls;
+using ThumbnailTuple = System.Tuple<Windows.Storage.StorageFile, long>;
+using DravoNia.UI.DX;
+using Windows.Networking.Connectivity;
+using Windows.Storage.Search;
+using QuataTix.Serializing;
+using Windows.ApplicationModel;
+using Windows.Security.Authentication.Web.Core;
+using QuataTix.Models.Cards.Imaging;
+using System.Runtime.InteropServices.WindowsRuntime;
+using Microsoft.Graphics.Canvas;
+using Windows.UI.Xaml.Media.Imaging;
+using Prism.Windows.AppModel;
 using Windows.UI.ViewManagement;
 using Windows.UI.Xaml;
 using Windows.Data.Pdf;
@@ -7302,5 +7318,801 @@ namespace QuataTix.Services.Sessions
             }
         }
 
+
+
+        public async Task<StorageFile> DownloadAssetThumbnailAsync(Asset asset,
+                ThumbnailSize size, uint frameIndex,
+                IProgress<AmountOfDataTransferred> downloadProgress,
+                CancellationToken cancellationToken)
+        {
+            return await RunDownloadAsync(async () =>
+            {
+                // Holding the download semaphore for the whole body limits concurrent downloads;
+                // its Progress reports this download's transfer.
+                using (var syncToken = await _downloadSemaphore.WaitAsync(downloadProgress, cancellationToken))
+                {
+                    // Created inside the semaphore so no temporary file exists while waiting for a
+                    // slot.
+                    var tempFile = await CreateUserTemporaryFileAsync(null, cancellationToken);
+                    try
+                    {
+                        return await RunDownloadAssetThumbnailAsync(
+                                asset, size, frameIndex, syncToken, tempFile, cancellationToken);
+                    }
+                    finally
+                    {
+                        await tempFile.FinalizeAsync();
+                    }
+                }
+            }, cancellationToken);
+        }
+
+		/// <summary>
+		/// Returns the cached preview for the asset, size and frame, or downloads it once into a
+		/// temporary file. Throws ArgumentException when the asset has no local id, and
+		/// FileNotFoundException when nothing is cached and it has no remote id.
+		/// </summary>
+		private async Task<StorageFile> DownloadAssetThumbnailFileAsync(Asset asset, ThumbnailSize size, uint frameIndex, IProgress<AmountOfDataTransferred> downloadProgress, CancellationToken cancellationToken)
+		{
+			if (asset.LocalId == Guid.Empty)
+				throw new ArgumentException();
+
+			// The token is keyed by local id, size and frame, so concurrent callers for the same
+			// key wait on one semaphore. The cache is checked again after the wait, so a file
+			// written by the earlier holder is reused.
+			using (var syncToken = _assetThumbnailDownloadSyncContext.GetToken(new ThumbnailKey(asset.LocalId, size, frameIndex), downloadProgress))
+			using (await ConcurrentRestrictor.WaitAsync(((ISemaphoreToken)syncToken).Semaphore, cancellationToken))
+			{
+				var thumbnailFile = await this.TryGetLocalAssetThumbnailFileCacheAsync(asset, size, frameIndex, cancellationToken);
+				if (thumbnailFile != null) return thumbnailFile;
+
+				if (asset.RemoteId == Guid.Empty)
+					throw new FileNotFoundException();
+
+				string thumbnailExtension = string.Empty;
+				return await Awaitables.Using<TemporaryFile>(() => _localDataRepository.CreateUserTemporaryFileAsync(thumbnailExtension, cancellationToken))
+					.ProcessAsync(async tempFile =>
+					{
+						using (var stream = await tempFile.File.OpenStreamForWriteAsync())
+						{
+							await this.WebClient.GetAsync(new Uri(WebClient.Endpoints.AssetFileThumbnail.Replace("{assetKey}", $"{asset.RemoteId}"))).CopyToAsync(stream);
+						}
+						// FailIfExists makes the rename throw if a file with this name is already
+						// there.
+						await tempFile.File.RenameAsync($"asset-{asset.LocalId}-{size}.{thumbnailExtension}", NameCollisionOption.FailIfExists);
+						return tempFile.File;
+					});
+			}
+		}
+
+
+		/// <summary>
+		/// The frame is saved as JPEG without scaling to the thumbnail area.
+		/// </summary>
+		public async Task<TemporaryFile> ComposeSmallThumbnailAsync( VideoFrame frame, ThumbnailSize size, CancellationToken cancellationToken )
+		{
+			return await Awaitables.Using( async () => await this.CreateUserTemporaryFileAsync( ".jpg", cancellationToken ) ).ProcessWithDetachableAsync( async thumbnailFile =>
+			{
+				using ( var fileStream = await thumbnailFile.Ref.Ref.OpenAsync( FileAccessMode.ReadWrite ).AsTask( cancellationToken ) )
+				{
+					await frame.composeSoftwareBitmap().SaveAsync( fileStream, BitmapEncoder.JpegEncoderId, cancellationToken );
+				}
+				return thumbnailFile.Detach();
+			} );
+		}
+
+		/// <summary>
+		/// Deletes the subject on the server only; cached subject rows are left in place.
+		/// </summary>
+		public async Task DeleteSubjectAsync(long subjectId, CancellationToken cancellationToken) {
+			await this._remoteClientService.DeleteSubjectAsync(this._signedInUser, subjectId, cancellationToken);
+		}
+
+		public async Task ExecutePublishAsync(SubmitTicket ticket, IProgress<UploadProgressInfo> progress, CancellationToken cancellationToken)
+		{
+			var uploadingAssetGroup = await this.GroupUploadingAssetsAsync(ticket.Document, cancellationToken);
+
+			await this.UploadAssetsAsync(uploadingAssetGroup, cancellationToken, new Progress<UploadProgressInfo>(info =>
+			{
+				progress.Report(new UploadProgressInfo(info.TotalItemCount + 1, info.CurrentItemIndex, info.ItemProgressPercentage));
+			}));
+
+			await Awaitables.Using(() => new AsyncDisposables()).ProcessAsync(async resources =>
+			{
+				var contentFile = resources.Add(await this.CreateTemporaryDocumentFileAsync(ticket.Document, cancellationToken));
+				var assetReference = this.PickAssetReference(ticket.Document);
+
+				var package = new SubmitUploadPackage()
+				{
+					CourseId = ticket.RemoteCourseId,
+					FrameCount = ticket.Document.Count,
+					Content = contentFile.Ref,
+					AssetReference = assetReference,
+				};
+
+				var capabilities = _signedInUser.GetCapabilities();
+				if (capabilities.IsDocumentAttachmentSupported)
+				{
+					package.Annotations = await this.CreateAnnotationUploadPackage(ticket.Document, cancellationToken);
+				}
+
+				// Without thumbnail support the array is empty, so the size check counts only the
+				// document package.
+				var thumbnails = capabilities.IsDocumentThumbnailsSupported
+					? (await ticket.Document.GetStandaloneThumbnailFilesAsync(_resourceLoader, this, this, resources, true, cancellationToken)).First().ToArray()
+					: new IStorageFile[0];
+
+				// Package.Thumbnails is still unset here, so the thumbnails are measured
+				// separately and added once. This gives the size of a single request carrying
+				// both.
+				var multipartTotalBytes = package.ToMultipartLength() + Multiparts.FromStorage(thumbnails).Item2;
+
+				// A total exactly equal to the limit also takes the split path.
+				if (multipartTotalBytes >= capabilities.LimitDocumentUploadMultipartTotalBytes)
+				{
+					// ---------------------------------------------------
+					// マルチパートの合計サイズがサーバーの許容量を超えている場合は、
+					// ドキュメントとサムネールをそれぞれのリクエストに分割する。
+					// ---------------------------------------------------
+
+					package.Thumbnails = new IStorageFile[0];
+
+					var courseId = await _remoteClientService.SubmitDocumentAsync(_signedInUser, package, cancellationToken, new Progress<AmountOfDataTransferred>(transferred =>
+					{
+						// Same last-step index as the single-request path, so the bar position
+						// does not depend on whether the upload is split.
+						progress.Report(new UploadProgressInfo(uploadingAssetGroup.Count + 1, uploadingAssetGroup.Count, transferred.Percentage));
+					}));
+
+					// Runs after the document request because it needs the courseId that request
+					// returns. It reports on the same last step, so the percentage restarts for
+					// this second request.
+					await _remoteClientService.SubmitThumbnailsAsync(_signedInUser, courseId, ticket.Document.Count, thumbnails, cancellationToken, new Progress<AmountOfDataTransferred>(transferred =>
+					{
+						progress.Report(new UploadProgressInfo(uploadingAssetGroup.Count + 1, uploadingAssetGroup.Count, transferred.Percentage));
+					}));
+
+					// Detached so that the resources block does not dispose the content file once
+					// the upload finishes.
+					contentFile.Detach();
+				}
+				else
+				{
+					// ---------------------------------------------------
+					// マルチパートの合計サイズがサーバーの許容量を超えていない場合は、
+					// ドキュメントとサムネールを同時にアップロードする。
+					// ---------------------------------------------------
+
+					package.Thumbnails = thumbnails;
+
+					var courseId = await _remoteClientService.SubmitDocumentAsync(_signedInUser, package, cancellationToken, new Progress<AmountOfDataTransferred>(transferred =>
+					{
+						progress.Report(new UploadProgressInfo(uploadingAssetGroup.Count + 1, uploadingAssetGroup.Count, transferred.Percentage));
+					}));
+
+					// Detached here as in the split path, so both paths leave the content file
+					// undisposed.
+					contentFile.Detach();
+				}
+			});
+		}
+
+
+        /// <summary>
+        /// Reads the first eight bytes as a version and compares them with headVersion before
+        /// opening the same file as a zip archive; on a mismatch VersionMismatchException is thrown
+        /// and the archive is never read. Returns the version that was read together with the
+        /// parsed note.
+        /// </summary>
+        private async Task<Tuple<long, CardClip>> ExtractRemoteNoteFileAndVersionAsync(IStorageFile downloadedFile, long headVersion, bool checkCompatibility, CancellationToken cancellationToken)
+        {
+            long currentVersion;
+
+            using (var dataReader = new DataReader((await downloadedFile.OpenStreamForReadAsync()).AsInputStream()))
+            {
+                await dataReader.LoadAsync(sizeof(long));
+                currentVersion = dataReader.ReadInt64();
+            }
+
+            if (headVersion != currentVersion)
+            {
+                throw new VersionMismatchException();
+            }
+
+            using (var downloadedStream = await downloadedFile.OpenStreamForReadAsync())
+            using (var zipStream = new ZipArchive(downloadedStream, ZipArchiveMode.Read))
+            {
+                // GetEntry returns null when the archive has no "NB10" entry, so Open then throws
+                // instead of returning a note.
+                var fileStream = await zipStream.GetEntry("NB10").Open().AsRandomAccessStreamAsync();
+
+                // The progress callback always returns true, so reading is never stopped from
+                // here.
+                var cardClip = await noteFormatter.ReadNoteAsync(fileStream, checkCompatibility, (bytesRead, bytesTotal) => true);
+
+                return new Tuple<long, CardClip>(currentVersion, cardClip);
+            }
+        }
+
+        //------------------------------
+        //
+        // PUBLIC METHODS
+        //
+        //------------------------------
+
+        public async Task PopulateDocumentPageThumbnailAsync(long documentId, int page, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
+        {
+            // Nothing is rendered or downloaded when the server does not support document
+            // attachments.
+            ServerCapabilities capabilities = _signedInUser.GetCapabilities();
+            if (!capabilities.IsDocumentAttachmentSupported) return;
+
+            // A single progress adapter is shared by the page fetch and the ink layer fetch, so
+            // both transfers report through the caller's progress.
+            TransferProgress transferProgress = new TransferProgress(progress);
+
+            var card = await GetDocumentPageAsync(documentId, page, cancellationToken, transferProgress);
+
+            IInkObjectDataSet dataSet = await TryGetLatestDocumentDrawnLayerDataSetForThumbnailAsync(card.AnnotationGadget, documentId, page, DocumentAttachmentLayerType.AnnotationLayer, cancellationToken, transferProgress);
+            // With no annotation ink there is nothing to draw over the page, so no thumbnail is
+            // produced.
+            if (dataSet == null) return;
+
+            InkLayerFactory inkLayerFactory = new DXInkLayerFactory(dataSet);
+
+            // The render goes to a temporary png file that is disposed once the callback finishes,
+            // so the callback must finish with the file before it returns.
+            await Awaitables.Using(() => CreateTemporaryFileAsync("png"))
+                .ProcessAsync(async tempFile =>
+                    {
+                        var document = await GetDocumentAsync(documentId, cancellationToken).ConfigureAwait(false);
+                        await DocumentAnnotationLayerAppearanceManager.RenderDocumentThumbnailAsync(_documentResolveService, card, document.ToImageSource(), inkLayerFactory, UseAccurateInking(), ThumbnailSize.Small, tempFile.Path, cancellationToken).ConfigureAwait(false);
+                        // The extension is set from the rendered temporary file for this page of
+                        // the document.
+                        ImageFileSerializer.SetThumbnailExtension(tempFile, (document as RemoteDocument), page);
+                    });
+        }
+
+
+        /// <summary>
+        /// Returns the cached snapshot thumbnail when one is recorded and its file exists,
+        /// otherwise renders it again. Returns null when attachments are unsupported or the
+        /// snapshot is recorded as having no thumbnail.
+        /// </summary>
+        async Task<StorageFile> GetDocumentAttachmentSnapshotThumbnail(QuataTix.Models.Documents.Document document, long snapshotId, ThumbnailSize size, uint frameIndex, IProgress<AmountOfDataTransferred> downloadProgress, CancellationToken cancellationToken)
+        {
+            if (!_signedInUser.GetCapabilities().IsDocumentAttachmentSupported) return null;
+
+            var key = new ThumbnailSnapshotKey(document.LocalId, snapshotId, size, frameIndex);
+            // The token is keyed by document, snapshot, size and frame, so concurrent requests for
+            // the same thumbnail wait here and only one of them renders or downloads it.
+            using (var syncToken = _documentSnapshotAnnotationThumbnailDownloadSyncContext.GetToken(key, downloadProgress, null))
+            using (await syncToken.Semaphore.WaitAsync(cancellationToken))
+            {
+                using (var connection = await _localDatabaseService.LockConnectionAsync(cancellationToken))
+                {
+                    // Frame index and size are compared as int because the stored columns are
+                    // integers.
+                    var ss = await connection.Connection.FindAsync<LocalDocumentSnapshotAnnotationThumbnail>(entry => entry.LocalDocumentId == document.LocalId && entry.SnapshotId == snapshotId && entry.FrameIndex == (int)frameIndex && (int)entry.ThumbnailSize == (int)size);
+                    if (ss != null)
+                    {
+                        // A record marked NotExist is a cached negative result, and it returns
+                        // null without any render attempt.
+                        if (ss.NotExist)
+                        {
+                            return null;
+                        }
+                        else
+                        {
+                            StorageFile file = await _localDataRepository.TryGetServerTemporaryAnnotationThumbnailFileAsync(document, snapshotId, ss.Extension, size, frameIndex, cancellationToken);
+                            if (file != null)
+                            {
+                                using (SQLiteTransaction transaction = await connection.BeginTransactionAsync())
+                                {
+                                    // Ensures the local document record exists for a cached file
+                                    // that is being reused.
+                                    await EnsureLocalDocumentAsync(connection.Connection, document);
+                                    await transaction.CommitAsync();
+                                }
+                                return file;
+                            }
+                            else
+                            {
+                                // The record points to a file that is gone, so the stale row is
+                                // deleted and the code falls through to regenerate the thumbnail.
+                                using (SQLiteTransaction transaction = await connection.BeginTransactionAsync())
+                                {
+                                    await connection.Connection.DeleteAsync<LocalDocumentSnapshotAnnotationThumbnail>(ss.LocalId);
+                                    await transaction.CommitAsync();
+                                }
+                            }
+                        }
+                    }
+                }
+
+                // This stays empty when there is no ink or no attachment support, and the lookup
+                // below then uses an empty extension.
+                string thumbnailExtension = string.Empty;
+
+                return await Awaitables.Using(() => CreateTemporaryFileAsync("png")).ProcessAsync(
+                    async tempFile =>
+                        {
+                            // Capabilities are read again because they may have changed while
+                            // waiting for the semaphore and the database.
+                            ServerCapabilities capabilities = _signedInUser.GetCapabilities();
+
+                            if (capabilities.IsDocumentAttachmentSupported)
+                            {
+                                var card = await GetDocumentSnapshotPageAsync(document.LocalId, snapshotId, (int)frameIndex, cancellationToken);
+
+                                IInkObjectDataSet dataSet = await TryGetLatestDocumentDrawnLayerDataSetForThumbnailAsync(card.AnnotationGadget, document.LocalId, (int)frameIndex, DocumentAttachmentLayerType.AnnotationLayer, cancellationToken, downloadProgress);
+                                if (dataSet != null)
+                                {
+                                    InkLayerFactory inkLayerFactory = new DXInkLayerFactory(dataSet);
+
+                                    await DocumentAnnotationLayerAppearanceManager.RenderDocumentThumbnailAsync(_documentResolveService, card, document.ToImageSource(), inkLayerFactory, UseAccurateInking(), size, tempFile.Path, cancellationToken).ConfigureAwait(false);
+                                    thumbnailExtension = ImageFileSerializer.GetThumbnailExtension(tempFile, document as RemoteDocument, (int)frameIndex);
+                                }
+                            }
+
+                            // The rendered result is fetched back through the repository by
+                            // extension, and nothing is returned when it cannot be found there.
+                            var file = await _localDataRepository.TryGetServerTemporaryAnnotationThumbnailFileAsync(document, snapshotId, thumbnailExtension, size, frameIndex, cancellationToken).ConfigureAwait(false);
+                            if (file != null)
+                            {
+                                // The database lock is taken again here because the earlier lock
+                                // was released before rendering began.
+                                using (var connection = await _localDatabaseService.LockConnectionAsync(cancellationToken))
+                                using (SQLiteTransaction transaction = await connection.BeginTransactionAsync())
+                                {
+                                    await EnsureLocalDocumentAsync(connection.Connection, document).ConfigureAwait(false);
+                                    await transaction.CommitAsync();
+                                }
+                                return file;
+                            }
+                            return null;
+                        });
+            }
+        }
+
+
+		// Note を即時にアップロード再スケジューリング
+		public async Task RescheduleDataUploadingAsync(Guid noteId, CardClip cardClip, bool immediateUpload, CancellationToken cancellationToken)
+		{
+			if (immediateUpload)
+			{
+				using (var connHandle = await this._localDatabaseService.LockConnectionAsync(cancellationToken))
+				using (var tran = await connHandle.BeginTransactionAsync())
+				{
+					var conn = connHandle.Connection;
+
+					// 依存アセットのアップロードを先に要求
+					var assetIds = conn.SelectNoteAssets(noteId).Select(link => link.AssetId).ToList();
+					// Assets are rescheduled before the note so the note is never queued for
+					// upload ahead of the images it refers to.
+					foreach (var assetId in assetIds)
+					{
+						await conn.RescheduleAssetDataUploadingAsync(assetId);
+					}
+
+					// Note のアップロードを要求
+					await conn.RescheduleNoteDataUploadingAsync(noteId);
+
+					// 再スケジュールの場合、状態フラグは 0 に戻す
+					await conn.UpdateNoteRemoteUploadUnstickedAsync(noteId);
+
+					// 再スケジュールの場合、パージ完了フラグを解除する
+					await conn.UpdateNoteRemoteDataPurgedAsync(noteId, null);
+
+					await tran.CommitAsync();
+				}
+			}
+
+			// The sync is woken even when immediateUpload is false, so pending work is still
+			// picked up.
+			this._awakeEvent.Set();
+		}
+
+
+
+		/// <summary>
+		/// ユーザ情報が異なる等や、コースリストに更新されたサブジェクト情報があれば、ローカルDBを更新します。
+		/// </summary>
+		private async Task<KeyValuePair<LocalSubject, bool>> ResolveSubjectAsync(RemoteSubject remoteSubject, SQLiteConnection connection)
+		{
+			// A subject is local per server and per user: the same RemoteId under another server
+			// URI or user serial is a separate row.
+			var localSubject = await connection
+				.FindAsync<Models.LocalSubject>(entry =>
+					(entry.RemoteId == remoteSubject.SubjectId) &&
+					(entry.ServerUri == this._signedInUser.ServerInformation.UriString) &&
+					(entry.UserSerial == this._signedInUser.PersonalUser.Id));
+				
+			if (localSubject == null)
+			{
+				localSubject = new LocalSubject() {
+					LocalId = Guid.NewGuid(),
+					RemoteId = remoteSubject.SubjectId,
+					Name = remoteSubject.SubjectName,
+					ServerUri = this._signedInUser.ServerInformation.UriString,
+					UserSerial = this._signedInUser.PersonalUser.Id,
+				};
+				await connection.InsertAsync(localSubject);
+				// The bool is true when the local database was written (insert or rename) and
+				// false when nothing changed.
+				return new KeyValuePair<LocalSubject, bool>(localSubject, true);
+			}
+			else
+			{
+				// Only the name is synchronised; other fields of an existing row are left as
+				// stored.
+				if (localSubject.Name != remoteSubject.SubjectName)
+				{
+					localSubject.Name = remoteSubject.SubjectName;
+					await connection.UpdateAsync(localSubject);
+					return new KeyValuePair<LocalSubject, bool>(localSubject, true);
+				}
+				else
+				{
+					return new KeyValuePair<LocalSubject, bool>(localSubject, false);
+				}
+			}
+		}
+
+
+		/// <summary>
+		/// Same matching and result rules as ResolveSubjectAsync, applied to user groups.
+		/// </summary>
+		private async Task<KeyValuePair<LocalUserGroup, bool>> ResolveUserGroupAsync(RemoteUserGroup remoteUserGroup, SQLiteConnection connection)
+		{
+			var localUserGroup = await connection
+				.FindAsync<Models.LocalUserGroup>(entry =>
+					(entry.RemoteId == remoteUserGroup.UserGroupId) &&
+					(entry.ServerUri == this._signedInUser.ServerInformation.UriString) &&
+					(entry.UserSerial == this._signedInUser.PersonalUser.Id));
+				
+			if (localUserGroup == null)
+			{
+				localUserGroup = new LocalUserGroup() {
+					LocalId = Guid.NewGuid(),
+					RemoteId = remoteUserGroup.UserGroupId,
+					Name = remoteUserGroup.UserGroupName,
+					ServerUri = this._signedInUser.ServerInformation.UriString,
+					UserSerial = this._signedInUser.PersonalUser.Id,
+				};
+				await connection.InsertAsync(localUserGroup);
+				return new KeyValuePair<LocalUserGroup, bool>(localUserGroup, true);
+			}
+			else
+			{
+				if (localUserGroup.Name != remoteUserGroup.UserGroupName)
+				{
+					localUserGroup.Name = remoteUserGroup.UserGroupName;
+					await connection.UpdateAsync(localUserGroup);
+					return new KeyValuePair<LocalUserGroup, bool>(localUserGroup, true);
+				}
+				else
+				{
+					return new KeyValuePair<LocalUserGroup, bool>(localUserGroup, false);
+				}
+			}
+		}
+
+        public async Task<StorageFile> GetDocumentAnnotationThumbnailAsync(Document document, ThumbnailSize size, uint frameIndex, IProgress<AmountOfDataTransferred> downloadProgress, CancellationToken cancellationToken)
+        {
+            return await RunDownloadAsync<StorageFile>(async () =>
+            {
+                // The synchronization token stays held for the whole download and database update,
+                // and server progress is reported through it.
+                using var syncToken = await _synchronizationService.TrySynchronizeIndefinitelyAsync<AmountOfDataTransferred>(downloadProgress, cancellationToken).ConfigureAwait(false);
+                // A null token means synchronization could not be obtained, which is surfaced to
+                // the caller as cancellation.
+                if (syncToken == null) throw new OperationCanceledException();
+
+                string? thumbnailExtension = null;
+
+                async Task<StorageFile> DownloadIntoAsync(TemporaryFile tempFile)
+                {
+                    // Download latest data from the server into the temporary file.
+                    using var response = await _remoteClientService.TryDownloadDocumentAnnotationThumbnailAsync(_signedInUser!, document.RemoteId!, size, frameIndex, tempFile.Ref, cancellationToken, syncToken.Progress);
+
+                    if (response == null)
+                    {
+                        using var connection2 = await _localDatabaseService.LockConnectionAsync(cancellationToken);
+                        using var transaction2 = await connection2.BeginTransactionAsync();
+                        await EnsureLocalDocumentAsync(connection2.Connection, document);
+                        // When the server sends no data, the entry is still recorded with an empty
+                        // extension, generation 0 and the flag set, so the absence is stored
+                        // locally.
+                        await EnsureLocalDocumentAnnotationThumbnailAsync(connection2.Connection, document, size, frameIndex, string.Empty, 0, true);
+                        await transaction2.CommitAsync();
+
+                        return null;
+                    }
+
+                    if (response.Headers.TryGetExtensionFromContentDisposition(out var extension)) thumbnailExtension = extension;
+                    // A missing generation header is stored as 0.
+                    if (!TryGetDocumentGenerationFromContentDisposition(response.Headers, out var lastModified)) lastModified = 0;
+
+                    using var connection = await _localDatabaseService.LockConnectionAsync(cancellationToken);
+                    // The record and the file move share one transaction, which is committed only
+                    // after the move, so a failed move leaves the record uncommitted.
+                    using var transaction = await connection.BeginTransactionAsync();
+
+                    // Move the downloaded thumbnail to the annotation thumbnail folder.
+
+                    await EnsureLocalDocumentAsync(connection.Connection, document);
+                    await EnsureLocalDocumentAnnotationThumbnailAsync(connection.Connection, document, size, frameIndex, thumbnailExtension!, lastModified, false);
+                    var temporaryFilePath = await _localDataRepository.OverwriteAnnotationThumbnailFileToTemporaryFileAsync(document, tempFile.Ref, thumbnailExtension!, size, frameIndex, cancellationToken);
+
+                    await transaction.CommitAsync();
+
+                    // Detaching hands the file to the caller so that disposing the temporary file
+                    // does not remove it.
+                    return tempFile.Detach();
+                }
+
+                var temporaryFile = _temporaryFileService.CreateFile();
+                // The temporary file is disposed on every path, including the no-data return and
+                // exceptions.
+                await using var _ = temporaryFile.ConfigureAwait(false);
+                return await DownloadIntoAsync(temporaryFile);
+            }, cancellationToken);
+        }
+
+
+		public async Task RegisterNoteAsync(
+			StorageFile srcFile,
+			Guid dstNoteId,
+			CancellationToken cancellationToken)
+		{
+			// Registration reads from this temporary copy rather than from the source file. The
+			// copy is released in the finally block.
+			var tempFile = await _localDataRepository.CreateUserTemporaryFileAsync(".zip", cancellationToken);
+			try
+			{
+				using (var srcStream = await srcFile.OpenReadAsync())
+				using (var dstStream = await tempFile.Ref.OpenAsync(FileAccessMode.ReadWrite))
+				{
+					await srcStream.AsStream().CopyToAsync(dstStream.AsStreamForWrite());
+					await RegisterNoteAsync(dstNoteId, tempFile.Ref, cancellationToken);
+				}
+			}
+			finally
+			{
+				await tempFile.DisposeAsync();
+			}
+		}
+
+        /// <summary>
+        /// このドキュメント書類のページ注釈層に指定されたフレームインデックスのサムネイルをリモートサーバーから取得します。
+        /// </summary>
+        /// <remarks>
+        /// ダウンロードしたサムネールはキャッシュに保存され、ローカルストレージに保存して、このユーザーコンテキストを終了した後も再利用できるようにします。
+        /// </remarks>
+        /// <param name="document">サムネイルを参照するドキュメント書類。</param>
+        /// <param name="size">参照のヒントとして使用されるサムネイルのサイズ。</param>
+        /// <param name="frameIndex">予め生成されたフレームのインデックス。</param>
+        /// <param name="downloadProgress">ダウンロード転送進行状況を報告する進行状況トラッカー。</param>
+        /// <param name="cancellationToken">操作をキャンセルするキャンセル トークン。</param>
+        /// <returns>ダウンロードしたサムネイル画像の一時ファイルを表すストレージ ファイルを返す非同期タスク。</returns>
+        public async Task<StorageFile> TryDownloadDocumentAnnotationThumbnailAsync(SubmittedDocumentInfo document, ThumbnailSize size, uint frameIndex, IProgress<AmountOfDataTransferred> downloadProgress, CancellationToken cancellationToken)
+        {
+            return await RunDownloadAsync(async () =>
+            {
+                var thumbnailExtension = string.Empty;
+
+                // The file is created without an extension because the real extension is only
+                // known from the response headers.
+                using (var tempFile = await this.CreateUserTemporaryFileAsync(string.Empty, cancellationToken))
+                {
+                    // リモートサーバーにクエリして書類の注釈レイヤーを取得します。
+                    using (var res = await _remoteClientService.TryDownloadDocumentAnnotationThumbnailAsync(this._signedInUser, document.Document.RemoteId, size, frameIndex, tempFile.Ref, cancellationToken, downloadProgress))
+                    {
+                        if (res == null)
+                        {
+                            // 404 は書類が参照されていないかもしれず、これは有効なケースです。
+                            // サムネイルが存在しないことをローカル データベースに記録します。
+                            using (var connection = await _localDatabaseService.LockConnectionAsync(cancellationToken))
+                            using (var transaction = await connection.BeginTransactionAsync())
+                            {
+                                // The document row is ensured first because the thumbnail row is
+                                // recorded against this document.
+                                await this.EnsureLocalDocumentAsync(connection.Connection, document.Document);
+                                // An empty extension with generation 0 marks that the server has
+                                // no thumbnail for this frame; the row is marked not existing,
+                                // which keeps later lookups from asking the server again.
+                                await this.EnsureLocalDocumentAnnotationThumbnailAsync(connection.Connection, document.Document, size, frameIndex, string.Empty, 0, notExist: true);
+                                await transaction.CommitAsync();
+                            }
+                            return null;
+                        }
+
+                        // 最新の注釈レイヤー ID の一時ファイルを削除せずに保持するローカル データベースのトランザクションを作成します。
+
+                        // HTTP 応答から保存ファイルの拡張子を設定します。
+                        string extension;
+                        // If the header gives no extension, the empty string set above is kept and
+                        // the file is stored without one.
+                        if (HttpAccessExtension.TryGetExtensionFromContentDisposition(res.Headers, out extension))
+                            thumbnailExtension = extension;
+
+                        long generation;
+                        // When the header carries no generation, 0 is stored. A later thumbnail
+                        // that does report a generation is then compared against 0.
+                        if (!TryGetDocumentGenerationFromContentDisposition(res.Headers, out generation))
+                            generation = 0;
+
+                        using (var connection = await _localDatabaseService.LockConnectionAsync(cancellationToken))
+                        using (var transaction = await connection.BeginTransactionAsync())
+                        {
+                            // The document row is ensured again in this new transaction, because
+                            // the 404 branch above returned before reaching here.
+                            await this.EnsureLocalDocumentAsync(connection.Connection, document.Document);
+                            await this.EnsureLocalDocumentAnnotationThumbnailAsync(connection.Connection, document.Document, size, frameIndex, thumbnailExtension, generation, notExist: false);
+                            // The move runs inside the transaction, so a failed move or commit
+                            // leaves no database row pointing to a missing file.
+                            await _localDataRepository.OverwriteAnnotationThumbnailFileToTemporaryFileAsync(document.Document, tempFile.Ref, thumbnailExtension, size, frameIndex, cancellationToken);
+                            await transaction.CommitAsync();
+                            // Detach hands the file to the caller so the using block does not
+                            // delete it. This runs only after the commit succeeds, so if any
+                            // earlier step throws, the temporary file is still cleaned up.
+                            return tempFile.Detach();
+                        }
+                    }
+                }
+            }, cancellationToken);
+        }
+
+        /// <summary>
+        /// Returns a thumbnail file for one frame of the document at the given size. Immutable
+        /// documents go through a separate path; all others are downloaded, recorded in the local
+        /// database and moved into the thumbnail cache.
+        /// </summary>
+        public async Task<StorageFile> RequestDocumentThumbnailFileAsync(Document document, ThumbnailSize size, UInt32 frameIndex, bool isImmutable, IProgress<AmountOfDataTransferred> downloadProgress, CancellationToken cancellationToken)
+        {
+            if (isImmutable)
+            {
+                return await GetImmutableDocumentThumbnailFileAsync(document, size, frameIndex, cancellationToken, downloadProgress);
+            }
+
+            return await RunDownloadAsync(async () =>
+            {
+                // The download and the database work run while the remote client's synchronize
+                // token is held, and download progress is reported through that token.
+                using (var syncToken = _remoteClientService.Synchronize())
+                {
+                    String thumbnailExtension;
+                    Int64 thumbnailGeneration;
+                    using (var temporaryFile = CreateTemporaryFile())
+                    using (var response = await _remoteClientService.DownloadDocumentThumbnailAsync(_signedInUser, document.RemoteId, size, frameIndex, temporaryFile.Ref, cancellationToken, syncToken.Progress))
+                    {
+                        // KEEP: This is a temporary hack to support to use '.image' instead of '.pdf'.
+                        if (response.Headers.TryGetExtensionFromContentDisposition(out thumbnailExtension))
+                        {
+                            // The extension is kept in a field, so when the reply carries no
+                            // extension the value from an earlier download is reused.
+                            _thumbnailExtension = thumbnailExtension;
+                        }
+
+                        if (!TryGetDocumentGenerationFromContentDisposition(response.Headers, out thumbnailGeneration))
+                        {
+                            // A reply without a generation in its headers is recorded as
+                            // generation 0.
+                            thumbnailGeneration = 0;
+                        }
+
+                        // The database rows and the moved file are handled under one locked
+                        // connection and transaction, so the transaction only commits after the
+                        // file has been moved.
+                        using (var handle = await _localDatabaseService.LockConnectionAsync(cancellationToken))
+                        using (var transaction = await handle.BeginTransactionAsync())
+                        {
+                            // Ensure the document exists.
+                            await EnsureLocalDocumentAsync(handle.Connection, document);
+
+                            // Update the thumbnail.
+                            await EnsureLocalDocumentThumbnailAsync(handle.Connection, document, size, frameIndex, _thumbnailExtension, thumbnailGeneration);
+
+                            // Make the downloaded PDF as a thumbnail.
+                            await _localDataRepository.MoveToDocumentThumbnailFolderAsync(document, temporaryFile.Ref, _thumbnailExtension, size, frameIndex, cancellationToken);
+
+                            // Commit the changes.
+                            await transaction.CommitAsync();
+
+                            // The downloaded files should be the temporary files.
+                            return temporaryFile.Detach();
+                        }
+                    }
+                }
+            }, cancellationToken);
+        }
+
+
+        /// <summary>
+        /// ドキュメントのサムネイルをダウンロードして、ローカルのキャッシュに反映します。
+        /// </summary>
+        [
+            DebuggerStepThrough
+        ]
+        private async Task<StorageFile> DownloadDocumentThumbnailAsync(Document document, ThumbnailSize size, uint frameIndex, IProgress<AmountOfDataTransferred> downloadProgress, CancellationToken cancellationToken)
+        {
+            // The token is keyed by document, size and frame, so only one download for the same
+            // thumbnail runs at a time while downloads of other thumbnails proceed.
+            using (var syncToken = _documentThumbnailDownloadSyncContext.GetToken(key: new ThumbnailKey(document.LocalId, size, frameIndex), progress: downloadProgress, argumentFactory: null))
+            using (await ConcurrentRestrictor.WaitAsync(semaphore: syncToken.Semaphore, cancellationToken: cancellationToken))
+            {
+                // A caller that waited on the semaphore may find the thumbnail already saved by
+                // the previous holder and return it without downloading again.
+                var cache = await TryGetDocumentThumbnailFileCacheAsync(document, size, frameIndex, cancellationToken);
+                if (cache != null)
+                {
+                    return cache.Item1;
+                }
+
+                var thumbnailExtension = String.Empty;
+                // The downloaded image goes to a temporary file that is released when this block
+                // finishes.
+                return await Awaitables.Using(async () => await _localDataRepository.CreateUserTemporaryFileAsync(thumbnailExtension, cancellationToken))
+                    .ProcessAsync<StorageFile>(async (tempFile) =>
+                {
+                    using
+                    (
+                        var responseInfo = await _remoteDataRepository.DownloadFileAsync(path: $"/userdata/{document.Cover.Id}", destination: tempFile, downloadProgress: null, cancellationToken: cancellationToken)
+                    )
+                    using (var tempFileStream = await tempFile.OpenForReadAsync())
+                    {
+                        // With an empty extension the decoder falls back to the JPEG decoder id;
+                        // the PNG id is used only if that id is null.
+                        var source = await BitmapDecoder.CreateAsync(
+                            stream: tempFileStream,
+                            decoderId: Imaging.Pages.IsSupportedFileExtension(thumbnailExtension)
+                            ? Imaging.Pages.GetCanvasDecoderIds(thumbnailExtension)
+                            : (BitmapDecoder.JpegDecoderId as Guid?) ?? BitmapDecoder.PngDecoderId);
+                        using
+                        (
+                            var converted = await
+                                Imaging.Pages.ConvertToThumbnailAsync(bitmap: source, thumbnailSize: size.ToInt32())
+                        )
+                        using (var convertedStream = converted.AsStream().AsInputStream())
+                        {
+                            // サムネイルをローカルの一時ファイルキャッシュに保存します。
+                            await UpdateDocumentThumbnailCacheAsync(document, convertedStream.AsStreamForRead(), frameIndex, size, cancellationToken);
+                        }
+                    }
+
+                    // The result is read back through the cache lookup, so the caller gets the
+                    // file recorded in the database, or null if it could not be found.
+                    return
+                    (
+                        await TryGetDocumentThumbnailFileCacheAsync(document: document, size: size, frameIndex: frameIndex, cancellationToken: cancellationToken)
+                    )?.Item1;
+                });
+            }
+        }
+
+        public async Task UploadNoteBodyAsync(LocalNote localNote, CardClip cardClip, IProgress<AmountOfDataTransferred> progress, CancellationToken cancellationToken)
+        {
+            // Logs the version transition before the increment, so it reads as old → new.
+            Log.DebugFormat(Log.Current(), "Uploading Note Body {0}({1} / {2}) Version {3} → {4}", localNote.Name, localNote.LocalId, localNote.RemoteId, localNote.Version, localNote.Version + 1);
+
+            // 更新後のバージョンをノートファイルに記載（このメソッド終了時点で通信が終わっている可能性があるため）
+            localNote.Version++;
+
+            // The temporary note file is disposed after ProcessAsync finishes, so the upload must
+            // complete inside the callback while the path is still valid.
+            await Awaitables.Using(() =>
+            {
+                // 常に新規のファイルを最初から書き込む
+                return NoteFileSerializer.WriteNoteFileWithoutAssetAsync(localNote, cardClip.Cards.ToList(), SessionReservedFolderName.NoteUploadTemporary);
+            }).ProcessAsync(async file =>
+            {
+                // The version was bumped before the file was written, so the published version
+                // matches the one recorded inside the uploaded file.
+                await _notePublishConduit.PublishNoteFileAsync(file.Path, localNote.RemoteVisibility, localNote.Version, progress, cancellationToken);
+            });
+
+            Log.DebugFormat(Log.Current(), "Uploaded Note Body {0}({1} / {2})", localNote.Name, localNote.LocalId, localNote.RemoteId);
+        }
     }
 }

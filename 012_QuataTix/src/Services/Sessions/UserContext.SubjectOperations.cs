@@ -13,12 +13,6 @@ using Windows.UI.Xaml.Media.Imaging;
  
 namespace QuataTix.Services.Sessions {
 	partial class UserContext {
-		/// <summary>
-		/// Deletes the subject on the server only; cached subject rows are left in place.
-		/// </summary>
-		public async Task DeleteSubjectAsync(long subjectId, CancellationToken cancellationToken) {
-			await this._remoteClientService.DeleteSubjectAsync(this._signedInUser, subjectId, cancellationToken);
-		}
 
 		/// <summary>
 		/// Suggestions come from the server for the given group and are returned without local

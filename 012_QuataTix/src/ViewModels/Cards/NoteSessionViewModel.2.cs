@@ -242,10 +242,6 @@ namespace QuataTix.ViewModels.Cards
                 {
                     this.IsDataLoading = false;
                 }
-
-                // The viewbox is refit once, after every card has been added. This step is skipped
-                // if adding throws.
-                this.Data.UpdateViewbox();
             }
         }
     }

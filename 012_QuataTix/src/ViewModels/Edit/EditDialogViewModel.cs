@@ -735,9 +735,6 @@ namespace QuataTix.ViewModels.Edit
             {
                 _knownCardScreenRect = knownCardScreenRect;
                 _noteSessionViewModel = noteSessionViewModel;
-                // Reads noteSessionViewModel.Connection, so noteSessionViewModel must not be null.
-                _trajectoryPointerViewViewModel.Setup(knownCardScreenRect, noteSessionViewModel.Connection);
-
                 // Scheduled on the UI thread so OnShown runs after the current dispatch, once the
                 // dialog is showing.
                 _showing = DravoNia.Foundation.UIThreadDispatcher.Schedule(OnShown);

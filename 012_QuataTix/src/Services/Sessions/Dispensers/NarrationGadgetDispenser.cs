@@ -29,7 +29,7 @@ namespace QuataTix.Services.Sessions.Dispensers
             var asset = await _userTransaction.RegisterAndMoveToLocalAssetFolderAsync(file, "narration", cancellationToken);
 
             // Variant 0 is the only variant ever created for narration.
-            var assetFile = new AssetFile(asset, variant: 0, isVirtualized: false);
+            var assetFile = new AssetFile(asset, frameIndex: 0, hasThumbnail: false);
             var g = new NarrationGadget()
             {
                 NarrationFile = assetFile,

@@ -1,3 +1,4 @@
+using System;
 using DravoNia.Foundation;
 using QuataTix.Models.Assets;
 using System.Threading;
@@ -33,7 +34,7 @@ namespace QuataTix.Services.Sessions.Dispensers
                 {
                     return await _userContext.BeginTransactionAsync(_localNoteId, cancellationToken);
                 })
-                .ProcessWithDetachableAsync(async (a) =>
+                .ProcessWithDetachableAsync<IPdfPageCardDispenser>(async (a) =>
                 {
                     var document = await Windows.Data.Pdf.PdfDocument
                         .LoadFromFileAsync(file)

@@ -122,7 +122,7 @@ namespace QuataTix.Services.Sessions.Dispensers
             else
             {
                 return await _userTransaction
-                    .RegisterLocalAssetFileAsync(file, cancellationToken: cancellationToken);
+                    .RegisterLocalAssetFileAsync(file, null, cancellationToken);
             }
         }
 
@@ -146,7 +146,7 @@ namespace QuataTix.Services.Sessions.Dispensers
             // 1280 by 960 canvas, and the drawing layer is sized from it.
             var canvasSize = new Windows.Foundation.Size(properties.Width, properties.Height);
             var author = UserAuthorExtension.ToTag(_userTransaction.SignedInUser.PersonalUser);
-            var assetFile = new AssetFile(asset);
+            var assetFile = new AssetFile(asset, 0, true);
 
             var fileName = await _userTransaction.TryGetAssetThumbnailExtension(
                 asset, ThumbnailSize.Small, 0);
@@ -207,7 +207,7 @@ namespace QuataTix.Services.Sessions.Dispensers
             var asset = await PrepareAssetAsync(
                 file, isTemporaryFile, cancellationToken);
             var author = UserAuthorExtension.ToTag(_userTransaction.SignedInUser.PersonalUser);
-            var assetFile = new AssetFile(asset);
+            var assetFile = new AssetFile(asset, 0, true);
 
             assetFile.Add(
                 ThumbnailSize.Small,
