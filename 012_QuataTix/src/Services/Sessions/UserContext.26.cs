@@ -85,27 +85,16 @@ namespace QuataTix.Services.Sessions
                         }
                         else
                         {
-                            await RunDownloadAsync(async () =>
+                            // Read without the compatibility check, like the local file above, so that a
+                            // note this version cannot open can still be copied.
+                            await RunDownloadAsync(() => Awaitables.Using(() => _localDataRepository.CreateUserTemporaryFileAsync(".zip", cancellationToken)).ProcessAsync(async tempFile =>
                             {
-                                using (var remoteHandle = await _remoteDataSpoolService.LockSpoolAsync(cancellationToken))
+                                using (await _remoteClientService.DownloadNoteAsync(_signedInUser, noteCourseView.RemoteNoteId, tempFile.Ref, cancellationToken, downloadProgress))
                                 {
-                                    // The same head version is passed for all three version
-                                    // fields, so the request names exactly that one version.
-                                    var key = new RemoteDataUniqueKey(
-                                        RemoteContentKind.Note,
-                                        noteCourseView.RemoteNoteId,
-                                        headVersion,
-                                        headVersion, headVersion);
-                                    await _remoteClientService.GetNoteFileWithSpoolAsync(remoteHandle, key, downloadProgress, cancellationToken);
-                                    StorageFile remoteFile = remoteHandle.Cache.GetNextFile();
-                                    await this.ReadAndWriteNoteFileWithoutCheckCompatibilityAsync(remoteFile, copy.LocalId, cancellationToken);
-                                    // The spooled file is cleared only after its content has been
-                                    // written into the copy, so the spool cache does not keep the
-                                    // download.
-                                    remoteHandle.Cache.ClearFiles();
-                                    await remoteHandle.Cache.ClearCacheAsync();
+                                    var clip = (await _DownloadCardClipAsync(tempFile.Ref, headVersion, false, cancellationToken)).Item2;
+                                    await SaveNoteFileAsync(handle.Connection, copy.LocalId, clip, cancellationToken);
                                 }
-                            }, cancellationToken);
+                            }), cancellationToken);
                         }
                     }
                     // The commit comes after the file is written, so a failed copy or download

@@ -23,9 +23,10 @@ namespace QuataTix.Services.Sessions
 		{
 			await RunDownloadAsync(async () =>
 			{
-				// Holding the download lock for the whole fetch keeps concurrent synchronizations
-				// from writing the same document at once.
-				using (var lockDownload = await this._localDatabaseService.LockDownloadAsync(cancellationToken))
+				// Holding the document's download token for the whole fetch keeps concurrent
+				// synchronizations from writing the same document at once.
+				using (var lockDownload = this._documentDownloadSyncContext.GetToken(documentId, downloadProgress))
+				using (await ConcurrentRestrictor.WaitAsync(lockDownload.Semaphore, cancellationToken))
 				{
 					await PrepareLocalDocumentAsync(lockDownload, documentId, documentId.ToString(), cancellationToken);
 				};
@@ -44,7 +45,7 @@ namespace QuataTix.Services.Sessions
 					// The Content-Disposition extension replaces the one guessed from the document
 					// id, so the stored file keeps the real type; without that header the id
 					// string stays as the extension.
-					if (res.Headers.TryGetExtensionFromContentDisposition(out downloadedExt)) documentlExtension = downloadedExt;
+					if (HttpAccessExtension.TryGetExtensionFromContentDisposition(res.Headers, out downloadedExt)) documentlExtension = downloadedExt;
 					// The body is read only to count its frames for the record.
 					var clip = await this.DeserializeDocumentBodyAsync(tempFile.Ref, cancellationToken);
 					await this.StoreDocumentFileAsync(documentId, documentlExtension, clip.Count, tempFile.Ref, cancellationToken);

@@ -54,7 +54,7 @@ namespace QuataTix.Services.Sessions
 
                         // The temporary file is removed on disposal unless it is detached, so a
                         // failed or cancelled download leaves nothing behind.
-                        return await Awaitables.Using(() => TemporaryFile.Create(".json"))
+                        return await Awaitables.Using(() => CreateUserTemporaryFileAsync(".json", cancellationToken))
                             .ProcessAsync(async tempFile =>
                             {
                                 // ドキュメントをダウンロードして
@@ -63,7 +63,7 @@ namespace QuataTix.Services.Sessions
                                     string extension;
                                     // The extension is taken from the response before the document
                                     // is recorded, so the stored record carries it.
-                                    if (response.Headers.TryGetExtensionFromContentDisposition(out extension))
+                                    if (HttpAccessExtension.TryGetExtensionFromContentDisposition(response.Headers, out extension))
                                     {
                                         document.Extension = extension;
                                     }

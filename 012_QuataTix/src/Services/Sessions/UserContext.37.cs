@@ -36,10 +36,11 @@ namespace QuataTix.Services.Sessions
             // request that is already cancelled allocates nothing.
             cancellationToken.ThrowIfCancellationRequested();
 
-            // The sync token follows the caller's cancellation token, and its progress is what the
-            // download reports to.
-            using (var syncToken = new SyncToken(cancellationToken))
-            using (var tempFile = _localDatabaseService.CreateTemporaryFile())
+            // Calls for the same document share one token, and its progress is what the download
+            // reports to.
+            using (var syncToken = _documentDownloadSyncContext.GetToken(document.Document.RemoteId, downloadProgress))
+            using (await ConcurrentRestrictor.WaitAsync(syncToken.Semaphore, cancellationToken))
+            return await Awaitables.Using(() => CreateUserTemporaryFileAsync(".json", cancellationToken)).ProcessAsync(async tempFile =>
             {
                 // download the document to temporary file.
                 using (var responseInfo = await _remoteClientService.DownloadDocumentAsync(_signedInUser, document.Document.RemoteId, tempFile.Ref, cancellationToken, syncToken.Progress))
@@ -48,7 +49,7 @@ namespace QuataTix.Services.Sessions
                     // The extension is only overwritten when the response names one in its
                     // Content-Disposition header. Otherwise the document keeps whatever extension
                     // it already had.
-                    if (responseInfo.Headers.TryGetExtensionFromContentDisposition(out extension))
+                    if (HttpAccessExtension.TryGetExtensionFromContentDisposition(responseInfo.Headers, out extension))
                     {
                         document.Document.Extension = extension;
                     }
@@ -78,7 +79,7 @@ namespace QuataTix.Services.Sessions
                         return stamp;
                     }
                 }
-            }
+            });
         }
 
         /// <summary>

@@ -80,7 +80,7 @@ namespace QuataTix.Services.Sessions
                                 return _localDataRepository.CreateUserTemporaryFileAsync(thumbnailExtension, cancellationToken);
                             }).ProcessAsync(async tempFile =>
                             {
-                                return await _documentThumbnailsOperationService.GenerateThumbnailBySharedStorageAccessAsync(tempFile.File, directUrl, cancellationToken);
+                                return await DownloadDocumentThumbnailAsync(document.Document, size, frameIndex, directUrl, document.DirectThumbnailUrls.Generation, tempFile, syncToken, cancellationToken);
                             });
                         }
                         catch (OperationCanceledException)
@@ -103,8 +103,36 @@ namespace QuataTix.Services.Sessions
                     return _localDataRepository.CreateUserTemporaryFileAsync(thumbnailExtension2, cancellationToken);
                 }).ProcessAsync(async tempFile =>
                 {
-                    return await _documentThumbnailsOperationService.GenerateThumbnailByReadDocumentTransferAsync(tempFile.File, document.Document, size, frameIndex, cancellationToken);
+                    return await DownloadDocumentThumbnailAsync(document.Document, size, frameIndex, null, remoteDocumentChangeCount ?? 0, tempFile, syncToken, cancellationToken);
                 });
+            }
+        }
+
+        /// <summary>
+        /// Downloads one thumbnail frame into tempFile, from the direct link when one is given,
+        /// else from the server, and caches it under the generation that the response names, or
+        /// else the one passed in.
+        /// </summary>
+        private async Task<StorageFile> DownloadDocumentThumbnailAsync(Document document, ThumbnailSize size, uint frameIndex, string directUrl, long generation, TemporaryFile tempFile, IProgressSemaphoreToken<AmountOfDataTransferred> syncToken, CancellationToken cancellationToken)
+        {
+            using (var response = directUrl != null
+                ? await _remoteClientService.DirectDownloadAsync(directUrl, tempFile.Ref, cancellationToken, syncToken.Progress)
+                : await _remoteClientService.DownloadDocumentThumbnailAsync(_signedInUser, document.RemoteId, size, frameIndex, tempFile.Ref, cancellationToken, syncToken.Progress))
+            using (var connection = await _localDatabaseService.LockConnectionAsync(cancellationToken))
+            using (var transaction = await connection.BeginTransactionAsync())
+            {
+                long responseGeneration;
+                if (TryGetDocumentGenerationFromContentDisposition(response.Headers, out responseGeneration))
+                {
+                    generation = responseGeneration;
+                }
+                // The cache names the file by its type and returns that type, which the row records.
+                var extension = await _localDataRepository.MoveToDocumentThumbnailFolderAsync(document, tempFile.Ref, null, size, frameIndex, cancellationToken);
+                await EnsureLocalDocumentAsync(connection.Connection, document);
+                await EnsureLocalDocumentThumbnailAsync(connection.Connection, document, size, frameIndex, extension, generation);
+                await transaction.CommitAsync();
+                // Detached after the commit, so disposal leaves the cached file in place.
+                return tempFile.Detach();
             }
         }
     }

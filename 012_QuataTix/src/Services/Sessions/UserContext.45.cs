@@ -32,22 +32,23 @@ namespace QuataTix.Services.Sessions
             return
                 (await RunDownloadAsync<StorageFile>(async () =>
                 {
-                    // Downloads pass through a shared semaphore, so this waits for a free slot and
-                    // reports progress through the token it returns.
-                    using (var syncToken = await _downloadSemaphore.WaitAsync(downloadProgress, cancellationToken))
+                    // Calls for the same snapshot frame share one token, so this waits for the
+                    // slot and reports progress through the token.
+                    using (var syncToken = _documentSnapshotThumbnailDownloadSyncContext.GetToken(new ThumbnailSnapshotKey(document.LocalId, snapshotId, size, frameIndex), downloadProgress))
+                    using (await ConcurrentRestrictor.WaitAsync(syncToken.Semaphore, cancellationToken))
                     {
                         string thumbnailExtension = null;
                         // The extension stays null when the response carries no
                         // Content-Disposition extension; the local record and the cached file name
                         // are then built with a null extension.
-                        return await this.RunWithTemporaryFileAsync(async tempFile =>
+                        return await Awaitables.Using(() => CreateUserTemporaryFileAsync(thumbnailExtension, cancellationToken)).ProcessAsync(async tempFile =>
                         {
                             using (var response = await _remoteClientService.DownloadDocumentThumbnailSnapshotAsync(_signedInUser, document.RemoteId, snapshotId, size, frameIndex, tempFile.Ref, cancellationToken, syncToken.Progress))
                             using (var connection = await _localDatabaseService.LockConnectionAsync(cancellationToken))
                             using (var transaction = await connection.BeginTransactionAsync())
                             {
                                 string documentExtension;
-                                if(response.Headers.TryGetExtensionFromContentDisposition(out documentExtension))
+                                if(HttpAccessExtension.TryGetExtensionFromContentDisposition(response.Headers, out documentExtension))
                                 {
                                     thumbnailExtension = documentExtension;
                                 }

@@ -3,6 +3,7 @@ namespace QuataTix.Services.Sessions
     using QuataTix.Models.Documents;
     using QuataTix.Models.Local.Entities;
     using QuataTix.Services.Local;
+    using QuataTix.Services.Remote;
     using System;
     using DravoNia.UI;
     using System.Threading;
@@ -109,17 +110,25 @@ namespace QuataTix.Services.Sessions
                     return await DravoNia.Foundation.Awaitables.Using(() => this._localDataRepository.CreateUserTemporaryFileAsync(thumbnailExtension, cancellationToken)).ProcessAsync(async tempFile =>
                     {
                         // Progress goes through the sync token, so every waiting caller sees it.
-                        using (await this._remoteClientService.TryDownloadDocumentAnnotationThumbnailAsync(this._signedInUser, document.RemoteId, size, frameIndex, tempFile.Ref, cancellationToken, syncToken.Progress)) { }
-                        var storageFile = await this._localDataRepository.TryGetAnnotationThumbnailFileAsync(document, thumbnailExtension, size, frameIndex, cancellationToken);
+                        using (var response = await this._remoteClientService.TryDownloadDocumentAnnotationThumbnailAsync(this._signedInUser, document.RemoteId, size, frameIndex, tempFile.Ref, cancellationToken, syncToken.Progress))
+                        {
+                            string extension;
+                            if (response != null && HttpAccessExtension.TryGetExtensionFromContentDisposition(response.Headers, out extension))
+                            {
+                                thumbnailExtension = extension;
+                            }
+                        }
                         using (var l = await this._localDatabaseService.LockConnectionAsync(cancellationToken))
                         using (var tran = await l.BeginTransactionAsync())
                         {
                             await this.EnsureLocalDocumentAsync(l.Connection, document);
-                            await this.EnsureLocalDocumentAnnotationThumbnailAsync(l.Connection, document, size, frameIndex, thumbnailExtension, generation.Value, true);
+                            await this.EnsureLocalDocumentAnnotationThumbnailAsync(l.Connection, document, size, frameIndex, thumbnailExtension, generation.Value, false);
+                            await this._localDataRepository.OverwriteAnnotationThumbnailFileToTemporaryFileAsync(document, tempFile.Ref, thumbnailExtension, size, frameIndex, cancellationToken);
                             await tran.CommitAsync();
                         }
 
-                        return storageFile;
+                        // Detached after the commit, so disposal leaves the cached file in place.
+                        return tempFile.Detach();
                     });
                 }
             }

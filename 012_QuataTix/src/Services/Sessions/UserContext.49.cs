@@ -20,6 +20,9 @@ namespace QuataTix.Services.Sessions
     {
         #region FUserTemporaryFileFactory
 
+        // Annotation thumbnails are rendered and uploaded as PNG.
+        const string DefaultThumbnailExtension = ".png";
+
         /// <summary>
         /// Downloads one annotation thumbnail frame of a document snapshot into a user temporary
         /// file and records it locally. Returns the file, or null when the server returns no
@@ -31,13 +34,14 @@ namespace QuataTix.Services.Sessions
             {
                 // The download token is held for the whole download and database update, and its
                 // Progress object is the one passed to the remote call.
-                using (var syncToken = await TakeDownloadTokenAsync(downloadProgress, cancellationToken))
+                using (var syncToken = _documentSnapshotAnnotationThumbnailDownloadSyncContext.GetToken(new ThumbnailSnapshotKey(document.LocalId, snapshotId, size, frameIndex), downloadProgress))
+                using (await ConcurrentRestrictor.WaitAsync(syncToken.Semaphore, cancellationToken))
                 {
                     // Starts as the default extension and is replaced by the one from
                     // Content-Disposition when present, so the database record and the moved file
                     // use the same extension.
                     var thumbnailExtension = DefaultThumbnailExtension;
-                    return await RunWithUserTemporaryFileAsync(async () => await _localDataRepository.CreateUserTemporaryFileAsync(thumbnailExtension, cancellationToken), async tempFile =>
+                    return await Awaitables.Using(async () => await _localDataRepository.CreateUserTemporaryFileAsync(thumbnailExtension, cancellationToken)).ProcessAsync(async tempFile =>
                     {
                         using (var response = await _remoteClientService.TryDownloadDocumentAnnotationThumbnailSnapshotAsync(_signedInUser, document.RemoteId, snapshotId, size, frameIndex, tempFile.Ref, cancellationToken, syncToken.Progress))
                         {

@@ -101,7 +101,7 @@ namespace QuataTix.Services.Sessions
                         // index, with the group count and the transfer percentage, e.g. 3 MB of 12 MB gives 25.
                         Guid remoteId = await _remoteClientService.UploadAssetPackageAsync(_signedInUser, package, cancellationToken, new Progress<AmountOfDataTransferred>(delegate(AmountOfDataTransferred a)
                         {
-                            syncToken.Progress.Report(new UploadProgressInfo(uploadingAssetGroup.Count, assetIndex, a.Percentage));
+                            syncToken.Progress.Report(new UploadProgressInfo(uploadingAssetGroup.Count, assetIndex, a.Percentage) { Total = a });
                         }));
                         Log.DebugFormat(Log.Current(), "Uploaded Asset {0}({1} / {2})", item2.Description, item2.LocalId, remoteId);
                         using (SQLiteConnectionHandle handle = await _localDatabaseService.LockConnectionAsync(cancellationToken))

@@ -88,8 +88,8 @@ namespace QuataTix.Services.Sessions
 
                 if (noteFile == null)
                 {
-                    await Awaitables.Using(() => this.CreateNoteTemporaryFileAsync(noteEntity, cancellationToken))
-                        .ProcessAsync(async tempFile => noteFile = await this.DownloadNoteFileAsync(noteEntity, version, tempFile, cancellationToken));
+                    await Awaitables.Using(() => this._localDataRepository.CreateUserTemporaryFileAsync(".zip", cancellationToken))
+                        .ProcessAsync(async tempFile => noteFile = await this.UpdateEntityAndFile(tempFile, noteEntity, version, cancellationToken));
                 }
             }
             else //B-5
@@ -113,12 +113,12 @@ namespace QuataTix.Services.Sessions
                 }
             }
 
-            // verifyHash is false, so the file is read without checking its hash; ignoreError is
-            // false, so read errors are not ignored.
+            // The file is read as a local one and without the format version check; read errors
+            // are not ignored.
             using (var stream = await noteFile.OpenReadAsync())
             {
                 CardClip clip = await CardClipDeserializer.DeserializeNoteAsync(stream, (uint)stream.Size,
-                    verifyHash: false, ignoreError: false, cancellationToken: cancellationToken);
+                    isDownloaded: false, checkCompatibility: false, cancellationToken: cancellationToken);
 
                 return new UploadingNoteEntry(noteEntity, clip);
             }

@@ -29,7 +29,7 @@ namespace QuataTix.Services.Sessions
         /// </summary>
         public async Task UploadNoteBodyAsync(LocalNote localNote, CardClip cardClip, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
         {
-            await this.UseTemporaryFileAsync(async tempFile =>
+            await Awaitables.Using(() => this._localDataRepository.CreateUserTemporaryFileAsync(".zip", cancellationToken)).ProcessAsync(async tempFile =>
             {
                 #region 送信するファイルの作成
                 // The zip must be fully disposed before the file is handed to the upload, so the
@@ -142,7 +142,7 @@ namespace QuataTix.Services.Sessions
                 // Assets go up only after the note is committed locally, so a failure here leaves
                 // the note recorded as uploaded.
                 await this.UploadMissingAssetsAsync(result.MissingAssets, cancellationToken);
-            }, cancellationToken);
+            });
         }
     }
 }

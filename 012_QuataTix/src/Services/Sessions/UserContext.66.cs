@@ -53,7 +53,7 @@ namespace QuataTix.Services.Sessions
                 await UploadAssetsAsync(uploadingAssetGroup, cancellationToken, new Progress<UploadProgressInfo>(_ =>
                 {
                     var formattedMessage = string.Format(CultureInfo.CurrentCulture, _resourceLoader.GetString("Format_Progress_UploadingNoteAssets"), uploadingTarget.Header.Name);
-                    compositeProgress.Detail(formattedMessage + "  " + ((_.Total.Length == 0) ? "" : _.Total.Length.ToString("#,##0bytes")));
+                    compositeProgress.Detail(formattedMessage + "  " + ((_.Total.TotalBytes == 0) ? "" : _.Total.TotalBytes.ToString("#,##0bytes")));
                 }));
                 await UploadNoteBodyAsync(uploadingTarget.Header, uploadingTarget.Body, cancellationToken, new Progress<AmountOfDataTransferred>(_ =>
                 {

@@ -99,6 +99,12 @@ namespace QuataTix.Services.Sessions
             public LocalNote Header { get; }
 
             public CardClip Body { get; }
+
+            /// <summary>The asset groups of Body, set while they upload.</summary>
+            public List<IGrouping<Guid, QuataTix.Models.Assets.AssetFile>> AssetGroup { get; set; }
+
+            /// <summary>The last progress of the body's own upload.</summary>
+            public AmountOfDataTransferred Total { get; set; }
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using DravoNia.Foundation;
 using DravoNia.UI;
 using QuataTix.Models.Documents;
+using QuataTix.Models.Submissions;
 using QuataTix.Services.Local;
 using QuataTix.Services.Remote;
 using Windows.Storage;
@@ -16,76 +17,49 @@ namespace QuataTix.Services.Sessions
 	{
 		#region IAssetResolver
 
-
-		private async Task<StorageFile> DownloadDocumentAnnotationThumbnailAsync(Document document,
-			ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken,
-			IProgress<AmountOfDataTransferred> downloadProgress = null)
+		/// <summary>
+		/// Downloads one annotation thumbnail frame into tempFile, from the direct link when one is
+		/// given, else from the server, and caches it; a server that has none gets a "none" row and
+		/// null is returned.
+		/// </summary>
+		private async Task<StorageFile> DownloadDocumentAnnotationThumbnailAsync(SubmittedDocumentInfo document,
+			ThumbnailSize size, uint frameIndex, string directUrl, TemporaryFile tempFile, string thumbnailExtension,
+			IProgressSemaphoreToken<AmountOfDataTransferred> syncToken, CancellationToken cancellationToken)
 		{
-			var syncToken = this.SyncObject.GetSyncToken(new CriticalizeTaskContext("DocumentAnnotationThumbnail download : " + document.NativePath, "DocumentAnnotationThumbnail download", TaskCategory.Unspecified));
-
-			// Stays null when Content-Disposition gives no extension, and is stored and passed on
-			// as null.
-			string thumbnailExtension = null;
-
-			using (var tempFile = new TemporaryFile(cancellationToken))
-			using (var response = await this._remoteClientService.TryDownloadDocumentAnnotationThumbnailAsync(this._signedInUser, document.RemoteId, size, frameIndex,
-				tempFile.Ref, cancellationToken, syncToken.Progress))
+			using (var response = directUrl != null
+				? await this._remoteClientService.DirectDownloadAsync(directUrl, tempFile.Ref, cancellationToken, syncToken.Progress)
+				: await this._remoteClientService.TryDownloadDocumentAnnotationThumbnailAsync(this._signedInUser, document.Document.RemoteId, size, frameIndex, tempFile.Ref, cancellationToken, syncToken.Progress))
+			using (var handle = await this._localDatabaseService.LockConnectionAsync(cancellationToken))
+			using (var transaction = await handle.BeginTransactionAsync())
 			{
-				// A null response means the server has no thumbnail for this frame, so a "none"
-				// row is stored with an empty extension and generation zero.
+				// The document row is ensured first in the same transaction so the thumbnail row
+				// always has a parent.
+				await this.EnsureLocalDocumentAsync(handle.Connection, document.Document);
 				if (response == null)
 				{
-					using (var handle = await this._localDatabaseService.LockConnectionAsync(cancellationToken))
-					using (var transaction = await handle.BeginTransactionAsync())
-					{
-						// The document row is ensured first in the same transaction so the
-						// thumbnail row always has a parent.
-						await this.EnsureLocalDocumentAsync(handle.Connection, document);
-
-						await this.EnsureLocalDocumentAnnotationThumbnailAsync(handle.Connection, document, size, frameIndex, String.Empty, 0, true);
-
-						await transaction.CommitAsync();
-					}
-
+					await this.EnsureLocalDocumentAnnotationThumbnailAsync(handle.Connection, document.Document, size, frameIndex, String.Empty, 0, true);
+					await transaction.CommitAsync();
 					return null;
 				}
 
 				string extension;
-				if (response.Headers.TryGetExtensionFromContentDisposition(out extension))
+				if (HttpAccessExtension.TryGetExtensionFromContentDisposition(response.Headers, out extension))
 				{
 					thumbnailExtension = extension;
 				}
-
+				// Without a generation in Content-Disposition, a direct link's file carries the
+				// link's generation, and a server file zero.
 				long documentGeneration;
-				// A missing generation in Content-Disposition is recorded as zero, not treated as
-				// a failure.
 				if (!TryGetDocumentGenerationFromContentDisposition(response.Headers, out documentGeneration))
 				{
-					documentGeneration = 0;
+					documentGeneration = directUrl != null ? document.DirectAnnoThumbnailUrls.Generation : 0;
 				}
 
-				{
-					using (var handle = await this._localDatabaseService.LockConnectionAsync(cancellationToken))
-					using (var transaction = await handle.BeginTransactionAsync())
-					{
-						await this.EnsureLocalDocumentAsync(handle.Connection, document);
-
-						await this.EnsureLocalDocumentAnnotationThumbnailAsync(handle.Connection, document, size,
-							frameIndex, thumbnailExtension, documentGeneration, false);
-
-						// The file move sits inside the transaction, so if it throws, the
-						// thumbnail row is never committed.
-						await this._localDataRepository.OverwriteAnnotationThumbnailFileToTemporaryFileAsync(
-							document,
-							tempFile.Ref, thumbnailExtension, size,	frameIndex, cancellationToken);
-
-						await transaction.CommitAsync();
-
-						// Detach runs only after the commit, so the TemporaryFile no longer owns
-						// the file and does not delete it on dispose.
-						return tempFile.Detach();
-					}
-				}
+				await this.EnsureLocalDocumentAnnotationThumbnailAsync(handle.Connection, document.Document, size, frameIndex, thumbnailExtension, documentGeneration, false);
+				await this._localDataRepository.OverwriteAnnotationThumbnailFileToTemporaryFileAsync(document.Document, tempFile.Ref, thumbnailExtension, size, frameIndex, cancellationToken);
+				await transaction.CommitAsync();
+				// Detached after the commit, so disposal leaves the cached file in place.
+				return tempFile.Detach();
 			}
 		}
 

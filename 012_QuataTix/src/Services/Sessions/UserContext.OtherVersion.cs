@@ -8114,5 +8114,146 @@ namespace QuataTix.Services.Sessions
 
             Log.DebugFormat(Log.Current(), "Uploaded Note Body {0}({1} / {2})", localNote.Name, localNote.LocalId, localNote.RemoteId);
         }
+
+		private async Task<StorageFile> DownloadDocumentAnnotationThumbnailAsync(Document document,
+			ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken,
+			IProgress<AmountOfDataTransferred> downloadProgress = null)
+		{
+			var syncToken = this.SyncObject.GetSyncToken(new CriticalizeTaskContext("DocumentAnnotationThumbnail download : " + document.NativePath, "DocumentAnnotationThumbnail download", TaskCategory.Unspecified));
+
+			// Stays null when Content-Disposition gives no extension, and is stored and passed on
+			// as null.
+			string thumbnailExtension = null;
+
+			using (var tempFile = new TemporaryFile(cancellationToken))
+			using (var response = await this._remoteClientService.TryDownloadDocumentAnnotationThumbnailAsync(this._signedInUser, document.RemoteId, size, frameIndex,
+				tempFile.Ref, cancellationToken, syncToken.Progress))
+			{
+				// A null response means the server has no thumbnail for this frame, so a "none"
+				// row is stored with an empty extension and generation zero.
+				if (response == null)
+				{
+					using (var handle = await this._localDatabaseService.LockConnectionAsync(cancellationToken))
+					using (var transaction = await handle.BeginTransactionAsync())
+					{
+						// The document row is ensured first in the same transaction so the
+						// thumbnail row always has a parent.
+						await this.EnsureLocalDocumentAsync(handle.Connection, document);
+
+						await this.EnsureLocalDocumentAnnotationThumbnailAsync(handle.Connection, document, size, frameIndex, String.Empty, 0, true);
+
+						await transaction.CommitAsync();
+					}
+
+					return null;
+				}
+
+				string extension;
+				if (response.Headers.TryGetExtensionFromContentDisposition(out extension))
+				{
+					thumbnailExtension = extension;
+				}
+
+				long documentGeneration;
+				// A missing generation in Content-Disposition is recorded as zero, not treated as
+				// a failure.
+				if (!TryGetDocumentGenerationFromContentDisposition(response.Headers, out documentGeneration))
+				{
+					documentGeneration = 0;
+				}
+
+				{
+					using (var handle = await this._localDatabaseService.LockConnectionAsync(cancellationToken))
+					using (var transaction = await handle.BeginTransactionAsync())
+					{
+						await this.EnsureLocalDocumentAsync(handle.Connection, document);
+
+						await this.EnsureLocalDocumentAnnotationThumbnailAsync(handle.Connection, document, size,
+							frameIndex, thumbnailExtension, documentGeneration, false);
+
+						// The file move sits inside the transaction, so if it throws, the
+						// thumbnail row is never committed.
+						await this._localDataRepository.OverwriteAnnotationThumbnailFileToTemporaryFileAsync(
+							document,
+							tempFile.Ref, thumbnailExtension, size,	frameIndex, cancellationToken);
+
+						await transaction.CommitAsync();
+
+						// Detach runs only after the commit, so the TemporaryFile no longer owns
+						// the file and does not delete it on dispose.
+						return tempFile.Detach();
+					}
+				}
+			}
+		}
+
+        public async Task CreateDocumentAnnotationThumbnailAsync(long documentId, int page, IProgress<AmountOfDataTransferred> progress, CancellationToken cancellationToken)
+        {
+            var inkLayerFactory = new DXInkLayerFactory(
+                InkDatabase.GetFromDocument(documentId),
+                page,
+                DravoNia.Foundation.Resolver.Resolve<IDXModelRepresenter>(),
+                DravoNia.Foundation.Resolver.Resolve<IUserTemporaryFileFactory>());
+
+            try
+            {
+                 var card = await this.GetDocumentAnnotationAsync(documentId, page, cancellationToken);
+
+                using (var tempFile = await this.CreateUserTemporaryFileAsync(".png", cancellationToken))
+                {
+                    // Render and upload failures are swallowed, but cancellation during the card
+                    // lookup above still reaches the caller.
+                    try
+                    {
+                        using (var stream = await tempFile.Ref.OpenAsync(FileAccessMode.ReadWrite).AsTask(cancellationToken))
+                        {
+                            // Always renders at the regular size, whatever size callers later ask
+                            // for when downloading.
+                            await DXCardRenderer.RenderThumbnailToStreamAsync(new DXImageRendererHost(), Enumerable.Repeat(inkLayerFactory, 1), card.Content.Size, ThumbnailSize.Medium, DXImageContainerFormats.Png, stream, cancellationToken);
+                            await stream.FlushAsync().AsTask(cancellationToken);
+                        }
+
+                        // Uses the generation from the same factory that rendered the image, so
+                        // the uploaded thumbnail is tagged with the ink state it was drawn from.
+                        await _remoteClientService.UpdateDocumentAnnotationThumbnailAsync(this._signedInUser, documentId, page, inkLayerFactory.Generation, tempFile.Ref, cancellationToken, progress);
+                    }
+                    catch
+                    {   // サムネイルの自動更新失敗時は何もエラーの通知を行いません。
+                    }
+                }
+            }
+            finally
+            {
+                // Disposed in finally because the factory is created before the awaits that can
+                // throw.
+                inkLayerFactory.Dispose();
+            }
+        }
+
+        // From UserContext.26.cs: CloneCourseNoteAsync's download of a newer remote note, another
+        // version (a remote data spool service, RemoteDataUniqueKey, RemoteContentKind and
+        // GetNoteFileWithSpoolAsync exist nowhere); the built body downloads it with DownloadNoteAsync
+        // and _DownloadCardClipAsync, as UpdateEntityAndFile (.60) does.
+                            await RunDownloadAsync(async () =>
+                            {
+                                using (var remoteHandle = await _remoteDataSpoolService.LockSpoolAsync(cancellationToken))
+                                {
+                                    // The same head version is passed for all three version
+                                    // fields, so the request names exactly that one version.
+                                    var key = new RemoteDataUniqueKey(
+                                        RemoteContentKind.Note,
+                                        noteCourseView.RemoteNoteId,
+                                        headVersion,
+                                        headVersion, headVersion);
+                                    await _remoteClientService.GetNoteFileWithSpoolAsync(remoteHandle, key, downloadProgress, cancellationToken);
+                                    StorageFile remoteFile = remoteHandle.Cache.GetNextFile();
+                                    await this.ReadAndWriteNoteFileWithoutCheckCompatibilityAsync(remoteFile, copy.LocalId, cancellationToken);
+                                    // The spooled file is cleared only after its content has been
+                                    // written into the copy, so the spool cache does not keep the
+                                    // download.
+                                    remoteHandle.Cache.ClearFiles();
+                                    await remoteHandle.Cache.ClearCacheAsync();
+                                }
+                            }, cancellationToken);
     }
 }

@@ -7,6 +7,7 @@ using DravoNia.UI;
 using DravoNiaDX;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Imaging;
+using QuataTix.Models.Documents;
 using QuataTix.Models.Local;
 using QuataTix.Models.Submissions;
 using QuataTix.Services.Local;
@@ -32,45 +33,37 @@ namespace QuataTix.Services.Sessions
         /// <returns>操作を表す非同期タスク。</returns>
         public async Task CreateDocumentAnnotationThumbnailAsync(long documentId, int page, IProgress<AmountOfDataTransferred> progress, CancellationToken cancellationToken)
         {
-            var inkLayerFactory = new DXInkLayerFactory(
-                InkDatabase.GetFromDocument(documentId),
-                page,
-                DravoNia.Foundation.Resolver.Resolve<IDXModelRepresenter>(),
-                DravoNia.Foundation.Resolver.Resolve<IUserTemporaryFileFactory>());
-
-            try
+            var card = await GetDocumentPageAsync(documentId, cancellationToken, progress, page);
+            // The page's current annotation layer; with none there is nothing to draw.
+            var dataSet = await TryGetDocumentAttachmentLayerAsync(documentId, page, DocumentAttachmentLayerType.AnnotationLayer, 0L, cancellationToken, progress);
+            if (dataSet == null)
             {
-                 var card = await this.GetDocumentAnnotationAsync(documentId, page, cancellationToken);
+                return;
+            }
+            var inkLayerFactory = new DXInkLayerFactory(dataSet);
 
-                using (var tempFile = await this.CreateUserTemporaryFileAsync(".png", cancellationToken))
+            await Awaitables.Using(() => this.CreateUserTemporaryFileAsync(".png", cancellationToken)).ProcessAsync(async tempFile =>
+            {
+                // Render and upload failures are swallowed, but cancellation during the card
+                // lookup above still reaches the caller.
+                try
                 {
-                    // Render and upload failures are swallowed, but cancellation during the card
-                    // lookup above still reaches the caller.
-                    try
+                    using (var stream = await tempFile.Ref.OpenAsync(FileAccessMode.ReadWrite).AsTask(cancellationToken))
                     {
-                        using (var stream = await tempFile.Ref.OpenAsync(FileAccessMode.ReadWrite).AsTask(cancellationToken))
-                        {
-                            // Always renders at the regular size, whatever size callers later ask
-                            // for when downloading.
-                            await DXCardRenderer.RenderThumbnailToStreamAsync(new DXImageRendererHost(), Enumerable.Repeat(inkLayerFactory, 1), card.Content.Size, ThumbnailSize.Medium, DXImageContainerFormats.Png, stream, cancellationToken);
-                            await stream.FlushAsync().AsTask(cancellationToken);
-                        }
+                        // Always renders at the regular size, whatever size callers later ask
+                        // for when downloading.
+                        await DXCardRenderer.RenderThumbnailToStreamAsync(new DXImageRendererHost(), Enumerable.Repeat(inkLayerFactory, 1), card.Content.Size, ThumbnailSize.Medium, DXImageContainerFormats.Png, stream, cancellationToken);
+                        await stream.FlushAsync().AsTask(cancellationToken);
+                    }
 
-                        // Uses the generation from the same factory that rendered the image, so
-                        // the uploaded thumbnail is tagged with the ink state it was drawn from.
-                        await _remoteClientService.UpdateDocumentAnnotationThumbnailAsync(this._signedInUser, documentId, page, inkLayerFactory.Generation, tempFile.Ref, cancellationToken, progress);
-                    }
-                    catch
-                    {   // サムネイルの自動更新失敗時は何もエラーの通知を行いません。
-                    }
+                    // Uses the generation from the same factory that rendered the image, so
+                    // the uploaded thumbnail is tagged with the ink state it was drawn from.
+                    await _remoteClientService.UpdateDocumentAnnotationThumbnailAsync(this._signedInUser, documentId, page, inkLayerFactory.Generation, tempFile.Ref, cancellationToken, progress);
                 }
-            }
-            finally
-            {
-                // Disposed in finally because the factory is created before the awaits that can
-                // throw.
-                inkLayerFactory.Dispose();
-            }
+                catch
+                {   // サムネイルの自動更新失敗時は何もエラーの通知を行いません。
+                }
+            });
         }
     }
 }

@@ -93,7 +93,7 @@ namespace QuataTix.Services.Sessions
                             try {
                                 var thumbnailExtension = String.Empty;
                                 return await Awaitables
-                                    .Using(async () => await TemporaryFile.CreateTemporaryFileAsync(thumbnailExtension))
+                                    .Using(async () => await this._localDataRepository.CreateUserTemporaryFileAsync(thumbnailExtension, cancellationToken))
                                     .ProcessAsync(async tempFile => await this.DownloadDocumentAnnotationThumbnailAsync(document, size, frameIndex, directUrl, tempFile, thumbnailExtension, syncToken, cancellationToken));
                             }
                             catch (OperationCanceledException) {
@@ -111,7 +111,7 @@ namespace QuataTix.Services.Sessions
                     {
                         var thumbnailExtension = String.Empty;
                         return await Awaitables
-                            .Using(async () => await TemporaryFile.CreateTemporaryFileAsync(thumbnailExtension))
+                            .Using(async () => await this._localDataRepository.CreateUserTemporaryFileAsync(thumbnailExtension, cancellationToken))
                             .ProcessAsync(async tempFile => await this.DownloadDocumentAnnotationThumbnailAsync(document, size, frameIndex, null, tempFile, thumbnailExtension, syncToken, cancellationToken));
                     }
                 }
