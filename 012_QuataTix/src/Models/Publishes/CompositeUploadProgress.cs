@@ -31,6 +31,14 @@ namespace QuataTix.Models.Publishes
             _currentIndex++;
         }
 
+        /// <summary>
+        /// Shows a detail message at the start of the current slot.
+        /// </summary>
+        public void Detail(string message)
+        {
+            _target.Report(new ProgressMessage(message, _currentIndex * 100.0 / _reservedCount));
+        }
+
         public void Finish(string message)
         {
             // Always reports 100, whatever the slots reached.

@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using DravoNia.Foundation;
+using QuataTix.Models.Assets;
 
 namespace QuataTix.Models.Publishes
 {
@@ -23,6 +27,12 @@ namespace QuataTix.Models.Publishes
         public int CurrentItemIndex => _currentItemIndex;
 
         public double ItemProgressPercentage => _itemProgressPercentage;
+
+        /// <summary>The transfer this report was made from; Empty when it was made from a percentage alone.</summary>
+        public AmountOfDataTransferred Total { get; set; }
+
+        /// <summary>The asset groups being uploaded, when the receiver stamps them on.</summary>
+        public List<IGrouping<Guid, AssetFile>> AssetGroup { get; set; }
 
         public double TotalProgressPercentage
         {
