@@ -34,7 +34,7 @@ namespace QuataTix.Tests.DX
             }
 
             gate.SetResult(true);
-            for (var i = 0; i < 200 && done.Count < ids.Length; i++) await Task.Delay(10);
+            for (var i = 0; i < 200 && (done.Count < ids.Length || failures.Count == 0); i++) await Task.Delay(10);
 
             Assert.Equal(ids.OrderBy(id => id), done.OrderBy(id => id));
             Assert.Equal(2, maxRunning);
