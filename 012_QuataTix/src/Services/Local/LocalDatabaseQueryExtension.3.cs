@@ -168,7 +168,7 @@ namespace QuataTix.Services.Local
 		/// <returns></returns>
 		public static async Task<LocalAssetThumbnail> FindAssetThumbnailAsync( this SQLiteConnection connection, Guid assetId, int frameIndex, ThumbnailSize size )
 		{
-			var sql = "select * from AssetThumbnails where LocalAssetId = ? and FrameIndex = ? and Size = ?";
+			var sql = "select * from AssetThumbnails where LocalAssetId = ? and FrameIndex = ? and ThumbnailSize = ?";
 			// Returns null when no thumbnail exists for that asset, frame and size combination.
 			var list = await connection.QueryAsync<LocalAssetThumbnail>( sql, assetId, frameIndex, size );
 			return list.FirstOrDefault();
@@ -339,9 +339,9 @@ namespace QuataTix.Services.Local
 		/// <returns></returns>
 		public static async Task<List<LocalAsset>> ListMissingAssetsAsync( this SQLiteConnection connection )
 		{
-			// Returns every asset with RemoteId 0, across all servers and users.
-			var sql = @"select * from Assets where RemoteId = 0";
-			return await connection.QueryAsync<LocalAsset>( sql );
+			// Returns every asset with an empty RemoteId (never sent), across all servers and users.
+			var sql = @"select * from Assets where RemoteId = ?";
+			return await connection.QueryAsync<LocalAsset>( sql, Guid.Empty );
 		}
 
 	}
