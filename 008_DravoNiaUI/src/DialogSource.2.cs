@@ -83,7 +83,7 @@ namespace DravoNia.UI
 
                 // The processing scope is closed before waiting, so DialogState reports processing
                 // only during setup, not while the user interacts.
-                return await token.WaitForCompletionAsync();
+                return await HideAfterAsync(token.WaitForCompletionAsync());
             }
         }
 
@@ -102,7 +102,7 @@ namespace DravoNia.UI
                     _dialogEvent.ShowDialog();
                 }
 
-                return await token.WaitForCompletionAsync();
+                return await HideAfterAsync(token.WaitForCompletionAsync());
             }
         }
 
@@ -120,7 +120,7 @@ namespace DravoNia.UI
                     _dialogEvent.ShowDialog();
                 }
 
-                return await token.WaitForCompletionAsync();
+                return await HideAfterAsync(token.WaitForCompletionAsync());
             }
         }
 
@@ -187,6 +187,16 @@ namespace DravoNia.UI
         protected virtual Task OnReleaseDialogAsync()
         {
             return Task.FromResult(0);
+        }
+
+        /// <summary>
+        /// Waits for the dialog's result, then hides the dialog, which also releases it.
+        /// </summary>
+        private async Task<DialogResult<TResult>> HideAfterAsync(Task<DialogResult<TResult>> completion)
+        {
+            var result = await completion;
+            await HideDialogAsync();
+            return result;
         }
 
         public async Task HideDialogAsync()

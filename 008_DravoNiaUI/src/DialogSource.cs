@@ -198,7 +198,7 @@ public class DialogSource : BindableBase, IDialogSource
             }
             // The dialog state ends before this wait, so Submit and SubmitAsync, which refuse to
             // run while the state is processing, become usable only once preparation has finished.
-            return await dlgToken.WaitForCompletionAsync().ConfigureAwait(true);
+            return await HideAfterAsync(dlgToken.WaitForCompletionAsync()).ConfigureAwait(true);
         }
     }
 
@@ -232,7 +232,7 @@ public class DialogSource : BindableBase, IDialogSource
                 IsEnabled = true;
                 _dialogEvent.ShowDialog();
             }
-            return await dlgToken.WaitForCompletionAsync().ConfigureAwait(true);
+            return await HideAfterAsync(dlgToken.WaitForCompletionAsync()).ConfigureAwait(true);
         }
     }
 
@@ -259,7 +259,7 @@ public class DialogSource : BindableBase, IDialogSource
                 IsEnabled = true;
                 _dialogEvent.ShowDialog();
             }
-            return await dlgToken.WaitForCompletionAsync().ConfigureAwait(true);
+            return await HideAfterAsync(dlgToken.WaitForCompletionAsync()).ConfigureAwait(true);
         }
     }
 
@@ -341,6 +341,16 @@ public class DialogSource : BindableBase, IDialogSource
         }
     }
 
+
+    /// <summary>
+    /// Waits for the dialog's result, then hides the dialog, which also releases it.
+    /// </summary>
+    private async Task<bool> HideAfterAsync(Task<bool> completion)
+    {
+        var result = await completion.ConfigureAwait(true);
+        await HideDialogAsync();
+        return result;
+    }
 
     /// <summary>
     /// 

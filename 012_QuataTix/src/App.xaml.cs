@@ -450,9 +450,6 @@ namespace QuataTix
             _container.RegisterType<IUserSettingsRepository>(new InjectionFactory(c => c.Resolve<ApplicationLocalSettingsRepository>()));
             _container.RegisterType<IServerInformationRepository>(new InjectionFactory(c => c.Resolve<ApplicationLocalSettingsRepository>()));
             _container.RegisterType<IServerInformationProvider>(new InjectionFactory(c => c.Resolve<ApplicationLocalSettingsRepository>()));
-            // This factory registration replaces the instance registered for
-            // IWebBrowseInformationService above. Resolution goes to the repository from here on.
-            _container.RegisterType<IWebBrowseInformationService>(new InjectionFactory(c => c.Resolve<ApplicationLocalSettingsRepository>()));
             _container.RegisterType<ILocalDataPathRootProvider>(new InjectionFactory(c => c.Resolve<ApplicationLocalSettingsRepository>()));
             _container.RegisterType<ISubmissionActivityRepository>(new InjectionFactory(c => c.Resolve<ApplicationLocalSettingsRepository>()));
             _container.RegisterType<IUserSessionActivityRepository>(new InjectionFactory(c => c.Resolve<ApplicationLocalSettingsRepository>()));

@@ -99,8 +99,6 @@ namespace QuataTix.ViewModels
 				return;
 
 			var dialogResult = await _editDialogViewModel.ShowDialogAsync(NoteSessionViewModel, (CardViewModel)args.ViewModel, args);
-			// The dialog is hidden once it has a result, which zooms it out and releases its handlers.
-			await _editDialogViewModel.HideDialogAsync();
 
 			SaveContentDrawingSettings();
 
