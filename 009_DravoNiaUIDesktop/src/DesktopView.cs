@@ -966,6 +966,7 @@ namespace DravoNia.UI.Desktop
 
         public DesktopView()
         {
+            DefaultStyleKey = typeof(DesktopView);
             _cardConnectionPortUpdater = new CardConnectionPortUpdater();
             // Reset in ItemsSourceReferencePropertyChanged.
             _isItemsInitialized = false; // Resetをサポート

@@ -14,11 +14,6 @@ namespace QuataTix.Views.Controls
         private global::Windows.UI.Xaml.Controls.Button MarkerDeleteButton;
         private bool _contentLoaded;
 
-        public BingMapView()
-        {
-            InitializeComponent();
-        }
-
         public void InitializeComponent()
         {
             if (_contentLoaded) return;

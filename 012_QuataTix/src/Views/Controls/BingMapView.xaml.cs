@@ -257,6 +257,30 @@ namespace QuataTix.Views.Controls
 
         public ICommand ToggleVisibleInfoBoxCommand { get; private set; }
 
+        public BingMapView()
+        {
+            InitializeComponent();
+            _longPressTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+            _longPressTimer.Tick += _longPressTimer_Tick;
+            ToggleVisibleInfoBoxCommand = UnsafeCommandFactory.FromSyncHandler(new ProcessState(), ToggleVisibleInfoBox);
+            Loaded += (sender, e) =>
+            {
+                _inputPane = InputPane.GetForCurrentView();
+                _inputPane.Showing += _inputPane_Showing;
+                _inputPane.Hiding += _inputPane_Hiding;
+            };
+            // The unload ends the view for good: pending lookups are cancelled and no handler acts any more.
+            Unloaded += (sender, e) =>
+            {
+                _isUnloaded = true;
+                _longPressTimer.Stop();
+                _cancellationTokenContext.Cancel();
+                _inputPane.Showing -= _inputPane_Showing;
+                _inputPane.Hiding -= _inputPane_Hiding;
+                if (_geolocator != null) _geolocator.PositionChanged -= _geolocator_PositionChanged;
+            };
+        }
+
         private void BingMapView_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             if (e.NewSize.Width <= 0d || e.NewSize.Height <= 0d)

@@ -124,6 +124,13 @@ namespace QuataTix.Views.Controls
         private LiteTextBox _inputBox;
         private readonly DependencyPropertyReference _hasFocusReference;
 
+        public CardTextBox()
+        {
+            this._hasFocusReference = new DependencyPropertyReference();
+            this._hasFocusReference.PropertyChanged += this._hasFocusReference_PropertyChanged;
+            this.ToggleFocusCommand = UnsafeCommandFactory.FromSyncHandler(new DravoNia.Foundation.ProcessState(), this.ToggleFocus);
+        }
+
         /// <summary>
         /// Copies the inner box's focus state into HasFocus. This does nothing before a template
         /// providing "InputBox" has been applied.

@@ -108,6 +108,12 @@ namespace QuataTix.Views.Controls
         }
 
         private ICompareDocumentDialogViewModel _viewModel;
+
+        public CompareDocumentDialog()
+        {
+            this.InitializeComponent();
+            this.DataContextChanged += this.CompareDocumentDialog_DataContextChanged;
+        }
         private void CompareDocumentDialog_DataContextChanged(FrameworkElement sender, DataContextChangedEventArgs args)
         {
             if (this._viewModel != null)

@@ -36,6 +36,7 @@ namespace QuataTix.Views.Controls
             ZoomInOutContent.VisibleStateChanged += ZoomInOutContent_OnVisibleStateChanged;
             ContentRoot.Tapped += ContentRoot_OnTapped;
             ((global::Windows.UI.Xaml.Controls.Grid)this.FindName("ContentRoot_OnTappedSource")).Tapped += ContentRoot_OnTapped;
+            this.Loaded += DocumentPreviewDialog_Loaded;
         }
     }
 }

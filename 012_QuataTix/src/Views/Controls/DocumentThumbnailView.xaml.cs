@@ -85,6 +85,16 @@ namespace QuataTix.Views.Controls
         private ICancellable _taskHandle;
         private object _taskId;
 
+        public DocumentThumbnailView()
+        {
+            LoadingState = new LoadingState();
+            _refreshTrigger = new DependencyPropertyReference();
+            _refreshTrigger.PropertyChanged += OnSourceRefresh;
+            _validateTrigger = new DependencyPropertyReference();
+            _validateTrigger.PropertyChanged += OnSourceValidate;
+            Loaded += DocumentThumbnailView_Loaded;
+        }
+
         private static void OnDocumentThumbnailSourcePropertyChanged(DependencyObject d,
                                                                      DependencyPropertyChangedEventArgs e)
         {

@@ -13,11 +13,6 @@ namespace QuataTix.Views.Controls
         private global::Windows.UI.Xaml.Controls.Button EncodingSettingsFlyoutButton;
         private bool _contentLoaded;
 
-        public DravoNiaCameraDialog()
-        {
-            InitializeComponent();
-        }
-
         public void InitializeComponent()
         {
             if (_contentLoaded) return;

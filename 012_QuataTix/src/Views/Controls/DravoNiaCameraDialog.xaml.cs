@@ -27,6 +27,12 @@ namespace QuataTix.Views.Controls
 
 		private const string YellowKeyBrushKey = "YellowKeyBrush";
 		private readonly SolidColorBrush _yellowKeyBrush;
+
+		public DravoNiaCameraDialog()
+		{
+			InitializeComponent();
+			_yellowKeyBrush = (SolidColorBrush)Resources[YellowKeyBrushKey];
+		}
 		private bool _isPlaying;
 		private bool _isPausedForSeek;
 

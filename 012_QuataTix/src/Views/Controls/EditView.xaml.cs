@@ -39,6 +39,7 @@ namespace QuataTix.Views.Controls
 		public EditView()
 		{
 			this.InitializeComponent();
+			_inputPane = InputPane.GetForCurrentView();
 		}
 
 		/// <summary>

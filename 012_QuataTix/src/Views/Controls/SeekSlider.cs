@@ -126,6 +126,7 @@ namespace QuataTix.Views.Controls
 
         public SeekSlider()
         {
+            SizeChanged += SeekSlider_SizeChanged;
         }
 
         private void SeekSlider_SizeChanged(object sender, SizeChangedEventArgs e)

@@ -16,11 +16,6 @@ namespace QuataTix.Views.Controls
         private global::Windows.UI.Xaml.Shapes.Rectangle Grayout;
         private bool _contentLoaded;
 
-        public WebCardBrowser()
-        {
-            InitializeComponent();
-        }
-
         public void InitializeComponent()
         {
             if (_contentLoaded) return;
@@ -39,6 +34,10 @@ namespace QuataTix.Views.Controls
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("CopyButton_ClickSource")).Click += CopyButton_Click;
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("DoneButton_ClickSource")).Click += DoneButton_Click;
             SearchBar.QuerySubmitted += SearchBar_QuerySubmitted;
+            WebBrowser.NavigationStarting += WebBrowser_NavigationStarting;
+            WebBrowser.NavigationCompleted += WebBrowser_NavigationCompleted;
+            WebBrowser.FrameContentLoading += WebBrowser_FrameContentLoading;
+            WebBrowser.UnviewableContentIdentified += WebBrowser_UnviewableContentIdentified;
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("BackButton_OnClickSource")).Click += BackButton_OnClick;
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("ForwardButton_OnClickSource")).Click += ForwardButton_OnClick;
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("RefreshButton_OnClickSource")).Click += RefreshButton_OnClick;

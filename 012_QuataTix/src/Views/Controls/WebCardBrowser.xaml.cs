@@ -31,6 +31,17 @@ namespace QuataTix.Views.Controls
         private Uri _currentUri;
         private readonly ScaleTranslationCoordinator _scaleTranslationCoordinator;
 
+        public WebCardBrowser()
+        {
+            InitializeComponent();
+            _webPageCardViewModelReference = new DependencyPropertyReference<Uri>();
+            _webPageCardViewModelReference.PropertyChanged += _webPageCardViewModelReference_PropertyChanged;
+            _scaleTranslationCoordinator = new ScaleTranslationCoordinator();
+            _scaleTranslationCoordinator.SetTarget(CopyTransform);
+            _scaleTranslationCoordinator.Completed += _scaleTranslationCoordinator_Completed;
+            DataContextChanged += OnDataContextChanged;
+        }
+
         /// <summary>
         /// Releases the snapshot bitmap and hides it once the fly-away ends, so the next copy
         /// starts from an empty image.
