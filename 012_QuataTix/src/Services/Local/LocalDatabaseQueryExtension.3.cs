@@ -320,19 +320,6 @@ namespace QuataTix.Services.Local
 		}
 
 		/// <summary>
-		/// 対象のノートに属する、未使用アセットを検出して返します。
-		/// </summary>
-		/// <param name="noteId"></param>
-		/// <returns></returns>
-		public static async Task<List<LocalTemporaryAssetReference>> ListUnreferencedAssetsAsync( this SQLiteConnection connection, Guid noteId )
-		{
-			// The join drops references whose asset row no longer exists. Results follow the
-			// asset's Position.
-			var sql = @"select NoteAssets.* from NoteAssets, Assets where Uploading = 0 and NoteAssets.LocalNoteId = ? and NoteAssets.LocalAssetId = Assets.LocalId order by Assets.Position";
-			return await connection.QueryAsync<LocalTemporaryAssetReference>( sql, noteId );
-		}
-
-		/// <summary>
 		/// アセット一覧を取得
 		/// </summary>
 		/// <param name="connection"></param>

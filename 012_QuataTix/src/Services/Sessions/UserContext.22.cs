@@ -27,7 +27,7 @@ namespace QuataTix.Services.Sessions
 				LocalNote note;
 				using (var tran = await conn.BeginTransactionAsync())
 				{
-					note = await conn.Connection.RenameNoteAsync(noteId, newName);
+					note = await conn.Connection.UpdateLocalAssetPathAsync(noteId, newName);
 					await tran.CommitAsync();
 				}
 				// The sync is woken only after the commit, so it never reads an uncommitted

@@ -28,7 +28,7 @@ namespace QuataTix.Services.Sessions
             using (var transaction = await connection.BeginTransactionAsync())
             {
                 // Note ファイルの更新を予約する。
-                await connection.Connection.ReserveNoteUploadingAsync(noteId, immediateUpload);
+                await connection.Connection.UpdateNoteModifiedAsync(noteId, immediateUpload);
 
                 // Asset ごとに SaveExperienced フラグをセットする。
                 var referencedAssetIds = cardClip
@@ -62,9 +62,9 @@ namespace QuataTix.Services.Sessions
             using (var connection = await _localDatabaseService.LockConnectionAsync(cancellationToken))
             using (var transaction = await connection.BeginTransactionAsync())
             {
-                // Commits and wakes the uploader only when a reservation existed; otherwise the
-                // transaction is disposed without a commit.
-                var reserved = await connection.Connection.EnsureNoteForceUploadIfReservedAsync(localNoteId);
+                // Commits and wakes the uploader only when a modified note was newly forced;
+                // otherwise the transaction is disposed without a commit.
+                var reserved = await connection.Connection.CommitNoteDeleteUploadingAsync(localNoteId);
 
                 if (reserved)
                 {
@@ -83,7 +83,7 @@ namespace QuataTix.Services.Sessions
             {
                 // The uploading is only delayed, not cancelled; the reservation stays in the
                 // database.
-                await connection.Connection.DelayNoteUploadingAsync(localNoteId);
+                await connection.Connection.CancelNoteUploadingAsync(localNoteId);
                 await transaction.CommitAsync();
             }
         }

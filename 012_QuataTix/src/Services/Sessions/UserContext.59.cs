@@ -78,7 +78,7 @@ namespace QuataTix.Services.Sessions
         {
             using (var dbHandle = await this._localDatabaseService.LockConnectionAsync(cancellationToken)) {
                 // Passing the upload delay lets a note still being edited wait until it is due.
-                return await dbHandle.Connection.PeekUploadTargetNoteAsync(this._signedInUser, NoteUploadDelaySeconds);
+                return await dbHandle.Connection.GetNoteForUploadRequestAsync(this._signedInUser, NoteUploadDelaySeconds);
             }
         }
 

@@ -103,9 +103,9 @@ namespace QuataTix.Services.Sessions
                     using (var handle = await this._localDatabaseService.LockConnectionAsync(cancellationToken)) //B-3
                     using (var transaction = await handle.BeginTransactionAsync())
                     {
-                        // Passing ModifiedAt lets the cancel apply to the edit state this entry
-                        // was read with.
-                        await handle.Connection.CancelNoteUploadingAsync(noteEntity.LocalId, noteEntity.ModifiedAt);
+                        // The note stays modified; an edit made since it was picked restarts its
+                        // upload delay.
+                        await handle.Connection.CancelNoteUploadingAsync(noteEntity.LocalId);
                         await transaction.CommitAsync();
                     }
 

@@ -82,11 +82,11 @@ namespace QuataTix.Services.Sessions
                         {
                             Log.WarnFormat(Log.Current(), "Course Missing {0}({1} / {2})", localNote.Name, localNote.LocalId, localNote.RemoteId);
 
-                            // The cancellation is recorded with the note's ModifiedAt, and the
-                            // method returns without contacting the server.
+                            // The note stays modified, and the method returns without contacting
+                            // the server.
                             using (var transaction = await sqliteConnection.BeginTransactionAsync())
                             {
-                                await sqliteConnection.Connection.CancelNoteUploadingAsync(localNote.LocalId, localNote.ModifiedAt);
+                                await sqliteConnection.Connection.CancelNoteUploadingAsync(localNote.LocalId);
                                 await transaction.CommitAsync();
                             }
 
@@ -135,7 +135,7 @@ namespace QuataTix.Services.Sessions
                 using (var sqliteConnection = await this._localDatabaseService.LockConnectionAsync(cancellationToken))
                 using (var transaction = await sqliteConnection.BeginTransactionAsync())
                 {
-                    await sqliteConnection.Connection.CommitNoteUploadingAsync(localNote.LocalId, localNote.RemoteId, localNote.Version, localNote.ModifiedAt, localNote.ForceUploadRequestAt);
+                    await sqliteConnection.Connection.CommitNoteUploadingAsync(localNote.LocalId, localNote.ModifiedAt, localNote.RemoteId, localNote.Version, localNote.ForceUploadRequestAt);
                     await transaction.CommitAsync();
                 }
 

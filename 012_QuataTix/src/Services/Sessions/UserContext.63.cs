@@ -36,7 +36,7 @@ namespace QuataTix.Services.Sessions
             // The connection lock is held only for the query; it is released before any file or
             // row is deleted.
             using (var connection = await _localDatabaseService.LockConnectionAsync(cancellationToken))
-                return await connection.Connection.ListUnreferencedAssetsAsync(localNote.LocalId);
+                return await connection.Connection.FindUploadingTemporaryAssetReferencesAsync(localNote.LocalId);
         }
 
         /// <summary>

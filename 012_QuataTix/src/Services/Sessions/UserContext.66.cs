@@ -79,7 +79,7 @@ namespace QuataTix.Services.Sessions
             // query runs without other writers on the same connection.
             using (var connectionHandle = await _localDatabaseService.LockConnectionAsync(cancellationToken))
             {
-                var minModifiedAt = await connectionHandle.Connection.MinNoteModifiedAtAsync(_signedInUser);
+                var minModifiedAt = await connectionHandle.Connection.GetFirstModifiedDateOfNoteAsync(_signedInUser);
                 // With no pending note for the signed-in user the result is -1, which callers must
                 // treat as "nothing to schedule", not as a delay.
                 if (!minModifiedAt.HasValue) return -1;

@@ -59,7 +59,7 @@ namespace QuataTix.Services.Sessions
 
         public async Task<Asset> FindAssetFromLocalFileAsync(Windows.Storage.StorageFile file, CancellationToken cancellationToken)
         {
-            var asset = await LocalDatabaseQueryExtension.FindAssetFromLocalUriAsync(this._connectionHandle.Connection, this._signedInUser, file.Path);
+            var asset = await LocalDatabaseQueryExtension.ProperAssetForLocalUriAsync(this._connectionHandle.Connection, file.Path, this._signedInUser);
             if (asset == null) return null;
 
             var newFileInfo = await file.GetBasicPropertiesAsync().AsTask(cancellationToken);

@@ -51,7 +51,7 @@ namespace QuataTix.Tests.App.Services
                 IsOwn = isOwn, InSchool = inSchool, IsArchive = isArchive, CreatedAt = createdAt,
             };
 
-        static LocalSubject Subject(string name, long userSerial = 7) => new LocalSubject { LocalId = Guid.NewGuid(), Name = name, ServerUri = Server.UriString, UserSerial = userSerial, RemoteId = 1 };
+        static LocalSubject Subject(string name, long userSerial = 7, long remoteId = 1) => new LocalSubject { LocalId = Guid.NewGuid(), Name = name, ServerUri = Server.UriString, UserSerial = userSerial, RemoteId = remoteId };
 
         static LocalUserGroup Group(string name, long userSerial = 7) => new LocalUserGroup { LocalId = Guid.NewGuid(), Name = name, ServerUri = Server.UriString, UserSerial = userSerial, RemoteId = 2 };
 
@@ -169,7 +169,7 @@ namespace QuataTix.Tests.App.Services
         public async Task CoursesAreListedByClass()
         {
             var math = Subject("Math");
-            var art = Subject("Art");
+            var art = Subject("Art", remoteId: 2);
             var a = Group("1-A");
             var b = Group("1-B");
             var c = Group("1-C");
@@ -187,6 +187,8 @@ namespace QuataTix.Tests.App.Services
             Assert.All(own, v => Assert.Equal("1-A", v.UserGroupName));
             Assert.Equal(new[] { "Math" }, (await WithConnectionAsync(x => x.ListCoursesByUserGroupAsync(b.LocalId, false))).Select(v => v.SubjectName));
             Assert.Empty(await WithConnectionAsync(x => x.ListCoursesByUserGroupAsync(b.LocalId, true)));
+            // the user's classes that have a course of the subject with that server id
+            Assert.Equal(new[] { "1-A", "1-B" }, (await WithConnectionAsync(x => x.ListUserGroupsBySubjectAsync(User, 1))).Select(g => g.Name).OrderBy(n => n));
         }
 
         [Fact]
@@ -222,6 +224,7 @@ namespace QuataTix.Tests.App.Services
             Insert(pending, sent, thumbnail);
 
             Assert.Equal(new[] { pending.LocalId }, (await WithConnectionAsync(c => c.ListMissingAssetsAsync())).Select(a => a.LocalId));
+            Assert.Equal(pending.LocalId, (await WithConnectionAsync(c => c.ProperAssetForLocalUriAsync("/pictures/a.png", User))).LocalId);
 
             // the oldest cached asset that reached the server goes first; a fresh access keeps it
             Assert.Equal(sent.LocalId, (await WithConnectionAsync(c => c.FetchOldestCachedAssetAsync())).LocalId);
@@ -251,8 +254,70 @@ namespace QuataTix.Tests.App.Services
 
             Assert.Equal(1, await WithConnectionAsync(c => c.SetSaveExperiencedToTemporaryAssetReferencesAsync(saved.LocalAssetId)));
             Assert.Equal(1, await WithConnectionAsync(c => c.SetUploadingToTemporaryAssetReferencesAsync(noteId)));
+            Assert.Equal(new[] { saved.LocalId }, (await WithConnectionAsync(c => c.FindUploadingTemporaryAssetReferencesAsync(noteId))).Select(r => r.LocalId));
             Assert.Equal(1, await WithConnectionAsync(c => c.DeleteWasteTemporaryAssetReferencesAsync(noteId)));
             Assert.Equal(new[] { unsaved.LocalId }, (await WithConnectionAsync(c => c.QueryAsync<LocalTemporaryAssetReference>("select * from TemporaryAssetReferences"))).Select(r => r.LocalId));
+        }
+
+        [Fact]
+        public async Task NoteUploadIsReservedPickedDelayedAndCommitted()
+        {
+            var hourAgo = DateTime.UtcNow.AddHours(-1);
+            var note = new LocalNote { LocalId = Guid.NewGuid(), ServerUri = Server.UriString, UserSerial = 7, Name = "Memo", Version = 3, IsModified = true, ModifiedAt = hourAgo };
+            Insert(note, new LocalNote { LocalId = Guid.NewGuid(), ServerUri = Server.UriString, UserSerial = 8, IsModified = true, ModifiedAt = hourAgo.AddHours(-1) });
+
+            // the steps of the app's note upload (UserContext), in its order
+            using (var handle = await _database.LockConnectionAsync(CancellationToken.None))
+            {
+                var c = handle.Connection;
+                Assert.Equal(hourAgo.Ticks, (await c.GetFirstModifiedDateOfNoteAsync(User)).Value.Ticks);
+
+                // a delay restarts the edit delay; a trigger forces the note past it, once
+                await c.CancelNoteUploadingAsync(note.LocalId);
+                Assert.Null(await c.GetNoteForUploadRequestAsync(User, 20));
+                Assert.True(await c.CommitNoteDeleteUploadingAsync(note.LocalId));
+                Assert.False(await c.CommitNoteDeleteUploadingAsync(note.LocalId));
+                var picked = await c.GetNoteForUploadRequestAsync(User, 20);
+                Assert.Equal(note.LocalId, picked.LocalId);
+
+                // a cancelled upload of a note not edited since it was picked leaves it as it was
+                await c.CancelNoteUploadingAsync(note.LocalId);
+                Assert.Equal(picked.ModifiedAt, (await c.GetAsync<LocalNote>(note.LocalId)).ModifiedAt);
+
+                // an immediate save during the upload keeps the note modified and forced after the commit
+                await c.UpdateNoteModifiedAsync(note.LocalId, immediate: true);
+                await c.CommitNoteUploadingAsync(note.LocalId, picked.ModifiedAt, 55, 4, picked.ForceUploadRequestAt);
+                var stored = await c.GetAsync<LocalNote>(note.LocalId);
+                Assert.Equal((55L, 4L, true, true), (stored.RemoteId, stored.Version, stored.IsModified, stored.ForceUpload));
+
+                // the next pass takes it at once, and its commit clears it
+                picked = await c.GetNoteForUploadRequestAsync(User, 20);
+                await c.CommitNoteUploadingAsync(note.LocalId, picked.ModifiedAt, 55, 5, picked.ForceUploadRequestAt);
+                stored = await c.GetAsync<LocalNote>(note.LocalId);
+                Assert.Equal((5L, false, false), (stored.Version, stored.IsModified, stored.ForceUpload));
+                Assert.Null(await c.GetFirstModifiedDateOfNoteAsync(User));
+                Assert.Null(await c.GetNoteForUploadRequestAsync(User, 0));
+
+                // a rename marks it for upload again
+                Assert.Equal("Renamed", (await c.UpdateLocalAssetPathAsync(note.LocalId, "Renamed")).Name);
+                Assert.Equal(new[] { note.LocalId }, (await c.GetUploadRequestedNotesAsync(User)).Select(n => n.LocalId));
+            }
+        }
+
+        [Fact]
+        public async Task NoteConflictIsMarkedListedAndResolved()
+        {
+            LocalNote Note(long userSerial = 7, bool isDeleted = false) => new LocalNote { LocalId = Guid.NewGuid(), ServerUri = Server.UriString, UserSerial = userSerial, IsDeleted = isDeleted, IsConflicted = true, LocalCourseId = Guid.NewGuid() };
+            var note = Note();
+            note.IsConflicted = false;
+            Insert(note, new LocalCourse { LocalId = note.LocalCourseId, ServerUri = Server.UriString, UserSerial = 7, RemoteId = 100 }, Note(isDeleted: true), Note(userSerial: 8));
+
+            await WithConnectionAsync(async c => { await c.SetNoteConflictAsync(note.LocalId); return 0; });
+            var listed = Assert.Single(await WithConnectionAsync(c => c.ListConflictNotesAsync(true, User)));
+            Assert.Equal((note.LocalId, 0L), (listed.LocalId, listed.RemoteId));
+
+            await WithConnectionAsync(async c => { await c.ResetNoteConflictAsync(note.LocalId); return 0; });
+            Assert.Empty(await WithConnectionAsync(c => c.ListConflictNotesAsync(true, User)));
         }
 
         [Fact]
