@@ -3,9 +3,13 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Its plainest form: a user control that shows the view model given as its DataContext through the templates of its host.
+    /// Not in the first commit; the app's XAML type info creates it. The list pages of a page navigation dialog, each item opened by a click, with Back and Cancel.
     /// </summary>
-    public sealed class ListPageNavigationView : UserControl
+    public sealed partial class ListPageNavigationView : UserControl
     {
+        public ListPageNavigationView()
+        {
+            InitializeComponent();
+        }
     }
 }

@@ -3,9 +3,13 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Its plainest form: a user control that shows the view model given as its DataContext through the templates of its host.
+    /// Not in the first commit; the app's XAML type info creates it. The material box: the current folder's items, each opened by a click, with Back and Close.
     /// </summary>
-    public sealed class MaterialBoxDialog : UserControl
+    public sealed partial class MaterialBoxDialog : UserControl
     {
+        public MaterialBoxDialog()
+        {
+            InitializeComponent();
+        }
     }
 }

@@ -3,9 +3,13 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Its plainest form: a user control that shows the view model given as its DataContext through the templates of its host.
+    /// Not in the first commit; the app's XAML type info creates it. A material the app cannot show: its name, with save to file and Close.
     /// </summary>
-    public sealed class MaterialBoxUnsupportedItemView : UserControl
+    public sealed partial class MaterialBoxUnsupportedItemView : UserControl
     {
+        public MaterialBoxUnsupportedItemView()
+        {
+            InitializeComponent();
+        }
     }
 }

@@ -4,10 +4,15 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. The timeline dialog's view, under a title.
+    /// Not in the first commit; the app's XAML type info creates it. The timeline dialog's view: its activities, each opened by a click, with Close.
     /// </summary>
-    public sealed class TimelineDialog : UserControl
+    public sealed partial class TimelineDialog : UserControl
     {
+        public TimelineDialog()
+        {
+            InitializeComponent();
+        }
+
         public static readonly DependencyProperty TitleProperty = DependencyProperty.Register("Title", typeof(string), typeof(TimelineDialog), new PropertyMetadata(null));
 
         public string Title
