@@ -14,8 +14,8 @@ namespace QuataTix.Views.Controls
     public sealed partial class AttendanceListDialog : UserControl
     {
         /// <summary>
-        /// Hosts the attendance list. Its markup declares no child elements, so the control renders
-        /// nothing until content is added there.
+        /// Hosts the attendance list: the users with their status, the counts and the dialog's
+        /// commands, all bound in the markup.
         /// </summary>
         public AttendanceListDialog()
         {
