@@ -19,6 +19,13 @@ namespace DravoNia.Compat
     /// </summary>
     public class CompatListView : ListView
     {
+        public CompatListView()
+        {
+            ItemClick += CompatListView_ItemClick;
+            Loaded += CompatListView_Loaded;
+            Unloaded += CompatListView_Unloaded;
+        }
+
         public static readonly DependencyProperty ItemDeleteButtonTextProperty = DependencyProperty.Register(
             "ItemDeleteButtonText", typeof (string), typeof (CompatListView), new PropertyMetadata("Delete"));
 

@@ -107,6 +107,14 @@ namespace DravoNia.Compat
 		public static readonly DependencyProperty IsOpenedProperty = DependencyProperty.Register("IsOpened",
 			typeof(bool), typeof(CompatListViewItem), new PropertyMetadata(false));
 
+		public CompatListViewItem()
+		{
+			IsSelectedReference = new DependencyPropertyReference<bool>();
+			IsSelectedReference.PropertyChanged += IsSelectedReference_PropertyChanged;
+			Loaded += CompatListViewItem_Loaded;
+			Unloaded += CompatListViewItem_Unloaded;
+		}
+
 		private void CompatListViewItem_Loaded(object sender, RoutedEventArgs e)
 		{
 			IsLoaded = true;

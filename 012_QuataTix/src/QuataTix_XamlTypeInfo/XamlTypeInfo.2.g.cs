@@ -3915,6 +3915,52 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 }
                 break;
 
+            case 363:
+                {
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Windows.UI.Xaml.Controls.ListView")) {
+                        Activator = Activate_363_CompatListView };
+                    userXamlType.AddMemberName("ViewMode");
+                    userXamlType.AddMemberName("ItemClickCommand");
+                    userXamlType.AddMemberName("ItemDeleteCommand");
+                    xamlType = userXamlType;
+                }
+                break;
+
+            case 364:
+                {
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Object"));
+                    userXamlType.SetIsReturnTypeStub();
+                    xamlType = userXamlType;
+                }
+                break;
+
+            case 365:
+                {
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Windows.UI.Xaml.Controls.ContentControl")) {
+                        Activator = Activate_365_MaterialThumbnailRect };
+                    userXamlType.AddMemberName("ViewModel");
+                    userXamlType.SetIsLocalType();
+                    xamlType = userXamlType;
+                }
+                break;
+
+            case 366:
+                {
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, null);
+                    userXamlType.SetIsReturnTypeStub();
+                    xamlType = userXamlType;
+                }
+                break;
+
+            case 367:
+                {
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Windows.UI.Xaml.Controls.UserControl")) {
+                        Activator = Activate_367_DravoNiaCameraDialog };
+                    userXamlType.SetIsLocalType();
+                    xamlType = userXamlType;
+                }
+                break;
+
             }
             return xamlType;
         }

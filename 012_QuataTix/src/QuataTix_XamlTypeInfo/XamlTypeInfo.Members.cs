@@ -1401,8 +1401,147 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 xamlMember.Getter = get_883_DXInkLayer_CanUndo;
                 xamlMember.SetIsReadOnly();
                 break;
+            case "DravoNia.Compat.CompatListView.ViewMode":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.Compat.CompatListView");
+                xamlMember = new XamlMember(this, "ViewMode", "DravoNia.Compat.CompatListViewMode");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_884_CompatListView_ViewMode;
+                xamlMember.Setter = set_884_CompatListView_ViewMode;
+                break;
+            case "DravoNia.Compat.CompatListView.ItemClickCommand":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.Compat.CompatListView");
+                xamlMember = new XamlMember(this, "ItemClickCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_885_CompatListView_ItemClickCommand;
+                xamlMember.Setter = set_885_CompatListView_ItemClickCommand;
+                break;
+            case "DravoNia.Compat.CompatListView.ItemDeleteCommand":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.Compat.CompatListView");
+                xamlMember = new XamlMember(this, "ItemDeleteCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_886_CompatListView_ItemDeleteCommand;
+                xamlMember.Setter = set_886_CompatListView_ItemDeleteCommand;
+                break;
+            case "QuataTix.Views.Controls.MaterialThumbnailRect.ViewModel":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.MaterialThumbnailRect");
+                xamlMember = new XamlMember(this, "ViewModel", "QuataTix.ViewModels.DataExchange.IMaterialBoxItemViewModel");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_887_MaterialThumbnailRect_ViewModel;
+                xamlMember.Setter = set_887_MaterialThumbnailRect_ViewModel;
+                break;
+            case "DravoNia.UI.Desktop.DesktopView.IsItemsLoading":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Desktop.DesktopView");
+                xamlMember = new XamlMember(this, "IsItemsLoading", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_888_DesktopView_IsItemsLoading;
+                xamlMember.Setter = set_888_DesktopView_IsItemsLoading;
+                break;
+            case "DravoNia.UI.Lite.BooleanOr.Value1":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.BooleanOr");
+                xamlMember = new XamlMember(this, "Value1", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_889_BooleanOr_Value1;
+                xamlMember.Setter = set_889_BooleanOr_Value1;
+                break;
+            case "DravoNia.UI.Lite.BooleanOr.Value2":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.BooleanOr");
+                xamlMember = new XamlMember(this, "Value2", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_890_BooleanOr_Value2;
+                xamlMember.Setter = set_890_BooleanOr_Value2;
+                break;
+            case "QuataTix.Views.Controls.CommunicationButton.Label":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.CommunicationButton");
+                xamlMember = new XamlMember(this, "Label", "String");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_891_CommunicationButton_Label;
+                xamlMember.Setter = set_891_CommunicationButton_Label;
+                break;
+            case "QuataTix.Views.Controls.TextCardPresetView.SelectCommand":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.TextCardPresetView");
+                xamlMember = new XamlMember(this, "SelectCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_892_TextCardPresetView_SelectCommand;
+                xamlMember.Setter = set_892_TextCardPresetView_SelectCommand;
+                break;
+            default:
+                // a member of a library type that the library's own provider describes
+                int dot = longMemberName.LastIndexOf('.');
+                return dot < 0 ? null : CheckOtherMetadataProvidersForName(longMemberName.Substring(0, dot))?.GetMember(longMemberName.Substring(dot + 1));
             }
             return xamlMember;
+        }
+        private object get_884_CompatListView_ViewMode(object instance)
+        {
+            return ((global::DravoNia.Compat.CompatListView)instance).ViewMode;
+        }
+        private void set_884_CompatListView_ViewMode(object instance, object Value)
+        {
+            ((global::DravoNia.Compat.CompatListView)instance).ViewMode = (global::DravoNia.Compat.CompatListViewMode)Value;
+        }
+        private object get_885_CompatListView_ItemClickCommand(object instance)
+        {
+            return ((global::DravoNia.Compat.CompatListView)instance).ItemClickCommand;
+        }
+        private void set_885_CompatListView_ItemClickCommand(object instance, object Value)
+        {
+            ((global::DravoNia.Compat.CompatListView)instance).ItemClickCommand = (global::System.Windows.Input.ICommand)Value;
+        }
+        private object get_886_CompatListView_ItemDeleteCommand(object instance)
+        {
+            return ((global::DravoNia.Compat.CompatListView)instance).ItemDeleteCommand;
+        }
+        private void set_886_CompatListView_ItemDeleteCommand(object instance, object Value)
+        {
+            ((global::DravoNia.Compat.CompatListView)instance).ItemDeleteCommand = (global::System.Windows.Input.ICommand)Value;
+        }
+        private object get_887_MaterialThumbnailRect_ViewModel(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.MaterialThumbnailRect)instance).ViewModel;
+        }
+        private void set_887_MaterialThumbnailRect_ViewModel(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.MaterialThumbnailRect)instance).ViewModel = (global::QuataTix.ViewModels.DataExchange.IMaterialBoxItemViewModel)Value;
+        }
+        private object get_888_DesktopView_IsItemsLoading(object instance)
+        {
+            return ((global::DravoNia.UI.Desktop.DesktopView)instance).IsItemsLoading;
+        }
+        private void set_888_DesktopView_IsItemsLoading(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Desktop.DesktopView)instance).IsItemsLoading = (bool)Value;
+        }
+        private object get_889_BooleanOr_Value1(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.BooleanOr)instance).Value1;
+        }
+        private void set_889_BooleanOr_Value1(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.BooleanOr)instance).Value1 = (bool)Value;
+        }
+        private object get_890_BooleanOr_Value2(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.BooleanOr)instance).Value2;
+        }
+        private void set_890_BooleanOr_Value2(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.BooleanOr)instance).Value2 = (bool)Value;
+        }
+        private object get_891_CommunicationButton_Label(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.CommunicationButton)instance).Label;
+        }
+        private void set_891_CommunicationButton_Label(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.CommunicationButton)instance).Label = (string)Value;
+        }
+        private object get_892_TextCardPresetView_SelectCommand(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.TextCardPresetView)instance).SelectCommand;
+        }
+        private void set_892_TextCardPresetView_SelectCommand(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.TextCardPresetView)instance).SelectCommand = (global::System.Windows.Input.ICommand)Value;
         }
     }
 }

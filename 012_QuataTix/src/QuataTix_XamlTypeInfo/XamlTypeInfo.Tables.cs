@@ -6,7 +6,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
     {
         private void InitTypeTables()
         {
-            _typeNameTable = new string[363];
+            _typeNameTable = new string[368];
             _typeNameTable[0] = "Prism.Windows.PrismApplication";
             _typeNameTable[1] = "Windows.UI.Xaml.Application";
             _typeNameTable[2] = "Boolean";
@@ -370,8 +370,13 @@ namespace QuataTix.QuataTix_XamlTypeInfo
             _typeNameTable[360] = "Bing.Maps.Directions.WarningSeverity";
             _typeNameTable[361] = "DravoNiaDX.DXInkLayer";
             _typeNameTable[362] = "Int64";
+            _typeNameTable[363] = "DravoNia.Compat.CompatListView";
+            _typeNameTable[364] = "DravoNia.Compat.CompatListViewMode";
+            _typeNameTable[365] = "QuataTix.Views.Controls.MaterialThumbnailRect";
+            _typeNameTable[366] = "QuataTix.ViewModels.DataExchange.IMaterialBoxItemViewModel";
+            _typeNameTable[367] = "QuataTix.Views.Controls.DravoNiaCameraDialog";
 
-            _typeTable = new global::System.Type[363];
+            _typeTable = new global::System.Type[368];
             _typeTable[0] = typeof(global::Prism.Windows.PrismApplication);
             _typeTable[1] = typeof(global::Windows.UI.Xaml.Application);
             _typeTable[2] = typeof(bool);
@@ -735,6 +740,11 @@ namespace QuataTix.QuataTix_XamlTypeInfo
             _typeTable[360] = typeof(global::Bing.Maps.Directions.WarningSeverity);
             _typeTable[361] = typeof(global::DravoNiaDX.DXInkLayer);
             _typeTable[362] = typeof(long);
+            _typeTable[363] = typeof(global::DravoNia.Compat.CompatListView);
+            _typeTable[364] = typeof(global::DravoNia.Compat.CompatListViewMode);
+            _typeTable[365] = typeof(global::QuataTix.Views.Controls.MaterialThumbnailRect);
+            _typeTable[366] = typeof(global::QuataTix.ViewModels.DataExchange.IMaterialBoxItemViewModel);
+            _typeTable[367] = typeof(global::QuataTix.Views.Controls.DravoNiaCameraDialog);
         }
 
         private void VectorAdd_130_BehaviorCollection(object instance, object item)

@@ -1031,5 +1031,17 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         {
             return new global::Bing.Maps.Directions.DirectionsContainerSelector();
         }
+        private object Activate_363_CompatListView()
+        {
+            return new global::DravoNia.Compat.CompatListView();
+        }
+        private object Activate_365_MaterialThumbnailRect()
+        {
+            return new global::QuataTix.Views.Controls.MaterialThumbnailRect();
+        }
+        private object Activate_367_DravoNiaCameraDialog()
+        {
+            return new global::QuataTix.Views.Controls.DravoNiaCameraDialog();
+        }
     }
 }
