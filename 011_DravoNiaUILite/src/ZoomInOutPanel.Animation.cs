@@ -4,6 +4,7 @@ using DravoNia.UI;
 using Windows.Foundation;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Media.Animation;
 
 namespace DravoNia.UI.Lite
 {
@@ -261,11 +262,12 @@ namespace DravoNia.UI.Lite
             this.TargetScaleTranslationSettings.ScaleY = transform.ScaleY;
             this.TargetScaleTranslationSettings.Translation = transform.Translation;
 
+            _isVisibleContent = false;
+            this.VisibleStateCore = (int)VisibleState.Hiding;
             // Passing false when IsAnimationSuspended is set makes the state jump straight to its
             // end.
             VisualStateManager.GoToState(this, "ZoomOut", !this.IsAnimationSuspended);
-
-            _isVisibleContent = false;
+            EndZoomUnlessAnimated(_zoomOutStoryboard);
         }
 
         private void ShowContent()
@@ -289,9 +291,51 @@ namespace DravoNia.UI.Lite
             this.TargetScaleTranslationSettings.ScaleY = transform.ScaleY;
             this.TargetScaleTranslationSettings.Translation = transform.Translation;
 
-            VisualStateManager.GoToState(this, "ZoomIn", !this.IsAnimationSuspended);
-
             _isVisibleContent = true;
+            this.VisibleStateCore = (int)VisibleState.Showing;
+            VisualStateManager.GoToState(this, "ZoomIn", !this.IsAnimationSuspended);
+            EndZoomUnlessAnimated(_zoomInStoryboard);
+        }
+
+        private Storyboard _zoomInStoryboard;
+        private Storyboard _zoomOutStoryboard;
+
+        private Storyboard HookZoomStoryboard(string stateName)
+        {
+            var storyboard = (GetTemplateChild(stateName) as VisualState)?.Storyboard;
+            if (storyboard != null)
+            {
+                storyboard.Completed += (s, e) => this.EndZoom();
+            }
+            return storyboard;
+        }
+
+        /// <summary>
+        /// A zoom ends when its state's storyboard completes; a state without one, or a change made
+        /// while IsAnimationSuspended is set, ends at once.
+        /// </summary>
+        private void EndZoomUnlessAnimated(Storyboard storyboard)
+        {
+            if (storyboard == null || this.IsAnimationSuspended)
+            {
+                this.EndZoom();
+            }
+        }
+
+        /// <summary>
+        /// Only promotes Showing or Hiding, as EdgeInOutPanel does, so a zoom that was reversed
+        /// before it ended keeps the state set by the newer one.
+        /// </summary>
+        private void EndZoom()
+        {
+            if (_isVisibleContent && this.VisibleState == VisibleState.Showing)
+            {
+                this.VisibleStateCore = (int)VisibleState.Shown;
+            }
+            else if (!_isVisibleContent && this.VisibleState == VisibleState.Hiding)
+            {
+                this.VisibleStateCore = (int)VisibleState.Hidden;
+            }
         }
 
         /// <summary>

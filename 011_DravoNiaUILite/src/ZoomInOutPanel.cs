@@ -102,8 +102,8 @@ namespace DravoNia.UI.Lite
         }
 
         /// <summary>
-        /// An int copy of VisibleState, presumably set from the template. Each change updates
-        /// IsShown and raises VisibleStateChanged.
+        /// An int copy of VisibleState, set by ShowContent and HideContent when a zoom starts and
+        /// when it ends. Each change updates IsShown and raises VisibleStateChanged.
         /// </summary>
         public static readonly DependencyProperty VisibleStateCoreProperty =
             DependencyProperty.Register(
@@ -217,6 +217,8 @@ namespace DravoNia.UI.Lite
             base.OnApplyTemplate();
 
             _isTemplateAvailable = true;
+            _zoomInStoryboard = HookZoomStoryboard("ZoomIn");
+            _zoomOutStoryboard = HookZoomStoryboard("ZoomOut");
             this.UpdateZoomState();
         }
 

@@ -15,7 +15,8 @@ namespace DravoNia.UI.Desktop.DravoNia_UI_Desktop_XamlTypeInfo
     {
         private static readonly Type[] UserTypes =
         {
-            typeof(CardConnectionView), typeof(CardConnectorView), typeof(CardConnectorRollView)
+            typeof(CardConnectionView), typeof(CardConnectorView), typeof(CardConnectorRollView),
+            typeof(DesktopView), typeof(CardFrameView), typeof(CardGroupGripView)
         };
 
         private readonly Dictionary<string, IXamlType> _types = new Dictionary<string, IXamlType>();
@@ -79,18 +80,17 @@ namespace DravoNia.UI.Desktop.DravoNia_UI_Desktop_XamlTypeInfo
     }
 
     /// <summary>
-    /// One of this library's controls: made with its public constructor, on the platform's
-    /// Control; its own dependency properties are read and written through the framework.
+    /// One of this library's controls: made with its public constructor, on its platform base
+    /// class (Control, ContentControl or ItemsControl), whose members the framework knows itself;
+    /// its own dependency properties are read and written through the framework.
     /// </summary>
     internal sealed class XamlUserType : XamlSystemBaseType
     {
-        private static readonly IXamlType ControlType = new XamlSystemBaseType("Windows.UI.Xaml.Controls.Control", typeof(Control));
-
         public XamlUserType(Type type) : base(type.FullName, type)
         {
         }
 
-        public override IXamlType BaseType => ControlType;
+        public override IXamlType BaseType => new XamlSystemBaseType(UnderlyingType.BaseType.FullName, UnderlyingType.BaseType);
         public override IXamlMember ContentProperty => null;
         public override bool IsArray => false;
         public override bool IsCollection => false;
@@ -104,7 +104,7 @@ namespace DravoNia.UI.Desktop.DravoNia_UI_Desktop_XamlTypeInfo
         public override IXamlType KeyType => null;
         public override IXamlMember GetMember(string name)
         {
-            var property = UnderlyingType.GetProperty(name);
+            var property = UnderlyingType.GetProperty(name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly);
             return property == null ? null : new XamlMember(property);
         }
         public override object ActivateInstance() => Activator.CreateInstance(UnderlyingType);
@@ -119,8 +119,8 @@ namespace DravoNia.UI.Desktop.DravoNia_UI_Desktop_XamlTypeInfo
     }
 
     /// <summary>
-    /// A public property of one of this library's controls, read and written through reflection;
-    /// it is a dependency property when the control declares the matching field.
+    /// A public property that one of this library's controls declares, read and written through
+    /// reflection; it is a dependency property when the control declares the matching field.
     /// </summary>
     internal sealed class XamlMember : IXamlMember
     {
