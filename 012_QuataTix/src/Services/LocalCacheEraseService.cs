@@ -1,7 +1,9 @@
 using DravoNia.Logging;
+using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Remote;
 using QuataTix.Repositories;
 using QuataTix.Services.Local;
+using SQLite;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -67,10 +69,7 @@ namespace QuataTix.Services
                 foreach (var asset in await handle.Connection.ListMissingAssetsAsync())
                 {
                     cancellationToken.ThrowIfCancellationRequested();
-                    var root = await GetServerLocalDataPathRootAsync(asset.ServerUri);
-                    await LocalDataRepository.TryDeleteLocalAssetFilesAsync(root, asset.LocalId, cancellationToken);
-                    await LocalDataRepository.TryDeleteTemporaryAssetFilesAsync(root, asset.LocalId, cancellationToken);
-                    await handle.Connection.DeleteAssetAsync(asset.LocalId);
+                    await EraseAssetAsync(handle.Connection, asset, cancellationToken);
                 }
             }
         }
@@ -114,10 +113,7 @@ namespace QuataTix.Services
                 var asset = await handle.Connection.FetchOldestCachedAssetAsync();
                 if (asset != null)
                 {
-                    var root = await GetServerLocalDataPathRootAsync(asset.ServerUri);
-                    await LocalDataRepository.TryDeleteLocalAssetFilesAsync(root, asset.LocalId, cancellationToken);
-                    await LocalDataRepository.TryDeleteTemporaryAssetFilesAsync(root, asset.LocalId, cancellationToken);
-                    await handle.Connection.DeleteAssetAsync(asset.LocalId);
+                    await EraseAssetAsync(handle.Connection, asset, cancellationToken);
                 }
 
                 var document = await handle.Connection.FetchOldestCachedDocumentAsync();
@@ -130,6 +126,14 @@ namespace QuataTix.Services
 
                 return asset != null || document != null;
             }
+        }
+
+        private async Task EraseAssetAsync(SQLiteConnection connection, LocalAsset asset, CancellationToken cancellationToken)
+        {
+            var root = await GetServerLocalDataPathRootAsync(asset.ServerUri);
+            await LocalDataRepository.TryDeleteLocalAssetFilesAsync(root, asset.LocalId, cancellationToken);
+            await LocalDataRepository.TryDeleteTemporaryAssetFilesAsync(root, asset.LocalId, cancellationToken);
+            await connection.DeleteAssetAsync(asset.LocalId);
         }
 
         private Task<string> GetServerLocalDataPathRootAsync(string serverUri)

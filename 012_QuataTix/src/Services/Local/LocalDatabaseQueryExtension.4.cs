@@ -167,32 +167,6 @@ order by LocalSchoolName, LocalUserGroupName, LocalSubjectName, LocalUserName";
 			return query;
 		}
 
-		public static Task<List<LocalCourseView>> ListArchiveOwnCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId, string year)
-		{
-			return QueryArchiveCoursesByUserGroupAsync(connection, groupId, year, "c.IsOwn <> 0");
-		}
-
-		public static Task<List<LocalCourseView>> ListArchiveNotOwnCoursesByUserGroupAsync(this SQLiteConnection connection, Guid groupId, string year)
-		{
-			return QueryArchiveCoursesByUserGroupAsync(connection, groupId, year, "c.IsOwn = 0 and c.InSchool <> 0");
-		}
-
-		/// <summary>
-		/// The archived courses of one class in the given year, with the same projection and year
-		/// rule as the archive-by-subject queries (no creation time counts as "2014").
-		/// </summary>
-		private static Task<List<LocalCourseView>> QueryArchiveCoursesByUserGroupAsync(SQLiteConnection connection, Guid groupId, string year, string ownership)
-		{
-			return connection.QueryAsync<LocalCourseView>(
-				"select s.LocalId as LocalSubjectId, s.RemoteId as RemoteSubjectId, s.Name as SubjectName, " +
-				"c.LocalId as LocalCourseId, c.RemoteId as RemoteCourseId, g.LocalId as LocalUserGroupId, g.RemoteId as RemoteUserGroupId, " +
-				"g.Name as UserGroupName, c.IsOwn as IsOwn, c.CreatedAt as CreatedAt, c.IsArchive as IsArchive " +
-				"from Courses c inner join Subjects s on s.LocalId = c.LocalSubjectId inner join UserGroups g on g.LocalId = c.LocalUserGroupId " +
-				"where c.LocalUserGroupId = ? and c.IsArchive <> 0 and " + ownership + " and " +
-				"(case when c.CreatedAt <> 0 then strftime('%Y', c.CreatedAt / 10000000 - 62135596800, 'unixepoch', 'localtime') else '2014' end) = ? " +
-				"order by s.Name", groupId, year);
-		}
-
 		/// <summary>
 		/// Lists the subjects of a remote class on the user's server that come from not-own courses
 		/// held in school and not archived. A null IsArchive is treated as not archived.

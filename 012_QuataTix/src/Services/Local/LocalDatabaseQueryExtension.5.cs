@@ -106,6 +106,81 @@ where s.RemoteId = ? and s.ServerUri = ? and s.UserSerial = ? and c.LocalSubject
 		}
 
 		/// <summary>
+		/// ユーザーグループと作成年によるアーカイブ済みの自分のコースの取得<br />
+		/// </summary>
+		/// <remarks>
+		/// 作成日時のないコースは2014年に作成されたものとして扱う。
+		/// </remarks>
+		public static async Task<List<LocalCourseView>> ListArchiveOwnCoursesByUserGroupAsync(this SQLiteConnection connection,
+			Guid groupId, string year
+		) {
+			// CreatedAt holds .NET ticks (100 ns since 0001-01-01); dividing by 10,000,000 gives
+			// seconds and subtracting 62135596800 shifts the origin to 1970 so 'unixepoch'
+			// applies. The year is then taken in local time, so a course created near midnight on
+			// New Year's Eve UTC may fall in a different year than in UTC.
+			return await connection.QueryAsync<LocalCourseView>(
+			@"select 
+ s.LocalId as LocalSubjectId, 
+ s.RemoteId as RemoteSubjectId, 
+ s.Name as SubjectName, 
+ cv.LocalId as LocalCourseId, 
+ cv.RemoteId as RemoteCourseId, 
+ g.LocalId as LocalUserGroupId, 
+ g.RemoteId as RemoteUserGroupId, 
+ g.Name as UserGroupName,
+ cv.IsOwn as IsOwn,
+ cv.CreatedAt as CreatedAt,
+ cv.IsArchive as IsArchive 
+ from Subjects s, UserGroups g 
+ inner join ( select * from (
+ select * from Courses
+ where LocalUserGroupId = ? and IsArchive <> 0 and IsOwn <> 0 and CreatedAt <> 0 and strftime('%Y', CreatedAt / 10000000 - 62135596800, 'unixepoch', 'localtime') = ? 
+ union
+ select * from Courses
+ where LocalUserGroupId = ? and IsArchive <> 0 and IsOwn <> 0 and (CreatedAt = 0 or CreatedAt is null ) and '2014' = ?
+ )) cv on cv.LocalSubjectId = s.LocalId and cv.LocalUserGroupId = g.LocalId 
+ order by s.Name",
+				groupId, year, groupId, year);
+		}
+
+		/// <summary>
+		/// ユーザーグループと作成年によるアーカイブ済みの自分で作成していない校内コースの取得<br />
+		/// </summary>
+		/// <remarks>
+		/// 作成日時のないコースは2014年に作成されたものとして扱う。
+		/// </remarks>
+		public static async Task<List<LocalCourseView>> ListArchiveNotOwnCoursesByUserGroupAsync(this SQLiteConnection connection,
+			Guid groupId, string year
+		) {
+			// Same tick-to-year conversion and 2014 fallback as the own-course query. Here the
+			// rows are courses the user did not create (IsOwn = 0) that are in school, and the
+			// arguments again repeat as groupId, year, groupId, year.
+			return await connection.QueryAsync<LocalCourseView>(
+			@"select 
+ s.LocalId as LocalSubjectId, 
+ s.RemoteId as RemoteSubjectId, 
+ s.Name as SubjectName, 
+ cv.LocalId as LocalCourseId, 
+ cv.RemoteId as RemoteCourseId, 
+ g.LocalId as LocalUserGroupId, 
+ g.RemoteId as RemoteUserGroupId, 
+ g.Name as UserGroupName,
+ cv.IsOwn as IsOwn,
+ cv.CreatedAt as CreatedAt,
+ cv.IsArchive as IsArchive 
+ from Subjects s, UserGroups g 
+ inner join ( select * from (
+ select * from Courses
+ where LocalUserGroupId = ? and IsArchive <> 0 and IsOwn = 0 and InSchool <> 0 and CreatedAt <> 0 and strftime('%Y', CreatedAt / 10000000 - 62135596800, 'unixepoch', 'localtime') = ?
+ union 
+ select * from Courses
+ where LocalUserGroupId = ? and IsArchive <> 0 and IsOwn = 0 and InSchool <> 0 and (CreatedAt = 0 or CreatedAt is null ) and '2014' = ?
+ )) cv on cv.LocalSubjectId = s.LocalId and cv.LocalUserGroupId = g.LocalId 
+ order by s.Name",
+				groupId, year, groupId, year);
+		}
+
+		/// <summary>
 		/// 自分のコースか否かによるアーカイブ済みコースの取得<br />
 		/// </summary>
 		public static async Task<List<LocalCourseView>> ListCoursesByUserGroupAndOwnStatusAsync(this SQLiteConnection connection,

@@ -45,12 +45,6 @@ namespace QuataTix.Services.Local
         /// </summary>
         const string _clearCourseIsMissingFalseOwnSql = "update Courses set IsOwn = 0 where IsOwn <> 0 and IsMissing <> 0 and IsArchive <> 0 and ServerUri = ? and UserSerial = ?";
         const string _clearCourseIsMissingFalseSchoolSql = "update Courses set InSchool = 0 where InSchool <> 0 and IsMissing <> 0 and IsArchive <> 0 and ServerUri = ? and UserSerial = ?";
-        /// <summary>
-        /// Marks the user's own (or in-school) courses missing, current ones for IsArchive = 0 and
-        /// archived ones for 1; a null IsArchive counts as current.
-        /// </summary>
-        const string _setOwnCourseMissingSql = "update Courses set IsMissing = 1 where IsOwn <> 0 and ifnull(IsArchive, 0) = ? and ServerUri = ? and UserSerial = ?";
-        const string _setSchoolCourseMissingSql = "update Courses set IsMissing = 1 where InSchool <> 0 and ifnull(IsArchive, 0) = ? and ServerUri = ? and UserSerial = ?";
 
         #endregion
 
@@ -98,11 +92,6 @@ namespace QuataTix.Services.Local
             return await connection.ExecuteAsync(_setCourseIsMissingFalseSchoolSql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
         }
 
-        static Task<int> SetCoursesMissingAsync(SQLite.SQLiteConnection connection, ISignedInUser signedInUser, string sql, bool isArchive)
-        {
-            return connection.ExecuteAsync(sql, isArchive, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
-        }
-
         public static async Task<int> SetCourseMissingAsync(SQLite.SQLiteConnection connection, ISignedInUser signedInUser, CourseQueryTypes queryTypes)
         {
             // Exactly one of IsOwn and InSchool must be set; neither or both throws. IsArchive
@@ -113,15 +102,15 @@ namespace QuataTix.Services.Local
             if (queryTypes.HasFlag(CourseQueryTypes.IsArchive))
             {
                 return isOwn
-                    ? await SetCoursesMissingAsync(connection, signedInUser, _setOwnCourseMissingSql, true)
+                    ? await connection.SetMissingArchiveOwnCoursesByUserGroupAsync(signedInUser)
                     : await SetMissingToArchiveCoursesInSchoolAsync(connection, signedInUser);
             }
 
             else
             {
                 return isOwn
-                    ? await SetCoursesMissingAsync(connection, signedInUser, _setOwnCourseMissingSql, false)
-                    : await SetCoursesMissingAsync(connection, signedInUser, _setSchoolCourseMissingSql, false);
+                    ? await connection.SetMissingAttendCoursesByUserGroupAsync(signedInUser)
+                    : await connection.SetMissingSchoolCoursesByUserGroupAsync(signedInUser);
             }
         }
 

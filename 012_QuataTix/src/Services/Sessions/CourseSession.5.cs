@@ -26,6 +26,34 @@ namespace QuataTix.Services.Sessions
 			return await this._userContext.CountUsersInGroupAsync(this.Course.RemoteUserGroupId, cancellationToken);
 		}
 
+		/// <summary>
+		/// コース情報の更新を実行します。例外発生時は警告ログを記録します。
+		/// </summary>
+		/// <param name="cancellationToken"></param>
+		/// <returns><c>true</c>:コース情報が既に読み込まれており、更新に成功した。<br/><c>false</c>:それ以外。</returns>
+		public async Task<bool> TryUpdateCourseDataAsync(CancellationToken cancellationToken)
+		{
+			try
+			{
+				// Refreshing before the details are loaded would return false rather than trigger
+				// a first load.
+				if (!this._courseData.IsCourseDetailsLoaded) return false;
+				await this.UpdateCourseDataAsync(cancellationToken);
+				return true;
+			}
+			catch (OperationCanceledException)
+			{
+				// Cancellation is rethrown so callers can stop; every other failure is only logged
+				// and reported as false.
+				throw;
+			}
+			catch (Exception ex)
+			{
+				Log.Warn(ex);
+				return false;
+			}
+		}
+
 		async Task<OpenSubmissionList> ListOpenSubmissionsAsync(SubmissionTag legacyCurrentSubmission, CancellationToken token)
 		{
 			if (this.SignedInUser.PersonalUser.Role == Role.Teacher)

@@ -580,16 +580,6 @@ namespace QuataTix.Services.Sessions
             return result;
         }
 
-        public async Task<bool> TryUpdateCourseDataAsync(CancellationToken cancellationToken)
-        {
-            // Before the first load there is nothing to refresh; a failed refresh is only logged.
-            if (!_courseData.IsCourseDetailsLoaded) return false;
-            try { await UpdateCourseDataAsync(cancellationToken); }
-            catch (OperationCanceledException) { throw; }
-            catch (Exception ex) { Log.Warn(ex); return false; }
-            return true;
-        }
-
         /// <summary>
         /// Timer tick handler. It returns early after disposal, because a tick already queued can
         /// still arrive once the session is torn down.
