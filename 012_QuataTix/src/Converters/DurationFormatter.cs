@@ -10,8 +10,16 @@ namespace QuataTix.Converters
     {
         public object Convert(object value, Type targetType, object parameter, string language)
         {
+            return Format(value, Math.Truncate);
+        }
+
+        /// <summary>
+        /// The duration as m:ss or h:mm:ss, its seconds made whole by <paramref name="toWholeSeconds" />.
+        /// </summary>
+        internal static string Format(object value, Func<double, double> toWholeSeconds)
+        {
             var duration = value is TimeSpan ? (TimeSpan)value : TimeSpan.FromSeconds(value is double ? (double)value : 0d);
-            var seconds = (long)Math.Truncate(duration.TotalSeconds);
+            var seconds = (long)toWholeSeconds(duration.TotalSeconds);
             var sign = seconds < 0 ? "-" : "";
             seconds = Math.Abs(seconds);
             return seconds >= 3600

@@ -10,13 +10,7 @@ namespace QuataTix.Converters
     {
         public object Convert(object value, Type targetType, object parameter, string language)
         {
-            var duration = value is TimeSpan ? (TimeSpan)value : TimeSpan.FromSeconds(value is double ? (double)value : 0d);
-            var seconds = (long)Math.Round(duration.TotalSeconds);
-            var sign = seconds < 0 ? "-" : "";
-            seconds = Math.Abs(seconds);
-            return seconds >= 3600
-                ? string.Format("{0}{1}:{2:00}:{3:00}", sign, seconds / 3600, seconds / 60 % 60, seconds % 60)
-                : string.Format("{0}{1}:{2:00}", sign, seconds / 60, seconds % 60);
+            return DurationFormatter.Format(value, Math.Round);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, string language)

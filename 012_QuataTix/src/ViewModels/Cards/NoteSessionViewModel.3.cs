@@ -99,10 +99,10 @@ namespace QuataTix.ViewModels.Cards
         }
 
         /// <summary>
-        /// Creates a blank drawing card on a white background sized from the current window and
-        /// adds it to the session.
+        /// Creates a blank drawing card on a white background of <paramref name="size" />, or sized
+        /// from the current window when null, and adds it to the session.
         /// </summary>
-        public async Task<CardViewModel> AddDrawnCardAsync(string entranceSpot = null)
+        public async Task<CardViewModel> AddDrawnCardAsync(string entranceSpot = null, Size? size = null)
         {
             using (ISemaphoreToken token = _semaphoreContext.GetToken())
             using (IDisposable handle = await ConcurrentRestrictor.WaitAsync(token.Semaphore))
@@ -114,7 +114,7 @@ namespace QuataTix.ViewModels.Cards
                     return null;
                 }
 
-                var windowSize = _windowInformationService.GetCurrentWindowSize();
+                var windowSize = size ?? _windowInformationService.GetCurrentWindowSize();
 
                 // The dispenser is disposed after the card is added, still inside the lock.
                 using (DrawnCardDispenser dispenser = await Session.PrepareDrawnCardAsync())

@@ -93,18 +93,11 @@ namespace QuataTix.ViewModels.Cards
         }
 
         /// <summary>
-        /// A blank drawing card of <paramref name="size" />, or of the window's size when null.
+        /// The form the edit dialog calls: a blank drawing card of <paramref name="size" />, or of the window's size when null.
         /// </summary>
-        public async Task<CardViewModel> AddDrawnCardAsync(Windows.Foundation.Size? size, string entranceSpot = null)
+        public Task<CardViewModel> AddDrawnCardAsync(Windows.Foundation.Size? size, string entranceSpot = null)
         {
-            if (size == null) return await AddDrawnCardAsync(entranceSpot);
-            using (var token = _semaphoreContext.GetToken())
-            using (await ConcurrentRestrictor.WaitAsync(token.Semaphore))
-            {
-                if (!IsSessionLoaded) return null;
-                using (var dispenser = await Session.PrepareDrawnCardAsync())
-                    return AddCard(await dispenser.PayoutAsync(CardBrushes.GetBrush(Windows.UI.Colors.White), size.Value), entranceSpot, entranceSpot == null);
-            }
+            return AddDrawnCardAsync(entranceSpot, size);
         }
 
         public Task ResolveNoteVersionConflictAsync(CancellationToken cancellationToken)

@@ -34,20 +34,11 @@ namespace QuataTix.ViewModels.Edit
             return Task.CompletedTask;
         }
 
-        /// <summary>A photo or video from the app's camera dialog, as the desktop takes one; null when cancelled.</summary>
-        private async Task<Windows.Storage.StorageFile> DravoNiaCameraCaptureAsync()
-        {
-            var result = await _cameraDialogViewModel.ShowDialogAsync(_noteSessionViewModel.Session);
-            if (result.IsCancelled)
-                return null;
-            if (result.Data.Error != null)
-                throw new System.Exception(result.Data.Error.HResult == DravoNia.Foundation.HResults.MF_E_HW_MFT_FAILED_START_STREAMING
-                    ? _resourceLoader.GetString("Code_ErrorCameraAlreadyInUse") : result.Data.Error.Message, result.Data.Error);
-            return result.Data.File;
-        }
+        /// <summary>A photo or video from the app's camera dialog; null when cancelled.</summary>
+        private Task<Windows.Storage.StorageFile> DravoNiaCameraCaptureAsync() => ExternalCameraCaptureAsync();
 
         /// <summary>A temporary file of the session for a shrunk photo (the shrink writes JPEG).</summary>
-        private Task<DravoNia.Foundation.TemporaryFile> CreateTemporaryFileAsync() => _noteSessionViewModel.CreateUserTemporaryFileAsync(".jpg");
+        private Task<DravoNia.Foundation.TemporaryFile> CreateTemporaryFileAsync() => GetSnapshotTemporaryFileAsync();
 
         /// <summary>
         /// Loads the note's cards into the series with the initial card current, seeds the pickers

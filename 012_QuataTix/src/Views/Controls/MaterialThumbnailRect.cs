@@ -1,4 +1,3 @@
-using DravoNia.Foundation;
 using DravoNia.UI.Lite;
 using QuataTix.ViewModels.DataExchange;
 using Windows.Foundation;
@@ -23,12 +22,7 @@ namespace QuataTix.Views.Controls
 
         public Rect GetScreenRect()
         {
-            var size = RenderSize;
-            if (Math2D.IsNaNOrInfinityOrZero(size.Width) || Math2D.IsNaNOrInfinityOrZero(size.Height))
-            {
-                return Rect.Empty;
-            }
-            return TransformToVisual(null).TransformBounds(new Rect(new Point(), size));
+            return new UIElementLocationPicker { Source = this }.GetScreenRect();
         }
     }
 }
