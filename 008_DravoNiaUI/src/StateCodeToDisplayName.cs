@@ -1,11 +1,11 @@
 using System;
-using Windows.ApplicationModel.Resources;
+using DravoNia.Foundation;
 using Windows.UI.Xaml.Data;
 
 namespace DravoNia.UI
 {
     /// <summary>
-    /// The name of a state or province code: the app's resource string named "State_" and the code; a code with no such string is shown as it is.
+    /// The name of a state code in the user's language, as StateInfo gives it; an unknown code is shown as it is.
     /// </summary>
     public sealed class StateCodeToDisplayName : IValueConverter
     {
@@ -13,8 +13,8 @@ namespace DravoNia.UI
         {
             var code = value as string;
             if (string.IsNullOrEmpty(code)) return string.Empty;
-            var name = ResourceLoader.GetForCurrentView().GetString("State_" + code);
-            return string.IsNullOrEmpty(name) ? code : name;
+            StateInfo state;
+            return StateInfo.TryGetState(code, out state) ? state.DisplayName : code;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, string language)

@@ -16,7 +16,7 @@ namespace DravoNia.UI.DX
     /// </summary>
     public sealed class DXDynamicLabel : Control
     {
-        private static readonly DXThumbnailTaskQueue TaskQueue = new DXThumbnailTaskQueue(4);
+        private static readonly TaskQueue TaskQueue = new TaskQueue(4);
 
         public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source", typeof(object), typeof(DXDynamicLabel),
             new PropertyMetadata(null, (d, e) => ((DXDynamicLabel)d).OnSourceChanged(e)));
@@ -100,7 +100,7 @@ namespace DravoNia.UI.DX
             // A task whose id no longer matches belongs to a replaced or reset source and must not
             // touch the text.
             _taskId = Guid.NewGuid();
-            _taskHandle = TaskQueue.Register(async (id, rendererHost, cancellationToken) =>
+            _taskHandle = TaskQueue.Register(async (id, cancellationToken) =>
             {
                 if (id != _taskId) return;
                 try

@@ -947,10 +947,7 @@ namespace DravoNia.UI.Lite
         /// </summary>
         private void OnOrderChanged(object sender, EventArgs e)
         {
-            for (var i = 0; i < _items.Count; i++)
-            {
-                _items[i].Order = GetItemOrder(i, _items[i].Data);
-            }
+            UpdateItemOrders();
 
             _layoutState.IsLayoutDirty = true;
             UpdateDisplayItems(true);
