@@ -26,21 +26,6 @@ namespace Bing.Maps
 
         public LocationRect(LocationRect rect)
         {
-            if (rect != null)
-            {
-                North = rect.North;
-                West = rect.West;
-                South = rect.South;
-                East = rect.East;
-            }
         }
-
-        public double North { get; set; }
-
-        public double West { get; set; }
-
-        public double South { get; set; }
-
-        public double East { get; set; }
     }
 }

@@ -10,10 +10,7 @@ namespace Bing.Maps.Search
     {
         public GeocodeRequestOptions(string query)
         {
-            Query = query;
         }
-
-        public string Query { get; private set; }
 
         public LocationRect Bounds { get; set; }
     }
@@ -22,10 +19,7 @@ namespace Bing.Maps.Search
     {
         public ReverseGeocodeRequestOptions(Location location)
         {
-            Location = location;
         }
-
-        public Location Location { get; private set; }
     }
 
     public sealed class GeocodeLocation

@@ -1,5 +1,5 @@
 // Plain stand-in for the maker's DirectX renderer DravoNiaDX, which is not served: ink objects, data sets and the
-// ink layer. It draws nothing; ink objects and their JSON are kept and handed back exactly as given.
+// ink layer. It draws nothing; ink objects are kept and handed back exactly as given.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -132,18 +132,14 @@ namespace DravoNiaDX
 
     /// <summary>
     /// A data set read from the layer JSON: generation, base generation, canvas, garbage and ignore_base are
-    /// read; the ink objects in "contents" are not decoded here (the app decodes them with its own code), and
-    /// the text is kept as given.
+    /// read; the ink objects in "contents" are not decoded here (the app decodes them with its own code).
     /// </summary>
     public sealed class JsonInkObjectDataSet : InkObjectDataSet
     {
-        private JsonInkObjectDataSet(string json, Size size, IEnumerable<Guid> garbage, bool ignoreBase, long generation, long baseGeneration)
+        private JsonInkObjectDataSet(Size size, IEnumerable<Guid> garbage, bool ignoreBase, long generation, long baseGeneration)
             : base(size, Enumerable.Empty<IInkObject>(), garbage, ignoreBase, generation, baseGeneration)
         {
-            Json = json;
         }
-
-        public string Json { get; }
 
         public static Task<IInkObjectDataSet> CreateFromJsonStringAsync(string json, CancellationToken cancellationToken)
         {
@@ -172,7 +168,7 @@ namespace DravoNiaDX
                         }
                     }
                     var ignoreBase = root.TryGetProperty("ignore_base", out var ib) && ib.ValueKind == JsonValueKind.True;
-                    return new JsonInkObjectDataSet(json, size, garbage, ignoreBase, Int64("generation"), Int64("base_generation"));
+                    return new JsonInkObjectDataSet(size, garbage, ignoreBase, Int64("generation"), Int64("base_generation"));
                 }
             }, cancellationToken);
         }

@@ -108,15 +108,12 @@ namespace DravoNiaDX
         }
     }
 
-    /// <summary>A still picture as a background; the image is held, not drawn.</summary>
+    /// <summary>A still picture as a background; the image is not drawn.</summary>
     public sealed class DXImageLayer : DXPlayer
     {
         public DXImageLayer(DXResourceTransit transit, DXImageSource source)
         {
-            Source = source;
         }
-
-        public DXImageSource Source { get; }
     }
 
     /// <summary>The box that an icon path is laid out in.</summary>

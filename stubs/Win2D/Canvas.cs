@@ -1,6 +1,5 @@
 // Stands in for Win2D's Microsoft.Graphics.Canvas namespace (a Direct2D renderer, not served):
 // only the members the app calls. It keeps no device and draws nothing.
-using System;
 using System.Numerics;
 using Windows.Foundation;
 using Windows.UI;
@@ -15,25 +14,13 @@ namespace Microsoft.Graphics.Canvas
     }
 
     /// <summary>A drawing session; its calls draw nothing.</summary>
-    public sealed class CanvasDrawingSession : IDisposable
+    public sealed class CanvasDrawingSession
     {
-        public CanvasDrawingSession(object target)
-        {
-        }
-
-        public void FillRectangle(Rect rect, Color color)
-        {
-        }
-
         public void DrawGeometry(CanvasGeometry geometry, Vector2 offset, Color color, float strokeWidth, CanvasStrokeStyle strokeStyle)
         {
         }
 
         public void FillGeometry(CanvasGeometry geometry, Vector2 offset, ICanvasBrush brush)
-        {
-        }
-
-        public void Dispose()
         {
         }
     }
@@ -49,10 +36,7 @@ namespace Microsoft.Graphics.Canvas.Brushes
     {
         public CanvasSolidColorBrush(ICanvasResourceCreator resourceCreator, Color color)
         {
-            Color = color;
         }
-
-        public Color Color { get; set; }
     }
 }
 
@@ -62,10 +46,7 @@ namespace Microsoft.Graphics.Canvas.Geometry
 
     public enum CanvasLineJoin
     {
-        Miter,
         Bevel,
-        Round,
-        MiterOrBevel,
     }
 
     public sealed class CanvasStrokeStyle
@@ -93,26 +74,17 @@ namespace Microsoft.Graphics.Canvas.Text
 
     public enum CanvasWordWrapping
     {
-        Wrap,
         NoWrap,
-        EmergencyBreak,
-        WholeWord,
-        Character,
     }
 
     public enum CanvasVerticalAlignment
     {
         Top,
-        Bottom,
-        Center,
     }
 
     public enum CanvasHorizontalAlignment
     {
         Left,
-        Right,
-        Center,
-        Justified,
     }
 
     public sealed class CanvasTextFormat

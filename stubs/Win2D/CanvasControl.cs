@@ -16,11 +16,6 @@ namespace Microsoft.Graphics.Canvas.UI.Xaml
 
     public sealed class CanvasDrawEventArgs
     {
-        public CanvasDrawEventArgs(CanvasDrawingSession drawingSession)
-        {
-            DrawingSession = drawingSession;
-        }
-
         public CanvasDrawingSession DrawingSession { get; }
     }
 

@@ -16,9 +16,6 @@ namespace Prism.Windows.Navigation
 
         /// <summary>Empties the back stack.</summary>
         void ClearHistory();
-
-        /// <summary>The view model of the page shown.</summary>
-        object Current { get; }
     }
 
     /// <summary>
@@ -36,11 +33,12 @@ namespace Prism.Windows.Navigation
             _frame = frame;
             _navigationResolver = navigationResolver;
             _sessionStateService = sessionStateService;
-            _frame.Navigating += (sender, e) => NavigateFromCurrentViewModel(e.NavigationMode, false);
-            _frame.Navigated += (sender, e) => NavigateToCurrentViewModel(e.NavigationMode, e.Parameter);
+            _frame.Navigating += (sender, e) => NavigateFromCurrentViewModel(false);
+            _frame.Navigated += (sender, e) => NavigateToCurrentViewModel(e.NavigationMode == NavigationMode.New);
         }
 
-        public object Current => (_frame.Content as FrameworkElement)?.DataContext;
+        /// <summary>The view model of the page shown.</summary>
+        object Current => (_frame.Content as FrameworkElement)?.DataContext;
 
         public bool Navigate(string pageToken, object parameter)
         {
@@ -55,20 +53,19 @@ namespace Prism.Windows.Navigation
         /// <summary>Tells the current view model that the application is being suspended.</summary>
         internal void Suspending()
         {
-            NavigateFromCurrentViewModel(NavigationMode.Refresh, true);
+            NavigateFromCurrentViewModel(true);
         }
 
-        void NavigateFromCurrentViewModel(NavigationMode navigationMode, bool suspending)
+        void NavigateFromCurrentViewModel(bool suspending)
         {
             var viewModel = Current as ViewModelBase;
-            viewModel?.OnNavigatingFrom(new NavigatingFromEventArgs { NavigationMode = navigationMode }, GetViewModelState(false), suspending);
+            viewModel?.OnNavigatingFrom(new NavigatingFromEventArgs(), GetViewModelState(false), suspending);
         }
 
-        void NavigateToCurrentViewModel(NavigationMode navigationMode, object parameter)
+        void NavigateToCurrentViewModel(bool fresh)
         {
             var viewModel = Current as ViewModelBase;
-            viewModel?.OnNavigatedTo(new NavigatedToEventArgs { NavigationMode = navigationMode, Parameter = parameter },
-                GetViewModelState(navigationMode == NavigationMode.New));
+            viewModel?.OnNavigatedTo(new NavigatedToEventArgs(), GetViewModelState(fresh));
         }
 
         Dictionary<string, object> GetViewModelState(bool fresh)

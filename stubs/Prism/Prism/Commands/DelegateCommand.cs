@@ -6,25 +6,10 @@ namespace Prism.Commands
     /// <summary>A command without parameter: Execute runs the action, CanExecute asks the condition.</summary>
     public class DelegateCommand : DelegateCommandBase
     {
-        public DelegateCommand(Action executeMethod)
-            : this(executeMethod, () => true)
-        {
-        }
-
         public DelegateCommand(Action executeMethod, Func<bool> canExecuteMethod)
             : base(o => executeMethod(), o => canExecuteMethod())
         {
             if (executeMethod == null || canExecuteMethod == null) throw new ArgumentNullException(nameof(executeMethod));
-        }
-
-        public void Execute()
-        {
-            ((System.Windows.Input.ICommand)this).Execute(null);
-        }
-
-        public bool CanExecute()
-        {
-            return ((System.Windows.Input.ICommand)this).CanExecute(null);
         }
     }
 }

@@ -42,25 +42,19 @@ namespace Prism.Events
 
         public SubscriptionToken Subscribe(Action<TPayload> action)
         {
-            return Subscribe(action, ThreadOption.PublisherThread, false);
-        }
-
-        public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption)
-        {
-            return Subscribe(action, threadOption, false);
+            return Subscribe(action, ThreadOption.PublisherThread);
         }
 
         /// <summary>
-        /// Unless keepSubscriberReferenceAlive, the subscriber's target is held weakly: once it is
-        /// collected, its subscription ends.
+        /// The subscriber's target is held weakly: once it is collected, its subscription ends.
         /// </summary>
-        public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive)
+        public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption)
         {
             if (action == null) throw new ArgumentNullException(nameof(action));
             var token = new SubscriptionToken(Unsubscribe);
             lock (_subscribers)
             {
-                _subscribers.Add(new Subscriber(action, threadOption, keepSubscriberReferenceAlive, token));
+                _subscribers.Add(new Subscriber(action, threadOption, token));
             }
             return token;
         }
@@ -111,11 +105,11 @@ namespace Prism.Events
             readonly WeakReference _target;
             readonly MethodInfo _method;
 
-            public Subscriber(Action<TPayload> action, ThreadOption threadOption, bool keepAlive, SubscriptionToken token)
+            public Subscriber(Action<TPayload> action, ThreadOption threadOption, SubscriptionToken token)
             {
                 ThreadOption = threadOption;
                 Token = token;
-                if (keepAlive || action.Target == null)
+                if (action.Target == null)
                 {
                     _action = action;
                 }
