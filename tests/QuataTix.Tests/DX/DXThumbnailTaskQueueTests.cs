@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using DravoNia.UI.DX;
+using QuataTix.Tests.Foundation;
 using Xunit;
 
 namespace QuataTix.Tests.DX
@@ -34,7 +35,7 @@ namespace QuataTix.Tests.DX
             }
 
             gate.SetResult(true);
-            for (var i = 0; i < 200 && (done.Count < ids.Length || failures.Count == 0); i++) await Task.Delay(10);
+            await Wait.Until(() => done.Count >= ids.Length && failures.Count > 0);
 
             Assert.Equal(ids.OrderBy(id => id), done.OrderBy(id => id));
             Assert.Equal(2, maxRunning);

@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using QuataTix.Launcher;
+using QuataTix.Tests.Foundation;
 using Windows.Foundation;
 using Xunit;
 
@@ -40,31 +41,25 @@ namespace QuataTix.Tests.Launcher
             }
         }
 
-        private class ListProgress : IProgress<uint>
-        {
-            public uint Last;
-            public void Report(uint value) => Last = value;
-        }
-
         [Fact]
         public async Task ForwardsProgressAndResult()
         {
             var operation = new ManualOperation { Result = "done" };
-            var progress = new ListProgress();
+            var progress = new Sink<uint>();
             Task<string> task = operation.AsTaskDravoNia(CancellationToken.None, progress);
 
             operation.Progress(operation, 42);
             operation.Finish(AsyncStatus.Completed);
 
             Assert.Equal("done", await task);
-            Assert.Equal(42u, progress.Last);
+            Assert.Equal(new[] { 42u }, progress.Items);
         }
 
         [Fact]
         public async Task ErrorOfTheOperationIsThrown()
         {
             var operation = new ManualOperation();
-            Task<string> task = operation.AsTaskDravoNia(CancellationToken.None, new ListProgress());
+            Task<string> task = operation.AsTaskDravoNia(CancellationToken.None, new Sink<uint>());
 
             operation.Fail(new InvalidOperationException("deployment failed"));
 
@@ -77,7 +72,7 @@ namespace QuataTix.Tests.Launcher
         {
             var operation = new ManualOperation();
             var cancellation = new CancellationTokenSource();
-            Task<string> task = operation.AsTaskDravoNia(cancellation.Token, new ListProgress());
+            Task<string> task = operation.AsTaskDravoNia(cancellation.Token, new Sink<uint>());
 
             cancellation.Cancel();
             Assert.True(operation.CancelCalled);

@@ -10,13 +10,6 @@ namespace QuataTix.Tests.UI
 {
     public class CommandTests
     {
-        private sealed class RecordingService : IExceptionHandlingService
-        {
-            public readonly List<Exception> Handled = new List<Exception>();
-            public bool HandleException(Exception exception) { Handled.Add(exception); return true; }
-            public Task<bool> HandleExceptionAsync(Exception exception) { Handled.Add(exception); return Task.FromResult(true); }
-        }
-
         private readonly RecordingService _service = new RecordingService();
         private readonly ProcessState _processState = new ProcessState();
 
@@ -109,5 +102,13 @@ namespace QuataTix.Tests.UI
             Assert.Same(error, thrown.InnerException);
             Assert.False(_processState.IsProcessing);
         }
+    }
+
+    // Records each exception handed to it, as a command's exception handling service.
+    sealed class RecordingService : IExceptionHandlingService
+    {
+        public readonly List<Exception> Handled = new List<Exception>();
+        public bool HandleException(Exception exception) { Handled.Add(exception); return true; }
+        public Task<bool> HandleExceptionAsync(Exception exception) { Handled.Add(exception); return Task.FromResult(true); }
     }
 }

@@ -7,6 +7,7 @@ using DravoNia.UI;
 using QuataTix.Models.Local.Entities;
 using QuataTix.Models.Remote;
 using QuataTix.Services.Local;
+using QuataTix.Tests.Foundation;
 using Xunit;
 
 namespace QuataTix.Tests.App.Services
@@ -103,7 +104,7 @@ namespace QuataTix.Tests.App.Services
             Assert.False(second.IsCompleted);
 
             first.Dispose();
-            (await second.WaitAsync(TimeSpan.FromSeconds(10))).Dispose();
+            (await second.WaitAsync(Wait.Long)).Dispose();
         }
 
         [Fact]
@@ -335,7 +336,7 @@ namespace QuataTix.Tests.App.Services
 
             await transaction.CommitAsync();
             await transaction.DisposeAsync();
-            (await waiting.WaitAsync(TimeSpan.FromSeconds(10))).Dispose();
+            (await waiting.WaitAsync(Wait.Long)).Dispose();
         }
 }
 }

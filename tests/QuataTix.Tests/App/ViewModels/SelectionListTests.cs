@@ -15,20 +15,14 @@ using QuataTix.ViewModels.SelectNote;
 using QuataTix.ViewModels.SelectNote.Course;
 using QuataTix.ViewModels.SelectNote.Note;
 using QuataTix.Tests.Foundation;
+using QuataTix.Tests.UI;
 using Xunit;
 
 namespace QuataTix.Tests.App.ViewModels
 {
     public class SelectionListTests
     {
-        private sealed class Handler : IExceptionHandlingService
-        {
-            public readonly List<Exception> Handled = new List<Exception>();
-            public bool HandleException(Exception exception) { Handled.Add(exception); return true; }
-            public Task<bool> HandleExceptionAsync(Exception exception) { Handled.Add(exception); return Task.FromResult(true); }
-        }
-
-        private readonly Handler _handler = new Handler();
+        private readonly RecordingService _handler = new RecordingService();
         private readonly Guid _currentCourse = Guid.NewGuid();
         private readonly Guid _currentNote = Guid.NewGuid();
 

@@ -7,6 +7,7 @@ using QuataTix.Events.Configurations;
 using QuataTix.Models.Remote;
 using QuataTix.Repositories;
 using QuataTix.Services;
+using QuataTix.Tests.UI;
 using QuataTix.ViewModels;
 using Xunit;
 
@@ -14,14 +15,7 @@ namespace QuataTix.Tests.App.ViewModels
 {
     public class SettingsDialogTests
     {
-        private sealed class Handler : IExceptionHandlingService
-        {
-            public readonly List<Exception> Handled = new List<Exception>();
-            public bool HandleException(Exception exception) { Handled.Add(exception); return true; }
-            public Task<bool> HandleExceptionAsync(Exception exception) { Handled.Add(exception); return Task.FromResult(true); }
-        }
-
-        private readonly Handler _handler = new Handler();
+        private readonly RecordingService _handler = new RecordingService();
         private readonly List<string> _asked = new List<string>();
         private int _closed;
 
