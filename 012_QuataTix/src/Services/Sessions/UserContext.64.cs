@@ -44,15 +44,18 @@ namespace QuataTix.Services.Sessions
 				{
 					List<IGrouping<Guid, AssetFile>> assetGroup = await this.GroupUploadingAssetsAsync(uploadingTarget.Body, cancellationToken);
 					// The progress callback stamps the asset grouping onto each report and onto
-					// the entry, so progress can be read against the full set of groups.
+					// the entry, so progress can be read against the full set of groups. Each
+					// report is published: the assets take items 0..N-1 of N+1, the body the last.
 					await this.UploadAssetsAsync(assetGroup, cancellationToken, new Progress<UploadProgressInfo>(delegate (UploadProgressInfo x)
 					{
 						x.AssetGroup = assetGroup;
 						uploadingTarget.AssetGroup = assetGroup;
+						this._backgroundTaskEvent.Publish(new NoteUploadTaskEventData(uploadingTarget.Header.LocalId, UploadState.Progress) { ProgressInfo = new NamedUploadProgressInfo(uploadingTarget.Header.Name, x.TotalItemCount + 1, x.CurrentItemIndex, x.ItemProgressPercentage) });
 					}));
 					await this.UploadNoteBodyAsync(uploadingTarget.Header, uploadingTarget.Body, cancellationToken, new Progress<AmountOfDataTransferred>(delegate (AmountOfDataTransferred x)
 					{
 						uploadingTarget.Total = x;
+						this._backgroundTaskEvent.Publish(new NoteUploadTaskEventData(uploadingTarget.Header.LocalId, UploadState.Progress) { ProgressInfo = new NamedUploadProgressInfo(uploadingTarget.Header.Name, assetGroup.Count + 1, assetGroup.Count, x.Percentage) });
 					}));
 					Log.DebugFormat(Log.Current(), "[End]Uploaded Note {0}({1} / {2})", new object[]
 					{

@@ -1,4 +1,4 @@
-namespace QuataTix.Services.Remote
+namespace QuataTix.Logic.Services.Remote
 {
     using System;
     using System.Collections.Generic;

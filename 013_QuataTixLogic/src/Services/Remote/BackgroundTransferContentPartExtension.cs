@@ -2,7 +2,7 @@ using System;
 using Windows.Networking.BackgroundTransfer;
 using Windows.Storage;
 
-namespace QuataTix.Services.Remote
+namespace QuataTix.Logic.Services.Remote
 {
     public static class BackgroundTransferContentPartExtension
     {
