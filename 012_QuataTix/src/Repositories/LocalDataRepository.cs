@@ -182,9 +182,8 @@ namespace QuataTix.Repositories
 		{
 			var name = MakeAssetFileName(asset);
 
-			// The Try lookup returns null for a missing folder, so the copy is handed a null
-			// destination. The asset folder must already exist.
-			var folder = await TryGetServerLocalFolderAsync(name, cancellationToken);
+			// The asset folder is created on first use, as the thumbnail moves do.
+			var folder = await GetServerLocalFolderAsync(name, cancellationToken);
 			var newFile = await file.CopyAsync(folder, NoteFileName, NameCollisionOption.ReplaceExisting).AsTask(cancellationToken);
 			return newFile;
 		}
@@ -193,7 +192,7 @@ namespace QuataTix.Repositories
 		{
 			var name = MakeAssetFileName(asset);
 
-			var folder = await TryGetServerLocalFolderAsync(name, cancellationToken);
+			var folder = await GetServerLocalFolderAsync(name, cancellationToken);
 			await file.MoveAsync(folder, NoteFileName, NameCollisionOption.ReplaceExisting).AsTask(cancellationToken);
 		}
 
@@ -298,7 +297,7 @@ namespace QuataTix.Repositories
 		{
 			var name = MakeDocumentFileName(document);
 
-			var folder = await TryGetServerLocalFolderAsync(name, cancellationToken);
+			var folder = await GetServerLocalFolderAsync(name, cancellationToken);
 			await file.MoveAsync(folder, NoteFileName, NameCollisionOption.ReplaceExisting).AsTask(cancellationToken);
 		}
 
@@ -323,6 +322,19 @@ namespace QuataTix.Repositories
 			var folder = await GetServerLocalFolderAsync(thumbnailFolderName, cancellationToken);
 			await file.MoveAsync(folder, NoteFileName, NameCollisionOption.ReplaceExisting).AsTask(cancellationToken);
 			return type;
+		}
+
+		/// <summary>
+		/// The document's folder in the local folder, where MoveToDocumentFolderAsync stores it, with
+		/// its thumbnails; false when there is none.
+		/// </summary>
+		public static async Task<bool> TryDeleteLocalDocumentFilesAsync(string serverLocalDataPathRoot, long remoteDocumentId, CancellationToken cancellationToken)
+		{
+			var folder = await TryGetServerLocalFolderAsync(serverLocalDataPathRoot, MakeDocumentFileName(remoteDocumentId), cancellationToken);
+			if (folder == null)
+				return false;
+			Directory.Delete(folder.Path, true);
+			return true;
 		}
 
 		public static async Task<bool> TryDeleteTemporaryDocumentFilesAsync(string serverLocalDataPathRoot, long remoteDocumentId, CancellationToken cancellationToken)

@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 namespace QuataTix.Services
 {
     /// <summary>
-    /// Erases the local cache: at start the assets that never reached the server, and while it
+    /// Erases the local cache: at start the unsent assets that no saved note needs, and while it
     /// runs, one by one, the cached assets and documents that have not been opened for a while.
     /// </summary>
     public sealed class LocalCacheEraseService : ILocalCacheEraseService
@@ -62,15 +62,34 @@ namespace QuataTix.Services
             cancellationTokenSource.Dispose();
         }
 
+        /// <summary>
+        /// Erases the unsent assets that a never-saved reference left; an unsent asset that a saved
+        /// note still needs stays for that note's upload. A failure is logged, so the start goes on,
+        /// and an asset that could not be erased is tried again at the next start.
+        /// </summary>
         public async Task EraseMissingAssetsAsync(CancellationToken cancellationToken)
         {
-            using (var handle = await _localDatabaseService.LockConnectionAsync(cancellationToken))
+            try
             {
-                foreach (var asset in await handle.Connection.ListMissingAssetsAsync())
+                using (var handle = await _localDatabaseService.LockConnectionAsync(cancellationToken))
                 {
-                    cancellationToken.ThrowIfCancellationRequested();
-                    await EraseAssetAsync(handle.Connection, asset, cancellationToken);
+                    foreach (var asset in await handle.Connection.FindNotSavedExperiencedAssetsAsync())
+                    {
+                        cancellationToken.ThrowIfCancellationRequested();
+                        try
+                        {
+                            await EraseAssetAsync(handle.Connection, asset, cancellationToken);
+                        }
+                        catch (Exception ex) when (!(ex is OperationCanceledException))
+                        {
+                            Log.Warn(ex);
+                        }
+                    }
                 }
+            }
+            catch (Exception ex) when (!(ex is OperationCanceledException))
+            {
+                Log.Warn(ex);
             }
         }
 
@@ -119,9 +138,12 @@ namespace QuataTix.Services
                 var document = await handle.Connection.FetchOldestCachedDocumentAsync();
                 if (document != null)
                 {
+                    // The document and its thumbnails are in the local folder, its attachment
+                    // layers in the temporary one.
                     var root = await GetServerLocalDataPathRootAsync(document.ServerUri);
+                    await LocalDataRepository.TryDeleteLocalDocumentFilesAsync(root, document.RemoteId, cancellationToken);
                     await LocalDataRepository.TryDeleteTemporaryDocumentFilesAsync(root, document.RemoteId, cancellationToken);
-                    await handle.Connection.DeleteDocumentAsync(document.LocalId);
+                    await handle.Connection.DeleteDocumentAndThumbnailsAsync(document.LocalId);
                 }
 
                 return asset != null || document != null;

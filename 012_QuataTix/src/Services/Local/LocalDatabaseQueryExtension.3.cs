@@ -326,9 +326,9 @@ namespace QuataTix.Services.Local
 		/// <returns></returns>
 		public static async Task<List<LocalAsset>> ListMissingAssetsAsync( this SQLiteConnection connection )
 		{
-			// Returns every asset with an empty RemoteId (never sent), across all servers and users.
-			var sql = @"select * from Assets where RemoteId = ?";
-			return await connection.QueryAsync<LocalAsset>( sql, Guid.Empty );
+			// Returns every asset with RemoteId 0, across all servers and users.
+			var sql = @"select * from Assets where RemoteId = 0";
+			return await connection.QueryAsync<LocalAsset>( sql );
 		}
 
 	}

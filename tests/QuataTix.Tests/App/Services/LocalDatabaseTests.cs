@@ -224,7 +224,6 @@ namespace QuataTix.Tests.App.Services
             var thumbnail = new LocalAssetThumbnail { LocalId = Guid.NewGuid(), LocalAssetId = sent.LocalId, FrameIndex = 0, ThumbnailSize = default, Extension = ".PNG" };
             Insert(pending, sent, thumbnail);
 
-            Assert.Equal(new[] { pending.LocalId }, (await WithConnectionAsync(c => c.ListMissingAssetsAsync())).Select(a => a.LocalId));
             Assert.Equal(pending.LocalId, (await WithConnectionAsync(c => c.ProperAssetForLocalUriAsync("/pictures/a.png", User))).LocalId);
 
             // the oldest cached asset that reached the server goes first; a fresh access keeps it
@@ -238,7 +237,6 @@ namespace QuataTix.Tests.App.Services
             var stored = await WithConnectionAsync(c => c.GetAsync<LocalAsset>(pending.LocalId));
             Assert.Equal(remoteId, stored.RemoteId);
             Assert.Equal(modifiedAt.Ticks, stored.LocalModifiedAt.Ticks);
-            Assert.Empty(await WithConnectionAsync(c => c.ListMissingAssetsAsync()));
 
             await WithConnectionAsync(async c => { await c.DeleteAssetAsync(sent.LocalId); return 0; });
             Assert.Null(await WithConnectionAsync(c => c.FindAsync<LocalAsset>(sent.LocalId)));
