@@ -3961,6 +3961,15 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 }
                 break;
 
+            case 368:
+                {
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Windows.UI.Xaml.Controls.UserControl")) {
+                        Activator = Activate_368_LanguageSettingDialog };
+                    userXamlType.SetIsLocalType();
+                    xamlType = userXamlType;
+                }
+                break;
+
             }
             return xamlType;
         }

@@ -1025,11 +1025,6 @@ namespace QuataTix.Repositories
         /// Precedence is the system setting first, then a stored absolute URI, then the default. A
         /// blank or relative stored value falls through to the default.
         /// </summary>
-        public Task<ServerInformation> GetServerInformationAsync()
-        {
-            return Task.FromResult(GetServerInformation());
-        }
-
         public ServerInformation GetServerInformation()
         {
             if (_systemSettings.ServerInformation != null)

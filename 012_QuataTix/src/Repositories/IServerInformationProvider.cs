@@ -1,6 +1,3 @@
-using System.Threading.Tasks;
-using QuataTix.Models.Remote;
-
 namespace QuataTix.Repositories
 {
     /// <summary>
@@ -8,6 +5,5 @@ namespace QuataTix.Repositories
     /// </summary>
     public interface IServerInformationProvider : IServerInformationRepository, ISignedInUserRepository
     {
-        Task<ServerInformation> GetServerInformationAsync();
     }
 }

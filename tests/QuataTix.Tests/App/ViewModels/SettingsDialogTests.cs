@@ -1,9 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using DravoNia.UI;
 using Prism.Events;
+using Prism.Windows.AppModel;
 using QuataTix.Events.Configurations;
+using QuataTix.Models;
 using QuataTix.Models.Remote;
 using QuataTix.Repositories;
 using QuataTix.Services;
@@ -143,6 +148,33 @@ namespace QuataTix.Tests.App.ViewModels
             Assert.Empty(tested);
             Assert.Equal(expected, Assert.Single(applied));
             Assert.Equal(1, _closed);
+        }
+
+        // Reads the texts of the app's own Strings/en-US/Resources.resw, found above the test's output folder.
+        private sealed class AppResources : IResourceLoader
+        {
+            private readonly Dictionary<string, string> _texts;
+
+            public AppResources()
+            {
+                var dir = new DirectoryInfo(AppContext.BaseDirectory);
+                while (!File.Exists(Path.Combine(dir.FullName, "012_QuataTix", "Strings", "en-US", "Resources.resw"))) dir = dir.Parent;
+                _texts = XDocument.Load(Path.Combine(dir.FullName, "012_QuataTix", "Strings", "en-US", "Resources.resw")).Root.Elements("data")
+                    .ToDictionary(d => (string)d.Attribute("name"), d => (string)d.Element("value"));
+            }
+
+            public string GetString(string resource) => _texts.TryGetValue(resource, out var text) ? text : string.Empty;
+        }
+
+        [Fact]
+        public void LanguageListOffersTheFiveOptionsWithTheirTextsAndSavedIndexes()
+        {
+            var options = LanguageOptions.GetLanguageOptionsViewSource(new AppResources()).ToList();
+
+            Assert.Equal(new[] { "Use the system language", "Japanese", "English", "Chinese (Traditional)", "Chinese (Simplified)" }, options.Select(o => o.Text));
+            Assert.Equal(new[] { 0, 1, 2, 3, 4 }, options.Select(o => o.Value));
+            Assert.Equal(new[] { "", "ja", "en-US", "zh-TW", "zh-CN", "", "" }, new[] { 0, 1, 2, 3, 4, 5, -1 }.Select(LanguageOptions.GetLanguageTagByIndex));
+            Assert.Equal("Code_LanguageOption_English", LanguageOptions.GetResourceStringNameByIndex(2));
         }
     }
 }
