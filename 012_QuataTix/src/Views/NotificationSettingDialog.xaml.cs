@@ -1,5 +1,7 @@
+using DravoNia.UI.Lite;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Data;
 
 namespace QuataTix.Views
 {
@@ -8,6 +10,11 @@ namespace QuataTix.Views
         public NotificationSettingDialog()
         {
             this.InitializeComponent();
+
+            // The detail fields can be edited while the relay is on and its settings may change;
+            // a resource is not in the tree, so its operands are bound to the view model here.
+            BindingOperations.SetBinding(CanEditDetails, BooleanAnd.Value1Property, new Binding { Source = DataContext, Path = new PropertyPath("IsEnabled") });
+            BindingOperations.SetBinding(CanEditDetails, BooleanAnd.Value2Property, new Binding { Source = DataContext, Path = new PropertyPath("CanChangeNotificationAcceralatorSettings") });
 
             if (!Windows.ApplicationModel.DesignMode.DesignModeEnabled)
             {
