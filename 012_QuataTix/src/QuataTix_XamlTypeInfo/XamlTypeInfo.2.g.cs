@@ -3970,6 +3970,15 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 }
                 break;
 
+            case 369:
+                {
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Windows.UI.Xaml.Controls.UserControl")) {
+                        Activator = Activate_369_LanguageSettingDialog };
+                    userXamlType.SetIsLocalType();
+                    xamlType = userXamlType;
+                }
+                break;
+
             }
             return xamlType;
         }

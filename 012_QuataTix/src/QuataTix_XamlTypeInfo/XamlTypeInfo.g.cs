@@ -1047,5 +1047,9 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         {
             return new global::QuataTix.Views.Controls.BackgroundTaskMonitorView();
         }
+        private object Activate_369_LanguageSettingDialog()
+        {
+            return new global::QuataTix.Views.LanguageSettingDialog();
+        }
     }
 }
