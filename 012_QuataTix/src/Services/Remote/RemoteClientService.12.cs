@@ -49,7 +49,7 @@ namespace QuataTix.Services.Remote
                                 {
                                     // The outer cancellation token is passed here, not the one
                                     // given to the delegate.
-                                    return this.UncheckSignInAsync(userToken.ServerInformation, user.SignInCredential, cancellationToken);
+                                    return this.UncheckImpersonateAsync(userToken, user.PersonalUser.Id, user.GenericTeacherPassword, cancellationToken);
                                 },
                                 user,
                                 cancellationToken

@@ -26,8 +26,8 @@ namespace QuataTix.Services.Remote
 
         private async Task<SignedInToken> RenewalPersonalTokenAsync(ISignedInUserCore user, CancellationToken cancellationToken)
         {
-            // Shared-account users get a new personal token by signing in again with the account's
-            // credential. The sign-in itself runs under shared-token renewal and retry.
+            // Shared-account users get a new personal token by posting the shared token to the
+            // login endpoint. The exchange itself runs under shared-token renewal and retry.
             if (user.IsGenericUser)
             {
                 // Renewal runs under _tokenSemaphore so concurrent callers do not each sign in.
@@ -45,7 +45,7 @@ namespace QuataTix.Services.Remote
                     // The Unsafe variant is used because _tokenSemaphore is already held here; the
                     // locking variant would try to take it again.
                     using (HttpResponseMessage response = await UnsafeRunWithAutoRenewalGenericTokenAsync(
-                        (token, ct) => UncheckSignInAsync(token.ServerInformation, user.SignInCredential, ct),
+                        (token, ct) => UncheckImpersonateAsync(token, user.PersonalUser.Id, user.GenericTeacherPassword, ct),
                         user,
                         cancellationToken))
                     {

@@ -16,6 +16,31 @@ namespace QuataTix.Services.Remote
 
     public sealed partial class RemoteClientService : IRemoteClientService, IDisposable
     {
+        /// <summary>
+        /// Returns the server's clock from the health check, or null when the request fails or the
+        /// status is unsuccessful.
+        /// </summary>
+        public async Task<DateTimeOffset?> QueryServerDateAsync(CancellationToken cancellationToken)
+        {
+            try {
+                var healthCheckUri = _serverInformationProvider.GetServerInformation().HealthCheckUri;
+                using (var response = await _httpClient.HookGetAsync(healthCheckUri, cancellationToken)) {
+                    if (!IsSuccessStatusCode(response)) {
+                        return null;
+                    }
+                    // The date comes only from the response's Date header, so a successful reply
+                    // without that header also yields null.
+                    return response.Headers.Date;
+                }
+            }
+            catch (OperationCanceledException) {
+                throw;
+            }
+            catch (Exception e) {
+                Log.Warn(e);
+                return null;
+            }
+        }
 
         /// <summary>
         /// Reads api_version from the signed-in API root; servers answering 404 are reported as
@@ -73,6 +98,44 @@ namespace QuataTix.Services.Remote
                 // A missing status counts as available; only an explicit 0 reports the code as
                 // taken, so changing this check flips the default for old or odd server replies.
                 return (status == null || status != 0);
+            }
+        }
+
+        /// <summary>
+        /// 体験版新型のみ対応
+        /// </summary>
+        public async Task CreateTrialSchoolAsync(RemoteTrialSchoolEntry entry, CancellationToken cancellationToken)
+        {
+            var uri = new Uri(
+                this._serverInformationProvider.GetServerInformation().FrontendUri,
+                "/api/trial_schools"
+            );
+            // Each field goes through SafeCreateStringValue so a null entry member still yields a
+            // value in the request object.
+            var reqObj = new JsonObject {
+                { "school_name", entry.SchoolName.SafeCreateStringValue() },
+                { "school_code", entry.SchoolId.SafeCreateStringValue() },
+                { "first_name", entry.FirstName.SafeCreateStringValue() },
+                { "last_name", entry.LastName.SafeCreateStringValue() },
+                { "email", entry.Email.SafeCreateStringValue() },
+                { "phone_number", entry.PhoneNumber.SafeCreateStringValue() },
+                { "password", entry.Password.SafeCreateStringValue() },
+                { "student_password", entry.StudentPassword.SafeCreateStringValue() },
+                { "country", entry.Country.SafeCreateStringValue() },
+                { "state", entry.State.SafeCreateStringValue() },
+            };
+            var content = new MutableHttpJsonContent(reqObj);
+            using (var response = await this._httpClient.HookPostAsync(uri, content, cancellationToken)) {
+                this.EnsureSuccessStatusCode(response);
+                var json = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+                Log.Debug(json);
+
+                var status = JsonObject.Parse(json).SafeGetNamedNullableInt64("status");
+                // Unlike the code check above, a missing status here is a failure: the school
+                // counts as created only when status is exactly 0.
+                if (status == null || status != 0) {
+                    throw new Exception(_resourceLoader.GetString("Code_FaildToCreateSchool"));
+                }
             }
         }
 

@@ -4046,5 +4046,36 @@ namespace QuataTix.Services.Remote
                 };
             }
         }
+
+		// from RemoteClientService.cs
+		/// <summary>
+		/// Reads server time from the Date header of a HEAD request. A non-success status or an
+		/// unparsable date gives null rather than an exception.
+		/// </summary>
+		public async Task<DateTimeOffset?> QueryServerDateAsync(CancellationToken cancellationToken)
+		{
+			using (var request = new HttpRequestMessage(HttpMethod.Head, _resourceLoader.GetServiceUri(ServiceUris.DevStatus)))
+			{
+				using (cancellationToken.Register(request.Abort))
+				using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
+				{
+					// The status is reported before the success check, so failures are also seen
+					// by the server status notifier.
+					_serverStatus.NotifyStatusCode(response.StatusCode);
+
+					if (!response.IsSuccessStatusCode)
+						return null;
+
+					var dateString = response.Headers["Date"];
+					DateTime utcDate;
+					// "r" is the RFC 1123 pattern, e.g. "Sun, 06 Nov 1994 08:49:37 GMT". The parse
+					// is made as UTC, and a null or missing header just fails it.
+					if (!DateTime.TryParseExact(dateString, "r", NumberFormatInfo.InvariantInfo, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out utcDate))
+						return null;
+
+					return new DateTimeOffset(utcDate, TimeSpan.Zero);
+				}
+			}
+		}
     }
 }

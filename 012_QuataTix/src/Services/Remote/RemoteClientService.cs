@@ -117,76 +117,6 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		/// <summary>
-		/// Reads server time from the Date header of a HEAD request. A non-success status or an
-		/// unparsable date gives null rather than an exception.
-		/// </summary>
-		public async Task<DateTimeOffset?> QueryServerDateAsync(CancellationToken cancellationToken)
-		{
-			using (var request = new HttpRequestMessage(HttpMethod.Head, new Uri(_resourceLoader.GetString("Code_ServiceStatusPageUri"))))
-			{
-				using (var response = await _httpClient.SendAsync(request).AsTask(cancellationToken))
-				{
-					// The status is reported before the success check, so failures are also seen
-					// by the server status notifier.
-					_serverStatus.NotifyStatusCode(response.StatusCode);
-
-					if (!response.IsSuccessStatusCode)
-						return null;
-
-					var dateString = response.Headers["Date"];
-					DateTime utcDate;
-					// "r" is the RFC 1123 pattern, e.g. "Sun, 06 Nov 1994 08:49:37 GMT". The parse
-					// is made as UTC, and a null or missing header just fails it.
-					if (!DateTime.TryParseExact(dateString, "r", NumberFormatInfo.InvariantInfo, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out utcDate))
-						return null;
-
-					return new DateTimeOffset(utcDate, TimeSpan.Zero);
-				}
-			}
-		}
-
-		/// <summary>
-		/// Registers a trial school. Any non-success status throws through EnsureSuccessStatusCode.
-		/// </summary>
-		public async Task CreateTrialSchoolAsync(RemoteTrialSchoolEntry entry, CancellationToken cancellationToken)
-		{
-			var uri = new Uri(this._serverInformationProvider.GetServerInformation().FrontendUri, "/api/trial_schools");
-			// Every field is built with SafeCreateStringValue, so a null entry property still
-			// yields a valid JSON value.
-			var json = new JsonObject
-			{
-				{ "school_name", JsonExtension.SafeCreateStringValue(entry.SchoolName) },
-				{ "school_code", JsonExtension.SafeCreateStringValue(entry.SchoolId) },
-				{ "first_name", JsonExtension.SafeCreateStringValue(entry.FirstName) },
-				{ "last_name", JsonExtension.SafeCreateStringValue(entry.LastName) },
-				{ "email", JsonExtension.SafeCreateStringValue(entry.Email) },
-				{ "phone_number", JsonExtension.SafeCreateStringValue(entry.PhoneNumber) },
-				{ "password", JsonExtension.SafeCreateStringValue(entry.Password) },
-				{ "student_password", JsonExtension.SafeCreateStringValue(entry.StudentPassword) },
-				{ "country", JsonExtension.SafeCreateStringValue(entry.Country) },
-				{ "state", JsonExtension.SafeCreateStringValue(entry.State) }
-			};
-			var content = new ImmutableHttpJsonContent(json);
-
-			using (var response = await this._httpClient.HookPostAsync(uri, content, cancellationToken))
-			{
-				this.EnsureSuccessStatusCode(response);
-
-				var jsonString = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
-				Log.Debug(jsonString);
-
-				var jsonRoot = JsonObject.Parse(jsonString);
-				var status = jsonRoot.SafeGetNamedNullableInt64("status");
-				// Creation counts as successful only on an explicit status of 0, so a missing
-				// status is a failure.
-				if (!status.HasValue || status.Value != 0)
-				{
-					throw new Exception(this._resourceLoader.GetString("Code_FaildToCreateSchool"));
-				}
-			}
-		}
-
 		#region リソース GET 系
 
 		/// <summary>
@@ -308,22 +238,6 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		/// <summary>
-		/// Posts the credential to the token endpoint. The caller owns and must dispose the returned
-		/// response.
-		/// </summary>
-		private async Task<HttpResponseMessage> UncheckSignInAsync(ServerInformation serverInformation, Credential credential, CancellationToken cancellationToken)
-		{
-			var password = await credential.Password.GetAsync();
-			var formData = new HttpMultipartFormDataContent
-			{
-				{ new HttpStringContent(credential.Id.LocalPart, UnicodeEncoding.Utf8), "user" },
-				{ new HttpStringContent(credential.Id.Domain, UnicodeEncoding.Utf8), "school_code" },
-				{ new HttpStringContent(password, UnicodeEncoding.Utf8), "password" },
-			};
-			return await _httpClient.HookPostAsync(new Uri(serverInformation.FrontendUri, "/api/tokens"), formData, cancellationToken);
-		}
-
 		private static SignedInToken CreateSignedInTokenFromTokenJson(ServerInformation serverInformation, JsonObject tokenJson)
 		{
 			var tokenString = tokenJson.SafeGetNamedString("token");
@@ -345,28 +259,6 @@ namespace QuataTix.Services.Remote
 			var role = isTeacher ? Role.Teacher : Role.Student;
 
 			return new RemoteUser(new SignInId(userId, schoolId), remoteUserId, firstName, lastName, lang, role, null);
-		}
-
-		/// <summary>
-		/// Sign-ins are serialized on _tokenSemaphore. The signed-in user is saved before it is
-		/// returned.
-		/// </summary>
-		public async Task<ISignedInUserCore> SignInAsync(Credential credential, CancellationToken cancellationToken)
-		{
-			using (await ConcurrentRestrictor.WaitAsync(_tokenSemaphore, cancellationToken))
-			{
-				var serverInformation = _serverInformationProvider.GetServerInformation();
-				ClearCookie(serverInformation);
-				using (var response = await _networkStatusMonitor.RunWithAutoRetryAsync(() => UncheckSignInAsync(serverInformation, credential, cancellationToken), cancellationToken, 1))
-				{
-					await EnsureSignInSuccessStatusCodeAsync(response, cancellationToken);
-					var json = JsonObject.Parse(await response.Content.ReadAsStringAsync().AsTask(cancellationToken));
-					var user = SignedInUser.Create(CreateSignedInTokenFromTokenJson(serverInformation, json), json.SafeGetNamedString("school_name"), CreateUserFromTokenJson(credential.Id.Domain, json),
-						credential.Password, json.SafeGetNamedBoolean("is_master"), json.SafeGetNamedInt64("school_document_group_id"), json.SafeGetNamedInt64("teacher_document_group_id"));
-					await _serverInformationProvider.SaveSignedInUserAsync(user);
-					return user;
-				}
-			}
 		}
 	}
 }

@@ -1,0 +1,82 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using QuataTix.Exceptions;
+using QuataTix.Models.Remote;
+using QuataTix.Repositories;
+using QuataTix.Services;
+using QuataTix.Services.Remote;
+using QuataTix.Tests.App.ViewModels;
+using Xunit;
+
+namespace QuataTix.Tests.App.Services
+{
+    public class SignInTests
+    {
+        // RemoteClientService's constructor builds the Windows HTTP stack, which no Linux process can
+        // activate: the service is made without it and given the members these paths read, so a
+        // path that reaches the network fails here instead of answering.
+        private static RemoteClientService Service(IServerInformationProvider provider)
+        {
+            var service = (RemoteClientService)RuntimeHelpers.GetUninitializedObject(typeof(RemoteClientService));
+            void Set(string field, object value) => typeof(RemoteClientService).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(service, value);
+            Set("_resourceLoader", new KeyResources());
+            Set("_serverInformationProvider", provider);
+            Set("_networkStatusMonitor", Fake.Of<INetworkStatusMonitor>());
+            Set("_tokenSemaphore", new SemaphoreSlim(1, 1));
+            return service;
+        }
+
+        private static IServerInformationProvider Server(string uri, Action asked = null) =>
+            Fake.Of<IServerInformationProvider>(("GetServerInformation", _ => { asked?.Invoke(); return new ServerInformation(new Uri(uri)); }));
+
+        [Fact]
+        public async Task EmptySignInFieldIsReportedBeforeAnyRequest()
+        {
+            var service = Service(Server("https://school.example/"));
+
+            var error = await Assert.ThrowsAsync<SignInException>(() =>
+                service.SignInAsync(Credential.FromClearPassword(new SignInId("student01", "school"), ""), CancellationToken.None));
+            Assert.Equal("Code_SignInParameterInsufficient", error.Message);
+
+            // every field given: the check lets it through to the request
+            var sent = await Record.ExceptionAsync(() =>
+                service.SignInAsync(Credential.FromClearPassword(new SignInId("student01", "school"), "secret"), CancellationToken.None));
+            Assert.IsNotType<SignInException>(sent);
+        }
+
+        [Fact]
+        public async Task FailedHealthCheckGivesNoServerDate()
+        {
+            var asked = 0;
+            var service = Service(Server("https://school.example/", () => asked++));
+
+            Assert.Null(await service.QueryServerDateAsync(CancellationToken.None));
+            Assert.Equal(1, asked);
+        }
+
+        [Fact]
+        public async Task ClientClockIsCheckedAgainstTheServerDateOverHttpsOnly()
+        {
+            async Task<(bool Result, int Queries)> Check(string uri, DateTimeOffset? serverDate)
+            {
+                var queries = 0;
+                var checker = new ClientDateTimeChecker(
+                    Fake.Of<IServerInformationRepository>(("GetServerInformation", _ => new ServerInformation(new Uri(uri)))),
+                    Fake.Of<IUserSessionService>(("QueryServerDateAsync", _ => { queries++; return Task.FromResult(serverDate); })),
+                    Fake.Of<IMessageDialogService>());
+                return (await checker.CheckAsync(), queries);
+            }
+
+            var now = DateTimeOffset.UtcNow;
+            Assert.Equal((false, 1), await Check("https://school.example/", now.AddHours(13)));
+            Assert.Equal((false, 1), await Check("https://school.example/", now.AddHours(-13)));
+            Assert.Equal((true, 1), await Check("https://school.example/", now.AddHours(11)));
+            // an unknown server date lets the sign-in go on
+            Assert.Equal((true, 1), await Check("https://school.example/", null));
+            // over plain http the clock is not checked at all
+            Assert.Equal((true, 0), await Check("http://school.example/", now.AddHours(13)));
+        }
+    }
+}
