@@ -343,6 +343,30 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         {
             ((global::DravoNia.UI.Lite.DialogPanel)instance).HideWaitTimeSpan = (global::System.TimeSpan)Value;
         }
+        private object get_893_FlipWizardView_SelectedIndex(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.FlipWizardView)instance).SelectedIndex;
+        }
+        private void set_893_FlipWizardView_SelectedIndex(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.FlipWizardView)instance).SelectedIndex = (int)Value;
+        }
+        private object get_894_FlipWizardView_AvailableItemCount(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.FlipWizardView)instance).AvailableItemCount;
+        }
+        private void set_894_FlipWizardView_AvailableItemCount(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.FlipWizardView)instance).AvailableItemCount = (int)Value;
+        }
+        private object get_895_FlipWizardView_IsReadOnly(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.FlipWizardView)instance).IsReadOnly;
+        }
+        private void set_895_FlipWizardView_IsReadOnly(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.FlipWizardView)instance).IsReadOnly = (bool)Value;
+        }
         private object get_37_NaturalProgressRing_IsActive(object instance)
         {
             return ((global::DravoNia.UI.Lite.NaturalProgressRing)instance).IsActive;

@@ -261,6 +261,27 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 xamlMember.Getter = get_36_DialogPanel_HideWaitTimeSpan;
                 xamlMember.Setter = set_36_DialogPanel_HideWaitTimeSpan;
                 break;
+            case "DravoNia.UI.Lite.FlipWizardView.SelectedIndex":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FlipWizardView");
+                xamlMember = new XamlMember(this, "SelectedIndex", "Int32");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_893_FlipWizardView_SelectedIndex;
+                xamlMember.Setter = set_893_FlipWizardView_SelectedIndex;
+                break;
+            case "DravoNia.UI.Lite.FlipWizardView.AvailableItemCount":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FlipWizardView");
+                xamlMember = new XamlMember(this, "AvailableItemCount", "Int32");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_894_FlipWizardView_AvailableItemCount;
+                xamlMember.Setter = set_894_FlipWizardView_AvailableItemCount;
+                break;
+            case "DravoNia.UI.Lite.FlipWizardView.IsReadOnly":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FlipWizardView");
+                xamlMember = new XamlMember(this, "IsReadOnly", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_895_FlipWizardView_IsReadOnly;
+                xamlMember.Setter = set_895_FlipWizardView_IsReadOnly;
+                break;
             case "DravoNia.UI.Lite.NaturalProgressRing.IsActive":
                 userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.NaturalProgressRing");
                 xamlMember = new XamlMember(this, "IsActive", "Boolean");

@@ -3,9 +3,13 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Its plainest form: a user control that shows the view model given as its DataContext through the templates of its host.
+    /// Not in the first commit; the app's XAML type info creates it. The query-text dialog for a password: its title, message and password box, with OK and Cancel.
     /// </summary>
-    public sealed class PasswordInputBox : UserControl
+    public sealed partial class PasswordInputBox : UserControl
     {
+        public PasswordInputBox()
+        {
+            InitializeComponent();
+        }
     }
 }

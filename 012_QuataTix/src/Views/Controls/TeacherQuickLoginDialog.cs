@@ -3,9 +3,13 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Its plainest form: a user control that shows the view model given as its DataContext through the templates of its host.
+    /// Not in the first commit; the app's XAML type info creates it. The teacher quick login dialog: the teachers to sign in as, with reload and cancel.
     /// </summary>
-    public sealed class TeacherQuickLoginDialog : UserControl
+    public sealed partial class TeacherQuickLoginDialog : UserControl
     {
+        public TeacherQuickLoginDialog()
+        {
+            InitializeComponent();
+        }
     }
 }

@@ -3,9 +3,13 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Its plainest form: a user control that shows the view model given as its DataContext through the templates of its host.
+    /// Not in the first commit; the app's XAML type info creates it. The trial school entry wizard: the entry's fields on its pages, the country and state pickers, and the wizard's buttons.
     /// </summary>
-    public sealed class TrialSchoolEntryView : UserControl
+    public sealed partial class TrialSchoolEntryView : UserControl
     {
+        public TrialSchoolEntryView()
+        {
+            InitializeComponent();
+        }
     }
 }
