@@ -16,7 +16,8 @@ namespace QuataTix.Tests.App.Services
     {
         // RemoteClientService's constructor builds the Windows HTTP stack, which no Linux process can
         // activate: the service is made without it and given the members these paths read, so a
-        // path that reaches the network fails here instead of answering.
+        // path that reaches the network fails here instead of answering. No fake answer gets in, so
+        // the renewal of an impersonated token, which reads one, is not tested here.
         private static RemoteClientService Service(IServerInformationProvider provider)
         {
             var service = (RemoteClientService)RuntimeHelpers.GetUninitializedObject(typeof(RemoteClientService));
