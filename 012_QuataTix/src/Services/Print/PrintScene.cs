@@ -45,7 +45,7 @@ namespace QuataTix.Services.Print {
 			_document.AddPages += _document_AddPages;
 		}
 
-		/// <summary>Detaches the document's events and cancels the pages still being made.</summary>
+		/// <summary>Detaches the document's events, cancels the pages still being made and ends the callback's printing.</summary>
 		public void Dispose() {
 			if (_isDisposed) return;
 			_isDisposed = true;
@@ -53,6 +53,7 @@ namespace QuataTix.Services.Print {
 			_document.GetPreviewPage -= _document_GetPreviewPage;
 			_document.AddPages -= _document_AddPages;
 			_cancellationTokenContext.Cancel();
+			_callback.OnEndPrinting();
 		}
 
 		/// <summary>印刷ソースを取得する</summary>

@@ -233,15 +233,9 @@ namespace QuataTix.Services.Print
                                 // Deactive is published for every completion kind before the scene
                                 // is touched.
                                 _printTaskEvent.Publish(new Events.Print.PrintTaskEventPayload(Events.Print.PrintTaskState.Deactive, 0, 0));
-                                // Only cancelled and failed jobs dispose the scene here. Other
-                                // outcomes leave it to the scene's own lifetime.
-                                switch (completedArgs.Completion)
-                                {
-                                    case PrintTaskCompletion.Canceled:
-                                    case PrintTaskCompletion.Failed:
-                                        sceneHost.Complete();
-                                        break;
-                                }
+                                // Every finished task disposes its scene, which ends the callback's
+                                // printing.
+                                sceneHost.Complete();
                             });
                         };
                         printTask.Completed += completedHandler;
@@ -258,6 +252,9 @@ namespace QuataTix.Services.Print
                                 // empty, no source is set and no custom options are added.
                                 if (_callbackStack.TryPeek(out callback))
                                 {
+                                    // A callback with nothing to print throws PrintNoItemException
+                                    // here, before any scene or source is made.
+                                    callback.OnBeginPrinting();
                                     var scene = new PrintScene(_exceptionHandlingService, callback);
                                     sceneHost.SetScene(scene);
                                     // The scene is stored in the host before the source is handed
