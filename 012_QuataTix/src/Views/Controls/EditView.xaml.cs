@@ -40,6 +40,8 @@ namespace QuataTix.Views.Controls
 		{
 			this.InitializeComponent();
 			_inputPane = InputPane.GetForCurrentView();
+			// The cards' template reads the pen settings through this resource, which the DataContext does not reach.
+			this.DataContextChanged += (sender, args) => this.DrawingSettingsProxy.DrawingSettings = this.ViewModel?.DrawingSettings;
 		}
 
 		/// <summary>

@@ -3,9 +3,14 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Its plainest form: a user control that shows the view model given as its DataContext through the templates of its host.
+    /// Not in the first commit; the app's XAML type info creates it. Shows the print task's progress
+    /// (IPrintProgressViewViewModel, its DataContext) while a print task runs.
     /// </summary>
-    public sealed class PrintProgressView : UserControl
+    public sealed partial class PrintProgressView : UserControl
     {
+        public PrintProgressView()
+        {
+            InitializeComponent();
+        }
     }
 }
