@@ -15,9 +15,10 @@ namespace QuataTix.Tests.App.Services
     public class SignInTests
     {
         // RemoteClientService's constructor builds the Windows HTTP stack, which no Linux process can
-        // activate: the service is made without it and given the members these paths read, so a
-        // path that reaches the network fails here instead of answering. No fake answer gets in, so
-        // the renewal of an impersonated token, which reads one, is not tested here.
+        // activate: the service is made without it and given the members these paths read. A path
+        // that reaches a request activates Windows classes (the HTTP stack, the app's settings), which
+        // fails here and takes the test host down when it is collected: the health-check date and the
+        // renewal of an impersonated token are not tested here.
         private static RemoteClientService Service(IServerInformationProvider provider)
         {
             var service = (RemoteClientService)RuntimeHelpers.GetUninitializedObject(typeof(RemoteClientService));
@@ -29,8 +30,8 @@ namespace QuataTix.Tests.App.Services
             return service;
         }
 
-        private static IServerInformationProvider Server(string uri, Action asked = null) =>
-            Fake.Of<IServerInformationProvider>(("GetServerInformation", _ => { asked?.Invoke(); return new ServerInformation(new Uri(uri)); }));
+        private static IServerInformationProvider Server(string uri) =>
+            Fake.Of<IServerInformationProvider>(("GetServerInformation", _ => new ServerInformation(new Uri(uri))));
 
         [Fact]
         public async Task EmptySignInFieldIsReportedBeforeAnyRequest()
@@ -40,21 +41,6 @@ namespace QuataTix.Tests.App.Services
             var error = await Assert.ThrowsAsync<SignInException>(() =>
                 service.SignInAsync(Credential.FromClearPassword(new SignInId("student01", "school"), ""), CancellationToken.None));
             Assert.Equal("Code_SignInParameterInsufficient", error.Message);
-
-            // every field given: the check lets it through to the request
-            var sent = await Record.ExceptionAsync(() =>
-                service.SignInAsync(Credential.FromClearPassword(new SignInId("student01", "school"), "secret"), CancellationToken.None));
-            Assert.IsNotType<SignInException>(sent);
-        }
-
-        [Fact]
-        public async Task FailedHealthCheckGivesNoServerDate()
-        {
-            var asked = 0;
-            var service = Service(Server("https://school.example/", () => asked++));
-
-            Assert.Null(await service.QueryServerDateAsync(CancellationToken.None));
-            Assert.Equal(1, asked);
         }
 
         [Fact]
