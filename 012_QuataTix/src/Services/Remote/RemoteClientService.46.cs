@@ -115,6 +115,46 @@ namespace QuataTix.Services.Remote
         }
 
         /// <summary>
+        /// Sends state 0 to the ready endpoint of the given screen.
+        /// </summary>
+        public async Task NotifyScreenSharingPreparingAsync(ISignedInUserCore user, long courseId, string screenId, CancellationToken cancellationToken)
+        {
+            // 共有を開始するように通知
+            var backgroundTask = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
+            {
+                var capabilities = userToken.GetCapabilities();
+
+                // Fails before any request is sent when the server does not support screen
+                // sharing.
+                if (!capabilities.IsScreenSharingSupported)
+                {
+                    throw new NotSupportedServerVersionApiException();
+                }
+
+                // The arguments follow the placeholder numbers rather than the path order: {0} is
+                // the auth token, {1} the course and {2} the screen. Reordering them breaks the
+                // URI.
+                var uri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, "/api/courses/{1}/screen_sharing/{2}/ready?auth_token={0}", userToken.AuthToken, courseId, screenId);
+
+                /* POST /api/courses/:course_id/screen_sharing/:session_id/ready
+                  
+                    Request:
+                        {
+                            "state": 0 // 0:preparing
+                        } 
+                    Response:
+                        {
+                        }
+                  */
+                var hs = new JsonObject();
+                hs.Add("state", JsonValue.CreateNumberValue(0));
+                var content = new MutableHttpJsonContent(hs);
+
+                return await _httpClient.HookPostAsync(uri, content, cancelToken);
+            }, user, cancellationToken);
+        }
+
+        /// <summary>
         /// Ends the share by deleting the screen-sharing resource and logs the response body.
         /// </summary>
         public async Task EndScreenSharingAsync(ISignedInUserCore user, long courseId, string screenId, CancellationToken cancellationToken)

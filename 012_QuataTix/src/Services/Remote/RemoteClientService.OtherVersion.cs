@@ -4046,5 +4046,43 @@ namespace QuataTix.Services.Remote
                 };
             }
         }
+
+        /// <summary>
+        /// Reports that a shared screen is being prepared in the course. The request is built
+        /// inside a delegate so RunPersonalUserFunctionAsync can supply the signed-in token and
+        /// cancellation for the user; a non-success status throws and the response is disposed
+        /// either way.
+        /// </summary>
+        public async Task NotifyScreenSharingPreparingAsync(long courseId, string screenId,
+            ISignedInUserCore user, CancellationToken cancellationToken)
+        {
+            Func<SignedInToken, CancellationToken, Task<HttpResponseMessage>> taskFunc =
+                (userToken, cancelToken) =>
+                {
+                    var uri = ServerApiUriBuilder.GetSignedInServerApiUri(
+                        userToken.ServerInformation, "/api/courses/{1}/screen_sharing/{2}/preparing?auth_token={0}",
+                        userToken.AuthToken, courseId, screenId);
+                                        
+                    var capabilities = userToken.GetCapabilities();
+                    // Only an explicit false rejects the call; the URI above is built before this
+                    // check, unlike the two methods below.
+                    if (capabilities.IsScreenSharingSupported == false)
+                    {
+                        throw new NotSupportedServerVersionApiException();
+                    }
+
+                    // The server receives a body of {"state": 1}; the ready notification sends the
+                    // same body to a different path.
+                    var content = new JsonObject
+                    {
+                        {"state", JsonValue.CreateNumberValue(1)}
+                    };
+                    return _httpClient.HookPostAsync(uri, new MutableHttpJsonContent(content), cancelToken);
+                };
+
+            using (var response = await RunPersonalUserFunctionAsync(taskFunc, user,
+                 cancellationToken).ConfigureAwait(false))
+                this.EnsureSuccessStatusCode(response);
+        }
     }
 }
