@@ -1464,6 +1464,13 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 xamlMember.Getter = get_892_TextCardPresetView_SelectCommand;
                 xamlMember.Setter = set_892_TextCardPresetView_SelectCommand;
                 break;
+            case "QuataTix.Views.Controls.ScreenLockPanel.UnlockCommand":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.ScreenLockPanel");
+                xamlMember = new XamlMember(this, "UnlockCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_893_ScreenLockPanel_UnlockCommand;
+                xamlMember.Setter = set_893_ScreenLockPanel_UnlockCommand;
+                break;
             default:
                 // a member of a library type that the library's own provider describes
                 int dot = longMemberName.LastIndexOf('.');
@@ -1542,6 +1549,14 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         private void set_892_TextCardPresetView_SelectCommand(object instance, object Value)
         {
             ((global::QuataTix.Views.Controls.TextCardPresetView)instance).SelectCommand = (global::System.Windows.Input.ICommand)Value;
+        }
+        private object get_893_ScreenLockPanel_UnlockCommand(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.ScreenLockPanel)instance).UnlockCommand;
+        }
+        private void set_893_ScreenLockPanel_UnlockCommand(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.ScreenLockPanel)instance).UnlockCommand = (global::System.Windows.Input.ICommand)Value;
         }
     }
 }

@@ -3,9 +3,13 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Its plainest form: a user control that shows the view model given as its DataContext through the templates of its host.
+    /// Not in the first commit; the app's XAML type info creates it. Shows the documents of a comparison (IComparisonReceiverViewViewModel) while it is showing, in a grid of its column count.
     /// </summary>
-    public sealed class ComparisonReceiverView : UserControl
+    public sealed partial class ComparisonReceiverView : UserControl
     {
+        public ComparisonReceiverView()
+        {
+            InitializeComponent();
+        }
     }
 }

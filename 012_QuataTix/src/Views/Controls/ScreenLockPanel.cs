@@ -7,8 +7,13 @@ namespace QuataTix.Views.Controls
     /// <summary>
     /// Not in the first commit; the app's XAML type info creates it. Covers the screen while it is locked; UnlockCommand is what its unlock button runs.
     /// </summary>
-    public sealed class ScreenLockPanel : UserControl
+    public sealed partial class ScreenLockPanel : UserControl
     {
+        public ScreenLockPanel()
+        {
+            InitializeComponent();
+        }
+
         public static readonly DependencyProperty UnlockCommandProperty = DependencyProperty.Register("UnlockCommand", typeof(ICommand), typeof(ScreenLockPanel), new PropertyMetadata(null));
 
         public ICommand UnlockCommand

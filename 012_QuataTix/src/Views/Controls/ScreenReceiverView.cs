@@ -6,8 +6,13 @@ namespace QuataTix.Views.Controls
     /// <summary>
     /// Not in the first commit; the app's XAML type info creates it. Shows a received screen, leaving room at the bottom.
     /// </summary>
-    public sealed class ScreenReceiverView : UserControl
+    public sealed partial class ScreenReceiverView : UserControl
     {
+        public ScreenReceiverView()
+        {
+            InitializeComponent();
+        }
+
         public static readonly DependencyProperty BottomPaddingProperty = DependencyProperty.Register("BottomPadding", typeof(double), typeof(ScreenReceiverView), new PropertyMetadata(0d));
         public static readonly DependencyProperty BottomPaddingForPlayerProperty = DependencyProperty.Register("BottomPaddingForPlayer", typeof(double), typeof(ScreenReceiverView), new PropertyMetadata(0d));
 

@@ -3,9 +3,13 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Its plainest form: a user control that shows the view model given as its DataContext through the templates of its host.
+    /// Not in the first commit; the app's XAML type info creates it. The short form of ScreenSharingStatusView: ready count and progress while the sharer waits.
     /// </summary>
-    public sealed class ScreenSharingStatusMiniView : UserControl
+    public sealed partial class ScreenSharingStatusMiniView : UserControl
     {
+        public ScreenSharingStatusMiniView()
+        {
+            InitializeComponent();
+        }
     }
 }

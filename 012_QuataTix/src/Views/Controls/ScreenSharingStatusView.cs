@@ -3,9 +3,13 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Its plainest form: a user control that shows the view model given as its DataContext through the templates of its host.
+    /// Not in the first commit; the app's XAML type info creates it. While the sharer waits for the class (IScreenSharingStatusViewViewModel), shows how many are ready and lets them share without waiting.
     /// </summary>
-    public sealed class ScreenSharingStatusView : UserControl
+    public sealed partial class ScreenSharingStatusView : UserControl
     {
+        public ScreenSharingStatusView()
+        {
+            InitializeComponent();
+        }
     }
 }
