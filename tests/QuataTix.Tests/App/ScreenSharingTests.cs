@@ -21,14 +21,12 @@ namespace QuataTix.Tests.App
 {
     public class ScreenSharingTests
     {
-        private static ISignedInUserCore User(long apiVersion) => Fake.Of<ISignedInUserCore>(
-            ("GetPersonalToken", _ => new SignedInToken(new ServerInformation(new Uri("https://school.example/")), "tok", apiVersion)));
-
         private static RemoteUser Person(long id) => new RemoteUser(new SignInId("u" + id, "school"), id, "u" + id, "", "en", Role.Student, null);
 
         // The ready call that a receiver makes (NotifyScreenSharingPreparingAsync, {"state":0} to .../ready), as the
-        // service runs it; the service is made without its constructor, which opens a Windows HTTP client. Its body is a
-        // Windows.Data.Json object, which Linux cannot activate: the call is followed up to that body.
+        // service runs it; the service is made without its constructor, which opens a Windows HTTP client. A server that
+        // has screen sharing gets the body, a Windows.Data.Json object: activating it on Linux fails and crashes the test
+        // host when the half-made Windows Runtime module is finalized, so only the refusal is followed here.
         [Fact]
         public async Task ReadyCallIsRefusedByServersWithoutScreenSharingBeforeItsRequest()
         {
@@ -42,11 +40,6 @@ namespace QuataTix.Tests.App
             await Assert.ThrowsAsync<NotSupportedServerVersionApiException>(
                 () => service.NotifyScreenSharingPreparingAsync(old, 12, "s1", CancellationToken.None));
             Assert.Equal(1, tokens);
-
-            // a server with screen sharing gets past the check to the request's body
-            var error = await Assert.ThrowsAnyAsync<Exception>(
-                () => service.NotifyScreenSharingPreparingAsync(User(1), 12, "s1", CancellationToken.None));
-            Assert.IsNotType<NotSupportedServerVersionApiException>(error);
         }
 
         [Fact]
