@@ -1457,6 +1457,48 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 xamlMember.Getter = get_891_CommunicationButton_Label;
                 xamlMember.Setter = set_891_CommunicationButton_Label;
                 break;
+            case "QuataTix.Views.Controls.CommunicationButton.AllowSending":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.CommunicationButton");
+                xamlMember = new XamlMember(this, "AllowSending", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1801_CommunicationButton_AllowSending;
+                xamlMember.Setter = set_1801_CommunicationButton_AllowSending;
+                break;
+            case "QuataTix.Views.Controls.CommunicationButton.UnreadCount":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.CommunicationButton");
+                xamlMember = new XamlMember(this, "UnreadCount", "Int32");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1802_CommunicationButton_UnreadCount;
+                xamlMember.Setter = set_1802_CommunicationButton_UnreadCount;
+                break;
+            case "QuataTix.Converters.TestRole.Expected":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Converters.TestRole");
+                xamlMember = new XamlMember(this, "Expected", "QuataTix.Models.Remote.Role");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1803_TestRole_Expected;
+                xamlMember.Setter = set_1803_TestRole_Expected;
+                break;
+            case "QuataTix.Views.Controls.DrawPaletteView.SelectedTool":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.DrawPaletteView");
+                xamlMember = new XamlMember(this, "SelectedTool", "DravoNia.UI.DX.DrawingTool");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1804_DrawPaletteView_SelectedTool;
+                xamlMember.Setter = set_1804_DrawPaletteView_SelectedTool;
+                break;
+            case "QuataTix.Views.Controls.DrawPaletteView.SelectedColor":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.DrawPaletteView");
+                xamlMember = new XamlMember(this, "SelectedColor", "Windows.UI.Color");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1805_DrawPaletteView_SelectedColor;
+                xamlMember.Setter = set_1805_DrawPaletteView_SelectedColor;
+                break;
+            case "QuataTix.Views.Controls.DrawPaletteView.SelectedWidth":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.DrawPaletteView");
+                xamlMember = new XamlMember(this, "SelectedWidth", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1806_DrawPaletteView_SelectedWidth;
+                xamlMember.Setter = set_1806_DrawPaletteView_SelectedWidth;
+                break;
             case "QuataTix.Views.Controls.TextCardPresetView.SelectCommand":
                 userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.TextCardPresetView");
                 xamlMember = new XamlMember(this, "SelectCommand", "System.Windows.Input.ICommand");
@@ -1534,6 +1576,54 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         private void set_891_CommunicationButton_Label(object instance, object Value)
         {
             ((global::QuataTix.Views.Controls.CommunicationButton)instance).Label = (string)Value;
+        }
+        private object get_1801_CommunicationButton_AllowSending(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.CommunicationButton)instance).AllowSending;
+        }
+        private void set_1801_CommunicationButton_AllowSending(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.CommunicationButton)instance).AllowSending = (bool)Value;
+        }
+        private object get_1802_CommunicationButton_UnreadCount(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.CommunicationButton)instance).UnreadCount;
+        }
+        private void set_1802_CommunicationButton_UnreadCount(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.CommunicationButton)instance).UnreadCount = (int)Value;
+        }
+        private object get_1803_TestRole_Expected(object instance)
+        {
+            return ((global::QuataTix.Converters.TestRole)instance).Expected;
+        }
+        private void set_1803_TestRole_Expected(object instance, object Value)
+        {
+            ((global::QuataTix.Converters.TestRole)instance).Expected = (global::QuataTix.Models.Remote.Role)Value;
+        }
+        private object get_1804_DrawPaletteView_SelectedTool(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.DrawPaletteView)instance).SelectedTool;
+        }
+        private void set_1804_DrawPaletteView_SelectedTool(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.DrawPaletteView)instance).SelectedTool = (global::DravoNia.UI.DX.DrawingTool)Value;
+        }
+        private object get_1805_DrawPaletteView_SelectedColor(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.DrawPaletteView)instance).SelectedColor;
+        }
+        private void set_1805_DrawPaletteView_SelectedColor(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.DrawPaletteView)instance).SelectedColor = (global::Windows.UI.Color)Value;
+        }
+        private object get_1806_DrawPaletteView_SelectedWidth(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.DrawPaletteView)instance).SelectedWidth;
+        }
+        private void set_1806_DrawPaletteView_SelectedWidth(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.DrawPaletteView)instance).SelectedWidth = (double)Value;
         }
         private object get_892_TextCardPresetView_SelectCommand(object instance)
         {

@@ -21,7 +21,7 @@ namespace QuataTix.ViewModels.DataExchange
     /// Cancel or Dispose stops all further loading.
     /// </summary>
     public sealed class ShareTimelineCollection
-        : ObservableCollection<IActivityViewModel>, IActivityViewModelCollection
+        : ObservableCollection<IActivityViewModel>, IActivityViewModelCollection, ISupportIncrementalLoading
     {
         private bool _isDisposed;
         private bool _isCanceled;

@@ -21,7 +21,7 @@ using Windows.UI.Xaml.Data;
 
 namespace QuataTix.ViewModels.DataExchange
 {
-    public sealed class MaterialBoxItemCollection : ObservableCollection<IMaterialBoxItemViewModel>, IMaterialBoxItemCollection
+    public sealed class MaterialBoxItemCollection : ObservableCollection<IMaterialBoxItemViewModel>, IMaterialBoxItemCollection, ISupportIncrementalLoading, IDisposable
     {
         private readonly CancellationTokenContext _cancellationTokenContext;
         private readonly List<MaterialBoxFolder> _classSubfolders;

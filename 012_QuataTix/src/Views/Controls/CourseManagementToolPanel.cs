@@ -3,9 +3,13 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Its plainest form: a user control that shows the view model given as its DataContext through the templates of its host.
+    /// Not in the first commit; the app's XAML type info creates it. The teacher's course tools (ICourseManagementToolPanelViewModel as its DataContext): screen lock, tunnel and the attendance list.
     /// </summary>
-    public sealed class CourseManagementToolPanel : UserControl
+    public sealed partial class CourseManagementToolPanel : UserControl
     {
+        public CourseManagementToolPanel()
+        {
+            InitializeComponent();
+        }
     }
 }
