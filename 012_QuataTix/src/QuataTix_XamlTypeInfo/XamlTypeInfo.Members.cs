@@ -1471,6 +1471,13 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 xamlMember.Getter = get_1802_CommunicationButton_UnreadCount;
                 xamlMember.Setter = set_1802_CommunicationButton_UnreadCount;
                 break;
+            case "QuataTix.Views.Controls.CommunicationButton.UnreadCountBadgeVisibility":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.CommunicationButton");
+                xamlMember = new XamlMember(this, "UnreadCountBadgeVisibility", "Windows.UI.Xaml.Visibility");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1807_CommunicationButton_UnreadCountBadgeVisibility;
+                xamlMember.Setter = set_1807_CommunicationButton_UnreadCountBadgeVisibility;
+                break;
             case "QuataTix.Converters.TestRole.Expected":
                 userType = (XamlUserType)GetXamlTypeByName("QuataTix.Converters.TestRole");
                 xamlMember = new XamlMember(this, "Expected", "QuataTix.Models.Remote.Role");
@@ -1592,6 +1599,14 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         private void set_1802_CommunicationButton_UnreadCount(object instance, object Value)
         {
             ((global::QuataTix.Views.Controls.CommunicationButton)instance).UnreadCount = (int)Value;
+        }
+        private object get_1807_CommunicationButton_UnreadCountBadgeVisibility(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.CommunicationButton)instance).UnreadCountBadgeVisibility;
+        }
+        private void set_1807_CommunicationButton_UnreadCountBadgeVisibility(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.CommunicationButton)instance).UnreadCountBadgeVisibility = (global::Windows.UI.Xaml.Visibility)Value;
         }
         private object get_1803_TestRole_Expected(object instance)
         {
