@@ -9,9 +9,10 @@ namespace DravoNia.Compat
 		MultiSelectCheckLeft = 2,
 		MultiSelectCheckRight = 4,
 		SingleSelectDelete = 8,
-		// Names after the list view selection modes that CompatListView sets for each mode.
+		// The callers' names: Interact and Single are the click mode, where an item is clicked and
+		// picked singly (renaming, the add-course list outside deletion); Multiple is the check box mode.
 		Interact = ItemClick,
 		Multiple = MultiSelectCheckLeft,
-		Single = SingleSelectDelete
+		Single = ItemClick
 	}
 }

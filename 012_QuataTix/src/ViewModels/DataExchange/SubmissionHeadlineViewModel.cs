@@ -73,9 +73,9 @@ namespace QuataTix.ViewModels.DataExchange
 
         public bool IsEnabled(CompatListViewMode mode)
         {
-            // Multiple-selection mode disables rows that cannot be deleted, namely legacy current
-            // submissions and the last item. Other modes always enable the row.
-            if (mode.SelectionMode == CompatListViewSelectionMode.Multiple && !CanDeleting) return false;
+            // Delete mode, which editing the list enters, disables rows that cannot be deleted,
+            // namely legacy current submissions and the last item. Other modes always enable the row.
+            if (mode.SelectionMode == CompatListViewSelectionMode.SingleSelectDelete && !CanDeleting) return false;
             return true;
         }
 
