@@ -29,9 +29,9 @@ namespace QuataTix.Services.Remote
             using (var res = await RunPersonalUserFunctionAsync(
                 async (userToken, cancelToken) =>
                 {
-                    // The auth token is sent under "join_key", not "auth_token" as in the other
-                    // calls. The group id fills the placeholder in the path.
-                    var serverUri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, "/group/[API_path]/v/[api_version]", groupId);
+                    // The auth token goes in the body under "join_key" and in the query as
+                    // "auth_token", where the other user group calls take it; the group id fills the path.
+                    var serverUri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, "/api/user_groups/{1}/join?auth_token={0}", userToken.AuthToken, groupId);
                     var content = new HttpMultipartFormDataContent
                         {
                             {new HttpStringContent(userToken.AuthToken), "join_key"},
