@@ -106,8 +106,9 @@ namespace QuataTix.ViewModels.SelectNote
                     await SubmitOtherTeacherSubjectAsync(entry);
                     break;
 
+                // A new subject has no id on the server yet: it is created with its course.
                 case CourseEntryType.NewSubject:
-                    await SubmitNewSubjectAsync(entry);
+                    await SubmitAsync(entry);
                     break;
 
                 // Any other entry type does nothing, and the dialog stays open without a result.
@@ -163,31 +164,6 @@ namespace QuataTix.ViewModels.SelectNote
                     {
                         // The course comes from joining the other teacher's subject with the
                         // chosen group, not from creating a course.
-                        joinedCourseViewModel = await _userSession.JoinSubjectAsync(
-                            entry.Subject, entry.UserGroup, ct
-                        );
-                    }
-                    _userSession.SelectCourse(joinedCourseViewModel);
-
-                    await _currentNote.OnNotifyCourseAddedAsync();
-
-                    await ShowCompletedMessageAsync(entry);
-
-                    Submit(joinedCourseViewModel);
-                }, ct);
-            }
-        }
-
-        async Task SubmitNewSubjectAsync(CourseEntry entry)
-        {
-            using (var ctProvider = _cancellationTokenContext.GetTokenProvider())
-            {
-                var ct = ctProvider.Token;
-                await _funcExecutor.RunAsync(async () =>
-                {
-                    LocalCourseView joinedCourseViewModel;
-                    using (ShowProgressState.BeginProcessing())
-                    {
                         joinedCourseViewModel = await _userSession.JoinSubjectAsync(
                             entry.Subject, entry.UserGroup, ct
                         );

@@ -262,5 +262,31 @@ namespace QuataTix.ViewModels.SelectNote
             this._currentUI.ViewSource.Value = null;
             await this._finishTask.ConfigureAwait(false);
         }
+
+        // Joined a new subject, which has no server id yet; SubmitAsync creates it with its course.
+        async Task SubmitNewSubjectAsync(CourseEntry entry)
+        {
+            using (var ctProvider = _cancellationTokenContext.GetTokenProvider())
+            {
+                var ct = ctProvider.Token;
+                await _funcExecutor.RunAsync(async () =>
+                {
+                    LocalCourseView joinedCourseViewModel;
+                    using (ShowProgressState.BeginProcessing())
+                    {
+                        joinedCourseViewModel = await _userSession.JoinSubjectAsync(
+                            entry.Subject, entry.UserGroup, ct
+                        );
+                    }
+                    _userSession.SelectCourse(joinedCourseViewModel);
+
+                    await _currentNote.OnNotifyCourseAddedAsync();
+
+                    await ShowCompletedMessageAsync(entry);
+
+                    Submit(joinedCourseViewModel);
+                }, ct);
+            }
+        }
     }
 }
