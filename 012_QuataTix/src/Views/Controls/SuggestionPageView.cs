@@ -1,11 +1,21 @@
+using QuataTix.ViewModels.Common;
 using Windows.UI.Xaml.Controls;
 
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Its plainest form: a user control that shows the view model given as its DataContext through the templates of its host.
+    /// Not in the first commit; the app's XAML type info creates it. The page that takes a name in a search box, with its suggestions and OK.
     /// </summary>
-    public sealed class SuggestionPageView : UserControl
+    public sealed partial class SuggestionPageView : UserControl
     {
+        public SuggestionPageView()
+        {
+            InitializeComponent();
+        }
+
+        private void SuggestionBox_SuggestionsRequested(SearchBox sender, SearchBoxSuggestionsRequestedEventArgs args)
+        {
+            (DataContext as ISuggestionPageViewModel)?.ProvideSuggestion(args);
+        }
     }
 }
