@@ -3961,6 +3961,16 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 }
                 break;
 
+            case 368:
+                {
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Windows.UI.Xaml.Controls.Panel")) {
+                        Activator = Activate_368_FitAreaPanel };
+                    userXamlType.AddMemberName("Area");
+                    userXamlType.AddMemberName("AspectSource");
+                    xamlType = userXamlType;
+                }
+                break;
+
             }
             return xamlType;
         }

@@ -1464,6 +1464,60 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 xamlMember.Getter = get_892_TextCardPresetView_SelectCommand;
                 xamlMember.Setter = set_892_TextCardPresetView_SelectCommand;
                 break;
+            case "QuataTix.Views.Controls.TrashBox.IsVisible":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.TrashBox");
+                xamlMember = new XamlMember(this, "IsVisible", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_893_TrashBox_IsVisible;
+                xamlMember.Setter = set_893_TrashBox_IsVisible;
+                break;
+            case "QuataTix.Views.Controls.TrashBox.IsDragOver":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.TrashBox");
+                xamlMember = new XamlMember(this, "IsDragOver", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_894_TrashBox_IsDragOver;
+                xamlMember.Setter = set_894_TrashBox_IsDragOver;
+                break;
+            case "QuataTix.Views.Controls.CardTemplateSelector.UnknownTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.CardTemplateSelector");
+                xamlMember = new XamlMember(this, "UnknownTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_895_CardTemplateSelector_UnknownTemplate;
+                xamlMember.Setter = set_895_CardTemplateSelector_UnknownTemplate;
+                break;
+            case "QuataTix.Views.Controls.CardTemplateSelector.TitleTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.CardTemplateSelector");
+                xamlMember = new XamlMember(this, "TitleTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.Getter = get_896_CardTemplateSelector_TitleTemplate;
+                xamlMember.Setter = set_896_CardTemplateSelector_TitleTemplate;
+                break;
+            case "DravoNia.UI.Desktop.EntranceSpot.EntranceKey":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Desktop.EntranceSpot");
+                xamlMember = new XamlMember(this, "EntranceKey", "String");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_897_EntranceSpot_EntranceKey;
+                xamlMember.Setter = set_897_EntranceSpot_EntranceKey;
+                break;
+            case "DravoNia.UI.Desktop.EntranceSpot.TargetName":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Desktop.EntranceSpot");
+                xamlMember = new XamlMember(this, "TargetName", "String");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_898_EntranceSpot_TargetName;
+                xamlMember.Setter = set_898_EntranceSpot_TargetName;
+                break;
+            case "DravoNia.UI.Lite.FitAreaPanel.Area":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FitAreaPanel");
+                xamlMember = new XamlMember(this, "Area", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_899_FitAreaPanel_Area;
+                xamlMember.Setter = set_899_FitAreaPanel_Area;
+                break;
+            case "DravoNia.UI.Lite.FitAreaPanel.AspectSource":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FitAreaPanel");
+                xamlMember = new XamlMember(this, "AspectSource", "Windows.Foundation.Size");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_900_FitAreaPanel_AspectSource;
+                xamlMember.Setter = set_900_FitAreaPanel_AspectSource;
+                break;
             default:
                 // a member of a library type that the library's own provider describes
                 int dot = longMemberName.LastIndexOf('.');
@@ -1542,6 +1596,70 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         private void set_892_TextCardPresetView_SelectCommand(object instance, object Value)
         {
             ((global::QuataTix.Views.Controls.TextCardPresetView)instance).SelectCommand = (global::System.Windows.Input.ICommand)Value;
+        }
+        private object get_893_TrashBox_IsVisible(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.TrashBox)instance).IsVisible;
+        }
+        private void set_893_TrashBox_IsVisible(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.TrashBox)instance).IsVisible = (bool)Value;
+        }
+        private object get_894_TrashBox_IsDragOver(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.TrashBox)instance).IsDragOver;
+        }
+        private void set_894_TrashBox_IsDragOver(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.TrashBox)instance).IsDragOver = (bool)Value;
+        }
+        private object get_895_CardTemplateSelector_UnknownTemplate(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.CardTemplateSelector)instance).UnknownTemplate;
+        }
+        private void set_895_CardTemplateSelector_UnknownTemplate(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.CardTemplateSelector)instance).UnknownTemplate = (global::Windows.UI.Xaml.DataTemplate)Value;
+        }
+        private object get_896_CardTemplateSelector_TitleTemplate(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.CardTemplateSelector)instance).TitleTemplate;
+        }
+        private void set_896_CardTemplateSelector_TitleTemplate(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.CardTemplateSelector)instance).TitleTemplate = (global::Windows.UI.Xaml.DataTemplate)Value;
+        }
+        private object get_897_EntranceSpot_EntranceKey(object instance)
+        {
+            return ((global::DravoNia.UI.Desktop.EntranceSpot)instance).EntranceKey;
+        }
+        private void set_897_EntranceSpot_EntranceKey(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Desktop.EntranceSpot)instance).EntranceKey = (string)Value;
+        }
+        private object get_898_EntranceSpot_TargetName(object instance)
+        {
+            return ((global::DravoNia.UI.Desktop.EntranceSpot)instance).TargetName;
+        }
+        private void set_898_EntranceSpot_TargetName(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Desktop.EntranceSpot)instance).TargetName = (string)Value;
+        }
+        private object get_899_FitAreaPanel_Area(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.FitAreaPanel)instance).Area;
+        }
+        private void set_899_FitAreaPanel_Area(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.FitAreaPanel)instance).Area = (double)Value;
+        }
+        private object get_900_FitAreaPanel_AspectSource(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.FitAreaPanel)instance).AspectSource;
+        }
+        private void set_900_FitAreaPanel_AspectSource(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.FitAreaPanel)instance).AspectSource = (global::Windows.Foundation.Size)Value;
         }
     }
 }

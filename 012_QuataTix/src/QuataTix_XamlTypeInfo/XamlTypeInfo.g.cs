@@ -1043,5 +1043,9 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         {
             return new global::QuataTix.Views.Controls.DravoNiaCameraDialog();
         }
+        private object Activate_368_FitAreaPanel()
+        {
+            return new global::DravoNia.UI.Lite.FitAreaPanel();
+        }
     }
 }

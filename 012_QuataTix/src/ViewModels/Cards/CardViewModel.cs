@@ -597,7 +597,7 @@ namespace QuataTix.ViewModels.Cards
                     return false;
                 }
 
-                if (this._card.Author == null)
+                if (this._card.Author == null || this.IsAuthorHidden)
                 {
                     return false;
                 }
@@ -608,7 +608,13 @@ namespace QuataTix.ViewModels.Cards
             }
         }
 
-        public string Label => this._card.Author == null ? string.Empty : this._card.Author.Name;
+        public string Label => this._card.Author == null || this.IsAuthorHidden ? string.Empty : this._card.Author.Name;
+
+        /// <summary>
+        /// Set for a card appended with its author hidden: the view shows no author, and the card
+        /// keeps it in the saved data.
+        /// </summary>
+        public bool IsAuthorHidden { get; set; }
 
         public bool SuspendViewportAdjusting { get; set; }
 

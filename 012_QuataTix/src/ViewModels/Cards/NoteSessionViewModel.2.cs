@@ -217,13 +217,13 @@ namespace QuataTix.ViewModels.Cards
                     var traversed = new List<CardViewModel>();
                     foreach (var entry in documents)
                     {
-                        if (hideAuthor)
-                        {
-                            entry.Author = null;
-                        }
+                        // The author is hidden in the view only; the card keeps it. The cards
+                        // take part in the desktop's fit, which it runs once, when loading ends
+                        // below, after every card has been added.
                         var viewModel = this.Data.CreateViewModel(entry);
-                        viewModel.SuspendViewportAdjusting = true;
-                        viewModel.EntranceTransition = CardEntranceTransition.Tradisional;
+                        viewModel.IsAuthorHidden = hideAuthor;
+                        viewModel.SuspendViewportAdjusting = false;
+                        viewModel.EntranceTransition = received ? CardEntranceTransition.Receive : CardEntranceTransition.Tradisional;
                         // Only received cards keep an entrance spot. Cards that were not received
                         // get null.
                         viewModel.EntranceSpot = received ? entranceSpot : null;

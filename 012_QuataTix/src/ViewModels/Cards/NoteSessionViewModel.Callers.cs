@@ -52,7 +52,8 @@ namespace QuataTix.ViewModels.Cards
         /// <summary>
         /// Saves the note locally (and uploads it when <paramref name="immediateUpload" />); only
         /// when there are unsaved changes unless <paramref name="force" />. Waits for the save at
-        /// most <paramref name="timeout" />; the save itself goes on after that.
+        /// most <paramref name="timeout" />; the save itself goes on after that. The changes stay
+        /// marked unsaved until the save has completed, so a failed save is tried again.
         /// </summary>
         public async Task SaveDirtyAsync(bool force, bool immediateUpload, TimeSpan timeout, CancellationToken? cancellationToken, IProgress<double> progress)
         {
@@ -62,12 +63,12 @@ namespace QuataTix.ViewModels.Cards
             }
 
             Data.ApplyChanged();
-            _dirtyHandler.ClearDirty();
 
             var saving = Session.SaveAsync(immediateUpload);
             if (await Task.WhenAny(saving, Task.Delay(timeout, cancellationToken ?? CancellationToken.None)) == saving)
             {
                 await saving;
+                _dirtyHandler.ClearDirty();
             }
             progress?.Report(100.0);
         }

@@ -15,6 +15,11 @@ namespace QuataTix.Views.Controls
         public static readonly DependencyProperty IsDragOverProperty =
             DependencyProperty.Register(nameof(IsDragOver), typeof(bool), typeof(TrashBox), new PropertyMetadata(false));
 
+        public TrashBox()
+        {
+            DefaultStyleKey = typeof(TrashBox);
+        }
+
         public bool IsVisible
         {
             get { return (bool)GetValue(IsVisibleProperty); }
