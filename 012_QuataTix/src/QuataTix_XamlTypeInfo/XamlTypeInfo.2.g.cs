@@ -3961,10 +3961,10 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 }
                 break;
 
-            case 368:
+            case 369:
                 {
                     XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Windows.UI.Xaml.Controls.Panel")) {
-                        Activator = Activate_368_FitAreaPanel };
+                        Activator = Activate_369_FitAreaPanel };
                     userXamlType.AddMemberName("Area");
                     userXamlType.AddMemberName("AspectSource");
                     xamlType = userXamlType;

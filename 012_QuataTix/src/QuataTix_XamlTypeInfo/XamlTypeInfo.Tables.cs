@@ -6,7 +6,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
     {
         private void InitTypeTables()
         {
-            _typeNameTable = new string[369];
+            _typeNameTable = new string[370];
             _typeNameTable[0] = "Prism.Windows.PrismApplication";
             _typeNameTable[1] = "Windows.UI.Xaml.Application";
             _typeNameTable[2] = "Boolean";
@@ -375,9 +375,9 @@ namespace QuataTix.QuataTix_XamlTypeInfo
             _typeNameTable[365] = "QuataTix.Views.Controls.MaterialThumbnailRect";
             _typeNameTable[366] = "QuataTix.ViewModels.DataExchange.IMaterialBoxItemViewModel";
             _typeNameTable[367] = "QuataTix.Views.Controls.DravoNiaCameraDialog";
-            _typeNameTable[368] = "DravoNia.UI.Lite.FitAreaPanel";
+            _typeNameTable[369] = "DravoNia.UI.Lite.FitAreaPanel";
 
-            _typeTable = new global::System.Type[369];
+            _typeTable = new global::System.Type[370];
             _typeTable[0] = typeof(global::Prism.Windows.PrismApplication);
             _typeTable[1] = typeof(global::Windows.UI.Xaml.Application);
             _typeTable[2] = typeof(bool);
@@ -746,7 +746,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
             _typeTable[365] = typeof(global::QuataTix.Views.Controls.MaterialThumbnailRect);
             _typeTable[366] = typeof(global::QuataTix.ViewModels.DataExchange.IMaterialBoxItemViewModel);
             _typeTable[367] = typeof(global::QuataTix.Views.Controls.DravoNiaCameraDialog);
-            _typeTable[368] = typeof(global::DravoNia.UI.Lite.FitAreaPanel);
+            _typeTable[369] = typeof(global::DravoNia.UI.Lite.FitAreaPanel);
         }
 
         private void VectorAdd_130_BehaviorCollection(object instance, object item)

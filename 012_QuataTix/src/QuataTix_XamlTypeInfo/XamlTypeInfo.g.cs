@@ -1043,7 +1043,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         {
             return new global::QuataTix.Views.Controls.DravoNiaCameraDialog();
         }
-        private object Activate_368_FitAreaPanel()
+        private object Activate_369_FitAreaPanel()
         {
             return new global::DravoNia.UI.Lite.FitAreaPanel();
         }
