@@ -3979,6 +3979,16 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 }
                 break;
 
+            case 370:
+                {
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Windows.UI.Xaml.Controls.Panel")) {
+                        Activator = Activate_370_FitAreaPanel };
+                    userXamlType.AddMemberName("Area");
+                    userXamlType.AddMemberName("AspectSource");
+                    xamlType = userXamlType;
+                }
+                break;
+
             }
             return xamlType;
         }

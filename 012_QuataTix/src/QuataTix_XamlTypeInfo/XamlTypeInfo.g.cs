@@ -1051,5 +1051,9 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         {
             return new global::QuataTix.Views.LanguageSettingDialog();
         }
+        private object Activate_370_FitAreaPanel()
+        {
+            return new global::DravoNia.UI.Lite.FitAreaPanel();
+        }
     }
 }
