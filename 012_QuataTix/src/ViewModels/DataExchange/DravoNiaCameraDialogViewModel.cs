@@ -593,7 +593,7 @@ namespace QuataTix.ViewModels.DataExchange
                         new ResourceDialogCommand
                         {
                             Id = true,
-                            Label = new ResourceStringResolver("Code_OK"),
+                            Label = new ResourceStringResolver("Code_Ok"),
                         },
                     };
 

@@ -89,7 +89,7 @@ namespace QuataTix.ViewModels.Edit
         public async Task<bool> ShowSaveAlert(string resourceId) {
             var options = new List<ResourceDialogCommand>();
             options.Add(new ResourceDialogCommand { Id = false, Label = new ResourceStringResolver("Code_Cancel") });
-            options.Add(new ResourceDialogCommand { Id = true, Label = new ResourceStringResolver("Code_OK") });
+            options.Add(new ResourceDialogCommand { Id = true, Label = new ResourceStringResolver("Code_Ok") });
 
             var cmd = await this._messageDialogService.ShowResourceAsync(new ResourceStringResolver(resourceId), options);
             // A null result, such as the dialog being dismissed, throws on this cast instead of
