@@ -1595,6 +1595,57 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 xamlMember.Getter = get_908_FitAreaPanel_AspectSource;
                 xamlMember.Setter = set_908_FitAreaPanel_AspectSource;
                 break;
+            case "QuataTix.Views.Controls.DrawColorItem.Color":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.DrawColorItem");
+                xamlMember = new XamlMember(this, "Color", "Windows.UI.Color");
+                xamlMember.Getter = get_1808_DrawColorItem_Color;
+                xamlMember.Setter = set_1808_DrawColorItem_Color;
+                break;
+            case "QuataTix.Views.Controls.DrawColorItem.Row":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.DrawColorItem");
+                xamlMember = new XamlMember(this, "Row", "Int32");
+                xamlMember.Getter = get_1809_DrawColorItem_Row;
+                xamlMember.Setter = set_1809_DrawColorItem_Row;
+                break;
+            case "QuataTix.Views.Controls.DrawColorItem.Column":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.DrawColorItem");
+                xamlMember = new XamlMember(this, "Column", "Int32");
+                xamlMember.Getter = get_1810_DrawColorItem_Column;
+                xamlMember.Setter = set_1810_DrawColorItem_Column;
+                break;
+            case "QuataTix.Views.Controls.DrawToolItem.Tool":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.DrawToolItem");
+                xamlMember = new XamlMember(this, "Tool", "DravoNia.UI.DX.DrawingTool");
+                xamlMember.Getter = get_1811_DrawToolItem_Tool;
+                xamlMember.Setter = set_1811_DrawToolItem_Tool;
+                break;
+            case "QuataTix.Views.Controls.DrawWidthItem.Width":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.DrawWidthItem");
+                xamlMember = new XamlMember(this, "Width", "Double");
+                xamlMember.Getter = get_1812_DrawWidthItem_Width;
+                xamlMember.Setter = set_1812_DrawWidthItem_Width;
+                break;
+            case "DravoNia.UI.Desktop.DesktopView.IsItemsInitialized":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Desktop.DesktopView");
+                xamlMember = new XamlMember(this, "IsItemsInitialized", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1813_DesktopView_IsItemsInitialized;
+                xamlMember.Setter = set_1813_DesktopView_IsItemsInitialized;
+                break;
+            case "DravoNia.UI.Desktop.DesktopView.EditCardFrameCommand":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Desktop.DesktopView");
+                xamlMember = new XamlMember(this, "EditCardFrameCommand", "DravoNia.UI.IAsyncCommand`1<DravoNia.UI.Desktop.EditCardFrameCommandArgs>");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1814_DesktopView_EditCardFrameCommand;
+                xamlMember.Setter = set_1814_DesktopView_EditCardFrameCommand;
+                break;
+            case "DravoNia.UI.Desktop.DesktopView.EntranceSpots":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Desktop.DesktopView");
+                xamlMember = new XamlMember(this, "EntranceSpots", "DravoNia.UI.Desktop.EntranceSpotCollection");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1815_DesktopView_EntranceSpots;
+                xamlMember.Setter = set_1815_DesktopView_EntranceSpots;
+                break;
             default:
                 // a member of a library type that the library's own provider describes
                 int dot = longMemberName.LastIndexOf('.');
@@ -1801,6 +1852,70 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         private void set_908_FitAreaPanel_AspectSource(object instance, object Value)
         {
             ((global::DravoNia.UI.Lite.FitAreaPanel)instance).AspectSource = (global::Windows.Foundation.Size)Value;
+        }
+        private object get_1808_DrawColorItem_Color(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.DrawColorItem)instance).Color;
+        }
+        private void set_1808_DrawColorItem_Color(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.DrawColorItem)instance).Color = (global::Windows.UI.Color)Value;
+        }
+        private object get_1809_DrawColorItem_Row(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.DrawColorItem)instance).Row;
+        }
+        private void set_1809_DrawColorItem_Row(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.DrawColorItem)instance).Row = (int)Value;
+        }
+        private object get_1810_DrawColorItem_Column(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.DrawColorItem)instance).Column;
+        }
+        private void set_1810_DrawColorItem_Column(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.DrawColorItem)instance).Column = (int)Value;
+        }
+        private object get_1811_DrawToolItem_Tool(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.DrawToolItem)instance).Tool;
+        }
+        private void set_1811_DrawToolItem_Tool(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.DrawToolItem)instance).Tool = (global::DravoNia.UI.DX.DrawingTool)Value;
+        }
+        private object get_1812_DrawWidthItem_Width(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.DrawWidthItem)instance).Width;
+        }
+        private void set_1812_DrawWidthItem_Width(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.DrawWidthItem)instance).Width = (double)Value;
+        }
+        private object get_1813_DesktopView_IsItemsInitialized(object instance)
+        {
+            return ((global::DravoNia.UI.Desktop.DesktopView)instance).IsItemsInitialized;
+        }
+        private void set_1813_DesktopView_IsItemsInitialized(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Desktop.DesktopView)instance).IsItemsInitialized = (bool)Value;
+        }
+        private object get_1814_DesktopView_EditCardFrameCommand(object instance)
+        {
+            return ((global::DravoNia.UI.Desktop.DesktopView)instance).EditCardFrameCommand;
+        }
+        private void set_1814_DesktopView_EditCardFrameCommand(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Desktop.DesktopView)instance).EditCardFrameCommand = (global::DravoNia.UI.IAsyncCommand<global::DravoNia.UI.Desktop.EditCardFrameCommandArgs>)Value;
+        }
+        private object get_1815_DesktopView_EntranceSpots(object instance)
+        {
+            return ((global::DravoNia.UI.Desktop.DesktopView)instance).EntranceSpots;
+        }
+        private void set_1815_DesktopView_EntranceSpots(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Desktop.DesktopView)instance).EntranceSpots = (global::DravoNia.UI.Desktop.EntranceSpotCollection)Value;
         }
     }
 }
