@@ -1646,6 +1646,181 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 xamlMember.Getter = get_1815_DesktopView_EntranceSpots;
                 xamlMember.Setter = set_1815_DesktopView_EntranceSpots;
                 break;
+            case "QuataTix.Views.Controls.SlideshowControlView.IsPlaying":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "IsPlaying", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1816_SlideshowControlView_IsPlaying;
+                xamlMember.Setter = set_1816_SlideshowControlView_IsPlaying;
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.TogglePlayCommand":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "TogglePlayCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1817_SlideshowControlView_TogglePlayCommand;
+                xamlMember.Setter = set_1817_SlideshowControlView_TogglePlayCommand;
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.DurationSeconds":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "DurationSeconds", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1818_SlideshowControlView_DurationSeconds;
+                xamlMember.Setter = set_1818_SlideshowControlView_DurationSeconds;
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.CurrentSeconds":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "CurrentSeconds", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1819_SlideshowControlView_CurrentSeconds;
+                xamlMember.Setter = set_1819_SlideshowControlView_CurrentSeconds;
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.InSeconds":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "InSeconds", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1820_SlideshowControlView_InSeconds;
+                xamlMember.Setter = set_1820_SlideshowControlView_InSeconds;
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.OutSeconds":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "OutSeconds", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1821_SlideshowControlView_OutSeconds;
+                xamlMember.Setter = set_1821_SlideshowControlView_OutSeconds;
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.BeginSeekingCommand":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "BeginSeekingCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1822_SlideshowControlView_BeginSeekingCommand;
+                xamlMember.Setter = set_1822_SlideshowControlView_BeginSeekingCommand;
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.EndSeekingCommand":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "EndSeekingCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1823_SlideshowControlView_EndSeekingCommand;
+                xamlMember.Setter = set_1823_SlideshowControlView_EndSeekingCommand;
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.CanEditInOutSeconds":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "CanEditInOutSeconds", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1824_SlideshowControlView_CanEditInOutSeconds;
+                xamlMember.Setter = set_1824_SlideshowControlView_CanEditInOutSeconds;
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.SetCurrentToInSecondsCommand":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "SetCurrentToInSecondsCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1825_SlideshowControlView_SetCurrentToInSecondsCommand;
+                xamlMember.Setter = set_1825_SlideshowControlView_SetCurrentToInSecondsCommand;
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.SetCurrentToOutSecondsCommand":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "SetCurrentToOutSecondsCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1826_SlideshowControlView_SetCurrentToOutSecondsCommand;
+                xamlMember.Setter = set_1826_SlideshowControlView_SetCurrentToOutSecondsCommand;
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.IsVisibleVolumeControl":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "IsVisibleVolumeControl", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1827_SlideshowControlView_IsVisibleVolumeControl;
+                xamlMember.Setter = set_1827_SlideshowControlView_IsVisibleVolumeControl;
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.Volume":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "Volume", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1828_SlideshowControlView_Volume;
+                xamlMember.Setter = set_1828_SlideshowControlView_Volume;
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.IsMuted":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "IsMuted", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1829_SlideshowControlView_IsMuted;
+                xamlMember.Setter = set_1829_SlideshowControlView_IsMuted;
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.IsVisiblePlayButton":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "IsVisiblePlayButton", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1830_SlideshowControlView_IsVisiblePlayButton;
+                xamlMember.Setter = set_1830_SlideshowControlView_IsVisiblePlayButton;
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.IsVisibleSeekSlider":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "IsVisibleSeekSlider", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1831_SlideshowControlView_IsVisibleSeekSlider;
+                xamlMember.Setter = set_1831_SlideshowControlView_IsVisibleSeekSlider;
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.IsVisibleThumbnails":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "IsVisibleThumbnails", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1832_SlideshowControlView_IsVisibleThumbnails;
+                xamlMember.Setter = set_1832_SlideshowControlView_IsVisibleThumbnails;
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.ItemsSource":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "ItemsSource", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1833_SlideshowControlView_ItemsSource;
+                xamlMember.Setter = set_1833_SlideshowControlView_ItemsSource;
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.ItemTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "ItemTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1834_SlideshowControlView_ItemTemplate;
+                xamlMember.Setter = set_1834_SlideshowControlView_ItemTemplate;
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.DisplayCurrentSeconds":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "DisplayCurrentSeconds", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1835_SlideshowControlView_DisplayCurrentSeconds;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "QuataTix.Views.Controls.SlideshowControlView.ClipDurationSeconds":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SlideshowControlView");
+                xamlMember = new XamlMember(this, "ClipDurationSeconds", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1836_SlideshowControlView_ClipDurationSeconds;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "QuataTix.Views.Controls.SeekSlider.InPoint":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SeekSlider");
+                xamlMember = new XamlMember(this, "InPoint", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1837_SeekSlider_InPoint;
+                xamlMember.Setter = set_1837_SeekSlider_InPoint;
+                break;
+            case "QuataTix.Views.Controls.SeekSlider.OutPoint":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SeekSlider");
+                xamlMember = new XamlMember(this, "OutPoint", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1838_SeekSlider_OutPoint;
+                xamlMember.Setter = set_1838_SeekSlider_OutPoint;
+                break;
+            case "QuataTix.Views.Controls.SeekSlider.BeginSeekingCommand":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SeekSlider");
+                xamlMember = new XamlMember(this, "BeginSeekingCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1839_SeekSlider_BeginSeekingCommand;
+                xamlMember.Setter = set_1839_SeekSlider_BeginSeekingCommand;
+                break;
+            case "QuataTix.Views.Controls.SeekSlider.EndSeekingCommand":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.SeekSlider");
+                xamlMember = new XamlMember(this, "EndSeekingCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1840_SeekSlider_EndSeekingCommand;
+                xamlMember.Setter = set_1840_SeekSlider_EndSeekingCommand;
+                break;
             default:
                 // a member of a library type that the library's own provider describes
                 int dot = longMemberName.LastIndexOf('.');
@@ -1916,6 +2091,198 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         private void set_1815_DesktopView_EntranceSpots(object instance, object Value)
         {
             ((global::DravoNia.UI.Desktop.DesktopView)instance).EntranceSpots = (global::DravoNia.UI.Desktop.EntranceSpotCollection)Value;
+        }
+        private object get_1816_SlideshowControlView_IsPlaying(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).IsPlaying;
+        }
+        private void set_1816_SlideshowControlView_IsPlaying(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SlideshowControlView)instance).IsPlaying = (bool)Value;
+        }
+        private object get_1817_SlideshowControlView_TogglePlayCommand(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).TogglePlayCommand;
+        }
+        private void set_1817_SlideshowControlView_TogglePlayCommand(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SlideshowControlView)instance).TogglePlayCommand = (global::System.Windows.Input.ICommand)Value;
+        }
+        private object get_1818_SlideshowControlView_DurationSeconds(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).DurationSeconds;
+        }
+        private void set_1818_SlideshowControlView_DurationSeconds(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SlideshowControlView)instance).DurationSeconds = (double)Value;
+        }
+        private object get_1819_SlideshowControlView_CurrentSeconds(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).CurrentSeconds;
+        }
+        private void set_1819_SlideshowControlView_CurrentSeconds(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SlideshowControlView)instance).CurrentSeconds = (double)Value;
+        }
+        private object get_1820_SlideshowControlView_InSeconds(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).InSeconds;
+        }
+        private void set_1820_SlideshowControlView_InSeconds(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SlideshowControlView)instance).InSeconds = (double)Value;
+        }
+        private object get_1821_SlideshowControlView_OutSeconds(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).OutSeconds;
+        }
+        private void set_1821_SlideshowControlView_OutSeconds(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SlideshowControlView)instance).OutSeconds = (double)Value;
+        }
+        private object get_1822_SlideshowControlView_BeginSeekingCommand(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).BeginSeekingCommand;
+        }
+        private void set_1822_SlideshowControlView_BeginSeekingCommand(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SlideshowControlView)instance).BeginSeekingCommand = (global::System.Windows.Input.ICommand)Value;
+        }
+        private object get_1823_SlideshowControlView_EndSeekingCommand(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).EndSeekingCommand;
+        }
+        private void set_1823_SlideshowControlView_EndSeekingCommand(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SlideshowControlView)instance).EndSeekingCommand = (global::System.Windows.Input.ICommand)Value;
+        }
+        private object get_1824_SlideshowControlView_CanEditInOutSeconds(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).CanEditInOutSeconds;
+        }
+        private void set_1824_SlideshowControlView_CanEditInOutSeconds(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SlideshowControlView)instance).CanEditInOutSeconds = (bool)Value;
+        }
+        private object get_1825_SlideshowControlView_SetCurrentToInSecondsCommand(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).SetCurrentToInSecondsCommand;
+        }
+        private void set_1825_SlideshowControlView_SetCurrentToInSecondsCommand(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SlideshowControlView)instance).SetCurrentToInSecondsCommand = (global::System.Windows.Input.ICommand)Value;
+        }
+        private object get_1826_SlideshowControlView_SetCurrentToOutSecondsCommand(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).SetCurrentToOutSecondsCommand;
+        }
+        private void set_1826_SlideshowControlView_SetCurrentToOutSecondsCommand(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SlideshowControlView)instance).SetCurrentToOutSecondsCommand = (global::System.Windows.Input.ICommand)Value;
+        }
+        private object get_1827_SlideshowControlView_IsVisibleVolumeControl(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).IsVisibleVolumeControl;
+        }
+        private void set_1827_SlideshowControlView_IsVisibleVolumeControl(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SlideshowControlView)instance).IsVisibleVolumeControl = (bool)Value;
+        }
+        private object get_1828_SlideshowControlView_Volume(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).Volume;
+        }
+        private void set_1828_SlideshowControlView_Volume(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SlideshowControlView)instance).Volume = (double)Value;
+        }
+        private object get_1829_SlideshowControlView_IsMuted(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).IsMuted;
+        }
+        private void set_1829_SlideshowControlView_IsMuted(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SlideshowControlView)instance).IsMuted = (bool)Value;
+        }
+        private object get_1830_SlideshowControlView_IsVisiblePlayButton(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).IsVisiblePlayButton;
+        }
+        private void set_1830_SlideshowControlView_IsVisiblePlayButton(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SlideshowControlView)instance).IsVisiblePlayButton = (bool)Value;
+        }
+        private object get_1831_SlideshowControlView_IsVisibleSeekSlider(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).IsVisibleSeekSlider;
+        }
+        private void set_1831_SlideshowControlView_IsVisibleSeekSlider(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SlideshowControlView)instance).IsVisibleSeekSlider = (bool)Value;
+        }
+        private object get_1832_SlideshowControlView_IsVisibleThumbnails(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).IsVisibleThumbnails;
+        }
+        private void set_1832_SlideshowControlView_IsVisibleThumbnails(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SlideshowControlView)instance).IsVisibleThumbnails = (bool)Value;
+        }
+        private object get_1833_SlideshowControlView_ItemsSource(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).ItemsSource;
+        }
+        private void set_1833_SlideshowControlView_ItemsSource(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SlideshowControlView)instance).ItemsSource = (object)Value;
+        }
+        private object get_1834_SlideshowControlView_ItemTemplate(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).ItemTemplate;
+        }
+        private void set_1834_SlideshowControlView_ItemTemplate(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SlideshowControlView)instance).ItemTemplate = (global::Windows.UI.Xaml.DataTemplate)Value;
+        }
+        private object get_1835_SlideshowControlView_DisplayCurrentSeconds(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).DisplayCurrentSeconds;
+        }
+        private object get_1836_SlideshowControlView_ClipDurationSeconds(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SlideshowControlView)instance).ClipDurationSeconds;
+        }
+        private object get_1837_SeekSlider_InPoint(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SeekSlider)instance).InPoint;
+        }
+        private void set_1837_SeekSlider_InPoint(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SeekSlider)instance).InPoint = (double)Value;
+        }
+        private object get_1838_SeekSlider_OutPoint(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SeekSlider)instance).OutPoint;
+        }
+        private void set_1838_SeekSlider_OutPoint(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SeekSlider)instance).OutPoint = (double)Value;
+        }
+        private object get_1839_SeekSlider_BeginSeekingCommand(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SeekSlider)instance).BeginSeekingCommand;
+        }
+        private void set_1839_SeekSlider_BeginSeekingCommand(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SeekSlider)instance).BeginSeekingCommand = (global::System.Windows.Input.ICommand)Value;
+        }
+        private object get_1840_SeekSlider_EndSeekingCommand(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.SeekSlider)instance).EndSeekingCommand;
+        }
+        private void set_1840_SeekSlider_EndSeekingCommand(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.SeekSlider)instance).EndSeekingCommand = (global::System.Windows.Input.ICommand)Value;
         }
     }
 }
