@@ -79,6 +79,10 @@ namespace QuataTix.Views.Controls
 
             _isLoaded = true;
 
+            // The pages' pinch-out reads the dialog's command through this resource, which the DataContext does not reach.
+            BindingOperations.SetBinding(HideForPinchOutCommandProxy, CommandProxy.CommandProperty,
+                new Binding { Source = this, Path = new PropertyPath("DataContext.HideForPinchOutCommand") });
+
             var activeWindow = Window.Current.CoreWindow;
 
             activeWindow.KeyDown += CoreWindow_KeyDown;

@@ -8,6 +8,7 @@ using Windows.UI.ViewManagement;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Controls.Primitives;
+using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media;
 
@@ -49,6 +50,9 @@ namespace QuataTix.Views.Controls
 				this.BeginEditTitleCommandProxy.Command = this.ViewModel?.BeginEditTitleCommand;
 				this.GoBackForPinchOutCommandProxy.Command = this.ViewModel?.GoBackForPinchOutCommad;
 			};
+			// The cards' laser pointer follows the dialog's trajectory pointer switch, which changes while the view shows.
+			BindingOperations.SetBinding(this.IsTrajectoryPointerEnabled, BooleanProxy.ValueProperty,
+				new Binding { Source = this, Path = new PropertyPath("DataContext.TrajectoryPointerSwitch.IsTrajectoryPointerEnabled") });
 		}
 
 		/// <summary>

@@ -102,6 +102,11 @@ namespace QuataTix.Views.Controls
         public FullscreenReceiverView()
         {
             this.InitializeComponent();
+            // The pages' template reads the presenter's pen settings and laser pointer through these resources,
+            // which the DataContext does not reach.
+            this.DataContextChanged += (sender, args) => this.DrawingSettingsProxy.DrawingSettings = this.ViewModel?.DrawingSettings;
+            BindingOperations.SetBinding(this.IsTrajectoryPointerEnabled, BooleanProxy.ValueProperty,
+                new Binding { Source = this, Path = new PropertyPath("DataContext.TrajectoryPointerSwitch.IsTrajectoryPointerEnabled") });
         }
 
         private bool _isLoaded;
