@@ -41,11 +41,11 @@ namespace QuataTix.Views.Controls
 		{
 			this.InitializeComponent();
 			_inputPane = InputPane.GetForCurrentView();
-			// The cards' template reads the pen settings through this resource, which the DataContext does not reach.
-			this.DataContextChanged += (sender, args) => this.DrawingSettingsProxy.DrawingSettings = this.ViewModel?.DrawingSettings;
-			// So do the card's tap (show or hide the controls), title tap (edit the title) and pinch-out (leave) commands.
+			// The cards' template reads the pen settings through these resources, which the DataContext does not reach,
+			// and so the card's tap (show or hide the controls), title tap (edit the title) and pinch-out (leave) commands.
 			this.DataContextChanged += (sender, args) =>
 			{
+				this.DrawingSettingsProxy.DrawingSettings = this.ViewModel?.DrawingSettings;
 				this.ToggleVisibleControlCommandProxy.Command = this.ViewModel?.ToggleVisibleControlCommand;
 				this.BeginEditTitleCommandProxy.Command = this.ViewModel?.BeginEditTitleCommand;
 				this.GoBackForPinchOutCommandProxy.Command = this.ViewModel?.GoBackForPinchOutCommad;
