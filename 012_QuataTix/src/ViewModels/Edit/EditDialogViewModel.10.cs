@@ -70,7 +70,8 @@ namespace QuataTix.ViewModels.Edit
             }
 
             using(var waitingDialog = new WaitingDialogViewModel(this._safeCommandFactory, canCancel: true, hasProgressPercentage: true)) {
-                waitingDialog.Message = this._resourceLoader.GetString("Code_ExportingToMovie");
+                var exportingText = this._resourceLoader.GetString("Code_ExportingToMovie");
+                waitingDialog.Message = exportingText;
                 this.ExportProgressDialog = waitingDialog;
                 try {
                     // Truncates the picked file to zero bytes before encoding, so a longer
@@ -100,7 +101,7 @@ namespace QuataTix.ViewModels.Edit
                             // Shown progress is the mean of video and audio percentages, e.g. 80
                             // and 40 show as 60.00%. When there is no audio, the audio share stays
                             // at whatever the maker reports.
-                            waitingDialog.Message = string.Format("{0} ({1:f2}%)", this._resourceLoader.GetString("Code_ExportingToMovie"), (videoProgressPercentage + audioProgressPercentage) / 2);
+                            waitingDialog.Message = string.Format("{0} ({1:f2}%)", exportingText, (videoProgressPercentage + audioProgressPercentage) / 2);
                         }));
                     } finally {
                         fileStream?.Dispose();

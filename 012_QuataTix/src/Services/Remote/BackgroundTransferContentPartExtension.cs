@@ -2,7 +2,7 @@ using System;
 using Windows.Networking.BackgroundTransfer;
 using Windows.Storage;
 
-namespace QuataTix.Logic.Services.Remote
+namespace QuataTix.Services.Remote
 {
     public static class BackgroundTransferContentPartExtension
     {

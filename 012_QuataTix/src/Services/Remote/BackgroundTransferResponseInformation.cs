@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Windows.Networking.BackgroundTransfer;
 
-namespace QuataTix.Logic.Services.Remote
+namespace QuataTix.Services.Remote
 {
     /// <summary>
     /// Exposes a finished transfer's response headers through IResponseInformation; holds no

@@ -1,4 +1,4 @@
-namespace QuataTix.Logic.Services.Remote
+namespace QuataTix.Services.Remote
 {
     using System;
     using System.Collections.Generic;
