@@ -24,6 +24,8 @@ namespace DravoNia.Compat
             ItemClick += CompatListView_ItemClick;
             Loaded += CompatListView_Loaded;
             Unloaded += CompatListView_Unloaded;
+            // The default mode raises no change, so it is applied here as a change applies it.
+            OnViewModeChanged();
         }
 
         public static readonly DependencyProperty ItemDeleteButtonTextProperty = DependencyProperty.Register(
@@ -197,8 +199,8 @@ namespace DravoNia.Compat
                 }
 
                 var item = items[itemIndex];
-                BindItem(container, item);
                 NotifyViewMode(container);
+                BindItem(container, item);
             }
         }
 
@@ -299,7 +301,8 @@ namespace DravoNia.Compat
 
         /// <summary>
         /// Before Loaded the container is only prepared by the base class; CompatListView_Loaded
-        /// binds it and gives it the view mode.
+        /// gives it the view mode and binds it. The mode comes first: binding applies the item's
+        /// states, which read the mode.
         /// </summary>
         protected override void PrepareContainerForItemOverride(
             DependencyObject element, object item)
@@ -312,8 +315,8 @@ namespace DravoNia.Compat
                 return;
             }
 
-            BindItem(element, item);
             NotifyViewMode(element);
+            BindItem(element, item);
         }
 
         protected override void ClearContainerForItemOverride(DependencyObject element, object item)

@@ -109,6 +109,7 @@ namespace DravoNia.Compat
 
 		public CompatListViewItem()
 		{
+			DefaultStyleKey = typeof(CompatListViewItem);
 			IsSelectedReference = new DependencyPropertyReference<bool>();
 			IsSelectedReference.PropertyChanged += IsSelectedReference_PropertyChanged;
 			Loaded += CompatListViewItem_Loaded;
