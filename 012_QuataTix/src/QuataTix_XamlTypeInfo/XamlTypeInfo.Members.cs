@@ -1821,6 +1821,41 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 xamlMember.Getter = get_1840_SeekSlider_EndSeekingCommand;
                 xamlMember.Setter = set_1840_SeekSlider_EndSeekingCommand;
                 break;
+            case "DravoNia.UI.Lite.DoubleMax.Value1":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.DoubleMax");
+                xamlMember = new XamlMember(this, "Value1", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1841_DoubleMax_Value1;
+                xamlMember.Setter = set_1841_DoubleMax_Value1;
+                break;
+            case "DravoNia.UI.Lite.DoubleMax.Result":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.DoubleMax");
+                xamlMember = new XamlMember(this, "Result", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1842_DoubleMax_Result;
+                xamlMember.Setter = set_1842_DoubleMax_Result;
+                break;
+            case "DravoNia.UI.Lite.MakeThickness.Bottom":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.MakeThickness");
+                xamlMember = new XamlMember(this, "Bottom", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1843_MakeThickness_Bottom;
+                xamlMember.Setter = set_1843_MakeThickness_Bottom;
+                break;
+            case "DravoNia.UI.Lite.MakeThickness.IsEnabled":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.MakeThickness");
+                xamlMember = new XamlMember(this, "IsEnabled", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1844_MakeThickness_IsEnabled;
+                xamlMember.Setter = set_1844_MakeThickness_IsEnabled;
+                break;
+            case "DravoNia.UI.Lite.MakeThickness.Thickness":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.MakeThickness");
+                xamlMember = new XamlMember(this, "Thickness", "Windows.UI.Xaml.Thickness");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1845_MakeThickness_Thickness;
+                xamlMember.SetIsReadOnly();
+                break;
             default:
                 // a member of a library type that the library's own provider describes
                 int dot = longMemberName.LastIndexOf('.');
@@ -2283,6 +2318,42 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         private void set_1840_SeekSlider_EndSeekingCommand(object instance, object Value)
         {
             ((global::QuataTix.Views.Controls.SeekSlider)instance).EndSeekingCommand = (global::System.Windows.Input.ICommand)Value;
+        }
+        private object get_1841_DoubleMax_Value1(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.DoubleMax)instance).Value1;
+        }
+        private void set_1841_DoubleMax_Value1(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.DoubleMax)instance).Value1 = (double)Value;
+        }
+        private object get_1842_DoubleMax_Result(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.DoubleMax)instance).Result;
+        }
+        private void set_1842_DoubleMax_Result(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.DoubleMax)instance).Result = (double)Value;
+        }
+        private object get_1843_MakeThickness_Bottom(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.MakeThickness)instance).Bottom;
+        }
+        private void set_1843_MakeThickness_Bottom(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.MakeThickness)instance).Bottom = (double)Value;
+        }
+        private object get_1844_MakeThickness_IsEnabled(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.MakeThickness)instance).IsEnabled;
+        }
+        private void set_1844_MakeThickness_IsEnabled(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.MakeThickness)instance).IsEnabled = (bool)Value;
+        }
+        private object get_1845_MakeThickness_Thickness(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.MakeThickness)instance).Thickness;
         }
     }
 }

@@ -136,6 +136,7 @@ namespace QuataTix.Views.Controls
             ((global::DravoNia.UI.Lite.LiteFlyout)this.FindName("DurationFlyout_OnOpeningSource2")).Opening += DurationFlyout_OnOpening;
             ((global::Windows.UI.Xaml.Controls.ListBox)this.FindName("DurationListBox_OnLoadedSource2")).Loaded += DurationListBox_OnLoaded;
             this.Loaded += EditView_Loaded;
+            this.Unloaded += EditView_Unloaded;
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("OnHideEditDrawnAddFlyoutSource")).Click += OnHideEditDrawnAddFlyout;
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("OnHideEditDrawnAddFlyoutSource2")).Click += OnHideEditDrawnAddFlyout;
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("DrawingSelectPenButton_OnClickSource")).Click += DrawingSelectPenButton_OnClick;

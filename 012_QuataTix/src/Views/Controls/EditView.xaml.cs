@@ -1,6 +1,8 @@
 using System;
 using DravoNia.UI;
 using DravoNia.UI.Lite;
+using QuataTix.Converters;
+using QuataTix.Models.Remote;
 using QuataTix.ViewModels.Edit;
 using QuataTix.ViewModels.ScreenSharing;
 using Windows.UI.Core;
@@ -53,6 +55,19 @@ namespace QuataTix.Views.Controls
 			// The cards' laser pointer follows the dialog's trajectory pointer switch, which changes while the view shows.
 			BindingOperations.SetBinding(this.IsTrajectoryPointerEnabled, BooleanProxy.ValueProperty,
 				new Binding { Source = this, Path = new PropertyPath("DataContext.TrajectoryPointerSwitch.IsTrajectoryPointerEnabled") });
+			// The player bar sits above the bottom tools while they show and above the course tools beside them;
+			// the share button and the course tools show to a teacher in a course, sharing where the server supports it.
+			Feed(this.BottomToolHeight, DoubleSum.Value1Property, this.BottomToolPanel, "EnsureHeight");
+			Feed(this.BottomToolHeight, DoubleSum.IsValue1EnabledProperty, this, "DataContext.IsVisibleControl.Value");
+			Feed(this.BottomToolHeightMax, DoubleMax.Value2Property, this.CourseManagementToolResevePanel, "EnsureHeight");
+			Feed(this.IsTeacherInCourse, BooleanAnd.Value1Property, this, "DataContext.CurrentRole", new TestRole { Expected = Role.Teacher });
+			Feed(this.IsTeacherInCourse, BooleanAnd.Value2Property, this, "DataContext.InCourse");
+			Feed(this.CanScreenSharing, BooleanAnd.Value2Property, this, "DataContext.ServerCapabilities.IsScreenSharingSupported");
+		}
+
+		private static void Feed(DependencyObject target, DependencyProperty property, object source, string path, IValueConverter converter = null)
+		{
+			BindingOperations.SetBinding(target, property, new Binding { Source = source, Path = new PropertyPath(path), Converter = converter });
 		}
 
 		/// <summary>
@@ -162,6 +177,21 @@ namespace QuataTix.Views.Controls
 			}
 
 			Window.Current.CoreWindow.KeyDown += CoreWindow_KeyDown;
+		}
+
+		private void EditView_Unloaded(object sender, RoutedEventArgs e)
+		{
+			// The dialog panel makes a new view each time and clears the old one's DataContext, so the old
+			// view lets go of the keyboard events here, and a later Loaded subscribes again.
+			_isLoaded = false;
+
+			if (_inputPane != null)
+			{
+				_inputPane.Showing -= this._inputPane_Showing;
+				_inputPane.Hiding -= this._inputPane_Hiding;
+			}
+
+			Window.Current.CoreWindow.KeyDown -= CoreWindow_KeyDown;
 		}
 
 		private void _inputPane_Hiding(InputPane sender, InputPaneVisibilityEventArgs args)
