@@ -3989,6 +3989,15 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 }
                 break;
 
+            case 371:
+                {
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Windows.UI.Xaml.Controls.ListViewItem")) {
+                        Activator = Activate_371_CompatListViewItem };
+                    userXamlType.AddMemberName("DeleteButtonText");
+                    xamlType = userXamlType;
+                }
+                break;
+
             }
             return xamlType;
         }

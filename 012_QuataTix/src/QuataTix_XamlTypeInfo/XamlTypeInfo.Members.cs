@@ -1856,6 +1856,13 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 xamlMember.Getter = get_1845_MakeThickness_Thickness;
                 xamlMember.SetIsReadOnly();
                 break;
+            case "DravoNia.Compat.CompatListViewItem.DeleteButtonText":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.Compat.CompatListViewItem");
+                xamlMember = new XamlMember(this, "DeleteButtonText", "String");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1846_CompatListViewItem_DeleteButtonText;
+                xamlMember.Setter = set_1846_CompatListViewItem_DeleteButtonText;
+                break;
             default:
                 // a member of a library type that the library's own provider describes
                 int dot = longMemberName.LastIndexOf('.');
@@ -2354,6 +2361,14 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         private object get_1845_MakeThickness_Thickness(object instance)
         {
             return ((global::DravoNia.UI.Lite.MakeThickness)instance).Thickness;
+        }
+        private object get_1846_CompatListViewItem_DeleteButtonText(object instance)
+        {
+            return ((global::DravoNia.Compat.CompatListViewItem)instance).DeleteButtonText;
+        }
+        private void set_1846_CompatListViewItem_DeleteButtonText(object instance, object Value)
+        {
+            ((global::DravoNia.Compat.CompatListViewItem)instance).DeleteButtonText = (string)Value;
         }
     }
 }

@@ -6,7 +6,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
     {
         private void InitTypeTables()
         {
-            _typeNameTable = new string[371];
+            _typeNameTable = new string[372];
             _typeNameTable[0] = "Prism.Windows.PrismApplication";
             _typeNameTable[1] = "Windows.UI.Xaml.Application";
             _typeNameTable[2] = "Boolean";
@@ -378,8 +378,9 @@ namespace QuataTix.QuataTix_XamlTypeInfo
             _typeNameTable[368] = "QuataTix.Views.Controls.BackgroundTaskMonitorView";
             _typeNameTable[369] = "QuataTix.Views.LanguageSettingDialog";
             _typeNameTable[370] = "DravoNia.UI.Lite.FitAreaPanel";
+            _typeNameTable[371] = "DravoNia.Compat.CompatListViewItem";
 
-            _typeTable = new global::System.Type[371];
+            _typeTable = new global::System.Type[372];
             _typeTable[0] = typeof(global::Prism.Windows.PrismApplication);
             _typeTable[1] = typeof(global::Windows.UI.Xaml.Application);
             _typeTable[2] = typeof(bool);
@@ -751,6 +752,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
             _typeTable[368] = typeof(global::QuataTix.Views.Controls.BackgroundTaskMonitorView);
             _typeTable[369] = typeof(global::QuataTix.Views.LanguageSettingDialog);
             _typeTable[370] = typeof(global::DravoNia.UI.Lite.FitAreaPanel);
+            _typeTable[371] = typeof(global::DravoNia.Compat.CompatListViewItem);
         }
 
         private void VectorAdd_130_BehaviorCollection(object instance, object item)

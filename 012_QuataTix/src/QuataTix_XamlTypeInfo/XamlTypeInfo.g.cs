@@ -1055,5 +1055,9 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         {
             return new global::DravoNia.UI.Lite.FitAreaPanel();
         }
+        private object Activate_371_CompatListViewItem()
+        {
+            return new global::DravoNia.Compat.CompatListViewItem();
+        }
     }
 }
