@@ -1821,6 +1821,13 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 xamlMember.Getter = get_1840_SeekSlider_EndSeekingCommand;
                 xamlMember.Setter = set_1840_SeekSlider_EndSeekingCommand;
                 break;
+            case "QuataTix.Views.Controls.DocumentThumbnailView.DocumentThumbnailSource":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.DocumentThumbnailView");
+                xamlMember = new XamlMember(this, "DocumentThumbnailSource", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1841_DocumentThumbnailView_DocumentThumbnailSource;
+                xamlMember.Setter = set_1841_DocumentThumbnailView_DocumentThumbnailSource;
+                break;
             default:
                 // a member of a library type that the library's own provider describes
                 int dot = longMemberName.LastIndexOf('.');
@@ -2283,6 +2290,14 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         private void set_1840_SeekSlider_EndSeekingCommand(object instance, object Value)
         {
             ((global::QuataTix.Views.Controls.SeekSlider)instance).EndSeekingCommand = (global::System.Windows.Input.ICommand)Value;
+        }
+        private object get_1841_DocumentThumbnailView_DocumentThumbnailSource(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.DocumentThumbnailView)instance).DocumentThumbnailSource;
+        }
+        private void set_1841_DocumentThumbnailView_DocumentThumbnailSource(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.DocumentThumbnailView)instance).DocumentThumbnailSource = (global::System.Object)Value;
         }
     }
 }
