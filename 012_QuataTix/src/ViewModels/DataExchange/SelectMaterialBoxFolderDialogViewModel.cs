@@ -74,9 +74,9 @@ namespace QuataTix.ViewModels.DataExchange
 				});
 
 			// The submitted result is whatever folder is in front when the dialog closes, not the
-			// folder it opened on.
+			// folder it opened on; the dialog is released before it returns, so release keeps it.
 			return succeeded
-				? DialogResults.Submit(_materialBoxViewModel.FrontContents.Folder)
+				? DialogResults.Submit(_pickedFolder)
 				: DialogResults.Cancel<MaterialBoxFolder>();
 		}
 
@@ -103,6 +103,7 @@ namespace QuataTix.ViewModels.DataExchange
 		/// </summary>
 		protected override async Task OnReleaseDialogAsync()
 		{
+			_pickedFolder = _materialBoxViewModel.FrontContents?.Folder;
 			_queryFolderNameDialogViewModel = null;
 			_noteSession = null;
 
@@ -180,6 +181,7 @@ namespace QuataTix.ViewModels.DataExchange
 		private readonly MaterialBoxViewModel _materialBoxViewModel;
 		private readonly IResourceLoader _resourceLoader;
 		private INoteSession _noteSession;
+		private MaterialBoxFolder _pickedFolder;
 		private QueryTextDialogViewModel _queryFolderNameDialogViewModel;
 		private Action<MaterialBoxFolder, MaterialBoxFolder> _notifyEditFolderAndAddedFolder;
 	}
