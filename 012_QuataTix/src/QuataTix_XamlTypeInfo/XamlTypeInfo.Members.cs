@@ -1863,6 +1863,13 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 xamlMember.Getter = get_1846_CompatListViewItem_DeleteButtonText;
                 xamlMember.Setter = set_1846_CompatListViewItem_DeleteButtonText;
                 break;
+            case "QuataTix.Views.Controls.DocumentThumbnailView.DocumentThumbnailSource":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.DocumentThumbnailView");
+                xamlMember = new XamlMember(this, "DocumentThumbnailSource", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1847_DocumentThumbnailView_DocumentThumbnailSource;
+                xamlMember.Setter = set_1847_DocumentThumbnailView_DocumentThumbnailSource;
+                break;
             default:
                 // a member of a library type that the library's own provider describes
                 int dot = longMemberName.LastIndexOf('.');
@@ -2369,6 +2376,14 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         private void set_1846_CompatListViewItem_DeleteButtonText(object instance, object Value)
         {
             ((global::DravoNia.Compat.CompatListViewItem)instance).DeleteButtonText = (string)Value;
+        }
+        private object get_1847_DocumentThumbnailView_DocumentThumbnailSource(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.DocumentThumbnailView)instance).DocumentThumbnailSource;
+        }
+        private void set_1847_DocumentThumbnailView_DocumentThumbnailSource(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.DocumentThumbnailView)instance).DocumentThumbnailSource = (global::System.Object)Value;
         }
     }
 }
