@@ -122,6 +122,7 @@ namespace QuataTix.Views.Controls
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("OnHideMoreFlyoutSource2")).Click += OnHideMoreFlyout;
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("ExportButton_OnClickSource")).Click += ExportButton_OnClick;
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("OnHideMoreFlyoutSource3")).Click += OnHideMoreFlyout;
+            ((global::Windows.UI.Xaml.Controls.Button)this.FindName("OnHideMoreFlyoutSource4")).Click += OnHideMoreFlyout;
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("OnHideAddFlyoutSource")).Click += OnHideAddFlyout;
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("OnHideAddFlyoutSource2")).Click += OnHideAddFlyout;
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("OnHideAddFlyoutSource3")).Click += OnHideAddFlyout;
