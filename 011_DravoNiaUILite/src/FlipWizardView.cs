@@ -334,6 +334,11 @@ namespace DravoNia.UI.Lite
             var transition = commonStateGroup.Transitions[0];
             this._positionDecidedTransitionAnimationX = (DoubleAnimation)transition.Storyboard.Children[0];
             this._positionDecidedTransitionAnimationDisplayX = (DoubleAnimation)transition.Storyboard.Children[1];
+            // The template cannot name the control, so its DisplayX animations target it here and
+            // move DisplayOffset, which sets UnderContentDisplayRaito.
+            Storyboard.SetTarget(this._positionUpdatingAnimationDisplayX, this);
+            Storyboard.SetTarget(this._positionDecidedAnimationDisplayX, this);
+            Storyboard.SetTarget(this._positionDecidedTransitionAnimationDisplayX, this);
 
             // Set last so the scroll methods do not run on half-read animations.
             this._isTemplateAvailable = true;

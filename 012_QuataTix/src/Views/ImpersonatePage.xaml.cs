@@ -114,6 +114,7 @@ namespace QuataTix.Views
                 this.InputBoxTransform.Y = 0;
                 this.LoginButtonTransform.Y = 0;
                 this.LoginButton.Opacity = 0;
+                this.LoginButton.IsHitTestVisible = false;
                 return;
             }
 
@@ -136,6 +137,8 @@ namespace QuataTix.Views
             this.InputBoxTransform.Y = r * h;
             this.LoginButtonTransform.Y = r * h;
             this.LoginButton.Opacity = r;
+            // Hidden, the button would take the taps of the list rows beneath it.
+            this.LoginButton.IsHitTestVisible = r > 0;
         }
     }
 }
