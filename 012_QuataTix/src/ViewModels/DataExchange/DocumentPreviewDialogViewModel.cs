@@ -632,10 +632,12 @@ namespace QuataTix.ViewModels.DataExchange
         public async Task<DialogResult<CardClip>> ShowDialogAsync(DocumentPreviewDialogArgs args)
         {
             // Submit returns the document data only when it was actually prepared; otherwise the
-            // result is a cancel, even after a submit.
+            // result is a cancel, even after a submit. The dialog is released (and _args let go)
+            // before it returns, so the result comes from the caller's args, whose SourceViewModel
+            // the setter keeps on the document in front.
             if (await ShowDialogAsync(cancellationToken => InitializeAsync(args, cancellationToken))) {
-                if (SourceViewModel?.DocumentData != null) {
-                    return DialogResults.Submit(SourceViewModel.DocumentData.Data);
+                if (args.SourceViewModel?.DocumentData != null) {
+                    return DialogResults.Submit(args.SourceViewModel.DocumentData.Data);
                 }
             }
             return DialogResults.Cancel<CardClip>();

@@ -26,6 +26,7 @@ namespace QuataTix.ViewModels.DataExchange
         private readonly ISyncCommand _sendCommand;
         private readonly CollectionViewSource _sendToViewSource;
         private readonly ChangedEventSource _changedEventSource;
+        private List<RemoteUser> _checkedUsers;
 
         public SendToDialogViewModel(
             IResourceLoader resourceLoader,
@@ -204,9 +205,7 @@ namespace QuataTix.ViewModels.DataExchange
                 });
             if (result)
             {
-                return DialogResults.Submit(
-                    _sendToViewSource.View.Cast<UserViewModel>().Where(
-                        entry => entry.IsSelected).Select(entry => entry.User).ToList());
+                return DialogResults.Submit(_checkedUsers);
             }
             return DialogResults.Cancel<List<RemoteUser>>();
         }
@@ -214,6 +213,10 @@ namespace QuataTix.ViewModels.DataExchange
         protected override Task OnReleaseDialogAsync()
         {
             _changedEventSource.Changed -= changedEventSource_Changed;
+            // The dialog is released before ShowDialogAsync returns, so the checked users are
+            // taken here, while the view still holds them.
+            _checkedUsers = _sendToViewSource.View?.Cast<UserViewModel>().Where(
+                entry => entry.IsSelected).Select(entry => entry.User).ToList();
             // Clearing the source makes View null, which the null checks above treat as nothing
             // selected.
             _sendToViewSource.Source = null;
