@@ -111,9 +111,11 @@ namespace DravoNia.UI.Desktop
             // Record the target now, so that a move started mid-animation begins from the target
             // rather than the on-screen position.
             _currentTranslation = toPosition;
-            // This stays set until InTransition turns false. While it is set, ConnectViewToCard
-            // and ConnectViewToGroup do not make the connection visible.
+            // This stays set until InTransition turns false, when the transition's storyboard
+            // completes. While it is set, ConnectViewToCard and ConnectViewToGroup do not make the
+            // connection visible.
             _isTransitioning = true;
+            InTransition = true;
             VisualStateManager.GoToState(this, "PositionDecided", true);
         }
         // Same as the overload above, except that the animation starts from fromPosition rather
@@ -140,10 +142,11 @@ namespace DravoNia.UI.Desktop
 
             _currentTranslation = toPosition;
             _isTransitioning = true;
+            InTransition = true;
             VisualStateManager.GoToState(this, "PositionDecided", true);
         }
         // Moves the frame at once. Both state changes pass false for useTransitions, so no
-        // animation runs and _isTransitioning is left untouched.
+        // animation runs; a transition that was running is cut short, so it ends here.
         private void SetFrameLeftTop(Point targetPosition)
         {
             if (!_isTemplateAvailable) { return; }
@@ -157,6 +160,12 @@ namespace DravoNia.UI.Desktop
 
             _currentTranslation = targetPosition;
             VisualStateManager.GoToState(this, "PositionDecided", false);
+            InTransition = false;
+        }
+        // The position transition has run to its end.
+        private void PositionDecidedTransition_Completed(object sender, object e)
+        {
+            InTransition = false;
         }
 
         public bool DisplayLabel
@@ -367,6 +376,8 @@ namespace DravoNia.UI.Desktop
         private void SuckStoryboard_Completed(object sender, object e)
         {
             SuckStoryboard.Completed -= SuckStoryboard_Completed;
+            // Stopping the storyboard lets go of its held end value, so the card is shown again.
+            SuckStoryboard.Stop();
             IsSucked = false;
             SetFrameLeftTop(ViewModelLeftTop);
             UpdateConnectionView();
@@ -572,6 +583,7 @@ namespace DravoNia.UI.Desktop
             // The first transition of PositioningStates must hold the X and Y DoubleAnimations at
             // children 1 and 2. Child 0 is not touched here.
             var defaultTransition = groupStates.Transitions[0];
+            defaultTransition.Storyboard.Completed += PositionDecidedTransition_Completed;
             _positionDecidedTransitionAnimationX = (DoubleAnimation)defaultTransition.Storyboard.Children[1];
             _positionDecidedTransitionAnimationY = (DoubleAnimation)defaultTransition.Storyboard.Children[2];
 
