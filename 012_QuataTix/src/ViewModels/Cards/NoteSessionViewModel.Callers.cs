@@ -173,48 +173,53 @@ namespace QuataTix.ViewModels.Cards
                 });
         }
 
+        // The session raises its notices off the UI thread; each handler goes on to the UI thread,
+        // where the bound properties change and the cards collection grows.
         void OnShareWillComming(object sender, WillComingNotifiedEventArgs e)
         {
-            ShareMaybeWillComingAt = DateTimeOffset.Now + e.Duration;
+            UIThreadDispatcher.Post(() => ShareMaybeWillComingAt = DateTimeOffset.Now + e.Duration);
         }
 
         void OnDistributeWillComming(object sender, WillComingNotifiedEventArgs e)
         {
-            DistributeMaybeWillComingAt = DateTimeOffset.Now + e.Duration;
+            UIThreadDispatcher.Post(() => DistributeMaybeWillComingAt = DateTimeOffset.Now + e.Duration);
         }
 
         void OnShareNotified(object sender, ShareNotifiedEventArgs e)
         {
-            OnShareNotified(e);
+            UIThreadDispatcher.Post(() => OnShareNotified(e));
         }
 
         void OnReplyNotified(object sender, ReplyNotifiedEventArgs e)
         {
-            OnReplyNotified(e);
+            UIThreadDispatcher.Post(() => OnReplyNotified(e));
         }
 
-        async void OnDistributeNotified(object sender, DistributeNotifiedEventArgs e)
+        void OnDistributeNotified(object sender, DistributeNotifiedEventArgs e)
         {
-            if (!IsSessionLoaded)
-                return;
-            _distributeWillComingSoonCount++;
-            OnPropertyChanged(nameof(DistributeWillComingSoon));
-            try
+            UIThreadDispatcher.Post(async () =>
             {
-                var incomingClips = await Session.GetDocumentDataAsync(e.Document, e.Publisher, DocumentAttachment.Static, CancellationToken.None, new Progress<AmountOfDataTransferred>());
-                await AppendClipAsync(incomingClips, false, true, DistributedCardEntranceSpot, CancellationToken.None);
-            }
-            catch (OperationCanceledException) { }
-            catch (Exception ex)
-            {
-                await UpdateUnreadDistributedCount();
-                _exceptionHandlingService.HandleException(ex);
-            }
-            finally
-            {
-                _distributeWillComingSoonCount--;
+                if (!IsSessionLoaded)
+                    return;
+                _distributeWillComingSoonCount++;
                 OnPropertyChanged(nameof(DistributeWillComingSoon));
-            }
+                try
+                {
+                    var incomingClips = await Session.GetDocumentDataAsync(e.Document, e.Publisher, DocumentAttachment.Static, CancellationToken.None, new Progress<AmountOfDataTransferred>());
+                    await AppendClipAsync(incomingClips, false, true, DistributedCardEntranceSpot, CancellationToken.None);
+                }
+                catch (OperationCanceledException) { }
+                catch (Exception ex)
+                {
+                    await UpdateUnreadDistributedCount();
+                    _exceptionHandlingService.HandleException(ex);
+                }
+                finally
+                {
+                    _distributeWillComingSoonCount--;
+                    OnPropertyChanged(nameof(DistributeWillComingSoon));
+                }
+            });
         }
 
         async void OnSubmitNotified(object sender, SubmitNotifiedEventArgs e)
