@@ -3,9 +3,14 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Its plainest form: a user control that shows the view model given as its DataContext through the templates of its host.
+    /// Not in the first commit; the app's XAML type info creates it. Shows the signed-in user's profile
+    /// (IUserProfileControlViewModel, its DataContext) with sign out and the support and service status links.
     /// </summary>
-    public sealed class UserProfileControl : UserControl
+    public sealed partial class UserProfileControl : UserControl
     {
+        public UserProfileControl()
+        {
+            InitializeComponent();
+        }
     }
 }
