@@ -1870,6 +1870,600 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 xamlMember.Getter = get_1847_DocumentThumbnailView_DocumentThumbnailSource;
                 xamlMember.Setter = set_1847_DocumentThumbnailView_DocumentThumbnailSource;
                 break;
+            case "DravoNia.UI.DX.DXDynamicLabel.FillColor":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXDynamicLabel");
+                xamlMember = new XamlMember(this, "FillColor", "Windows.UI.Color");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1848_DXDynamicLabel_FillColor;
+                xamlMember.Setter = set_1848_DXDynamicLabel_FillColor;
+                break;
+            case "DravoNia.UI.DX.DXDynamicLabel.StrokeColor":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXDynamicLabel");
+                xamlMember = new XamlMember(this, "StrokeColor", "Windows.UI.Color");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1849_DXDynamicLabel_StrokeColor;
+                xamlMember.Setter = set_1849_DXDynamicLabel_StrokeColor;
+                break;
+            case "DravoNia.UI.DX.DXDynamicLabel.TextAlignment":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXDynamicLabel");
+                xamlMember = new XamlMember(this, "TextAlignment", "Windows.UI.Xaml.TextAlignment");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1850_DXDynamicLabel_TextAlignment;
+                xamlMember.Setter = set_1850_DXDynamicLabel_TextAlignment;
+                break;
+            case "DravoNia.UI.DX.DXTextBlock.FillColor":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXTextBlock");
+                xamlMember = new XamlMember(this, "FillColor", "Windows.UI.Color");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1851_DXTextBlock_FillColor;
+                xamlMember.Setter = set_1851_DXTextBlock_FillColor;
+                break;
+            case "DravoNia.UI.DX.DXTextBlock.StrokeColor":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXTextBlock");
+                xamlMember = new XamlMember(this, "StrokeColor", "Windows.UI.Color");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1852_DXTextBlock_StrokeColor;
+                xamlMember.Setter = set_1852_DXTextBlock_StrokeColor;
+                break;
+            case "DravoNia.UI.DX.DXTextBlock.TextAlignment":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXTextBlock");
+                xamlMember = new XamlMember(this, "TextAlignment", "Windows.UI.Xaml.TextAlignment");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1853_DXTextBlock_TextAlignment;
+                xamlMember.Setter = set_1853_DXTextBlock_TextAlignment;
+                break;
+            case "DravoNia.UI.DX.DXThumbnailView.Stretch":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXThumbnailView");
+                xamlMember = new XamlMember(this, "Stretch", "Windows.UI.Xaml.Media.Stretch");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1854_DXThumbnailView_Stretch;
+                xamlMember.Setter = set_1854_DXThumbnailView_Stretch;
+                break;
+            case "DravoNia.UI.DX.DXThumbnailView.ThumbnailSource":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXThumbnailView");
+                xamlMember = new XamlMember(this, "ThumbnailSource", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1855_DXThumbnailView_ThumbnailSource;
+                xamlMember.Setter = set_1855_DXThumbnailView_ThumbnailSource;
+                break;
+            case "DravoNia.UI.DX.DXVSyncView.ActiveDrawingColor":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXVSyncView");
+                xamlMember = new XamlMember(this, "ActiveDrawingColor", "Windows.UI.Color");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1856_DXVSyncView_ActiveDrawingColor;
+                xamlMember.Setter = set_1856_DXVSyncView_ActiveDrawingColor;
+                break;
+            case "DravoNia.UI.DX.DXVSyncView.ActiveDrawingTool":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXVSyncView");
+                xamlMember = new XamlMember(this, "ActiveDrawingTool", "DravoNia.UI.DX.DrawingTool");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1857_DXVSyncView_ActiveDrawingTool;
+                xamlMember.Setter = set_1857_DXVSyncView_ActiveDrawingTool;
+                break;
+            case "DravoNia.UI.DX.DXVSyncView.ActiveDrawingWidth":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXVSyncView");
+                xamlMember = new XamlMember(this, "ActiveDrawingWidth", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1858_DXVSyncView_ActiveDrawingWidth;
+                xamlMember.Setter = set_1858_DXVSyncView_ActiveDrawingWidth;
+                break;
+            case "DravoNia.UI.DX.DXVSyncView.DrawTarget":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXVSyncView");
+                xamlMember = new XamlMember(this, "DrawTarget", "DravoNia.UI.DX.DXDrawTarget");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1859_DXVSyncView_DrawTarget;
+                xamlMember.Setter = set_1859_DXVSyncView_DrawTarget;
+                break;
+            case "DravoNia.UI.DX.DXVSyncView.EraserWidth":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXVSyncView");
+                xamlMember = new XamlMember(this, "EraserWidth", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1860_DXVSyncView_EraserWidth;
+                xamlMember.Setter = set_1860_DXVSyncView_EraserWidth;
+                break;
+            case "DravoNia.UI.DX.DXVSyncView.IsDrawEnabled":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXVSyncView");
+                xamlMember = new XamlMember(this, "IsDrawEnabled", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1861_DXVSyncView_IsDrawEnabled;
+                xamlMember.Setter = set_1861_DXVSyncView_IsDrawEnabled;
+                break;
+            case "DravoNia.UI.DX.DXVSyncView.IsTextInputing":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXVSyncView");
+                xamlMember = new XamlMember(this, "IsTextInputing", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1862_DXVSyncView_IsTextInputing;
+                xamlMember.Setter = set_1862_DXVSyncView_IsTextInputing;
+                break;
+            case "DravoNia.UI.DX.DXVSyncView.IsTrajectoryPointerEnabled":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXVSyncView");
+                xamlMember = new XamlMember(this, "IsTrajectoryPointerEnabled", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1863_DXVSyncView_IsTrajectoryPointerEnabled;
+                xamlMember.Setter = set_1863_DXVSyncView_IsTrajectoryPointerEnabled;
+                break;
+            case "DravoNia.UI.DX.DXVSyncView.OverlayContent":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXVSyncView");
+                xamlMember = new XamlMember(this, "OverlayContent", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1864_DXVSyncView_OverlayContent;
+                xamlMember.Setter = set_1864_DXVSyncView_OverlayContent;
+                break;
+            case "DravoNia.UI.DX.DXVSyncView.PinchOutCommand":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXVSyncView");
+                xamlMember = new XamlMember(this, "PinchOutCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1865_DXVSyncView_PinchOutCommand;
+                xamlMember.Setter = set_1865_DXVSyncView_PinchOutCommand;
+                break;
+            case "DravoNia.UI.DX.DXVSyncView.PlayEndedCommand":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXVSyncView");
+                xamlMember = new XamlMember(this, "PlayEndedCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1866_DXVSyncView_PlayEndedCommand;
+                xamlMember.Setter = set_1866_DXVSyncView_PlayEndedCommand;
+                break;
+            case "DravoNia.UI.DX.DXVSyncView.RenderPanel":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXVSyncView");
+                xamlMember = new XamlMember(this, "RenderPanel", "DravoNiaDX.DXVSyncPanel");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1867_DXVSyncView_RenderPanel;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.DX.DXVSyncView.ScreenOrigin":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXVSyncView");
+                xamlMember = new XamlMember(this, "ScreenOrigin", "Windows.Foundation.Point");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1868_DXVSyncView_ScreenOrigin;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.DX.DXVSyncView.Source":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXVSyncView");
+                xamlMember = new XamlMember(this, "Source", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1869_DXVSyncView_Source;
+                xamlMember.Setter = set_1869_DXVSyncView_Source;
+                break;
+            case "DravoNia.UI.DX.DXVSyncView.SubstituteContent":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXVSyncView");
+                xamlMember = new XamlMember(this, "SubstituteContent", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1870_DXVSyncView_SubstituteContent;
+                xamlMember.Setter = set_1870_DXVSyncView_SubstituteContent;
+                break;
+            case "DravoNia.UI.DX.DXVSyncView.TapCommand":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXVSyncView");
+                xamlMember = new XamlMember(this, "TapCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1871_DXVSyncView_TapCommand;
+                xamlMember.Setter = set_1871_DXVSyncView_TapCommand;
+                break;
+            case "DravoNia.UI.DX.DXVSyncView.TextTapCommand":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXVSyncView");
+                xamlMember = new XamlMember(this, "TextTapCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1872_DXVSyncView_TextTapCommand;
+                xamlMember.Setter = set_1872_DXVSyncView_TextTapCommand;
+                break;
+            case "DravoNia.UI.Lite.AppPanel.BottomBar":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.AppPanel");
+                xamlMember = new XamlMember(this, "BottomBar", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1873_AppPanel_BottomBar;
+                xamlMember.Setter = set_1873_AppPanel_BottomBar;
+                break;
+            case "DravoNia.UI.Lite.AppPanel.BottomBarBackground":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.AppPanel");
+                xamlMember = new XamlMember(this, "BottomBarBackground", "Windows.UI.Xaml.Media.Brush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1874_AppPanel_BottomBarBackground;
+                xamlMember.Setter = set_1874_AppPanel_BottomBarBackground;
+                break;
+            case "DravoNia.UI.Lite.AppPanel.BottomBarBorderBrush":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.AppPanel");
+                xamlMember = new XamlMember(this, "BottomBarBorderBrush", "Windows.UI.Xaml.Media.Brush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1875_AppPanel_BottomBarBorderBrush;
+                xamlMember.Setter = set_1875_AppPanel_BottomBarBorderBrush;
+                break;
+            case "DravoNia.UI.Lite.AppPanel.BottomBarBorderThickness":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.AppPanel");
+                xamlMember = new XamlMember(this, "BottomBarBorderThickness", "Windows.UI.Xaml.Thickness");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1876_AppPanel_BottomBarBorderThickness;
+                xamlMember.Setter = set_1876_AppPanel_BottomBarBorderThickness;
+                break;
+            case "DravoNia.UI.Lite.AppPanel.BottomBarHorizontalContentAlignment":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.AppPanel");
+                xamlMember = new XamlMember(this, "BottomBarHorizontalContentAlignment", "Windows.UI.Xaml.HorizontalAlignment");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1877_AppPanel_BottomBarHorizontalContentAlignment;
+                xamlMember.Setter = set_1877_AppPanel_BottomBarHorizontalContentAlignment;
+                break;
+            case "DravoNia.UI.Lite.AppPanel.BottomBarPadding":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.AppPanel");
+                xamlMember = new XamlMember(this, "BottomBarPadding", "Windows.UI.Xaml.Thickness");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1878_AppPanel_BottomBarPadding;
+                xamlMember.Setter = set_1878_AppPanel_BottomBarPadding;
+                break;
+            case "DravoNia.UI.Lite.AppPanel.BottomBarVerticalContentAlignment":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.AppPanel");
+                xamlMember = new XamlMember(this, "BottomBarVerticalContentAlignment", "Windows.UI.Xaml.VerticalAlignment");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1879_AppPanel_BottomBarVerticalContentAlignment;
+                xamlMember.Setter = set_1879_AppPanel_BottomBarVerticalContentAlignment;
+                break;
+            case "DravoNia.UI.Lite.AppPanel.Content":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.AppPanel");
+                xamlMember = new XamlMember(this, "Content", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1880_AppPanel_Content;
+                xamlMember.Setter = set_1880_AppPanel_Content;
+                break;
+            case "DravoNia.UI.Lite.AppPanel.TopBar":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.AppPanel");
+                xamlMember = new XamlMember(this, "TopBar", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1881_AppPanel_TopBar;
+                xamlMember.Setter = set_1881_AppPanel_TopBar;
+                break;
+            case "DravoNia.UI.Lite.AppPanel.TopBarBackground":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.AppPanel");
+                xamlMember = new XamlMember(this, "TopBarBackground", "Windows.UI.Xaml.Media.Brush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1882_AppPanel_TopBarBackground;
+                xamlMember.Setter = set_1882_AppPanel_TopBarBackground;
+                break;
+            case "DravoNia.UI.Lite.AppPanel.TopBarBorderBrush":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.AppPanel");
+                xamlMember = new XamlMember(this, "TopBarBorderBrush", "Windows.UI.Xaml.Media.Brush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1883_AppPanel_TopBarBorderBrush;
+                xamlMember.Setter = set_1883_AppPanel_TopBarBorderBrush;
+                break;
+            case "DravoNia.UI.Lite.AppPanel.TopBarBorderThickness":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.AppPanel");
+                xamlMember = new XamlMember(this, "TopBarBorderThickness", "Windows.UI.Xaml.Thickness");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1884_AppPanel_TopBarBorderThickness;
+                xamlMember.Setter = set_1884_AppPanel_TopBarBorderThickness;
+                break;
+            case "DravoNia.UI.Lite.AppPanel.TopBarHorizontalContentAlignment":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.AppPanel");
+                xamlMember = new XamlMember(this, "TopBarHorizontalContentAlignment", "Windows.UI.Xaml.HorizontalAlignment");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1885_AppPanel_TopBarHorizontalContentAlignment;
+                xamlMember.Setter = set_1885_AppPanel_TopBarHorizontalContentAlignment;
+                break;
+            case "DravoNia.UI.Lite.AppPanel.TopBarPadding":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.AppPanel");
+                xamlMember = new XamlMember(this, "TopBarPadding", "Windows.UI.Xaml.Thickness");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1886_AppPanel_TopBarPadding;
+                xamlMember.Setter = set_1886_AppPanel_TopBarPadding;
+                break;
+            case "DravoNia.UI.Lite.AppPanel.TopBarVerticalContentAlignment":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.AppPanel");
+                xamlMember = new XamlMember(this, "TopBarVerticalContentAlignment", "Windows.UI.Xaml.VerticalAlignment");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1887_AppPanel_TopBarVerticalContentAlignment;
+                xamlMember.Setter = set_1887_AppPanel_TopBarVerticalContentAlignment;
+                break;
+            case "DravoNia.UI.Lite.BooleanAnd.Result":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.BooleanAnd");
+                xamlMember = new XamlMember(this, "Result", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1888_BooleanAnd_Result;
+                xamlMember.Setter = set_1888_BooleanAnd_Result;
+                break;
+            case "DravoNia.UI.Lite.BooleanAnd.Value1":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.BooleanAnd");
+                xamlMember = new XamlMember(this, "Value1", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1889_BooleanAnd_Value1;
+                xamlMember.Setter = set_1889_BooleanAnd_Value1;
+                break;
+            case "DravoNia.UI.Lite.BooleanOr.Result":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.BooleanOr");
+                xamlMember = new XamlMember(this, "Result", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1890_BooleanOr_Result;
+                xamlMember.Setter = set_1890_BooleanOr_Result;
+                break;
+            case "DravoNia.UI.Lite.CheckButton.IsChecked":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.CheckButton");
+                xamlMember = new XamlMember(this, "IsChecked", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1891_CheckButton_IsChecked;
+                xamlMember.Setter = set_1891_CheckButton_IsChecked;
+                break;
+            case "DravoNia.UI.Lite.CommandProxy.Command":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.CommandProxy");
+                xamlMember = new XamlMember(this, "Command", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1892_CommandProxy_Command;
+                xamlMember.Setter = set_1892_CommandProxy_Command;
+                break;
+            case "DravoNia.UI.Lite.DoubleSum.Result":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.DoubleSum");
+                xamlMember = new XamlMember(this, "Result", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1893_DoubleSum_Result;
+                xamlMember.Setter = set_1893_DoubleSum_Result;
+                break;
+            case "DravoNia.UI.Lite.DoubleSum.Value1":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.DoubleSum");
+                xamlMember = new XamlMember(this, "Value1", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1894_DoubleSum_Value1;
+                xamlMember.Setter = set_1894_DoubleSum_Value1;
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutDialogPanel.ContentBackground":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutDialogPanel");
+                xamlMember = new XamlMember(this, "ContentBackground", "Windows.UI.Xaml.Media.Brush");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1895_EdgeInOutDialogPanel_ContentBackground;
+                xamlMember.Setter = set_1895_EdgeInOutDialogPanel_ContentBackground;
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutDialogPanel.ContentRoot":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutDialogPanel");
+                xamlMember = new XamlMember(this, "ContentRoot", "Windows.UI.Xaml.FrameworkElement");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1896_EdgeInOutDialogPanel_ContentRoot;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutDialogPanel.ContentSource":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutDialogPanel");
+                xamlMember = new XamlMember(this, "ContentSource", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1897_EdgeInOutDialogPanel_ContentSource;
+                xamlMember.Setter = set_1897_EdgeInOutDialogPanel_ContentSource;
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutDialogPanel.ContentTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutDialogPanel");
+                xamlMember = new XamlMember(this, "ContentTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1898_EdgeInOutDialogPanel_ContentTemplate;
+                xamlMember.Setter = set_1898_EdgeInOutDialogPanel_ContentTemplate;
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutDialogPanel.EdgeInOutDuration":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutDialogPanel");
+                xamlMember = new XamlMember(this, "EdgeInOutDuration", "Windows.UI.Xaml.Duration");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1899_EdgeInOutDialogPanel_EdgeInOutDuration;
+                xamlMember.Setter = set_1899_EdgeInOutDialogPanel_EdgeInOutDuration;
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutDialogPanel.IsAnimationSuspended":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutDialogPanel");
+                xamlMember = new XamlMember(this, "IsAnimationSuspended", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1900_EdgeInOutDialogPanel_IsAnimationSuspended;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutDialogPanel.IsVisibleDialog":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutDialogPanel");
+                xamlMember = new XamlMember(this, "IsVisibleDialog", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1901_EdgeInOutDialogPanel_IsVisibleDialog;
+                xamlMember.Setter = set_1901_EdgeInOutDialogPanel_IsVisibleDialog;
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutDialogPanel.OnVisibleStateChangedCommand":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutDialogPanel");
+                xamlMember = new XamlMember(this, "OnVisibleStateChangedCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1902_EdgeInOutDialogPanel_OnVisibleStateChangedCommand;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.EdgeInOutDialogPanel.Placement":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.EdgeInOutDialogPanel");
+                xamlMember = new XamlMember(this, "Placement", "DravoNia.UI.Lite.EdgeInOutPlacement");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1903_EdgeInOutDialogPanel_Placement;
+                xamlMember.Setter = set_1903_EdgeInOutDialogPanel_Placement;
+                break;
+            case "DravoNia.UI.Lite.FadeInOutDialogPanel.ContentRoot":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FadeInOutDialogPanel");
+                xamlMember = new XamlMember(this, "ContentRoot", "Windows.UI.Xaml.FrameworkElement");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1904_FadeInOutDialogPanel_ContentRoot;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.FadeInOutDialogPanel.ContentSource":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FadeInOutDialogPanel");
+                xamlMember = new XamlMember(this, "ContentSource", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1905_FadeInOutDialogPanel_ContentSource;
+                xamlMember.Setter = set_1905_FadeInOutDialogPanel_ContentSource;
+                break;
+            case "DravoNia.UI.Lite.FadeInOutDialogPanel.ContentTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FadeInOutDialogPanel");
+                xamlMember = new XamlMember(this, "ContentTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1906_FadeInOutDialogPanel_ContentTemplate;
+                xamlMember.Setter = set_1906_FadeInOutDialogPanel_ContentTemplate;
+                break;
+            case "DravoNia.UI.Lite.FadeInOutDialogPanel.IsVisibleDialog":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FadeInOutDialogPanel");
+                xamlMember = new XamlMember(this, "IsVisibleDialog", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1907_FadeInOutDialogPanel_IsVisibleDialog;
+                xamlMember.Setter = set_1907_FadeInOutDialogPanel_IsVisibleDialog;
+                break;
+            case "DravoNia.UI.Lite.FadeInOutPanel.Content":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FadeInOutPanel");
+                xamlMember = new XamlMember(this, "Content", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1908_FadeInOutPanel_Content;
+                xamlMember.Setter = set_1908_FadeInOutPanel_Content;
+                break;
+            case "DravoNia.UI.Lite.FadeInOutPanel.IsVisibleContent":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FadeInOutPanel");
+                xamlMember = new XamlMember(this, "IsVisibleContent", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1909_FadeInOutPanel_IsVisibleContent;
+                xamlMember.Setter = set_1909_FadeInOutPanel_IsVisibleContent;
+                break;
+            case "DravoNia.UI.Lite.FlexViewbox.ViewboxLayout":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FlexViewbox");
+                xamlMember = new XamlMember(this, "ViewboxLayout", "DravoNia.UI.Lite.FlexViewboxLayout");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1910_FlexViewbox_ViewboxLayout;
+                xamlMember.Setter = set_1910_FlexViewbox_ViewboxLayout;
+                break;
+            case "DravoNia.UI.Lite.FlipWizardView.BackgroundContent":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FlipWizardView");
+                xamlMember = new XamlMember(this, "BackgroundContent", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1911_FlipWizardView_BackgroundContent;
+                xamlMember.Setter = set_1911_FlipWizardView_BackgroundContent;
+                break;
+            case "DravoNia.UI.Lite.FlipWizardView.ClipRect":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FlipWizardView");
+                xamlMember = new XamlMember(this, "ClipRect", "Windows.Foundation.Rect");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1912_FlipWizardView_ClipRect;
+                xamlMember.Setter = set_1912_FlipWizardView_ClipRect;
+                break;
+            case "DravoNia.UI.Lite.FlipWizardView.HeaderContent":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FlipWizardView");
+                xamlMember = new XamlMember(this, "HeaderContent", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1913_FlipWizardView_HeaderContent;
+                xamlMember.Setter = set_1913_FlipWizardView_HeaderContent;
+                break;
+            case "DravoNia.UI.Lite.FlipWizardView.UnderContent":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FlipWizardView");
+                xamlMember = new XamlMember(this, "UnderContent", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1914_FlipWizardView_UnderContent;
+                xamlMember.Setter = set_1914_FlipWizardView_UnderContent;
+                break;
+            case "DravoNia.UI.Lite.InfoBoxAnchor.InfoBox":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.InfoBoxAnchor");
+                xamlMember = new XamlMember(this, "InfoBox", "DravoNia.UI.Lite.InfoBox");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1915_InfoBoxAnchor_InfoBox;
+                xamlMember.Setter = set_1915_InfoBoxAnchor_InfoBox;
+                break;
+            case "DravoNia.UI.Lite.QuickZoomInOutDialogPanel.ContentRoot":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.QuickZoomInOutDialogPanel");
+                xamlMember = new XamlMember(this, "ContentRoot", "Windows.UI.Xaml.FrameworkElement");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1916_QuickZoomInOutDialogPanel_ContentRoot;
+                xamlMember.Setter = set_1916_QuickZoomInOutDialogPanel_ContentRoot;
+                break;
+            case "DravoNia.UI.Lite.QuickZoomInOutDialogPanel.ContentSource":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.QuickZoomInOutDialogPanel");
+                xamlMember = new XamlMember(this, "ContentSource", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1917_QuickZoomInOutDialogPanel_ContentSource;
+                xamlMember.Setter = set_1917_QuickZoomInOutDialogPanel_ContentSource;
+                break;
+            case "DravoNia.UI.Lite.QuickZoomInOutDialogPanel.ContentTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.QuickZoomInOutDialogPanel");
+                xamlMember = new XamlMember(this, "ContentTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1918_QuickZoomInOutDialogPanel_ContentTemplate;
+                xamlMember.Setter = set_1918_QuickZoomInOutDialogPanel_ContentTemplate;
+                break;
+            case "DravoNia.UI.Lite.RealTimeLayoutView.IsLayoutMode":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.RealTimeLayoutView");
+                xamlMember = new XamlMember(this, "IsLayoutMode", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1919_RealTimeLayoutView_IsLayoutMode;
+                xamlMember.Setter = set_1919_RealTimeLayoutView_IsLayoutMode;
+                break;
+            case "DravoNia.UI.Lite.RealTimeLayoutView.RemoveItemCommand":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.RealTimeLayoutView");
+                xamlMember = new XamlMember(this, "RemoveItemCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1920_RealTimeLayoutView_RemoveItemCommand;
+                xamlMember.Setter = set_1920_RealTimeLayoutView_RemoveItemCommand;
+                break;
+            case "DravoNia.UI.Lite.SlidePanel.ContentClip":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.SlidePanel");
+                xamlMember = new XamlMember(this, "ContentClip", "Windows.UI.Xaml.Media.RectangleGeometry");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1921_SlidePanel_ContentClip;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.SlidePanel.CurrentTranslateX":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.SlidePanel");
+                xamlMember = new XamlMember(this, "CurrentTranslateX", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1922_SlidePanel_CurrentTranslateX;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.SlidePanel.CurrentTranslateY":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.SlidePanel");
+                xamlMember = new XamlMember(this, "CurrentTranslateY", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1923_SlidePanel_CurrentTranslateY;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.VirtualFlipView.ClipBounds":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.VirtualFlipView");
+                xamlMember = new XamlMember(this, "ClipBounds", "Windows.Foundation.Rect");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1924_VirtualFlipView_ClipBounds;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.VirtualFlipView.IsAnimationSuspended":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.VirtualFlipView");
+                xamlMember = new XamlMember(this, "IsAnimationSuspended", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1925_VirtualFlipView_IsAnimationSuspended;
+                xamlMember.Setter = set_1925_VirtualFlipView_IsAnimationSuspended;
+                break;
+            case "DravoNia.UI.Lite.VirtualFlipView.IsReadOnly":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.VirtualFlipView");
+                xamlMember = new XamlMember(this, "IsReadOnly", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1926_VirtualFlipView_IsReadOnly;
+                xamlMember.Setter = set_1926_VirtualFlipView_IsReadOnly;
+                break;
+            case "DravoNia.UI.Lite.VirtualFlipView.ItemTapCommand":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.VirtualFlipView");
+                xamlMember = new XamlMember(this, "ItemTapCommand", "System.Windows.Input.ICommand");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1927_VirtualFlipView_ItemTapCommand;
+                xamlMember.Setter = set_1927_VirtualFlipView_ItemTapCommand;
+                break;
+            case "DravoNia.UI.Lite.VirtualFlipView.ItemTemplate":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.VirtualFlipView");
+                xamlMember = new XamlMember(this, "ItemTemplate", "Windows.UI.Xaml.DataTemplate");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1928_VirtualFlipView_ItemTemplate;
+                xamlMember.Setter = set_1928_VirtualFlipView_ItemTemplate;
+                break;
+            case "DravoNia.UI.Lite.VirtualFlipView.ItemsPanel":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.VirtualFlipView");
+                xamlMember = new XamlMember(this, "ItemsPanel", "DravoNia.UI.Lite.VirtualFlipPanel");
+                xamlMember.Getter = get_1929_VirtualFlipView_ItemsPanel;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "DravoNia.UI.Lite.VirtualFlipView.ItemsSource":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.VirtualFlipView");
+                xamlMember = new XamlMember(this, "ItemsSource", "Object");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1930_VirtualFlipView_ItemsSource;
+                xamlMember.Setter = set_1930_VirtualFlipView_ItemsSource;
+                break;
+            case "DravoNia.UI.Lite.ZoomInOutPanel.ContentPadding":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.ZoomInOutPanel");
+                xamlMember = new XamlMember(this, "ContentPadding", "Windows.UI.Xaml.Thickness");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1931_ZoomInOutPanel_ContentPadding;
+                xamlMember.Setter = set_1931_ZoomInOutPanel_ContentPadding;
+                break;
+            case "QuataTix.Views.Controls.DrawingSettingsProxy.DrawingSettings":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.DrawingSettingsProxy");
+                xamlMember = new XamlMember(this, "DrawingSettings", "QuataTix.ViewModels.Edit.DrawingSettingsViewModel");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1932_DrawingSettingsProxy_DrawingSettings;
+                xamlMember.Setter = set_1932_DrawingSettingsProxy_DrawingSettings;
+                break;
             default:
                 // a member of a library type that the library's own provider describes
                 int dot = longMemberName.LastIndexOf('.');
@@ -2384,6 +2978,642 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         private void set_1847_DocumentThumbnailView_DocumentThumbnailSource(object instance, object Value)
         {
             ((global::QuataTix.Views.Controls.DocumentThumbnailView)instance).DocumentThumbnailSource = (global::System.Object)Value;
+        }
+        private object get_1848_DXDynamicLabel_FillColor(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXDynamicLabel)instance).FillColor;
+        }
+        private void set_1848_DXDynamicLabel_FillColor(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXDynamicLabel)instance).FillColor = (global::Windows.UI.Color)Value;
+        }
+        private object get_1849_DXDynamicLabel_StrokeColor(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXDynamicLabel)instance).StrokeColor;
+        }
+        private void set_1849_DXDynamicLabel_StrokeColor(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXDynamicLabel)instance).StrokeColor = (global::Windows.UI.Color)Value;
+        }
+        private object get_1850_DXDynamicLabel_TextAlignment(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXDynamicLabel)instance).TextAlignment;
+        }
+        private void set_1850_DXDynamicLabel_TextAlignment(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXDynamicLabel)instance).TextAlignment = (global::Windows.UI.Xaml.TextAlignment)Value;
+        }
+        private object get_1851_DXTextBlock_FillColor(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXTextBlock)instance).FillColor;
+        }
+        private void set_1851_DXTextBlock_FillColor(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXTextBlock)instance).FillColor = (global::Windows.UI.Color)Value;
+        }
+        private object get_1852_DXTextBlock_StrokeColor(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXTextBlock)instance).StrokeColor;
+        }
+        private void set_1852_DXTextBlock_StrokeColor(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXTextBlock)instance).StrokeColor = (global::Windows.UI.Color)Value;
+        }
+        private object get_1853_DXTextBlock_TextAlignment(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXTextBlock)instance).TextAlignment;
+        }
+        private void set_1853_DXTextBlock_TextAlignment(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXTextBlock)instance).TextAlignment = (global::Windows.UI.Xaml.TextAlignment)Value;
+        }
+        private object get_1854_DXThumbnailView_Stretch(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXThumbnailView)instance).Stretch;
+        }
+        private void set_1854_DXThumbnailView_Stretch(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXThumbnailView)instance).Stretch = (global::Windows.UI.Xaml.Media.Stretch)Value;
+        }
+        private object get_1855_DXThumbnailView_ThumbnailSource(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXThumbnailView)instance).ThumbnailSource;
+        }
+        private void set_1855_DXThumbnailView_ThumbnailSource(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXThumbnailView)instance).ThumbnailSource = (object)Value;
+        }
+        private object get_1856_DXVSyncView_ActiveDrawingColor(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXVSyncView)instance).ActiveDrawingColor;
+        }
+        private void set_1856_DXVSyncView_ActiveDrawingColor(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXVSyncView)instance).ActiveDrawingColor = (global::Windows.UI.Color)Value;
+        }
+        private object get_1857_DXVSyncView_ActiveDrawingTool(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXVSyncView)instance).ActiveDrawingTool;
+        }
+        private void set_1857_DXVSyncView_ActiveDrawingTool(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXVSyncView)instance).ActiveDrawingTool = (global::DravoNia.UI.DX.DrawingTool)Value;
+        }
+        private object get_1858_DXVSyncView_ActiveDrawingWidth(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXVSyncView)instance).ActiveDrawingWidth;
+        }
+        private void set_1858_DXVSyncView_ActiveDrawingWidth(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXVSyncView)instance).ActiveDrawingWidth = (double)Value;
+        }
+        private object get_1859_DXVSyncView_DrawTarget(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXVSyncView)instance).DrawTarget;
+        }
+        private void set_1859_DXVSyncView_DrawTarget(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXVSyncView)instance).DrawTarget = (global::DravoNia.UI.DX.DXDrawTarget)Value;
+        }
+        private object get_1860_DXVSyncView_EraserWidth(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXVSyncView)instance).EraserWidth;
+        }
+        private void set_1860_DXVSyncView_EraserWidth(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXVSyncView)instance).EraserWidth = (double)Value;
+        }
+        private object get_1861_DXVSyncView_IsDrawEnabled(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXVSyncView)instance).IsDrawEnabled;
+        }
+        private void set_1861_DXVSyncView_IsDrawEnabled(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXVSyncView)instance).IsDrawEnabled = (bool)Value;
+        }
+        private object get_1862_DXVSyncView_IsTextInputing(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXVSyncView)instance).IsTextInputing;
+        }
+        private void set_1862_DXVSyncView_IsTextInputing(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXVSyncView)instance).IsTextInputing = (bool)Value;
+        }
+        private object get_1863_DXVSyncView_IsTrajectoryPointerEnabled(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXVSyncView)instance).IsTrajectoryPointerEnabled;
+        }
+        private void set_1863_DXVSyncView_IsTrajectoryPointerEnabled(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXVSyncView)instance).IsTrajectoryPointerEnabled = (bool)Value;
+        }
+        private object get_1864_DXVSyncView_OverlayContent(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXVSyncView)instance).OverlayContent;
+        }
+        private void set_1864_DXVSyncView_OverlayContent(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXVSyncView)instance).OverlayContent = (object)Value;
+        }
+        private object get_1865_DXVSyncView_PinchOutCommand(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXVSyncView)instance).PinchOutCommand;
+        }
+        private void set_1865_DXVSyncView_PinchOutCommand(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXVSyncView)instance).PinchOutCommand = (global::System.Windows.Input.ICommand)Value;
+        }
+        private object get_1866_DXVSyncView_PlayEndedCommand(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXVSyncView)instance).PlayEndedCommand;
+        }
+        private void set_1866_DXVSyncView_PlayEndedCommand(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXVSyncView)instance).PlayEndedCommand = (global::System.Windows.Input.ICommand)Value;
+        }
+        private object get_1867_DXVSyncView_RenderPanel(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXVSyncView)instance).RenderPanel;
+        }
+        private object get_1868_DXVSyncView_ScreenOrigin(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXVSyncView)instance).ScreenOrigin;
+        }
+        private object get_1869_DXVSyncView_Source(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXVSyncView)instance).Source;
+        }
+        private void set_1869_DXVSyncView_Source(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXVSyncView)instance).Source = (object)Value;
+        }
+        private object get_1870_DXVSyncView_SubstituteContent(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXVSyncView)instance).SubstituteContent;
+        }
+        private void set_1870_DXVSyncView_SubstituteContent(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXVSyncView)instance).SubstituteContent = (object)Value;
+        }
+        private object get_1871_DXVSyncView_TapCommand(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXVSyncView)instance).TapCommand;
+        }
+        private void set_1871_DXVSyncView_TapCommand(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXVSyncView)instance).TapCommand = (global::System.Windows.Input.ICommand)Value;
+        }
+        private object get_1872_DXVSyncView_TextTapCommand(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXVSyncView)instance).TextTapCommand;
+        }
+        private void set_1872_DXVSyncView_TextTapCommand(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXVSyncView)instance).TextTapCommand = (global::System.Windows.Input.ICommand)Value;
+        }
+        private object get_1873_AppPanel_BottomBar(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.AppPanel)instance).BottomBar;
+        }
+        private void set_1873_AppPanel_BottomBar(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.AppPanel)instance).BottomBar = (object)Value;
+        }
+        private object get_1874_AppPanel_BottomBarBackground(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.AppPanel)instance).BottomBarBackground;
+        }
+        private void set_1874_AppPanel_BottomBarBackground(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.AppPanel)instance).BottomBarBackground = (global::Windows.UI.Xaml.Media.Brush)Value;
+        }
+        private object get_1875_AppPanel_BottomBarBorderBrush(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.AppPanel)instance).BottomBarBorderBrush;
+        }
+        private void set_1875_AppPanel_BottomBarBorderBrush(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.AppPanel)instance).BottomBarBorderBrush = (global::Windows.UI.Xaml.Media.Brush)Value;
+        }
+        private object get_1876_AppPanel_BottomBarBorderThickness(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.AppPanel)instance).BottomBarBorderThickness;
+        }
+        private void set_1876_AppPanel_BottomBarBorderThickness(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.AppPanel)instance).BottomBarBorderThickness = (global::Windows.UI.Xaml.Thickness)Value;
+        }
+        private object get_1877_AppPanel_BottomBarHorizontalContentAlignment(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.AppPanel)instance).BottomBarHorizontalContentAlignment;
+        }
+        private void set_1877_AppPanel_BottomBarHorizontalContentAlignment(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.AppPanel)instance).BottomBarHorizontalContentAlignment = (global::Windows.UI.Xaml.HorizontalAlignment)Value;
+        }
+        private object get_1878_AppPanel_BottomBarPadding(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.AppPanel)instance).BottomBarPadding;
+        }
+        private void set_1878_AppPanel_BottomBarPadding(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.AppPanel)instance).BottomBarPadding = (global::Windows.UI.Xaml.Thickness)Value;
+        }
+        private object get_1879_AppPanel_BottomBarVerticalContentAlignment(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.AppPanel)instance).BottomBarVerticalContentAlignment;
+        }
+        private void set_1879_AppPanel_BottomBarVerticalContentAlignment(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.AppPanel)instance).BottomBarVerticalContentAlignment = (global::Windows.UI.Xaml.VerticalAlignment)Value;
+        }
+        private object get_1880_AppPanel_Content(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.AppPanel)instance).Content;
+        }
+        private void set_1880_AppPanel_Content(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.AppPanel)instance).Content = (object)Value;
+        }
+        private object get_1881_AppPanel_TopBar(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.AppPanel)instance).TopBar;
+        }
+        private void set_1881_AppPanel_TopBar(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.AppPanel)instance).TopBar = (object)Value;
+        }
+        private object get_1882_AppPanel_TopBarBackground(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.AppPanel)instance).TopBarBackground;
+        }
+        private void set_1882_AppPanel_TopBarBackground(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.AppPanel)instance).TopBarBackground = (global::Windows.UI.Xaml.Media.Brush)Value;
+        }
+        private object get_1883_AppPanel_TopBarBorderBrush(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.AppPanel)instance).TopBarBorderBrush;
+        }
+        private void set_1883_AppPanel_TopBarBorderBrush(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.AppPanel)instance).TopBarBorderBrush = (global::Windows.UI.Xaml.Media.Brush)Value;
+        }
+        private object get_1884_AppPanel_TopBarBorderThickness(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.AppPanel)instance).TopBarBorderThickness;
+        }
+        private void set_1884_AppPanel_TopBarBorderThickness(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.AppPanel)instance).TopBarBorderThickness = (global::Windows.UI.Xaml.Thickness)Value;
+        }
+        private object get_1885_AppPanel_TopBarHorizontalContentAlignment(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.AppPanel)instance).TopBarHorizontalContentAlignment;
+        }
+        private void set_1885_AppPanel_TopBarHorizontalContentAlignment(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.AppPanel)instance).TopBarHorizontalContentAlignment = (global::Windows.UI.Xaml.HorizontalAlignment)Value;
+        }
+        private object get_1886_AppPanel_TopBarPadding(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.AppPanel)instance).TopBarPadding;
+        }
+        private void set_1886_AppPanel_TopBarPadding(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.AppPanel)instance).TopBarPadding = (global::Windows.UI.Xaml.Thickness)Value;
+        }
+        private object get_1887_AppPanel_TopBarVerticalContentAlignment(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.AppPanel)instance).TopBarVerticalContentAlignment;
+        }
+        private void set_1887_AppPanel_TopBarVerticalContentAlignment(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.AppPanel)instance).TopBarVerticalContentAlignment = (global::Windows.UI.Xaml.VerticalAlignment)Value;
+        }
+        private object get_1888_BooleanAnd_Result(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.BooleanAnd)instance).Result;
+        }
+        private void set_1888_BooleanAnd_Result(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.BooleanAnd)instance).Result = (bool)Value;
+        }
+        private object get_1889_BooleanAnd_Value1(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.BooleanAnd)instance).Value1;
+        }
+        private void set_1889_BooleanAnd_Value1(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.BooleanAnd)instance).Value1 = (bool)Value;
+        }
+        private object get_1890_BooleanOr_Result(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.BooleanOr)instance).Result;
+        }
+        private void set_1890_BooleanOr_Result(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.BooleanOr)instance).Result = (bool)Value;
+        }
+        private object get_1891_CheckButton_IsChecked(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.CheckButton)instance).IsChecked;
+        }
+        private void set_1891_CheckButton_IsChecked(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.CheckButton)instance).IsChecked = (bool)Value;
+        }
+        private object get_1892_CommandProxy_Command(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.CommandProxy)instance).Command;
+        }
+        private void set_1892_CommandProxy_Command(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.CommandProxy)instance).Command = (global::System.Windows.Input.ICommand)Value;
+        }
+        private object get_1893_DoubleSum_Result(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.DoubleSum)instance).Result;
+        }
+        private void set_1893_DoubleSum_Result(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.DoubleSum)instance).Result = (double)Value;
+        }
+        private object get_1894_DoubleSum_Value1(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.DoubleSum)instance).Value1;
+        }
+        private void set_1894_DoubleSum_Value1(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.DoubleSum)instance).Value1 = (double)Value;
+        }
+        private object get_1895_EdgeInOutDialogPanel_ContentBackground(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.EdgeInOutDialogPanel)instance).ContentBackground;
+        }
+        private void set_1895_EdgeInOutDialogPanel_ContentBackground(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.EdgeInOutDialogPanel)instance).ContentBackground = (global::Windows.UI.Xaml.Media.Brush)Value;
+        }
+        private object get_1896_EdgeInOutDialogPanel_ContentRoot(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.EdgeInOutDialogPanel)instance).ContentRoot;
+        }
+        private object get_1897_EdgeInOutDialogPanel_ContentSource(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.EdgeInOutDialogPanel)instance).ContentSource;
+        }
+        private void set_1897_EdgeInOutDialogPanel_ContentSource(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.EdgeInOutDialogPanel)instance).ContentSource = (object)Value;
+        }
+        private object get_1898_EdgeInOutDialogPanel_ContentTemplate(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.EdgeInOutDialogPanel)instance).ContentTemplate;
+        }
+        private void set_1898_EdgeInOutDialogPanel_ContentTemplate(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.EdgeInOutDialogPanel)instance).ContentTemplate = (global::Windows.UI.Xaml.DataTemplate)Value;
+        }
+        private object get_1899_EdgeInOutDialogPanel_EdgeInOutDuration(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.EdgeInOutDialogPanel)instance).EdgeInOutDuration;
+        }
+        private void set_1899_EdgeInOutDialogPanel_EdgeInOutDuration(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.EdgeInOutDialogPanel)instance).EdgeInOutDuration = (global::Windows.UI.Xaml.Duration)Value;
+        }
+        private object get_1900_EdgeInOutDialogPanel_IsAnimationSuspended(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.EdgeInOutDialogPanel)instance).IsAnimationSuspended;
+        }
+        private object get_1901_EdgeInOutDialogPanel_IsVisibleDialog(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.EdgeInOutDialogPanel)instance).IsVisibleDialog;
+        }
+        private void set_1901_EdgeInOutDialogPanel_IsVisibleDialog(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.EdgeInOutDialogPanel)instance).IsVisibleDialog = (bool)Value;
+        }
+        private object get_1902_EdgeInOutDialogPanel_OnVisibleStateChangedCommand(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.EdgeInOutDialogPanel)instance).OnVisibleStateChangedCommand;
+        }
+        private object get_1903_EdgeInOutDialogPanel_Placement(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.EdgeInOutDialogPanel)instance).Placement;
+        }
+        private void set_1903_EdgeInOutDialogPanel_Placement(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.EdgeInOutDialogPanel)instance).Placement = (global::DravoNia.UI.Lite.EdgeInOutPlacement)Value;
+        }
+        private object get_1904_FadeInOutDialogPanel_ContentRoot(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.FadeInOutDialogPanel)instance).ContentRoot;
+        }
+        private object get_1905_FadeInOutDialogPanel_ContentSource(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.FadeInOutDialogPanel)instance).ContentSource;
+        }
+        private void set_1905_FadeInOutDialogPanel_ContentSource(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.FadeInOutDialogPanel)instance).ContentSource = (object)Value;
+        }
+        private object get_1906_FadeInOutDialogPanel_ContentTemplate(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.FadeInOutDialogPanel)instance).ContentTemplate;
+        }
+        private void set_1906_FadeInOutDialogPanel_ContentTemplate(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.FadeInOutDialogPanel)instance).ContentTemplate = (global::Windows.UI.Xaml.DataTemplate)Value;
+        }
+        private object get_1907_FadeInOutDialogPanel_IsVisibleDialog(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.FadeInOutDialogPanel)instance).IsVisibleDialog;
+        }
+        private void set_1907_FadeInOutDialogPanel_IsVisibleDialog(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.FadeInOutDialogPanel)instance).IsVisibleDialog = (bool)Value;
+        }
+        private object get_1908_FadeInOutPanel_Content(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.FadeInOutPanel)instance).Content;
+        }
+        private void set_1908_FadeInOutPanel_Content(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.FadeInOutPanel)instance).Content = (object)Value;
+        }
+        private object get_1909_FadeInOutPanel_IsVisibleContent(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.FadeInOutPanel)instance).IsVisibleContent;
+        }
+        private void set_1909_FadeInOutPanel_IsVisibleContent(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.FadeInOutPanel)instance).IsVisibleContent = (bool)Value;
+        }
+        private object get_1910_FlexViewbox_ViewboxLayout(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.FlexViewbox)instance).ViewboxLayout;
+        }
+        private void set_1910_FlexViewbox_ViewboxLayout(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.FlexViewbox)instance).ViewboxLayout = (global::DravoNia.UI.Lite.FlexViewboxLayout)Value;
+        }
+        private object get_1911_FlipWizardView_BackgroundContent(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.FlipWizardView)instance).BackgroundContent;
+        }
+        private void set_1911_FlipWizardView_BackgroundContent(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.FlipWizardView)instance).BackgroundContent = (object)Value;
+        }
+        private object get_1912_FlipWizardView_ClipRect(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.FlipWizardView)instance).ClipRect;
+        }
+        private void set_1912_FlipWizardView_ClipRect(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.FlipWizardView)instance).ClipRect = (global::Windows.Foundation.Rect)Value;
+        }
+        private object get_1913_FlipWizardView_HeaderContent(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.FlipWizardView)instance).HeaderContent;
+        }
+        private void set_1913_FlipWizardView_HeaderContent(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.FlipWizardView)instance).HeaderContent = (object)Value;
+        }
+        private object get_1914_FlipWizardView_UnderContent(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.FlipWizardView)instance).UnderContent;
+        }
+        private void set_1914_FlipWizardView_UnderContent(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.FlipWizardView)instance).UnderContent = (object)Value;
+        }
+        private object get_1915_InfoBoxAnchor_InfoBox(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.InfoBoxAnchor)instance).InfoBox;
+        }
+        private void set_1915_InfoBoxAnchor_InfoBox(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.InfoBoxAnchor)instance).InfoBox = (global::DravoNia.UI.Lite.InfoBox)Value;
+        }
+        private object get_1916_QuickZoomInOutDialogPanel_ContentRoot(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.QuickZoomInOutDialogPanel)instance).ContentRoot;
+        }
+        private void set_1916_QuickZoomInOutDialogPanel_ContentRoot(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.QuickZoomInOutDialogPanel)instance).ContentRoot = (global::Windows.UI.Xaml.FrameworkElement)Value;
+        }
+        private object get_1917_QuickZoomInOutDialogPanel_ContentSource(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.QuickZoomInOutDialogPanel)instance).ContentSource;
+        }
+        private void set_1917_QuickZoomInOutDialogPanel_ContentSource(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.QuickZoomInOutDialogPanel)instance).ContentSource = (object)Value;
+        }
+        private object get_1918_QuickZoomInOutDialogPanel_ContentTemplate(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.QuickZoomInOutDialogPanel)instance).ContentTemplate;
+        }
+        private void set_1918_QuickZoomInOutDialogPanel_ContentTemplate(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.QuickZoomInOutDialogPanel)instance).ContentTemplate = (global::Windows.UI.Xaml.DataTemplate)Value;
+        }
+        private object get_1919_RealTimeLayoutView_IsLayoutMode(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.RealTimeLayoutView)instance).IsLayoutMode;
+        }
+        private void set_1919_RealTimeLayoutView_IsLayoutMode(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.RealTimeLayoutView)instance).IsLayoutMode = (bool)Value;
+        }
+        private object get_1920_RealTimeLayoutView_RemoveItemCommand(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.RealTimeLayoutView)instance).RemoveItemCommand;
+        }
+        private void set_1920_RealTimeLayoutView_RemoveItemCommand(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.RealTimeLayoutView)instance).RemoveItemCommand = (global::System.Windows.Input.ICommand)Value;
+        }
+        private object get_1921_SlidePanel_ContentClip(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.SlidePanel)instance).ContentClip;
+        }
+        private object get_1922_SlidePanel_CurrentTranslateX(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.SlidePanel)instance).CurrentTranslateX;
+        }
+        private object get_1923_SlidePanel_CurrentTranslateY(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.SlidePanel)instance).CurrentTranslateY;
+        }
+        private object get_1924_VirtualFlipView_ClipBounds(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.VirtualFlipView)instance).ClipBounds;
+        }
+        private object get_1925_VirtualFlipView_IsAnimationSuspended(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.VirtualFlipView)instance).IsAnimationSuspended;
+        }
+        private void set_1925_VirtualFlipView_IsAnimationSuspended(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.VirtualFlipView)instance).IsAnimationSuspended = (bool)Value;
+        }
+        private object get_1926_VirtualFlipView_IsReadOnly(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.VirtualFlipView)instance).IsReadOnly;
+        }
+        private void set_1926_VirtualFlipView_IsReadOnly(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.VirtualFlipView)instance).IsReadOnly = (bool)Value;
+        }
+        private object get_1927_VirtualFlipView_ItemTapCommand(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.VirtualFlipView)instance).ItemTapCommand;
+        }
+        private void set_1927_VirtualFlipView_ItemTapCommand(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.VirtualFlipView)instance).ItemTapCommand = (global::System.Windows.Input.ICommand)Value;
+        }
+        private object get_1928_VirtualFlipView_ItemTemplate(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.VirtualFlipView)instance).ItemTemplate;
+        }
+        private void set_1928_VirtualFlipView_ItemTemplate(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.VirtualFlipView)instance).ItemTemplate = (global::Windows.UI.Xaml.DataTemplate)Value;
+        }
+        private object get_1929_VirtualFlipView_ItemsPanel(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.VirtualFlipView)instance).ItemsPanel;
+        }
+        private object get_1930_VirtualFlipView_ItemsSource(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.VirtualFlipView)instance).ItemsSource;
+        }
+        private void set_1930_VirtualFlipView_ItemsSource(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.VirtualFlipView)instance).ItemsSource = (object)Value;
+        }
+        private object get_1931_ZoomInOutPanel_ContentPadding(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.ZoomInOutPanel)instance).ContentPadding;
+        }
+        private void set_1931_ZoomInOutPanel_ContentPadding(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.ZoomInOutPanel)instance).ContentPadding = (global::Windows.UI.Xaml.Thickness)Value;
+        }
+        private object get_1932_DrawingSettingsProxy_DrawingSettings(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.DrawingSettingsProxy)instance).DrawingSettings;
+        }
+        private void set_1932_DrawingSettingsProxy_DrawingSettings(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.DrawingSettingsProxy)instance).DrawingSettings = (global::QuataTix.ViewModels.Edit.DrawingSettingsViewModel)Value;
         }
     }
 }
