@@ -3998,6 +3998,21 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 }
                 break;
 
+            case 372:
+                {
+                    xamlType = new XamlSystemBaseType(typeName, userType);
+                }
+                break;
+
+            case 373:
+                {
+                    XamlUserType userXamlType = new XamlUserType(this, typeName, userType, GetXamlTypeByName("Windows.UI.Xaml.Controls.Primitives.ToggleButton")) {
+                        Activator = Activate_373_ManualToggleButton };
+                    userXamlType.SetIsLocalType();
+                    xamlType = userXamlType;
+                }
+                break;
+
             }
             return xamlType;
         }

@@ -2464,6 +2464,48 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 xamlMember.Getter = get_1932_DrawingSettingsProxy_DrawingSettings;
                 xamlMember.Setter = set_1932_DrawingSettingsProxy_DrawingSettings;
                 break;
+            case "DravoNia.UI.Lite.FlipWizardView.DisplayOffset":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.Lite.FlipWizardView");
+                xamlMember = new XamlMember(this, "DisplayOffset", "Double");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1933_FlipWizardView_DisplayOffset;
+                xamlMember.Setter = set_1933_FlipWizardView_DisplayOffset;
+                break;
+            case "QuataTix.Views.Controls.BingMapView.IsActive":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.BingMapView");
+                xamlMember = new XamlMember(this, "IsActive", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1934_BingMapView_IsActive;
+                xamlMember.Setter = set_1934_BingMapView_IsActive;
+                break;
+            case "QuataTix.Views.Controls.BingMapView.InitialLayout":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.BingMapView");
+                xamlMember = new XamlMember(this, "InitialLayout", "QuataTix.Models.Cards.Contents.MapLayout");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1935_BingMapView_InitialLayout;
+                xamlMember.Setter = set_1935_BingMapView_InitialLayout;
+                break;
+            case "QuataTix.Views.Controls.CommunicationButton.MaybeWillComing":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.CommunicationButton");
+                xamlMember = new XamlMember(this, "MaybeWillComing", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1936_CommunicationButton_MaybeWillComing;
+                xamlMember.SetIsReadOnly();
+                break;
+            case "QuataTix.Views.Controls.CommunicationButton.MaybeWillComingAt":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.CommunicationButton");
+                xamlMember = new XamlMember(this, "MaybeWillComingAt", "System.DateTimeOffset");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1937_CommunicationButton_MaybeWillComingAt;
+                xamlMember.Setter = set_1937_CommunicationButton_MaybeWillComingAt;
+                break;
+            case "QuataTix.Views.Controls.CommunicationButton.WillComingSoon":
+                userType = (XamlUserType)GetXamlTypeByName("QuataTix.Views.Controls.CommunicationButton");
+                xamlMember = new XamlMember(this, "WillComingSoon", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1938_CommunicationButton_WillComingSoon;
+                xamlMember.Setter = set_1938_CommunicationButton_WillComingSoon;
+                break;
             default:
                 // a member of a library type that the library's own provider describes
                 int dot = longMemberName.LastIndexOf('.');
@@ -3614,6 +3656,50 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         private void set_1932_DrawingSettingsProxy_DrawingSettings(object instance, object Value)
         {
             ((global::QuataTix.Views.Controls.DrawingSettingsProxy)instance).DrawingSettings = (global::QuataTix.ViewModels.Edit.DrawingSettingsViewModel)Value;
+        }
+        private object get_1933_FlipWizardView_DisplayOffset(object instance)
+        {
+            return ((global::DravoNia.UI.Lite.FlipWizardView)instance).DisplayOffset;
+        }
+        private void set_1933_FlipWizardView_DisplayOffset(object instance, object Value)
+        {
+            ((global::DravoNia.UI.Lite.FlipWizardView)instance).DisplayOffset = (double)Value;
+        }
+        private object get_1934_BingMapView_IsActive(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.BingMapView)instance).IsActive;
+        }
+        private void set_1934_BingMapView_IsActive(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.BingMapView)instance).IsActive = (bool)Value;
+        }
+        private object get_1935_BingMapView_InitialLayout(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.BingMapView)instance).InitialLayout;
+        }
+        private void set_1935_BingMapView_InitialLayout(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.BingMapView)instance).InitialLayout = (global::QuataTix.Models.Cards.Contents.MapLayout)Value;
+        }
+        private object get_1936_CommunicationButton_MaybeWillComing(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.CommunicationButton)instance).MaybeWillComing;
+        }
+        private object get_1937_CommunicationButton_MaybeWillComingAt(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.CommunicationButton)instance).MaybeWillComingAt;
+        }
+        private void set_1937_CommunicationButton_MaybeWillComingAt(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.CommunicationButton)instance).MaybeWillComingAt = (global::System.DateTimeOffset)Value;
+        }
+        private object get_1938_CommunicationButton_WillComingSoon(object instance)
+        {
+            return ((global::QuataTix.Views.Controls.CommunicationButton)instance).WillComingSoon;
+        }
+        private void set_1938_CommunicationButton_WillComingSoon(object instance, object Value)
+        {
+            ((global::QuataTix.Views.Controls.CommunicationButton)instance).WillComingSoon = (bool)Value;
         }
     }
 }

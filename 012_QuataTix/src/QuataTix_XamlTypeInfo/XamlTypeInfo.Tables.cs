@@ -6,7 +6,7 @@ namespace QuataTix.QuataTix_XamlTypeInfo
     {
         private void InitTypeTables()
         {
-            _typeNameTable = new string[372];
+            _typeNameTable = new string[374];
             _typeNameTable[0] = "Prism.Windows.PrismApplication";
             _typeNameTable[1] = "Windows.UI.Xaml.Application";
             _typeNameTable[2] = "Boolean";
@@ -379,8 +379,10 @@ namespace QuataTix.QuataTix_XamlTypeInfo
             _typeNameTable[369] = "QuataTix.Views.LanguageSettingDialog";
             _typeNameTable[370] = "DravoNia.UI.Lite.FitAreaPanel";
             _typeNameTable[371] = "DravoNia.Compat.CompatListViewItem";
+            _typeNameTable[372] = "Windows.UI.Xaml.Controls.Primitives.ToggleButton";
+            _typeNameTable[373] = "QuataTix.UI.Controls.ManualToggleButton";
 
-            _typeTable = new global::System.Type[372];
+            _typeTable = new global::System.Type[374];
             _typeTable[0] = typeof(global::Prism.Windows.PrismApplication);
             _typeTable[1] = typeof(global::Windows.UI.Xaml.Application);
             _typeTable[2] = typeof(bool);
@@ -753,6 +755,8 @@ namespace QuataTix.QuataTix_XamlTypeInfo
             _typeTable[369] = typeof(global::QuataTix.Views.LanguageSettingDialog);
             _typeTable[370] = typeof(global::DravoNia.UI.Lite.FitAreaPanel);
             _typeTable[371] = typeof(global::DravoNia.Compat.CompatListViewItem);
+            _typeTable[372] = typeof(global::Windows.UI.Xaml.Controls.Primitives.ToggleButton);
+            _typeTable[373] = typeof(global::QuataTix.UI.Controls.ManualToggleButton);
         }
 
         private void VectorAdd_130_BehaviorCollection(object instance, object item)

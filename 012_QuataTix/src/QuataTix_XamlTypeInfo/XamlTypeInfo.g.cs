@@ -1059,5 +1059,9 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         {
             return new global::DravoNia.Compat.CompatListViewItem();
         }
+        private object Activate_373_ManualToggleButton()
+        {
+            return new global::QuataTix.UI.Controls.ManualToggleButton();
+        }
     }
 }
