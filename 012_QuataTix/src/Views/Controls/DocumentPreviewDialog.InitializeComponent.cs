@@ -5,6 +5,8 @@ namespace QuataTix.Views.Controls
     partial class DocumentPreviewDialog : global::Windows.UI.Xaml.Controls.UserControl
     {
         private global::DravoNia.UI.Lite.CommandProxy HideForPinchOutCommandProxy;
+        private global::QuataTix.Views.Controls.DrawingSettingsProxy DrawingSettingsProxy;
+        private global::DravoNia.UI.Lite.BooleanProxy IsTrajectoryPointerEnabled;
         private global::DravoNia.UI.Lite.BooleanOr IsVisiblePlayButton;
         private global::DravoNia.UI.Lite.BooleanAnd IsVisibleSeekSlider;
         private global::DravoNia.UI.Lite.LiteFlyout MoreFlyout;
@@ -25,6 +27,8 @@ namespace QuataTix.Views.Controls
             _contentLoaded = true;
             global::Windows.UI.Xaml.Application.LoadComponent(this, new global::System.Uri("ms-appx:///Views/Controls/DocumentPreviewDialog.xaml"));
             HideForPinchOutCommandProxy = (global::DravoNia.UI.Lite.CommandProxy)this.FindName("HideForPinchOutCommandProxy");
+            DrawingSettingsProxy = (global::QuataTix.Views.Controls.DrawingSettingsProxy)this.FindName("DrawingSettingsProxy");
+            IsTrajectoryPointerEnabled = (global::DravoNia.UI.Lite.BooleanProxy)this.FindName("IsTrajectoryPointerEnabled");
             IsVisiblePlayButton = (global::DravoNia.UI.Lite.BooleanOr)this.FindName("IsVisiblePlayButton");
             IsVisibleSeekSlider = (global::DravoNia.UI.Lite.BooleanAnd)this.FindName("IsVisibleSeekSlider");
             MoreFlyout = (global::DravoNia.UI.Lite.LiteFlyout)this.FindName("MoreFlyout");
@@ -37,6 +41,7 @@ namespace QuataTix.Views.Controls
             ContentRoot.Tapped += ContentRoot_OnTapped;
             ((global::Windows.UI.Xaml.Controls.Grid)this.FindName("ContentRoot_OnTappedSource")).Tapped += ContentRoot_OnTapped;
             this.Loaded += DocumentPreviewDialog_Loaded;
+            ((global::Windows.UI.Xaml.Controls.Button)this.FindName("DrawingSelectPenButton_OnClickSource")).Click += DrawingSelectPenButton_OnClick;
         }
     }
 }

@@ -8,6 +8,7 @@ using Windows.Foundation;
 using Windows.UI.Core;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Controls.Primitives;
 using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media.Imaging;
@@ -79,9 +80,14 @@ namespace QuataTix.Views.Controls
 
             _isLoaded = true;
 
-            // The pages' pinch-out reads the dialog's command through this resource, which the DataContext does not reach.
+            // The pages' pinch-out reads the dialog's command through this resource, which the DataContext does not reach,
+            // and so their pen settings (annotating) and the laser pointer switch.
             BindingOperations.SetBinding(HideForPinchOutCommandProxy, CommandProxy.CommandProperty,
                 new Binding { Source = this, Path = new PropertyPath("DataContext.HideForPinchOutCommand") });
+            BindingOperations.SetBinding(DrawingSettingsProxy, DrawingSettingsProxy.DrawingSettingsProperty,
+                new Binding { Source = this, Path = new PropertyPath("DataContext.DrawingSettings") });
+            BindingOperations.SetBinding(IsTrajectoryPointerEnabled, BooleanProxy.ValueProperty,
+                new Binding { Source = this, Path = new PropertyPath("DataContext.TrajectoryPointerSwitch.IsTrajectoryPointerEnabled") });
 
             var activeWindow = Window.Current.CoreWindow;
 
@@ -91,6 +97,15 @@ namespace QuataTix.Views.Controls
         private IDocumentPreviewDialogViewModel ViewModel
         {
             get { return DataContext as IDocumentPreviewDialogViewModel; }
+        }
+
+        private void DrawingSelectPenButton_OnClick(object sender, RoutedEventArgs e)
+        {
+            // The palette opens only when the view model allows it (the pen is the tool).
+            if (ViewModel?.ShouldDrawPaletteShowing == true)
+            {
+                FlyoutBase.ShowAttachedFlyout((FrameworkElement)sender);
+            }
         }
 
         private void ContentRoot_OnTapped(object sender, TappedRoutedEventArgs e)

@@ -130,6 +130,7 @@ namespace QuataTix.Views.Controls
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("OnHideAddFlyoutSource6")).Click += OnHideAddFlyout;
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("OnHideAddFlyoutSource7")).Click += OnHideAddFlyout;
             ((global::Windows.UI.Xaml.Controls.Button)this.FindName("OnHideAddFlyoutSource8")).Click += OnHideAddFlyout;
+            ((global::Windows.UI.Xaml.Controls.Button)this.FindName("OnHideAddFlyoutSource9")).Click += OnHideAddFlyout;
             ((global::DravoNia.UI.Lite.LiteFlyout)this.FindName("DurationFlyout_OnOpeningSource")).Opening += DurationFlyout_OnOpening;
             ((global::Windows.UI.Xaml.Controls.ListBox)this.FindName("DurationListBox_OnLoadedSource")).Loaded += DurationListBox_OnLoaded;
             ((global::Windows.UI.Xaml.Controls.Flyout)this.FindName("BackgroundFlyout_OnClosedSource")).Closed += BackgroundFlyout_OnClosed;

@@ -63,6 +63,12 @@ namespace QuataTix.Views.Controls
 			Feed(this.IsTeacherInCourse, BooleanAnd.Value1Property, this, "DataContext.CurrentRole", new TestRole { Expected = Role.Teacher });
 			Feed(this.IsTeacherInCourse, BooleanAnd.Value2Property, this, "DataContext.InCourse");
 			Feed(this.CanScreenSharing, BooleanAnd.Value2Property, this, "DataContext.ServerCapabilities.IsScreenSharingSupported");
+			// The arrow keys move between the cards only while the dialog is open and no command of it runs.
+			Feed(this.IsControlEnabled, BooleanAnd.Value1Property, this, "DataContext.IsEnabled");
+			Feed(this.IsControlEnabled, BooleanAnd.Value2Property, this, "DataContext.ProcessState.IsProcessing", new BooleanInverter());
+			// The annotation layer's switch shows with the controls, on a card that has annotations.
+			Feed(this.IsVisibleAnnotationLayerCheckButton, BooleanAnd.Value1Property, this, "DataContext.IsVisibleControl.Value");
+			Feed(this.IsVisibleAnnotationLayerCheckButton, BooleanAnd.Value2Property, this, "DataContext.SelectedCard.HasAnnotationDrawnGadget");
 		}
 
 		private static void Feed(DependencyObject target, DependencyProperty property, object source, string path, IValueConverter converter = null)

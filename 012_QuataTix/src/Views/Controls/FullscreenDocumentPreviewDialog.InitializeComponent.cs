@@ -5,6 +5,8 @@ namespace QuataTix.Views.Controls
     partial class FullscreenDocumentPreviewDialog : global::Windows.UI.Xaml.Controls.UserControl
     {
         private global::DravoNia.UI.Lite.BooleanAnd IsControlEnabled;
+        private global::QuataTix.Views.Controls.DrawingSettingsProxy DrawingSettingsProxy;
+        private global::DravoNia.UI.Lite.BooleanProxy IsTrajectoryPointerEnabled;
         private global::DravoNia.UI.Lite.DoubleMax BottomToolHeightMax;
         private global::DravoNia.UI.Lite.SlidePanel BottomPlaceResevePanel;
         private bool _contentLoaded;
@@ -20,6 +22,8 @@ namespace QuataTix.Views.Controls
             _contentLoaded = true;
             global::Windows.UI.Xaml.Application.LoadComponent(this, new global::System.Uri("ms-appx:///Views/Controls/FullscreenDocumentPreviewDialog.xaml"));
             IsControlEnabled = (global::DravoNia.UI.Lite.BooleanAnd)this.FindName("IsControlEnabled");
+            DrawingSettingsProxy = (global::QuataTix.Views.Controls.DrawingSettingsProxy)this.FindName("DrawingSettingsProxy");
+            IsTrajectoryPointerEnabled = (global::DravoNia.UI.Lite.BooleanProxy)this.FindName("IsTrajectoryPointerEnabled");
             BottomToolHeightMax = (global::DravoNia.UI.Lite.DoubleMax)this.FindName("BottomToolHeightMax");
             BottomPlaceResevePanel = (global::DravoNia.UI.Lite.SlidePanel)this.FindName("BottomPlaceResevePanel");
             this.Loaded += FullscreenDocumentPreviewDialog_Loaded;

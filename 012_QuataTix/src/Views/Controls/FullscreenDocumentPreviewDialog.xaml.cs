@@ -1,10 +1,12 @@
 using System;
+using DravoNia.UI;
 using DravoNia.UI.Lite;
 using QuataTix.ViewModels.DataExchange;
 using QuataTix.ViewModels.ScreenSharing;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Controls.Primitives;
+using Windows.UI.Xaml.Data;
 using Windows.UI.Core;
 
 namespace QuataTix.Views.Controls
@@ -104,8 +106,20 @@ namespace QuataTix.Views.Controls
             if (_isLoaded) return;
             _isLoaded = true;
 
+            // The pages read the pen settings (annotating) and the laser pointer switch through these resources, which the
+            // DataContext does not reach. The arrow keys page only while the dialog is open and no command of it runs.
+            Feed(DrawingSettingsProxy, DrawingSettingsProxy.DrawingSettingsProperty, "DataContext.DrawingSettings");
+            Feed(IsTrajectoryPointerEnabled, BooleanProxy.ValueProperty, "DataContext.TrajectoryPointerSwitch.IsTrajectoryPointerEnabled");
+            Feed(IsControlEnabled, BooleanAnd.Value1Property, "DataContext.IsEnabled");
+            Feed(IsControlEnabled, BooleanAnd.Value2Property, "DataContext.ProcessState.IsProcessing", new BooleanInverter());
+
             var coreWindow = Window.Current.CoreWindow;
             coreWindow.KeyDown += CoreWindow_KeyDown;
+        }
+
+        private void Feed(DependencyObject target, DependencyProperty property, string path, IValueConverter converter = null)
+        {
+            BindingOperations.SetBinding(target, property, new Binding { Source = this, Path = new PropertyPath(path), Converter = converter });
         }
 
         private IDocumentPreviewDialogViewModel ViewModel => this.DataContext as IDocumentPreviewDialogViewModel;
