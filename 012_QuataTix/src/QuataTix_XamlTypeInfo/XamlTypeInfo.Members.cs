@@ -2506,6 +2506,13 @@ namespace QuataTix.QuataTix_XamlTypeInfo
                 xamlMember.Getter = get_1938_CommunicationButton_WillComingSoon;
                 xamlMember.Setter = set_1938_CommunicationButton_WillComingSoon;
                 break;
+            case "DravoNia.UI.DX.DXVSyncView.IsVisibleAnnotationDrawnLayer":
+                userType = (XamlUserType)GetXamlTypeByName("DravoNia.UI.DX.DXVSyncView");
+                xamlMember = new XamlMember(this, "IsVisibleAnnotationDrawnLayer", "Boolean");
+                xamlMember.SetIsDependencyProperty();
+                xamlMember.Getter = get_1939_DXVSyncView_IsVisibleAnnotationDrawnLayer;
+                xamlMember.Setter = set_1939_DXVSyncView_IsVisibleAnnotationDrawnLayer;
+                break;
             default:
                 // a member of a library type that the library's own provider describes
                 int dot = longMemberName.LastIndexOf('.');
@@ -3700,6 +3707,14 @@ namespace QuataTix.QuataTix_XamlTypeInfo
         private void set_1938_CommunicationButton_WillComingSoon(object instance, object Value)
         {
             ((global::QuataTix.Views.Controls.CommunicationButton)instance).WillComingSoon = (bool)Value;
+        }
+        private object get_1939_DXVSyncView_IsVisibleAnnotationDrawnLayer(object instance)
+        {
+            return ((global::DravoNia.UI.DX.DXVSyncView)instance).IsVisibleAnnotationDrawnLayer;
+        }
+        private void set_1939_DXVSyncView_IsVisibleAnnotationDrawnLayer(object instance, object Value)
+        {
+            ((global::DravoNia.UI.DX.DXVSyncView)instance).IsVisibleAnnotationDrawnLayer = (bool)Value;
         }
     }
 }

@@ -49,10 +49,15 @@ namespace QuataTix.Tests.App.ViewModels
             Assert.Equal(4, dialog.UserCount);
             Assert.Equal(2, dialog.AttendanceCount);
 
+            // the app's UI thread takes one change at a time; the test's context may run two posts at once, so each is awaited
+            // (a change ends by notifying AttendanceCount)
+            var changes = 0;
+            dialog.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(dialog.AttendanceCount)) changes++; };
             var changed = aggregator.GetEvent<UserStatusChangedEvent>();
             changed.Publish(new UserStatusInfo(12, null, RemoteUserStatus.Good));
+            await Wait.Until(() => changes == 1);
             changed.Publish(new UserStatusInfo(14, Person(14, "t0", Role.Teacher), RemoteUserStatus.Good));
-            await Wait.Until(() => dialog.UserCount == 5);
+            await Wait.Until(() => changes == 2);
             Assert.Equal(new long[] { 14, 11, 13, 12, 10 }, dialog.Users.Select(u => u.Id));
             Assert.Equal("s1", dialog.Users.Single(u => u.Id == 12).User.SignInId.LocalPart);
             Assert.Equal(4, dialog.AttendanceCount);

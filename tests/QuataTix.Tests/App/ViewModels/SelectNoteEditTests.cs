@@ -20,7 +20,8 @@ using Xunit;
 namespace QuataTix.Tests.App.ViewModels
 {
     // The note and course deletes take the list's row (a CompatListViewItem, a Windows control that a
-    // Linux test host cannot create): they are not tested here.
+    // Linux test host cannot create); a note's check and the own course list's loading reach the UI
+    // dispatcher, whose Windows activation brings the test host down: they are not tested here.
     public class SelectNoteEditTests
     {
         private readonly RecordingService _handler = new RecordingService();
@@ -29,7 +30,7 @@ namespace QuataTix.Tests.App.ViewModels
         private readonly Guid _second = Guid.NewGuid();
         private readonly List<string> _calls = new List<string>();
 
-        private NoteListViewViewModel NoteList(Guid copyTarget)
+        private NoteListViewViewModel NoteList()
         {
             var notes = new LocalCourseNotesView
             {
@@ -40,8 +41,7 @@ namespace QuataTix.Tests.App.ViewModels
                 },
             };
             var session = Fake.Of<IUserSession>(
-                ("ListCourseNotesAsync", _ => Task.FromResult(notes)),
-                ("CopyNotesAsync", a => { _calls.Add("copy " + string.Join(",", (IEnumerable<Guid>)a[0]) + " to " + a[1] + " " + a[2]); return Task.CompletedTask; }));
+                ("ListCourseNotesAsync", _ => Task.FromResult(notes)));
             Func<LocalNote, Task<DialogResult<LocalNote>>> rename = note =>
             {
                 _calls.Add("rename " + note.LocalId);
@@ -49,38 +49,13 @@ namespace QuataTix.Tests.App.ViewModels
             };
             return new NoteListViewViewModel(new KeyResources(), new SafeCommandFactory(_handler), Fake.Of<IMessageDialogService>(), new ProcessState(), new ProcessState(),
                 session, new LocalCourseView { LocalCourseId = _course, SubjectName = "Math" }, Fake.Of<ICurrentNoteProxy>(), id => _calls.Add("open " + id),
-                _ => Task.CompletedTask, rename, () => Task.FromResult(DialogResults.Submit(new LocalCourseView { LocalCourseId = copyTarget })));
-        }
-
-        [Theory]
-        [InlineData(false, "")]
-        [InlineData(true, "Code_DuplicatedNoteSuffix")]
-        public async Task CopyingCopiesTheCheckedNotesToThePickedCourse(bool sameCourse, string suffix)
-        {
-            var target = sameCourse ? _course : Guid.NewGuid();
-            var list = NoteList(target);
-            await Wait.Until(() => list.Notes.Count == 2);
-
-            list.BeginCopyNoteCommand.Execute(null);
-            Assert.Same(CompatListViewMode.MultiSelectCheckLeft, list.ViewMode.Mode);
-            Assert.True(list.IsCopying && list.IsEditing);
-            Assert.False(list.CopyNotesCommand.CanExecute(null));
-
-            // the list's row, checked, sets its note's IsSelected
-            list.Notes[1].IsSelected = true;
-            Assert.True(list.CopyNotesCommand.CanExecute(null));
-            await ((IAsyncCommand)list.CopyNotesCommand).ExecuteAsync();
-
-            Assert.Equal(new[] { "copy " + _second + " to " + target + " " + suffix }, _calls);
-            Assert.False(list.IsEditing);
-            Assert.Same(CompatListViewMode.ItemClick, list.ViewMode.Mode);
-            Assert.Empty(_handler.Handled);
+                _ => Task.CompletedTask, rename, () => Task.FromResult(DialogResults.Cancel<LocalCourseView>()));
         }
 
         [Fact]
         public async Task ATappedNoteIsRenamedWhileRenamingAndOpenedOtherwise()
         {
-            var list = NoteList(_course);
+            var list = NoteList();
             await Wait.Until(() => list.Notes.Count == 2);
 
             list.BeginRenameNoteCommand.Execute(null);
@@ -94,35 +69,6 @@ namespace QuataTix.Tests.App.ViewModels
             await ((IAsyncCommand)list.Notes[0].ClickCommand).ExecuteAsync();
             Assert.Equal(new[] { "rename " + _first, "open " + _first }, _calls);
             Assert.Empty(_handler.Handled);
-        }
-
-        [Theory]
-        [InlineData(Role.Teacher, true)]
-        [InlineData(Role.Student, false)]
-        public async Task OnlyATeacherMayEditTheOwnCourses(Role role, bool canEdit)
-        {
-            var user = new RemoteUser(new SignInId("u1", "school"), 1, "u1", "", "en", role, null);
-            var session = Fake.Of<IUserSession>(
-                ("get_SignedInUser", _ => Fake.Of<ISignedInUser>(("get_PersonalUser", _ => user), ("GetCapabilities", _ => new ServerCapabilities(6)))),
-                ("ListOwnCoursesAsync", _ => Task.FromResult<IReadOnlyCollection<LocalCourseGroupView>>(new List<LocalCourseGroupView>())));
-            var factory = new SafeCommandFactory(_handler);
-            var dialog = new SelectNoteDialogViewModel(new KeyResources(), factory, Fake.Of<IMessageDialogService>(), Fake.Of<INetworkStatusMonitor>(),
-                new ViewSwitch(), new DialogViewModel(factory), new BooleanViewModel());
-
-            var shown = dialog.ShowDialogWithCoursesAsync(session);
-            await Wait.Until(() => dialog.Content1 != null);
-            Assert.Equal(canEdit, dialog.CanEdit);
-
-            // Delete turns the own course list to its delete mode, in which its rows show Delete for ItemDeleteCommand
-            var courses = Assert.IsAssignableFrom<IOwnCourseListViewViewModel>(dialog.Content1);
-            courses.BeginDeleteCommand.Execute(null);
-            Assert.True(courses.IsEditing);
-            Assert.Same(CompatListViewMode.SingleSelectDelete, courses.ViewMode.Mode);
-            courses.EndEditCommand.Execute(null);
-            Assert.Same(CompatListViewMode.ItemClick, courses.ViewMode.Mode);
-
-            dialog.Cancel();
-            Assert.True((await shown).IsCancelled);
         }
     }
 }
