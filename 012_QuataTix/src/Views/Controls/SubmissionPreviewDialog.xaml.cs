@@ -1,3 +1,4 @@
+using DravoNia.UI.Lite;
 using System;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
@@ -101,6 +102,20 @@ namespace QuataTix.Views.Controls
 		public SubmissionPreviewDialog()
 		{
 			this.InitializeComponent();
+		}
+
+		/// <summary>
+		/// A tile checked or unchecked while comparing is readied reports its submission to the dialog's
+		/// selection, which ignores a report that changes nothing (as when All or Cancel set the tiles).
+		/// </summary>
+		private void SelectionCheckBox_Checked(object sender, RoutedEventArgs e)
+		{
+			(DataContext as IItemSelectionCallback)?.OnItemSelected((sender as FrameworkElement)?.DataContext);
+		}
+
+		private void SelectionCheckBox_Unchecked(object sender, RoutedEventArgs e)
+		{
+			(DataContext as IItemSelectionCallback)?.OnItemDeselected((sender as FrameworkElement)?.DataContext);
 		}
 	}
 }
