@@ -210,8 +210,10 @@ namespace QuataTix.Launcher {
         return true;
       }
       foreach (var item in packages) {
-        // This throws when an installed name has no number after the prefix, because no filter is
-        // applied here.
+        // An installed name with no number after the prefix has no generation and is skipped.
+        if (!CanParsePackageGeneration(item.Id.Name)) {
+          continue;
+        }
         if (ComparePackageGenerations(item.Id.Name, IncludedPackageInformation.Name) == 0) {
           if (ComparePackageVersions(item.Id.Version, IncludedPackageInformation.Version) >= 0) {
             return false;
