@@ -31,13 +31,15 @@ namespace QuataTix.Launcher {
       } catch (TaskCanceledException ex) {
         Console.WriteLine(ex);
         Application.Current.Shutdown();
+        return;
       } catch (Exception ex) {
         Console.WriteLine(ex);
         await ShowErrorDialogAsync(ex.Message);
         Application.Current.Shutdown();
+        return;
       }
 
-      // The launch runs even after a preparation error, and the finally block always shuts down
+      // The launch runs only after a successful preparation, and the finally block always shuts down
       // the application.
       try {
         await _mainWindowViewModel.LaunchAppAsync();
@@ -63,8 +65,8 @@ namespace QuataTix.Launcher {
           await Task.Delay(500);
 
           bool retry = false;
-          // The loop exits on success or when the user picks Skip, because then retry stays false.
-          // Choosing Retry sets retry to true, which also ends the loop.
+          // The loop exits on success or when the user picks Skip (the right button), whose dialog
+          // result is true. Retry (the left button) gives false and runs the migration again.
           while (!retry) {
             if (_mainWindowViewModel.TryMigrateSettingsRepo()) {
               break;
