@@ -63,13 +63,14 @@ namespace DravoNia.Foundation
             {
                 var waitTask = this.WaitAsync();
                 // If several tasks finish together, WhenAny may report another one; a Set that has
-                // already dequeued this waiter is then lost.
+                // already dequeued this waiter still counts as a successful wait below.
                 if (waitTask == await Task.WhenAny(waitTask, timeout.Task, cancel.Task))
                     return true;
 
                 // either timeout or cancelation have occured
                 lock (this._waits)
-                    this._waits.RemoveAll(entry => entry.Task == waitTask);
+                    if (this._waits.RemoveAll(entry => entry.Task == waitTask) == 0)
+                        return true;
                 // Cancellation wins over timeout: the caller gets an exception rather than false
                 // when the token is cancelled.
                 cancellationToken.ThrowIfCancellationRequested();
