@@ -179,11 +179,17 @@ namespace DravoNia.Foundation
         /// <returns>Task</returns>
         public async Task FlushAsync(System.Threading.CancellationToken cancellationToken)
         {
-            // Runs without the semaphore, so it touches the queue unguarded while enqueue or
-            // dequeue may hold it.
+            // The marker is queued under the semaphore; the wait itself does not hold it.
             var flushEvent = new FlushEvent();
-            _queue.Enqueue(QueueItem.FlushEventItem(flushEvent));
-            _availableEvent.Set();
+            using (var token = _semaphoreContext.GetToken())
+            {
+                // ReSharper disable once AccessToDisposedClosure
+                using (await ConcurrentRestrictor.WaitAsync(token.Semaphore, cancellationToken))
+                {
+                    _queue.Enqueue(QueueItem.FlushEventItem(flushEvent));
+                    _availableEvent.Set();
+                }
+            }
             await flushEvent.WaitAsync(cancellationToken);
         }
     }
