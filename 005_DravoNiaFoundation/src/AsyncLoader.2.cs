@@ -62,7 +62,7 @@ namespace DravoNia.Foundation
                         if( _state != null ) _state.NotifyLoaded();
                     }
                 }
-                catch( OperationCanceledException )
+                catch( OperationCanceledException ) when( source.Token.IsCancellationRequested )
                 {
                 }
                 catch( Exception error )
