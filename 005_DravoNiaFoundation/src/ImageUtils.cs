@@ -77,10 +77,10 @@ namespace DravoNia.Foundation
                 encoder.SetPixelData(decoder.BitmapPixelFormat, decoder.BitmapAlphaMode, decoder.OrientedPixelWidth, decoder.OrientedPixelHeight, decoder.DpiX, decoder.DpiY, provider.DetachPixelData());
                 await encoder.FlushAsync().AsTask(cancellationToken);
 
-                // This returns the stored PixelWidth and PixelHeight, not the oriented ones. For a
-                // picture tagged as rotated 90 degrees, a stored 4000x3000 image is written as
-                // 3000x4000 but still reported as 4000x3000.
-                return new Size((double)decoder.PixelWidth, (double)decoder.PixelHeight);
+                // This returns the oriented size, matching the image as written. For a picture
+                // tagged as rotated 90 degrees, a stored 4000x3000 image is written and reported
+                // as 3000x4000.
+                return new Size((double)decoder.OrientedPixelWidth, (double)decoder.OrientedPixelHeight);
             }
         }
 
