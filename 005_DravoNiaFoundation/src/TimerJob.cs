@@ -74,10 +74,10 @@ namespace DravoNia.Foundation
                             {
                                 await _process(cancellationToken);
                             }
-                            catch (OperationCanceledException)
+                            catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)
                             {
-                                // Cancellation is rethrown so that it ends the loop instead of
-                                // being logged as a failure.
+                                // Cancellation of the job token is rethrown so that it ends the loop
+                                // instead of being logged as a failure.
                                 throw;
                             }
                             catch (Exception ex)
