@@ -73,17 +73,22 @@ namespace DravoNia.Foundation
 
             lock (_syncRoot)
             {
-                // Dequeue under the lock; with several consumers woken by one event, an empty
-                // queue here would throw.
-                var item = _queue.Dequeue();
-                if (_queue.Count <= 0)
+                // Dequeue under the lock; with several consumers woken by one event, the queue
+                // may already be empty here, in which case the wait starts again.
+                if (_queue.Count > 0)
                 {
-                    // Reset only when empty, keeping the event in step with the queue.
-                    _availableEvent.Reset();
-                }
+                    var item = _queue.Dequeue();
+                    if (_queue.Count <= 0)
+                    {
+                        // Reset only when empty, keeping the event in step with the queue.
+                        _availableEvent.Reset();
+                    }
 
-                return new DequeueResult<TItem>(key, item, false);
+                    return new DequeueResult<TItem>(key, item, false);
+                }
             }
+
+            return Dequeue(waitHandles, millisecondsTimeout);
         }
 
         /// <summary>
@@ -111,14 +116,19 @@ namespace DravoNia.Foundation
 
             lock (_syncRoot)
             {
-                var item = _queue.Dequeue();
-                if (_queue.Count <= 0)
+                if (_queue.Count > 0)
                 {
-                    _availableEvent.Reset();
-                }
+                    var item = _queue.Dequeue();
+                    if (_queue.Count <= 0)
+                    {
+                        _availableEvent.Reset();
+                    }
 
-                return item;
+                    return item;
+                }
             }
+
+            return Dequeue(abortHandle, cancellationToken);
         }
 
         public TItem Dequeue(CancellationToken cancellationToken)
@@ -150,8 +160,13 @@ namespace DravoNia.Foundation
 
             lock (_syncRoot)
             {
-                return _queue.Peek();
+                if (_queue.Count > 0)
+                {
+                    return _queue.Peek();
+                }
             }
+
+            return Peek(abortHandle, cancellationToken);
         }
 
         public TItem Peek(CancellationToken cancellationToken)
