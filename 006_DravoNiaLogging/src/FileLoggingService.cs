@@ -86,7 +86,12 @@ namespace DravoNia.Logging
         { 
             using(await ConcurrentRestrictor.WaitAsync(_semaphore))
             {
-                await PrepareFileAsync();
+                try
+                {
+                    await PrepareFileAsync();
+                }
+                catch(Exception)
+                {}
                 if (_file != null)
                 {
                     try
