@@ -404,9 +404,8 @@ namespace DravoNia.Series
         public static bool TryConnectTo<TNode>(this TNode from, TNode to, ConnectingOption option = ConnectingOption.AsSameGroupIfPossible, bool dealingTogetherFoldedGroup = true)
             where TNode : class, INode<TNode>
         {
-            if (from.IsBelongConnectionFrom(to)) return false;
-
             var subject = from.IsFolded && dealingTogetherFoldedGroup ? from.GetEndOfGroup() : from;
+            if (subject.IsBelongConnectionFrom(to)) return false;
             var destination = to;
 
             // 接続する前に折り畳み状態を記憶しておいて、接続後に復元する
@@ -450,7 +449,7 @@ namespace DravoNia.Series
                 // 先に繋がれていた親ノードを、親ノードの親ノードに繋げる
 
                 var isFolded = destination.IsFolded;
-                destination.Socket.Source.Disconnect(dealingTogetherFoldedGroup);
+                destination.Socket.Source.Disconnect(false);
                 destination.IsFolded = isFolded;
             }
 
