@@ -88,6 +88,11 @@ namespace DravoNia.UI.Commands
 
         bool ICommand.CanExecute(object parameter)
         {
+            if (parameter == null && default(TParameter) != null)
+            {
+                return false;
+            }
+
             return CanExecute((TParameter)parameter);
         }
     }
