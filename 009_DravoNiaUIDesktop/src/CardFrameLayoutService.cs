@@ -99,13 +99,14 @@ namespace DravoNia.UI.Desktop
         public double GetLastRowBottom(string layoutKey)
         {
             CardFrameLayoutGroup group;
-            if (!_layoutGroupDictionary.TryGetValue(layoutKey, out group))
+            CardFrameLayoutEndPoints endpoints;
+            if (!_layoutGroupDictionary.TryGetValue(layoutKey, out group) || !group.TryGetEndPoints(out endpoints))
             {
-                // NaN marks an unknown key; callers must test for it, since comparisons with NaN
+                // NaN marks an unknown key or an empty group; callers must test for it, since comparisons with NaN
                 // are false.
                 return double.NaN;
             }
-            // Throws when the group exists but has no rows, and Max also throws on an empty row.
+            // Max throws on an empty row.
             return group.GetLastRow().Max(it => it.FrameBounds.Bottom);
         }
     }
