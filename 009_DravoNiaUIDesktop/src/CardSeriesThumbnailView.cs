@@ -396,6 +396,7 @@ namespace DravoNia.UI.Desktop
                     return;
                 }
 
+                ResetReorderHintState(true);
                 ReorderDraggingItem(draggingLocation, insertingLocation);
                 e.Handled = true;
             }
