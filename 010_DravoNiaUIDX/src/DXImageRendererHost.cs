@@ -1,3 +1,4 @@
+using System;
 using DravoNiaDX;
 
 namespace DravoNia.UI.DX
@@ -6,7 +7,7 @@ namespace DravoNia.UI.DX
     /// Shares one DXImageRenderer between renders: each Prepare resizes it when needed and hands it
     /// out in a scope that clears its layers when disposed.
     /// </summary>
-    public sealed class DXImageRendererHost
+    public sealed class DXImageRendererHost : IDisposable
     {
         private DXImageRenderer _imageRenderer;
 
@@ -21,6 +22,12 @@ namespace DravoNia.UI.DX
                 _imageRenderer.ResetSize(width, height);
             }
             return new DXScopedImageRenderer(_imageRenderer);
+        }
+
+        public void Dispose()
+        {
+            _imageRenderer?.Dispose();
+            _imageRenderer = null;
         }
     }
 }

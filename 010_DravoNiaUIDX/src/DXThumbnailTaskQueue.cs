@@ -96,6 +96,7 @@ namespace DravoNia.UI.DX
                 // キューに処理が残っている限り
                 while (_queue.Count > 0) {
                     // レンダリングホストを作成する
+                    renderer?.Dispose();
                     renderer = new DXImageRendererHost();
 
                     // キューから処理をひとつ取り出す
@@ -121,6 +122,7 @@ namespace DravoNia.UI.DX
             // 必ず実行する
             finally {
                 // このタスクの識別子を実行中のタスク集合から除外して抜ける
+                renderer?.Dispose();
                 _tasks.Remove(taskId);
             }
         }
