@@ -155,10 +155,10 @@ namespace DravoNia.UI.DX
                 return true;
             }
 
-            // Generation and size are taken from the incoming set before its objects are added,
-            // then its removals are applied after the additions.
-            _generation = dataSet.Generation;
-            _size = dataSet.Size;
+            // Generation and size are taken from the incoming set, when it has them, before its
+            // objects are added, then its removals are applied after the additions.
+            if (dataSet.Generation > 0) { _generation = dataSet.Generation; }
+            if (!dataSet.Size.IsEmpty) { _size = dataSet.Size; }
             AddObjects(dataSet.Contents);
             RemoveObjects(dataSet.Garbage);
             // Ignore-base wins over an attached base; once set, AttachBase becomes a no-op until
