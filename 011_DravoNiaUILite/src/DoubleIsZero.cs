@@ -29,10 +29,10 @@ namespace DravoNia.UI.Lite
         }
 
         /// <summary>
-        /// Stays false until an operand changes, since only the change callback sets it.
+        /// Starts true, matching the default operands, and is recomputed only by the change callback.
         /// </summary>
         public static readonly DependencyProperty ResultProperty =
-            DependencyProperty.Register(nameof(Result), typeof(bool), typeof(DoubleIsZero), new PropertyMetadata(false));
+            DependencyProperty.Register(nameof(Result), typeof(bool), typeof(DoubleIsZero), new PropertyMetadata(true));
         public bool Result
         {
             get { return (bool)GetValue(ResultProperty); }
