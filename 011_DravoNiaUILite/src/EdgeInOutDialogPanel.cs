@@ -279,7 +279,8 @@ namespace DravoNia.UI.Lite
             // The content stays in place until the panel reports hidden; removing it earlier would
             // empty the panel while it is still sliding out.
             await _hiddenEvent.WaitAsync();
-            RemoveContentRoot();
+            if (!IsVisibleDialog)
+                RemoveContentRoot();
         }
 
         /// <summary>
