@@ -263,6 +263,7 @@ namespace DravoNia.UI.Lite
 				Placement == EdgeInOutPlacement.None)
 			{
 				SyncVisibility();
+				UpdateVisibleLength(RenderSize);
 				return;
 			}
 			// The counter is read before the dispatch and advanced inside it, so a queued update
