@@ -206,7 +206,8 @@ namespace DravoNia.UI.Lite
                 // not go blank mid-fade. This needs the template part to have been found, or
                 // _transitionPanel is null here.
                 await Task.Delay(this._transitionPanel.FadeOutEndTime.TimeSpan);
-                this.RemoveContentRoot();
+                if (!this.IsVisibleDialog)
+                    this.RemoveContentRoot();
             }
         }
         void OnShowDialog()
