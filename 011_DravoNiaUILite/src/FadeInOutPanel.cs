@@ -263,7 +263,7 @@ namespace DravoNia.UI.Lite
 
 		public static readonly DependencyProperty FadeOutDelayProperty =
 			DependencyProperty.Register("FadeOutDelay", typeof(TimeSpan), typeof(FadeInOutPanel),
-			new PropertyMetadata(null, OnFadeOutDelayPropertyChanged));
+			new PropertyMetadata(TimeSpan.Zero, OnFadeOutDelayPropertyChanged));
 
 		private static void OnFadeOutDelayPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
