@@ -261,7 +261,7 @@ namespace DravoNia.UI.Lite
             // current focus.
             if ((false == this.IsCaptured) || Math2D.IsAlmostZero(Math.Abs(scaleDelta) - 1.0))
             {
-                this.CapturedPoint = this.GetGridPoint(focus);
+                this.CapturedPoint = this.GetGridPoint(correctedFocus);
                 this.IsCaptured = true;
             }
 
