@@ -57,7 +57,7 @@ namespace DravoNia.UI.Lite
 			var itemCount = ItemCount;
 			if (count > itemCount)
 			{
-				for (var i = itemCount; i < count; i++)
+				for (var i = Math.Max(itemCount, 0); i < count; i++)
 				{
 					ItemsPanel.Children.RemoveAt(ItemsPanel.Children.Count - 1);
 				}
