@@ -21,8 +21,9 @@ namespace DravoNia.UI.Lite
             // Items fill row by row: the column comes from index % ColumnCount, so with 4 columns
             // index 6 lands in column 2 of row 1. Despite their names, r holds the column and c
             // holds the row.
-            var r = index % gridSize.ColumnCount;
-            var c = index / gridSize.ColumnCount;
+            var columnCount = gridSize.ColumnCount <= 0 ? 1 : gridSize.ColumnCount;
+            var r = index % columnCount;
+            var c = index / columnCount;
 
             var left = cellSize.Width * r;
             var top = cellSize.Height * c;
