@@ -59,7 +59,7 @@ namespace DravoNia.UI.Lite
 
             CaptionContentLayoutTemplateSettings.Translation = fromCaptionContent;
 
-            VisualStateManager.GoToState(this, "PositionInitialized", true);
+            VisualStateManager.GoToState(this, "PositionDecided", true);
         }
 
         /// <summary>
