@@ -514,6 +514,44 @@ namespace DravoNia.UI.Lite
                         this.ItemsPanel.InvalidateMeasure();
                     }
                     break;
+
+                case Windows.Foundation.Collections.CollectionChange.ItemChanged:
+                    {
+                        int index = (int)e.Index;
+                        VirtualFlipItem item = _items[index];
+                        _items[index] = new VirtualFlipItem(sender[index]);
+
+                        VirtualFlipViewItem viewItem;
+                        if (_containerIndex.TryGetValue(item, out viewItem))
+                        {
+                            _itemIndex.Remove(viewItem);
+                            _containerIndex.Remove(item);
+                            item.IsLoaded = false;
+                            this.ResetContainer(viewItem);
+                            this.ItemsPanel.Children.Remove(viewItem);
+                        }
+                        this.ItemsPanel.InvalidateMeasure();
+                    }
+                    break;
+
+                case Windows.Foundation.Collections.CollectionChange.Reset:
+                    {
+                        foreach (var pair in _containerIndex)
+                        {
+                            pair.Key.IsLoaded = false;
+                            this.ResetContainer(pair.Value);
+                            this.ItemsPanel.Children.Remove(pair.Value);
+                        }
+                        _containerIndex.Clear();
+                        _itemIndex.Clear();
+                        _items.Clear();
+                        foreach (var value in sender)
+                        {
+                            _items.Add(new VirtualFlipItem(value));
+                        }
+                        this.ItemsPanel.InvalidateMeasure();
+                    }
+                    break;
             }
         }
 
