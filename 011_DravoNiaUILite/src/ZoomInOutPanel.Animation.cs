@@ -63,9 +63,9 @@ namespace DravoNia.UI.Lite
                 rect = Rect.Empty;
                 return false;
             }
-            // The origin rectangle is mapped through this panel's transform to itself before it is
-            // compared with the client rectangle.
-            var childToParent = this.TransformToVisual(this);
+            // The origin rectangle is mapped from root coordinates into this panel's coordinates
+            // before it is compared with the client rectangle.
+            var childToParent = this.TransformToVisual(null)?.Inverse;
 
             if (childToParent == null)
             {
