@@ -49,19 +49,22 @@ namespace QuataTix.Converters
                 return false;
             }
 
-            // With a non-empty InitialText and ShouldChanged set, the result depends only on the
-            // name differing from it; the remote file-name check is then skipped. For example,
-            // InitialText "A" and name "B" is valid even if "B" fails CanUseFileName.
+            // With a non-empty InitialText and ShouldChanged set, the name must differ from it;
+            // the remote file-name check still applies afterwards. For example,
+            // InitialText "A" and name "B" is valid only if "B" passes CanUseFileName.
             if (string.IsNullOrEmpty(initialText) == false)
             {
                 if (shouldChanged)
                 {
-                    return name != initialText;
+                    if (name == initialText)
+                    {
+                        return false;
+                    }
                 }
             }
 
-            // Only reached when no change check applied: the initial text was empty or
-            // ShouldChanged was false.
+            // Reached when no change check rejected the name: the initial text was empty,
+            // ShouldChanged was false, or the name differs from the initial text.
             if (forRemoteFileName)
             {
                 if (RemoteDataHelper.CanUseFileName(name) == false)
