@@ -59,9 +59,8 @@ namespace QuataTix.Models.Cards.Contents
 			{
 				int hashCode = (_region != null ? _region.GetHashCode() : 0);
 				hashCode = (hashCode*397) ^ (int) _mode;
-				// Uses the list's reference hash, so equal layouts holding different list
-				// instances usually hash differently and can miss in hash-based collections.
-				hashCode = (hashCode*397) ^ (_annotations != null ? _annotations.GetHashCode() : 0);
+				// Combines the pins' hashes in order, matching the item-by-item comparison.
+				hashCode = (hashCode*397) ^ (_annotations != null ? _annotations.Aggregate(0, (h, a) => (h*397) ^ (a != null ? a.GetHashCode() : 0)) : 0);
 				return hashCode;
 			}
 		}
