@@ -10,7 +10,7 @@ namespace QuataTix.Models.Publishes
     {
         private readonly IProgress<ProgressMessage> _target;
         private readonly int _reservedCount;
-        private int _currentIndex;
+        private int _currentIndex = -1;
         private string _currentMessage;
 
         public CompositeUploadProgress(
@@ -22,8 +22,8 @@ namespace QuataTix.Models.Publishes
         }
 
         /// <summary>
-        /// Call before each slot's reports. The index starts at 0, so calling Next once before the
-        /// first upload shifts every slot up by one.
+        /// Call before each slot's reports. The index starts at -1, so calling Next once before the
+        /// first upload selects slot 0.
         /// </summary>
         public void Next(string message)
         {
