@@ -44,13 +44,13 @@ namespace QuataTix.Models.Remote
         public DateTimeOffset ServerNow { get; set; }
 
         /// <summary>
-        /// With no deadline a tag never counts as opened, and it closes exactly at ExpiryDate.
+        /// With no deadline a tag is always opened, otherwise it closes exactly at ExpiryDate.
         /// </summary>
         public bool IsOpened
         {
             get
             {
-                if (!ExpiryDate.HasValue) { return false; }
+                if (!ExpiryDate.HasValue) { return true; }
                 return ServerNow < ExpiryDate.Value;
             }
         }
