@@ -42,7 +42,7 @@ namespace QuataTix.Repositories
                     {
                         await item.DeleteAsync(StorageDeleteOption.PermanentDelete).AsTask(cancellationToken);
                     }
-                    catch (Exception ex)
+                    catch (Exception ex) when (!(ex is OperationCanceledException && cancellationToken.IsCancellationRequested))
                     {
                         Log.Current().WarnFormat("{0}, {1}", item.Path, ex);
                         failedItems.Add(item.Path);
@@ -73,7 +73,7 @@ namespace QuataTix.Repositories
                         // all be removed is listed alongside its files.
                         await item.DeleteAsync(StorageDeleteOption.PermanentDelete).AsTask(cancellationToken);
                     }
-                    catch (Exception ex)
+                    catch (Exception ex) when (!(ex is OperationCanceledException && cancellationToken.IsCancellationRequested))
                     {
                         Log.Current().WarnFormat("{0}, {1}", item.Path, ex);
                         failedItems.Add(item.Path);
