@@ -243,14 +243,14 @@ namespace QuataTix.Repositories
             {
                 await destinationFolder.DeleteAsync(StorageDeleteOption.PermanentDelete).AsTask(cancellationToken);
             }
-            // 一時ファイルを取得
-            var temporaryFile = await TryGetServerTemporaryFileAsync(assetLocalFolderPath, cancellationToken);
-            // ファイルがあれば 削除
-            if (temporaryFile != null)
+            // 一時フォルダを取得
+            var temporaryFolder = await GetServerTemporaryFolderAsync(assetLocalFolderPath, cancellationToken);
+            // フォルダがあれば 削除
+            if (temporaryFolder != null)
             {
                 // PermanentDelete bypasses the recycle bin, so the removed data cannot be restored
                 // afterwards.
-                await temporaryFile.DeleteAsync(StorageDeleteOption.PermanentDelete).AsTask(cancellationToken);
+                await temporaryFolder.DeleteAsync(StorageDeleteOption.PermanentDelete).AsTask(cancellationToken);
             }
         }
         #endregion
