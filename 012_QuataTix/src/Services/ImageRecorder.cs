@@ -474,8 +474,9 @@ namespace QuataTix.Services
 
                     await UnsafeSetPreviewRotationAsync(funcCancelToken);
 
-                    // The handler is added on each successful start and is never removed in this
-                    // class, so starting the preview twice attaches it twice.
+                    // The handler is added on each successful start and removed when the preview
+                    // stops, so it is attached at most once.
+                    _displayInformation.OrientationChanged -= DisplayInfo_OnOrientationChanged;
                     _displayInformation.OrientationChanged += DisplayInfo_OnOrientationChanged;
 
                     return true;
@@ -505,6 +506,7 @@ namespace QuataTix.Services
             // The flag is cleared before awaiting the stop, so a second stop, or a stop during
             // disposal, returns without calling StopPreviewAsync again.
             _isLivePreviewing = false;
+            _displayInformation.OrientationChanged -= DisplayInfo_OnOrientationChanged;
             await UnsafeMediaCapture.StopPreviewAsync();
         }
 
@@ -524,13 +526,13 @@ namespace QuataTix.Services
             {
                 funcCancelToken.ThrowIfCancellationRequested();
 
-                _canIgnoreOrientationChanges = true;
-
                 var capturingImageProperties = ImageEncodingProperties.CreateJpeg();
 
                 //キャプチャした写真を一旦テンポラリファイルに書き込む。
                 TemporaryFile capturingFileContainer =
                     await noteSession.CreateUserTemporaryFileAsync(PhotoFileExtension, funcCancelToken);
+
+                _canIgnoreOrientationChanges = true;
 
                 try
                 {
@@ -604,6 +606,7 @@ namespace QuataTix.Services
                 }
                 finally
                 {
+                    _canIgnoreOrientationChanges = false;
                     // The raw capture file is always removed, whether or not re-encoding worked.
                     await capturingFileContainer.DisposeAsync();
                 }
@@ -668,6 +671,7 @@ namespace QuataTix.Services
 				catch
 				{
 					_isRecording = false;
+					_canIgnoreOrientationChanges = false;
 					throw;
 				}
 				finally
@@ -776,6 +780,7 @@ namespace QuataTix.Services
 				// The flag is cleared before StopRecordAsync, so if the stop throws, a second call
 				// will not try again.
 				_isRecording = false;
+				_canIgnoreOrientationChanges = false;
 				await UnsafeMediaCapture.StopRecordAsync().AsTask(cancellationToken);
 			}
 		}
