@@ -196,6 +196,7 @@ namespace QuataTix.Services
 			if (_imageRecorder != null)
 			{
 				await _imageRecorder.DisposeAsync();
+				_imageRecorder = null;
 			}
 		}
 
