@@ -46,6 +46,7 @@ namespace QuataTix.Services
             _disableEvent = new ManualResetEvent(true);
             _asyncAvailableEvent = new AsyncManualResetEvent();
             _asyncDisableEvent = new AsyncManualResetEvent();
+            _asyncDisableEvent.Set();
             _updater = new TaskQueue();
 
             NetworkInformation.NetworkStatusChanged += NetworkInformation_NetworkStatusChanged;
