@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Windows.Web.Http;
@@ -29,9 +30,21 @@ namespace QuataTix.Services.Remote
         /// </summary>
         public IReadOnlyDictionary<string, string> Headers
         {
-            // Only the content headers are exposed. Each call wraps the live collection in a fresh
-            // read-only view, so callers cannot change it.
-            get { return new ReadOnlyDictionary<string, string>(_responseMessage.Content.Headers); }
+            // The response headers and the content headers are exposed together. Each call copies them
+            // into a fresh read-only view, so callers cannot change it.
+            get
+            {
+                var headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                foreach (var header in _responseMessage.Headers)
+                {
+                    headers[header.Key] = header.Value;
+                }
+                foreach (var header in _responseMessage.Content.Headers)
+                {
+                    headers[header.Key] = header.Value;
+                }
+                return new ReadOnlyDictionary<string, string>(headers);
+            }
         }
 
         /// <summary>
