@@ -239,6 +239,9 @@ namespace QuataTix.Services.Remote {
                     }
                 }
             }
+            catch (NotSupportedServerVersionApiException) {
+                return false;
+            }
             catch (OperationCanceledException) {
                 throw;
             }
