@@ -108,7 +108,7 @@ namespace QuataTix.Services.Remote
                             {"submission_message", message.SafeCreateStringValue() },
                             {"expiry", DateTimeToQueryString(expiry).SafeCreateStringValue() },
                             {"hide_author", JsonValue.CreateBooleanValue(false) },
-                            {"reveal_answer ", JsonValue.CreateNumberValue(0) },
+                            {"reveal_answer", JsonValue.CreateNumberValue(0) },
                         });
                         return await _httpClient.HookPostAsync(uri, content, cancelToken);
                     }
