@@ -120,7 +120,7 @@ namespace QuataTix.Services.Remote
         public async Task NotifyScreenSharingPreparingAsync(ISignedInUserCore user, long courseId, string screenId, CancellationToken cancellationToken)
         {
             // 共有を開始するように通知
-            var backgroundTask = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
+            using (var backgroundTask = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
             {
                 var capabilities = userToken.GetCapabilities();
 
@@ -151,7 +151,10 @@ namespace QuataTix.Services.Remote
                 var content = new MutableHttpJsonContent(hs);
 
                 return await _httpClient.HookPostAsync(uri, content, cancelToken);
-            }, user, cancellationToken);
+            }, user, cancellationToken))
+            {
+                EnsureSuccessStatusCode(backgroundTask);
+            }
         }
 
         /// <summary>
