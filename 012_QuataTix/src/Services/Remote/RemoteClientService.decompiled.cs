@@ -99,7 +99,7 @@ namespace QuataTix.Services.Remote
             continue;
 
           List<RemoteCourseUserGroup> courses = new List<RemoteCourseUserGroup>();
-          foreach (IJsonValue courseValue in mineObject.SafeGetNamedArray("courses", null))
+          foreach (IJsonValue courseValue in mineObject.SafeGetNamedArray("courses", null) ?? new JsonArray())
           {
             JsonObject courseObject = courseValue.SafeGetObject(null);
             if (courseObject == null)
