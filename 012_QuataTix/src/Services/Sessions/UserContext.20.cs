@@ -196,7 +196,7 @@ namespace QuataTix.Services.Sessions
 							var now = DateTime.UtcNow;
 							entity = new LocalAsset()
 							{
-								LocalId = Guid.NewGuid(),
+								LocalId = asset.LocalId,
 								Extension = asset.Extension,
 								Description = asset.Description,
 								CreatedAt = now,
@@ -227,6 +227,7 @@ namespace QuataTix.Services.Sessions
 							ServerUri = this._signedInUser.ServerInformation.UriString,
 						};
 						await connection.InsertAsync(entity);
+						asset.LocalId = entity.LocalId;
 					}
 				}
 			}
