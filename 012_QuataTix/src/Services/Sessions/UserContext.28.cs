@@ -57,7 +57,7 @@ namespace QuataTix.Services.Sessions
 				{
 					using (var transaction = await connection.BeginTransactionAsync())
 					{
-						var count = await connection.Connection.MaxNoteOrderInCourseAsync(_signedInUser, target.LocalCourseId);
+						var count = await connection.Connection.MaxNoteOrderInCourseAsync(_signedInUser, courseId);
 						// Clamping at int.MaxValue keeps count + 1 from overflowing. Several
 						// copies can then share the same last order.
 						var order = count == int.MaxValue ? int.MaxValue : count + 1;
