@@ -92,6 +92,22 @@ namespace QuataTix.Services.Sessions
             using (await ConcurrentRestrictor.WaitAsync(_shareScreenSemaphore, cancellationToken))
             {
                 // 既存の共有と同時に共有しないよう、必ずここで終了しておく。
+                var lastScreenSharingId = _activityRepository.RestoreLastScreenSharingId(_signedInUser, courseId);
+                if (lastScreenSharingId != null)
+                {
+                    try
+                    {
+                        await _remoteClientService.EndScreenSharingAsync(_signedInUser, courseId, lastScreenSharingId, cancellationToken);
+                    }
+                    catch (OperationCanceledException)
+                    {
+                        throw;
+                    }
+                    catch (Exception ex)
+                    {
+                        Log.Warn(ex);
+                    }
+                }
                 _activityRepository.ClearLastScreenSharingId(_signedInUser, courseId);
 
                 // 共有を開始する。
