@@ -69,9 +69,9 @@ namespace QuataTix.Services
                 {
                     var resources = imageRenderer.TakeResources();
 
-                    // The layer's rectangle keeps the source's own size while the renderer may be
-                    // smaller, so the image is drawn scaled into the reduced canvas.
-                    var imageLayer = new DXInstantImageLayer(resources, imageSource, Colors.Transparent, new Rect(0, 0, imageSource.Size.Width, imageSource.Size.Height));
+                    // The layer's rectangle matches the renderer's size, which may be smaller than
+                    // the source, so the image is drawn scaled into the reduced canvas.
+                    var imageLayer = new DXInstantImageLayer(resources, imageSource, Colors.Transparent, new Rect(0, 0, imageWidth, imageHeight));
                     imageRenderer.AddLayer(imageLayer);
 
                     // The caption names only the host of the page address, placed into a localized
