@@ -153,16 +153,16 @@ namespace QuataTix.UI.Controls {
 				var desiredSize = ChildrenLayoutHelper.MeasureChildren(children, availableSize);
 				_isMeasured = true;
 
-				// With width unbounded, the width is scaled by the design aspect ratio of width to
-				// height.
+				// With width unbounded, the width is derived from the height by the design aspect
+				// ratio of width to height.
 				double factor = ViewboxLayout.ContentWidth / ViewboxLayout.ContentHeight;
-				return new Size(desiredSize.Width * factor, desiredSize.Height);
+				return new Size(desiredSize.Height * factor, desiredSize.Height);
 			} else if (isHeightInfinity) {
 				var desiredSize = ChildrenLayoutHelper.MeasureChildren(children, availableSize);
 				_isMeasured = true;
 
 				double factor = ViewboxLayout.ContentHeight / ViewboxLayout.ContentWidth;
-				return new Size(desiredSize.Width, desiredSize.Height * factor);
+				return new Size(desiredSize.Width, desiredSize.Width * factor);
 			} else {
 				// Bounded both ways: the design size is scaled uniformly to fit and the children
 				// are measured at that size.
