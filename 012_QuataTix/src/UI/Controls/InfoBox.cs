@@ -51,6 +51,11 @@ namespace QuataTix.UI.Controls
 
         private ContentPresenter ContentPresenter { get; set; }
 
+        public InfoBox()
+        {
+            this.SizeChanged += InfoBox_SizeChanged;
+        }
+
         public double EnsureWidth
         {
             get { return (double)GetValue(EnsureWidthProperty); }
