@@ -66,6 +66,8 @@ namespace QuataTix.UI.DX
 					_runnings.Remove(job);
 				}
 			}
+
+			rendererHost?.Dispose();
 		}
 
 		/// <summary>
