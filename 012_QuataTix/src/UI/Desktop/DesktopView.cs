@@ -1533,6 +1533,7 @@ namespace QuataTix.UI.Desktop
                     // grip it folds or unfolds the group.
                     if(container.IsTapped)
                     {
+                        container.DraggingView.IsDragging = false;
                         RunEditCardFrameCommand(container.DraggingView);
                         break;
                     }
