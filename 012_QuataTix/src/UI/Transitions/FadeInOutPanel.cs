@@ -219,7 +219,7 @@ namespace QuataTix.UI.Transitions
 
         public static readonly DependencyProperty FadeOutDelayProperty =
             DependencyProperty.Register("FadeOutDelay", typeof(TimeSpan), typeof(FadeInOutPanel),
-                new PropertyMetadata(null, OnFadeOutDelayPropertyChanged));
+                new PropertyMetadata(TimeSpan.Zero, OnFadeOutDelayPropertyChanged));
 
         private static void OnFadeOutDelayPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -447,7 +447,7 @@ namespace QuataTix.UI.Transitions
             // ms. Showing sets InVisible at once.
             if (useTransition && !isVisible)
             {
-                await Task.Delay(FadeOutEndTime.TimeSpan, cancellationToken).ConfigureAwait(false);
+                await Task.Delay(FadeOutEndTime.TimeSpan, cancellationToken);
             }
 
             InVisible = isVisible;
