@@ -128,13 +128,27 @@ namespace QuataTix.ViewModels.Cards
                 this.Session.DistributeNotified += this.OnDistributeNotified;
                 this.Session.SubmitNotified += this.OnSubmitNotified;
                 this.Session.OpenSubmissionsChanged += this.OnOpenSubmissionsChanged;
-                var opn = await this.Session.GetOpenSubmissionInfoAsync(cancellationToken);
-                this.SubmissionMessage = opn.SubmissionMessage;
-                this.OpenSubmissionCount = opn.OpenCount;
-                this.OpenUnsubmittedCount = opn.UnsubmittedCount;
-                this.HasSubmissionCompletionCheckMark = opn.HasCompletionCheckMark;
-                this.SetSubmissionTimeLeft(opn.TimeLeft, opn.HasCompletionCheckMark);
-                this._openSubmissionInfo = opn;
+                try
+                {
+                    var opn = await this.Session.GetOpenSubmissionInfoAsync(cancellationToken);
+                    this.SubmissionMessage = opn.SubmissionMessage;
+                    this.OpenSubmissionCount = opn.OpenCount;
+                    this.OpenUnsubmittedCount = opn.UnsubmittedCount;
+                    this.HasSubmissionCompletionCheckMark = opn.HasCompletionCheckMark;
+                    this.SetSubmissionTimeLeft(opn.TimeLeft, opn.HasCompletionCheckMark);
+                    this._openSubmissionInfo = opn;
+                }
+                catch
+                {
+                    this.Session.ShareWillComming -= this.OnShareWillComming;
+                    this.Session.DistributeWillComming -= this.OnDistributeWillComming;
+                    this.Session.ShareNotified -= this.OnShareNotified;
+                    this.Session.ReplyNotified -= this.OnReplyNotified;
+                    this.Session.DistributeNotified -= this.OnDistributeNotified;
+                    this.Session.SubmitNotified -= this.OnSubmitNotified;
+                    this.Session.OpenSubmissionsChanged -= this.OnOpenSubmissionsChanged;
+                    throw;
+                }
                 // Apply and append calls are accepted only from this point on, and stop being
                 // accepted once SuspendNotepages clears the flag.
                 this._isSessionLoaded = true;
