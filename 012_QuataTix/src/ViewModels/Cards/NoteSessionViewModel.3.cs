@@ -75,17 +75,18 @@ namespace QuataTix.ViewModels.Cards
                             cvm.SuspendViewportAdjusting = received;
                             cvm.EntranceTransition = received ? CardEntranceTransition.Receive : CardEntranceTransition.Tradisional;
                             cvm.EntranceSpot = entranceSpot;
-
-                            // Indexing happens per card inside the loop, ahead of the final add,
-                            // so every card of the clip is already in the index by the time any of
-                            // them is added.
-                            Data.AddToIndex(cvm);
                         }
                     }
 
                     // Cards are added to the visible collection only after every series has been
                     // prepared and indexed, so nothing appears while the rest of the clip is still
-                    // loading or when a later entry fails.
+                    // loading or when a later entry fails. Indexing happens here, ahead of the
+                    // add, so every card of the clip is already in the index by the time any of
+                    // them is added.
+                    foreach (var cvm in delayed)
+                    {
+                        Data.AddToIndex(cvm);
+                    }
                     foreach (var cvm in delayed)
                     {
                         Data.Add(cvm);
