@@ -124,8 +124,6 @@ namespace QuataTix.ViewModels.Cards
                     thumbnailFile.Detach();
                     outputSilhouetteFile.Detach();
                     obstaclesSilhouetteFile.Detach();
-
-                    await mapContentDispenser.CommitAsync();
                 }
 
                 return content;
