@@ -86,7 +86,7 @@ namespace QuataTix.ViewModels.Cards
 			{
 				// 説明文から名前を作ります。
 				// 説明文が空の場合は、あらかじめ決められた文字列からカード名を作ります。
-				var desc = _card.Content.VideoFile.Asset.Description?.Trim().EscapeInvalidFileNameChars();
+				var desc = _card.Content.VideoFile?.Asset.Description?.Trim().EscapeInvalidFileNameChars();
 				if (!string.IsNullOrEmpty(desc))
 				{
 					return desc.Length <= 20 ? desc : desc.Substring(0, 20);
