@@ -242,6 +242,8 @@ namespace QuataTix.ViewModels.CourseManagement
                 _courseSession.ScreenLockChanged -= _courseSession_ScreenLockChanged;
                 _courseSession.TunnelEnableChanged -= _courseSession_TunnelEnableChanged;
                 _courseSession = null;
+                IsScreenLocked = false;
+                IsTunnelEnabled = false;
                 throw;
             }
         }
