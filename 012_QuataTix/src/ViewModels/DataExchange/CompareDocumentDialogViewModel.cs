@@ -428,9 +428,9 @@ namespace QuataTix.ViewModels.DataExchange
                 if (beScreenSharing)
                 {
                     _networkStatusMonitor.EnsureOnline();
-                    // This flips the shared flag rather than setting it. If sharing is already on
-                    // when the dialog opens, it gets turned off.
-                    IsScreenSharing.Value = !IsScreenSharing.Value;
+                    // This sets the shared flag on. If sharing is already on when the dialog
+                    // opens, it stays on.
+                    IsScreenSharing.Value = true;
                 }
             });
         }
