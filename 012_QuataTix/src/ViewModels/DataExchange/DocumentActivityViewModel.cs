@@ -362,17 +362,22 @@ namespace QuataTix.ViewModels.DataExchange
 			_documentViewSource.Source = CardGroupViewModel.CreateCardGroupViewModelList(_documentData[0]);
 
 
-			// mark as read.
-			if (IsNewItem)
+			try
 			{
-				// The flag is cleared before the server call is awaited, so the binding drops the
-				// unread mark at once.
-				IsNewItem = false;
-				await _noteSession.MarkDocumentAsReadAsync(_document.RemoteId, cancellationToken);
+				// mark as read.
+				if (IsNewItem)
+				{
+					// The flag is cleared before the server call is awaited, so the binding drops the
+					// unread mark at once.
+					IsNewItem = false;
+					await _noteSession.MarkDocumentAsReadAsync(_document.RemoteId, cancellationToken);
+				}
 			}
-
-			// callback.
-			OnDocumentSourceChanged();
+			finally
+			{
+				// callback.
+				OnDocumentSourceChanged();
+			}
 		}
 
 
