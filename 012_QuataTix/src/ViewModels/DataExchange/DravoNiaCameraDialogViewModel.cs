@@ -704,6 +704,10 @@ namespace QuataTix.ViewModels.DataExchange
             {
                 if (cts == null) return;
                 await StartCurrentCameraAsync(profile, cts.Token);
+                if (!IsInPhotoCaptureMode)
+                {
+                    UpdateVideoDurationLimit(ImageRecorder.GetBitrate(profile.Width, profile.Height));
+                }
                 LivePreviewEncodingChanged?.Invoke(this, EventArgs.Empty);
             }
         }
