@@ -68,8 +68,7 @@ namespace QuataTix.ViewModels.DataExchange
                     if (_serverClock == null) { return; }
                     var serverTime = _serverClock.ServerNow.ToLocalTime();
                     // Builds 22:00 on the server's current local day with the standard offset,
-                    // ignoring daylight saving, matching how SetDateTime and SubmitAsync build
-                    // their values.
+                    // ignoring daylight saving, matching how SetDateTime builds its value.
                     SetDateTime(new DateTimeOffset(serverTime.Year, serverTime.Month, serverTime.Day, 22, 0, 0,
                         TimeZoneInfo.Local.BaseUtcOffset));
                 });
@@ -161,8 +160,8 @@ namespace QuataTix.ViewModels.DataExchange
                 return;
             }
             // Seconds are dropped, so 14:05:37 becomes 14:05:00 on the chosen date.
-            var dateTime = new DateTimeOffset(Date.Year, Date.Month, Date.Day, Time.Hours, Time.Minutes, 0,
-                TimeZoneInfo.Local.BaseUtcOffset);
+            var localDateTime = new DateTime(Date.Year, Date.Month, Date.Day, Time.Hours, Time.Minutes, 0);
+            var dateTime = new DateTimeOffset(localDateTime, TimeZoneInfo.Local.GetUtcOffset(localDateTime));
             // Compares only year through minute of the two values' own clock times, not the
             // instants, so an unchanged deadline closes like Cancel and nothing is sent to the
             // server.
