@@ -100,13 +100,12 @@ namespace QuataTix.ViewModels.DataExchange {
 
         /// <summary>
         /// Opens the preview without the list first; if the preview is cancelled the list dialog is
-        /// shown for the session before the cancelled result is returned.
+        /// shown for the session and its result is returned.
         /// </summary>
         public async Task<DialogResult<IEnumerable<SubmittedDocumentData>>> ShowDirectPreviewDialogAsync(ShowSubmissionPreviewArgs previewArgs, INoteSession noteSession) {
             DialogResult<IEnumerable<SubmittedDocumentData>> previewResult = await _previewDialogViewModel.ShowDialogAsync(previewArgs);
             if (previewResult.IsCancelled) {
-                await ShowDialogAsync(noteSession);
-                return previewResult;
+                return await ShowDialogAsync(noteSession);
             }
             return previewResult;
         }
