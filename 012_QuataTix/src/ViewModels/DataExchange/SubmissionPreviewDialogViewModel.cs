@@ -417,6 +417,10 @@ namespace QuataTix.ViewModels.DataExchange
 			{
 				if (SetProperty(ref _serverNow, value))
 				{
+					if (_documents != null)
+					{
+						_documents.IsReveal = IsReveal;
+					}
 					OnPropertyChanged("IsSubmissionClosed");
 					OnPropertyChanged("SubmissionExpiryDateStyleIndex");
 					OnPropertyChanged("SubmissionTimeLeftText");
@@ -2429,6 +2433,11 @@ namespace QuataTix.ViewModels.DataExchange
 							new Progress<DravoNia.Foundation.AmountOfDataTransferred>(_reportProgress)));
 						submitDocumentViewModel.SetReplyStatusToDone();
 					}
+					catch
+					{
+						ExportProgressDialog = null;
+						throw;
+					}
 					finally
 					{
 						if (isLastItem)
@@ -2496,6 +2505,11 @@ namespace QuataTix.ViewModels.DataExchange
 						);
 
 						submitDocumentViewModel.SetReplyStatusToDone();
+					}
+					catch
+					{
+						ExportProgressDialog = null;
+						throw;
 					}
 					finally
 					{
