@@ -45,9 +45,16 @@ namespace QuataTix.ViewModels.DataExchange
                 {
                     if (y.DocumentTimestamp.HasValue)
                     {
-                        return DateTimeOffset.Compare(x.DocumentTimestamp.Value, y.DocumentTimestamp.Value);
+                        result = DateTimeOffset.Compare(x.DocumentTimestamp.Value, y.DocumentTimestamp.Value);
+                        if (result != 0)
+                        {
+                            return result;
+                        }
                     }
-                    return -1;
+                    else
+                    {
+                        return -1;
+                    }
                 }
                 else
                 {
@@ -86,9 +93,16 @@ namespace QuataTix.ViewModels.DataExchange
                 {
                     if (y.DocumentTimestamp.HasValue)
                     {
-                        return DateTimeOffset.Compare(x.DocumentTimestamp.Value, y.DocumentTimestamp.Value);
+                        int timeResult = DateTimeOffset.Compare(x.DocumentTimestamp.Value, y.DocumentTimestamp.Value);
+                        if (timeResult != 0)
+                        {
+                            return timeResult;
+                        }
                     }
-                    return -1;
+                    else
+                    {
+                        return -1;
+                    }
                 }
                 else
                 {
@@ -142,9 +156,16 @@ namespace QuataTix.ViewModels.DataExchange
                         // Negating reverses only the time order; entries without a time still go
                         // to the end below, so for example 10:05 comes before 10:00, which comes
                         // before an entry with no time.
-                        return DateTimeOffset.Compare(x.DocumentTimestamp.Value, y.DocumentTimestamp.Value) * -1;
+                        result = DateTimeOffset.Compare(x.DocumentTimestamp.Value, y.DocumentTimestamp.Value) * -1;
+                        if (result != 0)
+                        {
+                            return result;
+                        }
                     }
-                    return -1;
+                    else
+                    {
+                        return -1;
+                    }
                 }
                 else
                 {
