@@ -651,6 +651,12 @@ namespace QuataTix.ViewModels.DataExchange
 				_operationReporter, _syncState, cancellationToken, downloadProgress);
 			// The first-page source stays current while the full set loads; if loading throws or
 			// is cancelled it is not closed or replaced.
+			if (!ReferenceEquals(_documentSource, firstPageSource))
+			{
+				((ISubmitDocumentSouce) fullsetSource).Close();
+				return;
+			}
+
 			_documentSource.Close();
 			_documentSource = fullsetSource;
 			OnDocumentSourceChanged();
