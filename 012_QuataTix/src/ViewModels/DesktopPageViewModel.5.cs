@@ -55,7 +55,7 @@ namespace QuataTix.ViewModels
                     var confirmMessage = this._resourceLoader.GetString("Code_ConfirmCreateAndOpenCopyOfNote");
                     // The dialog Id is a bool: true means create and open a copy, false means
                     // cancel.
-                    if ((bool)await this._messageDialogService.ShowAsync(confirmMessage, commands))
+                    if ((await this._messageDialogService.ShowAsync(confirmMessage, commands)) as bool? == true)
                     {
                         // This runs inside the catch block, so a failure here is not turned into
                         // another copy prompt. It propagates out of OpenNoteAsync.
