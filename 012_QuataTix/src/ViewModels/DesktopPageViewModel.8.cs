@@ -23,6 +23,9 @@ namespace QuataTix.ViewModels
 				{
 					var option = await _selectNoteDialogViewModel.ShowDialogWithNotesAsync(_userSession, localNoteId);
 
+					if (option.IsCancelled)
+						return;
+
 					// Unsaved changes are saved before the current note closes, and the dialog
 					// runs first, so an abort leaves the open note untouched.
 					await SaveDirtyAsync(true);
