@@ -84,10 +84,14 @@ namespace QuataTix.ViewModels.Edit
 
             if (applyOverwrite)
             {
-                // SelectedCard is dereferenced here without a null check, so a card must be
-                // selected by the time the user confirms.
-                this.SelectedCard.NarrationVolume = 1;
-                this.SelectedCard.IsNarrationMuted = false;
+                // The selection may have been cleared while the dialog was open, so the card's
+                // settings are reset only when a card is still selected.
+                var selectedCard = this.SelectedCard;
+                if (selectedCard != null)
+                {
+                    selectedCard.NarrationVolume = 1;
+                    selectedCard.IsNarrationMuted = false;
+                }
 
                 using (this._showProgressState.BeginProcessing())
                 {
