@@ -185,8 +185,10 @@ namespace QuataTix.ViewModels.Edit
 
                     // Runs only after the loop has linked every imported card into one chain, so
                     // folding the first card folds the whole import. If every file produced no
-                    // cards, index 0 does not exist and this throws; the finally block still hides
+                    // cards, the import stops here; the finally block still hides
                     // the dialog and saves.
+                    if (cardsFromAllFiles.Count == 0)
+                        return;
                     cardsFromAllFiles[0].FoldSeries();
 
                     var seriesHeads = await this._noteSessionViewModel.AddVariousCardsAsGroupAsync(
