@@ -13,16 +13,16 @@ namespace QuataTix.ViewModels.Edit
         /// <summary>
         /// Pauses the card and detaches the visibility handlers before preparing the submit, so
         /// that changes made during teardown raise no UI updates. The pause tolerates a null card,
-        /// but the later unsubscriptions do not.
+        /// and so do the later unsubscriptions.
         /// </summary>
         public async Task<EditDialogResult> SubmitCore1Async(CancellationToken cancellationToken) {
             this.SelectedCard?.Pause();
-            this.SelectedCard.NarrationFileChanged -= this.PlayButton_OnVisibilitySourceChanged;
-            this.SelectedCard.EditModeChanged -= this.PlayButton_OnVisibilitySourceChanged;
+            if (this.SelectedCard != null) this.SelectedCard.NarrationFileChanged -= this.PlayButton_OnVisibilitySourceChanged;
+            if (this.SelectedCard != null) this.SelectedCard.EditModeChanged -= this.PlayButton_OnVisibilitySourceChanged;
             this.AudioRecorder.State.PropertyChanged -= this.PlayButton_OnVisibilitySourceChanged;
-            this.SelectedCard.EditModeChanged -= this.Thumbnails_OnVisibilitySourceChanged;
-            this.SelectedCard.EditModeChanged -= this.SeekSlider_OnVisibilitySourceChanged;
-            this.SelectedCard.NarrationFileChanged -= this.SeekSlider_OnVisibilitySourceChanged;
+            if (this.SelectedCard != null) this.SelectedCard.EditModeChanged -= this.Thumbnails_OnVisibilitySourceChanged;
+            if (this.SelectedCard != null) this.SelectedCard.EditModeChanged -= this.SeekSlider_OnVisibilitySourceChanged;
+            if (this.SelectedCard != null) this.SelectedCard.NarrationFileChanged -= this.SeekSlider_OnVisibilitySourceChanged;
             this.AudioRecorder.State.PropertyChanged -= this.SeekSlider_OnVisibilitySourceChanged;
             await this.PrepareSubmitAsync(cancellationToken).ConfigureAwait(true);
             return EditDialogResult.Default;
