@@ -105,12 +105,12 @@ namespace QuataTix.ViewModels.ScreenSharing.Candidate
         }
 
         /// <summary>
-        /// Reports the previous message at the new endpoint first, then moves the window so that
+        /// Reports the previous message at its own endpoint first, then moves the window so that
         /// later Report calls interpolate inside it.
         /// </summary>
         public void Next(string message, double endPercentage)
         {
-            _target.Report(new ProgressMessage(_currentMessage, endPercentage));
+            _target.Report(new ProgressMessage(_currentMessage, _currentEndPercentage));
             _currentMessage = message;
             _currentBeginPercentage = _currentEndPercentage;
             _currentEndPercentage = endPercentage;
