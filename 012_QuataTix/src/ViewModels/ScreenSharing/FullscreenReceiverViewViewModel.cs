@@ -274,7 +274,7 @@ namespace QuataTix.ViewModels.ScreenSharing
 
                     await _courseSession.ReserveUpdateDocumentThumbnailAsync(cardViewModel.DocumentPageTag.Id, cardViewModel.DocumentPageTag.Page, cancellationToken);
 
-                    cardViewModel.Presenter.ClearDrawnDirty(DXDrawTarget.Annotation);
+                    cardViewModel.Presenter.ClearDrawnDirty(DXDrawTarget.Content);
                     cardViewModel.InvalidateThumbnail();
                 }
             }
