@@ -234,6 +234,7 @@ namespace QuataTix.ViewModels.ScreenSharing
         /// </summary>
         public async Task UnsubscribeAsync()
         {
+            await HideAsync();
             if (_fullscreenReceiverViewViewModel != null)
             {
                 _fullscreenReceiverViewViewModel.IsReadiedChanged -= OnIsReadiedChanged;
