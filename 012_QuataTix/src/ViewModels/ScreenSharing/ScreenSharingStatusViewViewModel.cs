@@ -341,6 +341,8 @@ namespace QuataTix.ViewModels.ScreenSharing
                 if (_courseSession == null)
                     return;
 
+                var personalUserId = _courseSession.SignedInUser.PersonalUser.Id;
+
                 var currentStatus =
                     await _courseSession.ListUserStatusAsync(true /* ignore cache. */, cancellationToken);
                 cancellationToken.ThrowIfCancellationRequested();
@@ -356,10 +358,12 @@ namespace QuataTix.ViewModels.ScreenSharing
                             return;
 
                         var modified = false;
-                        // Unlike SetupAsync, this loop does not skip the signed-in user, so the
-                        // local user can be added as a member here.
+                        // As in SetupAsync, this loop skips the signed-in user, so the local user
+                        // is never added as a member here.
                         foreach (var current in currentStatus)
                         {
+                            if (personalUserId == current.Id)
+                                continue;
                             ScreenSharingClientStatusViewModel value;
                             if (!members.TryGetValue(current.Id, out value))
                             {
