@@ -278,6 +278,7 @@ namespace QuataTix.ViewModels.SelectNote
             await _queryTextDialogViewModel.AbortDialogAsync();
             await _selectCourseDialogViewModel.AbortDialogAsync();
             await _addCourseDialogViewModel.AbortDialogAsync();
+            await _joinUserGroupDialogViewModel.AbortDialogAsync();
         }
 
         /// <summary>
