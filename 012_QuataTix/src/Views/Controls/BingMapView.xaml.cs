@@ -492,6 +492,12 @@ namespace QuataTix.Views.Controls
                 // Only one pin is ever marked selected at a time.
                 _selectedMarker.IsSelected = false;
             }
+            if (pushpin == null)
+            {
+                // Clearing the selection first commits any pending text edit to the pin that was
+                // selected before.
+                ApplyMarkerTitle();
+            }
             _selectedMarker = pushpin;
 
             if (_selectedMarker != null)
@@ -503,9 +509,6 @@ namespace QuataTix.Views.Controls
             }
             else
             {
-                // Clearing the selection first commits any pending text edit to the pin that was
-                // selected before.
-                ApplyMarkerTitle();
                 PinPropertyEditPanel.IsVisibleContent = false;
                 MarkerTextBox.IsEnabled = false;
             }
