@@ -217,17 +217,16 @@ namespace QuataTix.Views.Controls
             }
             Point point = e.GetCurrentPoint(map).Position;
             Location location;
-            // If the final point is off the map, this returns before removing the pointer and
-            // releasing capture, so the entry stays in the dictionary.
-            if (!map.TryPixelToLocation(point, out location)) {
-                return;
+            // If the final point is off the map, the pin keeps its last position and the drag
+            // still ends.
+            Location newLocation = MapLayer.GetPosition(this);
+            if (map.TryPixelToLocation(point, out location)) {
+                var delta = _draggingPointers[e.Pointer];
+                var latitude = location.Latitude + delta.Latitude;
+                var longitude = location.Longitude + delta.Longitude;
+                newLocation = new Location(latitude, longitude);
+                MapLayer.SetPosition(this, newLocation);
             }
-
-            var delta = _draggingPointers[e.Pointer];
-            var latitude = location.Latitude + delta.Latitude;
-            var longitude = location.Longitude + delta.Longitude;
-            var newLocation = new Location(latitude, longitude);
-            MapLayer.SetPosition(this, newLocation);
 
             // _isDragged is shared across all pointers, so with two pointers DragStart fires once
             // and DragEnd fires on the first pointer to end.
