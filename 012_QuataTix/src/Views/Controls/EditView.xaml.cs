@@ -217,7 +217,7 @@ namespace QuataTix.Views.Controls
 
 		private void _inputPane_Showing(InputPane sender, InputPaneVisibilityEventArgs args)
 		{
-			if (this.ViewModel.SubDialogState.IsProcessing || args.EnsuredFocusedElementInView)
+			if (this.ViewModel?.SubDialogState.IsProcessing == true || args.EnsuredFocusedElementInView)
 			{
 				return;
 			}
