@@ -115,6 +115,14 @@ namespace QuataTix.Views.Controls
 
             var coreWindow = Window.Current.CoreWindow;
             coreWindow.KeyDown += CoreWindow_KeyDown;
+            this.Unloaded += FullscreenDocumentPreviewDialog_Unloaded;
+        }
+
+        private void FullscreenDocumentPreviewDialog_Unloaded(object sender, RoutedEventArgs e)
+        {
+            this.Unloaded -= FullscreenDocumentPreviewDialog_Unloaded;
+            Window.Current.CoreWindow.KeyDown -= CoreWindow_KeyDown;
+            _isLoaded = false;
         }
 
         private void Feed(DependencyObject target, DependencyProperty property, string path, IValueConverter converter = null)
