@@ -64,9 +64,8 @@ namespace QuataTix.Logic.Models.Cards.Contents
             {
                 var result = _region != null ? _region.GetHashCode() : 0;
                 result = (result*397) ^ (int) _mode;
-                // This hashes the list reference, not its contents, so two layouts that Equals
-                // treats as equal can return different hash codes.
-                result = (result*397) ^ (_annotations != null ? _annotations.GetHashCode() : 0);
+                // This hashes the pins by content and order, matching Equals.
+                result = (result*397) ^ (_annotations != null ? _annotations.Aggregate(0, (h, a) => (h*397) ^ (a != null ? a.GetHashCode() : 0)) : 0);
                 return result;
             }
         }
