@@ -21,14 +21,14 @@ public sealed class SignInId : IEquatable<SignInId>
     }
 
     /// <summary>
-    /// Uses the culture-default, case-sensitive string hashes, so IDs that Equals treats as equal
-    /// but that differ in case can get different hashes.
+    /// Uses ordinal case-insensitive string hashes, so IDs that Equals treats as equal
+    /// get the same hash.
     /// </summary>
     public override int GetHashCode()
     {
         unchecked
         {
-            return ((_localPart != null ? _localPart.GetHashCode() : 0) * 397) ^ (_domain != null ? _domain.GetHashCode() : 0);
+            return ((_localPart != null ? StringComparer.OrdinalIgnoreCase.GetHashCode(_localPart) : 0) * 397) ^ (_domain != null ? StringComparer.OrdinalIgnoreCase.GetHashCode(_domain) : 0);
         }
     }
 
