@@ -155,11 +155,11 @@ namespace QuataTix.Logic.Repositories
                 await localfolder.DeleteAsync(StorageDeleteOption.PermanentDelete).AsTask(cancellationToken);
             }
 
-            var temporaryFile = await TryGetServerTemporaryFileAsync(folderPath, cancellationToken);
+            var temporaryFolder = await TryGetServerTemporaryFolderAsync(await this.GetServerLocalFolderPathRootAsync(), folderPath, cancellationToken);
 
-            if (temporaryFile != null)
+            if (temporaryFolder != null)
             {
-                await temporaryFile.DeleteAsync(StorageDeleteOption.PermanentDelete).AsTask(cancellationToken);
+                await temporaryFolder.DeleteAsync(StorageDeleteOption.PermanentDelete).AsTask(cancellationToken);
             }
         }
     }
