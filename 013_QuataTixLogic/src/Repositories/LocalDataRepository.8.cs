@@ -105,6 +105,10 @@ namespace QuataTix.Logic.Repositories
                     {
                         await item.DeleteAsync(StorageDeleteOption.PermanentDelete).AsTask(cancellationToken);
                     }
+                    catch (OperationCanceledException)
+                    {
+                        throw;
+                    }
                     catch (Exception e)
                     {
                         Log.WarnFormat(Log.Current(), "{0}, {1}", item.Path, e);
@@ -133,6 +137,10 @@ namespace QuataTix.Logic.Repositories
                         // The folder itself is deleted only after its contents have been
                         // processed, so the recursion works bottom-up.
                         await item.DeleteAsync(StorageDeleteOption.PermanentDelete).AsTask(cancellationToken);
+                    }
+                    catch (OperationCanceledException)
+                    {
+                        throw;
                     }
                     catch (Exception e)
                     {
