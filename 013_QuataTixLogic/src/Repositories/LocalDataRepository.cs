@@ -263,7 +263,7 @@ namespace QuataTix.Logic.Repositories
 		}
 		/// <summary>
 		/// Returns null and copies nothing while the asset has no local id. The copy is stored
-		/// under the remote id, so an asset without one lands in a folder named by an empty string.
+		/// under the remote id, or under the local id while the asset has no remote id yet.
 		/// </summary>
 		public async Task<StorageFile> CopyToAssetFolderAsync(Asset asset, IStorageFile file, CancellationToken cancellationToken)
 		{
@@ -280,7 +280,7 @@ namespace QuataTix.Logic.Repositories
 				return null;
 			}
 
-			var savedFolder = await this.GetServerLocalFolderAsync(Path.Combine("assets", asset.Remote.Id.ToString()), cancellationToken);
+			var savedFolder = await this.GetServerLocalFolderAsync(Path.Combine("assets", asset.Remote.Id.HasValue ? asset.Remote.Id.ToString() : asset.Local.Id.ToString()), cancellationToken);
 			if (savedFolder == null)
 				return null;
 
@@ -315,7 +315,7 @@ namespace QuataTix.Logic.Repositories
 				return;
 			}
 
-			var savedFolder = await this.GetServerLocalFolderAsync(Path.Combine("assets", asset.Remote.Id.ToString()), cancellationToken);
+			var savedFolder = await this.GetServerLocalFolderAsync(Path.Combine("assets", asset.Remote.Id.HasValue ? asset.Remote.Id.ToString() : asset.Local.Id.ToString()), cancellationToken);
 			if (savedFolder == null)
 				return;
 
