@@ -164,6 +164,7 @@ namespace QuataTix.Logic.Serializing
             // interpreted here.
             var data =
                 jsonObject.SafeGetNamedObject("data");
+            if (data == null) return null;
             // Differs from the extension layer handler below only in the layer type passed.
             return new Models.Remote.DocumentAttachmentLayerUpdateNotification(
                 Models.Documents.DocumentAttachmentLayerType.AnnotationLayer, 
@@ -183,6 +184,7 @@ namespace QuataTix.Logic.Serializing
                 jsonObject.SafeGetNamedInt32("index");
             var data =
                 jsonObject.SafeGetNamedObject("data");
+            if (data == null) return null;
             return new Models.Remote.DocumentAttachmentLayerUpdateNotification(
                 Models.Documents.DocumentAttachmentLayerType.ExtensionLayer, 
                 author, 
