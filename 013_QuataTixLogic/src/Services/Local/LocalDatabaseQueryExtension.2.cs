@@ -1319,7 +1319,9 @@ where
 			Notes
 		where
 			ServerUri = ? and UserSerial = ? and IsModified = 0
-	)";
+	)
+order by
+	ModifiedAt asc";
 
             var parameters = new object[]
             {
@@ -1329,7 +1331,7 @@ where
                 signedInUser.PersonalUser.Id,
             };
 
-            // The query has no "order by", so the first value returned is not guaranteed to be the
+            // The query orders by ModifiedAt ascending, so the first value returned is the
             // minimum. The result is null when no row qualifies.
             var query = await connection.QueryScalarsAsync<DateTime?>(selectNote, parameters);
             var modifiedAt = query.FirstOrDefault();
