@@ -141,7 +141,7 @@ subjectId, year);
             return await LocalDatabaseHelper.ListCoursesByUserGroupAsync(connection,
 @"where c.LocalSubjectId = s.LocalId and c.LocalUserGroupId = ? and IsOwn <> 0 and IsArchive <> 0 and InSchool <> 0 and c.CreatedAt <> 0 and strftime('%Y', c.CreatedAt / 10000000 - 62135596800, 'unixepoch', 'localtime') = ?
 UNION
-where c.LocalSubjectId = s.LocalId and c.LocalUserGroupId = ? and IsOwn <> 0 and IsArchive <> 0 and InSchool <> 0 and (c.CreatedAt = 0 or c.CreatedAt is null ) and '2014' = ?\r\n
+where c.LocalSubjectId = s.LocalId and c.LocalUserGroupId = ? and IsOwn <> 0 and IsArchive <> 0 and InSchool <> 0 and (c.CreatedAt = 0 or c.CreatedAt is null ) and '2014' = ?
 ",
 groupId, year);
         }
@@ -150,7 +150,7 @@ groupId, year);
             return await LocalDatabaseHelper.ListCoursesByUserGroupAsync(connection,
 @"where c.LocalSubjectId = s.LocalId and c.LocalUserGroupId = ? and IsOwn = 0 and IsArchive <> 0 and InSchool <> 0 and c.CreatedAt <> 0 and strftime('%Y', c.CreatedAt / 10000000 - 62135596800, 'unixepoch', 'localtime') = ?
 UNION
-where c.LocalSubjectId = s.LocalId and c.LocalUserGroupId = ? and IsOwn = 0 and IsArchive <> 0 and InSchool <> 0 and (c.CreatedAt = 0 or c.CreatedAt is null ) and '2014' = ?\r\n
+where c.LocalSubjectId = s.LocalId and c.LocalUserGroupId = ? and IsOwn = 0 and IsArchive <> 0 and InSchool <> 0 and (c.CreatedAt = 0 or c.CreatedAt is null ) and '2014' = ?
 ",
 groupId, year);
         }
