@@ -50,6 +50,7 @@ namespace QuataTix.Logic.Services
 			_disableEvent = new ManualResetEvent(true);
 			_asyncAvailableEvent = new AsyncManualResetEvent();
 			_asyncDisableEvent = new AsyncManualResetEvent();
+			_asyncDisableEvent.Set();
 
 			_updater = new SingleTaskAgent<Payload>(OnUpdateRequested, OnUpdateError);
 			NetworkInformation.NetworkStatusChanged += NetworkInformation_NetworkStatusChanged;
@@ -99,7 +100,7 @@ namespace QuataTix.Logic.Services
 			// Wi-Fi.
 			if (results.Count > 0)
 			{
-				bool isWifi = results.Any(entry => entry.IsWlanConnectionProfile || entry.IsWwanConnectionProfile);
+				bool isWifi = results.Any(entry => entry.IsWlanConnectionProfile);
 				return new ConnectionStatus(true, isWifi);
 			}
 			return ConnectionStatus.NotAvailable;
