@@ -342,6 +342,7 @@ namespace QuataTix.Services.Remote
             using (var reader = new DataReader(input))
             {
                 var builder = new System.Text.StringBuilder();
+                var decoder = System.Text.Encoding.UTF8.GetDecoder();
                 while (true)
                 {
                     // Loads up to 1024 bytes per step; a load of zero bytes means the end of the
@@ -352,10 +353,13 @@ namespace QuataTix.Services.Remote
                     {
                         break;
                     }
-                    // The string is decoded with the reader's default encoding for each loaded
-                    // chunk.
-                    var str = reader.ReadString(length);
-                    builder.Append(str);
+                    // The bytes are decoded as UTF-8 with state kept across loaded chunks, so a
+                    // character split between chunks is joined.
+                    var bytes = new byte[length];
+                    reader.ReadBytes(bytes);
+                    var chars = new char[decoder.GetCharCount(bytes, 0, bytes.Length)];
+                    int charCount = decoder.GetChars(bytes, 0, bytes.Length, chars, 0);
+                    builder.Append(chars, 0, charCount);
                 }
                 return builder.ToString();
             }
