@@ -52,7 +52,7 @@ namespace QuataTix.Logic.Services.Remote
         /// </summary>
         async Task<SignedInToken> UnsafeRenewalGenericTokenAsync(ISignedInUserCore user, CancellationToken cancellationToken)
         {
-            var nowToken = user.GetPersonalToken();
+            var nowToken = user.GetGenericToken();
             if (false == nowToken.IsExpired)
             {
                 return nowToken;
