@@ -78,14 +78,17 @@ namespace QuataTix.Logic.Services.Remote
         {
             if (user == null) throw new ArgumentNullException("user");
 
-            using (await this.RunGenericUserFunctionAsync(async (token, _cancellationToken) =>
+            using (var validationResponse = await this.RunGenericUserFunctionAsync(async (token, _cancellationToken) =>
             {
                 using (var httpClient = this.CreateTeacherPasswordHttpClient(token, teacherPassword))
                 using (var response = await httpClient.GetAsync(_cancellationToken))
                 {
                     return response;
                 }
-            }, user, cancellationToken)) { }
+            }, user, cancellationToken))
+            {
+                validationResponse.EnsureSuccessStatusCode();
+            }
         }
 
         /// <summary>
@@ -99,19 +102,18 @@ namespace QuataTix.Logic.Services.Remote
         {
             if (user == null) throw new ArgumentNullException("user");
 
-            // Only this method checks the status, inside the delegate; a 401 would throw before
-            // the retry wrapper could renew the token.
+            // The status is checked after the retry wrapper, so a 401 can first renew the token.
             using (var response = await this.RunPersonalUserFunctionAsync(async (token, _cancellationToken) =>
             {
                 using (var httpClient = this.CreateListTeacherHttpClient(token))
                 {
                     var teacherResponse = await httpClient.GetAsync(_cancellationToken);
-                    if (teacherResponse != null) teacherResponse.EnsureSuccessStatusCode();
                     return teacherResponse;
                 }
 
             }, user, cancellationToken))
             {
+                response.EnsureSuccessStatusCode();
                 using (var content = response.Content)
                 using (var stream = await content.ReadAsInputStreamAsync())
                 using (var reader = new DataReader(stream))
@@ -277,7 +279,7 @@ namespace QuataTix.Logic.Services.Remote
                 }
             }
 
-            if (newGenericToken == null)
+            if (newGenericToken == null && genericSignedInUser != null)
             {
                 // When no token could be obtained, the generic signed-in user is dropped and its
                 // old access token is used again.
@@ -285,7 +287,7 @@ namespace QuataTix.Logic.Services.Remote
                 newGenericToken = genericSignedInUser.AccessToken;
             }
 
-            // Reached only when that old token is null as well; the user is cached without a
+            // Reached when that old token is null as well or there is no generic signed-in user; the user is cached without a
             // generic token before the exception is thrown.
             if (newGenericToken == null)
             {
