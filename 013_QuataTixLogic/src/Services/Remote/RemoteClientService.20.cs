@@ -237,9 +237,10 @@ namespace QuataTix.Logic.Services.Remote
                 }
                 return await _httpClient.HookPostAsync(uri, content, cancelToken);
             }, user, cancellationToken);
-            // The response is only disposed here.
+            // The status is checked before the response is disposed.
             using (response)
             {
+                EnsureSuccessStatusCode(response);
                 return;
             }
         }
