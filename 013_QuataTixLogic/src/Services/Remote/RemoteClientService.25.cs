@@ -133,6 +133,11 @@ namespace QuataTix.Logic.Services.Remote
             },
                     user,
                 cancellationToken);
+
+            using (httpResponseMessage)
+            {
+                EnsureSuccessStatusCode(httpResponseMessage);
+            }
         }
     }
 }
