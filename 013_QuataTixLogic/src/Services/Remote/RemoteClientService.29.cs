@@ -190,8 +190,8 @@ namespace QuataTix.Logic.Services.Remote
         }
         
         /// <summary>
-        /// Posts a replacement document for an existing asset. The response is disposed without its
-        /// status being checked, so a failed request does not surface from this method.
+        /// Posts a replacement document for an existing asset. The response status is checked, so a
+        /// failed request surfaces from this method.
         /// </summary>
         private async Task UpdateAssetOwnerStatus(Guid assetId, Windows.Storage.IStorageFile storageFile, IProgress<AmountOfDataTransferred> progress, ISignedInUserCore user, CancellationToken cancellationToken)
         {
@@ -213,7 +213,7 @@ namespace QuataTix.Logic.Services.Remote
                 }
             }, user, cancellationToken))
             {
-                // Do nothing.
+                EnsureSuccessStatusCode(response);
             }
         }
     }
