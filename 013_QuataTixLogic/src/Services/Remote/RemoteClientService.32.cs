@@ -114,9 +114,7 @@ namespace QuataTix.Logic.Services.Remote
                     {
                         var capabilities = userToken.GetCapabilities();
                         // Servers without document attachment support throw here; the outer catch
-                        // turns this into a null result only through the generic handler, so
-                        // unlike the generation lookup it is rethrown rather than treated as
-                        // empty.
+                        // turns this into the documented null result.
                         if (!capabilities.IsDocumentAttachmentSupported)
                         {
                             throw new NotSupportedServerVersionApiException();
@@ -142,6 +140,10 @@ namespace QuataTix.Logic.Services.Remote
                     var dataSet = await this.ParseDocumentAttachmentLayerAsync(response, cancellationToken).ConfigureAwait(false);
                     return dataSet;
                 }
+            }
+            catch (NotSupportedServerVersionApiException)
+            {
+                return null;
             }
             catch (OperationCanceledException)
             {
