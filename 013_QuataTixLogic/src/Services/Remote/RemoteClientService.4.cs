@@ -410,6 +410,7 @@ namespace QuataTix.Logic.Services.Remote
 					content.Add(new HttpStreamContent(uploadPackage.ToStream()), uploadPackage.FileName, uploadPackage.FileName);
 					using (var response = await this._httpClient.HookPostAsync(user.BuildServerServiceRequestUri("v2/submission/upload"), content, cancellationToken).ConfigureAwait(false))
 					{
+						this.EnsureSuccessStatusCode(response);
 						// Progress reports count the bytes read while the response body is
 						// streamed. The count starts from stateInfo, which is zero, and each
 						// report is built as current amount, -1 and stage.
