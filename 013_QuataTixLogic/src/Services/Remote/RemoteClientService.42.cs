@@ -39,7 +39,7 @@ namespace QuataTix.Logic.Services.Remote
                                     { "submission_message", JsonExtension.SafeCreateStringValue(message) },
                                     { "expiry", JsonExtension.SafeCreateStringValue(DateTimeToQueryString(expiry)) },
                                     { "hide_author", JsonValue.CreateBooleanValue(false) },
-                                    { "reveal_answer ", JsonValue.CreateNumberValue(0) },
+                                    { "reveal_answer", JsonValue.CreateNumberValue(0) },
                                 }),
                         cancelToken),
                 user,
