@@ -611,11 +611,10 @@ namespace QuataTix.Logic.Services.Remote
 			IProgress<AmountOfDataTransferred> progress)
 		{
 			// The ink data is first written into a scratch stream so the stream overload can
-			// upload it. A failed write is logged by TryLogIfExceptionAsync, and the push still
-			// goes ahead with whatever the stream holds.
+			// upload it. A failed write throws to the caller, and nothing is pushed.
 			using (var inkObjectDataSetStream = await DravoNia.Foundation.StorageHelper.GetExtracedFileAsync())
 			{
-				await this.TryLogIfExceptionAsync(() => dataSet.WriteToSoundStreamAsync(inkObjectDataSetStream), EventLogStrings.RemarksText.WriteInkObjectDataSet);
+				await dataSet.WriteToSoundStreamAsync(inkObjectDataSetStream);
 				// Calls the overload that takes a stream.
 				return await this.PushDocumentAttachmentLayerAsync(user, documentId, page, targetLayer, inkObjectDataSetStream, cancellationToken, progress);
 			}
