@@ -225,8 +225,12 @@ namespace QuataTix.Logic.Services.Sessions
 			if (_courseData.IsCourseDetailsLoaded)
 				return;
 
-			var result = await _userContext.GetCourseDetailsAsync(Course.RemoteCourseId, cancellationToken)
+			var course = Course;
+			var result = await _userContext.GetCourseDetailsAsync(course.RemoteCourseId, cancellationToken)
 				.ConfigureAwait(continueOnCapturedContext: false);
+
+			if (!ReferenceEquals(course, Course))
+				return;
 
 			_courseData.LoadCourseDetails(result);
 		}
