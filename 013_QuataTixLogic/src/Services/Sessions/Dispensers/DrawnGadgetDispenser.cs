@@ -70,20 +70,22 @@ namespace QuataTix.Logic.Services.Sessions.Dispensers
                 .ProcessWithDetachableAsync(async tempFile =>
                 {
                     var thumbnailRenderSize = ThumbnailSpecifications.GetThumbnailRenderSize(thumbnailSize, contentSize);
-                    var renderer = new DXImageRenderer(thumbnailRenderSize.Width, thumbnailRenderSize.Height);
-                    var layerResources = renderer.TakeResources();
-                    var layer = await inkLayerFactory.CreateLayerAsync(
-                        layerResources,
-                        contentSize, new Windows.Foundation.Size(thumbnailRenderSize.Width, thumbnailRenderSize.Height));
-                    renderer.AddLayer(layer);
-
-                    using (var outputStream = await tempFile.Ref.Ref.OpenAsync(FileAccessMode.ReadWrite)
-                        .AsTask(cancellationToken))
+                    using (var renderer = new DXImageRenderer(thumbnailRenderSize.Width, thumbnailRenderSize.Height))
                     {
-                        await renderer.RenderToPngStreamAsync(outputStream);
-                        // Flushed before the using block closes the stream, ahead of the move to
-                        // the thumbnail folder.
-                        await outputStream.FlushAsync().AsTask(cancellationToken);
+                        var layerResources = renderer.TakeResources();
+                        var layer = await inkLayerFactory.CreateLayerAsync(
+                            layerResources,
+                            contentSize, new Windows.Foundation.Size(thumbnailRenderSize.Width, thumbnailRenderSize.Height));
+                        renderer.AddLayer(layer);
+
+                        using (var outputStream = await tempFile.Ref.Ref.OpenAsync(FileAccessMode.ReadWrite)
+                            .AsTask(cancellationToken))
+                        {
+                            await renderer.RenderToPngStreamAsync(outputStream);
+                            // Flushed before the using block closes the stream, ahead of the move to
+                            // the thumbnail folder.
+                            await outputStream.FlushAsync().AsTask(cancellationToken);
+                        }
                     }
 
                     await _userTransaction.MoveToUserAssetThumbnailFolderAsync(
