@@ -154,9 +154,9 @@ namespace QuataTix.Logic.Services.Sessions
                         using (var connection = await _localDatabaseService.LockConnectionAsync(cancellationToken))
                         using (var transaction = await connection.BeginTransactionAsync())
                         {
-                            // With forceExtensionOverride false, an existing row keeps its old
-                            // extension, even if the server's MIME type maps to a different one.
-                            await EnsureLocalAssetAsync(connection.Connection, asset, false);
+                            // With forceExtensionOverride true, an existing row takes the
+                            // extension derived from the server's MIME type.
+                            await EnsureLocalAssetAsync(connection.Connection, asset, true);
                             await transaction.CommitAsync();
 
                             return destinationStorageFile;
