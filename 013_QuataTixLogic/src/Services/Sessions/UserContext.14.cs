@@ -30,7 +30,7 @@ namespace QuataTix.Logic.Services.Sessions
             // and finally the temporary file. Leaving early by exception or cancellation therefore
             // never reaches the commit or the detach.
             using (var tempFile = _localDataRepository.CreateTemporaryFile())
-            using (var context = await _remoteClientService.DownloadAssetAsync(_signedInUser, asset.RemoteId, tempFile.Ref, cancellationToken, SynchToken.Progress))
+            using (var context = await _remoteClientService.DownloadAssetAsync(_signedInUser, asset.RemoteId, tempFile.Ref, cancellationToken, downloadProgress))
             using (var connectionToken = await _localDatabaseService.LockConnectionAsync(cancellationToken))
             using (var transaction = await connectionToken.BeginTransactionAsync())
             {
