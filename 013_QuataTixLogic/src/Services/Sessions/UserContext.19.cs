@@ -93,7 +93,7 @@ namespace QuataTix.Logic.Services.Sessions
 
 							localAsset = new LocalAsset
 							{
-								LocalId = Guid.NewGuid(),
+								LocalId = asset.LocalId,
 								Extension = asset.Extension,
 								Description = asset.Description,
 								CreatedAt = utcNow,
@@ -120,8 +120,9 @@ namespace QuataTix.Logic.Services.Sessions
 							RemoteId = asset.RemoteId,
 							ServerUri = _signedInUser.ServerInformation.UriString
 						};
-						// The new LocalId is not written back to the asset.
+						// The new LocalId is written back to the asset.
 						await connection.InsertAsync(localAsset);
+						asset.LocalId = localAsset.LocalId;
 					}
 				}
 			}
