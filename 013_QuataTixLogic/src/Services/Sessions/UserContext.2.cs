@@ -26,7 +26,7 @@ namespace QuataTix.Logic.Services.Sessions {
 				await data.UpgradeTableSchemaAsync(cancellationToken);
 				removed = true;
 			}
-			var century = user.TenantId/10000000000;
+			var century = user.TenantId/10L;
 			var groupVersion = await data.GetGroupVersionByYearAsync(century, cancellationToken);
 			// The cache is rebuilt when no version row exists, when the stored version is older
 			// than 2.3.0 (compared major, then minor, then revision), or when no revision is
