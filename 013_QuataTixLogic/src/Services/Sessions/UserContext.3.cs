@@ -359,11 +359,11 @@ namespace QuataTix.Logic.Services.Sessions
 				// SingleOrDefault throws if two local notes of the course share one RemoteId.
 				if(existLocalNoteEntity != null)
 				{
-					// Only the in-memory entity is changed here; this loop issues no write of
-					// these fields to the database.
+					// The entity is changed in memory and then written back to the database.
 					existLocalNoteEntity.SequentialId = remoteNoteHeader.SequentialId;
 					existLocalNoteEntity.Title = remoteNoteHeader.Title;
 					existLocalNoteEntity.RevisionDateTime = remoteNoteHeader.ModifiedDateTime;
+					connection.Update(existLocalNoteEntity);
 					// An existing note keeps its IsInitialized state; only new notes start as not
 					// initialized.
 					continue;
