@@ -43,7 +43,7 @@ namespace QuataTix.Logic.Services.Sessions
             {
                 using (var tempFile = new TemporaryFile(Path.GetTemporaryFileName()))
                 {
-                    using (var response = await _remoteClientService.DownloadDocumentAsync(_signedInUser, document.Document.RemoteId, tempFile.Ref, cancellationToken, this.syncToken.Progress))
+                    using (var response = await _remoteClientService.DownloadDocumentAsync(_signedInUser, document.Document.RemoteId, tempFile.Ref, cancellationToken, downloadProgress))
                     {
                         string extension;
                         if (response.Headers.TryGetExtensionFromContentDisposition(out extension))
