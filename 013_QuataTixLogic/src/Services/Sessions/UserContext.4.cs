@@ -38,15 +38,15 @@ namespace QuataTix.Logic.Services.Sessions
             // A note with no RemoteNote gives no value here, which sends it to the else branch.
             var remoteNote = localNote.RemoteNote.XToSomeIfNotNull();
             // A course with no mapped note id yields Nothing for AnotherRemoteNoteId even though
-            // anotherRemoteNote has a value. Reading .Value on it below then depends on that
-            // option's behaviour when empty.
+            // anotherRemoteNote has a value. The check below also requires that id to have a
+            // value before reading it.
             var anotherRemoteNote = remoteNote.SelectMany(s => _signedInUser.GetIncompatibleNoteIdOrRemoteOnly(s.RemoteCourseId), (s, anotherIdOrRemoteOnly) => new
                                                         {
                                                             AnotherRemoteNoteId = anotherIdOrRemoteOnly.Match(id => new OptionalValue<long>(id), (
                                                                                                                                                      ) => OptionalValue<long>.Nothing),
                                                             s.Note.CreatedById
                                                         });
-            if (anotherRemoteNote.HasValue) {
+            if (anotherRemoteNote.HasValue && anotherRemoteNote.Value.AnotherRemoteNoteId.HasValue) {
 
                 var contents = await _signedInUser.DownloadNoteContentsAsync(anotherRemoteNote.Value.AnotherRemoteNoteId.Value, cancellationToken, downloadProgress);
                 var visitor = new LocalCacheVisitor(visitorOptions);
@@ -170,9 +170,9 @@ namespace QuataTix.Logic.Services.Sessions
         #region Document - private
 
         /// <summary>
-        /// Creates a row tied to remoteId, downloads its file if needed and returns the object
-        /// created here. The row re-read by GetAsync is discarded, so changes written during
-        /// EnsureLocalDocumentAsync do not appear in the returned value.
+        /// Creates a row tied to remoteId, downloads its file if needed and returns the row
+        /// re-read by GetAsync, so changes written during EnsureLocalDocumentAsync appear in the
+        /// returned value.
         /// </summary>
         private async Task<Models.Documents.Document> PrepareLocalDocumentAsync(SQLiteConnection connection, long remoteId, string extension, int frameCount)
         {
@@ -180,8 +180,7 @@ namespace QuataTix.Logic.Services.Sessions
 
             await EnsureLocalDocumentAsync(connection, localDocument);
 
-            await connection.GetAsync<Models.Documents.Document>(localDocument.Id);
-            return localDocument;
+            return await connection.GetAsync<Models.Documents.Document>(localDocument.Id);
         }
 
         private async Task EnsureLocalDocumentAsync(SQLiteConnection connection, Models.Documents.Document document)
@@ -194,9 +193,9 @@ namespace QuataTix.Logic.Services.Sessions
                 var file = fileCache?.File;
                 if (file is null) {
                     file = await document.CreateFileAsync(folder);
-                    // The new file is named by generation with the Pdf extension whatever the
-                    // document's own extension is, so later lookups rely on that name.
-                    await file.RenameAsync(new StlStringBuilder().Append(document.Generation).Append(DravoNiaDocumentExtension.Pdf).ToString(), NameCollisionOption.ReplaceExisting);
+                    // The new file is named by generation with the document's own extension, so
+                    // later lookups rely on that name.
+                    await file.RenameAsync(new StlStringBuilder().Append(document.Generation).Append(document.DravoNiaDocumentExtension).ToString(), NameCollisionOption.ReplaceExisting);
                 }
 
                 await _remoteDatabase.GetDocumentAsync(document.RemoteId!.Value, async (stream, contentLength, responseHeaders) => {
@@ -225,10 +224,9 @@ namespace QuataTix.Logic.Services.Sessions
                 var frameCount = await file.GetFrameCountAsync();
                 if (frameCount != document.FrameCount) {
                     // This update starts from the document passed in, not from the row already
-                    // saved with IsCached = true. Both updates come from the same copy, so this
-                    // one also keeps IsCached as that copy had it.
+                    // saved with IsCached = true, so IsCached is set again here as well.
                     await connection.UpdateAsync(document with {
-                        FrameCount = frameCount
+                        IsCached = true, FrameCount = frameCount
                     });
                 }
             }
