@@ -30,8 +30,8 @@ namespace QuataTix.Logic.Services.Sessions
 				using (var response = await _remoteClientService.DownloadDocumentThumbnailAsync(_signedInUser, document.RemoteId, size, frameIndex, tempFile.Ref, cancellationToken, syncToken.Progress))
 				{
 					string thumbnailExtension;
-					// The extension is kept on the instance, so a response without one reuses the
-					// last extension seen.
+					// The extension is taken from this response only; the instance copy is updated
+					// when the response carries one.
 					if (response.Headers.TryGetExtensionFromContentDisposition(out thumbnailExtension)) this.thumbnailExtension = thumbnailExtension;
 
 					long generation;
@@ -50,11 +50,11 @@ namespace QuataTix.Logic.Services.Sessions
 							document,
 							size,
 							frameIndex,
-							this.thumbnailExtension,
+							thumbnailExtension,
 							generation);
 
 						// データベース内でドキュメントのサムネイルの存在を更新したうえでファイルを移動する
-						await _localDataRepository.MoveToDocumentThumbnailFolderAsync(document, tempFile.Ref, this.thumbnailExtension, size, frameIndex, cancellationToken);
+						await _localDataRepository.MoveToDocumentThumbnailFolderAsync(document, tempFile.Ref, thumbnailExtension, size, frameIndex, cancellationToken);
 
 						await transaction.CommitAsync();
 
