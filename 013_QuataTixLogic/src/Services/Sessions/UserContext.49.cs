@@ -36,10 +36,11 @@ namespace QuataTix.Logic.Services.Sessions {
                     }
                     return null;
                 }
-                // The extension is kept in a field, so a reply without one reuses the extension
-                // from an earlier download.
+                // A reply without an extension is stored with an empty extension.
                 if (response.Headers.TryGetExtensionFromContentDisposition(out newExtension)) {
                     this.thumbnailExtension = newExtension;
+                } else {
+                    newExtension = string.Empty;
                 }
                 long generation;
                 // A reply without a generation is stored as generation 0.
@@ -49,10 +50,10 @@ namespace QuataTix.Logic.Services.Sessions {
                 using (SQLiteConnectionHandle db = await _localDatabaseService.LockConnectionAsync(cancellationToken))
                 using (SQLiteTransaction t = await db.BeginTransactionAsync()) {
                     await EnsureLocalDocumentAsync(db.Connection, document);
-                    await EnsureLocalDocumentAnnotationThumbnailAsync(db.Connection, document, size, frameIndex, this.thumbnailExtension, generation, false);
+                    await EnsureLocalDocumentAnnotationThumbnailAsync(db.Connection, document, size, frameIndex, newExtension, generation, false);
                     // The file is moved inside the transaction; if the move throws, the commit is
                     // skipped and the database entry is not kept.
-                    await _localDataRepository.MoveToDocumentAnnotationThumbnailFolderAsync(document, tempFile.Ref, this.thumbnailExtension, size, frameIndex, cancellationToken);
+                    await _localDataRepository.MoveToDocumentAnnotationThumbnailFolderAsync(document, tempFile.Ref, newExtension, size, frameIndex, cancellationToken);
                     await t.CommitAsync();
 
                     // Detach hands the file to the caller, so disposing tempFile afterwards does
