@@ -215,8 +215,7 @@ namespace QuataTix.Logic.Services.Sessions
                     // The file content passes through an in-memory stream before deserialising,
                     // and the stream is rewound to position 0 first, because the write leaves the
                     // position at the end.
-                    var r = await inputStream.ReadFirstNullLess1024BytesAsync();
-                    await memoryStream.WriteAsync(r);
+                    await RandomAccessStream.CopyAsync(inputStream, memoryStream);
                     memoryStream.Seek(0L);
                     return await DataSetUtilities.DeserializeAsync(memoryStream);
                 }
@@ -830,9 +829,9 @@ namespace QuataTix.Logic.Services.Sessions
                     {
                         try
                         {
-                            // Shared lock here, unlike the queued publishers, which take
-                            // ExclusiveWrite on the same document.
-                            using (await this.ResourcesContext.LockDocumentAsync(this.Session.CurrentClient, document.PrimaryDrawnGadget.DocumentId, DocumentLockState.Shared, cancellationToken, progress, null, null))
+                            // ExclusiveWrite lock here, the same as the queued publishers take
+                            // on the same document.
+                            using (await this.ResourcesContext.LockDocumentAsync(this.Session.CurrentClient, document.PrimaryDrawnGadget.DocumentId, DocumentLockState.ExclusiveWrite, cancellationToken, progress, null, null))
                             {
                                 // ドキュメントタイルアップロードに必要なファイルを作成
                                 var prepared = await this.Session.AccessCatalog.TryCreateDocumentTileUploadAsync(document.PrimaryDrawnGadget.DocumentId, document.Width, document.Height, document.Background.HasPucture);
@@ -1185,7 +1184,7 @@ namespace QuataTix.Logic.Services.Sessions
                         catch (LalaCurlException ex)
                         {
                             logger.WarningWrite(ex);
-                            break;
+                            continue;
                         }
                         catch (Faye.JsonConversionException ex)
                         {
@@ -1288,8 +1287,8 @@ namespace QuataTix.Logic.Services.Sessions
                                     await AfterContentTileUploadedAsync(remoteCourseId, result.NewServerDocumentId);
 
                                     // 完了フラグを立てる
-                                    await this.ResourcesContext.FinishDocumentSavingAsync(result.NewServerDocumentId, result.NewServerDocumentSnapshotId, document.Width, document.Height, document.Background.HasPucture);
                                     await RequestImmediateRefreshDocumentSnapshotThumbnailAsync(result.NewServerDocumentId, document.PrimaryDrawnGadget.Page);
+                                    await this.ResourcesContext.FinishDocumentSavingAsync(result.NewServerDocumentId, result.NewServerDocumentSnapshotId, document.Width, document.Height, document.Background.HasPucture);
                                     await this.UpdateDocumentLabelAsync(ticket, result.NewServerDocumentId, result.NewServerDocumentSnapshotId, cancellationToken, progress);
                                     // Documents/{web_id} -(コピー)-> Cards/{uuid}
                                     var remoteCardNode = this.Session.Status.RemoteCardNodes.GetAndAdd(this.Session.CurrentClient, document.PrimaryDrawnGadget.DocumentId);
@@ -1310,7 +1309,7 @@ namespace QuataTix.Logic.Services.Sessions
                         catch (LalaCurlException ex)
                         {
                             logger.WarningWrite(ex);
-                            break;
+                            continue;
                         }
                         catch (Faye.JsonConversionException ex)
                         {
