@@ -50,11 +50,15 @@ namespace QuataTix.Logic.Services.Sessions
                     else
                     {
                         string thumbnailExtension;
-                        // Only overwrites the shared extension when the header carries one, so a
-                        // missing header reuses the last known extension.
+                        // Only overwrites the shared extension when the header carries one; this
+                        // download uses its own extension, empty when the header has none.
                         if (responseInformation.Headers.TryGetExtensionFromContentDisposition(out thumbnailExtension))
                         {
                             this.thumbnailExtension = thumbnailExtension;
+                        }
+                        else
+                        {
+                            thumbnailExtension = string.Empty;
                         }
 
                         long didgen;
@@ -69,10 +73,10 @@ namespace QuataTix.Logic.Services.Sessions
                         {
                             await this.EnsureLocalDocumentAsync(connection.Connection, document.Document);
 
-                            await this.EnsureLocalDocumentAnnotationThumbnailAsync(connection.Connection, document.Document, size, frameIndex, this.thumbnailExtension, didgen, false);
+                            await this.EnsureLocalDocumentAnnotationThumbnailAsync(connection.Connection, document.Document, size, frameIndex, thumbnailExtension, didgen, false);
                             // The move runs inside the transaction, so a failed move throws before
                             // commit and the thumbnail row is not committed.
-                            await this._localDataRepository.MoveToDocumentAnnotationThumbnailFolderAsync(document.Document, tempFile.Ref, this.thumbnailExtension, size, frameIndex, cancellationToken);
+                            await this._localDataRepository.MoveToDocumentAnnotationThumbnailFolderAsync(document.Document, tempFile.Ref, thumbnailExtension, size, frameIndex, cancellationToken);
 
                             await transaction.CommitAsync();
                         }
