@@ -112,8 +112,7 @@ namespace QuataTix.Logic.Services.Sessions
                         var filePath = PathEx.GetRandomTempFilePath(imageFileExtension);
                         var file = await StorageFile.GetFileFromPathAsync(filePath);
                         // TemporaryFile owns the temp file for the scope of Awaitables.Using. The
-                        // upload registered below still reads tempFile.File after this step
-                        // returns.
+                        // upload registered below reads its own copy after this step returns.
                         return new TemporaryFile(file);
                     })
                     .ProcessAsync(async tempFile =>
@@ -145,31 +144,41 @@ namespace QuataTix.Logic.Services.Sessions
                             }
                         }
 
+                        var uploadFile = await StorageFile.GetFileFromPathAsync(PathEx.GetRandomTempFilePath(".jpg"));
+                        await tempFile.File.CopyAndReplaceAsync(uploadFile);
+
                         // ドキュメントのサムネイルを非同期にアップロードする。
                         GetService<IConcurrentTaskManagementService>()
                             .RegisterTask(async () =>
                             {
-                                // Uploads for the same document go through
-                                // _documentUpdateSyncContext keyed by DocumentKey(documentId). The
-                                // publish call does not wait for this task.
-                                await _documentUpdateSyncContext.ProcessAsync(
-                                    new DocumentKey(documentId),
-                                    async cancellationToken3 =>
-                                    {
-                                        // progress3 is always null here, so the upload always
-                                        // reports to Progress.Default.
-                                        IProgress<AmountOfDataTransferred> progress3 = null;
-                                        await _signedInUser.UpdateDocumentUserThumbnailAsync(
-                                            cancellationToken3,
-                                            progress3 ?? Progress.Default<AmountOfDataTransferred>(),
-                                            documentId,
-                                            localImageFormatId.ToLowerInvariant(),
-                                            tempFile.File,
-                                            true);
-                                    },
-                                    progress3 => null,
-                                    Mixin.Break<AmountOfDataTransferred>(),
-                                    () => { });
+                                try
+                                {
+                                    // Uploads for the same document go through
+                                    // _documentUpdateSyncContext keyed by DocumentKey(documentId). The
+                                    // publish call does not wait for this task.
+                                    await _documentUpdateSyncContext.ProcessAsync(
+                                        new DocumentKey(documentId),
+                                        async cancellationToken3 =>
+                                        {
+                                            // progress3 is always null here, so the upload always
+                                            // reports to Progress.Default.
+                                            IProgress<AmountOfDataTransferred> progress3 = null;
+                                            await _signedInUser.UpdateDocumentUserThumbnailAsync(
+                                                cancellationToken3,
+                                                progress3 ?? Progress.Default<AmountOfDataTransferred>(),
+                                                documentId,
+                                                localImageFormatId.ToLowerInvariant(),
+                                                uploadFile,
+                                                true);
+                                        },
+                                        progress3 => null,
+                                        Mixin.Break<AmountOfDataTransferred>(),
+                                        () => { });
+                                }
+                                finally
+                                {
+                                    await uploadFile.DeleteAsync();
+                                }
                             });
                     });
             }
@@ -260,34 +269,44 @@ namespace QuataTix.Logic.Services.Sessions
                             await tempFileStream.FlushAsync();
                         }
 
+                        var uploadFile = await StorageFile.GetFileFromPathAsync(PathEx.GetRandomTempFilePath(".jpg"));
+                        await tempFile.File.CopyAndReplaceAsync(uploadFile);
+
                         // ドキュメントのサムネイルを非同期にアップロードする。
                         GetService<IConcurrentTaskManagementService>()
                             .RegisterTask(async () =>
                             {
-                                // This is serialized per document through the same sync context as
-                                // the user thumbnail, so both uploads for one document do not run
-                                // at once.
-                                await _documentUpdateSyncContext.ProcessAsync(
-                                    new DocumentKey(documentId),
-                                    async cancellationToken3 =>
-                                    {
-                                        // This is always null, so the upload uses
-                                        // Progress.Default.
-                                        IProgress<AmountOfDataTransferred> progress3 = null;
-                                        // This calls UpdateDocumentThumbnailAsync, not the
-                                        // user-thumbnail variant, with the same trailing true
-                                        // argument.
-                                        await _signedInUser.UpdateDocumentThumbnailAsync(
-                                            cancellationToken3,
-                                            progress3 ?? Progress.Default<AmountOfDataTransferred>(),
-                                            documentId,
-                                            localImageFormatId.ToLowerInvariant(),
-                                            tempFile.File,
-                                            true);
-                                    },
-                                    progress3 => null,
-                                    Mixin.Break<AmountOfDataTransferred>(),
-                                    () => { });
+                                try
+                                {
+                                    // This is serialized per document through the same sync context as
+                                    // the user thumbnail, so both uploads for one document do not run
+                                    // at once.
+                                    await _documentUpdateSyncContext.ProcessAsync(
+                                        new DocumentKey(documentId),
+                                        async cancellationToken3 =>
+                                        {
+                                            // This is always null, so the upload uses
+                                            // Progress.Default.
+                                            IProgress<AmountOfDataTransferred> progress3 = null;
+                                            // This calls UpdateDocumentThumbnailAsync, not the
+                                            // user-thumbnail variant, with the same trailing true
+                                            // argument.
+                                            await _signedInUser.UpdateDocumentThumbnailAsync(
+                                                cancellationToken3,
+                                                progress3 ?? Progress.Default<AmountOfDataTransferred>(),
+                                                documentId,
+                                                localImageFormatId.ToLowerInvariant(),
+                                                uploadFile,
+                                                true);
+                                        },
+                                        progress3 => null,
+                                        Mixin.Break<AmountOfDataTransferred>(),
+                                        () => { });
+                                }
+                                finally
+                                {
+                                    await uploadFile.DeleteAsync();
+                                }
                             });
                     });
             }
