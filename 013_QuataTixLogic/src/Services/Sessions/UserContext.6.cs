@@ -266,7 +266,7 @@ namespace QuataTix.Logic.Services.Sessions
             var assets = (localNote != null) ? await _assetRepository.ListByLocalNoteAsync(userId, localNote.NoteId, false, cancellationToken, exceptToDelete: true) : null;
             // Assets without a hash are left out of the lookup. Null is passed when the note has
             // no assets, or none at all for material items.
-            var assetHash = (assets?.Any() == true) ? assets.Where(f => f.File.FileHash != null).ToDictionary(f => f.File.FileHash, a => a) : null;
+            var assetHash = (assets?.Any() == true) ? assets.Where(f => f.File.FileHash != null).GroupBy(f => f.File.FileHash).ToDictionary(g => g.Key, g => g.First()) : null;
             await _contentLiteralRepository.BackupBodyAsync(userId, _signedInUser.UniqueId, cardClip.BodyLiteral, assetHash, cancellationToken);
         }
 
@@ -579,7 +579,7 @@ namespace QuataTix.Logic.Services.Sessions
             {
                 // If the cached entry passes this check, its expiry is pushed out by 20 seconds
                 // and the cached screen id is returned without a server lookup.
-                if ((DateTimeOffset.Now - new DateTimeOffset((long)already.Expiration, TimeSpan.Zero)) <= TimeSpan.FromSeconds(30))
+                if ((DateTimeOffset.Now - DateTimeOffset.FromUnixTimeMilliseconds((long)already.Expiration)) <= TimeSpan.FromSeconds(30))
                 {
                     // すでに有効期限が迫っているので、延長する。延長は 20 秒とする。
                     await KeepAliveScreenSharingAsync(courseId, DateTimeOffset.Now.AddSeconds(10 + 10).ToUnixTimeMilliseconds(), cancellationToken);
@@ -700,14 +700,13 @@ namespace QuataTix.Logic.Services.Sessions
 
         private async Task RunKeepAliveScreenSharingAsync(long courseId)
         {
-            // The runner is created once and reused while it is non-null. The queue item is added
-            // after it is started, so the drain loop can find the queue empty and exit before this
-            // item arrives.
-            _keepAliveRunner = _keepAliveRunner ?? ThreadPool.RunAsync(_ => StopKeepAliveScreenSharingAsync(), WorkItemPriority.Low);
+            // The runner is reused while it is non-null. The queue item is added before the runner
+            // is started, and the runner clears the field once it has drained the queue.
             _keepAliveActions.Enqueue(new KeepAliveInfo()
             {
                 CourseId = courseId,
             });
+            _keepAliveRunner = _keepAliveRunner ?? ThreadPool.RunAsync(_ => StopKeepAliveScreenSharingAsync(), WorkItemPriority.Low);
         }
 
         private async Task StopKeepAliveScreenSharingAsync()
@@ -743,6 +742,9 @@ namespace QuataTix.Logic.Services.Sessions
 
                 await _linksApiClient.TryPostScreenSharingKeepAlivedAsync(courseId, CancellationToken.None, expiration);
             }
+
+            _keepAliveRunner = null;
+            if (!_keepAliveActions.IsEmpty) _keepAliveRunner = _keepAliveRunner ?? ThreadPool.RunAsync(_ => StopKeepAliveScreenSharingAsync(), WorkItemPriority.Low);
         }
 
         public async Task EndScreenSharingAsync(long courseId, CancellationToken cancellationToken)
