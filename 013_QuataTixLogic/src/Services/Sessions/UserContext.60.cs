@@ -93,18 +93,15 @@ namespace QuataTix.Logic.Services.Sessions
                 noteFile = await _localDataRepository.TryGetNoteFileAsync(noteEntity.LocalId, cancellationToken);
                 if (noteFile == null)
                 {
-                    await Awaitables.Using(() => GetDecompressedNoteFilesResourceAsync(noteFile))
-                        .ProcessAsync(async tempFile =>
+                    using (var localDbConnHandle = await _localDatabaseService.LockConnectionAsync(cancellationToken))
+                    {
+                        using (var transaction = await localDbConnHandle.BeginTransactionAsync())
                         {
-                            using (var localDbConnHandle = await _localDatabaseService.LockConnectionAsync(cancellationToken))
-                            {
-                                using (var transaction = await localDbConnHandle.BeginTransactionAsync())
-                                {
-                                    await localDbConnHandle.Connection.CancelNoteUploadingAsync(noteEntity.LocalId, noteEntity.ModifiedAt);
-                                    await transaction.CommitAsync();
-                                }
-                            }
-                        });
+                            await localDbConnHandle.Connection.CancelNoteUploadingAsync(noteEntity.LocalId, noteEntity.ModifiedAt);
+                            await transaction.CommitAsync();
+                        }
+                    }
+                    return null;
                 }
             }
             else
