@@ -50,12 +50,12 @@ namespace QuataTix.Logic.Services.Sessions
                 // Every asset the note owns is packed under its cache file name. An asset also
                 // returned by the unreferenced list below is added a second time under the same
                 // name.
+                System.Collections.Generic.List<System.IO.Stream> assetStreams = new System.Collections.Generic.List<System.IO.Stream>();
                 foreach (QuataTix.Logic.Models.Local.Entities.LocalAssetFile localAssetFile in localNote.Assets)
                 {
-                    using (System.IO.Stream iS = localAssetFile.OpenRead())
-                    {
-                        zip.Add(new ZPInfo(iS, iS.Length, localAssetFile.CacheFileName));
-                    }
+                    System.IO.Stream iS = localAssetFile.OpenRead();
+                    assetStreams.Add(iS);
+                    zip.Add(new ZPInfo(iS, iS.Length, localAssetFile.CacheFileName));
                 }
                 // This list is read once, before the upload. The same list is used later to clear
                 // temporary references, so exactly the assets packed into the archive lose their
@@ -64,10 +64,9 @@ namespace QuataTix.Logic.Services.Sessions
                 foreach (LocalTemporaryAssetReference newLocalReferenceAsset in newLocalReferenceAssets)
                 {
                     QuataTix.Logic.Models.Local.Entities.LocalAssetFile assetFile = await QuataTix.Logic.Services.Local.LocalReferenceQueries.GetLocalAssetAsync(_localDatabaseService, newLocalReferenceAsset.LocalAssetId);
-                    using (System.IO.Stream iS = assetFile.OpenRead())
-                    {
-                        zip.Add(new ZPInfo(iS, iS.Length, assetFile.CacheFileName));
-                    }
+                    System.IO.Stream iS = assetFile.OpenRead();
+                    assetStreams.Add(iS);
+                    zip.Add(new ZPInfo(iS, iS.Length, assetFile.CacheFileName));
                 }
                 try
                 {
@@ -119,6 +118,10 @@ namespace QuataTix.Logic.Services.Sessions
                     // The archive is closed whether the save, upload or database steps succeed or
                     // throw.
                     zip.Close();
+                    foreach (System.IO.Stream assetStream in assetStreams)
+                    {
+                        assetStream.Dispose();
+                    }
                 }
             });
             DravoNia.Logging.Log.DebugFormat(DravoNia.Logging.Log.Current("C:\\Users\\Sample\\Documents\\Developments\\QuataTix\\quatatix-windows\\QuataTix.Logic\\Services\\Sessions\\UserContext.cs", 5538, "UploadNoteBodyAsync"), "Uploaded Note Body {0}({1} / {2})", new object[]
