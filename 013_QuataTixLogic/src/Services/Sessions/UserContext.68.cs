@@ -181,7 +181,7 @@ namespace QuataTix.Logic.Services.Sessions
                     try
                     {
                         await _remoteClientService.UpdateScreenSharingAsync(_signedInUser, courseId, id, data, cancellationToken);
-                        return;
+                        goto keepAlive;
                     }
                     catch (Exception e)
                     {
@@ -214,6 +214,7 @@ namespace QuataTix.Logic.Services.Sessions
             }
             // Runs after the semaphore is released, because each keep-alive tick takes the same
             // semaphore.
+            keepAlive:
             await RunKeepAliveScreenSharingAsync(courseId);
         }
 
