@@ -62,8 +62,8 @@ namespace QuataTix.Logic.Services.Sessions
                 {
                     // The temporary file is registered with disposables so it stays alive until
                     // the upload below has read it, not just until this block ends.
-                    using (var file = this.CreateTemporaryFile(filePath))
-                    using (disposables.Add(file))
+                    var file = this.CreateTemporaryFile(filePath);
+                    disposables.Add(file);
                     using (var stream = file.OpenForWrite())
                     using (var creator = Creator.Create(WritingLanguage.Japanese))
                     {
