@@ -300,12 +300,12 @@ namespace QuataTix.Logic.Services.Sessions
         /// </summary>
         private async Task<LocalCourseView> CacheCoursesAndGetView(RemoteCourseCategory<RemoteSubject, RemoteUserGroup> courses, RemoteUserGroup userGroup, CancellationToken cancellationToken)
         {
-            using (var handle = await _localDatabaseService.OpenOrCreateAsync(cancellationToken))
+            var handle = await _localDatabaseService.OpenOrCreateAsync(cancellationToken);
             {
-                // The queued action captures the open handle. Whether the handle is still usable
-                // when the action runs depends on the queue draining before the using block ends.
+                // The queued action captures the open handle and disposes it once it has run.
                 _publishQueue.Add(() =>
                 {
+                    using (handle)
                     using (var transaction = _localDataRepository.BeginTransaction())
                     {
                         // Personal groups are never written to the user group table. Only shared
