@@ -51,9 +51,8 @@ namespace QuataTix.Logic.Services.Sessions
                     // copies already committed and drops only the current one.
                     using (var transaction = await scope.BeginTransactionAsync())
                     {
-                        // The order is read from the source note's course, not from the target
-                        // courseId.
-                        var maxNoteOrder = await scope.Connection.MaxNoteOrderInCourseAsync(this._signedInUser, baseNote.LocalCourseId);
+                        // The order is read from the target courseId.
+                        var maxNoteOrder = await scope.Connection.MaxNoteOrderInCourseAsync(this._signedInUser, courseId);
                         // Once the order reaches int.MaxValue it stays there instead of
                         // overflowing, so later copies share that order.
                         var noteOrder = maxNoteOrder == int.MaxValue ?
