@@ -1116,7 +1116,15 @@ namespace QuataTix.Logic.Services.Sessions
             // True only when a subject or user group was newly inserted; a rename alone fires an
             // update event but does not make this true, so no publish ticket is queued for
             // renames.
-            var result = await SynchronizeCourseCacheAsync(connection, allCourses, queryTypes);
+            bool result;
+            try
+            {
+                result = await SynchronizeCourseCacheAsync(connection, allCourses, queryTypes);
+            }
+            finally
+            {
+                connection.Dispose();
+            }
             if (result)
             {
                 // 科目名またはユーザグループ名が変更されているので、科目一覧を更新する。
