@@ -28,12 +28,12 @@ namespace QuataTix.Logic.Services.Sessions
             {
                 // Each category header is ensured once, and its key is reused for every course in
                 // that category.
-                var userGroupResult = await EnsureLocalUserGroupAsync(connection, remoteCourseCategory.Header);
-                if (userGroupResult.Value) changes = true;
+                var subjectResult = await EnsureLocalSubjectAsync(connection, remoteCourseCategory.Header);
+                if (subjectResult.Value) changes = true;
                 foreach (var remoteCourse in remoteCourseCategory)
                 {
-                    var subjectResult = await EnsureLocalSubjectAsync(connection, remoteCourse.Header);
-                    if (subjectResult.Value) changes = true;
+                    var userGroupResult = await EnsureLocalUserGroupAsync(connection, remoteCourse.Header);
+                    if (userGroupResult.Value) changes = true;
 
                     // The course is linked through the keys returned for its subject and user
                     // group.
