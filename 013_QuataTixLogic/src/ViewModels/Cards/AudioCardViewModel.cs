@@ -105,7 +105,7 @@ namespace QuataTix.Logic.ViewModels.Cards
 				// A name from the asset description is trimmed, escaped for file names and cut to
 				// its first 20 characters. An empty or missing description falls back to the
 				// localized default name.
-				string cardName = _card.Content.AudioFile.Asset.Description?.Trim().EscapeInvalidFileNameChars();
+				string cardName = _card.Content?.AudioFile?.Asset.Description?.Trim().EscapeInvalidFileNameChars();
 				if (!string.IsNullOrEmpty(cardName))
 				{
 					if (cardName.Length > 20)
