@@ -91,7 +91,6 @@ namespace QuataTix.Logic.ViewModels.Cards
 						graphicStreamFile.Detach();
 						sceneryStreamFile.Detach();
 						cameraStreamFile.Detach();
-						await payout.CommitAsync();
 
 						finalContent = newMapContent;
 					}
