@@ -70,7 +70,7 @@ namespace QuataTix.Logic.ViewModels.Cards
 				// Any null along the snapshot chain falls through to the localised default name. A
 				// description longer than 20 characters is cut, so a 25-character name keeps its
 				// first 20.
-				var asset = _card.Content.SnapshotFile?.Asset?.Description?.Trim()?.EscapeInvalidFileNameChars();
+				var asset = _card.Content?.SnapshotFile?.Asset?.Description?.Trim()?.EscapeInvalidFileNameChars();
 				if (!string.IsNullOrEmpty(asset))
 					return asset.Length > 20 ? asset.Substring(0, 20) : asset;
 
@@ -97,7 +97,7 @@ namespace QuataTix.Logic.ViewModels.Cards
 		{
 			// Without this check an invalid card would try to resolve a null snapshot; callers get
 			// FileNotFoundException instead.
-			if (!this.IsValidContent)
+			if (!this.IsValidContent || Content?.SnapshotFile == null)
 				throw new System.IO.FileNotFoundException();
 			return await ResolveAssetFileAsync(Content.SnapshotFile, cancellationToken, downloadProgress);
 		}
