@@ -49,7 +49,13 @@ namespace QuataTix.Logic.ViewModels.CourseManagement
 
         protected override void SetItem(int index, UserAttendanceViewModel item)
         {
+            var oldItem = this[index];
             base.SetItem(index, item);
+            UserAttendanceViewModel mapped;
+            if (this._index.TryGetValue(oldItem.Id, out mapped) && ReferenceEquals(mapped, oldItem))
+            {
+                this._index.Remove(oldItem.Id);
+            }
             if (!this._index.ContainsKey(item.Id))
             {
                 this._index.Add(item.Id, item);
