@@ -603,6 +603,34 @@ namespace QuataTix.Logic.ViewModels.DataExchange {
         }
 
         async Task UnbindDocumentAsync() {
+            var documentView = ((IDocumentSourceViewModel) SourceViewModel)?.DocumentView;
+            if (documentView != null) {
+                documentView.CurrentChanging -= View_CurrentChanging;
+                documentView.CurrentChanged -= View_CurrentChanged;
+            }
+            if (SourceViewModel?.DocumentData != null) {
+                SourceViewModel.DocumentData.IsVisibleControl.ValueChanged -= HandleAutoDelayControlEvent;
+            }
+            if (SelectedCard != null) {
+                SelectedCard.IsPlayingChanged -= HandleAutoDelayControlEvent;
+            }
+            var syncState = ScreenSharingSyncState;
+            if (syncState != null) {
+                syncState.ReceiverStateChanged -= _screenSharingSyncState_ReceiverStateChanged;
+            }
+            _delayProcessTimer?.Stop();
+            _delayProcessTimer = null;
+            if (_screenSharingAuthorPresentationEndEventToken != null) {
+                _screenSharingAuthorPresentationEndEvent.Unsubscribe(_screenSharingAuthorPresentationEndEventToken);
+                _screenSharingAuthorPresentationEndEventToken = null;
+            }
+            if (_printTaskEventToken != null) {
+                _printTaskEvent.Unsubscribe(_printTaskEventToken);
+                _printTaskEventToken = null;
+            }
+            _printScenePeriod?.Dispose();
+            _printScenePeriod = null;
+
             await Task.WhenAll(
                 Awaitables.Using(() => IsVisibleControl.BeginUpdating()).Process(() => {
                     IsVisibleControl.Value = true;
@@ -704,7 +732,7 @@ namespace QuataTix.Logic.ViewModels.DataExchange {
             // HandleAutoDelayControlEvent.
             _delayProcessTimer = new DelayProcessTimer(TimeSpan.FromSeconds(5), AutoHideControl);
             
-            _screenSharingAuthorPresentationEndEvent.Subscribe(this.OnAuthorPresentationEnd);
+            _screenSharingAuthorPresentationEndEventToken = _screenSharingAuthorPresentationEndEvent.Subscribe(this.OnAuthorPresentationEnd);
             ScreenSharingSyncState.ReceiverStateChanged += _screenSharingSyncState_ReceiverStateChanged;
 
             _printScenePeriod = _printService.PushCallback(this);
