@@ -129,7 +129,7 @@ namespace QuataTix.Logic.ViewModels.DataExchange
             if (_courseSession != null && _submissionNumber != 0)
             {
                 // Seconds are dropped: a picked 14:35:48 is sent as 14:35:00.
-                var dateTime = new DateTimeOffset(Date.Year, Date.Month, Date.Day, Time.Hours, Time.Minutes, 0, TimeZoneInfo.Local.BaseUtcOffset);
+                var dateTime = new DateTimeOffset(new DateTime(Date.Year, Date.Month, Date.Day, Time.Hours, Time.Minutes, 0, DateTimeKind.Local));
 
                 // initial値と比較して変わらないなら更新しない
                 if (_initialDateTime != null
