@@ -225,18 +225,17 @@ namespace QuataTix.Logic.ViewModels.DataExchange {
 			OnOrderChanged();
 		}
 		protected sealed override void SetItem(int index, ISubmitDocumentViewModel item) {
-			ISubmitDocumentViewModel oldItem;
+			ISubmitDocumentViewModel oldItem = this[index];
 			// Setting the same instance again only forwards to the base setter, with no dispose
 			// and no order change.
-			if (this._dictionary.TryGetValue(item.PublisherId, out oldItem)) {
+			if (oldItem != null) {
 				if (oldItem == item) {
 					base.SetItem(index, item);
 					return;
 				}
 
-				item.OrderPropertyChanged -= OnOrderPropertyChanged;
-			} else {
-				oldItem = null;
+				oldItem.OrderPropertyChanged -= OnOrderPropertyChanged;
+				this._dictionary.Remove(oldItem.PublisherId);
 			}
 
 			base.SetItem(index, item);
