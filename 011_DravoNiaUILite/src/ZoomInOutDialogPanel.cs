@@ -302,7 +302,8 @@ namespace DravoNia.UI.Lite
                 // Removing the content root earlier would empty the panel in the middle of the
                 // zoom-out.
                 await _hiddenEvent.WaitAsync();
-                this.RemoveContentRoot();
+                if (!_transitionPanel.IsVisibleContent)
+                    this.RemoveContentRoot();
             }
         }
 
