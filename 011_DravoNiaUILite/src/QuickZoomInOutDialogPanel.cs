@@ -268,7 +268,8 @@ namespace DravoNia.UI.Lite
                 // real content.
                 await _hiddenEvent.WaitAsync();
 
-                RemoveContentRoot();
+                if (!_transitionPanel.IsVisibleContent)
+                    RemoveContentRoot();
             }
         }
 
