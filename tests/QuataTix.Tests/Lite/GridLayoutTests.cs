@@ -90,5 +90,16 @@ namespace QuataTix.Tests.Lite
             state.Zoom(-120);
             Assert.Equal(5, state.GridSize.ColumnCount);
         }
+
+        [Fact]
+        public void PanDuringTheRubberBandKeepsTheContentUnderTheFinger()
+        {
+            var state = Layout(30);
+            state.UpdateLayout(10.0, new Point(0, 0), new Point(500, 300)); // past MaxScale: rubber band
+            var before = state.LayoutTranslation;
+            state.UpdateLayout(1.0, new Point(0, 0), new Point(200, 100)); // a pan step captures again
+            Assert.Equal(before.X, state.LayoutTranslation.X, 6);
+            Assert.Equal(before.Y, state.LayoutTranslation.Y, 6);
+        }
     }
 }
