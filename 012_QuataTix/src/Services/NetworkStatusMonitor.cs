@@ -98,9 +98,8 @@ namespace QuataTix.Services
             var profiles = await NetworkInformation.FindConnectionProfilesAsync(filter).AsTask(cancellationToken);
             if (profiles.Count > 0)
             {
-                // Cellular (WWAN) profiles count as wireless here too, so a mobile-data link also
-                // reports IsWifiConnected true.
-                var isWiFi = profiles.Any(entry => entry.IsWlanConnectionProfile || entry.IsWwanConnectionProfile);
+                // Only a WLAN profile counts as Wi-Fi; a mobile-data (WWAN) link does not.
+                var isWiFi = profiles.Any(entry => entry.IsWlanConnectionProfile);
                 return new ConnectionStatus(true, isWiFi);
             }
             else
