@@ -180,9 +180,12 @@ namespace QuataTix.Services
 		{
 			if (_mediaCapture != null)
 			{
-				// StopRecordAsync also runs on the error path of PrepareMediaCaptureAsync, before
-				// any recording has started.
-				await _mediaCapture.StopRecordAsync();
+				// StopRecordAsync runs only when a recording has actually been started.
+				if (_isStartRecording)
+				{
+					_isStartRecording = false;
+					await _mediaCapture.StopRecordAsync();
+				}
 				_mediaCapture.Dispose();
 				_mediaCapture = null;
 			}
