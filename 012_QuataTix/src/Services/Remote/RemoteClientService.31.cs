@@ -85,9 +85,8 @@ namespace QuataTix.Services.Remote
         }
 
         /// <summary>
-        /// Returns the parsed layer, or null when the layer is missing or a 404 is raised as an
-        /// exception; unlike the generation query, an unsupported server is not caught here and
-        /// propagates.
+        /// Returns the parsed layer, or null when the layer is missing, a 404 is raised as an
+        /// exception or the server lacks attachment support.
         /// </summary>
         public async Task<IInkObjectDataSet> TryFastGetDocumentAttachmentLayerAsync(ISignedInUserCore user, long documentId, int page, DocumentAttachmentLayerType layerType, long generation, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress)
         {
@@ -129,6 +128,10 @@ namespace QuataTix.Services.Remote
                     // which is disposed with the response.
                     return await ParseDocumentAttachmentLayerAsync(response, cancellationToken);
                 }
+            }
+            catch (NotSupportedServerVersionApiException)
+            {
+                return null;
             }
             catch (OperationCanceledException)
             {
