@@ -163,9 +163,10 @@ namespace QuataTix.Services.Sessions
                     try
                     {
                         await _remoteClientService.UpdateScreenSharingAsync(_signedInUser, courseId, screenSharingId, data, cancellationToken);
-                        // The recorded share still exists, so it keeps its id and the running
-                        // keep-alive is left as it is.
-                        return;
+                        // The recorded share still exists, so it keeps its id and a running
+                        // keep-alive is left as it is; with none running, one is started.
+                        if (_screenSharingKeepAliveService != null) return;
+                        goto keepAlive;
                     }
                     catch (Exception ex)
                     {
@@ -203,6 +204,7 @@ namespace QuataTix.Services.Sessions
             }
 
             // 資料共有の KeepAlive をはじめる。
+            keepAlive:
             await RunKeepAliveScreenSharingAsync(courseId);
         }
 
