@@ -176,7 +176,10 @@ namespace QuataTix.Services.Sessions
             // 授業のメンバー情報を取得
 			if(!_courseData.IsCourseDetailsLoaded)
 			{
-				var courseDetails = await _userContext.GetCourseDetailsAsync(Course.RemoteCourseId, cancellationToken);
+				var course = Course;
+				var courseDetails = await _userContext.GetCourseDetailsAsync(course.RemoteCourseId, cancellationToken);
+				// A course switched or reset meanwhile has its own roster to load.
+				if(!ReferenceEquals(course, Course)) return;
 				_courseData.LoadCourseDetails(courseDetails);
 			}
 		}
@@ -185,7 +188,9 @@ namespace QuataTix.Services.Sessions
 		{
 			if(Course?.RemoteCourseId == 0) return;
 			// 授業のメンバー情報を取得
-			var courseDetails = await _userContext.GetCourseDetailsAsync(Course.RemoteCourseId, cancellationToken);
+			var course = Course;
+			var courseDetails = await _userContext.GetCourseDetailsAsync(course.RemoteCourseId, cancellationToken);
+			if(!ReferenceEquals(course, Course)) return;
 			_courseData.LoadCourseDetails(courseDetails);
 		}
 		#endregion
