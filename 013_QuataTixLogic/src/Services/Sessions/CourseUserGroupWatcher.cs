@@ -244,8 +244,12 @@ namespace QuataTix.Logic.Services.Sessions
 			if (Course.RemoteCourseId == 0)
 				return;
 
-			var result = await _userContext.GetCourseDetailsAsync(Course.RemoteCourseId, cancellationToken)
+			var course = Course;
+			var result = await _userContext.GetCourseDetailsAsync(course.RemoteCourseId, cancellationToken)
 				.ConfigureAwait(continueOnCapturedContext: false);
+
+			if (!ReferenceEquals(course, Course))
+				return;
 
 			_courseData.LoadCourseDetails(result);
 		}
