@@ -320,6 +320,26 @@ namespace QuataTix.Tests.App.Services
         }
 
         [Fact]
+        public async Task CardAssetsWithoutARowAreLinkedToTheRowMadeForThem()
+        {
+            var context = (QuataTix.Services.Sessions.UserContext)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(QuataTix.Services.Sessions.UserContext));
+            typeof(QuataTix.Services.Sessions.UserContext).GetField("_signedInUser", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(context, User);
+            var imported = new QuataTix.Models.Assets.Asset { LocalId = Guid.NewGuid(), Extension = "jpg" };
+            var fresh = new QuataTix.Models.Assets.Asset { Extension = "png" };
+            var card = QuataTix.Tests.App.ViewModels.Fake.Of<QuataTix.Models.Cards.ICard>(("get_Assets", _ => new[] { new QuataTix.Models.Assets.AssetFile(imported, 0, false), new QuataTix.Models.Assets.AssetFile(fresh, 0, false) }));
+            var importedId = imported.LocalId;
+
+            // an imported asset whose row is missing keeps its id (its files are named by it); a new one takes its row's id
+            var ensure = typeof(QuataTix.Services.Sessions.UserContext).GetMethod("EnsureLocalAssetsAsync", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            await WithConnectionAsync(async c => { await (Task)ensure.Invoke(context, new object[] { new[] { card }, c, CancellationToken.None }); return 0; });
+
+            Assert.Equal(importedId, imported.LocalId);
+            Assert.Equal("jpg", (await WithConnectionAsync(c => c.FindAsync<LocalAsset>(importedId))).Extension);
+            Assert.NotEqual(Guid.Empty, fresh.LocalId);
+            Assert.Equal("png", (await WithConnectionAsync(c => c.FindAsync<LocalAsset>(fresh.LocalId))).Extension);
+        }
+
+        [Fact]
         public async Task UserTransactionHoldsTheConnectionUntilDisposed()
         {
             var assetId = Guid.NewGuid();

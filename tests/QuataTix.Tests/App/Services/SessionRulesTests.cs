@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using DravoNia.UI;
@@ -7,10 +9,14 @@ using QuataTix.Models.Assets;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Documents;
 using QuataTix.Models.Local.Views;
+using QuataTix.Models.Remote;
+using QuataTix.Repositories;
+using QuataTix.Services.Remote;
 using QuataTix.Services.Map;
 using QuataTix.Services.Sessions;
 using QuataTix.Services.Sessions.Dispensers;
 using QuataTix.Tests.App.ViewModels;
+using QuataTix.Tests.Foundation;
 using Xunit;
 
 namespace QuataTix.Tests.App.Services
@@ -144,6 +150,60 @@ namespace QuataTix.Tests.App.Services
                 Key("DocumentAttachmentLayerSnapshotKey", 3L, 7L, 1, DocumentAttachmentLayerType.ExtensionLayer),
             };
             Assert.Equal(10, keys.Count);
+        }
+
+        [Fact]
+        public async Task RosterFetchedForAnEarlierCourseIsNotTakenByTheNextOne()
+        {
+            RemoteCourseDetails Roster(long memberId) => new RemoteCourseDetails("3-A",
+                new DravoNia.Foundation.OrderedDictionary<long, RemoteUser>(),
+                new DravoNia.Foundation.OrderedDictionary<long, RemoteUser> { { memberId, new RemoteUser(SignInId.Parse("s@school.example"), memberId, "S", "T", "ja", Role.Student) } },
+                false, "", 0, new RemoteMaterialBoxRoot(1, new List<RemoteMaterialBoxFolder>()), false, false);
+            var pending = new TaskCompletionSource<RemoteCourseDetails>();
+            var watcher = new CourseUserGroupWatcher(new KeyResources(), Fake.Of<IUserContext>(
+                ("GetCourseDetailsAsync", a => (long)a[0] == 40 ? pending.Task : Task.FromResult(Roster(2)))));
+
+            watcher.SetCourse(new LocalCourseView { RemoteCourseId = 40 });
+            var asking = watcher.IsCourseMemberAsync(1, CancellationToken.None);
+            watcher.SetCourse(new LocalCourseView { RemoteCourseId = 41 });
+            pending.SetResult(Roster(1));
+            await asking;
+
+            Assert.False(await watcher.IsCourseMemberAsync(1, CancellationToken.None));
+            Assert.True(await watcher.IsCourseMemberAsync(2, CancellationToken.None));
+        }
+
+        [Fact]
+        public async Task ScreenSharingEndsTheRecordedShareOnStartAndKeepsAnUpdatedOneAlive()
+        {
+            var calls = new List<string>();
+            void Call(string call) { lock (calls) calls.Add(call); }
+            bool Called(string call) { lock (calls) return calls.Contains(call); }
+            string recorded = "s1";
+            var context = (UserContext)RuntimeHelpers.GetUninitializedObject(typeof(UserContext));
+            void Set(string field, object value) => typeof(UserContext).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(context, value);
+            Set("_shareScreenSemaphore", new SemaphoreSlim(1, 1));
+            Set("_signedInUser", new PersonalSignedInUser(new SignedInToken(new ServerInformation(new Uri("https://school.example/")), "t", 12), "School",
+                new RemoteUser(SignInId.Parse("taro@school.example"), 7, "Taro", "Yamada", "ja", Role.Teacher), SecretText.FromClearText("pw"), 1, 2));
+            Set("_activityRepository", Fake.Of<IUserSessionActivityRepository>(
+                ("RestoreLastScreenSharingId", a => recorded),
+                ("SaveLastScreenSharingId", a => recorded = (string)a[2]),
+                ("ClearLastScreenSharingId", a => recorded = null)));
+            Set("_remoteClientService", Fake.Of<IRemoteClientService>(
+                ("StartScreenSharingAsync", a => { Call("start"); return Task.FromResult("s2"); }),
+                ("UpdateScreenSharingAsync", a => { Call("update " + a[2]); return Task.CompletedTask; }),
+                ("EndScreenSharingAsync", a => { Call("end " + a[2]); return Task.CompletedTask; }),
+                ("KeepAliveScreenSharingAsync", a => { Call("keep " + a[2]); return Task.CompletedTask; })));
+
+            // a share still recorded (its end failed, or from an earlier run) is updated and kept alive
+            await context.UpdateScreenSharingAsync(40, "d1", CancellationToken.None);
+            await Wait.Until(() => Called("keep s1"));
+
+            // a new share first ends the recorded one on the server
+            await context.StartScreenSharingAsync(40, "d2", CancellationToken.None);
+            await context.EndScreenSharingAsync(40, CancellationToken.None);
+            lock (calls) Assert.Equal(new[] { "end s1", "start" }, calls.FindAll(c => c == "end s1" || c == "start"));
+            Assert.True(Called("end s2"));
         }
     }
 }
