@@ -63,7 +63,7 @@ namespace QuataTix.Services.Sessions.Dispensers
                         // The render size comes from the requested preview size and the sketch's
                         // content size, and the layer is scaled to that same size.
                         var thumbnailSizeNumeric = ThumbnailSpecifications.GetThumbnailRenderSize(thumbnailSize, contentSize);
-                        var renderer = new DXImageRenderer(thumbnailSizeNumeric.Width, thumbnailSizeNumeric.Height);
+                        using var renderer = new DXImageRenderer(thumbnailSizeNumeric.Width, thumbnailSizeNumeric.Height);
 
                         var layerResources = renderer.TakeResources();
 
