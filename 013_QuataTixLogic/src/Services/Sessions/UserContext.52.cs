@@ -27,7 +27,7 @@ namespace QuataTix.Logic.Services.Sessions
             return await UserContext.RunDownloadAsync(async () =>
             {
                 using (var tempFile = await this.CreateUserTemporaryFileAsync(cancellationToken))
-                using (var responseInformation = await this._remoteClientService.TryDownloadDocumentAnnotationThumbnailAsync(this._signedInUser, document.Document.RemoteId, size, frameIndex, tempFile.Ref, cancellationToken, this.syncToken.Progress))
+                using (var responseInformation = await this._remoteClientService.TryDownloadDocumentAnnotationThumbnailAsync(this._signedInUser, document.Document.RemoteId, size, frameIndex, tempFile.Ref, cancellationToken, downloadProgress))
                 {
                     // A null response means no thumbnail exists; recording it with an empty
                     // extension, generation 0 and the true flag keeps the outcome in the database.
