@@ -109,9 +109,9 @@ namespace QuataTix.ViewModels.Cards
 		{
 			get
 			{
-				// Throws if Content or AudioFile is null; only the Description may be null. Titles
-				// are trimmed, made file-name safe and cut to 20 characters.
-				var title = (this._card.Content.AudioFile.Asset.Description)?.Trim()?.EscapeInvalidFileNameChars();
+				// Without content, audio file or description the default name is used. Titles are
+				// trimmed, made file-name safe and cut to 20 characters.
+				var title = (this._card.Content?.AudioFile?.Asset.Description)?.Trim()?.EscapeInvalidFileNameChars();
 				if (!string.IsNullOrEmpty(title))
 				{
 					if (title.Length > 20)
