@@ -99,7 +99,7 @@ namespace QuataTix.ViewModels.Cards
             {
                 // The description from the snapshot asset is trimmed, made file-name safe and cut
                 // to 20 characters; a 35-character description yields its first 20.
-                var s = _card.Content.SnapshotFile?.Asset?.Description?.Trim()?.EscapeInvalidFileNameChars();
+                var s = _card.Content?.SnapshotFile?.Asset?.Description?.Trim()?.EscapeInvalidFileNameChars();
                 if (!string.IsNullOrEmpty(s))
                 {
                     if (s.Length > 20) return s.Substring(0, 20);
