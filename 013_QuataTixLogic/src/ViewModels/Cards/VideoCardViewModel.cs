@@ -79,9 +79,8 @@ namespace QuataTix.Logic.ViewModels.Cards
 		{
 			get
 			{
-				// This does not null-check the content or the video file, unlike IsValidContent,
-				// so a card without a video throws here.
-				var name = _card.Content.VideoFile.Asset.Description?.Trim()?.EscapeInvalidFileNameChars();
+				// A card without a video file falls back to the default name.
+				var name = _card.Content.VideoFile?.Asset.Description?.Trim()?.EscapeInvalidFileNameChars();
 				if (!string.IsNullOrEmpty(name)) return name.Length > 20 ? name.Substring(0, 20) : name;
 				var title = CardContainer.ResourceLoader.GetString("Code_DefaultVideoCardName");
 				return GetCardNameFromTitle(title);
