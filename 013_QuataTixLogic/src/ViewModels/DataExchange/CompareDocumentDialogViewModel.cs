@@ -418,9 +418,9 @@ namespace QuataTix.Logic.ViewModels.DataExchange
                 if (beScreenSharing)
                 {
                     _networkStatusMonitor.EnsureOnline();
-                    // Flips sharing on through the same path as the toggle command. EnsureOnline
-                    // runs first, so it may stop the flip when offline.
-                    IsScreenSharing.Value = !IsScreenSharing.Value;
+                    // Turns sharing on, and leaves it on if it already is. EnsureOnline runs
+                    // first, so it may stop this when offline.
+                    IsScreenSharing.Value = true;
                 }
             });
         }
