@@ -196,14 +196,20 @@ namespace QuataTix.Logic.ViewModels.DataExchange
             // まだファイル情報バッチしか読み込んでいない状態でも、ビューソースにはできる。
             this._documentViewSource.Source = CardGroupViewModel.CreateCardGroupViewModelList(this._documentData[0]);
             // The flag is cleared before the server call. If MarkDocumentAsReadAsync fails or is
-            // cancelled, the item already shows as read locally, and OnDocumentSourceChanged is
-            // skipped for this call.
-            if (this.IsNewItem)
+            // cancelled, the item already shows as read locally, and OnDocumentSourceChanged still
+            // runs.
+            try
             {
-                this.IsNewItem = false;
-                await this._noteSession.MarkDocumentAsReadAsync(this._document.RemoteId, cancellationToken);
+                if (this.IsNewItem)
+                {
+                    this.IsNewItem = false;
+                    await this._noteSession.MarkDocumentAsReadAsync(this._document.RemoteId, cancellationToken);
+                }
             }
-            this.OnDocumentSourceChanged();
+            finally
+            {
+                this.OnDocumentSourceChanged();
+            }
         }
 
         /// <summary>
