@@ -67,10 +67,9 @@ namespace QuataTix.ViewModels.DataExchange
                 {
                     if (_serverClock == null) { return; }
                     var serverTime = _serverClock.ServerNow.ToLocalTime();
-                    // Builds 22:00 on the server's current local day with the standard offset,
-                    // ignoring daylight saving, matching how SetDateTime builds its value.
-                    SetDateTime(new DateTimeOffset(serverTime.Year, serverTime.Month, serverTime.Day, 22, 0, 0,
-                        TimeZoneInfo.Local.BaseUtcOffset));
+                    // Builds 22:00 local time on the server's current local day.
+                    var closingTime = new DateTime(serverTime.Year, serverTime.Month, serverTime.Day, 22, 0, 0);
+                    SetDateTime(new DateTimeOffset(closingTime, TimeZoneInfo.Local.GetUtcOffset(closingTime)));
                 });
         }
 
