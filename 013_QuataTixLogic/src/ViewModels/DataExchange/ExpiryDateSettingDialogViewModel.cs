@@ -51,7 +51,7 @@ namespace QuataTix.Logic.ViewModels.DataExchange
                 var now = _serverClock.ServerNow.ToLocalTime();
                 // Always 22:00 on the local date of server time, even if that hour has passed, so
                 // a press at 23:00 gives a time already in the past.
-                SetDateTime(new DateTimeOffset(now.Year, now.Month, now.Day, 22, 0, 0, TimeZoneInfo.Local.BaseUtcOffset));
+                SetDateTime(new DateTimeOffset(new DateTime(now.Year, now.Month, now.Day, 22, 0, 0, DateTimeKind.Local)));
             });
         }
 
