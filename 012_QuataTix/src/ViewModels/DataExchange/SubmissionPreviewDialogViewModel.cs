@@ -455,6 +455,7 @@ namespace QuataTix.ViewModels.DataExchange
 					if (_documents != null)
 					{
 						_documents.ExpiryDate = value;
+						_documents.IsReveal = IsReveal;
 					}
 					OnPropertyChanged("IsSubmissionClosed");
 					OnPropertyChanged("SubmissionExpiryDateStyleIndex");
