@@ -303,6 +303,10 @@ namespace QuataTix.Logic.ViewModels.DataExchange
 			{
 				if (this.SetProperty(ref this._serverNow, value))
 				{
+					if (this._documents != null)
+					{
+						this._documents.IsReveal = this.IsReveal;
+					}
 					this.OnPropertyChanged("IsSubmissionClosed");
 					this.OnPropertyChanged("SubmissionExpiryDateStyleIndex");
 					this.OnPropertyChanged("SubmissionTimeLeftText");
@@ -323,6 +327,7 @@ namespace QuataTix.Logic.ViewModels.DataExchange
 					if (this._documents != null)
 					{
 						this._documents.ExpiryDate = value;
+						this._documents.IsReveal = this.IsReveal;
 					}
 					this.OnPropertyChanged("IsSubmissionClosed");
 					this.OnPropertyChanged("SubmissionExpiryDateStyleIndex");
