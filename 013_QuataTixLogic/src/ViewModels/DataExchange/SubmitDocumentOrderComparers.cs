@@ -18,17 +18,18 @@ namespace QuataTix.Logic.ViewModels.DataExchange {
                     }
                 }
 
-                // Documents with a timestamp come before those without. When both lack one,
-                // in-submission documents go before the rest.
+                // Documents with a timestamp come before those without. When both lack one or
+                // their times are equal, in-submission documents go before the rest.
                 if (x.DocumentTimestamp.HasValue) {
                     if (y.DocumentTimestamp.HasValue) {
-                        return DateTimeOffset.Compare(x.DocumentTimestamp.Value, y.DocumentTimestamp.Value);
+                        var compareTimeResult = DateTimeOffset.Compare(x.DocumentTimestamp.Value, y.DocumentTimestamp.Value);
+                        if (compareTimeResult != 0) {
+                            return compareTimeResult;
+                        }
+                    } else {
+                        return -1;
                     }
-                }
-                if (x.DocumentTimestamp.HasValue) {
-                    return -1;
-                }
-                if (y.DocumentTimestamp.HasValue) {
+                } else if (y.DocumentTimestamp.HasValue) {
                     return 1;
                 }
 
@@ -51,13 +52,14 @@ namespace QuataTix.Logic.ViewModels.DataExchange {
             public int Compare(ISubmitDocumentViewModel x, ISubmitDocumentViewModel y) {
                 if (x.DocumentTimestamp.HasValue) {
                     if (y.DocumentTimestamp.HasValue) {
-                        return DateTimeOffset.Compare(x.DocumentTimestamp.Value, y.DocumentTimestamp.Value);
+                        var compareTimeResult = DateTimeOffset.Compare(x.DocumentTimestamp.Value, y.DocumentTimestamp.Value);
+                        if (compareTimeResult != 0) {
+                            return compareTimeResult;
+                        }
+                    } else {
+                        return -1;
                     }
-                }
-                if (x.DocumentTimestamp.HasValue) {
-                    return -1;
-                }
-                if (y.DocumentTimestamp.HasValue) {
+                } else if (y.DocumentTimestamp.HasValue) {
                     return 1;
                 }
 
@@ -92,13 +94,14 @@ namespace QuataTix.Logic.ViewModels.DataExchange {
                     if (y.DocumentTimestamp.HasValue) {
                         // Only the timestamp comparison is inverted. Untimestamped documents still
                         // sort last, and the role and sign-in tie-breaks stay ascending.
-                        return DateTimeOffset.Compare(x.DocumentTimestamp.Value, y.DocumentTimestamp.Value) * -1;
+                        var compareTimeResult = DateTimeOffset.Compare(x.DocumentTimestamp.Value, y.DocumentTimestamp.Value) * -1;
+                        if (compareTimeResult != 0) {
+                            return compareTimeResult;
+                        }
+                    } else {
+                        return -1;
                     }
-                }
-                if (x.DocumentTimestamp.HasValue) {
-                    return -1;
-                }
-                if (y.DocumentTimestamp.HasValue) {
+                } else if (y.DocumentTimestamp.HasValue) {
                     return 1;
                 }
 
