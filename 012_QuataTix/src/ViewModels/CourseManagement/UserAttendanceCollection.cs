@@ -77,9 +77,14 @@ namespace QuataTix.ViewModels.CourseManagement
         /// <param name="item">設定するアイテム</param>
         protected override void SetItem(int index, UserAttendanceViewModel item)
         {
-            // The item being replaced is left in the index under its own Id unless the new item
-            // has the same Id.
+            // The replaced item leaves the index unless the index already points elsewhere.
+            var replacedItem = this[index];
             base.SetItem(index, item);
+            UserAttendanceViewModel mapped;
+            if (_index.TryGetValue(replacedItem.Id, out mapped) && ReferenceEquals(mapped, replacedItem))
+            {
+                _index.Remove(replacedItem.Id);
+            }
 
             if (!_index.ContainsKey(item.Id))
             {
