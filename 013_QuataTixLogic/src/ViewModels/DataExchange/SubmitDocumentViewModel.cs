@@ -402,7 +402,14 @@ namespace QuataTix.Logic.ViewModels.DataExchange
 			// The full page set is loaded before the first-page source is closed and replaced. A
 			// cancelled or failed load leaves the first-page source in place, so the item keeps
 			// showing its thumbnail.
-			var nextDocumentSource = await ((FirstPageSubmitDocumentSource)_documentSource).LoadFullsetAsync(_clipViewModelFactory, _isScreenSharing, _operationReporter, _syncState, cancellationToken, downloadProgress);
+			var firstPageSource = (FirstPageSubmitDocumentSource)_documentSource;
+			var nextDocumentSource = await firstPageSource.LoadFullsetAsync(_clipViewModelFactory, _isScreenSharing, _operationReporter, _syncState, cancellationToken, downloadProgress);
+			// A newer document that replaced the source meanwhile stays; the stale full set is closed.
+			if (!ReferenceEquals(_documentSource, firstPageSource))
+			{
+				nextDocumentSource.Close();
+				return;
+			}
 			_documentSource.Close();
 			_documentSource = nextDocumentSource;
 			OnDocumentSourceChanged();
