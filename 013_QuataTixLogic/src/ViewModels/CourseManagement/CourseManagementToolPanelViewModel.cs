@@ -204,6 +204,8 @@ namespace QuataTix.Logic.ViewModels.CourseManagement
                 this._courseSession.ScreenLockChanged -= this._courseSession_ScreenLockChanged;
                 this._courseSession.TunnelEnableChanged -= this._courseSession_TunnelEnableChanged;
                 this._courseSession = null;
+                this.IsScreenLocked = false;
+                this.IsTunnelEnabled = false;
                 throw;
             }
         }
