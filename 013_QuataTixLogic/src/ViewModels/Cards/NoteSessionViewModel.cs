@@ -147,12 +147,26 @@ namespace QuataTix.Logic.ViewModels.Cards {
 				this.Session.OpenSubmissionsChanged += this.OnOpenSubmissionsChanged;
 
 				//提出待機の情報を受け取る
-				var info = await this.Session.GetOpenSubmissionInfoAsync(cancellationToken);
-				this.SubmissionMessage = info.SubmissionMessage;
-				this.OpenSubmissionCount = info.OpenCount;
-				this.OpenUnsubmittedCount = info.UnsubmittedCount;
-				this.HasSubmissionCompletionCheckMark = info.HasCompletionCheckMark;
-				this.SetSubmissionTimeLeft(info.TimeLeft, info.HasCompletionCheckMark);
+				try
+				{
+					var info = await this.Session.GetOpenSubmissionInfoAsync(cancellationToken);
+					this.SubmissionMessage = info.SubmissionMessage;
+					this.OpenSubmissionCount = info.OpenCount;
+					this.OpenUnsubmittedCount = info.UnsubmittedCount;
+					this.HasSubmissionCompletionCheckMark = info.HasCompletionCheckMark;
+					this.SetSubmissionTimeLeft(info.TimeLeft, info.HasCompletionCheckMark);
+				}
+				catch
+				{
+					this.Session.ShareWillComming -= this.OnShareWillComming;
+					this.Session.DistributeWillComming -= this.OnDistributeWillComming;
+					this.Session.ShareNotified -= this.OnShareNotified;
+					this.Session.ReplyNotified -= this.OnReplyNotified;
+					this.Session.DistributeNotified -= this.OnDistributeNotified;
+					this.Session.SubmitNotified -= this.OnSubmitNotified;
+					this.Session.OpenSubmissionsChanged -= this.OnOpenSubmissionsChanged;
+					throw;
+				}
 
 				//ロード完了
 				this._isSessionLoaded = true;
