@@ -67,12 +67,11 @@ namespace QuataTix.Logic.ViewModels.Cards
 							viewmodel.SuspendViewportAdjusting = received;
 							viewmodel.EntranceTransition = received ? CardEntranceTransition.Slide : CardEntranceTransition.Fade;
 							viewmodel.EntranceSpot = entranceSpot;
-							this.Data.AddToIndex(viewmodel);
 						}
 					}
-					// Cards are added to the data only after every series has been prepared, so a
-					// cancellation or failure partway through adds none of them, though the index
-					// may already hold some.
+					// Cards are indexed and added to the data only after every series has been
+					// prepared, so a cancellation or failure partway through leaves both untouched.
+					foreach (var result in results) this.Data.AddToIndex(result);
 					foreach (var result in results) this.Data.Add(result);
 				}
 				finally
