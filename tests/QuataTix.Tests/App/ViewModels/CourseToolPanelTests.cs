@@ -71,5 +71,22 @@ namespace QuataTix.Tests.App.ViewModels
             Assert.True(panel.IsScreenLocked);
             Assert.Equal("offline", Assert.Single(errors.Handled).Message);
         }
+
+        [Fact]
+        public async Task AFailedSubscribeLeavesTheScreenUnlocked()
+        {
+            var panel = new CourseManagementToolPanelViewModel(new EventAggregator(), new SafeCommandFactory(new RecordingService()), new KeyResources(), new BooleanViewModel());
+            var locks = new List<bool>();
+            panel.ScreenLockChanged += (s, e) => locks.Add(e.IsLocked);
+            var course = Fake.Of<ICourseSession>(
+                ("TryGetScreenLockStateAsync", _ => Task.FromResult<bool?>(true)),
+                ("TryGetTunnelEnableAsync", _ => Task.FromException<bool?>(new InvalidOperationException("offline"))));
+
+            await Assert.ThrowsAsync<InvalidOperationException>(() => panel.SubscribeAsync(course, CancellationToken.None));
+
+            Assert.False(panel.InCourse);
+            Assert.False(panel.IsScreenLocked);
+            Assert.Equal(new[] { true, false }, locks);
+        }
     }
 }

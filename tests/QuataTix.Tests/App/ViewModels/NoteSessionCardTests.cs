@@ -121,5 +121,33 @@ namespace QuataTix.Tests.App.ViewModels
             Assert.Single(Assert.Single(saves.Done).Cards);
             Assert.False(viewModel.Workspace.IsDirty);
         }
+
+        [Fact]
+        public async Task ALoadRetriedAfterTheSubmissionInfoFailedListensToTheSessionOnce()
+        {
+            var listeners = 0;
+            var failures = 1;
+            var course = Fake.Of<ICourseSession>(
+                ("get_Course", _ => new LocalCourseView { LocalCourseId = Guid.NewGuid(), RemoteCourseId = 40, SubjectName = "Math" }),
+                ("get_SignedInUser", _ => User),
+                ("add_OpenSubmissionsChanged", _ => { listeners++; return null; }),
+                ("remove_OpenSubmissionsChanged", _ => { listeners--; return null; }),
+                ("GetOpenSubmissionInfoAsync", _ => failures-- > 0
+                    ? Task.FromException<OpenSubmissionInfo>(new InvalidOperationException("offline"))
+                    : Task.FromResult(OpenSubmissionInfo.AllClosed)));
+            var resolvers = Fake.Of<IResourceResolverProvider>(("GetResourceResolver", _ => Fake.Of<IResourceResolver>(("get_SignedInUser", _ => User))));
+            var clips = new CardClipViewModelFactory(new EventAggregator(), new KeyResources(), Fake.Of<IMessageDialogService>(),
+                Fake.Of<IExceptionHandlingService>(), resolvers, Fake.Of<IViewSwitch>());
+            var viewModel = new NoteSessionViewModel(new KeyResources(), new EventAggregator(), Fake.Of<IExceptionHandlingService>(),
+                Fake.Of<IWindowInformationService>(), Fake.Of<INetworkStatusMonitor>(), clips,
+                new NoteSession(Fake.Of<IUserContext>(), course, Note, new CardClip()), new BooleanViewModel());
+
+            await Assert.ThrowsAsync<InvalidOperationException>(() => viewModel.LoadClipAsync(CancellationToken.None, new Progress<AmountOfData>()));
+            Assert.Equal(0, listeners);
+            await viewModel.LoadClipAsync(CancellationToken.None, new Progress<AmountOfData>());
+            Assert.True(viewModel.IsSessionLoaded);
+            Assert.Equal(1, listeners);
+            await viewModel.SuspendDirtyHandlerAsync();
+        }
     }
 }
