@@ -50,7 +50,7 @@ namespace QuataTix.Logic.ViewModels.ScreenSharing.Candidate
         /// </summary>
         public void Next(string message, double endPercentage)
         {
-            _target.Report(new ProgressMessage(_currentMessage, endPercentage));
+            _target.Report(new ProgressMessage(_currentMessage, _currentEndPercentage));
             _currentMessage = message;
 
             _currentBeginPercentage = _currentEndPercentage;
