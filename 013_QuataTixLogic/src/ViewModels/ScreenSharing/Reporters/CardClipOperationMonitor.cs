@@ -106,6 +106,7 @@ namespace QuataTix.Logic.ViewModels.ScreenSharing.Reporters
             _currentItem.ScreenSizeChanged -= _currentItem_ScreenSizeChanged;
             _currentItem.Seeked -= _currentItem_JumpOnPlay;
             _currentItem.PreviewSourceLoadingCompleted -= _currentItem_PreviewSourceLoadingCompleted;
+            _currentItem = null;
         }
 
         private void SubscribeItemEventsAt(int position)
