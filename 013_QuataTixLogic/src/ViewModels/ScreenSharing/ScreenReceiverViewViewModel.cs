@@ -228,6 +228,7 @@ namespace QuataTix.Logic.ViewModels.ScreenSharing
 
         public async Task UnsubscribeAsync()
         {
+            await HideAsync();
             // Handlers are detached before disposal so a late readiness change cannot queue a
             // report after teardown.
             if (_fullscreenReceiverViewViewModel != null)
