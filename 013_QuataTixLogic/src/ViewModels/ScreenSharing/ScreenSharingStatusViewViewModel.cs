@@ -330,6 +330,8 @@ namespace QuataTix.Logic.ViewModels.ScreenSharing
                     return;
                 }
 
+                var user = courseSession.SignedInUser.PersonalUser;
+
                 var currentStatus = await courseSession.ListUserStatusAsync(true, cancellationToken);
                 cancellationToken.ThrowIfCancellationRequested();
 
@@ -349,6 +351,11 @@ namespace QuataTix.Logic.ViewModels.ScreenSharing
 
                     foreach (var status in currentStatus)
                     {
+                        // As in SetupAsync, the signed-in user is never counted.
+                        if (user.Id == status.Id)
+                        {
+                            continue;
+                        }
                         ScreenSharingClientStatusViewModel userEntry;
                         if (!members.TryGetValue(status.Id, out userEntry))
                         {
