@@ -287,10 +287,10 @@ namespace QuataTix.Logic.ViewModels.SelectNote {
         }
 
         protected override async Task OnAbortDialogAsync() {
-            // The join-group dialog is not aborted here.
             await _queryTextDialogViewModel.AbortDialogAsync();
             await _selectCourseDialogViewModel.AbortDialogAsync();
             await _addCourseDialogViewModel.AbortDialogAsync();
+            await _joinUserGroupDialogViewModel.AbortDialogAsync();
         }
 
         public Task<DialogResult<Guid>> ShowDialogWithCoursesAsync(IUserSession userSession) {
