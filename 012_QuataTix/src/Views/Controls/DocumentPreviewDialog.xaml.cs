@@ -92,6 +92,14 @@ namespace QuataTix.Views.Controls
             var activeWindow = Window.Current.CoreWindow;
 
             activeWindow.KeyDown += CoreWindow_KeyDown;
+            this.Unloaded += DocumentPreviewDialog_Unloaded;
+        }
+
+        private void DocumentPreviewDialog_Unloaded(object sender, RoutedEventArgs e)
+        {
+            this.Unloaded -= DocumentPreviewDialog_Unloaded;
+            Window.Current.CoreWindow.KeyDown -= CoreWindow_KeyDown;
+            _isLoaded = false;
         }
 
         private IDocumentPreviewDialogViewModel ViewModel
