@@ -5,16 +5,25 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
+using DravoNia.Foundation;
 using DravoNia.UI;
 using Prism.Events;
 using QuataTix.Exceptions;
 using QuataTix.Models;
+using QuataTix.Models.Cards;
+using QuataTix.Models.Cards.Contents;
+using QuataTix.Models.Documents;
+using QuataTix.Models.Publishes;
 using QuataTix.Models.Remote;
 using QuataTix.Services;
 using QuataTix.Services.Remote;
 using QuataTix.Tests.App.ViewModels;
 using QuataTix.Tests.UI;
+using QuataTix.ViewModels.Cards;
 using QuataTix.ViewModels.ScreenSharing;
+using QuataTix.ViewModels.ScreenSharing.Candidate;
+using QuataTix.ViewModels.ScreenSharing.Reporters;
+using Windows.UI.Xaml.Data;
 using Xunit;
 
 namespace QuataTix.Tests.App
@@ -129,6 +138,47 @@ namespace QuataTix.Tests.App
             sync.SetClientReadyState(false);
             status.DoNotWaitCommand.Execute(null);
             Assert.False(status.SyncState.IsSyncWaiting);
+        }
+
+        // A presenter's document page is reported while it is shown; once the position moves off every card, a change
+        // of the class's waiting state reports nothing, not the page that was left.
+        [Fact]
+        public void DocumentPageIsNoLongerReportedAfterThePositionLeavesTheCards()
+        {
+            var card = new TitleCard { Content = new ColorContent(new Windows.Foundation.Size(160, 90)), DocumentPageTag = new DocumentPageTag(41, 2, 7, null) };
+            var page = new TitleCardViewModel(card, Fake.Of<ICardContainer>(
+                ("get_DirtyState", _ => new DirtyState()), ("get_ResourceLoader", _ => new KeyResources()), ("get_IsVisibleControl", _ => new BooleanViewModel())));
+            var position = 0;
+            EventHandler<object> currentChanged = null;
+            var clip = Fake.Of<ICollectionView>(("get_Count", _ => 1), ("get_Item", _ => page), ("get_CurrentPosition", _ => position),
+                ("add_CurrentChanged", a => { currentChanged = (EventHandler<object>)a[0]; return null; }));
+            var reported = new List<int>();
+            var sync = new ScreenSharingSyncState();
+            var monitor = new DocumentOperationMonitor(clip, sync, Fake.Of<IFullscreenDocumentOperationReporter>(
+                ("ReportCurrentPage", a => { reported.Add(((IDocumentPageTag)a[0]).Page); return null; })));
+            Assert.Equal(new[] { 2 }, reported);
+
+            position = -1;
+            currentChanged(clip, null);
+            sync.SetClientReadyState(false);
+            Assert.Equal(new[] { 2 }, reported);
+        }
+
+        // A clip's download moves one bar through its steps: a step's byte reports fill the share from the step before up to
+        // its own end, and the next step starts where that one ended, so the bar never moves back.
+        [Fact]
+        public void DownloadProgressMovesOnlyForwardFromStepToStep()
+        {
+            var reported = new List<double>();
+            var progress = new CompositeDownloadProgress(Fake.Of<IProgress<ProgressMessage>>(
+                ("Report", a => { reported.Add(((ProgressMessage)a[0]).Percentage); return null; })), "Start!");
+            progress.Next("small thumbnail", 10);
+            progress.Report(new AmountOfDataTransferred(Guid.NewGuid(), 100, 50));
+            progress.Next("asset", 60);
+            progress.Report(new AmountOfDataTransferred(Guid.NewGuid(), 100, 0));
+            progress.Report(new AmountOfDataTransferred(Guid.NewGuid(), 100, 50));
+            progress.Finish("Completed!");
+            Assert.Equal(new[] { 0.0, 5, 10, 10, 35, 100 }, reported);
         }
     }
 }
