@@ -12,7 +12,7 @@ namespace QuataTix.Logic.Models.Publishes
     {
         private readonly IProgress<ProgressMessage> _target;
         private readonly int _reservedCount;
-        private int _currentIndex;
+        private int _currentIndex = -1;
         private string _currentMessage;
 
         public CompositeUploadProgress(IProgress<ProgressMessage> target, int reservedCount)
@@ -34,8 +34,8 @@ namespace QuataTix.Logic.Models.Publishes
 
         public void Report(IUploadProgressInfo value)
         {
-            // Worked example: reservedCount 4 after one Next, item at 50%: 1 * 100 / 4 + 50 / 4 =
-            // 25 + 12.5 = 37.5.
+            // Worked example: reservedCount 4 after two Next calls, item at 50%: 1 * 100 / 4 +
+            // 50 / 4 = 25 + 12.5 = 37.5.
             var reservedIndexPercentage = this._currentIndex * 100.0 / this._reservedCount;
             var reservedItemPercentage = value.TotalProgressPercentage / this._reservedCount;
 
