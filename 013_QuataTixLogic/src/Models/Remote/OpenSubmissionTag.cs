@@ -45,10 +45,10 @@ namespace QuataTix.Logic.Models.Remote
         }
 
         /// <summary>
-        /// A submission with no expiry is never open. It is open only while ServerNow is strictly
-        /// before the expiry.
+        /// A submission with no expiry is always open. Otherwise it is open only while ServerNow is
+        /// strictly before the expiry.
         /// </summary>
-        public bool IsOpened => this.ExpiryDate == null ? false : this.ServerNow < this.ExpiryDate.Value;
+        public bool IsOpened => this.ExpiryDate == null ? true : this.ServerNow < this.ExpiryDate.Value;
 
         public TimeSpan TimeLeft
         {
