@@ -386,7 +386,7 @@ namespace QuataTix.Logic.Repositories
 
 			// The folder is chosen from the file's own type, unlike the temporary variant, which
 			// takes the extension as a parameter.
-			var savedFolder = await this.GetServerLocalFolderAsync(Path.Combine("assets", asset.Remote.Id.ToString(), LocalDataRepository.GetThumbnailFolderName(file.FileType)), cancellationToken);
+			var savedFolder = await this.GetServerLocalFolderAsync(Path.Combine("assets", asset.Remote.Id.HasValue ? asset.Remote.Id.ToString() : asset.Local.Id.ToString(), LocalDataRepository.GetThumbnailFolderName(file.FileType)), cancellationToken);
 			if (savedFolder == null)
 				return null;
 
