@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using QuataTix.Exceptions;
+using QuataTix.Models.Cards.Contents;
+using QuataTix.Models.Publishes;
 using QuataTix.Models.Remote;
 using Xunit;
 
@@ -162,6 +165,45 @@ namespace QuataTix.Tests.App.Models
             Assert.False(user.IsPersonalized);
             Assert.False(Assert.Throws<SignedOutException>(() => user.GetGenericToken()).FromImpersonation);
             Assert.Throws<SignedOutException>(() => user.Impersonate("School", new SignedInToken(Server, "p3", 12), User("taro@other.example"), teacherPassword, 3, 4));
+        }
+
+        [Fact]
+        public void SubmissionTagWithoutExpiryStaysOpen()
+        {
+            var now = new DateTimeOffset(2024, 4, 1, 10, 0, 0, TimeSpan.Zero);
+            var open = new OpenSubmissionTag(1, "open", null, false, now);
+            var closed = new OpenSubmissionTag(2, "closed", now.AddMinutes(-1), false, now);
+            Assert.True(open.IsOpened);
+            Assert.False(closed.IsOpened);
+            Assert.True(open.CompareTo(closed) < 0);
+        }
+
+        [Fact]
+        public void EqualMapLayoutsHashAlike()
+        {
+            MapLayout Layout() => new MapLayout(new MapRegion(new MapLocation(35, 139), new MapLocation(1, 1)), default(MapMode),
+                new List<MapAnnotation> { new MapAnnotation { Location = new MapLocation(35, 139), Title = "Station" } });
+            Assert.Equal(Layout(), Layout());
+            Assert.Single(new HashSet<MapLayout> { Layout(), Layout() });
+        }
+
+        sealed class Reports : IProgress<ProgressMessage>
+        {
+            public readonly List<double> Values = new List<double>();
+            public void Report(ProgressMessage value) => Values.Add(value.Percentage);
+        }
+
+        [Fact]
+        public void CompositeUploadProgressStartsEachSlotAtItsShare()
+        {
+            var reports = new Reports();
+            var progress = new CompositeUploadProgress(reports, 2);
+            progress.Next("first");
+            progress.Detail("first");
+            progress.Report(new UploadProgressInfo(1, 0, 50));
+            progress.Next("second");
+            progress.Detail("second");
+            Assert.Equal(new[] { 0.0, 25.0, 50.0 }, reports.Values);
         }
     }
 }
