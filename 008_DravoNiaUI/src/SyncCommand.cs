@@ -114,6 +114,11 @@ namespace DravoNia.UI
 
         bool ICommand.CanExecute(object parameter)
         {
+            if (parameter == null && default(TParameter) != null)
+            {
+                return false;
+            }
+
             return CanExecute((TParameter)parameter);
         }
 
