@@ -127,8 +127,13 @@ namespace DravoNia.UI
 
         bool ICommand.CanExecute(object parameter)
         {
-            // The cast throws if the parameter is not a TParameter; a null parameter passes only
-            // when TParameter is a reference or nullable type.
+            // The cast throws if the parameter is not a TParameter; a null parameter for a
+            // value type, such as before a binding resolves, cannot execute.
+            if (parameter == null && default(TParameter) != null)
+            {
+                return false;
+            }
+
             return CanExecute((TParameter)parameter);
         }
         #endregion
