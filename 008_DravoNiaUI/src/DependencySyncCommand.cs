@@ -158,6 +158,11 @@ namespace DravoNia.UI
 
         public override bool CanExecute(object parameter)
         {
+            if (parameter == null && default(TParameter) != null)
+            {
+                return false;
+            }
+
             return CanExecute((TParameter)parameter);
         }
 
@@ -194,6 +199,11 @@ namespace DravoNia.UI
 
         public override bool CanExecute(object parameter)
         {
+            if (parameter == null && default(TParameter) != null)
+            {
+                return false;
+            }
+
             return CanExecute((TParameter)parameter);
         }
 
