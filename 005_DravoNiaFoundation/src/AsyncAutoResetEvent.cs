@@ -49,8 +49,10 @@ namespace DravoNia.Foundation
                 // waiter nobody awaits.
                 if (await Task.WhenAny(waitTask, cancel.Task) != waitTask)
                 {
+                    // A Set that has already dequeued this waiter counts as a successful wait.
                     lock (this._waits)
-                        this._waits.RemoveAll(entry => entry.Task == waitTask);
+                        if (this._waits.RemoveAll(entry => entry.Task == waitTask) == 0)
+                            return;
                     cancellationToken.ThrowIfCancellationRequested();
                 }
             }
