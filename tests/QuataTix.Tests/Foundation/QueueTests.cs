@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using DravoNia.Foundation;
@@ -111,6 +112,20 @@ namespace QuataTix.Tests.Foundation
             using var abort = new ManualResetEvent(true);
             Assert.Null(q.Dequeue(abort, None));
             Assert.Null(q.Peek(abort, None));
+        }
+
+        [Fact]
+        public async Task WaitableQueueOneItemWakesOneOfTwoBlockedConsumers()
+        {
+            using var q = new WaitableQueue<string>();
+            var first = Task.Run(() => q.Dequeue(None));
+            var second = Task.Run(() => q.Dequeue(None));
+            await Task.Delay(100); // both consumers block on the event
+            q.Enqueue("a");
+            await Task.Delay(100);
+            q.Enqueue("b");
+            var items = await Task.WhenAll(first, second).WaitAsync(Wait.Long);
+            Assert.Equal(new[] { "a", "b" }, items.OrderBy(item => item));
         }
     }
 }

@@ -101,6 +101,16 @@ namespace QuataTix.Tests.Foundation
         }
 
         [Fact]
+        public async Task TimerJobGoesOnAfterACancellationOfTheProcessOwn()
+        {
+            var calls = 0;
+            var job = new TimerJob(ct => ++calls == 1 ? throw new OperationCanceledException() : Task.CompletedTask, TimeSpan.FromMilliseconds(1));
+            await job.StartAsync();
+            await Wait.Until(() => Volatile.Read(ref calls) >= 2);
+            await job.StopAsync().WaitAsync(Wait.Long);
+        }
+
+        [Fact]
         public async Task AgentRunsOrdersInTurnAndReportsFailures()
         {
             var done = new List<int>();
@@ -185,5 +195,16 @@ namespace QuataTix.Tests.Foundation
             Assert.Equal("boom", state.LoadError);
             Assert.Same(failure, Assert.Single(errors));
         });
+
+        [Fact]
+        public async Task LoaderReportsACancellationOfTheLoadOwnAsFailure()
+        {
+            var state = new LoadingState();
+            var errors = new List<Exception>();
+            var loader = new AsyncLoader(ct => Task.FromCanceled(new CancellationToken(true)), null, errors.Add, state); // an inner timeout, not the session
+            loader.Load();
+            await Wait.Until(() => state.IsFailed);
+            Assert.IsAssignableFrom<OperationCanceledException>(Assert.Single(errors));
+        }
     }
 }

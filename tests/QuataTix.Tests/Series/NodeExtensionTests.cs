@@ -105,6 +105,17 @@ namespace QuataTix.Tests.Series
         }
 
         [Fact]
+        public void ConnectFromFoldedNodeRefusesANodeOfItsOwnGroup()
+        {
+            var n = Nodes("AB");
+            Link(n[0], n[1], true);
+            n[0].FoldGroup();
+            Assert.False(n[0].TryConnectTo(n[1], ConnectingOption.AsDifferentGroup));
+            Assert.Null(n[1].Connector);
+            Assert.Same(n[0], n[1].GetSocketSource());
+        }
+
+        [Fact]
         public void ConnectMovesDestinationFromItsOldParent()
         {
             var n = Nodes("ABCX");

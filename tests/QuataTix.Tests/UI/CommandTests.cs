@@ -71,6 +71,13 @@ namespace QuataTix.Tests.UI
         }
 
         [Fact]
+        public void ValueTypeCommandCannotExecuteBeforeItsParameterIsBound()
+        {
+            ICommand command = new SafeCommandFactory(_service).FromSyncHandler<int>(_processState, value => { });
+            Assert.False(command.CanExecute(null));
+        }
+
+        [Fact]
         public async Task CanExecuteFollowsProcessState()
         {
             var factory = new SafeCommandFactory(_service);
