@@ -236,22 +236,19 @@ namespace QuataTix.ViewModels.ScreenSharing
 
         protected override void SetItem(Int32 index, ISubmitDocumentViewModel item)
         {
-            ISubmitDocumentViewModel newItem;
+            ISubmitDocumentViewModel newItem = this[index];
             // When the same instance is assigned again, only the base set runs: there is no
-            // rehook, no dispose and no order change. An existing different tile for that
-            // publisher is replaced and then disposed.
-            if (this._dictionary.TryGetValue(item.PublisherId, out newItem))
+            // rehook, no dispose and no order change. The different tile at that index is
+            // replaced and then disposed.
+            if (newItem != null)
             {
                 if (Object.ReferenceEquals(newItem, item))
                 {
                     base.SetItem(index, item);
                     return;
                 }
-                item.OrderPropertyChanged -= this.OnOrderPropertyChanged;
-            }
-            else
-            {
-                newItem = null;
+                newItem.OrderPropertyChanged -= this.OnOrderPropertyChanged;
+                this._dictionary.Remove(newItem.PublisherId);
             }
 
             base.SetItem(index, item);
