@@ -62,13 +62,13 @@ namespace QuataTix.UI.Converters
             {
                 return false;
             }
-            // When a change is required and there is an initial text, only difference from it
-            // decides, and the remote file name check is skipped.
-            if (!string.IsNullOrEmpty(initialText) && shouldChanged)
+            // When a change is required and there is an initial text, the name must differ from
+            // it; the remote file name check still applies afterwards.
+            if (!string.IsNullOrEmpty(initialText) && shouldChanged && name == initialText)
             {
-                return name != initialText;
+                return false;
             }
-            // The remote file name rule applies only when no change check returned first.
+            // The remote file name rule applies when no change check rejected the name.
             if (forRemoteFileName && !RemoteDataHelper.CanUseFileName(name))
             {
                 return false;
