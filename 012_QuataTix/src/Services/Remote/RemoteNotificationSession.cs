@@ -714,6 +714,7 @@ namespace QuataTix.Services.Remote
             var documentId = jsonObject.SafeGetNamedInt64("document");
             var pageIndex = jsonObject.SafeGetNamedInt32("index");
             var data = jsonObject.SafeGetNamedObject("data");
+            if (data == null) return;
             var notification = new DocumentAttachmentLayerUpdateNotification(DocumentAttachmentLayerType.AnnotationLayer, authorUserId, documentId, pageIndex, data.Stringify());
             foreach (var client in clients)
             {
@@ -727,6 +728,7 @@ namespace QuataTix.Services.Remote
             var documentId = jsonObject.SafeGetNamedInt64("document");
             var pageIndex = jsonObject.SafeGetNamedInt32("index");
             var data = jsonObject.SafeGetNamedObject("data");
+            if (data == null) return;
             var notification = new DocumentAttachmentLayerUpdateNotification(DocumentAttachmentLayerType.ExtensionLayer, authorUserId, documentId, pageIndex, data.Stringify());
             foreach (var client in clients)
             {
