@@ -719,6 +719,7 @@ namespace QuataTix.Logic.Services.Remote
 			var documentId = jsonObject.SafeGetNamedInt64("document");
 			var pageIndex = jsonObject.SafeGetNamedInt32("index");
 			var historyData = jsonObject.SafeGetNamedObject("data");
+			if (historyData == null) return;
 			var notification = new DocumentAttachmentLayerUpdateNotification(
 				DocumentAttachmentLayerType.AnnotationLayer,
 				authorId,
@@ -737,6 +738,7 @@ namespace QuataTix.Logic.Services.Remote
 			var documentId = jsonObject.SafeGetNamedInt64("document");
 			var pageIndex = jsonObject.SafeGetNamedInt32("index");
 			var historyData = jsonObject.SafeGetNamedObject("data");
+			if (historyData == null) return;
 			var notification = new DocumentAttachmentLayerUpdateNotification(
 				DocumentAttachmentLayerType.ExtensionLayer,
 				authorId,
