@@ -75,6 +75,7 @@ namespace QuataTix.Tests.App.ViewModels
         [InlineData("name", "name", false, false, true)]
         [InlineData("a:b", null, false, true, false)]
         [InlineData("a|b", "x", false, true, false)]
+        [InlineData("a:b", "x", true, true, false)]
         [InlineData("a:b", null, false, false, true)]
         [InlineData("plain name", null, false, true, true)]
         public void TextValidatorRules(string name, string initial, bool shouldChange, bool remoteFileName, bool valid)
