@@ -88,9 +88,7 @@ namespace QuataTix.UI.ItemsControls
             this.CaptionContentLayoutTemplateSettings.Translation = fromCaptionContent;
 
             
-            // "PositionInitialized" is not one of the declared visual states, so this call relies
-            // on the template defining it.
-            VisualStateManager.GoToState(this, "PositionInitialized", true);
+            VisualStateManager.GoToState(this, "PositionDecided", true);
 
 
 
