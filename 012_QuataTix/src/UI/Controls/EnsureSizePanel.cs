@@ -15,6 +15,11 @@ namespace QuataTix.UI.Controls
         public static readonly DependencyProperty EnsureWidthProperty = DependencyProperty.Register("EnsureWidth", typeof(double), typeof(EnsureSizePanel), new PropertyMetadata(0.0));
         public static readonly DependencyProperty EnsureHeightProperty = DependencyProperty.Register("EnsureHeight", typeof(double), typeof(EnsureSizePanel), new PropertyMetadata(0.0));
 
+        public EnsureSizePanel()
+        {
+            SizeChanged += EnsureSizePanel_SizeChanged;
+        }
+
         public double EnsureWidth
         {
             get
