@@ -161,19 +161,19 @@ public sealed class FlexViewbox : ContentControl
         {
             var size = ChildrenLayoutHelper.MeasureChildren(children, availableSize);
             _isMeasured = true;
-            // Width unbounded: width is stretched by the design aspect. Example: 1600x900 design
-            // with children 100x50 gives about 177.8x50.
+            // Width unbounded: width is derived from the height by the design aspect. Example:
+            // 1600x900 design with children 100x50 gives about 88.9x50.
             double a = ViewboxLayout.ContentWidth / ViewboxLayout.ContentHeight;
-            return new Size(size.Width * a, size.Height);
+            return new Size(size.Height * a, size.Height);
         }
         else if (inf1)
         {
             var size = ChildrenLayoutHelper.MeasureChildren(children, availableSize);
             _isMeasured = true;
-            // Height unbounded: height is stretched by the inverse aspect, mirroring the branch
-            // above.
+            // Height unbounded: height is derived from the width by the inverse aspect, mirroring
+            // the branch above.
             double a = ViewboxLayout.ContentHeight / ViewboxLayout.ContentWidth;
-            return new Size(size.Width, size.Height * a);
+            return new Size(size.Width, size.Width * a);
         }
         else
         {
