@@ -188,7 +188,7 @@ namespace QuataTix.Models.Cards
                     var thumbnailSize = Math2D.ToPixelSize(
                         Math2D.FitWithinArea(thumbnailArea, card.Content.Size));
 
-                    var renderer = new DXImageRenderer(thumbnailSize.Width, thumbnailSize.Height);
+                    using var renderer = new DXImageRenderer(thumbnailSize.Width, thumbnailSize.Height);
 
                     var rendererResources = renderer.TakeResources();
                     IEnumerable<IDXLayerFactory> layerFactories;
