@@ -283,7 +283,7 @@ namespace QuataTix.Logic.Models.Cards
                     var thumbnailPixelSize = Math2D.FitWithinArea(thumbnailArea, card.Content.Size).ToPixelSize();
                     
                     // 縮小表示の大きさで合成器を作る。
-                    var composer = new DXImageRenderer(thumbnailPixelSize.Width, thumbnailPixelSize.Height);
+                    using var composer = new DXImageRenderer(thumbnailPixelSize.Width, thumbnailPixelSize.Height);
 
                     // 新規に作ったリソースを取り出しておく。
                     var renderingSetup = composer.TakeResources();
@@ -356,7 +356,6 @@ namespace QuataTix.Logic.Models.Cards
                     }
 
                     // もう要らないので掃除。
-                    composer = null;
                     thumbnailPixelSize = default(PixelSize);
                     detachable = null;
                 }
