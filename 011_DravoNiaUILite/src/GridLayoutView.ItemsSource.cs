@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Windows.UI.Xaml;
 
 namespace DravoNia.UI.Lite
@@ -16,6 +17,29 @@ namespace DravoNia.UI.Lite
             {
                 oldView.VectorChanged -= CollectionView_VectorChanged;
             }
+            if (e.NewValue == null)
+            {
+                _collectionViewProxy.ResetSource();
+            }
+            else
+            {
+                _collectionViewProxy.SetSource(e.NewValue);
+            }
+
+            var view = _collectionViewProxy.CollectionView;
+            ReloadItems(view);
+            if (view != null)
+            {
+                view.VectorChanged += CollectionView_VectorChanged;
+            }
+        }
+
+        /// <summary>
+        /// Drops every item and container, then takes the given items in order. Containers are
+        /// made by the next layout.
+        /// </summary>
+        private void ReloadItems(IEnumerable<object> source)
+        {
             foreach (var item in _items)
             {
                 if (item.Container != null)
@@ -27,24 +51,13 @@ namespace DravoNia.UI.Lite
             }
             _items.Clear();
 
-            if (e.NewValue == null)
+            if (source != null)
             {
-                _collectionViewProxy.ResetSource();
-            }
-            else
-            {
-                _collectionViewProxy.SetSource(e.NewValue);
-            }
-
-            var view = _collectionViewProxy.CollectionView;
-            if (view != null)
-            {
-                foreach (var data in view)
+                foreach (var data in source)
                 {
                     _items.Add(new GridLayoutItem(data));
                 }
                 UpdateItemOrders();
-                view.VectorChanged += CollectionView_VectorChanged;
             }
 
             _layoutState.IsLayoutDirty = true;

@@ -207,29 +207,9 @@ namespace DravoNia.UI.Lite
                     break;
                 }
                 default:
-                {
-                    // A reset or a replaced item takes every item of the view again; containers
-                    // are made by the next layout.
-                    foreach (var item in _items)
-                    {
-                        if (item.Container != null)
-                        {
-                            ResetContainer(item.Container);
-                            ItemsPanel.Children.Remove(item.Container);
-                            item.Container = null;
-                        }
-                    }
-                    _items.Clear();
-                    foreach (var data in sender)
-                    {
-                        _items.Add(new GridLayoutItem(data));
-                    }
-
-                    UpdateItemOrders();
-                    _layoutState.IsLayoutDirty = true;
-                    InvalidateMeasure();
+                    // A reset or a replaced item takes every item of the view again.
+                    ReloadItems(sender);
                     break;
-                }
             }
         }
 

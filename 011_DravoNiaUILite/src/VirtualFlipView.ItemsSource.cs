@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Windows.UI.Xaml;
 
 namespace DravoNia.UI.Lite
@@ -18,15 +19,6 @@ namespace DravoNia.UI.Lite
                 oldView.CurrentChanging -= CollectionView_CurrentChanging;
                 oldView.CurrentChanged -= CollectionView_CurrentChanged;
             }
-            foreach (var viewItem in _itemIndex.Keys)
-            {
-                ResetContainer(viewItem);
-                ItemsPanel.Children.Remove(viewItem);
-            }
-            _containerIndex.Clear();
-            _itemIndex.Clear();
-            _items.Clear();
-
             if (e.NewValue == null)
             {
                 _collectionViewProxy.ResetSource();
@@ -37,12 +29,9 @@ namespace DravoNia.UI.Lite
             }
 
             var view = _collectionViewProxy.CollectionView;
+            ReloadItems(view);
             if (view != null)
             {
-                foreach (var value in view)
-                {
-                    _items.Add(new VirtualFlipItem(value));
-                }
                 view.VectorChanged += CollectionView_VectorChanged;
                 view.CurrentChanging += CollectionView_CurrentChanging;
                 view.CurrentChanged += CollectionView_CurrentChanged;
@@ -50,6 +39,29 @@ namespace DravoNia.UI.Lite
 
             ItemsPanel.InvalidateMeasure();
             UpdateDisplayItems(false);
+        }
+
+        /// <summary>
+        /// Drops every item and container, then takes the given items in order.
+        /// </summary>
+        private void ReloadItems(IEnumerable<object> source)
+        {
+            foreach (var viewItem in _itemIndex.Keys)
+            {
+                ResetContainer(viewItem);
+                ItemsPanel.Children.Remove(viewItem);
+            }
+            _containerIndex.Clear();
+            _itemIndex.Clear();
+            _items.Clear();
+
+            if (source != null)
+            {
+                foreach (var value in source)
+                {
+                    _items.Add(new VirtualFlipItem(value));
+                }
+            }
         }
     }
 }

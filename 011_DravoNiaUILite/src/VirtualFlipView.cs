@@ -501,16 +501,7 @@ namespace DravoNia.UI.Lite
                         // IsLoaded is cleared so the item is never treated as having a container.
                         VirtualFlipItem item = _items[index];
                         _items.RemoveAt(index);
-
-                        VirtualFlipViewItem viewItem;
-                        if (_containerIndex.TryGetValue(item, out viewItem))
-                        {
-                            _itemIndex.Remove(viewItem);
-                            _containerIndex.Remove(item);
-                            item.IsLoaded = false;
-                            this.ResetContainer(viewItem);
-                            this.ItemsPanel.Children.Remove(viewItem);
-                        }
+                        this.ReleaseContainer(item);
                         this.ItemsPanel.InvalidateMeasure();
                     }
                     break;
@@ -520,38 +511,33 @@ namespace DravoNia.UI.Lite
                         int index = (int)e.Index;
                         VirtualFlipItem item = _items[index];
                         _items[index] = new VirtualFlipItem(sender[index]);
-
-                        VirtualFlipViewItem viewItem;
-                        if (_containerIndex.TryGetValue(item, out viewItem))
-                        {
-                            _itemIndex.Remove(viewItem);
-                            _containerIndex.Remove(item);
-                            item.IsLoaded = false;
-                            this.ResetContainer(viewItem);
-                            this.ItemsPanel.Children.Remove(viewItem);
-                        }
+                        this.ReleaseContainer(item);
                         this.ItemsPanel.InvalidateMeasure();
                     }
                     break;
 
                 case Windows.Foundation.Collections.CollectionChange.Reset:
                     {
-                        foreach (var pair in _containerIndex)
-                        {
-                            pair.Key.IsLoaded = false;
-                            this.ResetContainer(pair.Value);
-                            this.ItemsPanel.Children.Remove(pair.Value);
-                        }
-                        _containerIndex.Clear();
-                        _itemIndex.Clear();
-                        _items.Clear();
-                        foreach (var value in sender)
-                        {
-                            _items.Add(new VirtualFlipItem(value));
-                        }
+                        this.ReloadItems(sender);
                         this.ItemsPanel.InvalidateMeasure();
                     }
                     break;
+            }
+        }
+
+        /// <summary>
+        /// Tears down the container of an item that has left the view, if it has one.
+        /// </summary>
+        private void ReleaseContainer(VirtualFlipItem item)
+        {
+            VirtualFlipViewItem viewItem;
+            if (_containerIndex.TryGetValue(item, out viewItem))
+            {
+                _itemIndex.Remove(viewItem);
+                _containerIndex.Remove(item);
+                item.IsLoaded = false;
+                this.ResetContainer(viewItem);
+                this.ItemsPanel.Children.Remove(viewItem);
             }
         }
 

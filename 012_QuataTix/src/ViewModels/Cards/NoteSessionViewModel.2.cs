@@ -58,6 +58,20 @@ namespace QuataTix.ViewModels.Cards
                 .ToList();
         }
 
+        /// <summary>
+        /// Removes every session handler that LoadClipAsync attaches.
+        /// </summary>
+        private void DetachSessionEvents()
+        {
+            this.Session.ShareWillComming -= this.OnShareWillComming;
+            this.Session.DistributeWillComming -= this.OnDistributeWillComming;
+            this.Session.ShareNotified -= this.OnShareNotified;
+            this.Session.ReplyNotified -= this.OnReplyNotified;
+            this.Session.DistributeNotified -= this.OnDistributeNotified;
+            this.Session.SubmitNotified -= this.OnSubmitNotified;
+            this.Session.OpenSubmissionsChanged -= this.OnOpenSubmissionsChanged;
+        }
+
         public async void SuspendNotepages()
         {
             // All of these entry points share one semaphore, so suspend never interleaves with a
@@ -74,13 +88,7 @@ namespace QuataTix.ViewModels.Cards
                 this._windowActivationStateChangedEventToken?.Dispose();
                 this._windowActivationStateChangedEventToken = null;
 
-                this.Session.ShareWillComming -= this.OnShareWillComming;
-                this.Session.DistributeWillComming -= this.OnDistributeWillComming;
-                this.Session.ShareNotified -= this.OnShareNotified;
-                this.Session.ReplyNotified -= this.OnReplyNotified;
-                this.Session.DistributeNotified -= this.OnDistributeNotified;
-                this.Session.SubmitNotified -= this.OnSubmitNotified;
-                this.Session.OpenSubmissionsChanged -= this.OnOpenSubmissionsChanged;
+                this.DetachSessionEvents();
                 this.UnreadSharedCount = 0;
                 this.RecentSubmittedCount = 0;
                 this.UnreadDistributedCount = 0;
@@ -120,7 +128,7 @@ namespace QuataTix.ViewModels.Cards
 
                 // The handlers are attached only after the cards have loaded. If loading throws,
                 // no handler is attached and _isSessionLoaded stays false. SuspendNotepages
-                // detaches this same set, so the two lists must stay in step.
+                // detaches this same set through DetachSessionEvents.
                 this.Session.ShareWillComming += this.OnShareWillComming;
                 this.Session.DistributeWillComming += this.OnDistributeWillComming;
                 this.Session.ShareNotified += this.OnShareNotified;
@@ -140,13 +148,7 @@ namespace QuataTix.ViewModels.Cards
                 }
                 catch
                 {
-                    this.Session.ShareWillComming -= this.OnShareWillComming;
-                    this.Session.DistributeWillComming -= this.OnDistributeWillComming;
-                    this.Session.ShareNotified -= this.OnShareNotified;
-                    this.Session.ReplyNotified -= this.OnReplyNotified;
-                    this.Session.DistributeNotified -= this.OnDistributeNotified;
-                    this.Session.SubmitNotified -= this.OnSubmitNotified;
-                    this.Session.OpenSubmissionsChanged -= this.OnOpenSubmissionsChanged;
+                    this.DetachSessionEvents();
                     throw;
                 }
                 // Apply and append calls are accepted only from this point on, and stop being

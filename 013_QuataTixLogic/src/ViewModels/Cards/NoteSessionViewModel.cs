@@ -83,6 +83,19 @@ namespace QuataTix.Logic.ViewModels.Cards {
 		#region Internal Methods
 
 		/// <summary>
+		/// Removes every session handler that LoadAsync adds.
+		/// </summary>
+		private void DetachSessionEvents() {
+			this.Session.ShareWillComming -= this.OnShareWillComming;
+			this.Session.DistributeWillComming -= this.OnDistributeWillComming;
+			this.Session.ShareNotified -= this.OnShareNotified;
+			this.Session.ReplyNotified -= this.OnReplyNotified;
+			this.Session.DistributeNotified -= this.OnDistributeNotified;
+			this.Session.SubmitNotified -= this.OnSubmitNotified;
+			this.Session.OpenSubmissionsChanged -= this.OnOpenSubmissionsChanged;
+		}
+
+		/// <summary>
 		/// Prepare for being transit to other session.
 		/// </summary>
 		internal async void UnloadAsync() {
@@ -101,13 +114,7 @@ namespace QuataTix.Logic.ViewModels.Cards {
 
 				// Removes every handler LoadAsync added, so a later LoadAsync on the same instance
 				// does not receive each notice twice.
-				this.Session.ShareWillComming -= this.OnShareWillComming;
-				this.Session.DistributeWillComming -= this.OnDistributeWillComming;
-				this.Session.ShareNotified -= this.OnShareNotified;
-				this.Session.ReplyNotified -= this.OnReplyNotified;
-				this.Session.DistributeNotified -= this.OnDistributeNotified;
-				this.Session.SubmitNotified -= this.OnSubmitNotified;
-				this.Session.OpenSubmissionsChanged -= this.OnOpenSubmissionsChanged;
+				this.DetachSessionEvents();
 				// Counts are reset so a later session does not start with this session's badges.
 				this.UnreadSharedCount = 0;
 				this.RecentSubmittedCount = 0;
@@ -147,24 +154,15 @@ namespace QuataTix.Logic.ViewModels.Cards {
 				this.Session.OpenSubmissionsChanged += this.OnOpenSubmissionsChanged;
 
 				//提出待機の情報を受け取る
-				try
-				{
+				try {
 					var info = await this.Session.GetOpenSubmissionInfoAsync(cancellationToken);
 					this.SubmissionMessage = info.SubmissionMessage;
 					this.OpenSubmissionCount = info.OpenCount;
 					this.OpenUnsubmittedCount = info.UnsubmittedCount;
 					this.HasSubmissionCompletionCheckMark = info.HasCompletionCheckMark;
 					this.SetSubmissionTimeLeft(info.TimeLeft, info.HasCompletionCheckMark);
-				}
-				catch
-				{
-					this.Session.ShareWillComming -= this.OnShareWillComming;
-					this.Session.DistributeWillComming -= this.OnDistributeWillComming;
-					this.Session.ShareNotified -= this.OnShareNotified;
-					this.Session.ReplyNotified -= this.OnReplyNotified;
-					this.Session.DistributeNotified -= this.OnDistributeNotified;
-					this.Session.SubmitNotified -= this.OnSubmitNotified;
-					this.Session.OpenSubmissionsChanged -= this.OnOpenSubmissionsChanged;
+				} catch {
+					this.DetachSessionEvents();
 					throw;
 				}
 
