@@ -132,8 +132,10 @@ namespace QuataTix.Logic.ViewModels.DataExchange
         {
             // Dropping the source releases the session's collection once the dialog closes, and
             // the binding is refreshed to the empty view.
+            var timelineSource = _timelineViewSource.Source as IDisposable;
             _timelineViewSource.Source = null;
             this.OnPropertyChanged("TimelineView");
+            timelineSource?.Dispose();
             return base.OnReleaseDialogAsync();
         }
     }
