@@ -258,16 +258,7 @@ namespace QuataTix.Logic.ViewModels
             try
             {
                 RestoreDrawingSettings();
-                _trajectoryPointerViewViewModel.Subscribe();
-                // Removing the handler before adding it keeps a repeated navigation to this page
-                // from attaching it twice, which would show each version conflict twice.
-                _backgroundTaskMonitorService.NoteVersionConflictNotified -= _backgroundTaskMonitorService_NoteVersionConflictNotified;
-                _backgroundTaskMonitorService.NoteVersionConflictNotified += _backgroundTaskMonitorService_NoteVersionConflictNotified;
-                _backgroundTaskMonitorViewModel.Subscribe();
-                _userSession = _userSessionService.GetUserSession();
-                _courseManagementToolPanelViewModel.SetUserSession(_userSession);
-                _serverCapabilitiesViewModel.Subscribe();
-                _printProgressViewViewModel.Subscribe();
+                SubscribePageEvents();
                 // The returned object keeps this page registered as the print callback until it is
                 // disposed.
                 _printCallbackPeriod = _printService.PushCallback(this);
@@ -429,8 +420,8 @@ namespace QuataTix.Logic.ViewModels
             _annotationSettingsViewModel.SelectedColor = 0;
             _annotationSettingsViewModel.SelectedWidth = 0;
             _userSession = null;
-            // The conflict handler is also removed here, so OnNavigatedTo has to add it again
-            // before another conflict is shown.
+            // The conflict handler is also removed here, so it has to be added again before
+            // another conflict is shown.
             _backgroundTaskMonitorService.NoteVersionConflictNotified -= _backgroundTaskMonitorService_NoteVersionConflictNotified;
             _backgroundTaskMonitorViewModel.Unsubscribe();
             _trajectoryPointerViewViewModel.Unsubscribe();
@@ -520,11 +511,31 @@ namespace QuataTix.Logic.ViewModels
             }
         }
 
+        private void SubscribePageEvents()
+        {
+            _trajectoryPointerViewViewModel.Subscribe();
+            // Removing the handler before adding it keeps a repeated navigation to this page
+            // from attaching it twice, which would show each version conflict twice.
+            _backgroundTaskMonitorService.NoteVersionConflictNotified -= _backgroundTaskMonitorService_NoteVersionConflictNotified;
+            _backgroundTaskMonitorService.NoteVersionConflictNotified += _backgroundTaskMonitorService_NoteVersionConflictNotified;
+            _backgroundTaskMonitorViewModel.Subscribe();
+            _userSession = _userSessionService.GetUserSession();
+            _courseManagementToolPanelViewModel.SetUserSession(_userSession);
+            _serverCapabilitiesViewModel.Subscribe();
+            _printProgressViewViewModel.Subscribe();
+        }
+
         private async Task OpenCompatibleNoteAsync(Guid localNoteId, WaitingDialogViewModel waitingDialog)
         {
             // The previous note is closed again here, because this method can also be reached
             // without going through OpenNoteAsync.
             await CloseNoteAsync();
+
+            // CloseNoteAsync removed the page subscriptions and the user session, so they are
+            // taken again for the note that opens next.
+            SubscribePageEvents();
+            _resetTaskEventSubscriptionToken = _resetTaskEvent.Subscribe(OnResetTaskEvent);
+            _serverSettingChangedEventSubscriptionToken = _serverSettingChangedEvent.Subscribe(OnServerSettingChanged);
 
             LogHelper.LogRequestFeatureImprovementInceptionAsync(true);
 
@@ -590,8 +601,7 @@ namespace QuataTix.Logic.ViewModels
             await newSessionViewModel.OpenAsync();
             NoteSessionViewModel = newSessionViewModel;
             _noteId = localNoteId;
-            // The history entry uses the user session taken in OnNavigatedTo; CloseNoteAsync sets
-            // that session to null.
+            // The history entry uses the user session taken again after CloseNoteAsync above.
             _noteHistoryService.AddHistory(localNoteId, _userSession.User.Name);
 
             _notificationAcceralator.Activate();
