@@ -222,13 +222,20 @@ namespace QuataTix.Logic.ViewModels
 
         public async void AddNote()
         {
-            var dialogResult = await _selectNoteDialogViewModel.ShowDialogWithCreatingNoteAsync(_userSession);
-            if (dialogResult.IsCancelled) return;
-
-            var noteKey = dialogResult.Data;
-            using (this.ShowProgressBarState.BeginProcessing())
+            try
             {
-                await this.OpenNoteAsync(noteKey);
+                var dialogResult = await _selectNoteDialogViewModel.ShowDialogWithCreatingNoteAsync(_userSession);
+                if (dialogResult.IsCancelled) return;
+
+                var noteKey = dialogResult.Data;
+                using (this.ShowProgressBarState.BeginProcessing())
+                {
+                    await this.OpenNoteAsync(noteKey);
+                }
+            }
+            catch (Exception exception)
+            {
+                this.OnException(exception);
             }
         }
 
