@@ -336,15 +336,15 @@ namespace QuataTix.Logic.ViewModels.Edit
             });
             using (var showProgressToken = _showProgressState.BeginProcessing())
             {
+                if (CardViewModel != null && dialogResult.IsCancelled)
+                {
+                    CardViewModel.EndNarrationRecording();
+                    return false;
+                }
                 // There is only something to keep or discard once a recording file has been
                 // attached.
                 if (CardViewModel != null && _temporaryFile.Ref != null)
                 {
-                    if (dialogResult.IsCancelled)
-                    {
-                        CardViewModel.EndNarrationRecording();
-                        return false;
-                    }
                     // Data is true only from SubmitDialog; the discard paths submit false.
                     if (dialogResult.Data == true)
                     {
