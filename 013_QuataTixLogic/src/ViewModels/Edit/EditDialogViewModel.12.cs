@@ -39,12 +39,18 @@ namespace QuataTix.Logic.ViewModels.Edit
             // These removals mirror the subscriptions for the play button, thumbnails and seek
             // slider, so the closed dialog stops reacting to narration, edit-mode and recorder
             // state changes.
-            SelectedCard.NarrationFileChanged -= PlayButton_OnVisibilitySourceChanged;
-            SelectedCard.EditModeChanged -= PlayButton_OnVisibilitySourceChanged;
+            if (SelectedCard != null)
+            {
+                SelectedCard.NarrationFileChanged -= PlayButton_OnVisibilitySourceChanged;
+                SelectedCard.EditModeChanged -= PlayButton_OnVisibilitySourceChanged;
+            }
             AudioRecorder.State.PropertyChanged -= PlayButton_OnVisibilitySourceChanged;
-            SelectedCard.EditModeChanged -= Thumbnails_OnVisibilitySourceChanged;
-            SelectedCard.EditModeChanged -= SeekSlider_OnVisibilitySourceChanged;
-            SelectedCard.NarrationFileChanged -= SeekSlider_OnVisibilitySourceChanged;
+            if (SelectedCard != null)
+            {
+                SelectedCard.EditModeChanged -= Thumbnails_OnVisibilitySourceChanged;
+                SelectedCard.EditModeChanged -= SeekSlider_OnVisibilitySourceChanged;
+                SelectedCard.NarrationFileChanged -= SeekSlider_OnVisibilitySourceChanged;
+            }
             AudioRecorder.State.PropertyChanged -= SeekSlider_OnVisibilitySourceChanged;
 
             // Cancelling still finishes pending edits before the default result is returned.
