@@ -111,9 +111,8 @@ namespace QuataTix.ViewModels.Edit
 
         public bool IsVisibleThumbnails
         {
-            // This dereferences SelectedCard without a null check, so it must only be read while a
-            // card is selected.
-            get { return !SelectedCard.IsTitleEditing && !SelectedCard.IsAudioCapturing; }
+            // With no card selected nothing is being edited or captured, so the thumbnails show.
+            get { return SelectedCard == null || (!SelectedCard.IsTitleEditing && !SelectedCard.IsAudioCapturing); }
         }
 
         public BooleanViewModel IsVisibleControl
