@@ -964,21 +964,22 @@ namespace QuataTix.Logic.ViewModels.Edit
 
         private async Task<EditDialogResult> ShowAndWaitResultAsync(CancellationToken cancellationToken)
         {
-            // The echo lives until the result arrives, then it is disposed when the using block
-            // ends.
+            // The echo lives until the result arrives and the modal has closed it, then it is
+            // disposed when the using block ends.
             using (var echo = await ScreenSharingModule.CreateEchoAsync(this.App.PresenterFactory))
             {
                 VisibleState = VisibleState.Visible;
 
-                // The modal task is not awaited. Its continuation closes the echo and marks the
+                // The modal task is not awaited directly. Its continuation closes the echo and marks the
                 // screen hidden once the modal ends, while the result comes from GetResultAsync.
-                this.ShowAsModalDialogAsync().ContinueWith(async (tsk) =>
+                var closing = this.ShowAsModalDialogAsync().ContinueWith(async (tsk) =>
                 {
                     await echo.CloseAsync();
                     VisibleState = VisibleState.Hidden;
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext()).Unwrap();
 
                 var result = await base.GetResultAsync(cancellationToken);
+                await closing;
 
                 return result;
             }
