@@ -251,7 +251,7 @@ namespace QuataTix.Logic.ViewModels.ScreenSharing
         public bool HasLabel
         {
             // An author id of zero means no author, so no label is shown for it.
-            get { return _authorId != 0 && !_anonymous; }
+            get { return _authorId != 0; }
         }
 
         public async Task<string> GetLabelTextAsync(
