@@ -228,8 +228,9 @@ namespace QuataTix.Logic.ViewModels.SelectNote
 					}
 
 					// Delete mode is left only after a successful delete. If DeleteUserGroupAsync
-					// throws, the code skips this line and delete mode stays on.
-					IsDeleting = false;
+					// throws, the code skips these lines and delete mode stays on.
+					this.EndEdit();
+					this._itemGroups.LoadItems();
 				}
 			}
 
@@ -438,9 +439,9 @@ namespace QuataTix.Logic.ViewModels.SelectNote
 					var authorization = await userSession.NewAuthorization.WithReturnUri(returnUri).SendAsync(
 						quatatixSubjectSearchUri + "?" + recipients.EscapedRecipients);
 
-					// When the response reports success the outer loop runs again and shows the
+					// When the response does not report success the outer loop runs again and shows the
 					// group-name dialog once more. It does not go on to read the token.
-					if (await authorization.GetJsonBooleanPropertyAsync("success", false))
+					if (!await authorization.GetJsonBooleanPropertyAsync("success", false))
 						continue;
 
 					var token = await authorization.GetJsonStringPropertyAsync("token");
