@@ -257,8 +257,7 @@ namespace QuataTix.Logic.ViewModels.SelectNote
                 get { return _submitCommand; }
             }
             /// <summary>
-            /// async void: exceptions other than cancellation are not caught here and escape to the
-            /// synchronization context.
+            /// async void: failures are logged here and release waiting suggestion requests.
             /// </summary>
             private async void LoadSuggestionList()
             {
@@ -278,6 +277,9 @@ namespace QuataTix.Logic.ViewModels.SelectNote
                 }catch(OperationCanceledException){
                     // The event is released even on cancellation so pending suggestion requests do
                     // not hang; they then find a null list.
+                    _suggestionReadiedEvent.Set();
+                }catch(Exception ex){
+                    Log.Warn(ex);
                     _suggestionReadiedEvent.Set();
                 }
             }
