@@ -94,7 +94,7 @@ namespace QuataTix.Logic.ViewModels.SelectNote
                     await this.SubmitOtherTeacherSubjectAsync(entry);
                     break;
 
-                // Only this case creates a new course; both other cases join an existing subject.
+                // This case and the own-subject case create a new course; the other-teacher case joins an existing subject.
                 case CourseEntryType.NewSubject:
                     await this.SubmitNewSubjectAsync(entry);
                     break;
@@ -169,8 +169,8 @@ namespace QuataTix.Logic.ViewModels.SelectNote
             {
                 using (this.ShowProgressState.BeginProcessing())
                 {
-                    // Same as the other-teacher path: an own subject is joined, not created again.
-                    var localCourse = await this._userSession.JoinSubjectAsync(entry.Subject, entry.UserGroup, ct);
+                    // Unlike the other-teacher path: an own subject gets a new course for the group.
+                    var localCourse = await this._userSession.CreateCourseAsync(entry.Subject, entry.UserGroup, ct);
 
                     this._userSession.SelectCourse(localCourse);
 
