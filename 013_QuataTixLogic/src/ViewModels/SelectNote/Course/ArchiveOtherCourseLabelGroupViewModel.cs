@@ -2,6 +2,7 @@ namespace QuataTix.Logic.ViewModels.SelectNote.Course
 {
     using System;
     using System.Collections.Generic;
+    using System.Threading.Tasks;
     using DravoNia.Foundation;
     using DravoNia.UI.Commands;
     using Microsoft.Practices.Prism.StoreApps.Interfaces;
@@ -24,7 +25,8 @@ namespace QuataTix.Logic.ViewModels.SelectNote.Course
         {
             var archiveOtherCourse =
                 new ArchiveOtherCourseLabelViewModel(
-                    resourceLoader, safeCommandFactory, processState, currentNote, year, navigateAction);
+                    resourceLoader, safeCommandFactory, processState, currentNote, year,
+                    y => { navigateAction(y); return Task.FromResult(true); });
             // Always holds exactly this one entry.
             _courses = new List<ICourseViewModel> { archiveOtherCourse };
         }
