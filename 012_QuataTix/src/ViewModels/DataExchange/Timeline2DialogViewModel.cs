@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Windows.UI.Xaml.Data;
@@ -108,8 +109,10 @@ namespace QuataTix.ViewModels.DataExchange
 
         protected override Task OnReleaseDialogAsync()
         {
+            var timelineSource = _timelineViewSource.Source as IDisposable;
             _timelineViewSource.Source = null;
             OnPropertyChanged(nameof(TimelineView));
+            timelineSource?.Dispose();
 
             return base.OnReleaseDialogAsync();
         }
