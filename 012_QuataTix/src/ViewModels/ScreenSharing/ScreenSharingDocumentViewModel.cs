@@ -313,16 +313,15 @@ namespace QuataTix.ViewModels.ScreenSharing
         }
 
         /// <summary>
-        /// A label is shown only for a real author (id not 0) on a share that is not anonymous.
-        /// This matches the empty text GetLabelTextAsync returns for author id 0.
+        /// A label is shown only for a real author (id not 0); an anonymous share shows the answer
+        /// text of GetLabelTextAsync. This matches the empty text it returns for author id 0.
         /// </summary>
         public bool HasLabel
         {
             get
             {
                 return
-                    _authorId != 0 &&
-                    !_anonymous;
+                    _authorId != 0;
             }
         }
 
