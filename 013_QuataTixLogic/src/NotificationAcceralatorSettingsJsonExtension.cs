@@ -29,10 +29,9 @@ using DravoNia.Foundation;using Windows.Data.Json;namespace QuataTix.Logic.Seria
             var isEnabled = jsonObject.SafeGetNamedBoolean("is_enabled", defaultValue: defaultSettings.IsEnabled);
             var host = jsonObject.SafeGetNamedString("host", defaultValue: defaultSettings.Host);
             var port = jsonObject.SafeGetNamedString("port", defaultValue: defaultSettings.Port);
-            // The casts keep the numeric fields as int, as the settings type expects.
-            var sendBytes = (int)jsonObject.SafeGetNamedInt32("send_bytes", defaultValue: defaultSettings.SendBytes);
-            var longPollIntervalMilliseconds = (int)jsonObject.SafeGetNamedInt32("long_poll_ms", defaultValue: defaultSettings.LongPollIntervalMilliseconds);
-            var shortPollIntervalMilliseconds = (int)jsonObject.SafeGetNamedInt32("short_poll_ms", defaultValue: defaultSettings.ShortPollIntervalMilliseconds);
+            var sendBytes = jsonObject.SafeGetNamedInt32("send_bytes", defaultValue: defaultSettings.SendBytes);
+            var longPollIntervalMilliseconds = jsonObject.SafeGetNamedInt32("long_poll_ms", defaultValue: defaultSettings.LongPollIntervalMilliseconds);
+            var shortPollIntervalMilliseconds = jsonObject.SafeGetNamedInt32("short_poll_ms", defaultValue: defaultSettings.ShortPollIntervalMilliseconds);
 
             return new NotificationAcceralatorSettings
             {
