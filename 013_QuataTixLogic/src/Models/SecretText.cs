@@ -67,11 +67,10 @@ namespace QuataTix.Logic.Models
             // throwing.
             if (_clearText == null && _encryptedText != null)
             {
-                var thisRef = this;
-                var decrypted = await thisRef._encryptedText.UnprotectAsync();
+                var decrypted = await _encryptedText.UnprotectAsync();
                 // Guards against a second call filling the cache while this one was awaiting.
-                Debug.Assert(thisRef._clearText == null);
-                thisRef._clearText = decrypted;
+                Debug.Assert(_clearText == null);
+                _clearText = decrypted;
             }
             return _clearText;
         }
@@ -89,10 +88,9 @@ namespace QuataTix.Logic.Models
                 {
                     throw new NullReferenceException();
                 }
-                var thisRef = this;
                 var encrypted = await _clearText.ProtectAsync("LOCAL=user");
-                Debug.Assert(thisRef._encryptedText == null);
-                thisRef._encryptedText = encrypted;
+                Debug.Assert(_encryptedText == null);
+                _encryptedText = encrypted;
             }
             return _encryptedText;
         }
