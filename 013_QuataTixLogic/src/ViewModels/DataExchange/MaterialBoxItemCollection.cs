@@ -178,8 +178,8 @@ namespace QuataTix.Logic.ViewModels.DataExchange
 						var contents = await this._noteSession.TryGetMaterialBoxContentsAsync(this.Folder, token);
 						this._retryCount = 0;
 						token.ThrowIfCancellationRequested();
-						var personalUser = this._noteSession.SignedInUser;
-						var role = personalUser.PersonalUser.Role;
+						var signedInUser = this._noteSession.SignedInUser;
+						var role = signedInUser.PersonalUser.Role;
 						MaterialBoxFolder privateFolder;
 						MaterialBoxFolderViewModel privateFolderViewModel;
 						MaterialBoxFolder schoolFolder;
@@ -191,22 +191,22 @@ namespace QuataTix.Logic.ViewModels.DataExchange
 						{
 							// The personal folder is always first at the top level; the shared
 							// folders follow only when their group id is nonzero.
-							privateFolder = MaterialBoxFolder.CreatePrivateFolder(string.Format(this._resourceLoader.GetString("Code_PrivateFolderNameFormat"), UserNameFormatter.Format(personalUser.PersonalUser)));
+							privateFolder = MaterialBoxFolder.CreatePrivateFolder(string.Format(this._resourceLoader.GetString("Code_PrivateFolderNameFormat"), UserNameFormatter.Format(signedInUser.PersonalUser)));
 							privateFolderViewModel = new MaterialBoxFolderViewModel(this._safeCommandFactory, privateFolder, role, this._navigateToAction, this._renameFunc, this._isSelecting, this._isCheckMarkVisible);
 							this.Add(privateFolderViewModel);
 							++loadedCount;
-							if (personalUser.SchoolDocumentGroupId != 0)
+							if (signedInUser.SchoolDocumentGroupId != 0)
 							{
-								schoolFolder = MaterialBoxFolder.CreateSharedInSchoolFolder(this._resourceLoader.GetString("Code_SchoolSharedFolder"), personalUser.SchoolDocumentGroupId);
+								schoolFolder = MaterialBoxFolder.CreateSharedInSchoolFolder(this._resourceLoader.GetString("Code_SchoolSharedFolder"), signedInUser.SchoolDocumentGroupId);
 								schoolFolderViewModel = new MaterialBoxFolderViewModel(this._safeCommandFactory, schoolFolder, role, this._navigateToAction, this._renameFunc, this._isSelecting, this._isCheckMarkVisible);
 								this.Add(schoolFolderViewModel);
 								++loadedCount;
 							}
 							// The teacher-shared folder needs both the teacher role and a nonzero
 							// group id; other roles never see it.
-							if ((role == Role.Teacher) && (personalUser.TeacherDocumentGroupId != 0))
+							if ((role == Role.Teacher) && (signedInUser.TeacherDocumentGroupId != 0))
 							{
-								teacherFolder = MaterialBoxFolder.CreateSharedInTeachersFolder(this._resourceLoader.GetString("Code_TeacherSharedFolder"), personalUser.TeacherDocumentGroupId);
+								teacherFolder = MaterialBoxFolder.CreateSharedInTeachersFolder(this._resourceLoader.GetString("Code_TeacherSharedFolder"), signedInUser.TeacherDocumentGroupId);
 								teacherFolderViewModel = new MaterialBoxFolderViewModel(this._safeCommandFactory, teacherFolder, role, this._navigateToAction, this._renameFunc, this._isSelecting, this._isCheckMarkVisible);
 								this.Add(teacherFolderViewModel);
 								++loadedCount;
