@@ -107,11 +107,11 @@ namespace QuataTix.Logic.ViewModels.SelectNote.Course
 				return;
 			}
 
-			var value = _cancellationTokenSource;
+			var cancellationTokenSource = _cancellationTokenSource;
 			// Cleared before cancelling so repeated calls cannot cancel or dispose the same source
 			// twice.
 			_cancellationTokenSource = null;
-			value.Cancel();
+			cancellationTokenSource.Cancel();
 
 			try
 			{
@@ -124,7 +124,7 @@ namespace QuataTix.Logic.ViewModels.SelectNote.Course
 			}
 			// Disposed only after the load has finished, so the running task never observes a
 			// disposed token source.
-			value.Dispose();
+			cancellationTokenSource.Dispose();
 		}
 	}
 }
