@@ -110,15 +110,15 @@ namespace QuataTix.Logic.Services.Sessions.Dispensers
             var actualSize = new Size(property.Width, property.Height);
             var tag = _userTransaction.SignedInUser.PersonalUser.ToTag();
             var assetFile = new AssetFile(asset, 0, true);
-            var thumbnail200FilePath = await _userTransaction.TryGetAssetThumbnailExtension(asset, ThumbnailSize.Normal, 0);
-            if (thumbnail200FilePath != null)
+            var thumbnail200Extension = await _userTransaction.TryGetAssetThumbnailExtension(asset, ThumbnailSize.Normal, 0);
+            if (thumbnail200Extension != null)
             {
-                assetFile.Add(ThumbnailSize.Normal, thumbnail200FilePath);
+                assetFile.Add(ThumbnailSize.Normal, thumbnail200Extension);
             }
-            var thumbnail600FilePath = await _userTransaction.TryGetAssetThumbnailExtension(asset, ThumbnailSize.Large, 0);
-            if (thumbnail600FilePath != null)
+            var thumbnail600Extension = await _userTransaction.TryGetAssetThumbnailExtension(asset, ThumbnailSize.Large, 0);
+            if (thumbnail600Extension != null)
             {
-                assetFile.Add(ThumbnailSize.Large, thumbnail600FilePath);
+                assetFile.Add(ThumbnailSize.Large, thumbnail600Extension);
             }
             var picture = new PictureContent(actualSize, assetFile);
             var drawing = new DrawnGadget(DrawnGadget.CanvasSizeFromWindowSize(actualSize));
@@ -148,10 +148,10 @@ namespace QuataTix.Logic.Services.Sessions.Dispensers
             var assetFile = new AssetFile(asset, 0, true);
             // Thumbnails are made after the asset is registered because each one is moved into
             // that asset's thumbnail folder at index 0.
-            var thumbnail200FilePath = await PrepareThumbnailFileAsync(file, asset, ThumbnailSize.Normal, cancellationToken);
-            assetFile.Add(ThumbnailSize.Normal, thumbnail200FilePath);
-            var thumbnail600FilePath = await PrepareThumbnailFileAsync(file, asset, ThumbnailSize.Large, cancellationToken);
-            assetFile.Add(ThumbnailSize.Large, thumbnail600FilePath);
+            var thumbnail200Extension = await PrepareThumbnailFileAsync(file, asset, ThumbnailSize.Normal, cancellationToken);
+            assetFile.Add(ThumbnailSize.Normal, thumbnail200Extension);
+            var thumbnail600Extension = await PrepareThumbnailFileAsync(file, asset, ThumbnailSize.Large, cancellationToken);
+            assetFile.Add(ThumbnailSize.Large, thumbnail600Extension);
             var picture = new PictureContent(actualSize, assetFile);
             var drawing = new DrawnGadget(DrawnGadget.CanvasSizeFromWindowSize(actualSize));
             var title = new TitleGadget() {Forecolor = Colors.White, HorizontalAlignment = TextAlignment.Center, VerticalAlignment = VerticalAlignment.Bottom };
