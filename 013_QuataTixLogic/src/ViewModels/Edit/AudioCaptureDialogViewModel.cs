@@ -105,8 +105,7 @@ namespace QuataTix.Logic.ViewModels.Edit
                 return;
             }
 
-            var peakMeter = _audioMeter.PeakMeter();
-            PeakMeter = peakMeter;
+            PeakMeter = _audioMeter.PeakMeter();
         }
 
         void OnPlayEnded()

@@ -269,8 +269,7 @@ namespace QuataTix.Logic.ViewModels.SelectNote
                     return false;
                 }
 
-                var selected = _notes.Any(entry => entry.IsSelected);
-                return selected;
+                return _notes.Any(entry => entry.IsSelected);
             }
         }
 
@@ -286,8 +285,7 @@ namespace QuataTix.Logic.ViewModels.SelectNote
                     return false;
                 }
 
-                var selected = _notes.Any(entry => entry.IsSelected);
-                return selected;
+                return _notes.Any(entry => entry.IsSelected);
             }
         }
 
