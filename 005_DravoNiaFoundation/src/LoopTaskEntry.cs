@@ -6,36 +6,33 @@ namespace DravoNia.Foundation
 {
     /// <summary>
     /// ループ実行のために非同期処理を開始し、
-    /// 非同期処理が完了した時点でその結果を引数にしたハンドラを呼び出し、
+    /// 非同期処理が完了した時点でハンドラを呼び出し、
     /// 次回の非同期処理を開始するスキームです。
     /// </summary>
-    /// <typeparam name="TResult">非同期処理の結果型</typeparam>
-    public sealed class LoopTaskEntry<TResult> : ILoopTaskEntry
+    public sealed class LoopTaskEntry : ILoopTaskEntry
     {
-        private readonly Func<CancellationToken, Task<TResult>> _factory;
-        private Func<TResult, CancellationToken, Task> _handler = null;
+        private readonly Func<CancellationToken, Task> _factory;
+        private Func<CancellationToken, Task> _handler = null;
 
-        public LoopTaskEntry(Func<CancellationToken, Task<TResult>> factory)
+        public LoopTaskEntry(Func<CancellationToken, Task> factory)
         {
             _factory = factory;
         }
 
         ILoopTaskJob ILoopTaskEntry.Create(CancellationToken cancellationToken)
         {
-            // Create invokes the factory immediately, so the first run is already started when the
-            // job is returned; the handler is captured now, so a later Then call does not affect
-            // this job.
+            // The factory runs at creation, so the first task is already in flight; the current
+            // handler is captured and later Then calls do not reach this job.
             return new LoopTaskJob(_factory, _handler, _factory.Invoke(cancellationToken));
         }
 
         /// <summary>
-        /// 非同期処理の結果を受け取る非同期メソッドを登録する。
+        /// 非同期処理の完了後に実行する非同期メソッドを登録する。
         /// </summary>
-        /// <param name="handler">非同期処理の結果を受け取る非同期メソッド</param>
-        public void Then(Func<TResult, CancellationToken, Task> handler)
+        /// <param name="handler">非同期処理の完了後に実行する非同期メソッド</param>
+        public void Then(Func<CancellationToken, Task> handler)
         {
-            // Only one handler is kept; a second call replaces the first. Passing null removes the
-            // follow-up step.
+            // Replaces any earlier handler; null disables the follow-up.
             _handler = handler;
         }
 
@@ -44,37 +41,33 @@ namespace DravoNia.Foundation
         /// </summary>
         private sealed class LoopTaskJob : ILoopTaskJob
         {
-            private readonly Func<CancellationToken, Task<TResult>> _factory;
-            private readonly Func<TResult, CancellationToken, Task> _handler;
-            private readonly Task<TResult> _task;
+            private readonly Func<CancellationToken, Task> _factory;
+            private readonly Func<CancellationToken, Task> _handler;
 
-            public LoopTaskJob(Func<CancellationToken, Task<TResult>> factory, Func<TResult, CancellationToken, Task> handler, Task<TResult> task)
+            public LoopTaskJob(Func<CancellationToken, Task> factory, Func<CancellationToken, Task> handler, Task task)
             {
                 _factory = factory;
                 _handler = handler;
-                _task = task;
+                Task = task;
             }
 
-            public Task Task
-            {
-                get { return _task; }
-            }
+            public Task Task { get; }
 
             /// <summary>
-            /// If the awaited task faults or is cancelled, the exception propagates here, the
-            /// handler is skipped and no next job is created, which ends the loop.
+            /// A fault or cancellation of Task rethrows here, skipping the handler and leaving no
+            /// next job, so the loop stops.
             /// </summary>
             public async Task<ILoopTaskJob> OnCompletedAsync(CancellationToken cancellationToken)
             {
                 // 処理が完了するまで待つ。
-                var result = await _task;
+                await Task;
 
-                // 結果を引数に渡しつつ継続処理を実行する。
+                // 継続処理を実行する。
                 if (_handler != null)
                 {
-                    // The next run starts only after the handler finishes, so runs and handlers
-                    // never overlap within one loop.
-                    await _handler(result, cancellationToken);
+                    // The following run is started only after this handler completes, keeping runs
+                    // strictly sequential.
+                    await _handler(cancellationToken);
                 }
 
                 // 次回の非同期処理を再開する。
