@@ -1,127 +1,100 @@
 using System;
-using System.Collections.Generic;
-using System.Windows.Input;
+using System.Threading;
 using DravoNia.Foundation;
+using DravoNia.Annotations;
 
 namespace DravoNia.UI
 {
     /// <summary>
-    /// Runs the action synchronously, skipping it while the shared process state reports work in
-    /// progress, and routes exceptions to the handling service.
+    /// Command with no parameter that runs its action at most once at a time per shared process
+    /// state and passes any exception to the handling service instead of rethrowing it.
     /// </summary>
-    internal sealed class SyncCommand<TParameter> : ISyncCommand<TParameter>, IStatefulCommand
+    internal class SyncCommand : ISyncCommand
     {
         private readonly IExceptionHandlingService _exceptionHandlingService;
         private readonly IProcessState _processState;
-        private readonly Action<TParameter> _executeMethod;
-        private readonly Func<TParameter, bool> _canExecuteMethod;
+        private readonly Action _executeMethod;
+        private readonly Func<bool> _canExecuteMethod;
+        [CanBeNull] private EventHandler _canExecuteChangedHandler;
 
-        public SyncCommand(IExceptionHandlingService exceptionHandlingService, IProcessState processState, Action<TParameter> executeMethod, Func<TParameter, bool> canExecuteMethod)
+        public SyncCommand(IExceptionHandlingService exceptionHandlingService, IProcessState processState, [NotNull] Action executeMethod, [CanBeNull] Func<bool> canExecuteMethod)
         {
-            if (executeMethod == null)
-            {
-                throw new ArgumentNullException("executeMethod");
-            }
-
+            // Only the action is required; a null can-execute delegate means the command is always
+            // enabled.
+            if (executeMethod == null) throw new ArgumentNullException("executeMethod");
             _executeMethod = executeMethod;
             _exceptionHandlingService = exceptionHandlingService;
             _processState = processState;
             _canExecuteMethod = canExecuteMethod;
         }
 
-        #region イベント
-
-        private EventHandler _canExecuteChanged;
-
         public void RaiseCanExecuteChanged()
         {
-            var handler = _canExecuteChanged;
-            if (handler != null)
-            {
-                handler(this, EventArgs.Empty);
-            }
+            // Copying the field first means a concurrent unsubscribe cannot null it between the
+            // check and the call.
+            EventHandler handler = _canExecuteChangedHandler;
+            if (handler != null) handler(this, EventArgs.Empty);
         }
 
-        /// <summary>
-        /// Lock-free add and remove: retries CompareExchange until no other thread has changed the
-        /// list in between.
-        /// </summary>
         public event EventHandler CanExecuteChanged
         {
             add
             {
-                EventHandler handler = _canExecuteChanged;
-                EventHandler assumed;
+                // Lock-free add: the combined delegate is stored only if the field still holds the
+                // value it was built from, otherwise the loop retries with the newer value.
+                EventHandler currentHandler = _canExecuteChangedHandler;
+                EventHandler oldHandler;
                 do
                 {
-                    assumed = handler;
-                    var newHandler = (EventHandler)Delegate.Combine(assumed, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref _canExecuteChanged, newHandler, assumed);
-                } while (handler != assumed);
+                    oldHandler = currentHandler;
+                    EventHandler newHandler = (EventHandler)Delegate.Combine(oldHandler, value);
+                    currentHandler = Interlocked.CompareExchange(ref _canExecuteChangedHandler, newHandler, oldHandler);
+                } while ((object)currentHandler != (object)oldHandler);
             }
             remove
             {
-                EventHandler handler = _canExecuteChanged;
-                EventHandler assumed;
+                // Same compare-and-swap loop as add, so concurrent add and remove never lose a
+                // subscriber.
+                EventHandler currentHandler = _canExecuteChangedHandler;
+                EventHandler oldHandler;
                 do
                 {
-                    assumed = handler;
-                    var newHandler = (EventHandler)Delegate.Remove(assumed, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref _canExecuteChanged, newHandler, assumed);
-                } while (handler != assumed);
+                    oldHandler = currentHandler;
+                    EventHandler newHandler = (EventHandler)Delegate.Remove(oldHandler, value);
+                    currentHandler = Interlocked.CompareExchange(ref _canExecuteChangedHandler, newHandler, oldHandler);
+                } while ((object)currentHandler != (object)oldHandler);
             }
         }
 
-        #endregion
-
-        #region ICommand の実装
-
-        public void Execute(TParameter parameter)
+        public bool CanExecute()
         {
-            // A second call while processing is dropped, not queued, so actions never overlap.
-            if (_processState.IsProcessing) return;
+            return _canExecuteMethod == null || _canExecuteMethod();
+        }
 
+        public void Execute()
+        {
+            // A command already in progress on this process state is ignored rather than queued,
+            // which blocks double taps.
+            if (_processState.IsProcessing) return;
             try
             {
-                // Disposing the scope ends processing even when the action throws.
+                // Disposing the scope ends processing even when the action throws, so later calls
+                // are not stuck.
                 using (_processState.BeginProcessing())
-                {
-                    _executeMethod(parameter);
-                }
+                    _executeMethod();
             }
-            catch (Exception ex)
+            catch (Exception exception)
             {
-                _exceptionHandlingService.HandleException(ex);
+                // The result of the handler is ignored and the exception is not rethrown.
+                _exceptionHandlingService.HandleException(exception);
             }
         }
 
-        public bool CanExecute(TParameter parameter)
-        {
-            // With no predicate given, the command can always execute.
-            return _canExecuteMethod == null || _canExecuteMethod(parameter);
-        }
+        /// <summary>
+        /// The binding parameter is discarded; this command takes no argument.
+        /// </summary>
+        void System.Windows.Input.ICommand.Execute(object parameter) { Execute(); }
 
-        #endregion
-
-        #region ICommand の明示的な実装
-
-        void ICommand.Execute(object parameter)
-        {
-            // The cast throws when the parameter is not a TParameter; null fails for non-nullable
-            // value types.
-            Execute((TParameter)parameter);
-        }
-
-        bool ICommand.CanExecute(object parameter)
-        {
-            if (parameter == null && default(TParameter) != null)
-            {
-                return false;
-            }
-
-            return CanExecute((TParameter)parameter);
-        }
-
-        #endregion
+        bool System.Windows.Input.ICommand.CanExecute(object parameter) { return CanExecute(); }
     }
 }
