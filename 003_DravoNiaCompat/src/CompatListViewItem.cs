@@ -145,12 +145,12 @@ namespace DravoNia.Compat
 			});
 			// Two-way so selection changes in the UI write back to the item's IsSelected and the
 			// reverse.
-			var item2 = item as ICompatListItem;
-			if (item2 != null)
+			var compatItem = item as ICompatListItem;
+			if (compatItem != null)
 			{
 				SetBinding(Windows.UI.Xaml.Controls.Primitives.SelectorItem.IsSelectedProperty, new Binding
 				{
-					Source = item2,
+					Source = compatItem,
 					Path = new PropertyPath("IsSelected"),
 					Mode = BindingMode.TwoWay,
 				});
@@ -159,53 +159,53 @@ namespace DravoNia.Compat
 			// configure IsDrillDownProperty
 			if (item is INavigationItem)
 			{
-				// Source is item2, which is null when the item implements INavigationItem but not
+				// Source is compatItem, which is null when the item implements INavigationItem but not
 				// ICompatListItem.
 				SetBinding(IsDrillDownProperty, new Binding
 				{
-					Source = item2,
+					Source = compatItem,
 					Path = new PropertyPath("HasNext"),
 					Mode = BindingMode.OneWay,
 				});
 			}
 
 			// configure IsItemCheckedProperty
-			var item3 = item as ICheckableItem;
-			if (item3 != null)
+			var checkableItem = item as ICheckableItem;
+			if (checkableItem != null)
 			{
 				SetBinding(IsItemCheckedProperty, new Binding
 				{
-					Source = item3,
+					Source = checkableItem,
 					Path = new PropertyPath("IsItemChecked"),
 					Mode = BindingMode.OneWay,
 				});
 			}
 
 			// configure HasHeaderProperty, HeaderTextProperty
-			var item4 = item as IHeaderedItem;
-			if (item4 != null)
+			var headeredItem = item as IHeaderedItem;
+			if (headeredItem != null)
 			{
 				SetBinding(HasHeaderProperty, new Binding
 				{
-					Source = item4,
+					Source = headeredItem,
 					Path = new PropertyPath("HasHeader"),
 					Mode = BindingMode.OneWay,
 				});
 				SetBinding(HeaderTextProperty, new Binding
 				{
-					Source = item4,
+					Source = headeredItem,
 					Path = new PropertyPath("HeaderText"),
 					Mode = BindingMode.OneWay,
 				});
 			}
 
 			// configure IsOpenedProperty
-			var item5 = item as IOpenableItem;
-			if (item5 != null)
+			var openableItem = item as IOpenableItem;
+			if (openableItem != null)
 			{
 				SetBinding(IsOpenedProperty, new Binding
 				{
-					Source = item5,
+					Source = openableItem,
 					Path = new PropertyPath("IsOpened"),
 					Mode = BindingMode.OneWay,
 				});
@@ -236,12 +236,12 @@ namespace DravoNia.Compat
 			});
 
 			// configure Enabled
-			var item7 = item as ICompatListItemEventSource;
+			var eventSource = item as ICompatListItemEventSource;
 			// Enabled state can change outside a mode switch, so the item listens to refresh its
 			// states with animation.
-			if (item7 != null)
+			if (eventSource != null)
 			{
-				item7.EnableChanged += EventSource_EnableChanged;
+				eventSource.EnableChanged += EventSource_EnableChanged;
 			}
 
 			// finish
@@ -268,10 +268,10 @@ namespace DravoNia.Compat
 			_isBound = false;
 			_item = null;
 			IsSelectedReference.Unsubscribe();
-			var item7 = item as ICompatListItemEventSource;
-			if (item7 != null)
+			var eventSource = item as ICompatListItemEventSource;
+			if (eventSource != null)
 			{
-				item7.EnableChanged -= EventSource_EnableChanged;
+				eventSource.EnableChanged -= EventSource_EnableChanged;
 			}
 			// Clearing every binding set in OnBound stops a recycled container from keeping or
 			// writing back to the previous item's values.
