@@ -73,24 +73,24 @@ namespace DravoNia.Foundation
         {
             // Fields are cleared before awaiting so a Run issued meanwhile starts with fresh state
             // and is not cancelled by this call.
-            var cancellationTokenSource1 = _cancellationTokenSource;
+            var cancellationTokenSource = _cancellationTokenSource;
             _cancellationTokenSource = null;
-            var task1 = _task;
+            var task = _task;
             _task = null;
 
-            if (cancellationTokenSource1 != null)
+            if (cancellationTokenSource != null)
             {
-                cancellationTokenSource1.Cancel();
-                cancellationTokenSource1.Dispose();
+                cancellationTokenSource.Cancel();
+                cancellationTokenSource.Dispose();
             }
 
-            if (task1 != null)
+            if (task != null)
             {
                 try
                 {
                     // Awaited only to observe the loop's outcome; every exception, including
                     // cancellation, is swallowed, so callers cannot learn whether the loop failed.
-                    await task1;
+                    await task;
                 }
                 catch (OperationCanceledException)
                 {

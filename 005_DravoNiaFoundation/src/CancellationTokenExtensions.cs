@@ -17,9 +17,9 @@ namespace DravoNia.Foundation
 
         private static Task CanceledTask()
         {
-            var tcs1 = new TaskCompletionSource<bool>();
-            tcs1.SetCanceled();
-            return tcs1.Task;
+            var tcs = new TaskCompletionSource<bool>();
+            tcs.SetCanceled();
+            return tcs.Task;
         }
 
         /// <summary>
@@ -35,16 +35,16 @@ namespace DravoNia.Foundation
             if (!cancellationToken.CanBeCanceled) return Never;
             if (cancellationToken.IsCancellationRequested) return Canceled;
 
-            var tcs1 = new TaskCompletionSource<bool>();
+            var tcs = new TaskCompletionSource<bool>();
             // Registration is never disposed, so the completion source stays referenced by the
             // token's source until that source is cancelled or collected.
             cancellationToken.Register(() =>
             {
                 // TrySetCanceled tolerates the callback running more than once or racing with
                 // completion.
-                tcs1.TrySetCanceled();
+                tcs.TrySetCanceled();
             }, useSynchronizationContext: false);
-            return tcs1.Task;
+            return tcs.Task;
         }
     }
 }

@@ -144,11 +144,11 @@ namespace DravoNia.UI.Desktop
             CardConnectionPortEntry srcBest, srcSecond;
             _targetRanking.GetSourcePortEntries(srcView, true, out srcBest, out srcSecond);
 
-            var a = GetSourcePortLocationScore(srcView, srcBest, socketPosition);
-            var b = GetSourcePortLocationScore(srcView, srcSecond, socketPosition);
+            var bestScore = GetSourcePortLocationScore(srcView, srcBest, socketPosition);
+            var secondScore = GetSourcePortLocationScore(srcView, srcSecond, socketPosition);
 
             // Ties keep the higher-ranked entry.
-            return (a > b) ? srcSecond.SourcePort : srcBest.SourcePort;
+            return (bestScore > secondScore) ? srcSecond.SourcePort : srcBest.SourcePort;
         }
 
         private void UpdateConnectionPorts(CardFrameView sourceView,

@@ -232,15 +232,15 @@ namespace DravoNia.UI.Desktop
         public ScaleTranslation Accumulate(Point focus, double scaleDelta, Point translationDelta)
         {
             // Delay scale and translation up to minScale and maxScale.
-            var scaleDelta2 = ClipScaleDelta(LimitMinScale, LimitMaxScale, _prevTransform.ScaleY, scaleDelta);
+            var clippedScaleDelta = ClipScaleDelta(LimitMinScale, LimitMaxScale, _prevTransform.ScaleY, scaleDelta);
 
-            var scaleX = _prevTransform.ScaleX * scaleDelta2;
-            var scaleY = _prevTransform.ScaleY * scaleDelta2;
+            var scaleX = _prevTransform.ScaleX * clippedScaleDelta;
+            var scaleY = _prevTransform.ScaleY * clippedScaleDelta;
             // Scaling happens about the focus point, then the drag is added. For example, with
             // translation 0, focus 100, factor 2 and no drag, the result is -100, so the content
             // under the focus stays at 100.
-            var transX = _prevTransform.TranslateX * scaleDelta2 - focus.X * scaleDelta2 + translationDelta.X + focus.X;
-            var transY = _prevTransform.TranslateY * scaleDelta2 - focus.Y * scaleDelta2 + translationDelta.Y + focus.Y;
+            var transX = _prevTransform.TranslateX * clippedScaleDelta - focus.X * clippedScaleDelta + translationDelta.X + focus.X;
+            var transY = _prevTransform.TranslateY * clippedScaleDelta - focus.Y * clippedScaleDelta + translationDelta.Y + focus.Y;
             _prevTransform = new ScaleTranslation(scaleX, scaleY, transX, transY);
             // The last focus is kept so the final clip in EndAccumulation scales about where the
             // fingers were.

@@ -778,16 +778,16 @@ namespace DravoNia.UI.DX
                 .ToDictionary(entry => entry.Name)["ViewTransformStates"];
             Dictionary<string, VisualState> templateStateDictionary = templateStateGroup.States.ToDictionary(
                 entry => entry.Name);
-            var s0 = templateStateDictionary["ViewTransformEasingUpdating"];
-            _scaleXEasingUpdatingAnimation = (DoubleAnimationUsingKeyFrames)s0.Storyboard.Children[0];
-            _scaleYEasingUpdatingAnimation = (DoubleAnimationUsingKeyFrames)s0.Storyboard.Children[1];
-            _translateXEasingUpdatingAnimation = (DoubleAnimationUsingKeyFrames)s0.Storyboard.Children[2];
-            _translateYEasingUpdatingAnimation = (DoubleAnimationUsingKeyFrames)s0.Storyboard.Children[3];
-            var s1 = templateStateDictionary["ViewTransformDecided"];
-            _scaleXDecidedAnimation = (DoubleAnimationUsingKeyFrames)s1.Storyboard.Children[0];
-            _scaleYDecidedAnimation = (DoubleAnimationUsingKeyFrames)s1.Storyboard.Children[1];
-            _translateXDecidedAnimation = (DoubleAnimationUsingKeyFrames)s1.Storyboard.Children[2];
-            _translateYDecidedAnimation = (DoubleAnimationUsingKeyFrames)s1.Storyboard.Children[3];
+            var easingUpdatingState = templateStateDictionary["ViewTransformEasingUpdating"];
+            _scaleXEasingUpdatingAnimation = (DoubleAnimationUsingKeyFrames)easingUpdatingState.Storyboard.Children[0];
+            _scaleYEasingUpdatingAnimation = (DoubleAnimationUsingKeyFrames)easingUpdatingState.Storyboard.Children[1];
+            _translateXEasingUpdatingAnimation = (DoubleAnimationUsingKeyFrames)easingUpdatingState.Storyboard.Children[2];
+            _translateYEasingUpdatingAnimation = (DoubleAnimationUsingKeyFrames)easingUpdatingState.Storyboard.Children[3];
+            var decidedState = templateStateDictionary["ViewTransformDecided"];
+            _scaleXDecidedAnimation = (DoubleAnimationUsingKeyFrames)decidedState.Storyboard.Children[0];
+            _scaleYDecidedAnimation = (DoubleAnimationUsingKeyFrames)decidedState.Storyboard.Children[1];
+            _translateXDecidedAnimation = (DoubleAnimationUsingKeyFrames)decidedState.Storyboard.Children[2];
+            _translateYDecidedAnimation = (DoubleAnimationUsingKeyFrames)decidedState.Storyboard.Children[3];
             var transition0 = templateStateGroup.Transitions[0];
             _scaleXEasingDecidedTransition = (DoubleAnimation)transition0.Storyboard.Children[1];
             _scaleYEasingDecidedTransition = (DoubleAnimation)transition0.Storyboard.Children[2];
@@ -1135,12 +1135,12 @@ namespace DravoNia.UI.DX
             _annotationDrawnDirtyState.ClearDirty();
             // The loader runs LoadSourceAsync, uses UnloadSource to tear down, and logs load
             // errors instead of rethrowing them.
-            _previewLoader = new AsyncLoader(cancellationToken => LoadSourceAsync(source, cancellationToken), UnloadSource, ex0 =>
+            _previewLoader = new AsyncLoader(cancellationToken => LoadSourceAsync(source, cancellationToken), UnloadSource, ex =>
             {
                 // [Ignored] ロードを開始するタイミング次第では、ロードをキャンセルした直後に
                 // このコールバックが呼ばれる場合がある。かといってタイミング的に次のロードま
                 // では待てないので無害な例外は無視するように仕様を変えた。
-                Log.Warn(ex0); return;
+                Log.Warn(ex); return;
             }, this);
             _previewLoader.Load();
         }
@@ -1170,9 +1170,9 @@ namespace DravoNia.UI.DX
                     {
                         await _viewLayerProvider.UpdateNarrationAsync(cancellationToken);
                     }
-                }, UnloadSource, ex0 =>
+                }, UnloadSource, ex =>
                 {
-                    Log.Warn(ex0); return;
+                    Log.Warn(ex); return;
                 }, this);
                 _previewLoader.Load();
             }

@@ -61,16 +61,16 @@ namespace DravoNia.UI.DX
         {
             // Contents are copied and the removed ids are applied again, so the result holds only
             // objects still alive, without the garbage history.
-            var z = new InkObjectMap();
+            var trimmed = new InkObjectMap();
             foreach (var o in (IEnumerable<IInkObject>)_contents)
             {
-                z.Append(o);
+                trimmed.Append(o);
             }
             foreach (var o in _garbage)
             {
-                z.Remove(o);
+                trimmed.Remove(o);
             }
-            return z;
+            return trimmed;
         }
 
         /// <summary>
