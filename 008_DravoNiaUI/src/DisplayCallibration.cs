@@ -29,8 +29,7 @@ namespace DravoNia.UI
                 var displayInformation = DisplayInformation.GetForCurrentView();
                 // The enum value is a percentage. For example Scale140Percent gives 1.4, and the
                 // result is never below 1.0.
-                var val = System.Math.Max(1.0, (int)displayInformation.ResolutionScale / 100.0);
-                return val;
+                return System.Math.Max(1.0, (int)displayInformation.ResolutionScale / 100.0);
             }
         }
 

@@ -112,8 +112,7 @@ namespace DravoNia.UI
         {
             var x = point.X*ScaleX + TranslateX;
             var y = point.Y*ScaleY + TranslateY;
-            var result = new Point(x, y);
-            return result;
+            return new Point(x, y);
         }
 
         /// <summary>

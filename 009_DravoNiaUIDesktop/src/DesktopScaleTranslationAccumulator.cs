@@ -253,8 +253,7 @@ namespace DravoNia.UI.Desktop
             IsProcessing = false;
             // The scale at gesture start is passed as prevScale, so the minimum scale cannot rise
             // above it. A gesture that began zoomed out is not forced to zoom in.
-            var result = Clip(_screenWidth, _screenHeight, _initialViewport, _contentBounds, _prevTransform, _lastFocus.X, _lastFocus.Y, _initialScale);
-            return result;
+            return Clip(_screenWidth, _screenHeight, _initialViewport, _contentBounds, _prevTransform, _lastFocus.X, _lastFocus.Y, _initialScale);
         }
 
         /// <summary>

@@ -487,8 +487,7 @@ namespace DravoNia.UI.Lite
             var fx = (px - x0);
             var fy = (py - y0);
 
-            var result = new GridPoint(index, fx, fy);
-            return result;
+            return new GridPoint(index, fx, fy);
         }
 
         /// <summary>
@@ -528,8 +527,7 @@ namespace DravoNia.UI.Lite
             var x = (cellSize.Width * cx);
             var y = (cellSize.Height * cy);
 
-            var result = new Point(x, y);
-            return result;
+            return new Point(x, y);
         }
 
         public Point GetCellPosition(int index)
