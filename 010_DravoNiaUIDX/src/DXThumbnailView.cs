@@ -238,7 +238,7 @@ namespace DravoNia.UI.DX
         /// </summary>
         public object ThumbnailSource
         {
-            get { return (object)GetValue(ThumbnailSourceProperty); }
+            get { return GetValue(ThumbnailSourceProperty); }
             set { SetValue(ThumbnailSourceProperty, value); }
         }
 

@@ -79,7 +79,7 @@ namespace DravoNia.UI.DX {
 		/// 表示させる軌跡ポインタを取得または設定します。
 		/// </summary>
 		public object Source {
-			get { return (object)GetValue(SourceProperty); }
+			get { return GetValue(SourceProperty); }
 			set { SetValue(SourceProperty, value); }
 		}
 

@@ -112,7 +112,7 @@ namespace DravoNia.UI.Lite
 
         public object TopBar
         {
-            get { return (object)GetValue(TopBarProperty); }
+            get { return GetValue(TopBarProperty); }
             set { SetValue(TopBarProperty, value); }
         }
 
@@ -141,7 +141,7 @@ namespace DravoNia.UI.Lite
 
         public object BottomBar
         {
-            get { return (object)GetValue(BottomBarProperty); }
+            get { return GetValue(BottomBarProperty); }
             set { SetValue(BottomBarProperty, value); }
         }
 
@@ -169,7 +169,7 @@ namespace DravoNia.UI.Lite
 
         public object Content
         {
-            get { return (object)GetValue(ContentProperty); }
+            get { return GetValue(ContentProperty); }
             set { SetValue(ContentProperty, value); }
         }
 

@@ -77,7 +77,7 @@ namespace DravoNia.UI.Lite
 
         public object ContentSource
         {
-            get { return (object)GetValue(ContentSourceProperty); }
+            get { return GetValue(ContentSourceProperty); }
             set { SetValue(ContentSourceProperty, value); }
         }
         

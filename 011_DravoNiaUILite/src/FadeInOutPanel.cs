@@ -71,7 +71,7 @@ namespace DravoNia.UI.Lite
 
 		public object Content
 		{
-			get { return (object)GetValue(ContentProperty); }
+			get { return GetValue(ContentProperty); }
 			set { SetValue(ContentProperty, value); }
 		}
 

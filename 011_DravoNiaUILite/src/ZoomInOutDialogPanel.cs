@@ -73,7 +73,7 @@ namespace DravoNia.UI.Lite
         /// </summary>
         public object ContentSource
         {
-            get { return (object)this.GetValue(ContentSourceProperty); }
+            get { return this.GetValue(ContentSourceProperty); }
             set { this.SetValue(ContentSourceProperty, value); }
         }
 
