@@ -107,17 +107,17 @@ namespace QuataTix.Launcher {
 
       // Sanitize json string.
       string[] names = {"Name", "Version", "PublisherId"};
-      string str = jsonString;
+      string sanitizedJson = jsonString;
       foreach (string name in names) {
         string pattern = $"\"{name}\"";
         // A key is quoted only when it is not already quoted anywhere, so that already-valid JSON
         // is not quoted twice.
-        if (!Regex.IsMatch(str, pattern)) {
-          str = Regex.Replace(str, name, "\"$&\"");
+        if (!Regex.IsMatch(sanitizedJson, pattern)) {
+          sanitizedJson = Regex.Replace(sanitizedJson, name, "\"$&\"");
         }
       }
 
-      var json = JsonObject.Parse(str);
+      var json = JsonObject.Parse(sanitizedJson);
       string packageName = json.GetNamedString("Name", string.Empty);
       string familyName = json.GetNamedString("PublisherId", string.Empty);
       // Each part must fit in a UInt16, or Convert throws. A version with any part count other

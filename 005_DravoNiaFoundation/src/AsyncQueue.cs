@@ -58,7 +58,7 @@ namespace DravoNia.Foundation
                     return null;
                 }
 
-                var key1 = _queue.Dequeue();
+                var key = _queue.Dequeue();
                 // The event is reset only when the last key leaves, so further waiters pass
                 // straight through while items remain.
                 if (_queue.Count <= 0)
@@ -66,16 +66,16 @@ namespace DravoNia.Foundation
                     _availableEvent.Reset();
                 }
 
-                TTag tag1;
-                if (!_dictionary.TryGetValue(key1, out tag1))
+                TTag tag;
+                if (!_dictionary.TryGetValue(key, out tag))
                 {
                     // Every queued key is added to the dictionary in the same locked step, so a
                     // missing key means the two collections have diverged.
                     throw new UnexpectedException();
                 }
-                _dictionary.Remove(key1);
+                _dictionary.Remove(key);
 
-                return new AsyncQueueTicket<TKey, TTag>(key1, tag1);
+                return new AsyncQueueTicket<TKey, TTag>(key, tag);
             }
         }
 
@@ -102,10 +102,10 @@ namespace DravoNia.Foundation
             using (var semaphoreToken = _semaphoreContext.GetToken())
             using (await ConcurrentRestrictor.WaitAsync(semaphoreToken.Semaphore, cancellationToken))
             {
-                TTag exTag1;
+                TTag existingTag;
                 // A key already waiting keeps its place in the queue; only its tag is replaced, so
                 // the last tag enqueued wins.
-                if (_dictionary.TryGetValue(key, out exTag1))
+                if (_dictionary.TryGetValue(key, out existingTag))
                 {
                     _dictionary[key] = tag;
                     return;

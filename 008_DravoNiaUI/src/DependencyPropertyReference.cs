@@ -69,28 +69,28 @@ namespace DravoNia.UI
             // compare-exchange, so no concurrent add is lost.
             add
             {
-                DependencyPropertyChangedEventHandler handler2;
+                DependencyPropertyChangedEventHandler oldHandler;
                 DependencyPropertyChangedEventHandler current = this._propertyChanged;
                 do
                 {
-                    handler2 = current;
-                    var handler3 = (DependencyPropertyChangedEventHandler)System.Delegate.Combine(handler2, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this._propertyChanged, handler3, handler2);
+                    oldHandler = current;
+                    var newHandler = (DependencyPropertyChangedEventHandler)System.Delegate.Combine(oldHandler, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref this._propertyChanged, newHandler, oldHandler);
                 }
-                while (current != handler2);
+                while (current != oldHandler);
             }
             // Same retry loop; removing a handler that was never added leaves the list unchanged.
             remove
             {
-                DependencyPropertyChangedEventHandler handler2;
+                DependencyPropertyChangedEventHandler oldHandler;
                 DependencyPropertyChangedEventHandler current = this._propertyChanged;
                 do
                 {
-                    handler2 = current;
-                    var handler3 = (DependencyPropertyChangedEventHandler)System.Delegate.Remove(handler2, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this._propertyChanged, handler3, handler2);
+                    oldHandler = current;
+                    var newHandler = (DependencyPropertyChangedEventHandler)System.Delegate.Remove(oldHandler, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref this._propertyChanged, newHandler, oldHandler);
                 }
-                while (current != handler2);
+                while (current != oldHandler);
             }
         }
     }

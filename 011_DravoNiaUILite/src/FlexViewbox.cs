@@ -133,22 +133,22 @@ public sealed class FlexViewbox : ContentControl
             return size;
         }
         var children = this.GetChildren();
-        bool inf0 = double.IsInfinity(availableSize.Width);
-        bool inf1 = double.IsInfinity(availableSize.Height);
+        bool isInfinityWidth = double.IsInfinity(availableSize.Width);
+        bool isInfinityHeight = double.IsInfinity(availableSize.Height);
         if (ViewboxLayout.Mode == FlexViewboxMode.Scaling)
         {
             var result = ChildrenLayoutHelper.MeasureChildren(children, availableSize);
             _isMeasured = true;
             // With a finite slot, scaling mode claims the whole slot; with an unbounded dimension
             // it reports the children's natural size.
-            return inf0 || inf1
+            return isInfinityWidth || isInfinityHeight
                 ? result
                 : availableSize;
         }
 
         // Unbounded in both directions: the measured size is grown by the uniform rectangle fitted
         // to the design aspect.
-        if (inf0 && inf1)
+        if (isInfinityWidth && isInfinityHeight)
         {
             var size = ChildrenLayoutHelper.MeasureChildren(children, availableSize);
             _isMeasured = true;
@@ -157,7 +157,7 @@ public sealed class FlexViewbox : ContentControl
             double scaleY = (r.Y * 2 + r.Height) / ViewboxLayout.ContentHeight;
             return new Size(size.Width * scaleX, size.Height * scaleY);
         }
-        else if (inf0)
+        else if (isInfinityWidth)
         {
             var size = ChildrenLayoutHelper.MeasureChildren(children, availableSize);
             _isMeasured = true;
@@ -166,7 +166,7 @@ public sealed class FlexViewbox : ContentControl
             double a = ViewboxLayout.ContentWidth / ViewboxLayout.ContentHeight;
             return new Size(size.Height * a, size.Height);
         }
-        else if (inf1)
+        else if (isInfinityHeight)
         {
             var size = ChildrenLayoutHelper.MeasureChildren(children, availableSize);
             _isMeasured = true;

@@ -77,11 +77,11 @@ namespace DravoNia.UI.Lite
                 return;
             }
 
-            var count0 = _capturedCounter;
-            var count1 = _counter.Current;
+            var capturedCount = _capturedCounter;
+            var currentCount = _counter.Current;
             // The counter is unchanged since the previous tick, so no input has arrived for a
             // whole interval. Stopping the timer here lets the next input restart the cycle.
-            if (count0 == count1 && count0.HasValue)
+            if (capturedCount == currentCount && capturedCount.HasValue)
             {
                 _scrollBarAutoHideTimer.Stop();
                 IndicatorMode = ScrollingIndicatorMode.None;
