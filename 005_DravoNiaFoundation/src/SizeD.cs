@@ -44,7 +44,7 @@ namespace DravoNia.Foundation
         {
             // Zero, NaN or infinite in either dimension makes the size empty; Zero is therefore
             // empty too.
-            get { return Math2D.IsNaNOrInfinityOrZero(_width, 1e-10) || Math2D.IsNaNOrInfinityOrZero(_height, 1e-10); }
+            get { return Math2D.IsNaNOrInfinityOrZero(_width, Math2D.Epsilon) || Math2D.IsNaNOrInfinityOrZero(_height, Math2D.Epsilon); }
         }
 
         public override bool Equals(object obj)
@@ -57,14 +57,14 @@ namespace DravoNia.Foundation
 
         public bool Equals(Windows.Foundation.Size size)
         {
-            return (Math.Abs(_width - size.Width) < 1e-10) && (Math.Abs(_height - size.Height) < 1e-10);
+            return (Math.Abs(_width - size.Width) < Math2D.Epsilon) && (Math.Abs(_height - size.Height) < Math2D.Epsilon);
         }
 
         public bool Equals(SizeD other)
         {
             // Equality uses a 1e-10 tolerance, so it is not transitive, and sizes equal under it
             // can have different hash codes.
-            return (Math.Abs(_width - other._width) < 1e-10) && (Math.Abs(_height - other._height) < 1e-10);
+            return (Math.Abs(_width - other._width) < Math2D.Epsilon) && (Math.Abs(_height - other._height) < Math2D.Epsilon);
         }
 
         public override int GetHashCode()

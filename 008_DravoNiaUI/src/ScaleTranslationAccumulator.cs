@@ -140,8 +140,8 @@ namespace DravoNia.UI
         public static double GetMinScale(Size screenSize, Rect panelBounds, Thickness padding, ScaleTranslationDesc desc)
         {
             return Math.Max(desc.LimitMinScale, Math.Min(desc.MinScale, Math.Min(
-                Math.Abs(panelBounds.Width) < 1e-10 ? 0.0 : Math.Max(0, screenSize.Width - (padding.Left + padding.Right)) / (panelBounds.Width),
-                Math.Abs(panelBounds.Height) < 1e-10 ? 0.0 : Math.Max(0, screenSize.Height - (padding.Top + padding.Bottom)) / (panelBounds.Height))));
+                Math.Abs(panelBounds.Width) < Math2D.Epsilon ? 0.0 : Math.Max(0, screenSize.Width - (padding.Left + padding.Right)) / (panelBounds.Width),
+                Math.Abs(panelBounds.Height) < Math2D.Epsilon ? 0.0 : Math.Max(0, screenSize.Height - (padding.Top + padding.Bottom)) / (panelBounds.Height))));
         }
 
         private static Matrix UpdateMatrix(Matrix matrix, Point screenOrigin, Size screenSize, Point center, double scale, Point translation, ScaleTranslationDesc desc)
@@ -152,10 +152,10 @@ namespace DravoNia.UI
 
             // Per-step factors that keep the resulting absolute scale between LimitMinScale and
             // LimitMaxScale; a near-zero current scale yields 0 instead of dividing by zero.
-            var minScaleX = Math.Abs(matrix.M11) < 1e-10 ? 0.0 : desc.LimitMinScale / matrix.M11;
-            var minScaleY = Math.Abs(matrix.M22) < 1e-10 ? 0.0 : desc.LimitMinScale / matrix.M22;
-            var maxScaleX = Math.Abs(matrix.M11) < 1e-10 ? 0.0 : desc.LimitMaxScale / matrix.M11;
-            var maxScaleY = Math.Abs(matrix.M22) < 1e-10 ? 0.0 : desc.LimitMaxScale / matrix.M22;
+            var minScaleX = Math.Abs(matrix.M11) < Math2D.Epsilon ? 0.0 : desc.LimitMinScale / matrix.M11;
+            var minScaleY = Math.Abs(matrix.M22) < Math2D.Epsilon ? 0.0 : desc.LimitMinScale / matrix.M22;
+            var maxScaleX = Math.Abs(matrix.M11) < Math2D.Epsilon ? 0.0 : desc.LimitMaxScale / matrix.M11;
+            var maxScaleY = Math.Abs(matrix.M22) < Math2D.Epsilon ? 0.0 : desc.LimitMaxScale / matrix.M22;
 
             // Both axes get the same requested factor but are clamped separately, so X and Y scale
             // may differ after clamping.
@@ -242,7 +242,7 @@ namespace DravoNia.UI
         {
             var overX = GetOverX(screenOrigin, screenSize, panelBounds, padding);
             // A tolerance makes float noise not count as reaching the edge.
-            return Math.Abs(overX) > 1e-10;
+            return Math.Abs(overX) > Math2D.Epsilon;
         }
 
         public bool IsReachedHorizontalLimit(Point screenOrigin, Size screenSize, Rect panelBounds)
@@ -253,7 +253,7 @@ namespace DravoNia.UI
         public bool IsReachedVerticalLimit(Point screenOrigin, Size screenSize, Rect panelBounds, Thickness padding)
         {
             var overY = GetOverY(screenOrigin, screenSize, panelBounds, padding);
-            return Math.Abs(overY) > 1e-10;
+            return Math.Abs(overY) > Math2D.Epsilon;
         }
 
         public bool IsReachedVerticalLimit(Point screenOrigin, Size screenSize, Rect panelBounds)
@@ -280,7 +280,7 @@ namespace DravoNia.UI
             var oy = Math.Max(limit.Top, Math.Min(limit.Bottom, _matrix.OffsetY));
             var overY = _matrix.OffsetY - oy;
 
-            return Math.Abs(overX) > 1e-10 || Math.Abs(overY) > 1e-10;
+            return Math.Abs(overX) > Math2D.Epsilon || Math.Abs(overY) > Math2D.Epsilon;
         }
 
         public ScaleTranslation Report(Point screenOrigin, Size screenSize, Rect panelBounds, double overScale = 0, bool isClip = false)
@@ -347,11 +347,11 @@ namespace DravoNia.UI
 
             if (scaleY < minScale)
             {
-                c = Math.Abs(scaleY) < 1e-10 ? 0.0 : minScale / scaleY;
+                c = Math.Abs(scaleY) < Math2D.Epsilon ? 0.0 : minScale / scaleY;
             }
             else if (scaleY > desc.MaxScale)
             {
-                c = Math.Abs(scaleY) < 1e-10 ? 0.0 : desc.MaxScale / scaleY;
+                c = Math.Abs(scaleY) < Math2D.Epsilon ? 0.0 : desc.MaxScale / scaleY;
             }
             return c;
         }

@@ -390,7 +390,7 @@ namespace DravoNia.UI.Desktop
             if (ViewModel == null) { return false; }
 
             var currentPosition = ViewModel.Position;
-            if (Math.Abs(currentPosition.X - position.X) < 1e-10 && Math.Abs(currentPosition.Y - position.Y) < 1e-10)
+            if (Math.Abs(currentPosition.X - position.X) < Math2D.Epsilon && Math.Abs(currentPosition.Y - position.Y) < Math2D.Epsilon)
             {
                 return false;
             }

@@ -504,8 +504,8 @@ namespace DravoNia.UI.Desktop
             // Any width or height change larger than 1e-10 counts as a resize. The first layout,
             // when the old bounds are empty, does not count.
             var isResized = !lastScreenBounds.IsEmpty &&
-                (Math.Abs(lastScreenBounds.Width - ScreenBounds.Width) > 1e-10 ||
-                 Math.Abs(lastScreenBounds.Height - ScreenBounds.Height) > 1e-10);
+                (Math.Abs(lastScreenBounds.Width - ScreenBounds.Width) > Math2D.Epsilon ||
+                 Math.Abs(lastScreenBounds.Height - ScreenBounds.Height) > Math2D.Epsilon);
             if (isOverMaxScale || isResized)
             {
                 // Both axes are reset to the maximum scale when either one is over it; otherwise
@@ -859,7 +859,7 @@ namespace DravoNia.UI.Desktop
             {
                 // 110 screen units converted to desktop units; a scale near zero is treated as 1
                 // to avoid dividing by it.
-                var zoomScale = 110 / (Math.Abs(CurrentDesktopScaleTranslation.ScaleY) < 1e-10 ? 1 : CurrentDesktopScaleTranslation.ScaleY);
+                var zoomScale = 110 / (Math.Abs(CurrentDesktopScaleTranslation.ScaleY) < Math2D.Epsilon ? 1 : CurrentDesktopScaleTranslation.ScaleY);
                 // The random offset of 0–29 keeps cards arriving in quick succession from landing
                 // on the same spot.
                 var random = new Random(new Random().Next());

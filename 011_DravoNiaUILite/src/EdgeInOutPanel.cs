@@ -536,7 +536,7 @@ namespace DravoNia.UI.Lite
 			{
 				// Only writes when the stored length is not already effectively zero, again to
 				// avoid redundant property changes.
-				if (!Math2D.IsAlmostZero(VisibleLength, 1e-10))
+				if (!Math2D.IsAlmostZero(VisibleLength, Math2D.Epsilon))
 				{
 					VisibleLength = 0.0;
 				}

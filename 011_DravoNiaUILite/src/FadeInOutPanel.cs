@@ -545,11 +545,11 @@ namespace DravoNia.UI.Lite
 			}
 			else
 			{
-				if (!Math2D.IsAlmostZero(VisibleWidth, 1e-10))
+				if (!Math2D.IsAlmostZero(VisibleWidth, Math2D.Epsilon))
 				{
 					VisibleWidth = 0;
 				}
-				if (!Math2D.IsAlmostZero(VisibleHeight, 1e-10))
+				if (!Math2D.IsAlmostZero(VisibleHeight, Math2D.Epsilon))
 				{
 					VisibleHeight = 0;
 				}

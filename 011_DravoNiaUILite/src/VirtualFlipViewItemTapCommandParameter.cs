@@ -38,7 +38,7 @@ namespace DravoNia.UI.Lite
             var size = _virtualFlipView.RenderSize;
             // A zero, NaN or infinite size means the view has not been laid out; Rect.Empty is
             // returned instead of a degenerate transform.
-            if (Math2D.IsNaNOrInfinityOrZero(size.Width, 1e-10) || Math2D.IsNaNOrInfinityOrZero(size.Height, 1e-10))
+            if (Math2D.IsNaNOrInfinityOrZero(size.Width, Math2D.Epsilon) || Math2D.IsNaNOrInfinityOrZero(size.Height, Math2D.Epsilon))
             {
                 return Rect.Empty;
             }

@@ -25,8 +25,8 @@ namespace DravoNia.UI.Lite
         /// </summary>
         private bool TryGetClientRect(out Rect rect)
         {
-            if (Math2D.IsNaNOrInfinityOrZero(_arrangeSize.Width, 1e-10) ||
-                Math2D.IsNaNOrInfinityOrZero(_arrangeSize.Height, 1e-10))
+            if (Math2D.IsNaNOrInfinityOrZero(_arrangeSize.Width, Math2D.Epsilon) ||
+                Math2D.IsNaNOrInfinityOrZero(_arrangeSize.Height, Math2D.Epsilon))
             {
                 rect = Rect.Empty;
                 return false;
@@ -57,8 +57,8 @@ namespace DravoNia.UI.Lite
             var r = screenRectProvider.GetScreenRect();
             if (Math2D.IsNaNOrInfinity(r.X) ||
                 Math2D.IsNaNOrInfinity(r.Y) ||
-                Math2D.IsNaNOrInfinityOrZero(r.Width, 1e-10) ||
-                Math2D.IsNaNOrInfinityOrZero(r.Height, 1e-10))
+                Math2D.IsNaNOrInfinityOrZero(r.Width, Math2D.Epsilon) ||
+                Math2D.IsNaNOrInfinityOrZero(r.Height, Math2D.Epsilon))
             {
                 rect = Rect.Empty;
                 return false;
@@ -81,8 +81,8 @@ namespace DravoNia.UI.Lite
         private bool TryGetContentSize(out Size size)
         {
             size = this.ContentSize;
-            if (Math2D.IsNaNOrInfinityOrZero(size.Width, 1e-10) ||
-                Math2D.IsNaNOrInfinityOrZero(size.Height, 1e-10))
+            if (Math2D.IsNaNOrInfinityOrZero(size.Width, Math2D.Epsilon) ||
+                Math2D.IsNaNOrInfinityOrZero(size.Height, Math2D.Epsilon))
             {
                 return false;
             }
