@@ -340,11 +340,11 @@ namespace DravoNia.UI.Desktop
                     // 82 px on the left is kept clear: the fit uses the width minus 82 and shifts
                     // the center right by 82. At width 1000 the content center lands at x = 82 +
                     // 459 = 541.
-                    var fx = ActualWidth - 82;
+                    var fx = ActualWidth - DesktopScaleTranslationAccumulator.ToolbarWidth;
                     var fy = ActualHeight;
                     var ds = DesktopScaleTranslationAccumulator.GetMinScale(ActualWidth, ActualHeight, ContentBounds, 1);
                     var cc = Math2D.Center(ContentBounds);
-                    var tx = -cc.X * ds + 82 + fx * 0.5;
+                    var tx = -cc.X * ds + DesktopScaleTranslationAccumulator.ToolbarWidth + fx * 0.5;
                     var ty = -cc.Y * ds + fy * 0.5;
                     var next = new ScaleTranslation(ds, ds, new Point(tx, ty));
                     SetDesktopScaleTranslation(next, TimeSpan.FromMilliseconds(500));
