@@ -5,7 +5,7 @@ namespace QuataTix.Logic.Models.Materials
     /// <summary>
     /// The common shape of material box files. Only Name can be changed.
     /// </summary>
-    public interface IMaterialBoxFile
+    public partial interface IMaterialBoxFile
     {
         string Name { get; set; }
 

@@ -16,7 +16,7 @@ namespace QuataTix.Logic.Services.Local
     /// each other's rows. "Own" means Courses.IsOwn is nonzero. "Not own" means IsOwn is zero and
     /// InSchool is nonzero, so a received course with InSchool at zero appears in neither list.
     /// </summary>
-    public static class LocalDatabaseQueryExtension
+    public static partial class LocalDatabaseQueryExtension
     {
         /// <summary>
         /// LocalCourseViewのIDがEmptyGuidのものを作成する。

@@ -8,7 +8,7 @@ namespace QuataTix.Logic.ViewModels.DataExchange
     /// <summary>
     /// サポート外教材ボックスのマテリアルを詳細表示するダイアログのViewModelのインターフェースです。
     /// </summary>
-    public interface IMaterialBoxUnsupportedItemDialogViewModel : IDialogSource
+    public partial interface IMaterialBoxUnsupportedItemDialogViewModel : IDialogSource
     {
         /// <summary>
         /// 一時停止待機表示ダイアログのViewModelを取得します。

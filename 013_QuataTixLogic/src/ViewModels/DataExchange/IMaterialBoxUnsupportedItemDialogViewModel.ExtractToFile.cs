@@ -11,7 +11,7 @@ namespace QuataTix.Logic.ViewModels.DataExchange
     /// <summary>
     /// Dialog for a materials-box item that cannot be previewed; it only allows export.
     /// </summary>
-    public interface IMaterialBoxUnsupportedItemDialogViewModel : IDialogSource
+    public partial interface IMaterialBoxUnsupportedItemDialogViewModel : IDialogSource
     {
         ProcessState ProcessState { get; }
 

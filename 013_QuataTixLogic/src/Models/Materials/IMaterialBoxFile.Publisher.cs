@@ -5,7 +5,7 @@ namespace QuataTix.Logic.Models.Materials
   /// <summary>
   /// Represents a featrue of material box file.
   /// </summary>
-  public interface IMaterialBoxFile
+  public partial interface IMaterialBoxFile
   {
     /// <summary>
     /// Gets a datetime with time zome of the file update.
