@@ -108,7 +108,7 @@ namespace QuataTix.ViewModels.Cards
                 Data.IsCardBaseValid = cardClip.IsBaseValid;
 
                 Data.BeCardReceived(Guid.Empty);
-                if (Session.SentAt.HasValue) // Issue #1110
+                if (Session.SentAt.HasValue)
                     Data.BeCardSent(Guid.Empty, Session.SentAt.Value);
                 Data.SetBaseAvailability(cardClip.AvailableAt);
                 if (Session.Header.AvailabilityExpirationTime.HasValue)
