@@ -1,7 +1,7 @@
 // Members of LocalDataRepository that nothing built calls, moved here unchanged; out of the build
-// (see README, "Out of the build"). From LocalDataRepository.2.cs: another version of the note-file
-// and document-layer members, whose jobs the built pieces .7-.9 hold under other names. From
-// LocalDataRepository.cs and .9.cs: DeleteAssetFilesAsync and the archive overload of
+// (see README, "Out of the build"). From LocalDataRepository.NoteFiles.cs: another version of the note-file
+// and document-layer members, whose jobs the built pieces .UserTemporaryFiles, .NotesAndDocumentLayers and .ThumbnailSnapshots hold under other names. From
+// LocalDataRepository.cs and .ThumbnailSnapshots.cs: DeleteAssetFilesAsync and the archive overload of
 // MeasureFolderSizeAsync, written against RemoteSignedInUser and Configurations.ArchiveSettings,
 // which exist nowhere.
 using System;

@@ -897,7 +897,7 @@ namespace QuataTix.ViewModels
             this.ProfileEnd();
         }
 
-        // ICurrentNoteProxy members of the other version; the built ones call AskToDeleteNote, AskToDeleteCourse, AskToCloseNote and AskToDeleteCourses (DesktopPageViewModel.3.cs).
+        // ICurrentNoteProxy members of the other version; the built ones call AskToDeleteNote, AskToDeleteCourse, AskToCloseNote and AskToDeleteCourses (DesktopPageViewModel.ICurrentNoteProxy.cs).
         public async Task OnNotifyNoteDeletedAsync(Guid noteId)
         {
             // Unlike IsCurrentNote, this does not check IsOpened first, so NoteSessionViewModel

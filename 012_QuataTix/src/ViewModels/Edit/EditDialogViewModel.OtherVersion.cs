@@ -1,11 +1,11 @@
-// Another version's members of EditDialogViewModel, moved unchanged from EditDialogViewModel.2.cs and .3.cs;
-// out of the build (see README): the built class does the same jobs with AddMapCard/AddWebPageCard/AddDrawnCard/AddTitleCard (.7),
-// CreatePreviewPageAsync/CreateAutoModePageAsync (.9), UpdateVisibleStateAsync (.MVVM), UpdateNoteSessionAsync/SaveSelectedCardAsync
-// and the screen-sharing monitor's StartSharingAsync (.3).
-// From .12, .9 and .8: handlers written against session, card and movie members that exist nowhere, whose jobs the built
+// Another version's members of EditDialogViewModel, moved unchanged from EditDialogViewModel.CommandsAndProperties.cs and .AutosaveAndScreenSharing.cs;
+// out of the build (see README): the built class does the same jobs with AddMapCard/AddWebPageCard/AddDrawnCard/AddTitleCard (.AddCards),
+// CreatePreviewPageAsync/CreateAutoModePageAsync (.PrintingAndPdf), UpdateVisibleStateAsync (.MVVM), UpdateNoteSessionAsync/SaveSelectedCardAsync
+// and the screen-sharing monitor's StartSharingAsync (.AutosaveAndScreenSharing).
+// From .EditingControls, .PrintingAndPdf and .ExternalCamera: handlers written against session, card and movie members that exist nowhere, whose jobs the built
 // pieces hold: SaveSelectedCardAsync/UpdateNoteSessionAsync (autosave), PinchOutAsync, RootScreenSharingAsync,
 // OnScreenSharingOffline, SubmitEditAsync (go back), TouchRenderWebOnCardAsync/ShowMapCardBrowserAsync (browse, map),
-// SaveVideoButton_ExecuteAsync (.10, movie) and AddMaterialBoxAsync (.9, unusable files to a material folder).
+// SaveVideoButton_ExecuteAsync (.SaveVideo, movie) and AddMaterialBoxAsync (.PrintingAndPdf, unusable files to a material folder).
 using DravoNia.Compat;
 using DravoNia.Foundation;
 using DravoNia.Logging;

@@ -20,7 +20,7 @@ namespace QuataTix.ViewModels.SelectNote
 {
     // Another version's members of AddCourseDialogViewModel, out of the build: their jobs are done by
     // CreateUserGroupAsync, ShowSelectSubjectPageAsync, DispatchAsync, SetConfirmAddSubjectPageAsync
-    // and the release in AddCourseDialogViewModel.7.cs, which the built code calls.
+    // and the release in AddCourseDialogViewModel.DialogFlow.cs, which the built code calls.
     public sealed partial class AddCourseDialogViewModel
     {
         private void ShowSelectUserGroupPage()
