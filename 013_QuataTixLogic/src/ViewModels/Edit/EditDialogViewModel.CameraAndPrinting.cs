@@ -35,8 +35,7 @@ namespace QuataTix.Logic.ViewModels.Edit
 				// capture.
 				using (var myCts = this._systemPopupCancellationTokenContext.GetTokenProvider())
 				{
-					var file2 = await CameraLauncher.CaptureFileAsync(myCts.Token);
-					file = file2;
+					file = await CameraLauncher.CaptureFileAsync(myCts.Token);
 				}
 				// A null file means the user closed the camera without taking a photo.
 				if (file != null)
@@ -48,8 +47,7 @@ namespace QuataTix.Logic.ViewModels.Edit
 							return DravoNia.Foundation.Awaitables.Using(() => TemporaryFile.Create("jpg")).ProcessAsync(async (TemporaryFile shrinkedFile) =>
 							{
 								await PictureCardDispenser.ShrinkAsync(tempFile.Ref, shrinkedFile.Ref, CancellationToken.None);
-								CardViewModel cardViewModel = await this._noteSessionViewModel.AddPictureCardAsync(shrinkedFile.Ref, true, null);
-								CardViewModel addedCard = cardViewModel;
+								CardViewModel addedCard = await this._noteSessionViewModel.AddPictureCardAsync(shrinkedFile.Ref, true, null);
 								// Detach hands the shrunk file over to the added card so the Using
 								// scope does not delete it; the camera file is still deleted.
 								shrinkedFile.Detach();
@@ -71,28 +69,25 @@ namespace QuataTix.Logic.ViewModels.Edit
 					// Pauses the card so it stops while the confirmation dialog is open.
 					selectedCard.Pause();
 					List<ResourceDialogCommand> list = new List<ResourceDialogCommand>();
-					List<ResourceDialogCommand> list2 = list;
 					ResourceDialogCommand resourceDialogCommand = new ResourceDialogCommand();
 					resourceDialogCommand.Id = false;
 					resourceDialogCommand.Label = new ResourceStringResolver("Code_Cancel", new object[0]);
 					resourceDialogCommand.CommandType = DialogCommandType.Cancel;
-					list2.Add(resourceDialogCommand);
-					List<ResourceDialogCommand> list3 = list;
+					list.Add(resourceDialogCommand);
 					resourceDialogCommand = new ResourceDialogCommand();
 					resourceDialogCommand.Id = true;
 					resourceDialogCommand.Label = new ResourceStringResolver("Code_Ok", new object[0]);
-					list3.Add(resourceDialogCommand);
-					List<ResourceDialogCommand> list4 = list;
-					object obj = await this._messageDialogService.ShowResourceAsync(new ResourceStringResolver("Code_RemoveCardMessage", new object[0]), new ResourceStringResolver("Code_RemoveCardTitle", new object[0]), list4);
+					list.Add(resourceDialogCommand);
+					object dialogResult = await this._messageDialogService.ShowResourceAsync(new ResourceStringResolver("Code_RemoveCardMessage", new object[0]), new ResourceStringResolver("Code_RemoveCardTitle", new object[0]), list);
 					// A null result means the dialog closed without a command and is handled like
 					// Cancel.
-					if (obj != null)
+					if (dialogResult != null)
 					{
-						if ((bool)obj)
+						if ((bool)dialogResult)
 						{
 							using (this._showProgressState.BeginProcessing())
 							{
-								int num = this.CardSeriesView.CurrentPosition;
+								int previousPosition = this.CardSeriesView.CurrentPosition;
 								// Clearing the current item first keeps the view from moving the
 								// selection itself while the card is removed from its group; the
 								// old index is restored below.
@@ -111,8 +106,8 @@ namespace QuataTix.Logic.ViewModels.Edit
 									// Keeps the old index if it still exists, otherwise the last
 									// card. Example: removing card 4 of 5 (index 4) leaves 4
 									// cards, so the new position is min(3, 4) = 3.
-									int num2 = Math.Max(0, Math.Min(this.CardSeriesView.Count - 1, num));
-									this.CardSeriesView.MoveCurrentToPosition(num2);
+									int newPosition = Math.Max(0, Math.Min(this.CardSeriesView.Count - 1, previousPosition));
+									this.CardSeriesView.MoveCurrentToPosition(newPosition);
 								}
 							}
 						}
