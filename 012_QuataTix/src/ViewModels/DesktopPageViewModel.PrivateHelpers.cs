@@ -96,7 +96,7 @@ namespace QuataTix.ViewModels
                         // The captured file is wrapped so that it is cleaned up afterwards unless
                         // Detach is called. Detach is called after a card takes ownership of the
                         // file.
-                        await Awaitables.Using(() => new TemporaryFile(file)).ProcessAsync(async (file2) =>
+                        await Awaitables.Using(() => new TemporaryFile(file)).ProcessAsync(async (capturedFile) =>
                         {
                             var ext = file.FileType.ToLower();
                             if (FileExtensions.PictureFileExtensions.Contains(ext.ToLowerInvariant()))
@@ -110,7 +110,7 @@ namespace QuataTix.ViewModels
                                 {
                                     await Awaitables.Using(async () => await _userSession.CreateUserTemporaryFileAsync(".jpg", cancellationToken)).ProcessAsync(async (shrinkedFile) =>
                                     {
-                                        await QuataTix.Services.Sessions.Dispensers.PictureCardDispenser.ShrinkAsync(file2.Ref, shrinkedFile.Ref, cancellationToken);
+                                        await QuataTix.Services.Sessions.Dispensers.PictureCardDispenser.ShrinkAsync(capturedFile.Ref, shrinkedFile.Ref, cancellationToken);
                                         await this.NoteSessionViewModel.AddPictureCardAsync(shrinkedFile.Ref, true, "Capture");
                                         // The shrunk file now belongs to the card, so it is
                                         // detached and not cleaned up.
@@ -119,8 +119,8 @@ namespace QuataTix.ViewModels
                                 }
                                 else
                                 {
-                                    await this.NoteSessionViewModel.AddPictureCardAsync(file2.Ref, true, "Capture");
-                                    file2.Detach();
+                                    await this.NoteSessionViewModel.AddPictureCardAsync(capturedFile.Ref, true, "Capture");
+                                    capturedFile.Detach();
                                 }
 
                                 // Runs only after a picture or video card was added. Captures of
@@ -129,8 +129,8 @@ namespace QuataTix.ViewModels
                             }
                             else if (FileExtensions.VideoFileExtensions.Contains(ext.ToLowerInvariant()))
                             {
-                                await this.NoteSessionViewModel.AddVideoCardAsync(file2.Ref, true, "Capture");
-                                file2.Detach();
+                                await this.NoteSessionViewModel.AddVideoCardAsync(capturedFile.Ref, true, "Capture");
+                                capturedFile.Detach();
 
                                 await this.SaveDirtyAsync(false);
                             }

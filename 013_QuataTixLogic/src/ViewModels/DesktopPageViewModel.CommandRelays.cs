@@ -77,16 +77,16 @@ namespace QuataTix.Logic.ViewModels
                         shringRequired = await PictureCardDispenser.IsShringRequiredAsync(file, cancellationToken);
                         if (shringRequired)
                         {
-                            Func<Task<TemporaryFile>> task1 = delegate() {
+                            Func<Task<TemporaryFile>> createShrinkedFile = delegate() {
                                 return this._userSession.CreateUserTemporaryFileAsync(".jpg", cancellationToken);
                             };
-                            Func<TemporaryFile, Task> task2 = async delegate(TemporaryFile shrinkedFile) {
+                            Func<TemporaryFile, Task> addShrinkedPictureCard = async delegate(TemporaryFile shrinkedFile) {
                                 await PictureCardDispenser.ShrinkAsync(tempFile.Ref, shrinkedFile.Ref, cancellationToken);
                                 await this.NoteSessionViewModel.AddPictureCardAsync(shrinkedFile.Ref, true, "Capture");
                                 shrinkedFile.Detach();
                             };
                             // 画像から縮小画像を生成
-                            await Awaitables.Using(task1).ProcessAsync(task2);
+                            await Awaitables.Using(createShrinkedFile).ProcessAsync(addShrinkedPictureCard);
                         }
                         else
                         {

@@ -425,8 +425,8 @@ namespace QuataTix.ViewModels.Edit
         /// </summary>
         private static float HueLength(float hue1, float hue2)
         {
-            var num1 = Math.Abs(hue1 - hue2);
-            return Math.Min(num1, Math.Abs(num1 - 360)) / 360;
+            var difference = Math.Abs(hue1 - hue2);
+            return Math.Min(difference, Math.Abs(difference - 360)) / 360;
         }
 
         private void SelectForeground(Color forecolor)

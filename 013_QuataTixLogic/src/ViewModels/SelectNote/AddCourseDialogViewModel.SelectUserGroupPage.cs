@@ -524,9 +524,9 @@ namespace QuataTix.Logic.ViewModels.SelectNote
 								{
 									await _groupCourseListPageViewModel.SetEntriesAsync(subjectInfo.Subjects);
 
-									var result2 = await _groupCourseListPageViewModel.ShowAsync();
+									var groupCourseListResult = await _groupCourseListPageViewModel.ShowAsync();
 
-									if (result2 == DialogResult.SubmitButton)
+									if (groupCourseListResult == DialogResult.SubmitButton)
 									{
 										// Counts the unchecked entries in front of the first
 										// checked one. If nothing is checked, the count equals

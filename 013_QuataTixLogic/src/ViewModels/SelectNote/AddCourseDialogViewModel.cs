@@ -310,11 +310,11 @@ namespace QuataTix.Logic.ViewModels.SelectNote
 			}
 
 			//グループコード入力画面に進む
-			var viewModel2 = new BindableUserGroupCodeDialogViewModel(_safeCommandFactory, _resourceLoader, userGroupCode);
-			var result2 = await this.ShowAsync(viewModel2);
+			var codeDialogViewModel = new BindableUserGroupCodeDialogViewModel(_safeCommandFactory, _resourceLoader, userGroupCode);
+			var codeDialogResult = await this.ShowAsync(codeDialogViewModel);
 			// The code dialog must be closed with the normal result to go on to the subject list;
 			// any other result ends here after the group has been created.
-			if (result2.DialogResult != NoteDialogResult.Normal)
+			if (codeDialogResult.DialogResult != NoteDialogResult.Normal)
 			{
 				return;
 			}
@@ -361,14 +361,14 @@ namespace QuataTix.Logic.ViewModels.SelectNote
 			using (this.ProcessState.GetProcessingToken())
 			using (this.ShowProgressState.GetProcessingToken())
 			{
-				RemoteHttpResult<RemoteSubjects> result2 = await this._userSession.GetSubjectsAsync(userGroup.GroupId);
-				if (!result2.IsSucceeded)
+				RemoteHttpResult<RemoteSubjects> subjectsResult = await this._userSession.GetSubjectsAsync(userGroup.GroupId);
+				if (!subjectsResult.IsSucceeded)
 				{
-					await this._messageDialogService.ShowAsync(result2.GetFailedCause(this._resourceLoader));
+					await this._messageDialogService.ShowAsync(subjectsResult.GetFailedCause(this._resourceLoader));
 					return;
 				}
 				// An empty subject list from the server still leads to the subject page.
-				subjects = result2.Value.Subjects.Select(entry => LocalSubject.Create(entry)).ToList();
+				subjects = subjectsResult.Value.Subjects.Select(entry => LocalSubject.Create(entry)).ToList();
 			}
 
 			//科目選択画面に進む
