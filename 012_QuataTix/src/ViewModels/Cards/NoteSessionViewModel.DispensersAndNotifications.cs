@@ -81,8 +81,7 @@ namespace QuataTix.ViewModels.Cards
             {
                 // Shares are always fetched as DocumentAttachment.Static, while replies use the
                 // attachment carried by their event.
-                var incomingData = await this.Session.GetDocumentDataAsync(shareNotifiedEventArgs.Document, shareNotifiedEventArgs.Publisher, DocumentAttachment.Static, CancellationToken.None, new Progress<DravoNia.Foundation.AmountOfDataTransferred>());
-                var incomingClips = incomingData;
+                var incomingClips = await this.Session.GetDocumentDataAsync(shareNotifiedEventArgs.Document, shareNotifiedEventArgs.Publisher, DocumentAttachment.Static, CancellationToken.None, new Progress<DravoNia.Foundation.AmountOfDataTransferred>());
                 await this.AppendClipAsync(incomingClips, false, true, "Share", CancellationToken.None);
             }
             catch (OperationCanceledException) { }
@@ -123,12 +122,12 @@ namespace QuataTix.ViewModels.Cards
                 await this.AppendClipAsync(incomingClips, false, true, "Share", CancellationToken.None);
             }
             catch (OperationCanceledException) { }
-            catch (Exception e2)
+            catch (Exception ex)
             {
                 // The badge is updated before the failure is reported, and only on failure.
                 // Cancellation skips both.
                 this.UpdateTimelineBadge();
-                this._exceptionHandlingService.HandleException(e2);
+                this._exceptionHandlingService.HandleException(ex);
             }
             finally
             {

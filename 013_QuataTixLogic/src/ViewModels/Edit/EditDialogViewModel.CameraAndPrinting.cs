@@ -120,17 +120,15 @@ namespace QuataTix.Logic.ViewModels.Edit
 		{
 			// The preview uses a thumbnail sized to the imageable area, while the printed page
 			// renders the full image at the print size.
-			BitmapImage bitmapImage = await ((CardViewModel)this.CardSeriesView[page]).CreateThumbnailImageForPrintingAsync(this._printingImgeRendererHost, Math2D.Size(desc.ImageableRect), cancellationToken, new Progress<AmountOfDataTransferred>());
-			BitmapImage image = bitmapImage;
+			BitmapImage image = await ((CardViewModel)this.CardSeriesView[page]).CreateThumbnailImageForPrintingAsync(this._printingImgeRendererHost, Math2D.Size(desc.ImageableRect), cancellationToken, new Progress<AmountOfDataTransferred>());
 			return PrintElementFactory.CreatePrintContent(desc, isContentLayoutAdjusting, image);
 		}
 
 		public async Task<UIElement> PreparePrintingUIAsync(PrintPageDescription desc, int page, bool isContentLayoutAdjusting, CancellationToken cancellationToken)
 		{
 			Size imageRenderSize = PrintSpecification.GetImageRenderSize(desc);
-			BitmapImage bitmapImage = await ((CardViewModel)this._cardSeries.View[page]).CreateImageAsync(this._printingImgeRendererHost, imageRenderSize, isContentLayoutAdjusting, cancellationToken, new Progress<AmountOfDataTransferred>());
-			BitmapImage image2 = bitmapImage;
-			return PrintElementFactory.CreatePrintContent(desc, isContentLayoutAdjusting, image2);
+			BitmapImage image = await ((CardViewModel)this._cardSeries.View[page]).CreateImageAsync(this._printingImgeRendererHost, imageRenderSize, isContentLayoutAdjusting, cancellationToken, new Progress<AmountOfDataTransferred>());
+			return PrintElementFactory.CreatePrintContent(desc, isContentLayoutAdjusting, image);
 		}
 
 		public async Task ShowPrintUIAsync()
