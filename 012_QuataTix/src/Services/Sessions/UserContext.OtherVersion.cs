@@ -962,7 +962,7 @@ namespace QuataTix.Services.Sessions
 
             await this.StopKeepAliveScreenSharingAsync();
         }
-        // from UserContext.15.cs
+        // from UserContext.AssetThumbnailEntry.cs
         async Task<StorageFile?> IAssetResolver.TryGetAssetFileAsync(
             Asset asset, IProgress<AmountOfDataTransferred> downloadProgress, CancellationToken cancellationToken)
         {
@@ -1056,7 +1056,7 @@ namespace QuataTix.Services.Sessions
 
             return await RunDownloadAsync(ProcessMainAsync, cancellationToken);
         }
-        // from UserContext.21.cs
+        // from UserContext.NoteHeaders.cs
         /// <summary>
         /// Resolves the assets a card clip refers to inside one locked connection and one
         /// transaction, so a failure before the commit leaves no partial asset rows behind.
@@ -1073,7 +1073,7 @@ namespace QuataTix.Services.Sessions
                 }
             }
         }
-        // from UserContext.34.cs
+        // from UserContext.DocumentDownload.cs
         async Task<CardClip> IResourceResolver.TryResolveDocumentAsync(string documentRemoteId, DocumentDownloadProgress downloadProgress, CancellationToken cancellationToken)
         {
             // One sync token per remote id, so concurrent requests for the same document wait here
@@ -1141,7 +1141,7 @@ namespace QuataTix.Services.Sessions
                     .ProcessAsync(fragmentTempFile => DownloadDocumentFragmentAsync(documentRemoteId, fragmentTempFile, syncToken, cancellationToken));
             }
         }
-        // from UserContext.36.cs
+        // from UserContext.DocumentBodyRequest.cs
           /// <summary>
           /// Returns the document body from the local cache, else from DirectUrl, else from the
           /// server, and records the document in the local database on every path.
@@ -1345,7 +1345,7 @@ namespace QuataTix.Services.Sessions
                 );
             }
         }
-        // from UserContext.44.cs
+        // from UserContext.DocumentThumbnailSnapshotCache.cs
         /// <summary>
         /// Returns the cached thumbnail when both its database record and its file exist. Otherwise
         /// it downloads the thumbnail into a temporary file and records it.
@@ -1400,7 +1400,7 @@ namespace QuataTix.Services.Sessions
                 });
             }
         }
-        // from UserContext.46.cs
+        // from UserContext.ImageThumbnail.cs
         private async Task<StorageFile> TryGetDocumentPreviewImageAsync(Document document, int size, int frameIndex, DocumentThumbnailDownloadSyncContext.Progress downloadProgress, CancellationToken cancellationToken)
         {
             // Users without attachment support get null before any lock, database or network work.
@@ -2127,7 +2127,7 @@ namespace QuataTix.Services.Sessions
             }
         }
 
-        // From UserContext.2.cs: TryGetMaterialBoxContentsAsync and AddMaterialBoxSubfolderAsync, another version (a MaterialBoxFolder/MaterialBoxFile database and remote calls that exist nowhere); the built bodies are PrepareMaterialBoxContentsAsync and AddMaterialBoxFolderAsync in UserContext.13.cs.
+        // From UserContext.CoursesAndMaterialBox.cs: TryGetMaterialBoxContentsAsync and AddMaterialBoxSubfolderAsync, another version (a MaterialBoxFolder/MaterialBoxFile database and remote calls that exist nowhere); the built bodies are PrepareMaterialBoxContentsAsync and AddMaterialBoxFolderAsync in UserContext.ArchiveYearsStatusAndMaterialBox.cs.
 
         /// <summary>
         /// Loads one material box folder from the server and stores its subfolders and files
@@ -2258,7 +2258,7 @@ namespace QuataTix.Services.Sessions
             }
         }
 
-        // From UserContext.2.cs: EnsureLocalAssetAsync, another version (Asset.IsLocal/DownloadUri/SetLocal, FileIOCompat, SessionService exist nowhere); the built body is RecordLocalAssetAsync in UserContext.14.cs.
+        // From UserContext.CoursesAndMaterialBox.cs: EnsureLocalAssetAsync, another version (Asset.IsLocal/DownloadUri/SetLocal, FileIOCompat, SessionService exist nowhere); the built body is RecordLocalAssetAsync in UserContext.DownloadRetryAndLocalAssets.cs.
 
         /// <summary>
         /// Makes an asset's file available locally. Attachments are downloaded into the user
@@ -2352,7 +2352,7 @@ namespace QuataTix.Services.Sessions
             }
         }
 
-        // From UserContext.3.cs: TryListNoteHeadersAsync(SQLiteConnection, Guid, CancellationToken), another version (ApiRequests, ConnectionContext exist nowhere); the built twin is TryListNoteHeadersAsync(Guid, SQLiteConnection, CancellationToken) in UserContext.21.cs.
+        // From UserContext.AssetThumbnailsAndNoteData.cs: TryListNoteHeadersAsync(SQLiteConnection, Guid, CancellationToken), another version (ApiRequests, ConnectionContext exist nowhere); the built twin is TryListNoteHeadersAsync(Guid, SQLiteConnection, CancellationToken) in UserContext.NoteHeaders.cs.
 
 		/// <exception cref="HttpRequestAggregateException"/>
 		/// <exception cref="DatabaseAggregateException"/>
@@ -2408,9 +2408,12 @@ namespace QuataTix.Services.Sessions
 
         }
 
-        // From UserContext.2.cs: course caching and listing on a course-category table, a
+        // From UserContext.CoursesAndMaterialBox.cs: course caching and listing on a course-category table, a
         // Cacheable store and per-user SQLite connections, and the asset file and thumbnail
-        // members on Asset caching members; superseded by the bodies there and the twins in .9-.16.
+        // members on Asset caching members; superseded by the bodies there and the twins in
+        // .CourseCache, .CourseCacheSynchronization, .CourseListUpdates, .ArchiveCourseLists,
+        // .ArchiveYearsStatusAndMaterialBox, .DownloadRetryAndLocalAssets, .AssetThumbnailEntry
+        // and .AssetThumbnailDownload.
         /// <summary>
         /// Stores one list of courses (categories) with their classes and subjects in the local
         /// database. This overload takes categories typed &lt;RemoteSubject, RemoteUserGroup&gt;;
@@ -4986,7 +4989,7 @@ namespace QuataTix.Services.Sessions
 {
     partial class UserContext
     {
-        // From UserContext.3.cs, another version (NoteLocalStore, SyncingUserContext, ApiRequests, NoteDataReader, ImageX, PictureAssetThumbnailUtil, BlackPageRenderer, StorageFile.UsePdf and the other types they use exist nowhere): StoreAssetThumbnailFileAsync, which nothing calls; SynchronizeNoteHeadersCacheAsync, UpdateNoteFileAsync, DeserializeDownloadedNoteAsync and ReadAndWriteNoteFileWithoutCheckCompatibilityAsync(Guid, Guid), whose callers now use the built twins SynchronizeHeadersAsync (.21), SaveUpdatedNoteAsync (.23), _DownloadCardClipAsync (.24) and LocalDataRepository.CopyNoteAsync; and the old bodies of the thumbnail creators, SynchronizeAssetInClipAsync, SaveNoteDataAsync, TriggerUploadNoteAsync, DelayNoteUploadingAsync, IsNewerNoteAvailableAsync, GetNoteDataAsync and CopyIncompatibleNoteFileAsync, which .3 now writes on the DX card renderer, ImageUtils, EnsureLocalAssetsAsync, UpdateSavedNoteAsync, EnsureNoteUploadingIfReservedAsync, DelayReservationNoteUploadingAsync, CanDownloadNoteAsync, DeserializeNoteAsync and CloneCourseNoteAsync.
+        // From UserContext.AssetThumbnailsAndNoteData.cs, another version (NoteLocalStore, SyncingUserContext, ApiRequests, NoteDataReader, ImageX, PictureAssetThumbnailUtil, BlackPageRenderer, StorageFile.UsePdf and the other types they use exist nowhere): StoreAssetThumbnailFileAsync, which nothing calls; SynchronizeNoteHeadersCacheAsync, UpdateNoteFileAsync, DeserializeDownloadedNoteAsync and ReadAndWriteNoteFileWithoutCheckCompatibilityAsync(Guid, Guid), whose callers now use the built twins SynchronizeHeadersAsync (.NoteHeaders), SaveUpdatedNoteAsync (.NoteSaving), _DownloadCardClipAsync (.NoteDownload) and LocalDataRepository.CopyNoteAsync; and the old bodies of the thumbnail creators, SynchronizeAssetInClipAsync, SaveNoteDataAsync, TriggerUploadNoteAsync, DelayNoteUploadingAsync, IsNewerNoteAvailableAsync, GetNoteDataAsync and CopyIncompatibleNoteFileAsync, which .AssetThumbnailsAndNoteData now writes on the DX card renderer, ImageUtils, EnsureLocalAssetsAsync, UpdateSavedNoteAsync, EnsureNoteUploadingIfReservedAsync, DelayReservationNoteUploadingAsync, CanDownloadNoteAsync, DeserializeNoteAsync and CloneCourseNoteAsync.
 
 		private async Task StoreAssetThumbnailFileAsync(StorageFile thumbnailFile, Asset asset, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken)
 		{
@@ -8230,10 +8233,10 @@ namespace QuataTix.Services.Sessions
             }
         }
 
-        // From UserContext.26.cs: CloneCourseNoteAsync's download of a newer remote note, another
+        // From UserContext.NoteCreation.cs: CloneCourseNoteAsync's download of a newer remote note, another
         // version (a remote data spool service, RemoteDataUniqueKey, RemoteContentKind and
         // GetNoteFileWithSpoolAsync exist nowhere); the built body downloads it with DownloadNoteAsync
-        // and _DownloadCardClipAsync, as UpdateEntityAndFile (.60) does.
+        // and _DownloadCardClipAsync, as UpdateEntityAndFile (.NoteEntityAndFileUpdate) does.
                             await RunDownloadAsync(async () =>
                             {
                                 using (var remoteHandle = await _remoteDataSpoolService.LockSpoolAsync(cancellationToken))
