@@ -24,13 +24,13 @@ namespace QuataTix.Services.Sessions
 		{
 			// One progress wrapper is shared by every download this call may start: the requested
 			// thumbnail, the medium thumbnail and the asset file.
-			var downloadProgress2 = new TransferProgress(downloadProgress);
+			var transferProgress = new TransferProgress(downloadProgress);
 
 			try
 			{
 				try
 				{
-					return await this.ResolveAssetThumbnailFileAsync(asset, size, frameIndex, cancellationToken, downloadProgress2);
+					return await this.ResolveAssetThumbnailFileAsync(asset, size, frameIndex, cancellationToken, transferProgress);
 				}
 				catch (ServerResourceMissingException)
 				{
@@ -52,11 +52,11 @@ namespace QuataTix.Services.Sessions
 				}
 
 				Log.Warn("Try to recovery small thumbnail from medium thumbnail.");
-				var mediumThumbnail = await this.ResolveAssetThumbnailFileAsync(asset, ThumbnailSize.Medium, frameIndex, cancellationToken, downloadProgress2);
+				var mediumThumbnail = await this.ResolveAssetThumbnailFileAsync(asset, ThumbnailSize.Medium, frameIndex, cancellationToken, transferProgress);
 
 				// The lock is per asset, size and frame, so concurrent requests for the same
 				// thumbnail are serialized. The medium download above stays outside the lock.
-				using (var token = this._assetThumbnailDownloadSyncContext.GetToken(new ThumbnailKey(asset.LocalId, size, frameIndex), downloadProgress2))
+				using (var token = this._assetThumbnailDownloadSyncContext.GetToken(new ThumbnailKey(asset.LocalId, size, frameIndex), transferProgress))
 				using (await ConcurrentRestrictor.WaitAsync(token.Semaphore, cancellationToken))
 				{
 					// Check the cache again inside the lock, because another caller may have
@@ -84,9 +84,9 @@ namespace QuataTix.Services.Sessions
 			// the medium thumbnail is also missing. The original asset file is the last source,
 			// and its errors are not caught.
 			Log.Warn("Try to recovery thumbnail from asset.");
-			var assetFile = await this.GetAssetFileAsync(asset, cancellationToken, downloadProgress2);
+			var assetFile = await this.GetAssetFileAsync(asset, cancellationToken, transferProgress);
 
-			using (var token = this._assetThumbnailDownloadSyncContext.GetToken(new ThumbnailKey(asset.LocalId, size, frameIndex), downloadProgress2))
+			using (var token = this._assetThumbnailDownloadSyncContext.GetToken(new ThumbnailKey(asset.LocalId, size, frameIndex), transferProgress))
 			using (await ConcurrentRestrictor.WaitAsync(token.Semaphore, cancellationToken))
 			{
 				var cachedThumbnail = await this.TryGetLocalAssetThumbnailFileCacheAsync(asset, size, frameIndex, cancellationToken);

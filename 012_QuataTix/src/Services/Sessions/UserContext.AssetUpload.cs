@@ -75,26 +75,26 @@ namespace QuataTix.Services.Sessions
                         }
                         // All files in a group share one local ID, so the first entry's Asset
                         // stands for the whole group.
-                        Asset item2 = uploadingAssets.First().Asset;
-                        StorageFile storageFile = await _localDataRepository.TryGetAssetFileAsync(item2, cancellationToken);
+                        Asset groupAsset = uploadingAssets.First().Asset;
+                        StorageFile storageFile = await _localDataRepository.TryGetAssetFileAsync(groupAsset, cancellationToken);
                         // A missing local file is logged and skipped rather than thrown, so the
                         // remaining groups still upload.
                         if (storageFile == null)
                         {
-                            Log.WarnFormat(Log.Current(), "Asset File Missing {0}({1} / {2})", item2.Description, item2.LocalId, item2.RemoteId);
+                            Log.WarnFormat(Log.Current(), "Asset File Missing {0}({1} / {2})", groupAsset.Description, groupAsset.LocalId, groupAsset.RemoteId);
                             continue;
                         }
-                        Log.DebugFormat(Log.Current(), "Uploading Asset {0}({1} / {2})", item2.Description, item2.LocalId, item2.RemoteId);
-                        IEnumerable<StorageFile> enumerable = await GetAssetThumbnailsAsync(uploadingAssets, storageFile, cancellationToken);
+                        Log.DebugFormat(Log.Current(), "Uploading Asset {0}({1} / {2})", groupAsset.Description, groupAsset.LocalId, groupAsset.RemoteId);
+                        IEnumerable<StorageFile> thumbnails = await GetAssetThumbnailsAsync(uploadingAssets, storageFile, cancellationToken);
                         AssetUploadPackage package = new AssetUploadPackage
                         {
                             Content = storageFile,
-                            Thumbnails = enumerable
+                            Thumbnails = thumbnails
                         };
                         // The modification time is read before the upload and stored with the
                         // remote ID, so it records the file state that was sent.
-                        BasicProperties basicPropertiesAsync = await storageFile.GetBasicPropertiesAsync();
-                        DateTime dateModified = basicPropertiesAsync.DateModified.UtcDateTime;
+                        BasicProperties basicProperties = await storageFile.GetBasicPropertiesAsync();
+                        DateTime dateModified = basicProperties.DateModified.UtcDateTime;
                         int assetIndex = groupIndex;
                         // The upload callback reports the group's position in uploadingAssetGroup,
                         // captured as a local so every report for this group carries the same
@@ -103,7 +103,7 @@ namespace QuataTix.Services.Sessions
                         {
                             syncToken.Progress.Report(new UploadProgressInfo(uploadingAssetGroup.Count, assetIndex, a.Percentage) { Total = a });
                         }));
-                        Log.DebugFormat(Log.Current(), "Uploaded Asset {0}({1} / {2})", item2.Description, item2.LocalId, remoteId);
+                        Log.DebugFormat(Log.Current(), "Uploaded Asset {0}({1} / {2})", groupAsset.Description, groupAsset.LocalId, remoteId);
                         using (SQLiteConnectionHandle handle = await _localDatabaseService.LockConnectionAsync(cancellationToken))
                         {
                             using (SQLiteTransaction transaction = await handle.BeginTransactionAsync())
@@ -113,9 +113,9 @@ namespace QuataTix.Services.Sessions
                                 // transaction, so a failure before CommitAsync leaves the database
                                 // rows unchanged.
                                 await handle.Connection.SetRemoteAssetIdAsync(uploadingAssets.Key, remoteId, dateModified);
-                                foreach (AssetFile item3 in uploadingAssets)
+                                foreach (AssetFile assetFile in uploadingAssets)
                                 {
-                                    item3.Asset.RemoteId = remoteId;
+                                    assetFile.Asset.RemoteId = remoteId;
                                 }
                                 await handle.Connection.DeleteAsync<LocalTemporaryAssetReference>(uploadingAssets.Key);
                                 await _localDataRepository.MoveAssetFolderToTemporaryAsync(uploadingAssets.Key, cancellationToken);

@@ -301,8 +301,8 @@ namespace QuataTix.Services.Sessions {
 			}
 
 			// サムネイル作成タスク
-			var task2 = RunDocumentThumbnailUpdaterAsync(cancellationToken);
-			tasks.Add(task2);
+			var thumbnailUpdaterTask = RunDocumentThumbnailUpdaterAsync(cancellationToken);
+			tasks.Add(thumbnailUpdaterTask);
 
 			// 完了タスク
 			return Task.WhenAll(tasks);

@@ -183,12 +183,12 @@ namespace QuataTix.Services.Sessions
             // The page index is zero-based over the series walked from the head, so 0 returns the
             // head itself. ElementAtOrDefault gives null for a negative index or one past the end,
             // and that null is reported as out of range.
-            var page1 = entries.ElementAtOrDefault(page);
-            if (page1 == null)
+            var pageCard = entries.ElementAtOrDefault(page);
+            if (pageCard == null)
             {
                 throw new ArgumentOutOfRangeException();
             }
-            return page1;
+            return pageCard;
         }
     }
 }

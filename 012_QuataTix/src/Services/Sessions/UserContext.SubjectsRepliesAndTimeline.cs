@@ -105,13 +105,13 @@ namespace QuataTix.Services.Sessions
                     {
                         // A fresh progress sink is passed so per-thumbnail work is not reported
                         // through the caller's transfer progress, which is kept for the resend.
-                        StorageFile thumb1 = await GetDocumentThumbnailFileAsync(document, ThumbnailSize.Medium, (uint)pageIndex, isImmutable: false, cancellationToken, new Progress<AmountOfDataTransferred>());
-                        documentThumbnails.Add(thumb1);
+                        StorageFile documentThumbnail = await GetDocumentThumbnailFileAsync(document, ThumbnailSize.Medium, (uint)pageIndex, isImmutable: false, cancellationToken, new Progress<AmountOfDataTransferred>());
+                        documentThumbnails.Add(documentThumbnail);
 
                         // The Try variant's result is added as returned, even when no annotation
                         // file exists, which keeps the list aligned with the page index.
-                        StorageFile thumb2 = await TryGetDocumentAnnotationThumbnailFileAsync(document, ThumbnailSize.Medium, (uint)pageIndex, isImmutable: false, cancellationToken, new Progress<AmountOfDataTransferred>());
-                        annotationThumbnails.Add(thumb2);
+                        StorageFile annotationThumbnail = await TryGetDocumentAnnotationThumbnailFileAsync(document, ThumbnailSize.Medium, (uint)pageIndex, isImmutable: false, cancellationToken, new Progress<AmountOfDataTransferred>());
+                        annotationThumbnails.Add(annotationThumbnail);
                     }
                     package.DocumentThumbnails = documentThumbnails;
                     package.AnnotationThumbnails = annotationThumbnails;
