@@ -72,12 +72,11 @@ namespace QuataTix.Services.Sessions
                     string directUrl;
                     if ((directUrl = document.DirectThumbnailUrls.GetUrl(size)) != null)
                     {
-                        var thumbnailExtension = String.Empty;
                         try
                         {
                             return await Awaitables.Using(() =>
                             {
-                                return _localDataRepository.CreateUserTemporaryFileAsync(thumbnailExtension, cancellationToken);
+                                return _localDataRepository.CreateUserTemporaryFileAsync(String.Empty, cancellationToken);
                             }).ProcessAsync(async tempFile =>
                             {
                                 return await DownloadDocumentThumbnailAsync(document.Document, size, frameIndex, directUrl, document.DirectThumbnailUrls.Generation, tempFile, syncToken, cancellationToken);
@@ -97,10 +96,9 @@ namespace QuataTix.Services.Sessions
                         }
                     }
                 }
-                var thumbnailExtension2 = String.Empty;
                 return await Awaitables.Using(() =>
                 {
-                    return _localDataRepository.CreateUserTemporaryFileAsync(thumbnailExtension2, cancellationToken);
+                    return _localDataRepository.CreateUserTemporaryFileAsync(String.Empty, cancellationToken);
                 }).ProcessAsync(async tempFile =>
                 {
                     return await DownloadDocumentThumbnailAsync(document.Document, size, frameIndex, null, remoteDocumentChangeCount ?? 0, tempFile, syncToken, cancellationToken);
