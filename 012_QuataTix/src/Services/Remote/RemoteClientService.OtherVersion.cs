@@ -42,7 +42,7 @@ using Windows.Foundation;
 
 namespace QuataTix.Services.Remote
 {
-    // another version of members that the pieces .6-.47 hold in the working form; out of the build
+    // another version of members that the other RemoteClientService pieces hold in the working form; out of the build
     public sealed partial class RemoteClientService
     {
 
@@ -2695,7 +2695,7 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		// from RemoteClientService.3.cs
+		// from RemoteClientService.CoursesMaterialBoxAndNoteHeaders.cs
 		/// <summary>
 		/// Returns null when the server answers with a non-success status, so callers must handle
 		/// null separately from an empty list. Transport failures and cancellation still throw. The
@@ -2715,7 +2715,7 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		// from RemoteClientService.3.cs
+		// from RemoteClientService.CoursesMaterialBoxAndNoteHeaders.cs
 		/// <summary>
 		/// Posts an empty body to the same status endpoint, so what separates this call from the
 		/// attend calls is only that both keys are missing.
@@ -2736,7 +2736,7 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		// from RemoteClientService.3.cs
+		// from RemoteClientService.CoursesMaterialBoxAndNoteHeaders.cs
 		/// <summary>
 		/// Each ping sends the full device report. Every value is formatted with string.Format, so
 		/// bools arrive as "True"/"False".
@@ -2778,7 +2778,7 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		// from RemoteClientService.3.cs
+		// from RemoteClientService.CoursesMaterialBoxAndNoteHeaders.cs
 		/// <summary>
 		/// The caller owns the returned response and must dispose it. Only the request is disposed
 		/// here.
@@ -2793,7 +2793,7 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		// from RemoteClientService.3.cs
+		// from RemoteClientService.CoursesMaterialBoxAndNoteHeaders.cs
 		public async Task<long> AddMaterialBoxFolderAsync(ISignedInUserCore user, string toDocumentGroupToken, string name, CancellationToken cancellationToken)
 		{
 			using( var request = new HttpRequestMessage(HttpMethod.Post, new Uri(string.Format("/document_groups/{0}/download.txt", toDocumentGroupToken), UriKind.Relative)) ) {
@@ -2833,7 +2833,7 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		// from RemoteClientService.3.cs
+		// from RemoteClientService.CoursesMaterialBoxAndNoteHeaders.cs
 		/// <summary>
 		/// The folder is addressed by its numeric id here, while the create, move and copy calls
 		/// address the target group by its token.
@@ -2866,7 +2866,7 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		// from RemoteClientService.3.cs
+		// from RemoteClientService.CoursesMaterialBoxAndNoteHeaders.cs
 		/// <summary>
 		/// Files are renamed by document id. A null name omits the field, as in the folder rename.
 		/// </summary>
@@ -2897,7 +2897,7 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		// from RemoteClientService.3.cs
+		// from RemoteClientService.CoursesMaterialBoxAndNoteHeaders.cs
 		/// <summary>
 		/// The caller owns and must dispose the returned response.
 		/// </summary>
@@ -2911,7 +2911,7 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		// from RemoteClientService.3.cs
+		// from RemoteClientService.CoursesMaterialBoxAndNoteHeaders.cs
 		/// <summary>
 		/// Free notes are not tied to a course, so the path has no course id. The response still
 		/// goes through the same note-header parser.
@@ -2926,7 +2926,7 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		// from RemoteClientService.3.cs
+		// from RemoteClientService.CoursesMaterialBoxAndNoteHeaders.cs
 		/// <summary>
 		/// Returns null on a non-success status. There is no tryable variant for free notes here.
 		/// </summary>
@@ -3126,7 +3126,7 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		// from RemoteClientService.2.cs
+		// from RemoteClientService.GenericAndPersonalUsers.cs
         /// <summary>
         /// 一般ユーザでユーザグループに所属しているユーザを取得する
         /// </summary>
@@ -3153,7 +3153,7 @@ namespace QuataTix.Services.Remote
             return resultDto.userGroup.users.Select(x => new UserTag(x.userNickname, x.userName, x.federationUserId, x.userId)).ToList();
         }
 
-		// from RemoteClientService.2.cs
+		// from RemoteClientService.GenericAndPersonalUsers.cs
         /// <summary>
         /// <paramref name="func"/>をGenericUserで実行してHttpResponseMessageを返す
         /// </summary>
@@ -3211,7 +3211,7 @@ namespace QuataTix.Services.Remote
             return await this.UnsafeRunWithAutoRenewalGenericTokenAsync(func, user, cancellationToken);
         }
 
-		// from RemoteClientService.2.cs
+		// from RemoteClientService.GenericAndPersonalUsers.cs
         /// <summary>
         /// 特定の学校で用いられている全学年のリモートの先生ユーザを取得する
         /// </summary>
@@ -3242,7 +3242,7 @@ namespace QuataTix.Services.Remote
             return resultDto.temporaryTeacher.Select(dto => new RemoteUser(dto.userInfo.sei, dto.userInfo.mei, dto.userInfo.federationUserId, dto.userInfo.userId)).ToList();
         }
 
-		// from RemoteClientService.4.cs
+		// from RemoteClientService.NotesAndAttachmentLayers.cs
         public async Task<long> GetNoteVersionAsync(ISignedInUserCore user, long noteId, CancellationToken cancellationToken)
         {
             if (user == null)
@@ -3299,7 +3299,7 @@ namespace QuataTix.Services.Remote
             }
         }
 
-		// from RemoteClientService.4.cs
+		// from RemoteClientService.NotesAndAttachmentLayers.cs
         /// <summary>
         /// This is the required-sign-in variant. Every status except 200 becomes an exception.
         /// </summary>
@@ -3350,7 +3350,7 @@ namespace QuataTix.Services.Remote
             }
         }
 
-		// from RemoteClientService.5.cs
+		// from RemoteClientService.AllRecentlySubmittedFiles.cs
         /// <summary>
         /// 提出室を情報をパースする。（以下の仕様適用済み）
         /// ＊　Web 側のタイム・スタンプをローカルのものと同期しているため、リクエスト時（リゾース URL に）時刻を渡すことで無駄なファイルを取得しないようにする。
@@ -3391,7 +3391,7 @@ namespace QuataTix.Services.Remote
             return list;
         }
 
-		// from RemoteClientService.5.cs
+		// from RemoteClientService.AllRecentlySubmittedFiles.cs
         /// <summary>
         /// 汎用通信処理です。
         /// </summary>
@@ -3403,7 +3403,7 @@ namespace QuataTix.Services.Remote
             return await this.SignInAsync(userToken, cancelToken);
         }
 
-		// from RemoteClientService.5.cs
+		// from RemoteClientService.AllRecentlySubmittedFiles.cs
         /// <summary>
         /// 汎用通信処理です。
         /// </summary>
@@ -3426,7 +3426,7 @@ namespace QuataTix.Services.Remote
             return await _httpClient.ClientGetAsync(new Uri(_baseUri), cancelToken);
         }
 
-		// from RemoteClientService.41.cs
+		// from RemoteClientService.SubmissionSettings.cs
 		/// <summary>
 		/// Loads one page of a course's submission timeline. A null beforeTimestamp requests the
 		/// newest page; otherwise only entries earlier than that time are requested, so paging
@@ -3471,7 +3471,7 @@ namespace QuataTix.Services.Remote
 			}
 		}
 
-		// from RemoteClientService.16.cs
+		// from RemoteClientService.UserFunctionRunners.cs
         /// <summary>
         /// Builds categories, each with its subjects and each subject with its user groups; a
         /// missing "subjects" or "user_groups" key leaves that level built with the shorter
@@ -3546,7 +3546,7 @@ namespace QuataTix.Services.Remote
             return list;
         }
 
-		// from RemoteClientService.38.cs
+		// from RemoteClientService.MaterialBoxUpload.cs
 		private static async Task<RemoteTimeline> ReadTimelineAsync(ISignedInUserCore user, HttpResponseMessage response,
 			CancellationToken cancellationToken)
 		{
@@ -3587,7 +3587,7 @@ namespace QuataTix.Services.Remote
 			return new RemoteTimeline(array.Select(entityActivityFromJsonValue));
 		}
 
-		// from RemoteClientService.34.cs
+		// from RemoteClientService.AnnotationSnapshotAndPackages.cs
         /// <summary>
         /// The public entry delegates to the Try variant and returns its id.
         /// </summary>
