@@ -82,10 +82,9 @@ namespace QuataTix.Services.Remote
                     {"garbage", garbage},
                 };
 
-                var content2 = new MutableHttpJsonContent(json);
+                var jsonContent = new MutableHttpJsonContent(json);
 
-                var response = await _httpClient.HookPatchAsync(uri, content2, cancellationToken, progress);
-                return response;
+                return await _httpClient.HookPatchAsync(uri, jsonContent, cancellationToken, progress);
             }, user, cancellationToken);
 
             // The response is disposed only after the body has been read.
@@ -149,8 +148,7 @@ namespace QuataTix.Services.Remote
                         // as "thumb.png".
                         content.Add(subContent, "data", "thumb" + thumbnailFile.FileType);
 
-                        var response = await _httpClient.HookPostAsync(uri, content, cancelToken, progress);
-                        return response;
+                        return await _httpClient.HookPostAsync(uri, content, cancelToken, progress);
                     }
                 },
                     user, cancellationToken);

@@ -124,8 +124,8 @@ namespace QuataTix.Services.Remote
 				}
 
 				EnsureSuccessStatusCode(response);
-				var text2 = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
-				Log.Debug(text2);
+				var responseText = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+				Log.Debug(responseText);
 			}
 		}
 	}

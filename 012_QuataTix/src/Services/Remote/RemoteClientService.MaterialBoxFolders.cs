@@ -29,7 +29,7 @@ namespace QuataTix.Services.Remote
         public async Task MoveMaterialBoxFoldersAsync(ISignedInUserCore user, IEnumerable<long> documentGroupIds, string toDocumentGroupToken, CancellationToken cancellationToken)
         {
             //---指定されたユーザーが個人会員でなければ、処理待ちする
-            HttpResponseMessage response = await RunPersonalUserFunctionAsync((userToken, cancelToken2) =>
+            HttpResponseMessage response = await RunPersonalUserFunctionAsync((userToken, cancelToken) =>
             {
                 //---リクエストURIを組み立てる
                 Uri requestUri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, "/api/document_groups/move");
@@ -51,9 +51,9 @@ namespace QuataTix.Services.Remote
                     { new HttpStringContent(array.Stringify()), "document_group_ids" }
                 };
 
-                // The request is bound to cancelToken2, the token handed over by the wrapper, not
+                // The request is bound to cancelToken, the token handed over by the wrapper, not
                 // directly to the caller's token.
-                return _httpClient.HookPostAsync(requestUri, postdata, cancelToken2);
+                return _httpClient.HookPostAsync(requestUri, postdata, cancelToken);
             }, user, cancellationToken);
 
             //---リクエスト結果チェック
@@ -77,7 +77,7 @@ namespace QuataTix.Services.Remote
         public async Task CopyMaterialBoxFoldersAsync(ISignedInUserCore user, IEnumerable<long> documentGroupIds, string toDocumentGroupToken, CancellationToken cancellationToken)
         {
             //---指定されたユーザーが個人会員でなければ、処理待ちする
-            HttpResponseMessage response = await RunPersonalUserFunctionAsync((userToken, cancelToken2) =>
+            HttpResponseMessage response = await RunPersonalUserFunctionAsync((userToken, cancelToken) =>
             {
                 //---リクエストURIを組み立てる
                 Uri requestUri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, "/api/document_groups/copy");
@@ -97,7 +97,7 @@ namespace QuataTix.Services.Remote
                 };
 
                 // The destination token goes out as given, so its validity is left to the server.
-                return _httpClient.HookPostAsync(requestUri, postdata, cancelToken2);
+                return _httpClient.HookPostAsync(requestUri, postdata, cancelToken);
             }, user, cancellationToken);
 
             //---リクエスト結果チェック
@@ -118,7 +118,7 @@ namespace QuataTix.Services.Remote
         public async Task DeleteMaterialBoxFoldersAsync(ISignedInUserCore user, IEnumerable<long> documentGroupIds, CancellationToken cancellationToken)
         {
             //---指定されたユーザーが個人会員でなければ、処理待ちする
-            HttpResponseMessage response = await RunPersonalUserFunctionAsync((userToken, cancelToken2) =>
+            HttpResponseMessage response = await RunPersonalUserFunctionAsync((userToken, cancelToken) =>
             {
                 //---リクエストURIを組み立てる
                 Uri requestUri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, "/api/document_groups/delete");
@@ -137,7 +137,7 @@ namespace QuataTix.Services.Remote
 
                 // The ID sequence is read when this callback runs, so any change to it before then
                 // is reflected in what is deleted.
-                return _httpClient.HookPostAsync(requestUri, postdata, cancelToken2);
+                return _httpClient.HookPostAsync(requestUri, postdata, cancelToken);
             }, user, cancellationToken);
 
             //---リクエスト結果チェック

@@ -28,10 +28,10 @@ namespace QuataTix.Services.Remote
             var isMultiSubmissionSupported = capabilities.IsMultiSubmissionSupported;
             var json = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
             Log.Debug(json);
-            var json1 = JsonObject.Parse(json);
+            var root = JsonObject.Parse(json);
             // If "submissions" is missing, an empty array is used and the result is an empty list
             // rather than an error.
-            var array = json1.SafeGetNamedArray("submissions", new JsonArray());
+            var array = root.SafeGetNamedArray("submissions", new JsonArray());
             // The server time is taken once, so every entry is judged against the same instant
             // instead of a time that drifts while the list is parsed.
             var serverNow = serverClock.ServerNow;
@@ -123,9 +123,9 @@ namespace QuataTix.Services.Remote
                     var serverClock = new ServerClock(DateTimeOffset.Now, response.Headers.Date);
                     var json = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
                     Log.Debug(json);
-                    var json1 = JsonObject.Parse(json);
+                    var root = JsonObject.Parse(json);
                     // If the server sends no submission number, 0 is used instead.
-                    var submissionNumber = json1.SafeGetNamedInt64("submission_number", 0);
+                    var submissionNumber = root.SafeGetNamedInt64("submission_number", 0);
                     // The message and deadline come from the arguments, not from the server's
                     // reply, and the author is always shown with answers not revealed.
                     return new NewSubmissionResult(
@@ -175,8 +175,8 @@ namespace QuataTix.Services.Remote
                     var serverClock = new ServerClock(DateTimeOffset.Now, response.Headers.Date);
                     var json = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
                     Log.Debug(json);
-                    var json1 = JsonObject.Parse(json);
-                    var submissionNumber = json1.SafeGetNamedInt64("submission_number", 0);
+                    var root = JsonObject.Parse(json);
+                    var submissionNumber = root.SafeGetNamedInt64("submission_number", 0);
                     // A null deadline marks a submission created without an expiry.
                     return new NewSubmissionResult(
                         serverClock,

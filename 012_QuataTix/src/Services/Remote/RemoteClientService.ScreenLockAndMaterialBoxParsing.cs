@@ -172,8 +172,7 @@ namespace QuataTix.Services.Remote
                 subFolders.Add(rmbFolder);
             }
 
-            var contents = new RemoteMaterialBoxContents(documents, subFolders);
-            return contents;
+            return new RemoteMaterialBoxContents(documents, subFolders);
         }
         #endregion
         #region -- Internal Method --

@@ -55,8 +55,7 @@ namespace QuataTix.Services.Remote
                         return null;
                     }
                     EnsureSuccessStatusCode(response);
-                    var responseText = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
-                    return responseText;
+                    return await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
                 }
             }
             catch (OperationCanceledException)

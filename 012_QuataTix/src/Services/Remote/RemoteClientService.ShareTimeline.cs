@@ -88,8 +88,7 @@ namespace QuataTix.Services.Remote
                             document.SafeGetNamedInt32("page_count"), document.SafeGetNamedInt64("author_id"), sharedWith, DocumentAttachment.Static, document.SafeGetNamedBoolean("is_read"));
                     });
 
-            var result = new RemoteTimeline(oldest, acts);
-            return result;
+            return new RemoteTimeline(oldest, acts);
         }
 
         /// <summary>

@@ -34,10 +34,10 @@ namespace QuataTix.Services.Remote
                 // Callers that waited re-read the token below and reuse the one just stored.
                 using (await ConcurrentRestrictor.WaitAsync(_tokenSemaphore, cancellationToken))
                 {
-                    SignedInToken token0 = user.GetPersonalToken();
-                    if (!token0.IsExpired)
+                    SignedInToken personalToken = user.GetPersonalToken();
+                    if (!personalToken.IsExpired)
                     {
-                        return token0;
+                        return personalToken;
                     }
 
                     Log.Info("Start");
@@ -82,14 +82,14 @@ namespace QuataTix.Services.Remote
             // パーソナルなら、ログインを行うことで情報を復帰させる
             using (await ConcurrentRestrictor.WaitAsync(_tokenSemaphore, cancellationToken))
             {
-                SignedInToken token0 = user.GetPersonalToken();
-                if (token0.IsExpired)
+                SignedInToken personalToken = user.GetPersonalToken();
+                if (personalToken.IsExpired)
                 {
                     Log.Info("Start");
 
                     // The server comes from the expired token itself, so the new sign-in goes to
                     // the same server that issued it.
-                    ServerInformation serverInformation = token0.ServerInformation;
+                    ServerInformation serverInformation = personalToken.ServerInformation;
                     Credential credential = user.SignInCredential;
 
                     try
@@ -103,7 +103,7 @@ namespace QuataTix.Services.Remote
                             Log.Debug("(token response omitted)");
                             var o = JsonObject.Parse(responseStrings);
                             SignedInToken token = CreateSignedInTokenFromTokenJson(serverInformation, o);
-                            RemoteUser user0 = CreateUserFromTokenJson(credential.Id.Domain, o);
+                            RemoteUser remoteUser = CreateUserFromTokenJson(credential.Id.Domain, o);
 
                             string schoolName = o.SafeGetNamedString("school_name", null);
                             if (o.SafeGetNamedBoolean("is_master", false) == true)
@@ -113,7 +113,7 @@ namespace QuataTix.Services.Remote
 
                             long schoolDocumentGroupId = o.SafeGetNamedInt64("school_document_group_id", 0);
                             long teacherDocumentGroupId = o.SafeGetNamedInt64("teacher_document_group_id", 0);
-                            user.RenewalPersonalToken(schoolName, token, user0, schoolDocumentGroupId, teacherDocumentGroupId);
+                            user.RenewalPersonalToken(schoolName, token, remoteUser, schoolDocumentGroupId, teacherDocumentGroupId);
                             await _serverInformationProvider.SaveSignedInUserAsync(user); // 他にサインアップ中の情報を保存するのでS(R)IUが保存する
                             return user.GetPersonalToken();
                         }
@@ -125,7 +125,7 @@ namespace QuataTix.Services.Remote
                 }
                 else
                 {
-                    return token0;
+                    return personalToken;
                 }
             }
         }

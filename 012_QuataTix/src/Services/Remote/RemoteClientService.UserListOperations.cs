@@ -62,11 +62,11 @@ namespace QuataTix.Services.Remote
 
                 var content = new List<UserTag>();
 
-                foreach (var response1 in responseJsonArray)
+                foreach (var responseJsonValue in responseJsonArray)
                 {
                     // Items that are not objects are logged and skipped, so one bad entry does not
                     // drop the whole list.
-                    var responseJsonObject = response1.SafeGetObject();
+                    var responseJsonObject = responseJsonValue.SafeGetObject();
                     if (responseJsonObject == null)
                     {
                         Log.Warn("Invalid item in response.(not json object)");
@@ -237,9 +237,9 @@ namespace QuataTix.Services.Remote
 
                 var content = 0;
 
-                foreach (var response1 in responseJsonArray)
+                foreach (var responseJsonValue in responseJsonArray)
                 {
-                    var responseJsonObject = response1.SafeGetObject();
+                    var responseJsonObject = responseJsonValue.SafeGetObject();
                     if (responseJsonObject == null)
                     {
                         Log.Warn("Invalid item in response.(not json object)");

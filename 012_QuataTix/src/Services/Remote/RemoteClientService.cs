@@ -156,9 +156,9 @@ namespace QuataTix.Services.Remote
 		{
 			var root = JsonObject.Parse(result);
 
-			var iu = false;
+			var isConflicted = false;
 
-			if ((int) statusCode == 400)
+			if (statusCode == HttpStatusCode.BadRequest)
 			{
 				// アップロードのバージョンエラーかどうか？
 				if (root.SafeGetNamedString("error") != "version_error")
@@ -169,7 +169,7 @@ namespace QuataTix.Services.Remote
 					throw new UnexpectedException();
 				}
 
-				iu = true;
+				isConflicted = true;
 			}
 
 			// 新規に登録された場合も、更新された場合も返される、クラウド上のノート ID。
@@ -198,7 +198,7 @@ namespace QuataTix.Services.Remote
 				}
 			}
 
-			return new NoteUploadResult(noteId, iu, missedAssetsList);
+			return new NoteUploadResult(noteId, isConflicted, missedAssetsList);
 		}
 
 		#endregion
