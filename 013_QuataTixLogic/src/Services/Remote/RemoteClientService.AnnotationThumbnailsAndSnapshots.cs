@@ -24,8 +24,7 @@ namespace QuataTix.Logic.Services.Remote			// [サーバに関わる]
                 using (var result = await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
                 {
                     var uri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, "/api/documents/{1}/annotation_layers/thumbnail/{2}/{3}?auth_token={0}", userToken.AuthToken, documentId, index, ThumbnailSizeToUriString(thumbnailSize));
-                    var response = await _httpClient.HookHeadAsync(uri, cancelToken);
-                    return response;
+                    return await _httpClient.HookHeadAsync(uri, cancelToken);
                 }, user, cancellationToken))
                 {
                     // A 404 here means no thumbnail exists yet, so it reports generation 0 rather
@@ -84,8 +83,7 @@ namespace QuataTix.Logic.Services.Remote			// [サーバに関わる]
                 using (var responseDetachable = Detachable.Attach(await RunPersonalUserFunctionAsync(async (userToken, cancelToken) =>
                 {
                     var uri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, "/api/documents/{1}/annotation_layers/thumbnail/{2}/{3}?auth_token={0}", userToken.AuthToken, documentId, index, ThumbnailSizeToUriString(thumbnailSize));
-                    var result = await _httpClient.HookClientDownloadAsync(uri, storageFile, false, cancelToken, progress);
-                    return result;
+                    return await _httpClient.HookClientDownloadAsync(uri, storageFile, false, cancelToken, progress);
                 }, user, cancellationToken)))
                 {
                     // Returns null for 404 without detaching, so the response is disposed here.

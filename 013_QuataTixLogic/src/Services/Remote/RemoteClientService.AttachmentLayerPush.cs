@@ -42,7 +42,7 @@ namespace QuataTix.Logic.Services.Remote
         public async Task<long> PushDocumentAttachmentLayerAsync(DocumentAttachmentLayerType targetLayer, long documentId,
             int page, IInkObjectDataSet dataSet, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> progress, ISignedInUserCore user)
         {
-            Func<SignedInToken, CancellationToken, Task<HttpResponseMessage>> func0 = async(userToken, cancelToken) =>
+            Func<SignedInToken, CancellationToken, Task<HttpResponseMessage>> func = async(userToken, cancelToken) =>
             {
                 var capabilities = userToken.GetCapabilities();
                 // The layer endpoints exist only on servers reporting attachment support; checking
@@ -94,7 +94,7 @@ namespace QuataTix.Logic.Services.Remote
 
             // The lambda runs with a token resolved for the given user, and the response is
             // disposed once the generation has been read.
-            using (var response = await RunPersonalUserFunctionAsync(func0, user, cancellationToken))
+            using (var response = await RunPersonalUserFunctionAsync(func, user, cancellationToken))
             {
                 // Failure statuses stop here, before the body is parsed as JSON.
                 EnsureSuccessStatusCode(response);
@@ -127,7 +127,7 @@ namespace QuataTix.Logic.Services.Remote
                                                                  ISignedInUserCore user,
                                                                  CancellationToken cancellationToken)
         {
-            Func<SignedInToken, CancellationToken, Task<HttpResponseMessage>> func0 = async(userToken, cancelToken) =>
+            Func<SignedInToken, CancellationToken, Task<HttpResponseMessage>> func = async(userToken, cancelToken) =>
             {
                 // The thumbnail stream opened below belongs to this scope and is released once the
                 // POST has completed or failed.
@@ -159,15 +159,15 @@ namespace QuataTix.Logic.Services.Remote
 
             try
             {
-                using (var response = await RunPersonalUserFunctionAsync(func0, user, cancellationToken))
+                using (var response = await RunPersonalUserFunctionAsync(func, user, cancellationToken))
                 {
                     switch (response.StatusCode)
                     {
                         // A rejected upload does not fail the call; the body is only read so the
                         // server's reason reaches the debug log.
                         case HttpStatusCode.BadRequest:
-                            var s0 = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
-                            Log.Debug(s0);
+                            var errorText = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+                            Log.Debug(errorText);
                             break;
 
                         default:
@@ -218,7 +218,7 @@ namespace QuataTix.Logic.Services.Remote
                                                                                              ISignedInUserCore user,
                                                                                              CancellationToken cancellationToken)
         {
-            Func<SignedInToken, CancellationToken, Task<HttpResponseMessage>> func0 = async(userToken, cancelToken) =>
+            Func<SignedInToken, CancellationToken, Task<HttpResponseMessage>> func = async(userToken, cancelToken) =>
             {
                 // Same capability gate as the layer push, for the same reason.
                 var capabilities = userToken.GetCapabilities();
@@ -236,8 +236,7 @@ namespace QuataTix.Logic.Services.Remote
             };
 
             // The response is handed back undisposed; the caller owns it and must dispose it.
-            var response = await RunPersonalUserFunctionAsync(func0, user, cancellationToken).ConfigureAwait(false);
-            return response;
+            return await RunPersonalUserFunctionAsync(func, user, cancellationToken).ConfigureAwait(false);
         }
     }
 }

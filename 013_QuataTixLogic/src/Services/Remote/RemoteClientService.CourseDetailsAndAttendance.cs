@@ -209,8 +209,7 @@ namespace QuataTix.Logic.Services.Remote
                 // Throws before parsing, so PerseCourseDetailsAsync only ever reads a body from a
                 // successful response.
                 EnsureSuccessStatusCode(response);
-                var content = await PerseCourseDetailsAsync(user, response, cancellationToken);
-                return content;
+                return await PerseCourseDetailsAsync(user, response, cancellationToken);
             }
         }
 

@@ -37,8 +37,7 @@ namespace QuataTix.Logic.Services.Remote
                 var form = new HttpMultipartFormDataContent();
                 form.Add(new HttpStringContent(userToken.AuthToken), "auth_token");
                 form.Add(new HttpStringContent(documentId.ToString()), "material_document_id");
-                var response2 = await _httpClient.HookPostAsync(uri, form);
-                return response2;
+                return await _httpClient.HookPostAsync(uri, form);
             }, user, cancellationToken);
             // The response is disposed even when the status check throws.
             using (response)
@@ -67,8 +66,7 @@ namespace QuataTix.Logic.Services.Remote
                 // All ids go in one request as a JSON array string, e.g. ids 3 and 7 become
                 // "[3,7]".
                 form.Add(new HttpStringContent(array.Stringify()), "document_ids");
-                var response2 = await _httpClient.HookPostAsync(uri, form, cancelToken);
-                return response2;
+                return await _httpClient.HookPostAsync(uri, form, cancelToken);
             }, user, cancellationToken);
             using (response)
             {
@@ -83,8 +81,7 @@ namespace QuataTix.Logic.Services.Remote
             var uri = ServerApiUriBuilder.GetSignedInServerApiUri(token.ServerInformation,
                 "/api/courses/{1}/notes?auth_token={0}",
                 token.AuthToken, courseId);
-            var response = await _httpClient.HookGetAsync(uri, cancellationToken);
-            return response;
+            return await _httpClient.HookGetAsync(uri, cancellationToken);
         }
 
         /// <summary>
@@ -101,8 +98,7 @@ namespace QuataTix.Logic.Services.Remote
                 // Jsonをパース。配列が来るので、各要素で以下の処理。
                 // - is_deletedがtrueのものは除外、falseに設定されているもの、またはis_deletedが存在しないなら有効なノートとみなす。
                 // - ノートIDはint64で送られてくる
-                var result = await PerseNoteHeadersAsync(response, cancellationToken);
-                return result;
+                return await PerseNoteHeadersAsync(response, cancellationToken);
             }
         }
 

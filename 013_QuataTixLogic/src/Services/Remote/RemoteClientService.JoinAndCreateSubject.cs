@@ -64,8 +64,8 @@ namespace QuataTix.Logic.Services.Remote
 
                 // 以外のエラー
                 EnsureSuccessStatusCode(response);
-                var responseText2 = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
-                Log.Debug(responseText2);
+                var resultText = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
+                Log.Debug(resultText);
             }
         }
 

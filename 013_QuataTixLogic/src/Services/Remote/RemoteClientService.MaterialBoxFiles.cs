@@ -25,8 +25,7 @@ namespace QuataTix.Logic.Services.Remote
                 var formContent = new HttpMultipartFormDataContent();
                 formContent.Add(new HttpStringContent(userToken.AuthToken), "auth_token");
                 formContent.Add(new HttpStringContent(name), "name");
-                var response = await _httpClient.HookPostAsync(serverApiUri, formContent, cancelToken);
-                return response;
+                return await _httpClient.HookPostAsync(serverApiUri, formContent, cancelToken);
             },
                     user,
                     cancellationToken);
@@ -69,8 +68,7 @@ namespace QuataTix.Logic.Services.Remote
                 // The ids go as one JSON text field, e.g. ids 3 and 41 become "[3,41]".
                 formContent.Add(new HttpStringContent(jsonArray.Stringify()), "document_ids");
 
-                var response = await _httpClient.HookPostAsync(serverApiUri, formContent, cancelToken);
-                return response;
+                return await _httpClient.HookPostAsync(serverApiUri, formContent, cancelToken);
             },
                     user,
                 cancellationToken);
@@ -103,8 +101,7 @@ namespace QuataTix.Logic.Services.Remote
                 formContent.Add(new HttpStringContent(toDocumentGroupToken), "destination");
                 formContent.Add(new HttpStringContent(jsonArray.Stringify()), "document_ids");
 
-                var response = await _httpClient.HookPostAsync(serverApiUri, formContent, cancelToken);
-                return response;
+                return await _httpClient.HookPostAsync(serverApiUri, formContent, cancelToken);
             },
                     user,
                 cancellationToken);
@@ -128,8 +125,7 @@ namespace QuataTix.Logic.Services.Remote
                     "/api/documents/{0}?auth_token={1}",
                     documentId,
                     userToken.AuthToken);
-                var response = await _httpClient.HookDeleteAsync(serverApiUri, cancelToken);
-                return response;
+                return await _httpClient.HookDeleteAsync(serverApiUri, cancelToken);
             },
                     user,
                 cancellationToken);

@@ -50,8 +50,7 @@ namespace QuataTix.Logic.Services.Remote
                 // The status is checked before parsing, so an error body is never handed to the
                 // share timeline parser.
                 this.EnsureSuccessStatusCode(httpResponse);
-                var result = await PerseShareTimelineAsync(user, httpResponse, cancellationToken);
-                return result;
+                return await PerseShareTimelineAsync(user, httpResponse, cancellationToken);
             }
         }
 
@@ -91,8 +90,7 @@ namespace QuataTix.Logic.Services.Remote
                     }
                 }
                 var requestUri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, builder.ToString());
-                var result = await this._httpClient.HookGetAsync(requestUri, cancelToken);
-                return result;
+                return await this._httpClient.HookGetAsync(requestUri, cancelToken);
             }, user, cancellationToken))
             {
                 // The status is checked before parsing, so an error body is never read as a

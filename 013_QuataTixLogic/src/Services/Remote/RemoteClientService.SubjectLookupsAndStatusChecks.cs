@@ -60,22 +60,22 @@ namespace QuataTix.Logic.Services.Remote
                     var teachersList = oo.SafeGetNamedArray("teachers");
                     if (teachersList != null)
                     {
-                        foreach (var o1 in teachersList)
+                        foreach (var teacherValue in teachersList)
                         {
-                            var oo1 = o1.SafeGetObject();
-                            if (oo1 == null)
+                            var teacherObject = teacherValue.SafeGetObject();
+                            if (teacherObject == null)
                             {
                                 continue;
                             }
                             // Teachers with id 0 are skipped; courses below are kept even when
                             // their id or group id is 0.
-                            var oid1 = oo1.SafeGetNamedInt64("id");
-                            if (oid1 == 0)
+                            var teacherId = teacherObject.SafeGetNamedInt64("id");
+                            if (teacherId == 0)
                             {
                                 continue;
                             }
-                            var tname = oo1.SafeGetNamedString("name");
-                            var teacher = new UserTag(oid1, tname);
+                            var tname = teacherObject.SafeGetNamedString("name");
+                            var teacher = new UserTag(teacherId, tname);
                             teachers.Add(teacher);
                         }
                     }
@@ -84,16 +84,16 @@ namespace QuataTix.Logic.Services.Remote
                     var courseList = oo.SafeGetNamedArray("courses");
                     if (courseList != null)
                     {
-                        foreach (var o2 in courseList)
+                        foreach (var courseValue in courseList)
                         {
-                            var oo2 = o2.SafeGetObject();
-                            if (oo2 == null)
+                            var courseObject = courseValue.SafeGetObject();
+                            if (courseObject == null)
                             {
                                 continue;
                             }
-                            var cid = oo2.SafeGetNamedInt64("id");
-                            var userGroupId = oo2.SafeGetNamedInt64("user_group_id");
-                            var userGroupName = oo2.SafeGetNamedString("user_group_name");
+                            var cid = courseObject.SafeGetNamedInt64("id");
+                            var userGroupId = courseObject.SafeGetNamedInt64("user_group_id");
+                            var userGroupName = courseObject.SafeGetNamedString("user_group_name");
                             var userGroup = new RemoteUserGroup(userGroupId, userGroupName);
                             var cugroup = new RemoteCourseUserGroup(cid, userGroup);
                             cs.Add(cugroup);
@@ -122,16 +122,16 @@ namespace QuataTix.Logic.Services.Remote
                     var courseList = mo.SafeGetNamedArray("courses");
                     if (courseList != null)
                     {
-                        foreach (var o2 in courseList)
+                        foreach (var courseValue in courseList)
                         {
-                            var oo2 = o2.SafeGetObject();
-                            if (oo2 == null)
+                            var courseObject = courseValue.SafeGetObject();
+                            if (courseObject == null)
                             {
                                 continue;
                             }
-                            var cid = oo2.SafeGetNamedInt64("id");
-                            var userGroupId = oo2.SafeGetNamedInt64("user_group_id");
-                            var userGroupName = oo2.SafeGetNamedString("user_group_name");
+                            var cid = courseObject.SafeGetNamedInt64("id");
+                            var userGroupId = courseObject.SafeGetNamedInt64("user_group_id");
+                            var userGroupName = courseObject.SafeGetNamedString("user_group_name");
                             var userGroup = new RemoteUserGroup(userGroupId, userGroupName);
                             var cugroup = new RemoteCourseUserGroup(cid, userGroup);
                             cs.Add(cugroup);
@@ -142,8 +142,7 @@ namespace QuataTix.Logic.Services.Remote
                 }
 
                 // Carries the requested name back, since the reply is not read for it.
-                var result = new RemoteSameNameSubjects(subjectName, others, mines);
-                return result;
+                return new RemoteSameNameSubjects(subjectName, others, mines);
             }
         }
         

@@ -53,31 +53,31 @@ namespace QuataTix.Logic.Services.Remote
 
             Func<IJsonValue, IRemoteActivity> perseJsonValuerActivity = (entry) =>
             {
-                var root2 = entry.SafeGetObject(null);
-                var timestemp = root2.SafeGetNamedDateTimeOffset("timestamp");
+                var entryObject = entry.SafeGetObject(null);
+                var timestemp = entryObject.SafeGetNamedDateTimeOffset("timestamp");
                 if (isDocumentAttachmentSupported)
                 {
-                    var type = root2.SafeGetNamedString("type");
+                    var type = entryObject.SafeGetNamedString("type");
                     switch (type)
                     {
                         case "messsage":
                         case "message":
                             {
-                                var submissionMessage = root2.SafeGetNamedString("submission_message");
-                                var submissionNumber = root2.SafeGetNamedInt64("submission_number");
-                                var submissionAuthorId = root2.SafeGetNamedInt64("submission_author_id");
+                                var submissionMessage = entryObject.SafeGetNamedString("submission_message");
+                                var submissionNumber = entryObject.SafeGetNamedInt64("submission_number");
+                                var submissionAuthorId = entryObject.SafeGetNamedInt64("submission_author_id");
                                 return new RemoteSubmisionActivity(timestemp, submissionMessage, submissionNumber, submissionAuthorId, currentSubmissionNumber == submissionNumber, false);
 
                             }
 
                         case "submission":
                             {
-                                var documentId = root2.SafeGetNamedInt64("document_id");
-                                var documentExtension = root2.SafeGetNamedFileExtension("extension");
-                                var documentAuthorId = root2.SafeGetNamedInt64("submission_author_id");
-                                var documentPageCount = root2.SafeGetNamedInt32("page_count");
-                                var isRead = root2.SafeGetNamedBoolean("is_read");
-                                var attachmentSnapshot = root2.SafeGetNamedNullableInt64("attachment_snapshot");
+                                var documentId = entryObject.SafeGetNamedInt64("document_id");
+                                var documentExtension = entryObject.SafeGetNamedFileExtension("extension");
+                                var documentAuthorId = entryObject.SafeGetNamedInt64("submission_author_id");
+                                var documentPageCount = entryObject.SafeGetNamedInt32("page_count");
+                                var isRead = entryObject.SafeGetNamedBoolean("is_read");
+                                var attachmentSnapshot = entryObject.SafeGetNamedNullableInt64("attachment_snapshot");
                                 var attachment = attachmentSnapshot.HasValue ?
                                                  DocumentAttachment.SnapshotAt(attachmentSnapshot.Value) :
                                                  DocumentAttachment.Static;
@@ -86,23 +86,23 @@ namespace QuataTix.Logic.Services.Remote
 
                         case "distribution":
                             {
-                                var documentId = root2.SafeGetNamedInt64("document_id");
-                                var documentExtension = root2.SafeGetNamedFileExtension("extension");
-                                var documentAuthorId = root2.SafeGetNamedInt64("document_author_id");
-                                var documentPageCount = root2.SafeGetNamedInt32("page_count");
-                                var isRead = root2.SafeGetNamedBoolean("is_read");
+                                var documentId = entryObject.SafeGetNamedInt64("document_id");
+                                var documentExtension = entryObject.SafeGetNamedFileExtension("extension");
+                                var documentAuthorId = entryObject.SafeGetNamedInt64("document_author_id");
+                                var documentPageCount = entryObject.SafeGetNamedInt32("page_count");
+                                var isRead = entryObject.SafeGetNamedBoolean("is_read");
                                 return new RemoteDocumentActivity(timestemp, documentId, documentExtension, documentPageCount, documentAuthorId,
                                                                   null, DocumentAttachment.Static, isRead);
                             }
 
                         case "comment":
                             {
-                                var documentId = root2.SafeGetNamedInt64("document_id");
-                                var documentExtension = root2.SafeGetNamedFileExtension("extension");
-                                var documentPageCount = root2.SafeGetNamedInt32("page_count");
-                                var isRead = root2.SafeGetNamedBoolean("is_read");
-                                var studentId = root2.SafeGetNamedInt64("submission_author_id");
-                                var attachmentSnapshot = root2.SafeGetNamedInt64("attachment_snapshot");
+                                var documentId = entryObject.SafeGetNamedInt64("document_id");
+                                var documentExtension = entryObject.SafeGetNamedFileExtension("extension");
+                                var documentPageCount = entryObject.SafeGetNamedInt32("page_count");
+                                var isRead = entryObject.SafeGetNamedBoolean("is_read");
+                                var studentId = entryObject.SafeGetNamedInt64("submission_author_id");
+                                var attachmentSnapshot = entryObject.SafeGetNamedInt64("attachment_snapshot");
                                 var attachement = DocumentAttachment.SnapshotAt(attachmentSnapshot);
                                 return new RemoteDocumentActivity(timestemp, documentId, documentExtension, documentPageCount, studentId, null, attachement, isRead);
                             }
@@ -113,33 +113,33 @@ namespace QuataTix.Logic.Services.Remote
                 }
                 else
                 {
-                    if (!root2.IsNamedNull("submission_number"))
+                    if (!entryObject.IsNamedNull("submission_number"))
                     {
-                        if (!root2.IsNamedNull("document_id"))
+                        if (!entryObject.IsNamedNull("document_id"))
                         {
-                            var documentId = root2.SafeGetNamedInt64("document_id");
-                            var documentExtension = root2.SafeGetNamedFileExtension("extension");
-                            var documentAuthorId = root2.SafeGetNamedInt64("submission_author_id");
-                            var documentPageCount = root2.SafeGetNamedInt32("page_count");
-                            var isRead = root2.SafeGetNamedBoolean("is_read");
+                            var documentId = entryObject.SafeGetNamedInt64("document_id");
+                            var documentExtension = entryObject.SafeGetNamedFileExtension("extension");
+                            var documentAuthorId = entryObject.SafeGetNamedInt64("submission_author_id");
+                            var documentPageCount = entryObject.SafeGetNamedInt32("page_count");
+                            var isRead = entryObject.SafeGetNamedBoolean("is_read");
                             return new RemoteDocumentActivity(timestemp, documentId, documentExtension, documentPageCount, documentAuthorId,
                                                               null, DocumentAttachment.Static, isRead);
                         }
                         else
                         {
-                            var submissionMessage = root2.SafeGetNamedString("submission_message");
-                            var submissionNumber = root2.SafeGetNamedInt64("submission_number");
-                            var submissionAuthorId = root2.SafeGetNamedInt64("submission_author_id");
+                            var submissionMessage = entryObject.SafeGetNamedString("submission_message");
+                            var submissionNumber = entryObject.SafeGetNamedInt64("submission_number");
+                            var submissionAuthorId = entryObject.SafeGetNamedInt64("submission_author_id");
                             return new RemoteSubmisionActivity(timestemp, submissionMessage, submissionNumber, submissionAuthorId, currentSubmissionNumber == submissionNumber, false);
                         }
                     }
                     else
                     {
-                        var documentId = root2.SafeGetNamedInt64("document_id");
-                        var documentExtension = root2.SafeGetNamedFileExtension("extension");
-                        var documentAuthorId = root2.SafeGetNamedInt64("document_author_id");
-                        var documentPageCount = root2.SafeGetNamedInt32("page_count");
-                        var isRead = root2.SafeGetNamedBoolean("is_read");
+                        var documentId = entryObject.SafeGetNamedInt64("document_id");
+                        var documentExtension = entryObject.SafeGetNamedFileExtension("extension");
+                        var documentAuthorId = entryObject.SafeGetNamedInt64("document_author_id");
+                        var documentPageCount = entryObject.SafeGetNamedInt32("page_count");
+                        var isRead = entryObject.SafeGetNamedBoolean("is_read");
                         return new RemoteDocumentActivity(timestemp, documentId, documentExtension, documentPageCount, documentAuthorId,
                                                           null, DocumentAttachment.Static, isRead);
                     }
