@@ -93,7 +93,7 @@ namespace QuataTix.Logic.ViewModels.DataExchange
                         // request failed; after an offline wait the request goes out at once.
                         if ((_networkStatusMonitor.IsAvailable) && (_retryCount > 0))
                         {
-                            await ExponentialBackoff.DelayAsync(_retryCount, cancellationToken); // Issue #1338
+                            await ExponentialBackoff.DelayAsync(_retryCount, cancellationToken);
                         }
                         if (!_networkStatusMonitor.IsAvailable)
                         {
