@@ -9,44 +9,44 @@ namespace QuataTix.ViewModels.DataExchange
 	{
 		public static string GetTimestampText(IResourceLoader resourceLoader, DateTimeOffset timestamp, DateTimeOffset now)
 		{
-			DateTimeOffset dateTimeOffset = timestamp.ToLocalTime();
-			DateTimeOffset dateTimeOffset2 = now.ToLocalTime();
-			if (dateTimeOffset.Year != dateTimeOffset2.Year)
+			DateTimeOffset local = timestamp.ToLocalTime();
+			DateTimeOffset localNow = now.ToLocalTime();
+			if (local.Year != localNow.Year)
 			{
-				return DateTimeFormatHelper.ToDateTimeString(dateTimeOffset);
+				return DateTimeFormatHelper.ToDateTimeString(local);
 			}
-			if (dateTimeOffset.DayOfYear != dateTimeOffset2.DayOfYear)
+			if (local.DayOfYear != localNow.DayOfYear)
 			{
-				return DateTimeFormatHelper.ToMonthDateTimeString(dateTimeOffset);
+				return DateTimeFormatHelper.ToMonthDateTimeString(local);
 			}
-			if (dateTimeOffset.Hour != dateTimeOffset2.Hour)
+			if (local.Hour != localNow.Hour)
 			{
-				return DateTimeFormatHelper.ToTimeString(dateTimeOffset);
+				return DateTimeFormatHelper.ToTimeString(local);
 			}
-			if (dateTimeOffset.Minute != dateTimeOffset2.Minute)
+			if (local.Minute != localNow.Minute)
 			{
-				int num = dateTimeOffset2.Minute - dateTimeOffset.Minute;
+				int minutes = localNow.Minute - local.Minute;
 				return string.Format(CultureInfo.CurrentUICulture, resourceLoader.GetString("Code_ElapsedMinutesBeforeFormat"), new object[]
 				{
-					num
+					minutes
 				});
 			}
-			int num2 = dateTimeOffset2.Second - dateTimeOffset.Second;
+			int seconds = localNow.Second - local.Second;
 			return string.Format(CultureInfo.CurrentUICulture, resourceLoader.GetString("Code_ElapsedSecondsBeforeFormat"), new object[]
 			{
-				num2
+				seconds
 			});
 		}
 
 		public static string GetExpiryText(IResourceLoader resourceLoader, DateTimeOffset expiry, DateTimeOffset now)
 		{
-			DateTimeOffset dateTimeOffset = expiry.ToLocalTime();
-			DateTimeOffset dateTimeOffset2 = now.ToLocalTime();
-			if (dateTimeOffset.Year == dateTimeOffset2.Year)
+			DateTimeOffset local = expiry.ToLocalTime();
+			DateTimeOffset localNow = now.ToLocalTime();
+			if (local.Year == localNow.Year)
 			{
-				return DateTimeFormatHelper.ToMonthDateTimeString(dateTimeOffset);
+				return DateTimeFormatHelper.ToMonthDateTimeString(local);
 			}
-			return DateTimeFormatHelper.ToDateString(dateTimeOffset);
+			return DateTimeFormatHelper.ToDateString(local);
 		}
 	}
 }

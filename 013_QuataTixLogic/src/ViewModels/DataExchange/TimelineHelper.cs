@@ -14,29 +14,29 @@ namespace QuataTix.Logic.ViewModels.DataExchange
         public static string GetTimestampText(IResourceLoader resourceLoader, DateTimeOffset timestamp, DateTimeOffset now)
         {
             var local = timestamp.ToLocalTime();
-            var offset = now.ToLocalTime();
+            var localNow = now.ToLocalTime();
 
             // A different year shows the full date and time; a different day in the same year
             // shows month and date.
-            if (local.Year != offset.Year)
+            if (local.Year != localNow.Year)
             {
                 return DateTimeFormatHelper.ToDateTimeString(local);
             }
 
-            if (local.DayOfYear != offset.DayOfYear)
+            if (local.DayOfYear != localNow.DayOfYear)
             {
                 return DateTimeFormatHelper.ToMonthDateTimeString(local);
             }
 
-            if (local.Hour != offset.Hour)
+            if (local.Hour != localNow.Hour)
             {
                 return DateTimeFormatHelper.ToTimeString(local);
             }
 
-            if (local.Minute != offset.Minute)
+            if (local.Minute != localNow.Minute)
             {
                 // Same hour, so this is a plain minute difference: stamp 10:05, now 10:12 gives 7.
-                var minutes = offset.Minute - local.Minute;
+                var minutes = localNow.Minute - local.Minute;
                 return string.Format(CultureInfo.CurrentUICulture, resourceLoader.GetString("Code_ElapsedMinutesBeforeFormat"), minutes);
             }
 
@@ -44,7 +44,7 @@ namespace QuataTix.Logic.ViewModels.DataExchange
             {
                 // Same minute, so the seconds subtract directly: 10:12:08 against 10:12:30 gives
                 // 22.
-                var seconds = offset.Second - local.Second;
+                var seconds = localNow.Second - local.Second;
                 return string.Format(CultureInfo.CurrentUICulture, resourceLoader.GetString("Code_ElapsedSecondsBeforeFormat"), seconds);
             }
         }
