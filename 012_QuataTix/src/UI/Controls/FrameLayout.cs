@@ -67,8 +67,8 @@ namespace QuataTix.UI.Controls {
 			}
 
 			if (!isWidthChecking || !isHeightChecking) {
-				foreach (UIElement uIElement in (IEnumerable<UIElement>)base.Children) {
-					FrameworkElement frameworkElement = uIElement as FrameworkElement;
+				foreach (UIElement child in base.Children) {
+					FrameworkElement frameworkElement = child as FrameworkElement;
 					if (frameworkElement != null) {
 						if (!isWidthChecking) {
 							size.Width = Math.Max(size.Width, frameworkElement.MinWidth);
@@ -91,25 +91,25 @@ namespace QuataTix.UI.Controls {
 
 			// Content children receive the available space clamped to Min/Max, or the explicit
 			// Width/Height, so they may end up larger than the panel.
-			var size2 = new Size(Math.Min(Math.Max(availableSize.Width, minWidth), maxWidth), Math.Min(Math.Max(availableSize.Height, minHeight), maxHeight));
+			var contentSize = new Size(Math.Min(Math.Max(availableSize.Width, minWidth), maxWidth), Math.Min(Math.Max(availableSize.Height, minHeight), maxHeight));
 
 			if (isWidthChecking) {
-				size2.Width = width;
+				contentSize.Width = width;
 			}
 
 			if (isHeightChecking) {
-				size2.Height = height;
+				contentSize.Height = height;
 			}
 
-			foreach (UIElement uIElement2 in (IEnumerable<UIElement>)base.Children) {
-				if (GetChildType(uIElement2) == FrameLayoutChildType.Content) {
-					uIElement2.Measure(size2);
+			foreach (UIElement child in base.Children) {
+				if (GetChildType(child) == FrameLayoutChildType.Content) {
+					child.Measure(contentSize);
 					if (!isWidthChecking) {
-						size.Width = Math.Max(size.Width, uIElement2.DesiredSize.Width);
+						size.Width = Math.Max(size.Width, child.DesiredSize.Width);
 					}
 
 					if (!isHeightChecking) {
-						size.Height = Math.Max(size.Height, uIElement2.DesiredSize.Height);
+						size.Height = Math.Max(size.Height, child.DesiredSize.Height);
 					}
 				}
 			}
@@ -124,9 +124,9 @@ namespace QuataTix.UI.Controls {
 				size.Height = Math.Min(size.Height, maxHeight);
 			}
 
-			foreach (UIElement uIElement3 in (IEnumerable<UIElement>)base.Children) {
-				if (GetChildType(uIElement3) == FrameLayoutChildType.Background) {
-					uIElement3.Measure(size);
+			foreach (UIElement child in base.Children) {
+				if (GetChildType(child) == FrameLayoutChildType.Background) {
+					child.Measure(size);
 				}
 			}
 
@@ -139,8 +139,8 @@ namespace QuataTix.UI.Controls {
 		/// </summary>
 		protected override Size ArrangeOverride(Size finalSize) {
 			var rect = new Rect(0.0, 0.0, finalSize.Width, finalSize.Height);
-			foreach (UIElement uIElement in (IEnumerable<UIElement>)base.Children) {
-				uIElement.Arrange(rect);
+			foreach (UIElement child in base.Children) {
+				child.Arrange(rect);
 			}
 
 			return finalSize;
