@@ -35,9 +35,9 @@ namespace QuataTix.Views.Controls
             // stops there.
             me.ToolListBox.SelectedItem = me.ToolListBox.Items.Where(item =>
             {
-                var item1 = item as DrawToolItem;
-                if (item1 == null) return false;
-                return item1.Tool == me.SelectedTool;
+                var toolItem = item as DrawToolItem;
+                if (toolItem == null) return false;
+                return toolItem.Tool == me.SelectedTool;
             }).FirstOrDefault();
         }
         public DrawingTool SelectedTool
@@ -57,9 +57,9 @@ namespace QuataTix.Views.Controls
             // only in transparency matches no item and the selection is cleared to null.
             me.ColorListBox.SelectedItem = me.ColorListBox.Items.Where(item =>
             {
-                var item1 = item as DrawColorItem;
-                if (item1 == null) return false;
-                return item1.Color == me.SelectedColor;
+                var colorItem = item as DrawColorItem;
+                if (colorItem == null) return false;
+                return colorItem.Color == me.SelectedColor;
             }).FirstOrDefault();
         }
 
@@ -82,11 +82,11 @@ namespace QuataTix.Views.Controls
             // 2.0 keeps the earlier item, 1.
             me.WidthListBox.SelectedItem = me.WidthListBox.Items.OrderBy(item =>
             {
-                var item1 = item as DrawWidthItem;
+                var widthItem = item as DrawWidthItem;
                 // Items that are not DrawWidthItem sort last instead of being dropped, so if no
                 // DrawWidthItem exists the first such item is still selected.
-                if (item1 == null) return double.MaxValue;
-                return Math.Abs(item1.Width - me.SelectedWidth);
+                if (widthItem == null) return double.MaxValue;
+                return Math.Abs(widthItem.Width - me.SelectedWidth);
             }).FirstOrDefault();
         }
 
@@ -104,21 +104,21 @@ namespace QuataTix.Views.Controls
 
             this.ToolListBox.SelectedItem = ToolListBox.Items.Where(item =>
             {
-                var item1 = item as DrawToolItem;
-                if (item1 == null) return false;
-                return item1.Tool == SelectedTool;
+                var toolItem = item as DrawToolItem;
+                if (toolItem == null) return false;
+                return toolItem.Tool == SelectedTool;
             }).FirstOrDefault();
             this.ColorListBox.SelectedItem = ColorListBox.Items.Where(item =>
             {
-                var item1 = item as DrawColorItem;
-                if (item1 == null) return false;
-                return item1.Color == SelectedColor;
+                var colorItem = item as DrawColorItem;
+                if (colorItem == null) return false;
+                return colorItem.Color == SelectedColor;
             }).FirstOrDefault();
             this.WidthListBox.SelectedItem = WidthListBox.Items.OrderBy(item =>
             {
-                var item1 = item as DrawWidthItem;
-                if (item1 == null) return double.MaxValue;
-                return Math.Abs(item1.Width - SelectedWidth);
+                var widthItem = item as DrawWidthItem;
+                if (widthItem == null) return double.MaxValue;
+                return Math.Abs(widthItem.Width - SelectedWidth);
             }).FirstOrDefault();
         }
 
@@ -127,9 +127,9 @@ namespace QuataTix.Views.Controls
             // Clearing the selection, including the null selection set when a value matches no
             // item, adds no items; returning keeps the property at its current value.
             if (e.AddedItems.Count <= 0) return;
-            var item0 = e.AddedItems[0] as DrawToolItem;
-            if (item0 == null) return;
-            SelectedTool = item0.Tool;
+            var toolItem = e.AddedItems[0] as DrawToolItem;
+            if (toolItem == null) return;
+            SelectedTool = toolItem.Tool;
         }
 
         private void WidthListBox_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -137,17 +137,17 @@ namespace QuataTix.Views.Controls
             if (e.AddedItems.Count <= 0) return;
             // Setting SelectedWidth to the item width snaps the property to the exact listed
             // value. The callback then reselects that same item, whose distance is zero.
-            var item0 = e.AddedItems[0] as DrawWidthItem;
-            if (item0 == null) return;
-            SelectedWidth = item0.Width;
+            var widthItem = e.AddedItems[0] as DrawWidthItem;
+            if (widthItem == null) return;
+            SelectedWidth = widthItem.Width;
         }
 
         private void ColorListBox_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (e.AddedItems.Count <= 0) return;
-            var item0 = e.AddedItems[0] as DrawColorItem;
-            if (item0 == null) return;
-            SelectedColor = item0.Color;
+            var colorItem = e.AddedItems[0] as DrawColorItem;
+            if (colorItem == null) return;
+            SelectedColor = colorItem.Color;
         }
     }
 
