@@ -57,38 +57,38 @@ namespace QuataTix.Serializing
 
 		private static IJsonValue PickContent(ICard card, bool isUploading)
 		{
-			var c1 = card as PictureCard;
-			if (c1 != null)
-				return CreatePictureContentValue(c1.Content, isUploading);
+			var pictureCard = card as PictureCard;
+			if (pictureCard != null)
+				return CreatePictureContentValue(pictureCard.Content, isUploading);
 
-			var c2 = card as VideoCard;
-			if (c2 != null)
-				return CreateVideoContentValue(c2.Content, isUploading);
+			var videoCard = card as VideoCard;
+			if (videoCard != null)
+				return CreateVideoContentValue(videoCard.Content, isUploading);
 
-			var c3 = card as PdfPageCard;
-			if (c3 != null)
-				return CreatePdfPageContentValue(c3.Content, isUploading);
+			var pdfPageCard = card as PdfPageCard;
+			if (pdfPageCard != null)
+				return CreatePdfPageContentValue(pdfPageCard.Content, isUploading);
 
-			var c4 = card as WebPageCard;
-			if (c4 != null)
-				return CreateWebPageContentValue(c4.Content, isUploading);
+			var webPageCard = card as WebPageCard;
+			if (webPageCard != null)
+				return CreateWebPageContentValue(webPageCard.Content, isUploading);
 
-			var c5 = card as MapCard;
-			if (c5 != null)
-				return CreateMapContentValue(c5.Content, isUploading);
+			var mapCard = card as MapCard;
+			if (mapCard != null)
+				return CreateMapContentValue(mapCard.Content, isUploading);
 
-			var c6 = card as TitleCard;
+			var titleCard = card as TitleCard;
 			// Title and drawn cards both carry only a size and a back colour.
-			if (c6 != null)
-				return CreateColorContentValue(c6.Content);
+			if (titleCard != null)
+				return CreateColorContentValue(titleCard.Content);
 
-			var c7 = card as DrawnCard;
-			if (c7 != null)
-				return CreateColorContentValue(c7.Content);
+			var drawnCard = card as DrawnCard;
+			if (drawnCard != null)
+				return CreateColorContentValue(drawnCard.Content);
 
-			var c8 = card as AudioCard;
-			if (c8 != null)
-				return CreateAudioContentValue(c8.Content, isUploading);
+			var audioCard = card as AudioCard;
+			if (audioCard != null)
+				return CreateAudioContentValue(audioCard.Content, isUploading);
 
 			// The checks here must accept the same card types as PickContentType, or a card could
 			// get a type but no content.
