@@ -210,15 +210,14 @@ namespace QuataTix.UI.ItemsControls
                         const double ContentDeviationMargin = 25;
                         const double DecoratorDeviationMargin = 12.5;
 
-                        double scaleX2 = scaleX;
                         // The caption background is anchored 25 above the bottom edge. The margin
                         // cancels out, so this is simply the change in bottom edge.
-                        var translate2 = new Point(fromRect.X - toBounds.X, fromRect.Bottom - ContentDeviationMargin - (toBounds.Bottom - ContentDeviationMargin));
+                        var captionBackgroundTranslate = new Point(fromRect.X - toBounds.X, fromRect.Bottom - ContentDeviationMargin - (toBounds.Bottom - ContentDeviationMargin));
 
 
                         // The caption content follows the horizontal centre and the bottom edge.
                         // It is moved, not scaled.
-                        var translate3 = new Point(fromRect.X + fromRect.Width * 0.5 - (toBounds.X + toBounds.Width * 0.5), fromRect.Bottom - DecoratorDeviationMargin - (toBounds.Bottom - DecoratorDeviationMargin));
+                        var captionContentTranslate = new Point(fromRect.X + fromRect.Width * 0.5 - (toBounds.X + toBounds.Width * 0.5), fromRect.Bottom - DecoratorDeviationMargin - (toBounds.Bottom - DecoratorDeviationMargin));
 
 
 
@@ -255,19 +254,19 @@ namespace QuataTix.UI.ItemsControls
 
 
 
-                                this.ScaleTranslateLayout(new ScaleTranslation(scale, scale, translate), new ScaleTranslation(scaleX2, 1, translate2), translate3, TimeSpan.FromMilliseconds(768));
+                                this.ScaleTranslateLayout(new ScaleTranslation(scale, scale, translate), new ScaleTranslation(scaleX, 1, captionBackgroundTranslate), captionContentTranslate, TimeSpan.FromMilliseconds(768));
 
                                 return;
                             }
                         }
 
-                        var translate4 = Math2D.Subtract(Math2D.Center(fromRect), Math2D.Center(toBounds));
+                        var contentTranslate = Math2D.Subtract(Math2D.Center(fromRect), Math2D.Center(toBounds));
 
 
 
                         // Without content size, the content scales non-uniformly from the old rect
                         // to the new one, centre to centre.
-                        this.ScaleTranslateLayout(new ScaleTranslation(scaleX, scaleY, translate4), new ScaleTranslation(scaleX2, 1, translate2), translate3, TimeSpan.FromMilliseconds(768));
+                        this.ScaleTranslateLayout(new ScaleTranslation(scaleX, scaleY, contentTranslate), new ScaleTranslation(scaleX, 1, captionBackgroundTranslate), captionContentTranslate, TimeSpan.FromMilliseconds(768));
                     }
                 }
 
