@@ -122,8 +122,8 @@ namespace QuataTix.ViewModels.Cards
 					return title;
 				}
 				// With no usable title, the localized default name is used instead.
-				var title2 = this.CardContainer.ResourceLoader.GetString("Code_DefaultAudioCardName");
-				return base.GetCardNameFromTitle(title2);
+				var defaultCardTitle = this.CardContainer.ResourceLoader.GetString("Code_DefaultAudioCardName");
+				return base.GetCardNameFromTitle(defaultCardTitle);
 			}
 		}
 
