@@ -134,7 +134,7 @@ namespace QuataTix.ViewModels.SelectNote.Course
 							await
 								this._userSession.ListUserGroupsBySubjectAsync(course.Course.RemoteSubjectId, System.Threading.CancellationToken.None);
 					}
-					var commands2 = new List<QuataTix.Services.IDialogCommand>
+					var leaveSubjectCommands = new List<QuataTix.Services.IDialogCommand>
 					{
 						new ResourceDialogCommand
 						{
@@ -165,19 +165,19 @@ namespace QuataTix.ViewModels.SelectNote.Course
 							builder.Append("     ● ").Append(subject.Name).Append(" ").Append(course.Course.SubjectName).
 								AppendLine();
 						}
-						var result2 =
+						var leaveSubjectResult =
 							await
-								this._messageDialogService.ShowAsync(builder.ToString(), message, commands2);
-						if (result2 == null || !(bool) result2)
+								this._messageDialogService.ShowAsync(builder.ToString(), message, leaveSubjectCommands);
+						if (leaveSubjectResult == null || !(bool) leaveSubjectResult)
 							return;
 					}
 					else
 					{
-						var result1 =
+						var leaveSubjectResult =
 							await
 								this._messageDialogService.ShowResourceAsync(new ResourceStringResolver("Code_CanNotDeleteSubjectByOtherTeacherUsing"),
-									new StaticStringProvider(message), commands2);
-						if (result1 == null || !(bool) result1)
+									new StaticStringProvider(message), leaveSubjectCommands);
+						if (leaveSubjectResult == null || !(bool) leaveSubjectResult)
 							return;
 					}
 					// teacher leave subject
