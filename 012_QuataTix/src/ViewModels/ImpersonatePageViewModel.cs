@@ -383,9 +383,9 @@ namespace QuataTix.ViewModels
       {
         switch (PageIndex)
         {
-          case 1:
-          case 2:
-          case 3:
+          case PageIndexStudentGroupList:
+          case PageIndexStudentList:
+          case PageIndexStudentLogIn:
             return true;
         }
 
@@ -403,11 +403,11 @@ namespace QuataTix.ViewModels
       {
         switch (PageIndex)
         {
-          case 0:
+          case PageIndexStudentGradeList:
             return CanShowStudentGroupPage;
-          case 1:
+          case PageIndexStudentGroupList:
             return CanShowStudentPage;
-          case 2:
+          case PageIndexStudentList:
             return !IsOffline &&
                    SelectedStudentGrade != null && SelectedStudentGroup != null &&
                    SelectedStudent != null;
