@@ -32,7 +32,7 @@ namespace QuataTix.UI.Desktop
 		/// </summary>
 		public static double GetMaxScale(double screenWidth, double screenHeight)
 		{
-			return Math.Max(1, Math.Min(40, Math.Sqrt((screenWidth * MaxScaleRatio * screenHeight * MaxScaleRatio) / CardAreaBase)));
+			return Math.Max(1, Math.Min(LimitMaxScale, Math.Sqrt((screenWidth * MaxScaleRatio * screenHeight * MaxScaleRatio) / CardAreaBase)));
 		}
 
 		/// <summary>
