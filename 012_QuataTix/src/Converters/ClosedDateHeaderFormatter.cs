@@ -29,12 +29,12 @@ namespace QuataTix.Converters
 
             if (value is DateTimeOffset)
             {
-                var temp = (DateTimeOffset)value;
+                var dt = (DateTimeOffset)value;
                 // IsDateOnly false (the default) includes the time of day; true shows the date
                 // alone.
                 var dateString = IsDateOnly
-                    ? DateTimeFormatHelper.ToDateString(temp)
-                    : DateTimeFormatHelper.ToDateTimeString(temp);
+                    ? DateTimeFormatHelper.ToDateString(dt)
+                    : DateTimeFormatHelper.ToDateTimeString(dt);
 
                 return string.Format(format, dateString);
             }

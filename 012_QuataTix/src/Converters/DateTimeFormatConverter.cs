@@ -24,17 +24,17 @@ namespace QuataTix.Converters
         {
             if (value is DateTimeOffset)
             {
-                var temp = (DateTimeOffset)value;
+                var dt = (DateTimeOffset)value;
                 
                 // IsDateOnly defaults to false, so date and time are shown unless the XAML sets
                 // it.
                 if (IsDateOnly)
                 {
-                    return DateTimeFormatHelper.ToDateString(temp);
+                    return DateTimeFormatHelper.ToDateString(dt);
                 }
                 else
                 {
-                    return DateTimeFormatHelper.ToDateTimeString(temp);
+                    return DateTimeFormatHelper.ToDateTimeString(dt);
                 }
             }
 

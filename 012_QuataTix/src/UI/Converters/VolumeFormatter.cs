@@ -13,10 +13,10 @@ namespace QuataTix.UI.Converters
         {
             if (value is double)
             {
-                var local = (double)value;
+                var volume = (double)value;
                 // Rounds after scaling, e.g. 0.456 becomes 45.6 and then 46; Math.Round uses
                 // banker's rounding at .5.
-                return string.Format(CultureInfo.CurrentUICulture, "{0}", (int)Math.Round(local * 100.0));
+                return string.Format(CultureInfo.CurrentUICulture, "{0}", (int)Math.Round(volume * 100.0));
             }
             return string.Empty;
         }
