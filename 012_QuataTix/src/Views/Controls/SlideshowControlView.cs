@@ -261,7 +261,7 @@ namespace QuataTix.Views.Controls
 		{
 			get
 			{
-				return (object)GetValue(ItemsSourceProperty);
+				return GetValue(ItemsSourceProperty);
 			}
 			set
 			{
