@@ -139,18 +139,18 @@ namespace QuataTix.Repositories
         /// </summary>
         public async Task SaveSignedInUserAsync(ISignedInUserCore signedInUser)
         {
-            var appDatax = ApplicationData.Current;
-            var localSettings = appDatax.LocalSettings;
+            var appData = ApplicationData.Current;
+            var localSettings = appData.LocalSettings;
             var signInCredential = signedInUser.SignInCredential;
             // Saving a user always writes all three sign-in keys. RestoreSignedInUser needs every
             // one of them.
             localSettings.Values[UserIdKey] = signInCredential.Id.ToString();
-            var values1 = localSettings.Values;
+            var values = localSettings.Values;
             var signInSecret = await signInCredential.Password.ProtectAsync();
-            values1[SafeUserSecretKey] = signInSecret;
-            var values2 = localSettings.Values;
+            values[SafeUserSecretKey] = signInSecret;
+            values = localSettings.Values;
             var signedInUserValue = await SignedInUserJsonExtension.CreateSignedInUserValueAsync(signedInUser);
-            values2[UserTokenKey] = signedInUserValue.Stringify();
+            values[UserTokenKey] = signedInUserValue.Stringify();
             await EnsureServerTokenAsync(signedInUser.ServerInformation);
         }
 
@@ -212,8 +212,8 @@ namespace QuataTix.Repositories
                 {
                     return null;
                 }
-                var appDatax = ApplicationData.Current;
-                var localSettings = appDatax.LocalSettings;
+                var appData = ApplicationData.Current;
+                var localSettings = appData.LocalSettings;
                 object signedInUserStringValue;
                 if (!localSettings.Values.TryGetValue(UserTokenKey, out signedInUserStringValue))
                 {
@@ -310,8 +310,8 @@ namespace QuataTix.Repositories
         /// </summary>
         public void SaveDrawingSettings(ISignedInUser signInUser, DrawingSettings drawingSettings)
         {
-            var appDatax = ApplicationData.Current;
-            var localSettings = appDatax.LocalSettings;
+            var appData = ApplicationData.Current;
+            var localSettings = appData.LocalSettings;
             var serversContainerName = signInUser.ServerInformation.FrontendUri.ToString();
             var serversContainer = localSettings.CreateContainer(serversContainerName, ApplicationDataCreateDisposition.Always);
             var usersContainerName = signInUser.PersonalUser.Id.ToString(CultureInfo.InvariantCulture);
@@ -327,8 +327,8 @@ namespace QuataTix.Repositories
         {
             try
             {
-                var appDatax = ApplicationData.Current;
-                var localSettings = appDatax.LocalSettings;
+                var appData = ApplicationData.Current;
+                var localSettings = appData.LocalSettings;
                 var serversContainerName = signInUser.ServerInformation.FrontendUri.ToString();
                 var serversContainers = localSettings.Containers;
                 if (!serversContainers.ContainsKey(serversContainerName))
@@ -366,8 +366,8 @@ namespace QuataTix.Repositories
         /// </summary>
         public void SaveAnnotationSettings(ISignedInUser signInUser, DrawingSettings drawingSettings)
         {
-            var appDatax = ApplicationData.Current;
-            var localSettings = appDatax.LocalSettings;
+            var appData = ApplicationData.Current;
+            var localSettings = appData.LocalSettings;
             var serversContainerName = signInUser.ServerInformation.FrontendUri.ToString();
             var serversContainer = localSettings.CreateContainer(serversContainerName, ApplicationDataCreateDisposition.Always);
             var usersContainerName = signInUser.PersonalUser.Id.ToString(CultureInfo.InvariantCulture);
@@ -379,8 +379,8 @@ namespace QuataTix.Repositories
         {
             try
             {
-                var appDatax = ApplicationData.Current;
-                var localSettings = appDatax.LocalSettings;
+                var appData = ApplicationData.Current;
+                var localSettings = appData.LocalSettings;
                 var serversContainerName = signInUser.ServerInformation.FrontendUri.ToString();
                 var serversContainers = localSettings.Containers;
                 if (!serversContainers.ContainsKey(serversContainerName))
@@ -522,8 +522,8 @@ namespace QuataTix.Repositories
         /// </summary>
         public void SaveSendTo(ISignedInUser signedInUser, long courseId, IEnumerable<long> sendTo)
         {
-            var appDatax = ApplicationData.Current;
-            var localSettings = appDatax.LocalSettings;
+            var appData = ApplicationData.Current;
+            var localSettings = appData.LocalSettings;
             var serversContainerName = signedInUser.ServerInformation.FrontendUri.ToString();
             var serversContainer = localSettings.CreateContainer(serversContainerName, ApplicationDataCreateDisposition.Always);
             var usersContainerName = signedInUser.PersonalUser.Id.ToString(CultureInfo.InvariantCulture);
@@ -544,8 +544,8 @@ namespace QuataTix.Repositories
         {
             try
             {
-                var appDatax = ApplicationData.Current;
-                var localSettings = appDatax.LocalSettings;
+                var appData = ApplicationData.Current;
+                var localSettings = appData.LocalSettings;
                 var serversContainerName = signedInUser.ServerInformation.FrontendUri.ToString();
                 var serversContainers = localSettings.Containers;
                 if (!serversContainers.ContainsKey(serversContainerName))
@@ -598,8 +598,8 @@ namespace QuataTix.Repositories
         /// </summary>
         public void SaveLastCheckSubmittedFilesAt(ISignedInUser signedInUser, long courseId, DateTimeOffset timestamp)
         {
-            var appDatax = ApplicationData.Current;
-            var localSettings = appDatax.LocalSettings;
+            var appData = ApplicationData.Current;
+            var localSettings = appData.LocalSettings;
             var serversContainerName = signedInUser.ServerInformation.FrontendUri.ToString();
             var serversContainer = localSettings.CreateContainer(serversContainerName, ApplicationDataCreateDisposition.Always);
             var usersContainerName = signedInUser.PersonalUser.Id.ToString(CultureInfo.InvariantCulture);
@@ -617,8 +617,8 @@ namespace QuataTix.Repositories
         {
             try
             {
-                var appDatax = ApplicationData.Current;
-                var localSettings = appDatax.LocalSettings;
+                var appData = ApplicationData.Current;
+                var localSettings = appData.LocalSettings;
                 var serversContainerName = signedInUser.ServerInformation.FrontendUri.ToString();
                 var serversContainers = localSettings.Containers;
                 if (!serversContainers.ContainsKey(serversContainerName))
@@ -688,8 +688,8 @@ namespace QuataTix.Repositories
         /// </summary>
         public void SaveLastScreenSharingId(ISignedInUser signedInUser, long courseId, string screenSharingId)
         {
-            var appDatax = ApplicationData.Current;
-            var localSettings = appDatax.LocalSettings;
+            var appData = ApplicationData.Current;
+            var localSettings = appData.LocalSettings;
             var serversContainerName = signedInUser.ServerInformation.FrontendUri.ToString();
             var serversContainer = localSettings.CreateContainer(serversContainerName, ApplicationDataCreateDisposition.Always);
             var usersContainerName = signedInUser.PersonalUser.Id.ToString(CultureInfo.InvariantCulture);
@@ -702,8 +702,8 @@ namespace QuataTix.Repositories
         {
             try
             {
-                var appDatax = ApplicationData.Current;
-                var localSettings = appDatax.LocalSettings;
+                var appData = ApplicationData.Current;
+                var localSettings = appData.LocalSettings;
                 var serversContainerName = signedInUser.ServerInformation.FrontendUri.ToString();
                 var serversContainers = localSettings.Containers;
                 if (!serversContainers.ContainsKey(serversContainerName))
@@ -745,8 +745,8 @@ namespace QuataTix.Repositories
         /// </summary>
         public void ClearLastScreenSharingId(ISignedInUser signedInUser, long courseId)
         {
-            var appDatax = ApplicationData.Current;
-            var localSettings = appDatax.LocalSettings;
+            var appData = ApplicationData.Current;
+            var localSettings = appData.LocalSettings;
             var serversContainerName = signedInUser.ServerInformation.FrontendUri.ToString();
             var serversContainers = localSettings.Containers;
             if (!serversContainers.ContainsKey(serversContainerName))
@@ -781,8 +781,8 @@ namespace QuataTix.Repositories
         /// </summary>
         public IEnumerable<KeyValuePair<long, string>> EnumerateLastScreenSharingId(ISignedInUser signedInUser)
         {
-            var appDatax = ApplicationData.Current;
-            var localSettings = appDatax.LocalSettings;
+            var appData = ApplicationData.Current;
+            var localSettings = appData.LocalSettings;
             var serversContainerName = signedInUser.ServerInformation.FrontendUri.ToString();
             var serversContainers = localSettings.Containers;
             if (!serversContainers.ContainsKey(serversContainerName))
@@ -823,8 +823,8 @@ namespace QuataTix.Repositories
         /// </summary>
         public void SaveSubmissionPreviewSettings(ISignedInUser signedInUser, long courseId, long submissionNumber, SubmissionPreviewSettings previewSettings)
         {
-            var appDatax = ApplicationData.Current;
-            var localSettings = appDatax.LocalSettings;
+            var appData = ApplicationData.Current;
+            var localSettings = appData.LocalSettings;
             var serversContainerName = signedInUser.ServerInformation.FrontendUri.ToString();
             var serversContainer = localSettings.CreateContainer(serversContainerName, ApplicationDataCreateDisposition.Always);
             var usersContainerName = signedInUser.PersonalUser.Id.ToString(CultureInfo.InvariantCulture);
@@ -846,8 +846,8 @@ namespace QuataTix.Repositories
         {
             try
             {
-                var appDatax = ApplicationData.Current;
-                var localSettings = appDatax.LocalSettings;
+                var appData = ApplicationData.Current;
+                var localSettings = appData.LocalSettings;
                 var serversContainerName = signedInUser.ServerInformation.FrontendUri.ToString();
                 var serversContainers = localSettings.Containers;
                 if (!serversContainers.ContainsKey(serversContainerName))
