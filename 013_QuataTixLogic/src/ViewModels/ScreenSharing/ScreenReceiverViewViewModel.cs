@@ -373,20 +373,20 @@ namespace QuataTix.Logic.ViewModels.ScreenSharing
             {
                 // 状態を更新
                 var state = GetReceiverState(_courseSession.SignedInUser.PersonalUser.Id, parser);
-                // The name is misleading: this is true when the newly derived state differs from
-                // the stored one, and only then is readiness re-reported below.
-                var previousState = SyncState.ReceiverState != state;
+                // True when the newly derived state differs from the stored one; only then is
+                // readiness re-reported below.
+                var changed = SyncState.ReceiverState != state;
                 SyncState.ReceiverState = state;
                 switch (state.Behavior)
                 {
                     case ScreenReceiverBehavior.AsPublisherInFullscreen:
                         {
-                            var parser1 = parser.ParseFullscreenCommand();
+                            var fullscreenCommandParser = parser.ParseFullscreenCommand();
                             // The publisher and presenter cases copy play state into the shared
                             // sync state so playback follows the remote side; the current token is
                             // the fallback when the message carries none.
-                            bool isPlaying = parser1.ParseIsPlaying(false);
-                            Guid playToken = parser1.ParsePlayToken(SyncState.PlayToken);
+                            bool isPlaying = fullscreenCommandParser.ParseIsPlaying(false);
+                            Guid playToken = fullscreenCommandParser.ParsePlayToken(SyncState.PlayToken);
                             SyncState.SetRemoteState(isPlaying, playToken);
                         }
                         // The author's own window is not shown for its own sharing, so it is
@@ -427,9 +427,9 @@ namespace QuataTix.Logic.ViewModels.ScreenSharing
                         break;
                     case ScreenReceiverBehavior.AsPresenterInFullscreen:
                         {
-                            var parser1 = parser.ParseFullscreenCommand();
-                            bool isPlaying = parser1.ParseIsPlaying(false);
-                            Guid playToken = parser1.ParsePlayToken(SyncState.PlayToken);
+                            var fullscreenCommandParser = parser.ParseFullscreenCommand();
+                            bool isPlaying = fullscreenCommandParser.ParseIsPlaying(false);
+                            Guid playToken = fullscreenCommandParser.ParsePlayToken(SyncState.PlayToken);
                             SyncState.SetRemoteState(isPlaying, playToken);
                         }
                         IsScreenSharingOwner = false;
@@ -448,7 +448,7 @@ namespace QuataTix.Logic.ViewModels.ScreenSharing
                 }
 
                 // 変更があった場合ready状態の報告を変更
-                if (previousState)
+                if (changed)
                 {
                     _readyStateReporter.ClearPush(ReadyStateReportCommand.Report);
                 }
