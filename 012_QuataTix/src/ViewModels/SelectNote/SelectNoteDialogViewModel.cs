@@ -258,12 +258,12 @@ namespace QuataTix.ViewModels.SelectNote
             LoadingState = new ProcessState();
             for (var i = 0; i < _doubleBufferedContents.Length; ++i)
             {
-                var o = _doubleBufferedContents[i];
-                var asyncDisposable = o as IAsyncDisposable;
+                var content = _doubleBufferedContents[i];
+                var asyncDisposable = content as IAsyncDisposable;
                 if (asyncDisposable != null)
                     await asyncDisposable.DisposeAsync();
                 else
-                    (o as IDisposable)?.Dispose();
+                    (content as IDisposable)?.Dispose();
                 _doubleBufferedContents[i] = null;
             }
             CurrentNote = null;
@@ -520,16 +520,15 @@ namespace QuataTix.ViewModels.SelectNote
         /// </summary>
         private async Task SetContentAsync(PageIndex index, object value)
         {
-            // This is the depth of the page being shown, not of the page being left. The variable
-            // name says otherwise, so go by the code.
-            var oldStackDepth = PageIndexToStackDepth(index);
-            var bufferIndex = GetBufferIndex(oldStackDepth);
-            var o = _doubleBufferedContents[bufferIndex];
-            var asyncDisposable = o as IAsyncDisposable;
+            // This is the depth of the page being shown, not of the page being left.
+            var stackDepth = PageIndexToStackDepth(index);
+            var bufferIndex = GetBufferIndex(stackDepth);
+            var oldContent = _doubleBufferedContents[bufferIndex];
+            var asyncDisposable = oldContent as IAsyncDisposable;
             if (asyncDisposable != null)
                 await asyncDisposable.DisposeAsync();
             else
-                (o as IDisposable)?.Dispose();
+                (oldContent as IDisposable)?.Dispose();
             _doubleBufferedContents[bufferIndex] = value;
             // Only the property for the slot that changed is raised, so the other content binding
             // keeps its current page.

@@ -589,15 +589,15 @@ namespace QuataTix.Logic.ViewModels.SelectNote {
         }
 
         private async Task<bool> AddCourseAsync() {
-            var dialogResult1 = await this._addCourseDialogViewModel.ShowAsync(this._userSession, this._currentNote);
-            if (dialogResult1.IsCancelled) {
+            var result = await this._addCourseDialogViewModel.ShowAsync(this._userSession, this._currentNote);
+            if (result.IsCancelled) {
                 return false;
             }
 
             {
                 // A newly added course is opened straight at its note list, so the user can create
                 // a note in it right away.
-                await this.ShowOwnCourseNotesAsync(dialogResult1.Data);
+                await this.ShowOwnCourseNotesAsync(result.Data);
                 return true;
             }
         }
