@@ -108,15 +108,15 @@ namespace QuataTix.Services.Print
                             {
                                 // OptionId is an object. Anything that is not a non-empty string
                                 // is ignored.
-                                var n = eventArgs.OptionId as string;
-                                if (string.IsNullOrEmpty(n))
+                                var optionId = eventArgs.OptionId as string;
+                                if (string.IsNullOrEmpty(optionId))
                                 {
                                     return;
                                 }
 
-                                if (n == "ContentLayoutAdjusting")
+                                if (optionId == "ContentLayoutAdjusting")
                                 {
-                                    var value = details.Options[n].Value.ToString();
+                                    var value = details.Options[optionId].Value.ToString();
                                     var isContentLayoutAdjusting = PrintCustomOptionDefine.ContentLayoutAdjusting.Parse(value);
                                     // Scene changes are marshalled to the UI thread, because this
                                     // handler is raised by the print system.
@@ -125,9 +125,9 @@ namespace QuataTix.Services.Print
                                         sceneHost.SetContentLayoutAdjusting(isContentLayoutAdjusting);
                                     });
                                 }
-                                else if (n == "PrintRange")
+                                else if (optionId == "PrintRange")
                                 {
-                                    var value = details.Options[n].Value.ToString();
+                                    var value = details.Options[optionId].Value.ToString();
                                     var range = PrintCustomOptionDefine.PrintRange.Parse(value);
                                     switch (range)
                                     {
@@ -147,10 +147,10 @@ namespace QuataTix.Services.Print
                                         sceneHost.SetPrintRange(range);
                                     });
                                 }
-                                else if (n == "PageSelection")
+                                else if (optionId == "PageSelection")
                                 {
-                                    var value = details.Options[n].Value.ToString();
-                                    var textOption = details.Options[n];
+                                    var value = details.Options[optionId].Value.ToString();
+                                    var textOption = details.Options[optionId];
                                     // A malformed string is rejected before any page count is
                                     // needed. The scene is left unchanged and the error text
                                     // stays.
