@@ -3,7 +3,7 @@ namespace DravoNia.UI.Lite
 using Windows.UI.Xaml;
 
 /// <summary>
-/// Not in the first commit; the app's XAML type info creates it. The int counterpart of DoubleSelect:
+/// The app's XAML type info creates it. The int counterpart of DoubleSelect:
 /// chooses TrueValue or FalseValue by Condition and exposes the choice as Result, for binding in
 /// XAML.
 /// </summary>

@@ -5,7 +5,7 @@ using Windows.UI.Xaml.Data;
 namespace QuataTix.Converters
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. true allows choosing several items (Multiple), false none.
+    /// The app's XAML type info creates it. true allows choosing several items (Multiple), false none.
     /// </summary>
     public sealed class BooleanToMultipleSelectionModeConverter : IValueConverter
     {

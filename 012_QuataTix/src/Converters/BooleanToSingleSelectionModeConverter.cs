@@ -5,7 +5,7 @@ using Windows.UI.Xaml.Data;
 namespace QuataTix.Converters
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. true allows choosing one item (Single), false none.
+    /// The app's XAML type info creates it. true allows choosing one item (Single), false none.
     /// </summary>
     public sealed class BooleanToSingleSelectionModeConverter : IValueConverter
     {

@@ -4,7 +4,7 @@ using Windows.UI.Xaml.Data;
 namespace QuataTix.Converters
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Shows a duration (a TimeSpan, or seconds as a double) as m:ss, or h:mm:ss from an hour, its part-second dropped.
+    /// The app's XAML type info creates it. Shows a duration (a TimeSpan, or seconds as a double) as m:ss, or h:mm:ss from an hour, its part-second dropped.
     /// </summary>
     public sealed class DurationFormatter : IValueConverter
     {

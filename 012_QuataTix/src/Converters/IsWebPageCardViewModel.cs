@@ -5,7 +5,7 @@ using Windows.UI.Xaml.Data;
 namespace QuataTix.Converters
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. true when the value is a web page card's view model.
+    /// The app's XAML type info creates it. true when the value is a web page card's view model.
     /// </summary>
     public sealed class IsWebPageCardViewModel : IValueConverter
     {

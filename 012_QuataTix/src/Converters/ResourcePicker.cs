@@ -5,7 +5,7 @@ using Windows.UI.Xaml.Data;
 namespace QuataTix.Converters
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. The app's resource string named by the parameter (a prefix, or a format with {0}) and the value; the name itself when no such string is found.
+    /// The app's XAML type info creates it. The app's resource string named by the parameter (a prefix, or a format with {0}) and the value; the name itself when no such string is found.
     /// </summary>
     public sealed class ResourcePicker : IValueConverter
     {

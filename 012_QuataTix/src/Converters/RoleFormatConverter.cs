@@ -5,7 +5,7 @@ using Windows.UI.Xaml.Data;
 namespace QuataTix.Converters
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Puts the name of a Role into the format string given as parameter ({0} without one); other values give an empty string.
+    /// The app's XAML type info creates it. Puts the name of a Role into the format string given as parameter ({0} without one); other values give an empty string.
     /// </summary>
     public sealed class RoleFormatConverter : IValueConverter
     {

@@ -7,7 +7,7 @@ using Windows.UI.Xaml.Data;
 namespace QuataTix.Converters
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. The number of screen-sharing clients, of those given, whose status is not Readied.
+    /// The app's XAML type info creates it. The number of screen-sharing clients, of those given, whose status is not Readied.
     /// </summary>
     public sealed class ScreenSharingNotReadiedCountConverter : IValueConverter
     {

@@ -1,4 +1,4 @@
-// Not in the first commit: the members that the provider's getters and setters reach, by "Type.Member" name.
+// The members that the provider's getters and setters reach, by "Type.Member" name.
 namespace QuataTix.QuataTix_XamlTypeInfo
 {
     internal partial class XamlTypeInfoProvider

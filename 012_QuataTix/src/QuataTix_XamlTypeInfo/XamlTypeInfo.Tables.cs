@@ -1,4 +1,4 @@
-// Not in the first commit: the type tables that the pieces of this provider index, one entry for each case of CreateXamlType,
+// The type tables that the pieces of this provider index, one entry for each case of CreateXamlType,
 // and the collection adders that CreateXamlType names.
 namespace QuataTix.QuataTix_XamlTypeInfo
 {

@@ -1,4 +1,4 @@
-// Not in the first commit: the types that the pieces of the app's XamlTypeInfoProvider create
+// The types that the pieces of the app's XamlTypeInfoProvider create
 // (XamlSystemBaseType, XamlUserType, XamlMember) and the delegates they hold.
 using System;
 using System.Collections.Generic;

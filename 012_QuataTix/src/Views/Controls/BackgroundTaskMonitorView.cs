@@ -3,7 +3,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the desktop hosts it. The background tasks' state
+    /// The desktop hosts it. The background tasks' state
     /// (IBackgroundTaskMonitorViewModel): the network banner, each upload's progress and queue, and
     /// the success notices.
     /// </summary>

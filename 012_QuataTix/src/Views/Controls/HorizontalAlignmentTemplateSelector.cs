@@ -4,7 +4,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Picks the template of a HorizontalAlignment item.
+    /// The app's XAML type info creates it. Picks the template of a HorizontalAlignment item.
     /// </summary>
     public sealed class HorizontalAlignmentTemplateSelector : DataTemplateSelector
     {

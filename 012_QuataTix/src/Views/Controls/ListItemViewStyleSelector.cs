@@ -5,7 +5,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Gives an item that is a command CommandStyle, any other DefaultStyle.
+    /// The app's XAML type info creates it. Gives an item that is a command CommandStyle, any other DefaultStyle.
     /// </summary>
     public sealed class ListItemViewStyleSelector : StyleSelector
     {

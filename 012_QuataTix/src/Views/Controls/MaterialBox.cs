@@ -5,7 +5,7 @@ using Windows.UI.Xaml.Media;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. The material box list, with a header, a footer and a page background set by its host.
+    /// The app's XAML type info creates it. The material box list, with a header, a footer and a page background set by its host.
     /// </summary>
     public sealed class MaterialBox : UserControl
     {

@@ -6,7 +6,7 @@ using Windows.UI.Xaml.Data;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. The material box: the current folder's items, each opened by a click, with Back and Close,
+    /// The app's XAML type info creates it. The material box: the current folder's items, each opened by a click, with Back and Close,
     /// and the folder commands: new folder, rename, move, copy and delete, each mode applied to the checked items or ended by Cancel.
     /// </summary>
     public sealed partial class MaterialBoxDialog : UserControl

@@ -8,7 +8,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Picks the template of a material box item: a folder by whom it is shared with, an asset (audio or other), a document or an unsupported file.
+    /// The app's XAML type info creates it. Picks the template of a material box item: a folder by whom it is shared with, an asset (audio or other), a document or an unsupported file.
     /// </summary>
     public sealed class MaterialBoxItemTemplateSelector : DataTemplateSelector
     {

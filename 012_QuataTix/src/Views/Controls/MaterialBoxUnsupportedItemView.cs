@@ -3,7 +3,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. A material the app cannot show: its name, with save to file and Close.
+    /// The app's XAML type info creates it. A material the app cannot show: its name, with save to file and Close.
     /// </summary>
     public sealed partial class MaterialBoxUnsupportedItemView : UserControl
     {

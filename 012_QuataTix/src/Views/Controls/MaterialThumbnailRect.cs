@@ -7,7 +7,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the material box hands it to its item click command. The thumbnail of a material box
+    /// The material box hands it to its item click command. The thumbnail of a material box
     /// item: it holds the item's view model and tells where it stands on the screen.
     /// </summary>
     public sealed class MaterialThumbnailRect : ContentControl, IKnownScreenRect

@@ -4,7 +4,7 @@ using Windows.UI.Xaml;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Holds the margin and size of a material thumbnail, set in XAML.
+    /// The app's XAML type info creates it. Holds the margin and size of a material thumbnail, set in XAML.
     /// </summary>
     public sealed class MaterialThumbnailRectResolver : DependencyObject
     {

@@ -3,7 +3,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. The query-text dialog for a password: its title, message and password box, with OK and Cancel.
+    /// The app's XAML type info creates it. The query-text dialog for a password: its title, message and password box, with OK and Cancel.
     /// </summary>
     public sealed partial class PasswordInputBox : UserControl
     {

@@ -5,7 +5,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. A templated play bar: the position within the clip from InSeconds to OutSeconds, and the commands that its buttons and seek bar run.
+    /// The app's XAML type info creates it. A templated play bar: the position within the clip from InSeconds to OutSeconds, and the commands that its buttons and seek bar run.
     /// </summary>
     public sealed class PlayControlPanel : Control
     {

@@ -3,7 +3,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Shows the print task's progress
+    /// The app's XAML type info creates it. Shows the print task's progress
     /// (IPrintProgressViewViewModel, its DataContext) while a print task runs.
     /// </summary>
     public sealed partial class PrintProgressView : UserControl

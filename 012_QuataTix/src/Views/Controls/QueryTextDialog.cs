@@ -3,7 +3,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. The query-text dialog: its title, message and text box, with OK and Cancel.
+    /// The app's XAML type info creates it. The query-text dialog: its title, message and text box, with OK and Cancel.
     /// </summary>
     public sealed partial class QueryTextDialog : UserControl
     {

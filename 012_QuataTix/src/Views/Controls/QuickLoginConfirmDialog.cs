@@ -3,7 +3,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. The quick login confirmation: its title and message, with OK and Cancel.
+    /// The app's XAML type info creates it. The quick login confirmation: its title and message, with OK and Cancel.
     /// </summary>
     public sealed partial class QuickLoginConfirmDialog : UserControl
     {

@@ -5,7 +5,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Covers the screen while it is locked; UnlockCommand is what its unlock button runs.
+    /// The app's XAML type info creates it. Covers the screen while it is locked; UnlockCommand is what its unlock button runs.
     /// </summary>
     public sealed partial class ScreenLockPanel : UserControl
     {

@@ -4,7 +4,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Shows a received screen, leaving room at the bottom.
+    /// The app's XAML type info creates it. Shows a received screen, leaving room at the bottom.
     /// </summary>
     public sealed partial class ScreenReceiverView : UserControl
     {

@@ -3,7 +3,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. While the sharer waits for the class (IScreenSharingStatusViewViewModel), shows how many are ready and lets them share without waiting.
+    /// The app's XAML type info creates it. While the sharer waits for the class (IScreenSharingStatusViewViewModel), shows how many are ready and lets them share without waiting.
     /// </summary>
     public sealed partial class ScreenSharingStatusView : UserControl
     {

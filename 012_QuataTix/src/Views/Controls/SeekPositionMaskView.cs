@@ -5,7 +5,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. A templated mask over a seek bar; PassRatio is the part of the clip from InSeconds to OutSeconds already passed.
+    /// The app's XAML type info creates it. A templated mask over a seek bar; PassRatio is the part of the clip from InSeconds to OutSeconds already passed.
     /// </summary>
     public sealed class SeekPositionMaskView : Control
     {

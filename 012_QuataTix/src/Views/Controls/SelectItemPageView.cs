@@ -3,7 +3,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Its plainest form: a user control that shows the view model given as its DataContext through the templates of its host.
+    /// The app's XAML type info creates it. Its plainest form: a user control that shows the view model given as its DataContext through the templates of its host.
     /// </summary>
     public sealed class SelectItemPageView : UserControl
     {

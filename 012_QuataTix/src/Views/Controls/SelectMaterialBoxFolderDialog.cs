@@ -3,7 +3,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. The material box folders to choose from, with Back, the submit button and Cancel.
+    /// The app's XAML type info creates it. The material box folders to choose from, with Back, the submit button and Cancel.
     /// </summary>
     public sealed partial class SelectMaterialBoxFolderDialog : UserControl
     {

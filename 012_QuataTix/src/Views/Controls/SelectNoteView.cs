@@ -6,7 +6,7 @@ using Windows.UI.Xaml.Data;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. The note selection pages: the course groups and the notes, each item opened by a click, with Back and Cancel;
+    /// The app's XAML type info creates it. The note selection pages: the course groups and the notes, each item opened by a click, with Back and Cancel;
     /// a teacher's own courses deleted, and the notes renamed, copied and deleted, where the dialog allows editing.
     /// </summary>
     public sealed partial class SelectNoteView : UserControl

@@ -3,7 +3,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. The send-mode choice: send to all, choose recipients, or cancel.
+    /// The app's XAML type info creates it. The send-mode choice: send to all, choose recipients, or cancel.
     /// </summary>
     public sealed partial class SelectSendModeDialog : UserControl
     {

@@ -3,7 +3,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. The recipient list, grouped, each user checked or not, with select all, Send and Cancel.
+    /// The app's XAML type info creates it. The recipient list, grouped, each user checked or not, with select all, Send and Cancel.
     /// </summary>
     public sealed partial class SendToDialog : UserControl
     {

@@ -4,7 +4,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. The page that takes a name in a search box, with its suggestions and OK.
+    /// The app's XAML type info creates it. The page that takes a name in a search box, with its suggestions and OK.
     /// </summary>
     public sealed partial class SuggestionPageView : UserControl
     {

@@ -3,7 +3,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. The teacher quick login dialog: the teachers to sign in as, with reload and cancel.
+    /// The app's XAML type info creates it. The teacher quick login dialog: the teachers to sign in as, with reload and cancel.
     /// </summary>
     public sealed partial class TeacherQuickLoginDialog : UserControl
     {

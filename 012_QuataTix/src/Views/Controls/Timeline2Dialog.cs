@@ -3,7 +3,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. The timeline entries, each opened by a click, with Close.
+    /// The app's XAML type info creates it. The timeline entries, each opened by a click, with Close.
     /// </summary>
     public sealed partial class Timeline2Dialog : UserControl
     {

@@ -5,7 +5,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Picks the template of a timeline entry by its kind and by whether it was sent or received.
+    /// The app's XAML type info creates it. Picks the template of a timeline entry by its kind and by whether it was sent or received.
     /// </summary>
     public sealed class Timeline2EntryItemTemplateSelector : DataTemplateSelector
     {

@@ -3,7 +3,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. The trial school entry wizard: the entry's fields on its pages, the country and state pickers, and the wizard's buttons.
+    /// The app's XAML type info creates it. The trial school entry wizard: the entry's fields on its pages, the country and state pickers, and the wizard's buttons.
     /// </summary>
     public sealed partial class TrialSchoolEntryView : UserControl
     {

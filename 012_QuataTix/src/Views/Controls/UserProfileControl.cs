@@ -3,7 +3,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. Shows the signed-in user's profile
+    /// The app's XAML type info creates it. Shows the signed-in user's profile
     /// (IUserProfileControlViewModel, its DataContext) with sign out and the support and service status links.
     /// </summary>
     public sealed partial class UserProfileControl : UserControl

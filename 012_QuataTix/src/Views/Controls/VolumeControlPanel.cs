@@ -4,7 +4,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. A templated panel for a volume and its mute switch.
+    /// The app's XAML type info creates it. A templated panel for a volume and its mute switch.
     /// </summary>
     public sealed class VolumeControlPanel : Control
     {

@@ -6,7 +6,7 @@ using Windows.UI.Xaml.Media;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. A templated peak meter: IndicatorTransform scales the bar to PeakMeter (0 to 1); the caution and warning marks show from 0.7 and 0.9.
+    /// The app's XAML type info creates it. A templated peak meter: IndicatorTransform scales the bar to PeakMeter (0 to 1); the caution and warning marks show from 0.7 and 0.9.
     /// </summary>
     public sealed class VolumePeakMeter : Control
     {

@@ -4,7 +4,7 @@ using Windows.UI.Xaml.Controls;
 namespace QuataTix.Views.Controls
 {
     /// <summary>
-    /// Not in the first commit; the app's XAML type info creates it. A volume slider that also carries whether the sound is muted.
+    /// The app's XAML type info creates it. A volume slider that also carries whether the sound is muted.
     /// </summary>
     public sealed class VolumeSlider : Slider
     {
