@@ -18,9 +18,9 @@ namespace QuataTix.Services
             captureUI.PhotoSettings.Format = CameraCaptureUIPhotoFormat.Jpeg;
             captureUI.PhotoSettings.MaxResolution = CameraCaptureUIMaxPhotoResolution.HighestAvailable;
 
-            var windows10 = OSVersion.TryGetOSVersion();
+            var osVersion = OSVersion.TryGetOSVersion();
             // If the OS version cannot be read, the else branch turns cropping on.
-            if (windows10 != null && windows10.Major >= 10)
+            if (osVersion != null && osVersion.Major >= 10)
             {
                 // Windows 10 の CameraCaptureUI のクロップ UI は機能しないので使わない
                 // http://social.msdn.microsoft.com/Forums/ja-JP/7f02e499-08ae-4cd5-9cd1-019b7a3fdcfc/15063489789bc7a648d5d5109e50c7d6d?forum=winappsjajp

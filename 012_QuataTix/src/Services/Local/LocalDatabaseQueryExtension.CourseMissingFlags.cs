@@ -32,19 +32,19 @@ namespace QuataTix.Services.Local
         /// <summary>
         /// Marks every archived school course missing, whatever its IsOwn value.
         /// </summary>
-        const string _setCourseIsMissingFalseSql = "update Courses set IsMissing = 1 where InSchool <> 0 and IsArchive <> 0 and ServerUri = ? and UserSerial = ?";
+        const string _setMissingToArchiveCoursesInSchoolSql = "update Courses set IsMissing = 1 where InSchool <> 0 and IsArchive <> 0 and ServerUri = ? and UserSerial = ?";
         /// <summary>
         /// In SQL, NULL &lt;&gt; 0 is not true, so a null IsArchive counts as current only through
         /// this explicit check.
         /// </summary>
-        const string _setCourseIsMissingFalseOwnSql = "update Courses set IsOwn = 0 where IsOwn <> 0 and IsMissing <> 0 and ( IsArchive = 0 or IsArchive is null ) and ServerUri = ? and UserSerial = ?";
-        const string _setCourseIsMissingFalseSchoolSql = "update Courses set InSchool = 0 where InSchool <> 0 and IsMissing <> 0 and ( IsArchive = 0 or IsArchive is null ) and ServerUri = ? and UserSerial = ?";
+        const string _clearOwnCoursesSql = "update Courses set IsOwn = 0 where IsOwn <> 0 and IsMissing <> 0 and ( IsArchive = 0 or IsArchive is null ) and ServerUri = ? and UserSerial = ?";
+        const string _clearCoursesInSchoolSql = "update Courses set InSchool = 0 where InSchool <> 0 and IsMissing <> 0 and ( IsArchive = 0 or IsArchive is null ) and ServerUri = ? and UserSerial = ?";
         /// <summary>
         /// The archived variants match IsArchive &lt;&gt; 0, so they never touch rows whose
         /// IsArchive is null.
         /// </summary>
-        const string _clearCourseIsMissingFalseOwnSql = "update Courses set IsOwn = 0 where IsOwn <> 0 and IsMissing <> 0 and IsArchive <> 0 and ServerUri = ? and UserSerial = ?";
-        const string _clearCourseIsMissingFalseSchoolSql = "update Courses set InSchool = 0 where InSchool <> 0 and IsMissing <> 0 and IsArchive <> 0 and ServerUri = ? and UserSerial = ?";
+        const string _clearArchiveOwnCoursesSql = "update Courses set IsOwn = 0 where IsOwn <> 0 and IsMissing <> 0 and IsArchive <> 0 and ServerUri = ? and UserSerial = ?";
+        const string _clearArchiveCoursesInSchoolSql = "update Courses set InSchool = 0 where InSchool <> 0 and IsMissing <> 0 and IsArchive <> 0 and ServerUri = ? and UserSerial = ?";
 
         #endregion
 
@@ -69,27 +69,27 @@ namespace QuataTix.Services.Local
 
         public static async Task<int> SetMissingToArchiveCoursesInSchoolAsync(SQLite.SQLiteConnection connection, ISignedInUser signedInUser)
         {
-            return await connection.ExecuteAsync(_setCourseIsMissingFalseSql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
+            return await connection.ExecuteAsync(_setMissingToArchiveCoursesInSchoolSql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
         }
 
         public static async Task<int> ClearArchiveOwnCoursesAsync(SQLite.SQLiteConnection connection, ISignedInUser signedInUser)
         {
-            return await connection.ExecuteAsync(_clearCourseIsMissingFalseOwnSql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
+            return await connection.ExecuteAsync(_clearArchiveOwnCoursesSql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
         }
 
         public static async Task<int> ClearArchiveCoursesInSchoolAsync(SQLite.SQLiteConnection connection, ISignedInUser signedInUser)
         {
-            return await connection.ExecuteAsync(_clearCourseIsMissingFalseSchoolSql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
+            return await connection.ExecuteAsync(_clearArchiveCoursesInSchoolSql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
         }
 
         public static async Task<int> ClearOwnCoursesAsync(SQLite.SQLiteConnection connection, ISignedInUser signedInUser)
         {
-            return await connection.ExecuteAsync(_setCourseIsMissingFalseOwnSql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
+            return await connection.ExecuteAsync(_clearOwnCoursesSql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
         }
 
         public static async Task<int> ClearCoursesInSchoolAsync(SQLite.SQLiteConnection connection, ISignedInUser signedInUser)
         {
-            return await connection.ExecuteAsync(_setCourseIsMissingFalseSchoolSql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
+            return await connection.ExecuteAsync(_clearCoursesInSchoolSql, signedInUser.ServerInformation.UriString, signedInUser.PersonalUser.Id);
         }
 
         public static async Task<int> SetCourseMissingAsync(SQLite.SQLiteConnection connection, ISignedInUser signedInUser, CourseQueryTypes queryTypes)

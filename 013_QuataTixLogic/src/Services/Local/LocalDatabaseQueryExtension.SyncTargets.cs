@@ -65,13 +65,13 @@ namespace QuataTix.Logic.Services.Local
 
         public static async Task<LocalAsset> GetAnyDirtyAssetAsync(this SQLiteConnection connection)
         {
-            // Despite its name this is a cutoff ten minutes back: an asset last accessed at 12:00
+            // A cutoff ten minutes back: an asset last accessed at 12:00
             // UTC becomes eligible from 12:10 UTC on.
-            var currentTime = DateTime.UtcNow - TimeSpan.FromMinutes(10.0);
+            var cutoffTime = DateTime.UtcNow - TimeSpan.FromMinutes(10.0);
 
             // Only assets already linked to a server id (RemoteId not the empty Guid) are
             // candidates, so assets not yet uploaded are never picked here.
-            var assets = await connection.QueryAsync<LocalAsset>("select * from Assets where RemoteId <> ? and LastAccessedAt < ? order by LastAccessedAt limit 1", Guid.Empty, currentTime);
+            var assets = await connection.QueryAsync<LocalAsset>("select * from Assets where RemoteId <> ? and LastAccessedAt < ? order by LastAccessedAt limit 1", Guid.Empty, cutoffTime);
             var asset = assets.FirstOrDefault();
 
             return asset;
@@ -96,11 +96,11 @@ namespace QuataTix.Logic.Services.Local
 
         public static async Task<LocalDocument> GetAnyDirtyDocumentAsync(this SQLiteConnection connection)
         {
-            var currentTime = DateTime.UtcNow - TimeSpan.FromMinutes(10.0);
+            var cutoffTime = DateTime.UtcNow - TimeSpan.FromMinutes(10.0);
 
             // Unlike assets, documents have no server-id condition; any document idle for ten
             // minutes qualifies. Returns null when none is that old.
-            var documents = await connection.QueryAsync<LocalDocument>("select * from Documents where LastAccessedAt < ? order by LastAccessedAt limit 1", currentTime);
+            var documents = await connection.QueryAsync<LocalDocument>("select * from Documents where LastAccessedAt < ? order by LastAccessedAt limit 1", cutoffTime);
             var document = documents.FirstOrDefault();
 
             return document;
