@@ -60,7 +60,7 @@ namespace DravoNia.Foundation
                 // Proceeded is not capped at Total, so the result can exceed 100, as 150 of 100
                 // gives 150.0. Casting both to double keeps the fraction, where ulong division
                 // would truncate 50 of 200 to 0; very large counts lose precision in the cast.
-                return (double)Proceeded / (double)Total * 100.0;
+                return Proceeded / (double)Total * 100.0;
             }
         }
         // ========================================== //

@@ -230,7 +230,7 @@ namespace DravoNia.Foundation
 
             // Channels are rounded before the byte cast, so 0.502 * 255 becomes 128 rather than
             // being truncated to 127. Alpha is always fully opaque.
-            return Color.FromArgb((byte)0xff, (byte)M.Round(r * 255.0f), (byte)M.Round(g * 255.0f), (byte)M.Round(b*255.0f));
+            return Color.FromArgb(0xff, (byte)M.Round(r * 255.0f), (byte)M.Round(g * 255.0f), (byte)M.Round(b*255.0f));
         }
     }
 }

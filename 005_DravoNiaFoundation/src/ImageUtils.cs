@@ -80,7 +80,7 @@ namespace DravoNia.Foundation
                 // This returns the oriented size, matching the image as written. For a picture
                 // tagged as rotated 90 degrees, a stored 4000x3000 image is written and reported
                 // as 3000x4000.
-                return new Size((double)decoder.OrientedPixelWidth, (double)decoder.OrientedPixelHeight);
+                return new Size(decoder.OrientedPixelWidth, decoder.OrientedPixelHeight);
             }
         }
 
@@ -146,7 +146,7 @@ namespace DravoNia.Foundation
                 await encoder.FlushAsync().AsTask(cancellationToken);
 
                 // Returns the source's stored size, not the requested width and height.
-                return new Size((double)decoder.PixelWidth, (double)decoder.PixelHeight);
+                return new Size(decoder.PixelWidth, decoder.PixelHeight);
             }
         }
 
@@ -227,7 +227,7 @@ namespace DravoNia.Foundation
             {
                 // The BitmapTransform scales before orientation is applied, so its target is
                 // computed from the stored, unrotated PixelWidth and PixelHeight.
-                var scaledSize = Math2D.ToPixelSize(Math2D.Resize((double)decoder.PixelWidth, (double)decoder.PixelHeight, (double)longLength));
+                var scaledSize = Math2D.ToPixelSize(Math2D.Resize(decoder.PixelWidth, decoder.PixelHeight, longLength));
 
                 var t = new BitmapTransform();
                 t.ScaledWidth = scaledSize.Width;
@@ -241,7 +241,7 @@ namespace DravoNia.Foundation
                 // The size is computed again from the oriented dimensions so that it describes the
                 // buffer as it comes back after rotation. Reusing scaledSize would swap width and
                 // height for rotated pictures.
-                var size = Math2D.ToPixelSize(Math2D.Resize((double)decoder.OrientedPixelWidth, (double)decoder.OrientedPixelHeight, (double)longLength));
+                var size = Math2D.ToPixelSize(Math2D.Resize(decoder.OrientedPixelWidth, decoder.OrientedPixelHeight, longLength));
 
                 var encoder = propSet == null ? (await BitmapEncoder.CreateAsync(bitmapEncoderId, destination).AsTask(cancellationToken)) : (await BitmapEncoder.CreateAsync(bitmapEncoderId, destination, propSet).AsTask(cancellationToken));
                 // Unlike the fixed-size resize, this keeps the decoder's pixel format and alpha
@@ -283,7 +283,7 @@ namespace DravoNia.Foundation
             {
                 // Same two-pass sizing as the long-side overload. Here the transform target comes
                 // from the stored dimensions and the encoder size from the oriented ones.
-                var scaledSize = Math2D.ToPixelSize(Math2D.Resize((int)decoder.PixelWidth, (int)decoder.PixelHeight, (double)longLength, (double)shortLength));
+                var scaledSize = Math2D.ToPixelSize(Math2D.Resize((int)decoder.PixelWidth, (int)decoder.PixelHeight, longLength, shortLength));
 
                 var t = new BitmapTransform();
                 t.ScaledWidth = scaledSize.Width;
@@ -294,7 +294,7 @@ namespace DravoNia.Foundation
 
                 // Oriented dimensions, so that the size passed to SetPixelData matches the rotated
                 // buffer.
-                var size = Math2D.ToPixelSize(Math2D.Resize((double)decoder.OrientedPixelWidth, (double)decoder.OrientedPixelHeight, (double)longLength, (double)shortLength));
+                var size = Math2D.ToPixelSize(Math2D.Resize(decoder.OrientedPixelWidth, decoder.OrientedPixelHeight, longLength, shortLength));
 
                 var encoder = propSet == null ? (await BitmapEncoder.CreateAsync(bitmapEncoderId, destination).AsTask(cancellationToken)) : (await BitmapEncoder.CreateAsync(bitmapEncoderId, destination, propSet).AsTask(cancellationToken));
                 encoder.SetPixelData(decoder.BitmapPixelFormat, decoder.BitmapAlphaMode, size.Width, size.Height, decoder.DpiX, decoder.DpiY, provider.DetachPixelData());

@@ -1163,7 +1163,7 @@ namespace DravoNia.Foundation
             // gives 3 and 2.4 gives 2. Negative input is not clamped first.
             var w = (uint)(width + 0.5);
             var h = (uint)(height + 0.5);
-            return new PixelSize((uint)w, (uint)h);
+            return new PixelSize(w, h);
         }
 
         /// <summary>

@@ -137,7 +137,7 @@ namespace DravoNia.Foundation
             try
             {
                 // 1000 is the WebSocket normal-closure status code.
-                _webSocket.Close((ushort)1000, "Closed due to user request.");
+                _webSocket.Close(1000, "Closed due to user request.");
             }
             catch (Exception e)
             {

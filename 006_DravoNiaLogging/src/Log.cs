@@ -275,13 +275,13 @@ namespace DravoNia.Logging
 
             string message = json.SafeGetNamedString("message");
             string file = json.SafeGetNamedString("file");
-            int line = (int)json.SafeGetNamedInt32("line");
+            int line = json.SafeGetNamedInt32("line");
             string member = json.SafeGetNamedString("member");
             string timestampStr = json.SafeGetNamedString("timestamp");
             DateTimeOffset timestamp;
             if (!DateTimeOffset.TryParse(timestampStr, CultureInfo.InvariantCulture, DateTimeStyles.None, out timestamp))
                 timestamp = DateTimeOffset.MinValue;
-            int threadId = (int)json.SafeGetNamedInt32("thread_id");
+            int threadId = json.SafeGetNamedInt32("thread_id");
 
             entry = new LogEntry(timestamp, threadId, message, file, line, member);
             return true;

@@ -123,7 +123,7 @@ namespace DravoNia.UI.Lite
 					break;
 				}
 
-				var rowCount = Math.Max(1, (int)Math.Ceiling((double)itemCount / (double)colCount));
+				var rowCount = Math.Max(1, (int)Math.Ceiling(itemCount / (double)colCount));
 				var score = Score(displayWidth, displayHeightMaximum, minimumItemWidth, colCount, rowCount);
 
 				evaluator.Evaluate(colCount, rowCount, score);

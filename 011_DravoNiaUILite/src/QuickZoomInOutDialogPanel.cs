@@ -96,7 +96,7 @@ namespace DravoNia.UI.Lite
 
         public Object ContentSource
         {
-            get { return (Object)GetValue(ContentSourceProperty); }
+            get { return GetValue(ContentSourceProperty); }
             set { SetValue(ContentSourceProperty, value); }
         }
 

@@ -118,7 +118,7 @@ namespace DravoNia.UI.Lite
 
         public Object SlideOutContent
         {
-            get { return (Object)GetValue(SlideOutContentProperty); }
+            get { return GetValue(SlideOutContentProperty); }
             set { SetValue(SlideOutContentProperty, value); }
         }
 
