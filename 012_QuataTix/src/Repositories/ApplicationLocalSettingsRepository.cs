@@ -71,7 +71,7 @@ namespace QuataTix.Repositories
             {
                 var localSettings = ApplicationData.Current.LocalSettings;
                 // バージョン 0.10.x で廃止になったサインイン時クレデンシャルを削除する.
-                ((IPropertySet)localSettings.Values).Remove("UserSecret");
+                localSettings.Values.Remove("UserSecret");
                 // バージョン 1.0.0 でサインイン時クレデンシャルをパスワードハッシュのみ保存における
                 // 不整合（パスワードによるサインインが無効）をクイックログイン設定で修復する.
                 var signedInUser = RestoreSignedInUser();

@@ -64,7 +64,7 @@ namespace QuataTix.ViewModels
 			{
 				try
 				{
-					var option = IsOpened ? await _selectNoteDialogViewModel.ShowDialogWithNotesAsync(_userSession, (ICurrentNoteProxy)this) : await _selectNoteDialogViewModel.ShowDialogWithCoursesAsync(_userSession);
+					var option = IsOpened ? await _selectNoteDialogViewModel.ShowDialogWithNotesAsync(_userSession, this) : await _selectNoteDialogViewModel.ShowDialogWithCoursesAsync(_userSession);
 
 					// A cancelled pick keeps the current note open and unsaved changes unsaved.
 					if (option.IsCancelled)

@@ -1147,11 +1147,11 @@ namespace QuataTix.ViewModels
       OnPropertyChanged(nameof(CanGoBack));
       OnPropertyChanged(nameof(CanGoForword));
 
-      ((IStatefulCommand)ShowStudentGradePageCommand).RaiseCanExecuteChanged();
-      ((IStatefulCommand)ShowStudentGroupPageCommand).RaiseCanExecuteChanged();
-      ((IStatefulCommand)ShowStudentPageCommand).RaiseCanExecuteChanged();
-      ((IStatefulCommand)GoBackCommand).RaiseCanExecuteChanged();
-      ((IStatefulCommand)GoForwordCommand).RaiseCanExecuteChanged();
+      ShowStudentGradePageCommand.RaiseCanExecuteChanged();
+      ShowStudentGroupPageCommand.RaiseCanExecuteChanged();
+      ShowStudentPageCommand.RaiseCanExecuteChanged();
+      GoBackCommand.RaiseCanExecuteChanged();
+      GoForwordCommand.RaiseCanExecuteChanged();
     }
 
     private void OnPageIndexChanged()

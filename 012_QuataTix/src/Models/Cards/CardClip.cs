@@ -231,7 +231,7 @@ namespace QuataTix.Models.Cards
                         }
                         var disposableFile = disposables.Add(disposableTemporaryFile.Detach());
 
-                        thumbnails.Add((IStorageFile)disposableFile.Ref);
+                        thumbnails.Add(disposableFile.Ref);
                     }
                     catch (Exception ex)
                     {

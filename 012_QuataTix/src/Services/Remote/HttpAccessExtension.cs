@@ -176,7 +176,7 @@ namespace QuataTix.Services.Remote
 			{
 				// A throwaway response is built only so the platform's EnsureSuccessStatusCode
 				// produces its usual exception, which is then wrapped in HttpAccessException.
-				using (var rm = new HttpResponseMessage((HttpStatusCode)statusCode))
+				using (var rm = new HttpResponseMessage(statusCode))
 				{
 					rm.EnsureSuccessStatusCode();
 				}
@@ -769,7 +769,7 @@ namespace QuataTix.Services.Remote
 			// The device id travels as a form field here, because POST bodies do not receive it
 			// through AppendClientId.
 			content.Add(new HttpStringContent(ClientConstants.ServerRequestDeviceId, UnicodeEncoding.Utf8), "device_id");
-			return _HookPostAsync(clinet, uri, (IHttpContent)content, cancellationToken, file, line, member);
+			return _HookPostAsync(clinet, uri, content, cancellationToken, file, line, member);
 		}
 
 		public static Task<HttpResponseMessage> HookPostAsync(
@@ -779,7 +779,7 @@ namespace QuataTix.Services.Remote
 			[CallerMemberName]string member = "")
 		{
 			content.Add("device_id", Windows.Data.Json.JsonValue.CreateStringValue(ClientConstants.ServerRequestDeviceId));
-			return _HookPostAsync(clinet, uri, (IHttpContent)content, cancellationToken, file, line, member);
+			return _HookPostAsync(clinet, uri, content, cancellationToken, file, line, member);
 		}
 
 		public static Task<HttpResponseMessage> HookPostAsync(
@@ -789,7 +789,7 @@ namespace QuataTix.Services.Remote
 			[CallerMemberName]string member = "")
 		{
 			// Immutable content cannot take the device id field, so it is sent exactly as given.
-			return _HookPostAsync(clinet, uri, (IHttpContent)content, cancellationToken, file, line, member);
+			return _HookPostAsync(clinet, uri, content, cancellationToken, file, line, member);
 		}
 
 		private static async Task<HttpResponseMessage> _HookPostAsync(
@@ -824,7 +824,7 @@ namespace QuataTix.Services.Remote
 			[CallerMemberName]string member = "")
 		{
 			content.Add(new HttpStringContent(ClientConstants.ServerRequestDeviceId, UnicodeEncoding.Utf8), "device_id");
-			return _HookPostAsync(clinet, uri, (IHttpContent)content,
+			return _HookPostAsync(clinet, uri, content,
 				cancellationToken, progress, file, line, member);
 		}
 

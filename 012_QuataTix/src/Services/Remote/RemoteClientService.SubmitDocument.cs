@@ -133,7 +133,7 @@ namespace QuataTix.Services.Remote
                 {
                     // The document content is opened through its IRandomAccessStreamReference
                     // interface; the stream is then owned by the disposables block.
-                    var contentStream = disposables.Add(await ((IRandomAccessStreamReference)uploadPackage.Content).OpenReadAsync().AsTask(cancelToken));
+                    var contentStream = disposables.Add(await uploadPackage.Content.OpenReadAsync().AsTask(cancelToken));
                     var documentContent = new HttpStreamContent(contentStream);
                     documentContent.Headers.ContentType = new HttpMediaTypeHeaderValue(uploadPackage.Content.SafeGetContentType());
                     content.Add(documentContent, "data", "document" + uploadPackage.Content.FileType);

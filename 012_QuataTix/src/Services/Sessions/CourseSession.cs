@@ -229,23 +229,23 @@ namespace QuataTix.Services.Sessions
 
         public Task<Document> PrepareDocumentAsync(long remoteId, string extension, int frameCount, CancellationToken cancellationToken) => _userContext.PrepareLocalDocumentAsync(remoteId, extension, frameCount, cancellationToken);
 
-        public Task<StorageFile> GetAssetFileAsync(Asset asset, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => ((IAssetResolver)_userContext).GetAssetFileAsync(asset, cancellationToken, downloadProgress);
+        public Task<StorageFile> GetAssetFileAsync(Asset asset, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => _userContext.GetAssetFileAsync(asset, cancellationToken, downloadProgress);
 
-        public Task<StorageFile> GetAssetThumbnailFileAsync(Asset asset, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => ((IAssetResolver)_userContext).GetAssetThumbnailFileAsync(asset, size, frameIndex, cancellationToken, downloadProgress);
+        public Task<StorageFile> GetAssetThumbnailFileAsync(Asset asset, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => _userContext.GetAssetThumbnailFileAsync(asset, size, frameIndex, cancellationToken, downloadProgress);
 
-        public Task<CardClip> GetDocumentDataAsync(long documentRemoteId, long authorId, DocumentAttachment attachment, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => ((IDocumentResolver)_userContext).GetDocumentDataAsync(documentRemoteId, authorId, attachment, cancellationToken, downloadProgress);
+        public Task<CardClip> GetDocumentDataAsync(long documentRemoteId, long authorId, DocumentAttachment attachment, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => _userContext.GetDocumentDataAsync(documentRemoteId, authorId, attachment, cancellationToken, downloadProgress);
 
-        public Task<CardClip> GetDocumentDataAsync(Document document, long authorId, DocumentAttachment attachment, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => ((IDocumentResolver)_userContext).GetDocumentDataAsync(document, authorId, attachment, cancellationToken, downloadProgress);
+        public Task<CardClip> GetDocumentDataAsync(Document document, long authorId, DocumentAttachment attachment, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => _userContext.GetDocumentDataAsync(document, authorId, attachment, cancellationToken, downloadProgress);
 
-        public Task<CardClip> GetDocumentDataAsync(SubmittedDocumentInfo document, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => ((IDocumentResolver)_userContext).GetDocumentDataAsync(document, cancellationToken, downloadProgress);
+        public Task<CardClip> GetDocumentDataAsync(SubmittedDocumentInfo document, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => _userContext.GetDocumentDataAsync(document, cancellationToken, downloadProgress);
 
-        public Task<StorageFile> GetDocumentThumbnailFileAsync(Document document, ThumbnailSize size, uint frameIndex, bool isImmutable, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => ((IDocumentResolver)_userContext).GetDocumentThumbnailFileAsync(document, size, frameIndex, isImmutable, cancellationToken, downloadProgress);
+        public Task<StorageFile> GetDocumentThumbnailFileAsync(Document document, ThumbnailSize size, uint frameIndex, bool isImmutable, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => _userContext.GetDocumentThumbnailFileAsync(document, size, frameIndex, isImmutable, cancellationToken, downloadProgress);
 
-        public Task<StorageFile> GetDocumentThumbnailFileAsync(SubmittedDocumentInfo document, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => ((IDocumentResolver)_userContext).GetDocumentThumbnailFileAsync(document, size, frameIndex, cancellationToken, downloadProgress);
+        public Task<StorageFile> GetDocumentThumbnailFileAsync(SubmittedDocumentInfo document, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => _userContext.GetDocumentThumbnailFileAsync(document, size, frameIndex, cancellationToken, downloadProgress);
 
-        public Task<IInkObjectDataSet> TryGetDocumentAttachmentLayerAsync(long documentId, int page, DocumentAttachmentLayerType layerType, long generation, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => ((IDocumentResolver)_userContext).TryGetDocumentAttachmentLayerAsync(documentId, page, layerType, generation, cancellationToken, downloadProgress);
+        public Task<IInkObjectDataSet> TryGetDocumentAttachmentLayerAsync(long documentId, int page, DocumentAttachmentLayerType layerType, long generation, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => _userContext.TryGetDocumentAttachmentLayerAsync(documentId, page, layerType, generation, cancellationToken, downloadProgress);
 
-        public Task<IInkObjectDataSet> TryGetFullsetDocumentAttachmentLayerAsync(long documentId, int page, DocumentAttachmentLayerType layerType, bool isImmutable, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => ((IDocumentResolver)_userContext).TryGetFullsetDocumentAttachmentLayerAsync(documentId, page, layerType, isImmutable, cancellationToken, downloadProgress);
+        public Task<IInkObjectDataSet> TryGetFullsetDocumentAttachmentLayerAsync(long documentId, int page, DocumentAttachmentLayerType layerType, bool isImmutable, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress) => _userContext.TryGetFullsetDocumentAttachmentLayerAsync(documentId, page, layerType, isImmutable, cancellationToken, downloadProgress);
 
         #endregion
 
@@ -529,12 +529,12 @@ namespace QuataTix.Services.Sessions
         {
             // The cast selects the IDocumentResolver implementation of the user context for this
             // overload.
-            return ((IDocumentResolver)_userContext).TryGetDocumentAnnotationThumbnailFileAsync(document, size, frameIndex, isImmutable, cancellationToken, downloadProgress);
+            return _userContext.TryGetDocumentAnnotationThumbnailFileAsync(document, size, frameIndex, isImmutable, cancellationToken, downloadProgress);
         }
 
         public Task<StorageFile> TryGetDocumentAnnotationThumbnailFileAsync(SubmittedDocumentInfo document, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress)
         {
-            return ((IDocumentResolver)_userContext).TryGetDocumentAnnotationThumbnailFileAsync(document, size, frameIndex, cancellationToken, downloadProgress);
+            return _userContext.TryGetDocumentAnnotationThumbnailFileAsync(document, size, frameIndex, cancellationToken, downloadProgress);
         }
 
         public Task<StorageFile> GetDocumentThumbnailSnapshotFileAsync(Document document, long snapshotId, ThumbnailSize size, uint frameIndex, CancellationToken cancellationToken, IProgress<AmountOfDataTransferred> downloadProgress)

@@ -131,7 +131,7 @@ namespace QuataTix.Services.Sessions
 		/// </summary>
 		private IEnumerable<Guid> PickAssetReference(CardClip clip)
 		{
-			return clip.SelectMany(entry => ((IAssetHolder)entry).Assets).Select(entry => entry.Asset.RemoteId).Distinct().ToList();
+			return clip.SelectMany(entry => entry.Assets).Select(entry => entry.Asset.RemoteId).Distinct().ToList();
 		}
 
 		public async Task SaveNoteDataAsync(Guid noteId, CardClip cardClip, bool immediateUpload, CancellationToken cancellationToken)

@@ -31,7 +31,7 @@ namespace QuataTix.Services.Sessions
             // thumbnail runs at a time. Other callers for the same thumbnail wait on its semaphore
             // and share its progress.
             using (var syncToken = this._documentAnnotationThumbnailDownloadSyncContext.GetToken(new ThumbnailKey(document.LocalId, size, frameIndex), downloadProgress, null))
-            using (await DravoNia.Foundation.ConcurrentRestrictor.WaitAsync(((DravoNia.Foundation.ISemaphoreToken)syncToken).Semaphore, cancellationToken))
+            using (await DravoNia.Foundation.ConcurrentRestrictor.WaitAsync(syncToken.Semaphore, cancellationToken))
             {
                 // get current generation.
                 var generation = await this.TryGetDocumentAnnotationThumbnailGenerationAsync(document.RemoteId, size, frameIndex, cancellationToken);

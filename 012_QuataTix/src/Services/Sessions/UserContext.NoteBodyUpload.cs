@@ -105,7 +105,7 @@ namespace QuataTix.Services.Sessions
                     package.NoteId = localNote.RemoteId;
 
                 // Each asset id is sent once even when several cards share it.
-                var assets = cardClip.SelectMany(entry => ((IAssetHolder)entry).Assets).Select(entry => entry.Asset.RemoteId).Distinct().ToList();
+                var assets = cardClip.SelectMany(entry => entry.Assets).Select(entry => entry.Asset.RemoteId).Distinct().ToList();
                 package.AssetReference = assets;
 
                 package.Content = tempFile.Ref;

@@ -56,7 +56,7 @@ namespace QuataTix.Services.Sessions
 		{
 			Log.DebugFormat(Log.Current(), "Saving note file. Id={0}", noteId);
 
-			await this.SynchronizeAssetInClipAsync(connection, (IEnumerable<ICard>)cardClip, cancellationToken);
+			await this.SynchronizeAssetInClipAsync(connection, cardClip, cancellationToken);
 
 			// The temporary file is owned by the Using scope until Detach hands it to the caller;
 			// if serialization or the move throws, the scope disposes it instead.

@@ -227,7 +227,7 @@ namespace QuataTix.Services.Sessions
                 var userGroups =
                     await
                         handle.Connection.ListUserGroupsBySubjectAsync(
-                            signedInUser: (ISignedInUser)_signedInUser,
+                            signedInUser: _signedInUser,
                             subjectId: subjectId
                             );
 

@@ -31,7 +31,7 @@ namespace QuataTix.Services.Sessions
                 // Callers asking for the same document, size and frame share one sync token, so
                 // only one of them downloads at a time and the rest wait on its semaphore.
                 using (var syncToken = this._documentAnnotationThumbnailDownloadSyncContext.GetToken(new ThumbnailKey(document.Document.LocalId, size, frameIndex), downloadProgress, null))
-                using (await ConcurrentRestrictor.WaitAsync(((ISemaphoreToken) syncToken).Semaphore, cancellationToken)) {
+                using (await ConcurrentRestrictor.WaitAsync(syncToken.Semaphore, cancellationToken)) {
                     var generation = await this.TryGetDocumentAnnotationThumbnailGenerationAsync(document.Document.RemoteId, size, frameIndex, cancellationToken);
 
                     using (var store = await this._localDatabaseService.LockConnectionAsync(cancellationToken)) {

@@ -51,7 +51,7 @@ namespace QuataTix.ViewModels.Cards
                     // every new card in the index.
                     foreach (var viewModel in viewModels)
                     {
-                        ((Collection<CardViewModel>)Data).Add(viewModel);
+                        Data.Add(viewModel);
                     }
                     return viewModels;
                 }

@@ -32,7 +32,7 @@ namespace QuataTix.ViewModels.Cards
                 using (dispenser)
                 {
                     // A null address gives an empty web page card, sized to the current window.
-                    var card = await dispenser.PayoutAsync((Uri)null, size);
+                    var card = await dispenser.PayoutAsync(null, size);
                     // When no entrance spot is given, null is passed on and the flag is set to
                     // true.
                     return this.AddCard(card, entranceSpot, entranceSpot == null);

@@ -1561,9 +1561,9 @@ namespace QuataTix.ViewModels.DataExchange
                 IsVisibleActionMessage = false;
                 MipmapLevel mipmapLevel;
                 BitmapImage preparingImage;
-                ((IDXThumbnailSource)SourceViewModel).TryGetThumbnailCacheImage(MipmapLevel.Level800, out mipmapLevel, out preparingImage);
+                SourceViewModel.TryGetThumbnailCacheImage(MipmapLevel.Level800, out mipmapLevel, out preparingImage);
                 SlideOutImage = preparingImage;
-                ((IDXThumbnailSource)replacing).TryGetThumbnailCacheImage(MipmapLevel.Level800, out mipmapLevel, out preparingImage);
+                replacing.TryGetThumbnailCacheImage(MipmapLevel.Level800, out mipmapLevel, out preparingImage);
                 PreparingImage = preparingImage;
                 var cardEditMode = SelectedCard?.EditMode ?? CardEditMode.Nothing;
                 await UnbindDocumentAsync();

@@ -45,14 +45,14 @@ namespace QuataTix.ViewModels.DataExchange {
 			// Unlike submissions, a reply always has a snapshot id, so a snapshot attachment is
 			// always built.
 			this._sourceViewModel = new TimelineDocumentPreviewSourceViewModel(entryValue.PreparedDocument, DocumentAttachment.SnapshotAt(entryValue.SnapshotId), ownerUser, ownerTag, hideAuthor, resourceLoader, clipViewModelFactory, noteSession);
-			this.ClickCommand = safeCommandFactory.FromAsyncHandler<IKnownScreenRect>((IProcessState)new ProcessState(), new Func<IKnownScreenRect, Task>(this.ShowPreviewAsync), (Func<IKnownScreenRect, bool>)null);
+			this.ClickCommand = safeCommandFactory.FromAsyncHandler<IKnownScreenRect>(new ProcessState(), new Func<IKnownScreenRect, Task>(this.ShowPreviewAsync), null);
 		}
 
 		public ICommand ClickCommand {
 			get;
 		}
 
-		public IDXThumbnailSource ThumbnailSource => (IDXThumbnailSource)this._sourceViewModel;
+		public IDXThumbnailSource ThumbnailSource => _sourceViewModel;
 
 		public bool HasMultipleFrames => this._entryValue.DocumentPageCount > 1;
 

@@ -2399,7 +2399,7 @@ namespace QuataTix.ViewModels.DataExchange
 			// notification. Earlier items leave it open for the next one.
 			var isLastItem = (currentItemIndex == (itemCount - 1));
 
-			var noteSession = ((IDocumentPreviewSourceViewModel) submitDocumentViewModel).NoteSession;
+			var noteSession = submitDocumentViewModel.NoteSession;
 			var capabilities = _noteSession.SignedInUser.GetCapabilities();
 			// Quick send-back needs both server support and the user setting. Otherwise the cards
 			// are rebuilt and uploaded.
@@ -2426,9 +2426,9 @@ namespace QuataTix.ViewModels.DataExchange
 					{
 						ExportProgressDialog = waitingDialog;
 
-						var remoteDocument = ((IDocumentSourceViewModel) submitDocumentViewModel).DocumentId;
+						var remoteDocument = submitDocumentViewModel.DocumentId;
 
-						await (((IDocumentPreviewSourceViewModel) submitDocumentViewModel).NoteSession.ReplyDocumentAsync(
+						await (submitDocumentViewModel.NoteSession.ReplyDocumentAsync(
 							remoteDocument,
 							waitingDialog.CancellationToken,
 							new Progress<DravoNia.Foundation.AmountOfDataTransferred>(_reportProgress)));
@@ -2452,7 +2452,7 @@ namespace QuataTix.ViewModels.DataExchange
 			}
 			else
 			{
-				var publisher = ((IDocumentPreviewSourceViewModel) submitDocumentViewModel).Publisher;
+				var publisher = submitDocumentViewModel.Publisher;
 				// Without a publisher there is no recipient. The item is skipped without progress
 				// or notification.
 				if (publisher == null)
@@ -2475,14 +2475,14 @@ namespace QuataTix.ViewModels.DataExchange
 					{
 						ExportProgressDialog = waitingDialog;
 
-						if (((IDocumentSourceViewModel) submitDocumentViewModel).DocumentView == null)
+						if (submitDocumentViewModel.DocumentView == null)
 						{
 							// The document view may not have been loaded yet. It is fetched first
 							// so its cards can be collected.
-							await ((IDocumentSourceViewModel) submitDocumentViewModel).PrepareDocumentDataAsync(CancellationToken.None, new Progress<DravoNia.Foundation.AmountOfDataTransferred>((p) => { }));
+							await submitDocumentViewModel.PrepareDocumentDataAsync(CancellationToken.None, new Progress<DravoNia.Foundation.AmountOfDataTransferred>((p) => { }));
 						}
 
-						var cardClips = ((IDocumentSourceViewModel) submitDocumentViewModel).DocumentView.Cast<CardViewModel>().Select((entry) => entry.Card);
+						var cardClips = submitDocumentViewModel.DocumentView.Cast<CardViewModel>().Select((entry) => entry.Card);
 						CardClip cardClip = CardClip.From(cardClips, noteSession.SignedInUser.PersonalUser.ToTag());
 
 						// Cards with no previous card start a series. Enumerating each series from
@@ -2496,7 +2496,7 @@ namespace QuataTix.ViewModels.DataExchange
 							}
 						}
 
-						var remoteDocument = ((IDocumentSourceViewModel) submitDocumentViewModel).DocumentId;
+						var remoteDocument = submitDocumentViewModel.DocumentId;
 						await noteSession.SendBackCardsAsync(
 							remoteDocument,
 							cardClip,

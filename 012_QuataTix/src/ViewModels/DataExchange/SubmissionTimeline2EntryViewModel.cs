@@ -42,7 +42,7 @@ namespace QuataTix.ViewModels.DataExchange {
 			// The hide flag must match the one in Title and ShowPreviewAsync, or the author could
 			// show in one place while masked in another.
 			this._sourceViewModel = new TimelineDocumentPreviewSourceViewModel(entryValue.PreparedDocument, attachment, entryValue.ResolvedAuthor, null, (activityType == ActivityType.Received && entryValue.HideAuthor), resourceLoader, clipViewModelFactory, noteSession);
-			this.ClickCommand = safeCommandFactory.FromAsyncHandler<IKnownScreenRect>((IProcessState)new ProcessState(), new Func<IKnownScreenRect, Task>(this.ShowPreviewAsync), (Func<IKnownScreenRect, bool>)null);
+			this.ClickCommand = safeCommandFactory.FromAsyncHandler<IKnownScreenRect>(new ProcessState(), new Func<IKnownScreenRect, Task>(this.ShowPreviewAsync), null);
 		}
 
 		public ICommand ClickCommand {
@@ -53,7 +53,7 @@ namespace QuataTix.ViewModels.DataExchange {
 		/// The same source object doubles as the thumbnail source, so Validate on this entry
 		/// refreshes both.
 		/// </summary>
-		public IDXThumbnailSource ThumbnailSource => (IDXThumbnailSource)this._sourceViewModel;
+		public IDXThumbnailSource ThumbnailSource => _sourceViewModel;
 
 		/// <summary>
 		/// A document with zero or one page shows no multi-frame marker.

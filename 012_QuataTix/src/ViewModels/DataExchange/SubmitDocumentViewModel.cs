@@ -653,7 +653,7 @@ namespace QuataTix.ViewModels.DataExchange
 			// is cancelled it is not closed or replaced.
 			if (!ReferenceEquals(_documentSource, firstPageSource))
 			{
-				((ISubmitDocumentSouce) fullsetSource).Close();
+				fullsetSource.Close();
 				return;
 			}
 

@@ -116,7 +116,7 @@ namespace QuataTix.ViewModels.ScreenSharing
                 var usersCount = UserCount;
                 if (usersCount == 0)
                     return 0.0;
-                return ((double)ReadiedCount / (double)usersCount) * 100.0;
+                return (ReadiedCount / (double)usersCount) * 100.0;
             }
         }
 

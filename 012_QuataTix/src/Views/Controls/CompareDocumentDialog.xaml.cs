@@ -182,7 +182,7 @@ namespace QuataTix.Views.Controls
                         var result = new BitmapImage();
                         result.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
                         result.DecodePixelType = DecodePixelType.Physical;
-                        result.DecodePixelHeight = (int)target.PixelHeight;
+                        result.DecodePixelHeight = target.PixelHeight;
                         await result.SetSourceAsync(ras);
                         return result;
                     }

@@ -65,7 +65,7 @@ namespace QuataTix.Models.Assets.Imaging
 			else {
 				return Tuple.Create(
 					(IEnumerable<IDXLayerFactory>)new List<IDXLayerFactory>() { new DXImageLayerFactory(file, Colors.Transparent), },
-					new Size((double)imageProperties.Width, (double)imageProperties.Height)
+					new Size(imageProperties.Width, imageProperties.Height)
 				);
 			}
 		}

@@ -52,8 +52,8 @@ namespace QuataTix.Models.Cards.Imaging
                             {
                                 var options = new PdfPageRenderOptions()
                                 {
-                                    DestinationWidth = (uint)pixelSize.Width,
-                                    DestinationHeight = (uint)pixelSize.Height,
+                                    DestinationWidth = pixelSize.Width,
+                                    DestinationHeight = pixelSize.Height,
                                 };
 
                                 await page.RenderToStreamAsync(stream, options);

@@ -65,7 +65,7 @@ namespace QuataTix.Services.Remote.ScreenSharing
         /// </summary>
         public ScreenSharingCommandBuilder SetPresenter(bool isDelegating, long author)
         {
-            _root.SetNamedValue("presenter", isDelegating ? (IJsonValue)JsonValue.CreateNumberValue(author) : JsonExtension.CreateNullValue());
+            _root.SetNamedValue("presenter", isDelegating ? JsonValue.CreateNumberValue(author) : JsonExtension.CreateNullValue());
             return this;
         }
 

@@ -23,6 +23,6 @@ namespace QuataTix.Services.Sessions.Dispensers
 
             return false;
         }
-        public static uint ShrinkRequiredFileSize = (uint)(2000000);
+        public static uint ShrinkRequiredFileSize = 2000000;
     }
 }
