@@ -98,7 +98,7 @@ namespace QuataTix.Tests.Foundation
         public void CrossPointOnlyWithinBothSegments(double x1, double y1, double x2, double y2, bool crosses)
         {
             var cross = Math2D.GetCrossPoint(new Point(0, 0), new Point(2, 2), new Point(x1, y1), new Point(x2, y2));
-            Assert.Equal(crosses ? new Point(1, 1) : (Point?)null, cross);
+            Assert.Equal(crosses ? new Point(1, 1) : null, cross);
         }
 
         [Theory]

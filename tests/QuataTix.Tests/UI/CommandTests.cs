@@ -89,7 +89,7 @@ namespace QuataTix.Tests.UI
 
             Assert.True(guarded.CanExecute());
             var run = running.ExecuteAsync();
-            Assert.False(((ICommand)guarded).CanExecute(null));
+            Assert.False(guarded.CanExecute(null));
             pending.SetResult(true);
             await run;
             guarded.RaiseCanExecuteChanged();

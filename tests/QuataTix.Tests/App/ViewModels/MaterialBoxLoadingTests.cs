@@ -64,7 +64,7 @@ namespace QuataTix.Tests.App.ViewModels
             await box.LoadHomeFolderAsync(session, new List<long> { 72 }, CancellationToken.None);
             var contents = box.FrontContents;
             Assert.Same(contents, box.Content1);
-            Assert.True(((ISupportIncrementalLoading)contents).HasMoreItems);
+            Assert.True(contents.HasMoreItems);
             Assert.Empty(_asked);
 
             Assert.Equal(6u, await LoadAsync(contents));
@@ -73,7 +73,7 @@ namespace QuataTix.Tests.App.ViewModels
                 contents.Select(i => ((MaterialBoxFolderViewModel)i).Folder.Name));
             Assert.Equal(new long[] { 0, 31, 32, 60, 71, 73 }, contents.Select(i => ((MaterialBoxFolderViewModel)i).Folder.DocumentGroupId));
             Assert.Equal(MaterialBoxFolderType.SharedInCourseSubFolder, ((MaterialBoxFolderViewModel)contents.Last()).Folder.FolderType);
-            Assert.False(((ISupportIncrementalLoading)contents).HasMoreItems);
+            Assert.False(contents.HasMoreItems);
             Assert.False(contents.IsVisibleEmptyMessage);
 
             // a folder made after loading takes its place among the subfolders by name
@@ -95,14 +95,14 @@ namespace QuataTix.Tests.App.ViewModels
             Assert.Same(gone, box.Content2);
             Assert.Equal(0u, await LoadAsync(gone));
             Assert.True(gone.IsVisibleEmptyMessage);
-            Assert.False(((ISupportIncrementalLoading)gone).HasMoreItems);
+            Assert.False(gone.HasMoreItems);
 
             // a failed listing adds nothing and keeps the list asking
             box.GoToBackCommand.Execute(null);
             var contents = box.FrontContents;
             Assert.Equal(0u, await LoadAsync(contents));
             Assert.Equal(new[] { "80", "50" }, _asked);
-            Assert.True(((ISupportIncrementalLoading)contents).HasMoreItems);
+            Assert.True(contents.HasMoreItems);
             Assert.False(contents.IsVisibleEmptyMessage);
 
             // the next ask waits out a backoff first; cancelled then, the list is told there is nothing more and the server is not asked again
@@ -111,7 +111,7 @@ namespace QuataTix.Tests.App.ViewModels
             Assert.False(retry.IsCompleted);
             contents.Cancel();
             Assert.Equal(0u, await retry);
-            Assert.False(((ISupportIncrementalLoading)contents).HasMoreItems);
+            Assert.False(contents.HasMoreItems);
             Assert.Equal(2, _asked.Count);
         }
 
