@@ -64,8 +64,11 @@ namespace QuataTix.UI.DX
 			_loadingState = new LoadingState(this);
 			_internalLoadingState = new LoadingState(this);
 			_refreshTrigger = new DependencyPropertyReference(this);
+			_refreshTrigger.PropertyChanged += OnSourceRefresh;
 			_validateTrigger = new DependencyPropertyReference(this);
+			_validateTrigger.PropertyChanged += OnSourceValidate;
 			_viewSizeTrigger = new DependencyPropertyReference(this);
+			_viewSizeTrigger.PropertyChanged += OnSourceViewSizeChanged;
 			DefaultStyleKey = typeof (DXThumbnailView);
 			Loaded += DXThumbnailView_Loaded;
 			SizeChanged += DXThumbnailView_SizeChanged;
