@@ -89,6 +89,12 @@ namespace QuataTix.UI.DX {
 
     #endregion
 
+    public DXThumbnailView2() {
+      this._refreshTrigger.PropertyChanged += this.OnSourceRefresh;
+      this._validateTrigger.PropertyChanged += this.OnSourceValidate;
+      this.Loaded += this.DXThumbnailView_Loaded;
+    }
+
     public static readonly DependencyProperty ThumbnailSourceProperty = DependencyProperty.Register(
         "ThumbnailSource",
         typeof(Object),
