@@ -487,11 +487,11 @@ namespace QuataTix.Logic.Services.Sessions
                         data.Put(DocumentResourceRow.Contract.NoteId, response.Data.NoteId);
                         data.Put(DocumentResourceRow.Contract.Id, response.Data.Resource.NoteResource.Id);
                         data.Put(DocumentResourceRow.Contract.DocumentName, response.Data.Resource.NoteResource.DocumentName);
-                        data.Put(DocumentResourceRow.Contract.NoteId, response.Data.Resource.NoteResource.ReportStatusCode);
-                        data.Put(DocumentResourceRow.Contract.NoteId, response.Data.Resource.NoteResource.ResultReportsCount);
-                        data.Put(DocumentResourceRow.Contract.NoteId, response.Data.Resource.NoteResource.ReportsCount);
-                        data.Put(DocumentResourceRow.Contract.NoteId, response.Data.Resource.NoteResource.TeardownedAt);
-                        data.Put(DocumentResourceRow.Contract.NoteId, response.Data.Resource.NoteResource.PageCount);
+                        data.Put(DocumentResourceRow.Contract.ReportStatusCode, response.Data.Resource.NoteResource.ReportStatusCode);
+                        data.Put(DocumentResourceRow.Contract.ResultReportsCount, response.Data.Resource.NoteResource.ResultReportsCount);
+                        data.Put(DocumentResourceRow.Contract.ReportsCount, response.Data.Resource.NoteResource.ReportsCount);
+                        data.Put(DocumentResourceRow.Contract.TeardownedAt, response.Data.Resource.NoteResource.TeardownedAt);
+                        data.Put(DocumentResourceRow.Contract.PageCount, response.Data.Resource.NoteResource.PageCount);
                         transaction.InsertOrUpdate(DocumentResourceRow.Contract.Table, data);
                     }
                 });
