@@ -429,12 +429,12 @@ namespace QuataTix.Logic.Services.Sessions {
 			var folder = await this._remoteClientService.AddMaterialBoxSubfolderAsync(this._signedInUser, toFolder.Folder.Id, name, now, cancellationToken);
 			var parent = toFolder.GetFileParentOrClosureParent();
 			// Two closure rows are written: one that links the parent to the new folder, and one
-			// self-row for the new folder. Both use depth 0.
+			// self-row for the new folder. The link has depth 1 and the self-row depth 0.
 			this.Database.InsertOrReplaceFolderClosures(new QuataTix.Logic.Models.DataBase.Tables.FolderClosure
 			{
 				ParentId=parent.Id,
 				ChildId=folder.Id,
-				Depth=0,
+				Depth=1,
 			}, new QuataTix.Logic.Models.DataBase.Tables.FolderClosure
 			{
 				ParentId=folder.Id,
