@@ -45,7 +45,27 @@ namespace QuataTix.Logic.Services.Sessions
 
                     var file = await Awaitables.Using(async () => await this._localDataRepository.CreateUserTemporaryFileAsync(thumbnailExtension, cancellationToken)).ProcessAsync(async tempFile =>
                     {
-                        return await tempFile.File;
+                        using (var response = await this._remoteClientService.DownloadDocumentThumbnailAsync(this._signedInUser, document.RemoteId, size, frameIndex, tempFile.Ref, cancellationToken, syncToken.Progress))
+                        using (var connection = await this._localDatabaseService.LockConnectionAsync(cancellationToken))
+                        using (var transaction = await connection.BeginTransactionAsync())
+                        {
+                            string extension;
+                            if (HttpAccessExtension.TryGetExtensionFromContentDisposition(response.Headers, out extension))
+                            {
+                                thumbnailExtension = extension;
+                            }
+                            long generation;
+                            if (!TryGetDocumentGenerationFromContentDisposition(response.Headers, out generation))
+                            {
+                                generation = 0L;
+                            }
+                            await this.EnsureLocalDocumentAsync(connection.Connection, document);
+                            await this.EnsureLocalDocumentThumbnailAsync(connection.Connection, document, size, frameIndex, thumbnailExtension, generation);
+                            await this._localDataRepository.MoveToDocumentThumbnailFolderAsync(document, tempFile.Ref, thumbnailExtension, size, frameIndex, cancellationToken);
+                            await transaction.CommitAsync();
+                            // Detached after the commit, so disposal leaves the cached file in place.
+                            return tempFile.Detach();
+                        }
                     });
 
                     return file;
