@@ -120,7 +120,7 @@ namespace QuataTix.Logic.Services.Sessions
                                 }
 
                                 // 呼び出し元にはステイジングファイルを返す。
-                                return tempFile.File;
+                                return tempFile.Detach();
                             }
                         });
                     return resultStagingFile;
