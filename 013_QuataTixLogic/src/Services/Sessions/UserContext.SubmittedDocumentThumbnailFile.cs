@@ -129,20 +129,21 @@ namespace QuataTix.Logic.Services.Sessions
                                 // temporary file contributes only its name's extension.
                                 var responseInfo = await _userContextDownloader.TryDownloadDocumentThumbnailAsync(tempFile.File, document.Document, size, frameIndex, cancellationToken).ConfigureAwait(false);
 
+                                (var filePath, var ext) = SeparatePathAndExtension(tempFile.File.Name);
                                 SQLiteConnectionHandle dbHandle = null;
                                 using (dbHandle = await _localDatabaseService.LockConnectionAsync(cancellationToken))
                                 {
                                     using (var tx = await dbHandle.BeginTransactionAsync().ConfigureAwait(false))
                                     {
-                                        // Ensures the document row exists before its thumbnail is
-                                        // written to local storage.
+                                        // Records the document row and the thumbnail's row, so the
+                                        // cache lookup finds it, before it is written to local storage.
                                         await EnsureLocalDocumentAsync(dbHandle.Connection, document.Document).ConfigureAwait(false);
+                                        await EnsureLocalDocumentThumbnailAsync(dbHandle.Connection, document.Document, (DravoNia.UI.ThumbnailSize)size, frameIndex, ext, generation ?? 0).ConfigureAwait(false);
 
                                         await tx.CommitAsync().ConfigureAwait(false);
                                     }
                                 }
 
-                                (var filePath, var ext) = SeparatePathAndExtension(tempFile.File.Name);
                                 // Writes the response into local storage under the document, size
                                 // and frame, and returns that file, not the temporary one.
                                 var destFile = await _localDataRepository.SerializeDocumentThumbnailToFileAsync(
