@@ -110,7 +110,7 @@ namespace QuataTix.Logic.Services.Sessions
                                         .ProcessAsync(async (tempFile) =>
                                         {
                                             await UserContext.DownloadDocumentThumbnailAsync(directUrl, tempFile.File, cancellationToken).ConfigureAwait(false);
-                                            return tempFile.File;
+                                            return tempFile.Detach();
                                         });
                                 }
                                 catch (OperationCanceledException) { throw; }
