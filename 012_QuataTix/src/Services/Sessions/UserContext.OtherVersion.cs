@@ -7016,9 +7016,9 @@ namespace QuataTix.Services.Sessions
                             // to that result's offset, so the archive below is opened from the
                             // last such position.
                             await this._localDocumentNotifier.PreprocessAsync(this._signedInUser.ServerInformation, documentId, tempFile).Where(x => x.Association != null).ForEachAsync(x => workStream.Seek(x.WorkStreamOffset));
-                            // Update mode is used because the archive is read in place from the
-                            // downloaded file.
-                            using (var metadataArchive = new ZipArchive(workStream.AsStreamForRead(), ZipArchiveMode.Update))
+                            // Read mode, because the archive is read in place from the downloaded
+                            // file through a read-only stream.
+                            using (var metadataArchive = new ZipArchive(workStream.AsStreamForRead(), ZipArchiveMode.Read))
                             {
                                 // The file size is read as an unsigned value and cast to long for
                                 // the slice reader.
