@@ -1246,7 +1246,7 @@ namespace QuataTix.Services.Sessions
                          // The server download is reached when nothing is cached, when DirectUrl
                          // is null, or when the DirectUrl attempt failed with anything other than
                          // cancellation.
-                         using (var response = await _remoteClientService.DownloadAsync(context.cancellationToken, syncToken.Progress))
+                         using (var response = await _remoteClientService.DownloadDocumentAsync(_signedInUser, context.Document.Document.RemoteId, tempFile.Ref, context.cancellationToken, syncToken.Progress))
                          {
                               string extension;
                               if (response.Headers.TryGetExtensionFromContentDisposition(out extension))
