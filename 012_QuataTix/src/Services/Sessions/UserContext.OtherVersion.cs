@@ -1787,9 +1787,8 @@ namespace QuataTix.Services.Sessions
                     var document = await PdfDocument.LoadFromFileAsync(file).AsTask(cancellationToken);
                     var pageCount = document.PageCount;
                     var list = new List<StorageFile>();
-                    // Pages are walked in order, so the returned list follows page order for pages
-                    // whose stored thumbnail could be found. A page that has to be rendered adds
-                    // nothing to the list.
+                    // Pages are walked in order, so the returned list follows page order. A page
+                    // without a stored thumbnail is rendered and its shrunk image added instead.
                     for (uint i = 0; i < pageCount; ++i)
                     {
                         // A page missing from the dictionary, or one whose thumbnail row or file
@@ -1835,6 +1834,7 @@ namespace QuataTix.Services.Sessions
                                     transaction.AddResize(320, 240, InterpolationMode.Bilinear);
                                     await transaction.ExecuteAsync(cancellationToken);
                                 }
+                                list.Add(newImageFile.Detach());
                             });
                         }
                     }
