@@ -49,10 +49,13 @@ namespace QuataTix.Logic.Services.Sessions {
                                 return cardClip;
                             }
                         }
-                        // With no local file, the body is read through a user temporary file that
-                        // Awaitables.Using disposes once deserialization completes.
+                        // With no local file, the body is downloaded into a user temporary file
+                        // that Awaitables.Using disposes once deserialization completes.
                         return await Awaitables.Using(() => _localDataRepository.CreateUserTemporaryFileAsync(document.Extension, cancellationToken))
-                            .ProcessAsync(_ => DeserializeDocumentBodyAsync(_, cancellationToken));
+                            .ProcessAsync(async tempFile => {
+                                using (await _remoteClientService.DownloadDocumentAsync(_signedInUser, document.RemoteId, tempFile.Ref, cancellationToken, syncToken.Progress))
+                                    return await DeserializeDocumentBodyAsync(tempFile.Ref, cancellationToken);
+                            });
                     }
                     // When the id does not resolve to a known document, its body is read as a
                     // fragment, so the temporary file gets the fragment extension instead of a
