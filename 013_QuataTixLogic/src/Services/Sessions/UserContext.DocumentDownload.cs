@@ -57,12 +57,15 @@ namespace QuataTix.Logic.Services.Sessions {
                                     return await DeserializeDocumentBodyAsync(tempFile.Ref, cancellationToken);
                             });
                     }
-                    // When the id does not resolve to a known document, its body is read as a
-                    // fragment, so the temporary file gets the fragment extension instead of a
-                    // document extension.
+                    // When the id does not resolve to a known document, its body is downloaded
+                    // as a fragment, so the temporary file gets the fragment extension instead of
+                    // a document extension.
                     var documentlExtension = ".lnfragment";
                     return await Awaitables.Using(() => _localDataRepository.CreateUserTemporaryFileAsync(documentlExtension, cancellationToken))
-                        .ProcessAsync(_ => DeserializeDocumentBodyAsync(_, cancellationToken));
+                        .ProcessAsync(async tempFile => {
+                            using (await _remoteClientService.DownloadDocumentAsync(_signedInUser, documentRemoteId, tempFile.Ref, cancellationToken, syncToken.Progress))
+                                return await DeserializeDocumentBodyAsync(tempFile.Ref, cancellationToken);
+                        });
                 }
             }, cancellationToken);
         }
