@@ -239,6 +239,18 @@ namespace QuataTix.Services.Sessions
         }
         #region ViewerDataser
 
+        /// <summary>
+        /// Downloads one thumbnail frame of the document from the server into the thumbnail cache.
+        /// </summary>
+        private async Task DownloadDocumentThumbnailAsync(Document document, ThumbnailSize size, uint frameIndex, IProgress<AmountOfDataTransferred> downloadProgress, CancellationToken cancellationToken)
+        {
+            using (var syncToken = _documentThumbnailDownloadSyncContext.GetToken(new ThumbnailKey(document.LocalId, size, frameIndex), downloadProgress))
+            {
+                await Awaitables.Using(() => _localDataRepository.CreateUserTemporaryFileAsync(String.Empty, cancellationToken))
+                    .ProcessAsync(tempFile => DownloadDocumentThumbnailAsync(document, size, frameIndex, null, 0, tempFile, syncToken, cancellationToken));
+            }
+        }
+
         async Task<StorageFile> GetImmutableDocumentThumbnailFileAsync(Document document, ThumbnailSize size, uint frameIndex,
                                                                        CancellationToken cancellationToken,
                                                                        IProgress<AmountOfDataTransferred> downloadProgress = null
@@ -252,7 +264,7 @@ namespace QuataTix.Services.Sessions
 
             // After a miss, exactly one download is attempted and the cache is checked again. A
             // second miss returns null instead of retrying.
-            await UpdateDocumentThumbnailAsync(cancellationToken, document.RemoteId, (int)frameIndex, downloadProgress);
+            await DownloadDocumentThumbnailAsync(document, size, frameIndex, downloadProgress, cancellationToken);
 
             cached = await TryGetDocumentThumbnailFileCacheAsync(document, size, frameIndex, cancellationToken);
             return cached?.Item1;
@@ -277,7 +289,7 @@ namespace QuataTix.Services.Sessions
                     return cached.Item1;
                 }
 
-                await UpdateDocumentThumbnailAsync(cancellationToken, document.RemoteId, (int)frameIndex, downloadProgress);
+                await DownloadDocumentThumbnailAsync(document, size, frameIndex, downloadProgress, cancellationToken);
 
                 cached = await TryGetDocumentThumbnailFileCacheAsync(document, size, frameIndex, cancellationToken);
                 return cached?.Item1;
