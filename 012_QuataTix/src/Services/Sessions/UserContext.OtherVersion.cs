@@ -7383,7 +7383,7 @@ namespace QuataTix.Services.Sessions
 						// FailIfExists makes the rename throw if a file with this name is already
 						// there.
 						await tempFile.File.RenameAsync($"asset-{asset.LocalId}-{size}.{thumbnailExtension}", NameCollisionOption.FailIfExists);
-						return tempFile.File;
+						return tempFile.Detach();
 					});
 			}
 		}
