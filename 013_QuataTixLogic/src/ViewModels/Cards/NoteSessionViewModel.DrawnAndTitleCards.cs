@@ -168,7 +168,7 @@ namespace QuataTix.Logic.ViewModels.Cards
 				var windowSize = this._windowInformationService.GetCurrentWindowSize();
 				using (var dispenser = await this.Session.PrepareTitleCardAsync())
 				{
-					var document = await dispenser.PayoutAsync(background, foreground, windowSize);
+					var document = await dispenser.PayoutAsync(background, foreground, horizontalAlignment, verticalAlignment, fontSize, windowSize);
 					return this.AddCard(document, entranceSpot, entranceSpot == null);
 				}
 			}
