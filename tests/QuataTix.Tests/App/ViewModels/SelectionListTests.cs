@@ -48,7 +48,7 @@ namespace QuataTix.Tests.App.ViewModels
             var byGroup = CourseGroupViewModelFactory.CreateCourseGroupViewModel(factory, new ProcessState(), new LocalCourseGroupView(LocalCourseGroupBy.UserGroup, "Classes", courses), CurrentNote(), select, false, ChangedEventSources.Empty);
             var empty = CourseGroupViewModelFactory.CreateCourseGroupViewModel(factory, new ProcessState(), new LocalCourseGroupView(LocalCourseGroupBy.Subject, "None", null), CurrentNote(), select, true, ChangedEventSources.Empty);
 
-            Assert.Equal(new[] { new[] { "Subjects", "Math", "Art" }, new[] { "Classes", "3-A", "3-B" }, new[] { "None" } }, Texts(new[] { bySubject, byGroup, empty }));
+            Assert.Equal(new[] { new[] { "Subjects", "3-A", "3-B" }, new[] { "Classes", "Math", "Art" }, new[] { "None" } }, Texts(new[] { bySubject, byGroup, empty }));
             Assert.Equal(new[] { true, false }, bySubject.Items.Select(i => i.IsItemChecked));
             Assert.All(bySubject.Items, i => Assert.True(i.HasNext));
             Assert.All(byGroup.Items, i => Assert.False(i.HasNext));

@@ -59,9 +59,9 @@ namespace QuataTix.ViewModels.SelectNote.Course
 		{
 			get
 			{
-				// Grouped by user group, the entry shows the group name; in every other grouping
+				// Grouped by subject, the entry shows the user group name; in every other grouping
 				// it shows the subject name.
-				if (this._groupBy == LocalCourseGroupBy.UserGroup)
+				if (this._groupBy == LocalCourseGroupBy.Subject)
 					return this.Course.UserGroupName;
 
 				return this.Course.SubjectName;

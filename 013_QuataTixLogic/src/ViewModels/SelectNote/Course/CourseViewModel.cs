@@ -48,14 +48,14 @@ namespace QuataTix.Logic.ViewModels.SelectNote.Course
         {
             get
             {
-                // Any grouping other than UserGroup falls back to the subject name, the same as
-                // Subject.
+                // Any grouping other than Subject falls back to the subject name, the same as
+                // UserGroup.
                 switch (_groupBy)
                 {
                     case LocalCourseGroupBy.UserGroup:
-                        return this.Course.UserGroupName;
-                    case LocalCourseGroupBy.Subject:
                         return this.Course.SubjectName;
+                    case LocalCourseGroupBy.Subject:
+                        return this.Course.UserGroupName;
                 }
                 return this.Course.SubjectName;
             }
