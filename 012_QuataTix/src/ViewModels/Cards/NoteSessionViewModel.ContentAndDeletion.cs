@@ -101,15 +101,15 @@ namespace QuataTix.ViewModels.Cards
                         // payout
                         await cardViewModel.Presenter.FlushAsync(DXDrawTarget.Content);
                         var inkObjectContentDataSet = cardViewModel.Presenter.SaveDrawnData(DXDrawTarget.Content);
-                        // The dirty flag is cleared before the payout, so if the payout or commit
-                        // throws, this ink is not flagged again and a later flush skips it.
-                        cardViewModel.Presenter.ClearDrawnDirty(DXDrawTarget.Content);
                         var dispenser = await this.Session.PrepareDrawnGadgetAsync();
                         Exception exception = null;
                         try
                         {
                             cardViewModel.ContentDrawnGadget = await dispenser.PayoutAsync(cardViewModel.ContentSize, inkObjectContentDataSet, cancellationToken);
                             await dispenser.CommitAsync();
+                            // The dirty flag is cleared only after the commit, so ink whose payout
+                            // or commit throws stays flagged for the next flush.
+                            cardViewModel.Presenter.ClearDrawnDirty(DXDrawTarget.Content);
                         }
                         catch (Exception ex)
                         {

@@ -84,15 +84,15 @@ namespace QuataTix.Logic.ViewModels.Cards
 					// presenter are part of the saved set.
 					await cardViewModel.Presenter.FlushAsync(DXDrawTarget.Background);
 					IInkObjectDataSet presentationInkObjectDataSet = cardViewModel.Presenter.SaveDrawnData(DXDrawTarget.Background);
-					// The dirty flag is cleared before the payout, so if the payout or commit
-					// throws, the same strokes are not seen as dirty again.
-					cardViewModel.Presenter.ClearDrawnDirty(DXDrawTarget.Background);
 					{
 						var dispenser = await Session.PrepareDrawnGadgetAsync();
 						try
 						{
 							cardViewModel.ContentDrawnGadget = await dispenser.PayoutAsync(cardViewModel.ContentSize, presentationInkObjectDataSet, cancellationToken);
 							await dispenser.CommitAsync();
+							// The dirty flag is cleared only after the commit, so strokes whose
+							// payout or commit throws stay dirty for the next save.
+							cardViewModel.Presenter.ClearDrawnDirty(DXDrawTarget.Background);
 						}
 						finally
 						{
@@ -134,13 +134,13 @@ namespace QuataTix.Logic.ViewModels.Cards
 					{
 						await viewModel.Presenter.FlushAsync(DXDrawTarget.Background);
 						IInkObjectDataSet presentationInkObjectDataSet = viewModel.Presenter.SaveDrawnData(DXDrawTarget.Background);
-						viewModel.Presenter.ClearDrawnDirty(DXDrawTarget.Background);
 						{
 							var dispenser = await Session.PrepareDrawnGadgetAsync();
 							try
 							{
 								viewModel.ContentDrawnGadget = await dispenser.PayoutAsync(viewModel.ContentSize, presentationInkObjectDataSet, cancellationToken);
 								await dispenser.CommitAsync();
+								viewModel.Presenter.ClearDrawnDirty(DXDrawTarget.Background);
 							}
 							finally
 							{

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using DravoNia.Foundation;
 using DravoNia.UI;
 using DravoNia.UI.Desktop;
+using DravoNia.UI.DX;
 using QuataTix.Models.Cards;
 using QuataTix.Models.Cards.Contents;
 using QuataTix.Models.Cards.Metadata;
@@ -43,7 +44,9 @@ namespace QuataTix.Tests.App.ViewModels
                     if (saves.Failure != null) return Task.FromException(saves.Failure);
                     saves.Done.Add(((Guid)a[0], ((CardClip)a[1]).ToArray(), (bool)a[2]));
                     return Task.CompletedTask;
-                }));
+                }),
+                ("BeginTransactionAsync", _ => Task.FromResult(Fake.Of<IUserTransaction>(
+                    ("CreateUserTemporaryFileAsync", _ => Task.FromException<TemporaryFile>(saves.Failure))))));
             var course = Fake.Of<ICourseSession>(
                 ("get_Course", _ => new LocalCourseView { LocalCourseId = Guid.NewGuid(), RemoteCourseId = 40, SubjectName = "Math" }),
                 ("get_SignedInUser", _ => User),
@@ -120,6 +123,24 @@ namespace QuataTix.Tests.App.ViewModels
             await viewModel.SaveDirtyAsync(true);
             Assert.Single(Assert.Single(saves.Done).Cards);
             Assert.False(viewModel.Workspace.IsDirty);
+        }
+
+        [Fact]
+        public async Task ContentInkWhoseSaveFailedStaysDirtyForTheNextFlush()
+        {
+            var saves = new Saves { Failure = new InvalidOperationException("disk full") };
+            var viewModel = await OpenAsync(saves);
+            await viewModel.AppendClipAsync(Received(null), false, true, "Students", CancellationToken.None);
+            var card = viewModel.Data.Single();
+            var dirty = new HashSet<DXDrawTarget> { DXDrawTarget.Content };
+            card.SetPresenter(Fake.Of<IDXPresenter>(("get_IsLoaded", _ => true),
+                ("IsDrawnDirty", a => dirty.Contains((DXDrawTarget)a[0])),
+                ("ClearDrawnDirty", a => dirty.Remove((DXDrawTarget)a[0]))));
+            card.IsContentDrawing = true;
+
+            await Assert.ThrowsAsync<InvalidOperationException>(() => viewModel.FlushContentAsync(card, CancellationToken.None));
+
+            Assert.Contains(DXDrawTarget.Content, dirty);
         }
 
         [Fact]
