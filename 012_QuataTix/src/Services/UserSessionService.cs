@@ -370,7 +370,6 @@ namespace QuataTix.Services
                 try
                 {
                     await _userSession.DisposeAsync();
-                    _userSession = null;
                 }
                 catch (Exception ex)
                 {
@@ -379,6 +378,7 @@ namespace QuataTix.Services
                     // 実際にディスポーズされるまでの間だけなので、影響はそれほど大きくはないはずです。
                     Log.Warn(ex);
                 }
+                _userSession = null;
             }
 
             if (_signedInUser != null)

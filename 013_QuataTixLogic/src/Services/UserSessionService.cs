@@ -224,15 +224,15 @@ namespace QuataTix.Logic.Services
             {
                 try
                 {
-                    // If disposing throws, the warning is logged and _userSession stays set, but
-                    // sign-out of the user still goes ahead.
+                    // If disposing throws, the warning is logged and _userSession is still dropped,
+                    // and sign-out of the user still goes ahead.
                     await _userSession.DisposeAsync().ConfigureAwait(continueOnCapturedContext: false);
-                    _userSession = null;
                 }
                 catch (Exception ex)
                 {
                     Log.Warn(ex);
                 }
+                _userSession = null;
             }
 
             if (_signedInUser != null)

@@ -7,6 +7,7 @@ using QuataTix.Models.Remote;
 using QuataTix.Repositories;
 using QuataTix.Services;
 using QuataTix.Services.Remote;
+using QuataTix.Services.Sessions;
 using QuataTix.Tests.App.ViewModels;
 using Xunit;
 
@@ -64,6 +65,26 @@ namespace QuataTix.Tests.App.Services
             Assert.Equal((true, 1), await Check("https://school.example/", null));
             // over plain http the clock is not checked at all
             Assert.Equal((true, 0), await Check("http://school.example/", now.AddHours(13)));
+        }
+
+        // A session left half-built (never started) throws when it is disposed: the service must still
+        // let go of it, so the next user never gets the old user's session.
+        private static UserSessionService WithSessionThatFailsToDispose()
+        {
+            var service = new UserSessionService(null, null, null, null, null, null, Fake.Of<ISignedInUserRepository>(), null, null, null);
+            typeof(UserSessionService).GetField("_userSession", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(service, RuntimeHelpers.GetUninitializedObject(typeof(UserSession)));
+            return service;
+        }
+
+        [Fact]
+        public async Task SignOutDropsTheSessionEvenWhenItsDisposalFails()
+        {
+            var service = WithSessionThatFailsToDispose();
+
+            await service.SignOutAsync();
+
+            Assert.Throws<SignedOutException>(() => service.GetUserSession());
         }
     }
 }
