@@ -516,7 +516,6 @@ namespace QuataTix.Services
                 try
                 {
                     await _userSession.DisposeAsync();
-                    _userSession = null;
                 }
                 catch (Exception ex)
                 {
@@ -525,6 +524,7 @@ namespace QuataTix.Services
                     // 実際にディスポーズされるまでの間だけなので、影響はそれほど大きくはないはずです。
                     Log.Warn(ex);
                 }
+                _userSession = null;
             }
 
             // Only a generic account that is personalized gets the remote sign-out. A plain

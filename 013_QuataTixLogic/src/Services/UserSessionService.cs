@@ -311,12 +311,12 @@ namespace QuataTix.Logic.Services
                 try
                 {
                     await _userSession.DisposeAsync().ConfigureAwait(continueOnCapturedContext: false);
-                    _userSession = null;
                 }
                 catch (Exception ex)
                 {
                     Log.Warn(ex);
                 }
+                _userSession = null;
             }
 
             if (_signedInUser != null && _signedInUser.IsGenericUser && _signedInUser.IsPersonalized)

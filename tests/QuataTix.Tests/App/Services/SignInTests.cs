@@ -86,5 +86,15 @@ namespace QuataTix.Tests.App.Services
 
             Assert.Throws<SignedOutException>(() => service.GetUserSession());
         }
+
+        [Fact]
+        public async Task FinishingImpersonationDropsTheSessionEvenWhenItsDisposalFails()
+        {
+            var service = WithSessionThatFailsToDispose();
+
+            await service.FinishImpersonationAsync();
+
+            Assert.Throws<SignedOutException>(() => service.GetUserSession());
+        }
     }
 }
