@@ -165,17 +165,11 @@ namespace QuataTix.Repositories
 			var assetFolder = await GetServerLocalFolderAsync(uid, cancellationToken);
 			
 			var tempFolder = await GetServerTemporaryFolderAsync(uid, cancellationToken);
-			// The parent is taken here, while the temporary folder still exists, so that it can be
-			// deleted once the move has finished.
-			var tempFolderParent = await ((IStorageItem2)tempFolder).GetParentAsync();
 
 			await MoveFolderAsync(assetFolder, tempFolder);
 
 			// フォルダを削除
 			Directory.Delete(assetFolder.Path);
-			// Directory.Delete without recursion throws if this parent still holds anything else,
-			// such as another asset's temporary folder.
-			Directory.Delete(tempFolderParent.Path);
 		}
 
 		public async Task<StorageFile> CopyToAssetFolderAsync(Asset asset, IStorageFile file, CancellationToken cancellationToken)
