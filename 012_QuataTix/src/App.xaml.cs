@@ -430,7 +430,7 @@ namespace QuataTix
                 // The keyword is escaped before it is formatted into the resource format string,
                 // using the invariant culture so the result does not depend on the current
                 // culture.
-                return new Uri(string.Format(System.Globalization.CultureInfo.InvariantCulture, format, Uri.EscapeUriString(keyword)));
+                return new Uri(string.Format(System.Globalization.CultureInfo.InvariantCulture, format, Uri.EscapeDataString(keyword)));
             };
 
             var webBrowseInformationService = new WebBrowseInformationService(
