@@ -94,6 +94,23 @@ namespace QuataTix.Tests.App.Services
             Assert.Equal(new[] { "current " + note.LocalNoteId, "begin " + note.LocalNoteId, "register narration", "commit", "dispose" }, calls);
         }
 
+        [Fact]
+        public async Task PdfPagePreviewsAreReleasedBeforeTheirTransaction()
+        {
+            int? stillTracked = null;
+            var tracked = new DravoNia.Foundation.AsyncDisposables<DravoNia.Foundation.TemporaryFile>();
+            tracked.Add(new DravoNia.Foundation.TemporaryFile());
+            var transaction = Fake.Of<IUserTransaction>(
+                ("DisposeAsync", a => { stillTracked = System.Linq.Enumerable.Count(tracked); return Task.CompletedTask; }));
+            var dispenser = new PdfPageCardDispenser(null, Guid.NewGuid(), transaction, new Asset { LocalId = Guid.NewGuid(), Extension = ".pdf" }, null);
+            typeof(PdfPageCardDispenser).GetField("_temporaryFiles", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(dispenser, tracked);
+
+            // disposed without a commit while a page preview is still tracked
+            await dispenser.DisposeAsync();
+
+            Assert.Equal(0, stillTracked);
+        }
+
         [Theory]
         // the long side is held to 1280 and the short side to 960, whatever the orientation
         [InlineData(1280u, 960u, false)]

@@ -121,10 +121,10 @@ namespace QuataTix.Services.Sessions.Dispensers
 
         public async Task DisposeAsync()
         {
-            // The transaction is disposed first, and only then are the still-tracked temporary
-            // files removed, which on an abandoned change deletes the asset and previews.
-            await _userTransaction.DisposeAsync();
+            // The still-tracked temporary files are removed first, which on an abandoned change
+            // deletes the asset and previews, and only then is the transaction disposed.
             await _temporaryFiles.DisposeAsync();
+            await _userTransaction.DisposeAsync();
         }
     }
 }

@@ -244,8 +244,8 @@ namespace QuataTix.Services.Sessions.Dispensers
         {
             // Each field is checked for null because CommitAndNewTransactionAsync may have cleared
             // it. This also makes a second call do nothing.
-            if (this._userTransaction != null) await this._userTransaction.DisposeAsync();
             if (this._temporaryFiles != null) await this._temporaryFiles.DisposeAsync();
+            if (this._userTransaction != null) await this._userTransaction.DisposeAsync();
 
             this._temporaryFiles = null;
             this._userTransaction = null;

@@ -253,13 +253,13 @@ namespace QuataTix.Services.Sessions.Dispensers
         }
 
         /// <summary>
-        /// The transaction is disposed before the remaining temporary files. Files still attached
+        /// The remaining temporary files are disposed before the transaction. Files still attached
         /// after an uncommitted session are released here.
         /// </summary>
         public async Task DisposeAsync()
         {
-            await _userTransaction.DisposeAsync();
             await _temporaryFiles.DisposeAsync();
+            await _userTransaction.DisposeAsync();
         }
     }
 }

@@ -199,10 +199,10 @@ namespace QuataTix.Services.Sessions.Dispensers
 
 		public async Task DisposeAsync()
 		{
-			// The transaction is disposed before the temporary files. Without a prior CommitAsync,
+			// The temporary files are disposed before the transaction. Without a prior CommitAsync,
 			// this is the rollback path.
-			await this._userTransaction.DisposeAsync();
 			await this._temporaryFiles.DisposeAsync();
+			await this._userTransaction.DisposeAsync();
 		}
 	}
 }

@@ -138,8 +138,8 @@ namespace QuataTix.Logic.Services.Sessions.Dispensers
         /// </summary>
         public async Task DisposeAsync()
         {
-            await _userTransaction.DisposeAsync();
             await _temporaryFiles.DisposeAsync();
+            await _userTransaction.DisposeAsync();
         }
     }
 }

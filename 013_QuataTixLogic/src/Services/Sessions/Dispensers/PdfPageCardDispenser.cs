@@ -183,15 +183,15 @@ namespace QuataTix.Logic.Services.Sessions.Dispensers
 
 		public async Task DisposeAsync()
 		{
-			if( _userTransaction != null )
-			{
-				await _userTransaction.DisposeAsync();
-				_userTransaction = null;
-			}
 			if( _temporaryFiles != null )
 			{
 				await _temporaryFiles.DisposeAsync();
 				_temporaryFiles = null;
+			}
+			if( _userTransaction != null )
+			{
+				await _userTransaction.DisposeAsync();
+				_userTransaction = null;
 			}
 		}
 	}

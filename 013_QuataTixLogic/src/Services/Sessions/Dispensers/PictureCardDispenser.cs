@@ -172,12 +172,12 @@ namespace QuataTix.Logic.Services.Sessions.Dispensers
         }
 
         /// <summary>
-        /// The transaction is disposed before the remaining temporary files are deleted.
+        /// The remaining temporary files are deleted before the transaction is disposed.
         /// </summary>
         public async Task DisposeAsync()
         {
-            await _userTransaction.DisposeAsync();
             await _temporaryFiles.DisposeAsync();
+            await _userTransaction.DisposeAsync();
         }
     }
 }

@@ -136,10 +136,10 @@ namespace QuataTix.Logic.Services.Sessions.Dispensers
 
         public void Dispose()
         {
-            // The transaction is disposed before the temporary files, and without a prior commit
+            // The temporary files are disposed before the transaction, and without a prior commit
             // both are discarded.
-            _userTransaction.Dispose();
             _temporaryFiles.Dispose();
+            _userTransaction.Dispose();
         }
     }
 }

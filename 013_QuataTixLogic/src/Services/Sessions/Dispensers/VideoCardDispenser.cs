@@ -200,10 +200,10 @@ namespace QuataTix.Logic.Services.Sessions.Dispensers
 
         public async Task DisposeAsync()
         {
-            // The transaction is disposed first, so uncommitted changes are discarded before any
-            // temp files still held are released.
-            await _userTransaction.DisposeAsync();
+            // Any temp files still held are released first, and then the transaction is disposed,
+            // so uncommitted changes are discarded.
             await _temporaryFiles.DisposeAsync();
+            await _userTransaction.DisposeAsync();
         }
     }
 }
