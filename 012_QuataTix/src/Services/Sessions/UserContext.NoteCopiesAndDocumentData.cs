@@ -240,11 +240,13 @@ namespace QuataTix.Services.Sessions
         #region ViewerDataser
 
         /// <summary>
-        /// Downloads one thumbnail frame of the document from the server into the thumbnail cache.
+        /// Downloads one thumbnail frame of the document from the server into the thumbnail cache,
+        /// holding its download slot as the submitted-document path does.
         /// </summary>
         private async Task DownloadDocumentThumbnailAsync(Document document, ThumbnailSize size, uint frameIndex, IProgress<AmountOfDataTransferred> downloadProgress, CancellationToken cancellationToken)
         {
             using (var syncToken = _documentThumbnailDownloadSyncContext.GetToken(new ThumbnailKey(document.LocalId, size, frameIndex), downloadProgress))
+            using (await ConcurrentRestrictor.WaitAsync(syncToken.Semaphore, cancellationToken))
             {
                 await Awaitables.Using(() => _localDataRepository.CreateUserTemporaryFileAsync(String.Empty, cancellationToken))
                     .ProcessAsync(tempFile => DownloadDocumentThumbnailAsync(document, size, frameIndex, null, 0, tempFile, syncToken, cancellationToken));
