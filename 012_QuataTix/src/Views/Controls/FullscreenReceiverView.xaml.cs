@@ -107,6 +107,7 @@ namespace QuataTix.Views.Controls
             this.DataContextChanged += (sender, args) => this.DrawingSettingsProxy.DrawingSettings = this.ViewModel?.DrawingSettings;
             BindingOperations.SetBinding(this.IsTrajectoryPointerEnabled, BooleanProxy.ValueProperty,
                 new Binding { Source = this, Path = new PropertyPath("DataContext.TrajectoryPointerSwitch.IsTrajectoryPointerEnabled") });
+            this.Unloaded += this.FullscreenReceiverView_Unloaded;
         }
 
         private bool _isLoaded;
@@ -126,6 +127,16 @@ namespace QuataTix.Views.Controls
             // The window's KeyDown receives arrows whatever element has focus.
             var window = Window.Current.CoreWindow;
             window.KeyDown += this.CoreWindow_KeyDown;
+        }
+
+        /// <summary>
+        /// A view removed from the tree lets go of the window's KeyDown, so it no longer moves
+        /// pages; a later Loaded subscribes again.
+        /// </summary>
+        private void FullscreenReceiverView_Unloaded(object sender, RoutedEventArgs e)
+        {
+            this._isLoaded = false;
+            Window.Current.CoreWindow.KeyDown -= this.CoreWindow_KeyDown;
         }
 
         private IFullscreenReceiverViewViewModel ViewModel
