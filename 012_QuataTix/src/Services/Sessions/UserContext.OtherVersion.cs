@@ -981,7 +981,7 @@ namespace QuataTix.Services.Sessions
 
                 // The semaphore is per LocalId, so concurrent requests for one asset wait here and
                 // then find the file the first caller stored, instead of downloading it twice.
-                using (await syncToken.Semaphore.WaitAsync(cancellationToken))
+                using (await ConcurrentRestrictor.WaitAsync(syncToken.Semaphore, cancellationToken))
                 {
                     {
                         using var connection = await _localDatabaseService.LockConnectionAsync(cancellationToken);
@@ -1154,7 +1154,7 @@ namespace QuataTix.Services.Sessions
                // second caller waits and then finds the file the first caller cached instead of
                // downloading it again.
                using (var syncToken = this._documentDownloadSyncContext.GetToken(context.Document.Document.RemoteId, context.downloadProgress))
-               using (await syncToken.Semaphore.WaitAsync(context.cancellationToken))
+               using (await ConcurrentRestrictor.WaitAsync(syncToken.Semaphore, context.cancellationToken))
                {
                     var storageFile = await _localDataRepository.TryGetDocumentFileAsync(context.Document.Document, context.cancellationToken);
 
@@ -1355,7 +1355,7 @@ namespace QuataTix.Services.Sessions
             // One semaphore per document, snapshot, size and frame key, so concurrent requests for
             // the same thumbnail wait here and only the first downloads it.
             using (var syncToken = this._documentSnapshotThumbnailDownloadSyncContext.GetToken(new ThumbnailSnapshotKey(document.LocalId, snapshotId, size, frameIndex), downloadProgress, null))
-            using (await ((ISemaphoreToken)syncToken).Semaphore.WaitAsync(cancellationToken))
+            using (await ConcurrentRestrictor.WaitAsync(((ISemaphoreToken)syncToken).Semaphore, cancellationToken))
             {
                 // Checked again under the semaphore, so a waiter that got in after another request
                 // finished finds the cached file and skips a second download.
@@ -1411,7 +1411,7 @@ namespace QuataTix.Services.Sessions
             // Locking on one key per document, size and frame means concurrent requests for the
             // same preview run one at a time, so the server is asked only once per key.
             using (var syncToken = _documentAnnotationThumbnailDownloadSyncContext.GetToken(new ThumbnailKey(document.LocalId, size, frameIndex), downloadProgress))
-            using (await syncToken.Semaphore.WaitAsync(cancellationToken))
+            using (await ConcurrentRestrictor.WaitAsync(syncToken.Semaphore, cancellationToken))
             {
                 // ローカルキャッシュの存在チェック
                 using (var dbhandle = await _localDatabaseService.LockConnectionAsync(cancellationToken))
@@ -7590,7 +7590,7 @@ namespace QuataTix.Services.Sessions
             // The token is keyed by document, snapshot, size and frame, so concurrent requests for
             // the same thumbnail wait here and only one of them renders or downloads it.
             using (var syncToken = _documentSnapshotAnnotationThumbnailDownloadSyncContext.GetToken(key, downloadProgress, null))
-            using (await syncToken.Semaphore.WaitAsync(cancellationToken))
+            using (await ConcurrentRestrictor.WaitAsync(syncToken.Semaphore, cancellationToken))
             {
                 using (var connection = await _localDatabaseService.LockConnectionAsync(cancellationToken))
                 {

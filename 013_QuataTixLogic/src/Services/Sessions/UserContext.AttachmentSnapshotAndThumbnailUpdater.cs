@@ -48,7 +48,7 @@ namespace QuataTix.Logic.Services.Sessions
 				// on its semaphore, so only one of them downloads while the rest read the cached
 				// file.
 				using (var syncToken = _snapshotDocumentAttachmentDownloadSyncContext.GetToken(new DocumentAttachmentLayerSnapshotKey(documentId, snapshotId, page, layerType), compositeProgress))
-				using (await syncToken.Semaphore.WaitAsync(cancellationToken))
+				using (await ConcurrentRestrictor.WaitAsync(syncToken.Semaphore, cancellationToken))
 				{
 					var file = await _localDataRepository.TryGetDocumentAttachmentLayerSnapshotFileAsync(documentId, snapshotId, page, layerType, cancellationToken);
 					// A cached empty file marks a layer known to be absent, so later calls skip

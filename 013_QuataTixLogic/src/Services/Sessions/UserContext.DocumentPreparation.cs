@@ -70,7 +70,7 @@ namespace QuataTix.Logic.Services.Sessions
 			// callers share its progress reporter.
 			await RunDownloadAsync(async () => {
 				using (var syncToken = _documentDownloadSyncContext.GetToken(documentId, downloadProgress))
-				using (await syncToken.Semaphore.WaitAsync(cancellationToken))
+				using (await ConcurrentRestrictor.WaitAsync(syncToken.Semaphore, cancellationToken))
 				{
 					// The database lock is released before the download starts, so the connection
 					// is not held during network transfer; after waiting on the semaphore, a

@@ -36,7 +36,7 @@ namespace QuataTix.Logic.Services.Sessions
             // Callers asking for the same document, size and page share one token, so its
             // semaphore lets only one fetch per thumbnail run at a time.
             using (var token = this._documentThumbnailDownloadSyncContext.GetToken(new ThumbnailKey(document.LocalId, size, frameIndex), downloadProgress))
-            using (await token.Semaphore.WaitAsync(cancellationToken))
+            using (await ConcurrentRestrictor.WaitAsync(token.Semaphore, cancellationToken))
             {
                 // The remote generation is read before the local record is checked. A null
                 // generation means the local copy is kept as current.

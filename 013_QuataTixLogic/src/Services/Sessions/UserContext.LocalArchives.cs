@@ -200,7 +200,7 @@ namespace QuataTix.Logic.Services.Sessions
 				// thumbnail wait for each other.
 				using (var token = _assetThumbnailDownloadSyncContext.GetToken(new ThumbnailKey(asset.LocalId, size, frameIndex), progress))
 				{
-					using (await token.Semaphore.WaitAsync(cancellationToken))
+					using (await ConcurrentRestrictor.WaitAsync(token.Semaphore, cancellationToken))
 					{
 						// Check again while holding the lock, because another caller may have
 						// saved this thumbnail while this one was waiting.
@@ -233,7 +233,7 @@ namespace QuataTix.Logic.Services.Sessions
 
 			using (var token = _assetThumbnailDownloadSyncContext.GetToken(new ThumbnailKey(asset.LocalId, size, frameIndex), progress))
 			{
-				using (await token.Semaphore.WaitAsync(cancellationToken))
+				using (await ConcurrentRestrictor.WaitAsync(token.Semaphore, cancellationToken))
 				{
 					var cache = await TryGetLocalAssetThumbnailFileCacheAsync(asset, size, frameIndex, cancellationToken);
 					if (cache != null) return cache;

@@ -100,7 +100,7 @@ namespace QuataTix.Logic.Services.Sessions
             // one at a time. A second caller then finds the file the first one downloaded instead
             // of fetching it again.
             using (var syncToken = _assetDownloadSyncContext.GetToken(asset.LocalId, downloadProgress))
-            using (await syncToken.Semaphore.WaitAsync(cancellationToken))
+            using (await ConcurrentRestrictor.WaitAsync(syncToken.Semaphore, cancellationToken))
             {
                 // The database connection is released before any download starts, so other
                 // database work is not held up by network transfer.

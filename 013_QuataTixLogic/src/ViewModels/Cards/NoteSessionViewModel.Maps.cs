@@ -25,7 +25,7 @@ namespace QuataTix.Logic.ViewModels.Cards
 			// Card creation is serialized through the session semaphore, so concurrent captures
 			// cannot add cards at the same time.
 			using (var token = _semaphoreContext.GetToken())
-			using (await token.Semaphore.WaitAsync())
+			using (await ConcurrentRestrictor.WaitAsync(token.Semaphore))
 			{
 				if (!this.IsSessionLoaded) return null;
 
