@@ -7000,7 +7000,8 @@ namespace QuataTix.Services.Sessions
                 // Download document from remote.
                 var documlExtension = ".lnfragment";
                 // The temporary file is created through Awaitables.Using, so it is disposed when
-                // ProcessAsync finishes, including on failure or cancellation.
+                // ProcessAsync finishes on failure or cancellation; after the commit it is detached,
+                // as the document row keeps its path.
                 await Awaitables.Using(async () => await _localDataRepository.CreateUserTemporaryFileAsync(documlExtension, cancellationToken))
                     .ProcessAsync(async tempFile =>
                     {
@@ -7083,6 +7084,7 @@ namespace QuataTix.Services.Sessions
                                     // Nothing from the download becomes visible in the database
                                     // unless every step above succeeds.
                                     await connection.CommitAsync();
+                                    tempFile.Detach();
                                 }
                             }
                         }
