@@ -1843,7 +1843,9 @@ namespace QuataTix.Services.Remote
             var token = await SignInHelpers.RequireTokenAsync(user.Yid, user.AccessKey, cancellationToken);
 
             // REST API
-            var addr = ApiAddresses.Docs((ulong)documentId, thumbnailSize, index);
+            // The annotation thumbnail sits under annotation_layers/thumbnail/{size}/{index}, not at
+            // the page thumbnail's address.
+            var addr = ApiAddresses.Docs(documentId, "annotation_layers", "thumbnail", RemoteClientService.ThumbnailSizeToUriString(thumbnailSize), index);
 
             var response = await this.SendHeadRequestAsync(new Uri(addr), token, cancellationToken);
 
