@@ -113,9 +113,12 @@ namespace QuataTix.Logic.Services.Sessions
                                 // LocalDataRepository に保管する。
                                 using (var transaction = await databaseConnection.BeginTransactionAsync())
                                 {
-                                    // The local document row is ensured after the download
-                                    // finishes, under the database lock.
+                                    // The local document and thumbnail rows are ensured after
+                                    // the download finishes, under the database lock, and the file
+                                    // moves into the snapshot folder, where the cache lookup finds it.
                                     await this.EnsureLocalDocumentAsync(databaseConnection.Connection, document);
+                                    await this.EnsureLocalDocumentSnapshotThumbnailAsync(databaseConnection.Connection, document, size, frameIndex, thumbnailExtension, snapshotId);
+                                    await this._localDataRepository.MoveToDocumentThumbnailSnapshotFolderAsync(document, snapshotId, tempFile.Ref, thumbnailExtension, size, frameIndex, cancellationToken);
                                     await transaction.CommitAsync();
                                 }
 
