@@ -118,79 +118,6 @@ namespace QuataTix.Logic.Services.Local
         #region " Archive Course 情報取得系 "
 
         /// <summary>
-        /// 年度指定でユーザーグループに以前設置されていた授業で、
-        /// 教員本人が作成したものの一覧を取得する
-        /// </summary>
-        /// <param name="connection"></param>
-        /// <param name="groupId"></param>
-        /// <param name="year"></param>
-        /// <returns></returns>
-        private static async Task<List<LocalCourseView>> ListArchiveOwnCoursesByUserGroupAsync(
-            this SQLiteConnection connection,
-            Guid groupId,
-            string year
-            )
-        {
-            // The CourseScheduledStudyGroups rows are mapped onto LocalSubject, and the year
-            // filter runs in memory after loading every row for the group.
-            var subjectTask = await connection.QueryAsync<LocalSubject>("select * from CourseScheduledStudyGroups where GroupId = ?", groupId.ToString());
-            var subjects = subjectTask.Where(subject => subject.Year == year).ToList();
-            var courses = new List<LocalCourse>();
-
-            foreach (var subject in subjects)
-            {
-                // ユーザーグループから参照できるコースからIdを取得する
-                var course = await connection.Table<LocalCourse>().FirstOrDefaultAsync(x => x.Id == subject.Course_Id);
-                
-                courses.Add(course);
-            }
-
-            var scheduledLocalCourseViews = courses
-                .Select(course => new LocalCourseView(course))
-                .Where(courseView => courseView != null && courseView.IsScheduled)
-                .OrderBy(courseView => courseView.WeekDay)
-                .ThenBy(courseView => courseView.Number)
-                .ToList();
-
-            return scheduledLocalCourseViews;
-        }
-
-        /// <summary>
-        /// 年度指定でユーザーグループに以前設置されていた授業で、
-        /// 教員本人が作成していないものの一覧を取得する
-        /// </summary>
-        /// <param name="connection"></param>
-        /// <param name="groupId"></param>
-        /// <param name="year"></param>
-        /// <returns></returns>
-        private static async Task<List<LocalCourseView>> ListArchiveNotOwnCoursesByUserGroupAsync(
-            this SQLiteConnection connection,
-            Guid groupId,
-            string year)
-        {
-            var subjectTask = await connection.QueryAsync<LocalSubject>("select * from CourseScheduledStudyGroups where GroupId = ?", groupId.ToString());
-            var subjects = subjectTask.Where(subject => subject.Year == year).ToList();
-            var courses = new List<LocalCourse>();
-
-            foreach (var subject in subjects)
-            {
-                // ユーザーグループから参照できるコースからIdを取得する
-                var course = await connection.Table<LocalCourse>().FirstOrDefaultAsync(x => x.Id == subject.Course_Id);
-
-                courses.Add(course);
-            }
-
-            var scheduledLocalCourseViews = courses
-                .Select(course => new LocalCourseView(course))
-                .Where(courseView => courseView != null && courseView.IsScheduled)
-                .OrderBy(courseView => courseView.WeekDay)
-                .ThenBy(courseView => courseView.Number)
-                .ToList();
-
-            return scheduledLocalCourseViews;
-        }
-        
-        /// <summary>
         /// 年度指定でユーザーグループに設置されている授業を取得する
         /// </summary>
         /// <param name="connection"></param>
@@ -204,8 +131,6 @@ namespace QuataTix.Logic.Services.Local
             string year,
             Boolean isOwn)
         {
-            // The own and not-own helpers currently run identical queries, so isOwn does not
-            // change the result.
             if(isOwn == true)
             {
                 return await connection.ListArchiveOwnCoursesByUserGroupAsync(groupId, year);
