@@ -22,69 +22,6 @@ namespace QuataTix.Logic.Services.Remote
     {
         #region Generic Users
 
-        /// <summary>
-        /// Returns the grade groups for a signed-in generic user, or null when the server answers
-        /// with a non-success status. Groups already known to the user are updated in place and
-        /// reused, so existing references stay valid.
-        /// </summary>
-        public async Task<List<RemoteGrade>> GenericUserListGradeUserGroupsAsync(ISignedInUserCore user, CancellationToken cancellationToken)
-        {
-            Assertion.Check(user.IsGenericUser && user.IsSignedIn, "Expect a generic user");
-            using (
-                var response =
-                    await
-                        UnsafeRunWithAutoRenewalGenericTokenAsync(async (userToken, canceltoken) =>
-                        {
-                            // The token is taken from the callback argument rather than from the
-                            // user, so a token renewed inside the auto-renewal wrapper is used on
-                            // the retry.
-                            var requestUri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, "/api/user_groups?auth_token={0}", userToken.AuthToken);
-                            return await _httpClient.HookGetAsync(requestUri, cancellationToken);
-                        }, user, cancellationToken)
-                    )
-            {
-                if (!IsSuccessStatusCode(response))
-                    return null;
-                var responseText = await response.Content.ReadAsStringAsync().AsTask(cancellationToken);
-                Log.Debug(responseText);
-                var responseJson = JsonObject.Parse(responseText);
-                var allGrade = responseJson.SafeGetNamedArray("user_groups");
-                var gradeList = new List<RemoteGrade>();
-                // Groups missing from the new response are dropped from the result; only ids the
-                // server still returns survive.
-                var oldGrade = user.GenericUser.RemoteGradeList;
-                foreach (var gradeValue in allGrade)
-                {
-                    // Entries that are not JSON objects are skipped instead of failing the whole
-                    // list.
-                    if (gradeValue.ValueType != JsonValueType.Object)
-                        continue;
-                    var grade = gradeValue.GetObject();
-                    var id = (long) grade.SafeGetNamedInt64("user_group_id", 0);
-                    var name = grade.SafeGetNamedString("user_group_name");
-                    var groupType = grade.SafeGetNamedString("user_group_type");
-                    var userGroup = new RemoteGrade(id, name, groupType);
-                    // A missing id reads as 0, so such entries are skipped along with the
-                    // non-positive ids.
-                    if (userGroup.Id <= 0)
-                        continue; // Ignore "全体" group
-                    // Matching is by id only; if the server repeats an id, the same existing
-                    // object is updated twice and added twice.
-                    var oldGradeValue = oldGrade.FirstOrDefault(item => item.Id == userGroup.Id);
-                    if (oldGradeValue != null)
-                    {
-                        oldGradeValue.Update(userGroup);
-                        gradeList.Add(oldGradeValue);
-                    }
-                    else
-                    {
-                        gradeList.Add(userGroup);
-                    }
-                }
-                return gradeList;
-            }
-        }
-
         #endregion
 
         #region Personal User
