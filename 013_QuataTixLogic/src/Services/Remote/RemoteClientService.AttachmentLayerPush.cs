@@ -204,39 +204,5 @@ namespace QuataTix.Logic.Services.Remote
                 throw;
             }
         }
-
-        /// <summary>
-        /// 指定したサムネイルのジェネレーション取得します。
-        /// </summary>
-        /// <param name="documentId">更新対象のドキュメントID。</param>
-        /// <param name="index">更新対象のページ。</param>
-        /// <param name="thumbnailSize">取得するサムネイルのサイズ。</param>
-        /// <param name="user">対象サーバーのユーザー情報。</param>
-        /// <param name="cancellationToken">キャンセル要求通知を受け付けるキャンセルトークン。</param>
-        public async Task<HttpResponseMessage> GetDocumentAnnotationThumbnailGenerationAsync(long documentId, uint index,
-                                                                                             ThumbnailSize thumbnailSize,
-                                                                                             ISignedInUserCore user,
-                                                                                             CancellationToken cancellationToken)
-        {
-            Func<SignedInToken, CancellationToken, Task<HttpResponseMessage>> func = async(userToken, cancelToken) =>
-            {
-                // Same capability gate as the layer push, for the same reason.
-                var capabilities = userToken.GetCapabilities();
-                if (!capabilities.IsDocumentAttachmentSupported)
-                {
-                    throw new NotSupportedServerVersionApiException();
-                }
-
-                var uri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, "/api/documents/{1}/annotation_layers/thumbnail/{2}/{3}?auth_token={0}",
-                                                                      userToken.AuthToken, documentId, index, ThumbnailSizeToUriString(thumbnailSize));
-                
-                // HEAD returns headers only, so the generation can be read without downloading the
-                // thumbnail.
-                return await _httpClient.HookHeadAsync(uri, cancelToken);
-            };
-
-            // The response is handed back undisposed; the caller owns it and must dispose it.
-            return await RunPersonalUserFunctionAsync(func, user, cancellationToken).ConfigureAwait(false);
-        }
     }
 }

@@ -4,6 +4,9 @@
 // - GenericUserListGradeUserGroupsAsync (from .GradesAndUserRefresh.cs) builds RemoteGrade(id, name,
 //   type), reads its Id and Update and user.GenericUser.RemoteGradeList, and calls Assertion, none
 //   of which 013 has; the working copy is in .UserGroupLists.cs.
+// - GetDocumentAnnotationThumbnailGenerationAsync (from .AttachmentLayerPush.cs) hands back the raw
+//   HEAD response, which no caller reads; the working copy, returning the generation as Task<long>
+//   as the interface and the user context expect, is in .AnnotationThumbnailsAndSnapshots.cs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,6 +14,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using DravoNia.Foundation;
 using DravoNia.Logging;
+using DravoNia.UI;
+using QuataTix.Logic.Exceptions;
 using QuataTix.Logic.Models.Remote;
 using Windows.Data.Json;
 using Windows.Web.Http;
@@ -80,6 +85,40 @@ namespace QuataTix.Logic.Services.Remote
                 }
                 return gradeList;
             }
+        }
+
+        /// <summary>
+        /// 指定したサムネイルのジェネレーション取得します。
+        /// </summary>
+        /// <param name="documentId">更新対象のドキュメントID。</param>
+        /// <param name="index">更新対象のページ。</param>
+        /// <param name="thumbnailSize">取得するサムネイルのサイズ。</param>
+        /// <param name="user">対象サーバーのユーザー情報。</param>
+        /// <param name="cancellationToken">キャンセル要求通知を受け付けるキャンセルトークン。</param>
+        public async Task<HttpResponseMessage> GetDocumentAnnotationThumbnailGenerationAsync(long documentId, uint index,
+                                                                                             ThumbnailSize thumbnailSize,
+                                                                                             ISignedInUserCore user,
+                                                                                             CancellationToken cancellationToken)
+        {
+            Func<SignedInToken, CancellationToken, Task<HttpResponseMessage>> func = async(userToken, cancelToken) =>
+            {
+                // Same capability gate as the layer push, for the same reason.
+                var capabilities = userToken.GetCapabilities();
+                if (!capabilities.IsDocumentAttachmentSupported)
+                {
+                    throw new NotSupportedServerVersionApiException();
+                }
+
+                var uri = ServerApiUriBuilder.GetSignedInServerApiUri(userToken.ServerInformation, "/api/documents/{1}/annotation_layers/thumbnail/{2}/{3}?auth_token={0}",
+                                                                      userToken.AuthToken, documentId, index, ThumbnailSizeToUriString(thumbnailSize));
+                
+                // HEAD returns headers only, so the generation can be read without downloading the
+                // thumbnail.
+                return await _httpClient.HookHeadAsync(uri, cancelToken);
+            };
+
+            // The response is handed back undisposed; the caller owns it and must dispose it.
+            return await RunPersonalUserFunctionAsync(func, user, cancellationToken).ConfigureAwait(false);
         }
     }
 }
