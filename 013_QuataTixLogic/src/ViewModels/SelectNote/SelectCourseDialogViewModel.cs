@@ -215,10 +215,10 @@ namespace QuataTix.Logic.ViewModels.SelectNote
 
 		private async Task ShowOwnCoursesAsync()
 		{
-			var viewModel = new OwnCourseListViewViewModel( this._resourceLoader, this._messageDialogService, this._safeCommandFactory, this.ProcessState,
+			var viewModel = new Course.OwnCourseListViewViewModel( this._resourceLoader, this._messageDialogService, this._safeCommandFactory, this.ProcessState,
 				this._viewSwitch.ShowProgressRingState, this._userSession, CurrentNoteProxy.NotOpened, this.SelectCourseAsync,
 				this.ShowOtherCoursesAsync, this.ShowArchiveYearsAsync, () => Task.FromResult( false ), () => Task.FromResult( false ),
-				hasNewOtherCourseList: true, helpButtonTitle: this._resourceLoader.GetString( "Code_SelectNoteDestination" ) );
+				isCourseOnly: true, title: this._resourceLoader.GetString( "Code_SelectNoteDestination" ) );
 			// The content is set before Index changes. Otherwise StackDepth and CanGoBack would be
 			// raised while the slot for the new depth still holds the old page.
 			await this.SetContentAsync( PageIndex.OwnCourseList, viewModel );
