@@ -227,8 +227,8 @@ namespace QuataTix.Logic.ViewModels.SelectNote
 
 		private async Task ShowOtherCoursesAsync()
 		{
-			var viewModel = new OtherCourseListViewViewModel( this._resourceLoader, this._safeCommandFactory, this.ProcessState, this._userSession,
-				CurrentNoteProxy.NotOpened, this.SelectCourseAsync, newCommandsOnTopRight: true );
+			var viewModel = new Course.OtherCourseListViewViewModel( this._resourceLoader, this._safeCommandFactory, this.ProcessState, this._userSession,
+				CurrentNoteProxy.NotOpened, this.SelectCourseAsync, isCourseOnly: true );
 			await this.SetContentAsync( PageIndex.OtherCourseList, viewModel );
 			this.Index = PageIndex.OtherCourseList;
 		}
