@@ -1,8 +1,10 @@
 using Microsoft.Practices.Prism.StoreApps.Interfaces;
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using DravoNia.UI.Commands;
 using DravoNia.Foundation;
+using DravoNia.UI;
 
 namespace QuataTix.Logic.ViewModels.SelectNote.Course
 {
@@ -36,7 +38,8 @@ namespace QuataTix.Logic.ViewModels.SelectNote.Course
                 safeCommandFactory,
                 processState,
                 currentNote,
-                navigateAction);
+                () => { navigateAction(); return Task.FromResult(true); },
+                new BooleanViewModel());
             // The group always holds exactly one entry, the other-notes label, built once here;
             // the list is never added to afterwards, so Courses has a fixed count of one.
             _courses = new List<ICourseViewModel> { otherItemsItem };
