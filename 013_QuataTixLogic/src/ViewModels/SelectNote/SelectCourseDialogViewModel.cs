@@ -244,7 +244,7 @@ namespace QuataTix.Logic.ViewModels.SelectNote
 		private async Task ShowArchiveOwnCoursesAsync( string year )
 		{
 			var viewModel = new ArchiveOwnCourseListViewViewModel( this._resourceLoader, this._safeCommandFactory, this.ProcessState, this._userSession,
-				CurrentNoteProxy.NotOpened, this.SelectCourseAsync, this.ShowArchiveOtherCoursesAsync, year, newCommandsOnTopRight: true );
+				CurrentNoteProxy.NotOpened, this.SelectCourseAsync, this.ShowArchiveOtherCoursesAsync, year, isCourseOnly: true );
 			await this.SetContentAsync( PageIndex.ArchiveOwnCourseList, viewModel );
 			this.Index = PageIndex.ArchiveOwnCourseList;
 		}
@@ -252,7 +252,7 @@ namespace QuataTix.Logic.ViewModels.SelectNote
 		private async Task ShowArchiveOtherCoursesAsync( string year )
 		{
 			var viewModel = new ArchiveOtherCourseListViewViewModel( this._resourceLoader, this._safeCommandFactory, this.ProcessState, this._userSession,
-				CurrentNoteProxy.NotOpened, this.SelectCourseAsync, year, newCommandsOnTopRight: true );
+				CurrentNoteProxy.NotOpened, this.SelectCourseAsync, year, isCourseOnly: true );
 			await this.SetContentAsync( PageIndex.ArchiveOtherCourseList, viewModel );
 			this.Index = PageIndex.ArchiveOtherCourseList;
 		}
