@@ -392,7 +392,7 @@ namespace QuataTix.Logic.ViewModels.SelectNote {
             // visible content already belongs to the new page while StackDepth, CanEdit and
             // CanGoBack still describe the old one.
             this._userSession.ResetCourse();
-            var viewModel = new OwnCourseListViewViewModel(_resourceLoader, _messageDialogService, _safeCommandFactory, this.ProcessState, this._viewSwitch.ShowProgressRingState, this._userSession, this._currentNote, this.ShowOwnCourseNotesAsync, this.ShowOtherCoursesAsync, this.ShowArchiveYearsAsync, this.AddCourseAsync, this.JoinUserGroupAsync, false, this._resourceLoader.GetString($"Code_Courses"));
+            var viewModel = new Course.OwnCourseListViewViewModel(_resourceLoader, _messageDialogService, _safeCommandFactory, this.ProcessState, this._viewSwitch.ShowProgressRingState, this._userSession, this._currentNote, this.ShowOwnCourseNotesAsync, this.ShowOtherCoursesAsync, this.ShowArchiveYearsAsync, this.AddCourseAsync, this.JoinUserGroupAsync, false, this._resourceLoader.GetString($"Code_Courses"));
             await this.SetContentAsync(PageIndex.OwnCourseList, viewModel);
             // LoadingState is replaced with the new page's own instance, so the dialog shows the
             // loading progress of whichever page is current.
